@@ -1,0 +1,1304 @@
+using System.Runtime.CompilerServices;
+
+using UnityEngine;
+
+public partial class gameSystem
+{
+    /// <summary>
+    /// Runs once per frame. It reads the stick and buttons, counts down the timers, turns menu
+    /// confirm, back and cursor steps into joy bits, and clears the per-frame tag requests at the
+    /// end.
+    /// </summary>
+    private void dim_key_move_ctrl()
+    {
+        if (this.menu_ok_wait > 0)
+        {
+            this.menu_ok_wait--;
+        }
+        if (this.sys_key_clr_time > 0)
+        {
+            this.sys_key_clr_time--;
+        }
+        this.l_code_escape_on = false;
+        bool escflg = false;
+        this.code_escape_on = false;
+        this.code_menu_on = false;
+        int num = 0;
+        int selectHeld = 0;
+        gameSystem.GameLib gameLibWork = this.gameLibWork;
+        this.real_ana_key_old = this.real_ana_key;
+        this.real_ana_key = 0L;
+        int num2 = this.dim_key_flg;
+        this.trb_button_ret = 0L;
+        this.map_trb_button_ret = 0L;
+        this.icade_opt_chg_btn = -1;
+        this.icade_page_over = 0;
+        this.icade_joy_mem = 0L;
+        int num3 = 0;
+        int num4 = 0;
+        if (gameLibWork.kakin_save_flg != 0)
+        {
+            num4 = 1;
+        }
+        int num5 = 0;
+        int num6 = num5;
+        int num7 = num5;
+        int num8 = num5;
+        int num9 = num5;
+        float num10 = 0f;
+        float num11 = 0f;
+        if (num4 == 0 && num10 == 0f && num11 == 0f)
+        {
+            num10 = this.get_ana_key_x() * 1000f;
+            num11 = this.get_ana_key_y() * 1000f;
+            if (this.not_game_pad_time > 0)
+            {
+                num10 = 0f;
+                num11 = 0f;
+            }
+            num9 = (num8 = (int)num10);
+            num7 = (num6 = (int)num11);
+            if (num8 < 0)
+            {
+                num8 *= -1;
+            }
+            if (num6 < 0)
+            {
+                num6 *= -1;
+            }
+            // Dead zone: when both axes are under 100 (0.1 of full tilt) the stick counts as
+            // centred, and the buttons below are read instead.
+            if (num8 < 100 && num6 < 100)
+            {
+                num10 = (num11 = 0f);
+            }
+        }
+        if (num10 != 0f || num11 != 0f)
+        {
+            if (num8 >= 100 || num6 >= 100)
+            {
+                num3 = 1;
+                // Stick values run from -1000 to 1000 and are mapped to 0..200 around the centre
+                // (100, 100). For example, x = 500 gives (500 + 1000) / 10 = 150.
+                int num12 = this.search_deg4096(100, 100, (num9 + 1000) / 10, (num7 + 1000) / 10);
+                // The angle is reversed and offset, then wrapped into 0..4095 by the two loops
+                // below before the sector lookup.
+                num12 = 4096 - num12;
+                num12 += this.SYS_KEY_BUTTON_OFF;
+                // The circle is 4096 units split into eight sectors that alternate 607 and 417
+                // wide, because 4 × 607 + 4 × 417 = 4096. The four straight sectors are wider than
+                // the diagonal ones, and the last, unnamed sector ends at 4096.
+                int num13 = 417;
+                int num14 = 607;
+                while (num12 < 0)
+                {
+                    num12 += 4096;
+                }
+                while (num12 >= 4096)
+                {
+                    num12 -= 4096;
+                }
+                if (num12 < num14)
+                {
+                    this.real_ana_key |= 64L;
+                }
+                else if (num12 < num14 + num13)
+                {
+                    // Diagonal sectors set both neighbouring direction bits: 72 = 64 | 8, 136 = 8
+                    // | 128, 129 = 128 | 1 and 65 = 1 | 64.
+                    this.real_ana_key |= 72L;
+                }
+                else if (num12 < num14 + num13 + num14)
+                {
+                    this.real_ana_key |= 8L;
+                }
+                else if (num12 < num14 + num13 + num14 + num13)
+                {
+                    this.real_ana_key |= 136L;
+                }
+                else if (num12 < num14 + num13 + num14 + num13 + num14)
+                {
+                    this.real_ana_key |= 128L;
+                }
+                else if (num12 < num14 + num13 + num14 + num13 + num14 + num13)
+                {
+                    this.real_ana_key |= 129L;
+                }
+                else if (num12 < num14 + num13 + num14 + num13 + num14 + num13 + num14)
+                {
+                    this.real_ana_key |= 1L;
+                }
+                else
+                {
+                    this.real_ana_key |= 65L;
+                }
+            }
+        }
+        // The stick and the four buttons are never combined. Buttons 0-3 set the same four bits
+        // the stick does, and they are read only when the stick is inside the dead zone.
+        if (num3 == 0)
+        {
+            if (Input_GetButton(0) || Input_GetButtonDown(0))
+            {
+                this.real_ana_key |= 1L;
+            }
+            if (Input_GetButton(1) || Input_GetButtonDown(1))
+            {
+                this.real_ana_key |= 8L;
+            }
+            if (Input_GetButton(2) || Input_GetButtonDown(2))
+            {
+                this.real_ana_key |= 64L;
+            }
+            if (Input_GetButton(3) || Input_GetButtonDown(3))
+            {
+                this.real_ana_key |= 128L;
+            }
+            if (Input_GetButton(4))
+            {
+                selectHeld = 1;
+            }
+        }
+        // Trigger bits are the ones set this frame that were clear last frame, i.e. the rising
+        // edge.
+        this.real_ana_key_trg = (this.real_ana_key & ~this.real_ana_key_old);
+        this.chk_real_ana_key_trg = this.real_ana_key_trg;
+        this.chk_real_ana_key = this.real_ana_key;
+        this.chk_real_ana_key_old = this.real_ana_key_old;
+        if (this.battle_auto_wait > 0L)
+        {
+            this.battle_auto_wait -= 1L;
+        }
+        if (this.battle_auto_trg > 0L)
+        {
+            this.battle_auto_trg -= 1L;
+        }
+        if (this.battle_semi_auto_trg > 0L)
+        {
+            this.battle_semi_auto_trg -= 1L;
+        }
+        if (this.battle_waza_trg > 0L)
+        {
+            this.battle_waza_trg -= 1L;
+        }
+        if (this.battle_auto_cancel > 0L)
+        {
+            this.battle_auto_cancel -= 1L;
+        }
+        // Tag 12 with a grid press on button 4 or higher records which option to change and
+        // consumes the press, so it is not also handled as a normal confirm.
+        if ((this.tag_typ_flg & 4096) != 0 && this.sys_key_flg == 1 && this.icade_btn_num >= 4)
+        {
+            int num15 = (int)this.check_key_dim_tbl[this.check_dim_key_csr_x][this.check_dim_key_csr_y];
+            if (num15 != -1)
+            {
+                int num16 = (int)this.sys_button_key[num15, this.KEY_DIR_SC_DN];
+                if (num16 == this.KEY_DIR_SC_UP)
+                {
+                    int num17 = (int)this.sys_button_key[num15, this.KEY_DIR_SC_UP];
+                    this.icade_opt_chg_num = num17;
+                    this.icade_opt_chg_btn = this.icade_btn_num;
+                    this.sys_key_flg = 0;
+                }
+            }
+        }
+        if (this.sys_menu_csr_select == 1)
+        {
+            this.sys_key_clr_time = 2;
+            this.sys_key_flg = 0;
+            this.sys_menu_csr_select = 2;
+            // num2 is dim_key_flg as it was at the start of this frame. When set, the confirm
+            // presses the grid button under the cursor. When clear, it goes through the icade
+            // button mapping.
+            if (num2 != 0)
+            {
+                int num18 = (int)this.check_key_dim_tbl[this.check_dim_key_csr_x][this.check_dim_key_csr_y];
+                this.sys_menu_csr_select_idx = num18;
+                this.sys_key_chk((int)this.sys_button_key[num18, 0], (int)this.sys_button_key[num18, 1], 1);
+            }
+            else
+            {
+                long num19 = this.icade_joy_data_get(this.icade_btn_num);
+                if (this.icade_btn_on_cnt > 0)
+                {
+                    this.gameLibWork.joyTrg |= num19;
+                    this.gameLibWork.joyNowTrg |= num19;
+                }
+                this.icade_joy_mem |= num19;
+            }
+            this.sys_menu_csr_add_x = (this.sys_menu_csr_add_y = 0);
+        }
+        else if (this.sys_menu_csr_select < 0)
+        {
+            this.sys_key_flg = 0;
+            this.sys_menu_csr_select = 0;
+            if (num2 != 0)
+            {
+                this.sys_key_chk((int)this.sys_button_key[this.sys_menu_csr_select_idx, 0], (int)this.sys_button_key[this.sys_menu_csr_select_idx, 1], 2);
+            }
+            this.sys_menu_csr_add_x = (this.sys_menu_csr_add_y = 0);
+        }
+        this.reset_gpad_key = 0L;
+        this.old_gpad_key = this.new_gpad_key;
+        this.ios_save_scut_flg = 0;
+        this.ios_btag_scut_flg = 0;
+        long num21 = 0L;
+        long num20 = num21;
+        this.global_joy = num20;
+        // -202 is ~201, and 201 = 1 + 8 + 64 + 128. This clears the four direction bits and
+        // nothing else.
+        num20 &= -202L;
+        long num22 = (this.old_gpad_key & num21 ^ -1L) & num21;
+        this.global_trg = num22;
+        // reset_gpad_key is ~(old & ~current), so ANDing with it drops only the keys that were
+        // held last frame and have since been released.
+        this.reset_gpad_key = (this.old_gpad_key & (num20 ^ -1L) ^ -1L);
+        this.new_gpad_key = num20;
+        if ((num21 & this._KEY_DIR_SELECT) == 0L)
+        {
+            if (escflg || this.l_code_escape_on || num22 != 0L || this.sys_key_flg == 1)
+            {
+                this.sys_move_key_timer = 0;
+                if (this.sys_key_flg == 1)
+                {
+                    this.sys_key_flg = 2;
+                }
+                long num24 = this.icade_joy_data_get(this.icade_btn_num) | num22;
+                // Tags 13-16 (bits 8192-65536 of tag_typ_flg) stop the direction bits 64, 128, 8
+                // and 1 here. dim_key_csr_move raises the same bits only when the cursor wraps or
+                // skips.
+                if ((this.tag_typ_flg & 8192) != 0)
+                {
+                    num24 &= -65L;
+                }
+                if ((this.tag_typ_flg & 16384) != 0)
+                {
+                    num24 &= -129L;
+                }
+                if ((this.tag_typ_flg & 32768) != 0)
+                {
+                    num24 &= -9L;
+                }
+                if ((this.tag_typ_flg & 65536) != 0)
+                {
+                    num24 &= -2L;
+                }
+                gameLibWork.joyTrg |= num24;
+                gameLibWork.joyAddTrg |= num24;
+                gameLibWork.joyNowTrg |= num24;
+                this.icade_joy_mem |= num24;
+                this.btntrg_tag_typ_set();
+                // Once back or menu fires, menu_ok_wait is set to 2, which suppresses both for the
+                // next frames so one press cannot fire twice.
+                if (this.menu_ok_wait > 0)
+                {
+                    this.l_code_escape_on = (this.code_escape_on = false);
+                    escflg = (this.code_menu_on = false);
+                }
+                // This check must come before the icade_joy_data_get call further down, because
+                // each call to it clears code_escape_on and code_menu_on.
+                if (this.l_code_escape_on || this.code_escape_on)
+                {
+                    this.menu_ok_wait = 2;
+                    this.onKeyEventBack(1);
+                }
+                if (escflg || this.code_menu_on)
+                {
+                    this.menu_ok_wait = 2;
+                    this.onKeyEventMenu();
+                }
+            }
+        }
+        long num25 = this.icade_joy_data_get(this.KEY_DIR_SC_UP);
+        num25 |= this.dim_key_tag_dir_btn_get(1920);
+        num25 |= num20;
+        num25 &= this.reset_gpad_key;
+        // While a trb button result or a zoom cool-down is active, no direction bits reach joy.
+        if (this.trb_button_ret != 0L || num != 0 || this.zoom_up_down_flg_old != 0L)
+        {
+            num25 &= -65L;
+            num25 &= -129L;
+            num25 &= -9L;
+            num25 &= -2L;
+            this.reset_gpad_key |= (long)this.DEF_KEY_MOVE;
+        }
+        if (this.zoom_up_down_flg_old > 0L)
+        {
+            this.zoom_up_down_flg_old -= 1L;
+        }
+        // A zoom blocks directions for two more frames. A trb result with no cool-down running
+        // blocks them for one.
+        if (num != 0)
+        {
+            this.zoom_up_down_flg_old = 2L;
+        }
+        else if (this.trb_button_ret != 0L && this.zoom_up_down_flg_old == 0L)
+        {
+            this.zoom_up_down_flg_old = 1L;
+        }
+        if ((this.tag_typ_flg & 8192) != 0)
+        {
+            num25 &= -65L;
+        }
+        if ((this.tag_typ_flg & 16384) != 0)
+        {
+            num25 &= -129L;
+        }
+        if ((this.tag_typ_flg & 32768) != 0)
+        {
+            num25 &= -9L;
+        }
+        if ((this.tag_typ_flg & 65536) != 0)
+        {
+            num25 &= -2L;
+        }
+        gameLibWork.joy &= this.reset_gpad_key;
+        gameLibWork.joyAdd &= this.reset_gpad_key;
+        gameLibWork.joy |= num25;
+        gameLibWork.joyAdd |= num25;
+        this.icade_joy_mem |= num25;
+        // Auto-repeat timing. The cursor moves on the first frame of a hold (timer 0), again when
+        // the timer reaches 8, and then every 4 frames, because the timer is reset to 4 and
+        // incremented once per frame.
+        if (this.sys_key_flg != 0 && (this.sys_move_key_timer == 0 || this.sys_move_key_timer >= 8))
+        {
+            if (this.sys_move_key_timer >= 8)
+            {
+                this.sys_move_key_timer = 4;
+                // A repeat reuses the step saved on the first frame, because the step is cleared
+                // after every move.
+                this.sys_menu_csr_add_x = this.sys_menu_csr_add_x_old;
+                this.sys_menu_csr_add_y = this.sys_menu_csr_add_y_old;
+                this.btntrg_tag_typ_set();
+            }
+            else
+            {
+                this.sys_menu_csr_add_x_old = this.sys_menu_csr_add_x;
+                this.sys_menu_csr_add_y_old = this.sys_menu_csr_add_y;
+            }
+            this.dim_key_csr_move(this.sys_menu_csr_add_x, this.sys_menu_csr_add_y);
+            this.sys_menu_csr_add_x = (this.sys_menu_csr_add_y = 0);
+        }
+        // sys_key_flg goes 1 (pressed) to 2 (held), and state 3 returns to idle here. sys_key_wait
+        // counts down only while idle.
+        if (this.sys_key_flg == 3)
+        {
+            this.sys_key_flg = 0;
+        }
+        if (this.sys_key_flg == 0 && this.sys_key_wait > 0)
+        {
+            this.sys_key_wait--;
+        }
+        this.sys_move_key_timer++;
+        this.dim_key_flg = 0;
+        // dim_key_flg and tag_typ_flg are cleared every frame, so sys_key_req_num_tag has to be
+        // called again each frame for a tag to stay in effect.
+        this.tag_typ_flg = 0;
+        this.icade_cur_snd_ok = 1;
+        this.icade_cur_loop_typ = 0;
+        this.icase_joy_act_clr();
+        // 99999 marks that an icade key was active this frame. This counter never decrements it,
+        // only smaller values.
+        if (this.icade_joy_mem != 0L)
+        {
+            this.icade_btn_on_cnt = 99999;
+        }
+        else if (this.icade_btn_on_cnt > 0 && this.icade_btn_on_cnt != 99999)
+        {
+            this.icade_btn_on_cnt--;
+        }
+        if (this.zoom_down_flg != 0 || this.zoom_up_flg != 0)
+        {
+            this.global_trg &= -202L;
+            this.global_joy &= -202L;
+            this.global_trg &= -202L;
+            gameLibWork.joy &= -202L;
+            gameLibWork.joyAdd &= -202L;
+            gameLibWork.joyTrg &= -202L;
+            gameLibWork.joyAddTrg &= -202L;
+            this.icade_joy_mem &= -202L;
+        }
+        gameLibWork.joyCntPad = 0L;
+        gameLibWork.joyPad = 0L;
+        if (gameLibWork.joyCntPadCnt > 0L)
+        {
+            gameLibWork.joyCntPadCnt -= 1L;
+        }
+        // Holding button 4 pulses joyCntPad on the first frame, again 6 frames later, then every 5
+        // frames. A release lets the count run down, so pressing again while it is 1-4 pulses at
+        // once.
+        if (selectHeld != 0)
+        {
+            if (gameLibWork.joyCntPadCnt == 0L)
+            {
+                gameLibWork.joyCntPad = (long)this._KEY_DIR_SELECT;
+                gameLibWork.joyCntPadCnt = 10L;
+            }
+            else if (gameLibWork.joyCntPadCnt < 5L)
+            {
+                gameLibWork.joyCntPadCnt += 5L;
+                gameLibWork.joyCntPad = (long)this._KEY_DIR_SELECT;
+            }
+            // joyPad is level-triggered and is set on every held frame, unlike the pulsed
+            // joyCntPad.
+            gameLibWork.joyPad = (long)this._KEY_DIR_SELECT;
+        }
+        this.st_select_key = 0L;
+    }
+
+    /// <summary>
+    /// Works out the step direction with x taking priority: 3 for negative x, 1 for positive x, 0
+    /// for negative y, 2 for positive y, and -1 for no step. It then raises the tagged button bound
+    /// to that direction, if there is one.
+    /// </summary>
+    private void btntrg_tag_typ_set()
+    {
+        gameSystem.GameLib gameLibWork = this.gameLibWork;
+        int num = -1;
+        if (this.sys_menu_csr_add_x < 0)
+        {
+            num = 3;
+        }
+        else if (this.sys_menu_csr_add_x > 0)
+        {
+            num = 1;
+        }
+        else if (this.sys_menu_csr_add_y < 0)
+        {
+            num = 0;
+        }
+        else if (this.sys_menu_csr_add_y > 0)
+        {
+            num = 2;
+        }
+        if ((this.tag_typ_flg & 2048) != 0 && (num == 3 || num == 1 || num == 0 || num == 2))
+        {
+            this.icade_btn_num_trg = num;
+        }
+        if ((this.tag_typ_flg & 128) != 0 && num == 0)
+        {
+            long num2 = this.dim_key_tag_dir_btn_get(128);
+            gameLibWork.joyTrg |= num2;
+            gameLibWork.joyAddTrg |= num2;
+            gameLibWork.joyNowTrg |= num2;
+            this.icade_joy_mem |= num2;
+        }
+        else if ((this.tag_typ_flg & this.SYS_KEY_BUTTON_OFF) != 0 && num == 2)
+        {
+            long num3 = this.dim_key_tag_dir_btn_get(this.SYS_KEY_BUTTON_OFF);
+            gameLibWork.joyTrg |= num3;
+            gameLibWork.joyAddTrg |= num3;
+            gameLibWork.joyNowTrg |= num3;
+            this.icade_joy_mem |= num3;
+        }
+        if ((this.tag_typ_flg & this.SYS_KEY_BUTTON_MOVE_END) != 0 && num == 3)
+        {
+            long num4 = this.dim_key_tag_dir_btn_get(this.SYS_KEY_BUTTON_MOVE_END);
+            gameLibWork.joyTrg |= num4;
+            gameLibWork.joyAddTrg |= num4;
+            gameLibWork.joyNowTrg |= num4;
+            this.icade_joy_mem |= num4;
+        }
+        else if ((this.tag_typ_flg & this.SYS_KEY_BUTTON_ON) != 0 && num == 1)
+        {
+            long num5 = this.dim_key_tag_dir_btn_get(this.SYS_KEY_BUTTON_ON);
+            gameLibWork.joyTrg |= num5;
+            gameLibWork.joyAddTrg |= num5;
+            gameLibWork.joyNowTrg |= num5;
+            this.icade_joy_mem |= num5;
+        }
+    }
+
+    private void dim_key_csr_move(int addx, int addy)
+    {
+        if (this.check_key_dim_y <= 0)
+        {
+            return;
+        }
+        if (addx == 0 && addy == 0)
+        {
+            return;
+        }
+        int num = this.check_dim_key_csr_x;
+        int num2 = this.check_dim_key_csr_y;
+        this.check_dim_key_csr_x += addx;
+        this.check_dim_key_csr_y += addy;
+        // Rows wrap: stepping above row 0 goes to the last row, and stepping past the last row
+        // goes back to row 0.
+        while (this.check_dim_key_csr_y < 0)
+        {
+            this.check_dim_key_csr_y += this.check_key_dim_y;
+        }
+        while (this.check_dim_key_csr_y >= this.check_key_dim_y)
+        {
+            this.check_dim_key_csr_y = 0;
+        }
+        while (this.check_dim_key_csr_x < 0)
+        {
+            this.check_dim_key_csr_x += 10;
+        }
+        int num3 = 0;
+        int num4 = 0;
+        // Rows are filled from the left and padded with -1, so empty cells sit at the end of a
+        // row. Moving right past the last button wraps to column 0. Other moves step left until
+        // they reach a button, or until x or y goes negative, and are then clamped to 0.
+        while (this.check_dim_key_csr_x >= 0 && this.check_dim_key_csr_y >= 0 && this.check_key_dim_tbl[this.check_dim_key_csr_x][this.check_dim_key_csr_y] == -1)
+        {
+            if (addx > 0)
+            {
+                this.check_dim_key_csr_x = 0;
+                num3 = 1;
+            }
+            else if (addx < 0 || this.icade_cur_loop_typ == 0)
+            {
+                this.check_dim_key_csr_x--;
+                num3 = -1;
+            }
+            if (this.icade_cur_loop_typ != 1)
+            {
+                continue;
+            }
+            if (addy > 0)
+            {
+                this.check_dim_key_csr_y = 0;
+                num4 = 1;
+            }
+            else if (addy < 0)
+            {
+                this.check_dim_key_csr_y--;
+                num4 = -1;
+            }
+        }
+        if (this.check_dim_key_csr_x < 0)
+        {
+            this.check_dim_key_csr_x = 0;
+        }
+        if (this.check_dim_key_csr_y < 0)
+        {
+            this.check_dim_key_csr_y = 0;
+        }
+        int num5 = this.icade_cur_snd_ok;
+        // Any wrap or skip counts as a page-over. With the matching tag 13-16 set, it raises that
+        // direction trigger and mutes the cursor sound for this move.
+        if (num3 != 0 || num4 != 0)
+        {
+            gameSystem.GameLib gameLibWork = this.gameLibWork;
+            long num6 = 0L;
+            if (num3 > 0 && (this.tag_typ_flg & 8192) != 0)
+            {
+                num6 |= 64L;
+            }
+            else if (num3 < 0 && (this.tag_typ_flg & 16384) != 0)
+            {
+                num6 |= 128L;
+            }
+            if (num4 > 0 && (this.tag_typ_flg & 32768) != 0)
+            {
+                num6 |= 8L;
+            }
+            else if (num4 < 0 && (this.tag_typ_flg & 65536) != 0)
+            {
+                num6 |= 1L;
+            }
+            if (num6 != 0L)
+            {
+                gameLibWork.joyTrg |= num6;
+                gameLibWork.joyAddTrg |= num6;
+                gameLibWork.joyNowTrg |= num6;
+                this.icade_joy_mem |= num6;
+                this.icade_page_over = 1;
+                this.icade_page_over_x = this.check_dim_key_csr_x;
+                this.icade_page_over_y = this.check_dim_key_csr_y;
+                num5 = 0;
+            }
+        }
+        // selNum and the sound change only when the cursor actually moved and a tag 1 request is
+        // active this frame.
+        if (num != this.check_dim_key_csr_x || num2 != this.check_dim_key_csr_y)
+        {
+            if (this.dim_key_flg == 0)
+            {
+                return;
+            }
+            this.icade_csr_move_num_set(this.check_dim_key_csr_x, this.check_dim_key_csr_y, num5);
+        }
+    }
+
+    /// <summary>
+    /// Builds the cursor grid (up to 10 columns) by visiting buttons in order of bucketed position.
+    /// A new row starts whenever a button's y bucket is greater than that of the button placed
+    /// before it.
+    /// </summary>
+    private void check_dim_key_get()
+    {
+        this.check_key_dim_min_idx = -1;
+        this.check_key_dim_x = (this.check_key_dim_y = 0);
+        this.check_key_dim_x_max = (this.check_key_dim_y_max = 0);
+        int num = 0;
+        while (num == 0)
+        {
+            int num2 = this.chk_dim_near_idx(this.check_key_dim_min_idx);
+            if (this.check_key_dim_min_idx == -1 && num2 != -1)
+            {
+                this.check_key_dim_sx = 0;
+                this.check_key_dim_sy = 0;
+                this.check_key_dim_min_idx = num2;
+            }
+            else if (num2 != -1)
+            {
+                int num3 = (int)this.sys_button_key[num2, 0] / 4;
+                int num4 = (int)this.sys_button_key[num2, 1] / 4;
+                if (num4 > this.check_key_dim_min_y)
+                {
+                    for (int i = this.check_key_dim_x; i < 10; i++)
+                    {
+                        this.check_key_dim_tbl[i][this.check_key_dim_y] = -1;
+                    }
+                    this.check_key_dim_y++;
+                    this.check_key_dim_y_max = this.check_key_dim_y;
+                    if (this.check_key_dim_x_max < this.check_key_dim_x)
+                    {
+                        this.check_key_dim_x_max = this.check_key_dim_x;
+                    }
+                    this.check_key_dim_x = 0;
+                }
+                this.check_key_dim_min_idx = num2;
+            }
+            else
+            {
+                num = 1;
+            }
+            if (num == 0 && this.check_key_dim_min_idx != -1)
+            {
+                this.check_key_dim_tbl[this.check_key_dim_x][this.check_key_dim_y] = this.check_key_dim_min_idx;
+                this.check_key_dim_min_x = (int)this.sys_button_key[this.check_key_dim_min_idx, 0] / 4;
+                this.check_key_dim_min_y = (int)this.sys_button_key[this.check_key_dim_min_idx, 1] / 4;
+                this.check_key_dim_x++;
+            }
+        }
+        if (this.check_key_dim_x > 0)
+        {
+            for (int j = this.check_key_dim_x; j < 10; j++)
+            {
+                this.check_key_dim_tbl[j][this.check_key_dim_y] = -1;
+            }
+            this.check_key_dim_y++;
+            this.check_key_dim_y_max = this.check_key_dim_y;
+            if (this.check_key_dim_x_max < this.check_key_dim_x)
+            {
+                this.check_key_dim_x_max = this.check_key_dim_x;
+            }
+        }
+        // A pending cursor request waits for check_dim_key_csr_num_chg_wait to reach 0. A negative
+        // wait means wait until the grid has at least one cell.
+        if (this.check_dim_key_csr_num != -1)
+        {
+            if (this.check_dim_key_csr_num_chg_wait < 0 && this.check_key_dim_x_max > 0 && this.check_key_dim_y_max > 0)
+            {
+                this.check_dim_key_csr_num_chg_wait = 0;
+            }
+            if (this.check_dim_key_csr_num_chg_wait == 0)
+            {
+                if (this.check_key_dim_x_max > 0 && this.check_key_dim_y_max > 0)
+                {
+                    int num3 = 0;
+                    int num4 = 0;
+                    int num5 = 0;
+                    for (int num6 = 0; num6 < this.check_key_dim_y_max; num6++)
+                    {
+                        for (int num8 = 0; num8 < this.check_key_dim_x_max; num8++)
+                        {
+                            this.check_key_dim_min_idx = (int)this.check_key_dim_tbl[num8][num6];
+                            if (this.check_key_dim_min_idx != -1)
+                            {
+                                int num7 = (int)this.sys_button_key[this.check_key_dim_min_idx, this.KEY_DIR_SC_UP];
+                                if (num7 == this.check_dim_key_csr_num)
+                                {
+                                    num3 = num8;
+                                    num4 = num6;
+                                    num5 = 1;
+                                    break;
+                                }
+                            }
+                        }
+                        if (num5 != 0)
+                        {
+                            break;
+                        }
+                    }
+                    // If no cell holds the requested button id, the cursor falls back to (0, 0).
+                    this.check_dim_key_csr_x = num3;
+                    this.check_dim_key_csr_y = num4;
+                }
+                else
+                {
+                    this.check_dim_key_csr_x = (this.check_dim_key_csr_y = 0);
+                }
+                this.check_dim_key_csr_num = -1;
+            }
+            else if (this.check_dim_key_csr_num_chg_wait > 0)
+            {
+                this.check_dim_key_csr_num_chg_wait--;
+            }
+        }
+    }
+
+    /// <summary>
+    /// Returns the candidate button with the smallest key strictly greater than idx's key, or -1 if
+    /// there is none. The key is (y / 4) * SYS_KEY_BUTTON_MOVE_END + x / 4; for example x = 40, y =
+    /// 80 gives 20 * SYS_KEY_BUTTON_MOVE_END + 10. A second button with the same key is never
+    /// returned.
+    /// </summary>
+    private int chk_dim_near_idx(int idx)
+    {
+        int num = 9999999;
+        int num5;
+        int num2 = num5 = 0;
+        int result = -1;
+        if (idx != -1)
+        {
+            num5 = (int)this.sys_button_key[idx, 0] / 4;
+            num2 = (int)this.sys_button_key[idx, 1] / 4;
+            idx = num2 * this.SYS_KEY_BUTTON_MOVE_END + num5;
+        }
+        for (int i = 0; i < this.KEY_ALL_WORK_IDX; i++)
+        {
+            if (this.sys_button_key[i, this.KEY_DIR_SC_UP] != -1L)
+            {
+                int num3 = (int)this.sys_button_key[i, 11];
+                // Only button types 10 and 14-44 take part in the cursor grid.
+                switch (num3)
+                {
+                    case 10:
+                    case 14:
+                    case 15:
+                    case 16:
+                    case 17:
+                    case 18:
+                    case 19:
+                    case 20:
+                    case 21:
+                    case 22:
+                    case 23:
+                    case 24:
+                    case 25:
+                    case 26:
+                    case 27:
+                    case 28:
+                    case 29:
+                    case 30:
+                    case 31:
+                    case 32:
+                    case 33:
+                    case 34:
+                    case 35:
+                    case 36:
+                    case 37:
+                    case 38:
+                    case 39:
+                    case 40:
+                    case 41:
+                    case 42:
+                    case 43:
+                    case 44:
+                        num5 = (int)this.sys_button_key[i, 0] / 4;
+                        num2 = (int)this.sys_button_key[i, 1] / 4;
+                        int num4 = num2 * this.SYS_KEY_BUTTON_MOVE_END + num5;
+                        if (num4 < num && num4 > idx)
+                        {
+                            num = num4;
+                            result = i;
+                        }
+                        break;
+                }
+            }
+        }
+        return result;
+    }
+
+    /// <summary>
+    /// Resets each active rectangle from its base in columns 4-7. Then, over KEY_DIR_1 passes, it
+    /// grows each side by 1 wherever the larger rectangle would not overlap another active button,
+    /// so hit areas fill the gaps. Lower indices get the first claim in each pass, and type 5
+    /// buttons never block growth.
+    /// </summary>
+    private void sys_key_resize()
+    {
+        for (int i = 0; i < this.KEY_ALL_WORK_IDX; i++)
+        {
+            int num = (int)this.sys_button_key[i, this.KEY_DIR_SC_UP];
+            if (num != -1)
+            {
+                this.sys_button_key[i, 0] = this.sys_button_key[i, 4];
+                this.sys_button_key[i, 1] = this.sys_button_key[i, 5];
+                this.sys_button_key[i, 2] = this.sys_button_key[i, 6];
+                this.sys_button_key[i, 3] = this.sys_button_key[i, 7];
+            }
+        }
+        for (int j = 0; j < this.KEY_DIR_1; j++)
+        {
+            for (int i = 0; i < this.KEY_ALL_WORK_IDX; i++)
+            {
+                int num2 = (int)this.sys_button_key[i, this.KEY_DIR_SC_UP];
+                if (num2 != -1)
+                {
+                    for (int k = 0; k < 4; k++)
+                    {
+                        int num3 = (int)this.sys_button_key[i, 0];
+                        int num4 = (int)this.sys_button_key[i, 1];
+                        int num5 = (int)this.sys_button_key[i, 0] + (int)this.sys_button_key[i, 2];
+                        int num6 = (int)this.sys_button_key[i, 1] + (int)this.sys_button_key[i, 3];
+                        bool flag = false;
+                        switch (k)
+                        {
+                            case 0:
+                                num3--;
+                                break;
+                            case 1:
+                                num4--;
+                                break;
+                            case 2:
+                                num5++;
+                                break;
+                            case 3:
+                                num6++;
+                                break;
+                        }
+                        for (int l = 0; l < this.KEY_ALL_WORK_IDX; l++)
+                        {
+                            int num7 = (int)this.sys_button_key[l, this.KEY_DIR_SC_UP];
+                            int num8 = (int)this.sys_button_key[l, this.KEY_DIR_SC_DN];
+                            if (num7 != -1 && i != l && num8 != 5)
+                            {
+                                int num9 = (int)this.sys_button_key[l, 0];
+                                int num10 = (int)this.sys_button_key[l, 1];
+                                int num11 = (int)this.sys_button_key[l, 0] + (int)this.sys_button_key[l, 2];
+                                int num12 = (int)this.sys_button_key[l, 1] + (int)this.sys_button_key[l, 3];
+                                // Overlap uses strict comparisons, so rectangles that only share
+                                // an edge do not block each other.
+                                if (num3 < num11 && num5 > num9 && num4 < num12 && num6 > num10)
+                                {
+                                    flag = true;
+                                    break;
+                                }
+                            }
+                        }
+                        if (!flag)
+                        {
+                            this.sys_button_key[i, 0] = num3;
+                            this.sys_button_key[i, 1] = num4;
+                            this.sys_button_key[i, 2] = num5 - num3;
+                            this.sys_button_key[i, 3] = num6 - num4;
+                        }
+                    }
+                }
+            }
+        }
+    }
+
+    /// <summary>
+    /// Action 1 presses and triggers, and action 3 only holds. Any other action does nothing, and
+    /// action 2 does no hit test, so it only resizes.
+    /// </summary>
+    private void sys_key_chk(int x, int y, int action)
+    {
+        gameSystem.GameLib gameLibWork = this.gameLibWork;
+        if (action != 1 && action != 3 && action != 2)
+        {
+            return;
+        }
+        this.sys_key_resize();
+        int num2 = 0;
+        for (int num = 0; num < this.KEY_ALL_WORK_IDX; num++)
+        {
+            int num3 = (int)this.sys_button_key[num, this.KEY_DIR_SC_UP];
+            if (num3 != -1 && x >= this.sys_button_key[num, 0] && x < this.sys_button_key[num, 0] + this.sys_button_key[num, 2] && y >= this.sys_button_key[num, 1] && y < this.sys_button_key[num, 1] + this.sys_button_key[num, 3] && (action == 1 || action == 3))
+            {
+                bool flag = false;
+                int num4 = (int)this.sys_button_key[num, this.KEY_DIR_SC_DN];
+                if (num4 == 1)
+                {
+                    gameLibWork.selNum = (this.shared_data._selNum = num3);
+                    flag = true;
+                }
+                else
+                {
+                    flag = true;
+                }
+                // Once a button has been pressed, a type 5 button later in the scan ends the scan
+                // instead of adding a second press.
+                if (num2 > 0 && this.sys_button_key[num, this.KEY_DIR_SC_DN] == 5L)
+                {
+                    break;
+                }
+                if (flag)
+                {
+                    if (this.icade_not_flip_flg == 0)
+                    {
+                        long num6 = 1 << (int)this.sys_button_key[num, 11];
+                        // Bits reach joy only while icade_btn_on_cnt is positive, but
+                        // icade_joy_mem records them regardless.
+                        if (this.icade_btn_on_cnt > 0)
+                        {
+                            gameLibWork.joy |= num6;
+                            gameLibWork.joyAdd |= num6;
+                            if (action == 1)
+                            {
+                                gameLibWork.joyTrg |= num6;
+                                gameLibWork.joyAddTrg |= num6;
+                                gameLibWork.joyNowTrg |= num6;
+                                this.shared_data.menu_select_flg = 1;
+                            }
+                            num2++;
+                        }
+                        this.icade_joy_mem |= num6;
+                    }
+                }
+            }
+        }
+    }
+
+    private void sys_key_time_chk()
+    {
+        for (int i = 0; i < this.KEY_ALL_WORK_IDX; i++)
+        {
+            int num = (int)this.sys_button_key[i, this.KEY_DIR_SC_UP];
+            // Column 14 is a lifetime in calls. When it reaches 0 the button is deactivated by
+            // setting its id column to -1.
+            if (num != -1 && --this.sys_button_key[i, 14] <= 0L)
+            {
+                this.sys_button_key[i, this.KEY_DIR_SC_UP] = -1L;
+            }
+        }
+    }
+
+    /// <summary>
+    /// Tag n sets bit 1 &lt;&lt; n in tag_typ_flg, and tag 1 also turns on grid selection for this
+    /// frame.
+    /// </summary>
+    private void sys_key_req_num_tag(int num, int tag)
+    {
+        if (tag == 1)
+        {
+            this.dim_key_flg = 1;
+        }
+        if (tag != 0)
+        {
+            this.tag_typ_flg |= 1 << tag;
+        }
+        this.sys_key_req_num = num;
+        this.sys_key_req_tag = tag;
+    }
+
+    private void icade_btn_data_init()
+    {
+        int num = 0;
+        gameSystem.GameLib gameLibWork = this.gameLibWork;
+        short[] array = new short[]
+        {
+            9,
+            11,
+            4,
+            8,
+            10,
+            7,
+            5,
+            -1
+        };
+        // The -1 terminator stops the copy after seven entries, filling slots 102-108.
+        for (num = 0; array[num] != -1; num++)
+        {
+            int num2 = 102 + num;
+            gameLibWork.sys_save[num2] = (sbyte)array[num];
+        }
+    }
+
+    /// <summary>
+    /// Returns true when any of save slots 102-108 is 0, meaning the default button assignment has
+    /// to be written again.
+    /// </summary>
+    private bool icade_btn_data_init_chk()
+    {
+        bool result = false;
+        if (this.gameLibWork.sys_save[102] == 0)
+        {
+            result = true;
+        }
+        else
+        {
+            for (int i = 102; i <= 108; i++)
+            {
+                if (this.gameLibWork.sys_save[i] == 0)
+                {
+                    result = true;
+                    break;
+                }
+            }
+        }
+        return result;
+    }
+
+    private void icade_key_ctrl()
+    {
+        // The grid is rebuilt before input is read, so cursor moves use this frame's layout.
+        this.check_dim_key_get();
+        this.dim_key_move_ctrl();
+    }
+
+    private void icase_joy_act_clr()
+    {
+        for (int i = 0; i < this.KEY_DIR_SC_UP; i++)
+        {
+            this.icade_joy_act[i] = 0;
+        }
+    }
+
+    private void xplay_btn_act_req(int keyCode, int type)
+    {
+        int num = this.icade_key_code_tbl_idx_get(keyCode);
+        if (num == -1)
+        {
+            return;
+        }
+        int num2 = this.icade_key_code_idx_get(num);
+        this.icase_joy_act_req_set(num2, type);
+    }
+
+    /// <summary>
+    /// idx is a save slot in 102-108, and the slot holds the button number. Other values are
+    /// ignored.
+    /// </summary>
+    private void icase_joy_act_req(int idx, int type)
+    {
+        if (idx < 102 || idx > 108)
+        {
+            return;
+        }
+        int idx2 = (int)this.gameLibWork.sys_save[idx];
+        this.icase_joy_act_req_set(idx2, type);
+    }
+
+    private void icase_joy_act_req_set(int idx, int type)
+    {
+        if (idx < 4 || idx >= this.KEY_DIR_SC_UP)
+        {
+            return;
+        }
+        if (this.icade_joy_act_chk[idx] == 0)
+        {
+            return;
+        }
+        // The request is stored as type + 1 so that 0 can mean none. icase_joy_act_clr clears it
+        // every frame.
+        this.icade_joy_act[idx] = (sbyte)(type + 1);
+    }
+
+    /// <summary>
+    /// Buttons that need a request return row entry type+1 only while one is pending, and 0
+    /// otherwise. All other buttons always return entry 0.
+    /// </summary>
+    private long icase_joy_act_chk(int idx)
+    {
+        long num = 0L;
+        int num2 = (int)this.icade_joy_data_idx[idx];
+        if (this.icade_joy_act_chk[idx] != 0)
+        {
+            int num3 = (int)this.icade_joy_act[idx];
+            if (num3 > 0)
+            {
+                num = this.icade_joy_tbl[num2][num3 - 1];
+            }
+        }
+        else
+        {
+            num = this.icade_joy_tbl[num2][0];
+        }
+        return num;
+    }
+
+    /// <summary>
+    /// Buttons 0-3 always use table rows 0-3 and never need an action request. A button assigned in
+    /// save slots 102-108 uses row 4 + slot offset. Slots 102-104 are always active, and slots
+    /// 105-108 act only when requested.
+    /// </summary>
+    private void icade_joy_data_work_set()
+    {
+        gameSystem.GameLib gameLibWork = this.gameLibWork;
+        sbyte[] array = new sbyte[]
+        {
+            0,
+            0,
+            0,
+            1,
+            1,
+            1,
+            1
+        };
+        this.icade_joy_data_idx[0] = 0;
+        this.icade_joy_data_idx[1] = 1;
+        this.icade_joy_data_idx[2] = 2;
+        this.icade_joy_data_idx[3] = 3;
+        this.icade_joy_act_chk[0] = 0;
+        this.icade_joy_act_chk[1] = 0;
+        this.icade_joy_act_chk[2] = 0;
+        this.icade_joy_act_chk[3] = 0;
+        for (int num = 4; num < this.KEY_DIR_SC_UP; num++)
+        {
+            int num2 = -1;
+            for (int num3 = 102; num3 <= 108; num3++)
+            {
+                if ((int)gameLibWork.sys_save[num3] == num)
+                {
+                    num2 = num3;
+                    break;
+                }
+            }
+            if (num2 != -1)
+            {
+                int num4 = num2 - 102;
+                this.icade_joy_data_idx[num] = (sbyte)(4 + num4);
+                this.icade_joy_act_chk[num] = array[num4];
+            }
+        }
+        this.icase_joy_act_clr();
+    }
+
+    /// <summary>
+    /// Values -2 and -3 in the table are not key bits; they raise the escape and menu flags
+    /// instead. A btnNum of KEY_DIR_SC_UP or more selects every button through the mask 4095 (bits
+    /// 0-11).
+    /// </summary>
+    private long icade_joy_data_get(int btnNum)
+    {
+        long num = 0L;
+        this.code_escape_on = (this.code_menu_on = false);
+        if (btnNum < 0 || this.icade_not_flip_flg != 0)
+        {
+            return 0L;
+        }
+        int num3;
+        if (btnNum >= this.KEY_DIR_SC_UP)
+        {
+            num3 = 4095;
+        }
+        else
+        {
+            num3 = 1 << btnNum;
+        }
+
+        for (int i = 0; i < this.KEY_DIR_SC_UP; i++)
+        {
+            if ((num3 & 1 << i) != 0 && this.icade_button_selected[i])
+            {
+                long num2 = this.icase_joy_act_chk(i);
+                if (num2 == -2L)
+                {
+                    this.code_escape_on = true;
+                }
+                else if (num2 == -3L)
+                {
+                    this.code_menu_on = true;
+                }
+                else if (num2 != 0L)
+                {
+                    num |= num2;
+                }
+            }
+        }
+        return num;
+    }
+
+    private int sys_button_key_idx_get(int typ, int dat)
+    {
+        int result = -1;
+        for (int i = 0; i < this.KEY_ALL_WORK_IDX; i++)
+        {
+            if (this.sys_button_key[i, this.KEY_DIR_SC_UP] != -1L && this.sys_button_key[i, typ] == (long)dat)
+            {
+                result = i;
+                break;
+            }
+        }
+        return result;
+    }
+
+    /// <summary>
+    /// Returns 0 for tag 0, for no matching active button, or for a button with type 0.
+    /// </summary>
+    private long dim_key_tag_joy_get(int tag)
+    {
+        long num = 0L;
+        if (tag != 0)
+        {
+            int num2 = this.sys_button_key_idx_get(this.KEY_DIR_SC_DN, tag);
+            if (num2 != -1)
+            {
+                int num3 = (int)this.sys_button_key[num2, 11];
+                if (num3 != 0)
+                {
+                    num = (long)(1 << num3);
+                }
+            }
+        }
+        return num;
+    }
+
+    /// <summary>
+    /// Picks at most one vertical tag (7 or 9) and one horizontal tag (10 or 8), each only if its
+    /// icade direction is selected, and returns the joy bits of the bound buttons.
+    /// </summary>
+    private long dim_key_tag_dir_btn_get(int tagFlg)
+    {
+        long num = 0L;
+        int num2 = 0;
+        if ((tagFlg & 128) != 0 && this.icade_button_selected[0])
+        {
+            num2 = 7;
+        }
+        else if ((tagFlg & this.SYS_KEY_BUTTON_OFF) != 0 && this.icade_button_selected[2])
+        {
+            num2 = 9;
+        }
+        num |= this.dim_key_tag_joy_get(num2);
+        num2 = 0;
+        if ((tagFlg & this.SYS_KEY_BUTTON_MOVE_END) != 0 && this.icade_button_selected[3])
+        {
+            num2 = 10;
+        }
+        else if ((tagFlg & this.SYS_KEY_BUTTON_ON) != 0 && this.icade_button_selected[1])
+        {
+            num2 = 8;
+        }
+        num |= this.dim_key_tag_joy_get(num2);
+        return num;
+    }
+
+    /// <summary>
+    /// Returns -1 for an empty cell.
+    /// </summary>
+    private int icade_pos_num_get(int x, int y)
+    {
+        gameSystem.GameLib gameLibWork = this.gameLibWork;
+        int num = (int)this.check_key_dim_tbl[x][y];
+        int result = -1;
+        if (num != -1)
+        {
+            result = (int)this.sys_button_key[num, this.KEY_DIR_SC_UP];
+        }
+        return result;
+    }
+
+    private void icade_csr_move_num_set(int x, int y, int snd)
+    {
+        gameSystem.GameLib gameLibWork = this.gameLibWork;
+        int num = this.icade_pos_num_get(x, y);
+        if (num >= 0)
+        {
+            gameLibWork.selNum = (this.shared_data._selNum = num);
+            if (snd != 0)
+            {
+                this.snd_req_sub(gameLibWork, this.KEY_DIR_9, 1);
+            }
+        }
+    }
+}

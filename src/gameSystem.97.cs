@@ -1,0 +1,910 @@
+public class gameSystem
+{
+	/// <summary>
+	/// Draws one frame of the results screen and also advances the banner counters and applies
+	/// level, rank and skill gains, so each call moves the screen state forward by one frame.
+	/// </summary>
+	void btl_draw_result(gameSystem.GameLib app)
+	{
+		int i;
+		int j;
+		int k;
+		int num;
+		int num2;
+		int num3;
+		int num4;
+		int num5;
+		int num6;
+		int defAtlRtIndex;
+		int num7;
+		int num8;
+		int num15 = this.leader_num_get(app);
+		int[] array2 = new int[4];
+		if (app.gamPha != KEY_DIR_ASTER)
+		{
+			shared_data.sys_window_flg |= KEY_DIR_18;
+		}
+		else
+		{
+			// -33 is ~32, so this clears bit 0x20 and leaves the other flags unchanged.
+			shared_data.sys_window_flg &= -33;
+		}
+		this.sys_key_req(14, -screen_ofx, -screen_ofy, screen_width, screen_height, 1, 2);
+		this.window_draw(app, 0, 0, 960, 80, KEY_DIR_2, 1, 100);
+		// Three rows, 174 px apart, starting at y = 83: 83, 257 and 431.
+		for (i = 0; i < 3; i++)
+		{
+			if (app.btl_ply_max == num15)
+			{
+				this.window_draw(app, 234, 83 + i * 174, 492, 168, 1, 0, 100);
+			}
+			else
+			{
+				this.window_draw(app, KEY_DIR_20, 83 + i * 174, 892, 168, 1, 0, 100);
+				this.draw_ptn_sub(app, 186, 477, 88 + i * 174, 100, 1230, 0);
+				num2 = 410;
+				num3 = 211 + i * 174;
+				if (i >= num15)
+				{
+					this.window_draw(app, num2, num3, 140, KEY_DIR_26, 1, 1, 100);
+				}
+			}
+		}
+		this.set_font_type2(KEY_DIR_10);
+		this.__setColor(app, 16777215);
+		if (gameSystem.japan)
+		{
+			this.drawString_sub(app, "ＲＥＳＵＬＴ", KEY_DIR_9, KEY_DIR_SC_UP, 8);
+			this.drawString_sub(app, "ＥＸＰ", 191, KEY_DIR_SC_UP, 8);
+			this.drawStringRight_sub(app, "１行動最大与ダメージ：" + app.btl_high_total_dam2, 882, 605 + screen_ofy, 8);
+		}
+		else
+		{
+			this.drawString_sub(app, "Results: ", KEY_DIR_9, KEY_DIR_SC_UP, 8);
+			this.drawString_sub(app, "Exp: ", 191, KEY_DIR_SC_UP, 8);
+			this.drawStringRight_sub(app, "Max turn damage: " + app.btl_high_total_dam2, 882, 605 + screen_ofy, 8);
+		}
+		if (gameSystem.japan)
+		{
+			this.drawString_sub(app, "ＳＰ", 414, KEY_DIR_SC_UP, 8);
+			this.drawString_sub(app, "ＧＯＬＤ", 551, KEY_DIR_SC_UP, 8);
+			this.drawString_sub(app, "ＭＡＸＨＩＴ", 791, KEY_DIR_SC_UP, 8);
+			this.drawString_sub(app, "ＨＩＴ", 856, KEY_DIR_MENU, 8);
+		}
+		else
+		{
+			this.drawString_sub(app, "Sp: ", 414, KEY_DIR_SC_UP, 8);
+			this.drawString_sub(app, "Gold: ", 551, KEY_DIR_SC_UP, 8);
+			this.drawString_sub(app, "Max hit: ", 791, KEY_DIR_SC_UP, 8);
+			this.drawString_sub(app, " hits", 856, KEY_DIR_MENU, 8);
+		}
+		this.draw_kazu_str_sub(app, app.btl_get_exp, 1, 383, KEY_DIR_SC_DN, 1, 8, KEY_DIR_2);
+		this.draw_kazu_str_sub(app, app.btl_get_skill_point, 1, 508, KEY_DIR_SC_DN, 1, 8, KEY_DIR_2);
+		this.draw_kazu_str_sub(app, app.btl_get_gold, 1, 755, KEY_DIR_SC_DN, 1, 8, KEY_DIR_2);
+		this.draw_kazu_str_sub(app, app.skl_combo_draw_num_max, 1, 831, KEY_DIR_ASTER, 1, 8, KEY_DIR_2);
+		this.__setColor(app, 16773120);
+		if (gameSystem.japan)
+		{
+			this.drawString_sub(app, "ＢＯＮＵＳＰＯＩＮＴ", KEY_DIR_9, KEY_DIR_MENU, 8);
+		}
+		else
+		{
+			this.drawString_sub(app, "Bonus: ", KEY_DIR_9, KEY_DIR_MENU, 8);
+		}
+		this.draw_kazu_str_sub(app, app.btl_get_exp_bonus, 1, 383, KEY_DIR_MENU, 1, 8, KEY_DIR_2);
+		this.draw_kazu_str_sub(app, app.btl_get_skill_point_bonus, 1, 508, KEY_DIR_MENU, 1, 8, KEY_DIR_2);
+		this.draw_kazu_str_sub(app, app.btl_get_gold_bonus, 1, 755, KEY_DIR_MENU, 1, 8, KEY_DIR_2);
+		// The clip pushed here is popped at the end of the method, and every panel and banner
+		// drawn in between is clipped to the panel area.
+		this.setClipPush();
+		this.setClip(KEY_DIR_20, 83 - screen_ofy, 892, 640 + screen_ofy * 2);
+		for (i = 0; i < app.btl_ply_max; i++)
+		{
+			this.set_font_type2(KEY_DIR_14);
+			// Members with bit 524288 set get no panel.
+			if ((app.btl_chr_flg[i] & 524288) == 0)
+			{
+				int num16 = (int)app.scr_hensu[1050 + (int)app.btl_chr_area[i]];
+				num = 0;
+				// The area number gives the grid position: column area / 3 (447 px apart) and row
+				// area % 3 (174 px apart). For example, area 4 draws at column 1, y = 83 + 174 =
+				// 257.
+				j = KEY_DIR_20 + 447 * (int)(app.btl_chr_area[i] / 3);
+				// When every member fits in one column, the whole layout shifts right by 246 px to
+				// centre it.
+				if (app.btl_ply_max == num15)
+				{
+					j += 246;
+				}
+				k = 83 + ((int)app.btl_chr_area[i] % 3 * 174);
+				int num17 = 0;
+				if (num16 < 6 || (int)app.scr_hensu[249] >= KEY_DIR_19)
+				{
+					if (num16 == 6 && (int)app.scr_hensu[249] >= KEY_DIR_22)
+					{
+						num17 = KEY_DIR_16;
+					}
+					// Portrait state: HP 0 or below, below one fifth of max HP, or normal. The
+					// division is integer, so a max of 99 gives 19, and 18 HP or less counts as
+					// low.
+					if (this.btl_chr_hp_get(app, i) <= 0)
+					{
+						this.menu_bup_draw_sub(app, j + 6 + num17, k + 5, num16, 2, 2, 1, 0, -2, 0, 0);
+					}
+					else if (this.btl_chr_hpmax_get(app, i) / 5 > this.btl_chr_hp_get(app, i))
+					{
+						this.menu_bup_draw_sub(app, j + 6 + num17, k + 5, num16, 2, 2, 0, 0, -2, 0, 0);
+					}
+					else
+					{
+						this.menu_bup_draw_sub(app, j + 6 + num17, k + 5, num16, 2, 3, 0, 0, -2, 0, 0);
+					}
+				}
+				else if (this.btl_chr_hp_get(app, i) <= 0)
+				{
+					this.draw_ptn_sub2(app, 675, j + 6 + num17 + KEY_DIR_29, k + 5 + KEY_DIR_21, KEY_ALL_WORK_IDX, KEY_ALL_WORK_IDX, 0, 100, KEY_DIR_ANA_ALL, 0, 0, 0, 0, 0, 0);
+				}
+				else
+				{
+					this.draw_ptn_sub2(app, 675, j + 6 + num17 + KEY_DIR_29, k + 5 + KEY_DIR_21, KEY_ALL_WORK_IDX, KEY_ALL_WORK_IDX, 0, 100, 100, 0, 0, 0, 0, 0, 0);
+				}
+				this.stat_gage_draw(app, app.btl_chr_sp[i], app.btl_chr_sp_max[i], j + 203, k + 84, 1);
+				if (num16 != 6)
+				{
+					this.bg_gauge_draw(app, app.scr_hensu[800 + num16], 100L, j + 203 + 132, k + 84);
+				}
+				this.__setColor(app, 16777215);
+				if (this.btl_chr_hp_get(app, i) <= 0)
+				{
+					this.__setColor(app, 9737364);
+				}
+				this.set_font_type2(KEY_DIR_6);
+				if (gameSystem.japan)
+				{
+					this.drawString_sub(app, "ＮＥＸＴ", j + 187, k + KEY_DIR_26, 8);
+					this.drawString_sub(app, "Ｌｖ．", j + 308, k + KEY_DIR_SC_DN, 8);
+				}
+				else
+				{
+					this.drawString_sub(app, "Next: ", j + 187, k + KEY_DIR_26, 8);
+					this.drawString_sub(app, "Lv．", j + 308, k + KEY_DIR_SC_DN, 8);
+				}
+				if (num16 != 6)
+				{
+					// (x, y) offset pairs for up to three element icons, indexed by defAtlRtIndex.
+					// Each of the three slots increments it at most once, so the index stays
+					// within 0 to 2.
+					int[] array = new int[]
+					{
+						0,
+						0,
+						KEY_ALL_WORK_IDX,
+						0,
+						60,
+						KEY_DIR_18
+					};
+					defAtlRtIndex = 0;
+					this.draw_kazu_str_sub(app, this.sint_get(app, app.scr_hensu, 746 + num16 * 2), 1, j + 359, k + KEY_DIR_26, 1, 8, KEY_DIR_SC_UP);
+					this.draw_kazu_str_sub(app, (int)(app.scr_hensu[738 + num16] + 1), 1, j + 385, k + KEY_DIR_SC_DN, 1, 8, KEY_DIR_SC_UP);
+					num6 = (int)app.scr_hensu[864 + num16 * 4];
+					if (num6 != -1)
+					{
+						// Before phase bit 1 is set, slot 0 shows the stored rank. Afterwards, the
+						// pending lvup_cnt is added so the panel previews the rank being animated.
+						if ((app.result_phase & 1) == 0)
+						{
+							this.draw_kazu_str_sub(app, (int)(app.scr_hensu[896 + num16 + num6 * 8] + 1), 1, j + 233, k + 105, 1, 9, KEY_DIR_SC_UP);
+							if ((int)(app.scr_hensu[896 + num16 + num6 * 8] + 1) < 99)
+							{
+								// ply_next_skill_lv is indexed by the zero-based rank, and the
+								// points already earned are subtracted. This gives the amount
+								// still needed for the next rank.
+								this.draw_kazu_str_sub(app, (int)(this.ply_next_skill_lv[(int)app.scr_hensu[896 + num16 + num6 * 8]] - app.scr_hensu[426 + num16 + num6 * 8]), 1, j + 283, k + 105, 1, 9, KEY_DIR_SC_UP);
+							}
+							else
+							{
+								this.minus_draw_str(app, j + 283, k + 105, 3, 1, 8, KEY_DIR_2);
+							}
+						}
+						else
+						{
+							this.draw_kazu_str_sub(app, (int)(app.scr_hensu[896 + num16 + num6 * 8] + app.lvup_cnt[0][i] + 1), 1, j + 233, k + 105, 1, 9, KEY_DIR_SC_UP);
+							if ((int)(app.scr_hensu[896 + num16 + num6 * 8] + app.lvup_cnt[0][i] + 1) < 99)
+							{
+								this.draw_kazu_str_sub(app, (int)(this.ply_next_skill_lv[(int)(app.scr_hensu[896 + num16 + num6 * 8] + app.lvup_cnt[0][i])] - app.scr_hensu[426 + num16 + num6 * 8]), 1, j + 283, k + 105, 1, 9, KEY_DIR_SC_UP);
+							}
+							else
+							{
+								this.minus_draw_str(app, j + 283, k + 105, 3, 1, 8, KEY_DIR_2);
+							}
+						}
+						this.draw_ptn_sub(app, 75 + num6, j + 193, k + 100, KEY_DIR_26, KEY_DIR_26, 0);
+						defAtlRtIndex++;
+					}
+					num7 = (int)app.scr_hensu[865 + num16 * 4];
+					if (num7 != -1 && num6 != num7)
+					{
+						this.draw_kazu_str_sub(app, (int)(app.scr_hensu[896 + num16 + num7 * 8] + app.lvup_cnt[1][i] + 1), 1, j + 233 + array[defAtlRtIndex * 2], k + 105 + array[defAtlRtIndex * 2 + 1], 1, 9, KEY_DIR_SC_UP);
+						if ((int)(app.scr_hensu[896 + num16 + num7 * 8] + app.lvup_cnt[1][i] + 1) < 99)
+						{
+							this.draw_kazu_str_sub(app, (int)(this.ply_next_skill_lv[(int)(app.scr_hensu[896 + num16 + num7 * 8] + app.lvup_cnt[1][i])] - app.scr_hensu[426 + num16 + num7 * 8]), 1, j + 283 + array[defAtlRtIndex * 2], k + 105 + array[defAtlRtIndex * 2 + 1], 1, 9, KEY_DIR_SC_UP);
+						}
+						else
+						{
+							this.minus_draw_str(app, j + 283 + array[defAtlRtIndex * 2], k + 105 + array[defAtlRtIndex * 2 + 1], 3, 1, 8, KEY_DIR_2);
+						}
+						this.draw_ptn_sub(app, 75 + num7, j + 193 + array[defAtlRtIndex * 2], k + 100 + array[defAtlRtIndex * 2 + 1], KEY_DIR_26, KEY_DIR_26, 0);
+						defAtlRtIndex++;
+					}
+					num8 = (int)app.scr_hensu[866 + num16 * 4];
+					if (num8 != -1 && num8 != num6 && num8 != num7)
+					{
+						this.draw_kazu_str_sub(app, (int)(app.scr_hensu[896 + num16 + num8 * 8] + app.lvup_cnt[2][i] + 1), 1, j + 233 + array[defAtlRtIndex * 2], k + 105 + array[defAtlRtIndex * 2 + 1], 1, 9, KEY_DIR_SC_UP);
+						if ((int)(app.scr_hensu[896 + num16 + num8 * 8] + app.lvup_cnt[2][i] + 1) < 99)
+						{
+							this.draw_kazu_str_sub(app, (int)(this.ply_next_skill_lv[(int)(app.scr_hensu[896 + num16 + num8 * 8] + app.lvup_cnt[2][i])] - app.scr_hensu[426 + num16 + num8 * 8]), 1, j + 283 + array[defAtlRtIndex * 2], k + 105 + array[defAtlRtIndex * 2 + 1], 1, 9, KEY_DIR_SC_UP);
+						}
+						else
+						{
+							this.minus_draw_str(app, j + 283 + array[defAtlRtIndex * 2], k + 105 + array[defAtlRtIndex * 2 + 1], 3, 1, 8, KEY_DIR_2);
+						}
+						this.draw_ptn_sub(app, 75 + num8, j + 193 + array[defAtlRtIndex * 2], k + 100 + array[defAtlRtIndex * 2 + 1], KEY_DIR_26, KEY_DIR_26, 0);
+						defAtlRtIndex++;
+					}
+				}
+				else
+				{
+					this.draw_kazu_str_sub(app, (int)(app.scr_hensu[3629 + (int)app.scr_hensu[249]] + 1), 1, j + 385, k + KEY_DIR_SC_DN, 1, 8, KEY_DIR_SC_UP);
+					if ((int)(app.scr_hensu[3629 + (int)app.scr_hensu[249]] + 1) < 99)
+					{
+						this.draw_kazu_str_sub(app, (int)app.scr_hensu[3667 + (int)app.scr_hensu[249]], 1, j + 359 - KEY_DIR_10, k + KEY_DIR_26, 1, 8, KEY_DIR_SC_UP);
+					}
+					else
+					{
+						this.minus_draw_str(app, j + 359 - KEY_DIR_10, k + KEY_DIR_26, 2, 1, 8, KEY_DIR_SC_UP);
+					}
+					if (gameSystem.japan)
+					{
+						this.drawString_sub(app, "戦闘", j + 359, k + KEY_DIR_26, 8);
+					}
+					else
+					{
+						this.drawString_sub(app, "Battle", j + 359, k + KEY_DIR_26, 8);
+					}
+				}
+				this.setHutiColor(app, 0);
+				this.setShadowColor(app, 0);
+				int num18 = 16768512;
+				if (this.btl_chr_hp_get(app, i) <= 0)
+				{
+					num18 = 9737364;
+				}
+				this.__setColor(app, num18);
+				if (gameSystem.japan)
+				{
+					this.drawString_sub(app, "Ｍ", j + 201, k + 66, 8);
+					this.drawString_sub(app, "Ｐ", j + 201 + 14, k + 66, 8);
+					if (num16 != 6)
+					{
+						this.drawString_sub(app, "Ｂ", j + 201 + 130, k + 66, 8);
+						this.drawString_sub(app, "Ｇ", j + 201 + 130 + 14, k + 66, 8);
+					}
+				}
+				else
+				{
+					this.drawString_sub(app, "M", j + 201, k + 66, 8);
+					this.drawString_sub(app, "P", j + 201 + 14, k + 66, 8);
+					if (num16 != 6)
+					{
+						this.drawString_sub(app, "B", j + 201 + 130, k + 66, 8);
+						this.drawString_sub(app, "G", j + 201 + 130 + 14, k + 66, 8);
+					}
+				}
+				if (this.btl_chr_hp_get(app, i) <= 0)
+				{
+					num18 = 9737364;
+				}
+				else if (this.btl_chr_hpmax_get(app, i) / 5 > this.btl_chr_hp_get(app, i))
+				{
+					num18 = 16711680;
+				}
+				else
+				{
+					num18 = 16777215;
+				}
+				this.__setColor(app, num18);
+				if (num16 == 6)
+				{
+					if (gameSystem.japan)
+					{
+						this.drawString_sub(app, this.get_pname_chg(app, this.otomon_name[(int)app.scr_hensu[249]]), j + 228, k + KEY_DIR_SC_DN, 9);
+					}
+					else
+					{
+						this.drawString_sub(app, this.get_pname_chg(app, this.e_otomon_name[(int)app.scr_hensu[249]]), j + 228, k + KEY_DIR_SC_DN, 9);
+					}
+				}
+				else
+				{
+					this.drawString_sub(app, this.get_chr_name(app, num16), j + 228, k + KEY_DIR_SC_DN, 9);
+				}
+				// Every colour except the downed one goes back to 16777215, so the low-HP colour
+				// applies only to the name and not to the SP figures.
+				if (num18 != 9737364)
+				{
+					num18 = 16777215;
+				}
+				this.__setColor(app, num18);
+				this.draw_kazu_str_sub(app, app.btl_chr_sp[i], 1, j + 276, k + 66, 1, 8, KEY_DIR_SC_UP);
+				if (num16 != 6)
+				{
+					// Shows the stored value divided by 100 using integer division. For example,
+					// 2550 shows as 25.
+					this.draw_kazu_str_sub(app, (int)(app.scr_hensu[800 + num16] / 100), 1, j + 276 + 91, k + 66, 1, 8, KEY_DIR_SC_UP);
+				}
+			}
+		}
+		// The HP windows are drawn only for the first leader_num_get members.
+		for (i = 0; i < num15; i++)
+		{
+			int num16 = (int)app.scr_hensu[1050 + (int)app.btl_chr_area[i]];
+			j = KEY_DIR_20 + 442 * (int)(app.btl_chr_area[i] / num15);
+			if (app.btl_ply_max == num15)
+			{
+				j += 246;
+			}
+			k = 83 + ((int)app.btl_chr_area[i] % num15 * 174);
+			this.set_font_type2(KEY_DIR_6);
+			num2 = j + 376;
+			num3 = k + 128;
+			if (app.btl_ply_max == num15)
+			{
+				num2 = j + 6 + KEY_DIR_6;
+				num3 = k + 128;
+			}
+			this.window_draw(app, num2, num3, 140, KEY_DIR_26, 1, 1, 100);
+			this.stat_gage_draw(app, app.btl_chr_hp[i], app.btl_chr_hp_max[i], num2 + KEY_DIR_10, num3 + KEY_DIR_13, 0);
+			this.setHutiColor(app, 0);
+			this.setShadowColor(app, 0);
+			int num18 = 16768512;
+			if (app.btl_chr_hp[i] <= 0)
+			{
+				num18 = 9737364;
+			}
+			this.__setColor(app, num18);
+			if (gameSystem.japan)
+			{
+				this.drawString_sub(app, "Ｈ", num2 + KEY_DIR_SC_UP, num3 + 8, 8);
+				this.drawString_sub(app, "Ｐ", num2 + KEY_DIR_SC_UP + 14, num3 + 8, 8);
+			}
+			else
+			{
+				this.drawString_sub(app, "H", num2 + KEY_DIR_SC_UP, num3 + 8, 8);
+				this.drawString_sub(app, "P", num2 + KEY_DIR_SC_UP + 14, num3 + 8, 8);
+			}
+			if (app.btl_chr_hp[i] <= 0)
+			{
+				num18 = 9737364;
+			}
+			else if (app.btl_chr_hp_max[i] / 5 > app.btl_chr_hp[i])
+			{
+				num18 = 16711680;
+			}
+			else
+			{
+				num18 = 16777215;
+			}
+			this.__setColor(app, num18);
+			this.draw_kazu_str_sub(app, app.btl_chr_hp[i], 1, num2 + 107, num3 + 8, 1, 8, KEY_DIR_SC_UP);
+		}
+		// Static banners for finished animations. Each drawn banner moves the next one up by 52
+		// px, so skill, level-up and rank-up stack upward from y = k + 116.
+		for (i = 0; i < app.btl_ply_max; i++)
+		{
+			int num16 = (int)app.scr_hensu[1050 + (int)app.btl_chr_area[i]];
+			num = 0;
+			j = KEY_DIR_20;
+			if (app.btl_ply_max == num15)
+			{
+				j += 246;
+			}
+			k = 83 + ((int)app.btl_chr_area[i] % num15 * 174);
+			this.set_font_type2(KEY_DIR_10);
+			if ((app.btl_chr_flg[i] & SYS_KEY_BUTTON_MOVE_END) != 0)
+			{
+				num4 = 0;
+				// Right-column banners are right-aligned to the 892-px panel: 478 + 414, 702 + 190
+				// and 630 + 262 all equal 892.
+				if (i >= num15)
+				{
+					num4 = 478;
+				}
+				string text = string.Empty;
+				if (app.lvup_ani[0][i] >= KEY_DIR_2)
+				{
+					if (gameSystem.japan)
+					{
+						text = string.Format("{0}を習得！", this.skill_name_tbl[(int)(app.btl_get_skill[i][(int)app.get_skill_tbl_idx[i]] - 1)]);
+					}
+					else
+					{
+						text = string.Format("{0} learned!", this.e_skill_name_tbl[(int)(app.btl_get_skill[i][(int)app.get_skill_tbl_idx[i]] - 1)]);
+					}
+					this.window_draw(app, j + num4, k + 116, 414, KEY_DIR_ANA_ALL4, KEY_DIR_2, 3, 100);
+					this.draw_ptn_sub2(app, this.get_skill_icon((int)(app.btl_get_skill[i][(int)app.get_skill_tbl_idx[i]] - 1)), j + KEY_DIR_20 + num4, k + 116 + 6, KEY_DIR_ALL, KEY_DIR_ALL, 0, 100, 100, 0, 0, 0, 0, 0, 0);
+					this.__setColor(app, 16776960);
+					this.drawString_sub(app, text, j + 81 + num4, k + 116 + KEY_DIR_1, 0);
+					num = -52;
+				}
+				else if ((int)(app.get_skill_tbl_idx[i] - 1) != -1)
+				{
+					if (gameSystem.japan)
+					{
+						text = string.Format("{0}を習得！", this.skill_name_tbl[(int)(app.btl_get_skill[i][(int)(app.get_skill_tbl_idx[i] - 1)] - 1)]);
+					}
+					else
+					{
+						text = string.Format("{0} learned!", this.e_skill_name_tbl[(int)(app.btl_get_skill[i][(int)(app.get_skill_tbl_idx[i] - 1)] - 1)]);
+					}
+					this.window_draw(app, j + num4, k + 116, 414, KEY_DIR_ANA_ALL4, KEY_DIR_2, 3, 100);
+					this.draw_ptn_sub2(app, this.get_skill_icon((int)(app.btl_get_skill[i][(int)(app.get_skill_tbl_idx[i] - 1)] - 1)), j + KEY_DIR_20 + num4, k + 116 + 6, KEY_DIR_ALL, KEY_DIR_ALL, 0, 100, 100, 0, 0, 0, 0, 0, 0);
+					this.__setColor(app, 16776960);
+					this.drawString_sub(app, text, j + 81 + num4, k + 116 + KEY_DIR_1, 0);
+					num = -52;
+				}
+			}
+			if ((app.btl_chr_flg[i] & USER_KEY_BUTTON_MAX) != 0)
+			{
+				num4 = 0;
+				if (i >= num15)
+				{
+					num4 = 702;
+				}
+				this.window_draw(app, j + num4, k + 116 + num, 190, KEY_DIR_ANA_ALL4, KEY_DIR_2, 3, 100);
+				this.__setColor(app, 16777215);
+				if (gameSystem.japan)
+				{
+					this._drawString("レベルＵＰ！", j + KEY_DIR_6 + num4, k + 116 + KEY_DIR_1 + num);
+				}
+				else
+				{
+					this._drawString("Level up!", j + KEY_DIR_6 + num4, k + 116 + KEY_DIR_1 + num);
+				}
+				num = -52;
+			}
+			if (num16 != 6)
+			{
+				num4 = 0;
+				if (i >= num15)
+				{
+					num4 = 630;
+				}
+				// A slot of -1 leaves array2 unchanged, so it keeps the value from an earlier
+				// member in this call, or 0.
+				if (app.scr_hensu[864 + num16 * 4] != -1)
+				{
+					array2[0] = (int)app.scr_hensu[864 + num16 * 4];
+				}
+				if (app.scr_hensu[865 + num16 * 4] != -1)
+				{
+					array2[1] = (int)app.scr_hensu[865 + num16 * 4];
+				}
+				if (app.scr_hensu[866 + num16 * 4] != -1)
+				{
+					array2[2] = (int)app.scr_hensu[866 + num16 * 4];
+				}
+				if ((app.btl_chr_flg[i] & 128) != 0)
+				{
+					this.window_draw(app, j + num4, k + 116 + num, 262, KEY_DIR_ANA_ALL4, KEY_DIR_2, 3, 100);
+					this.__setColor(app, 16777215);
+					if (gameSystem.japan)
+					{
+						this._drawString(this.zoku_name_tbl[array2[0]] + "ランクＵＰ！", j + KEY_DIR_6 + num4, k + 116 + KEY_DIR_1 + num);
+					}
+					else
+					{
+						this._drawString(this.e_zoku_name_tbl[array2[0]] + " rank up!", j + KEY_DIR_6 + num4, k + 116 + KEY_DIR_1 + num);
+					}
+				}
+				else if ((app.btl_chr_flg[i] & SYS_KEY_BUTTON_ON) != 0)
+				{
+					this.window_draw(app, j + num4, k + 116 + num, 262, KEY_DIR_ANA_ALL4, KEY_DIR_2, 3, 100);
+					this.__setColor(app, 16777215);
+					if (gameSystem.japan)
+					{
+						this._drawString(this.zoku_name_tbl[array2[1]] + "ランクＵＰ！", j + KEY_DIR_6 + num4, k + 116 + KEY_DIR_1 + num);
+					}
+					else
+					{
+						this._drawString(this.e_zoku_name_tbl[array2[1]] + " rank up!", j + KEY_DIR_6 + num4, k + 116 + KEY_DIR_1 + num);
+					}
+				}
+				else if ((app.btl_chr_flg[i] & SYS_KEY_BUTTON_OFF) != 0)
+				{
+					this.window_draw(app, j + num4, k + 116 + num, 262, KEY_DIR_ANA_ALL4, KEY_DIR_2, 3, 100);
+					this.__setColor(app, 16777215);
+					if (gameSystem.japan)
+					{
+						this._drawString(this.zoku_name_tbl[array2[2]] + "ランクＵＰ！", j + KEY_DIR_6 + num4, k + 116 + KEY_DIR_1 + num);
+					}
+					else
+					{
+						this._drawString(this.e_zoku_name_tbl[array2[2]] + " rank up!", j + KEY_DIR_6 + num4, k + 116 + KEY_DIR_1 + num);
+					}
+				}
+			}
+		}
+		// Static banners are drawn before this call, and the sliding banners after it.
+		this.str_canvas_flush();
+		for (i = 0; i < app.btl_ply_max; i++)
+		{
+			int num16 = (int)app.scr_hensu[1050 + (int)app.btl_chr_area[i]];
+			j = KEY_DIR_20;
+			if (app.btl_ply_max == num15)
+			{
+				j += 246;
+			}
+			k = 83 + ((int)app.btl_chr_area[i] % num15 * 174);
+			this.set_font_type2(KEY_DIR_10);
+			// The skill banner slides in from the left by KEY_DIR_6 px per frame. For the right
+			// column it is mirrored from offset 478. It is clamped at KEY_DIR_2, and MOVE_END is
+			// set exactly once, on the frame the counter first reaches it.
+			if ((app.result_phase & 4) != 0 && (int)app.get_skill_tbl_idx[i] < this.now_get_skill_max(app, i))
+			{
+				num4 = (320 - (int)app.lvup_ani[0][i] * KEY_DIR_6) * -1;
+				if (i >= num15)
+				{
+					num4 = 478 + (320 - (int)app.lvup_ani[0][i] * KEY_DIR_6);
+				}
+				if ((int)app.btl_get_skill[i][(int)app.get_skill_tbl_idx[i]] != -1 && (int)app.lvup_ani[0][i] < KEY_DIR_2)
+				{
+					string empty = string.Empty;
+					if (gameSystem.japan)
+					{
+						empty = string.Format("{0}を習得！", this.skill_name_tbl[(int)(app.btl_get_skill[i][(int)app.get_skill_tbl_idx[i]] - 1)]);
+					}
+					else
+					{
+						empty = string.Format("{0} learned!", this.e_skill_name_tbl[(int)(app.btl_get_skill[i][(int)app.get_skill_tbl_idx[i]] - 1)]);
+					}
+					this.window_draw(app, j + num4, k + 116, 414, KEY_DIR_ANA_ALL4, KEY_DIR_2, 3, 100);
+					this.draw_ptn_sub2(app, this.get_skill_icon((int)(app.btl_get_skill[i][(int)app.get_skill_tbl_idx[i]] - 1)), j + KEY_DIR_20 + num4, k + 116 + 6, KEY_DIR_ALL, KEY_DIR_ALL, 0, 100, 100, 0, 0, 0, 0, 0, 0);
+					this.__setColor(app, 16776960);
+					this.drawString_sub(app, empty, j + 81 + num4, k + 116 + KEY_DIR_1, 0);
+				}
+				app.lvup_ani[0][i] += 1;
+				if ((int)app.lvup_ani[0][i] >= KEY_DIR_2)
+				{
+					if ((int)app.lvup_ani[0][i] == KEY_DIR_2)
+					{
+						// Resetting lvup_ani[1] here lets the rank-up slot 1 check see an idle
+						// counter once the skill banner has finished.
+						app.lvup_ani[1][i] = 0;
+						app.btl_chr_flg[i] |= SYS_KEY_BUTTON_MOVE_END;
+					}
+					app.lvup_ani[0][i] = KEY_DIR_2;
+				}
+			}
+			// Level-up phase. One pending level is consumed each time the banner counter passes
+			// KEY_DIR_2, so N levels take N full slide-ins. Stats are applied once per consumed
+			// level.
+			if ((app.result_phase & 1) == 0 && (int)app.lvup_cnt[0][i] > 0)
+			{
+				num5 = 0;
+				// KEY_DIR_ANA_ALL3 is subtracted once per banner already drawn above, so this
+				// banner stacks under it.
+				if ((app.btl_chr_flg[i] & SYS_KEY_BUTTON_MOVE_END) != 0)
+				{
+					num5 -= KEY_DIR_ANA_ALL3;
+				}
+				if ((app.btl_chr_flg[i] & USER_KEY_BUTTON_MAX) == 0)
+				{
+					num4 = ((int)(USER_KEY_BUTTON_MAX - (int)app.lvup_ani[0][i] * 4) * -1);
+					if (i >= num15)
+					{
+						num4 = 702 + (USER_KEY_BUTTON_MAX - (int)app.lvup_ani[0][i] * 4);
+					}
+					this.window_draw(app, j + num4, k + 116 + num5, 190, KEY_DIR_ANA_ALL4, KEY_DIR_2, 3, 100);
+					this.__setColor(app, 16777215);
+					if (gameSystem.japan)
+					{
+						this._drawString("レベルＵＰ！", j + KEY_DIR_6 + num4, k + 116 + KEY_DIR_1 + num5);
+					}
+					else
+					{
+						this._drawString("Level up!", j + KEY_DIR_6 + num4, k + 116 + KEY_DIR_1 + num5);
+					}
+				}
+				app.lvup_ani[0][i] += 1;
+				if ((int)app.lvup_ani[0][i] > KEY_DIR_2)
+				{
+					app.lvup_cnt[0][i] -= 1;
+					app.lvup_ani[0][i] = 0;
+					app.btl_chr_flg[i] |= USER_KEY_BUTTON_MAX;
+					if (num16 != 6)
+					{
+						app.scr_hensu[738 + num16] += 1;
+						if ((int)app.scr_hensu[KEY_DIR_6] >= 100)
+						{
+							this.bskill_master_chk(app, i, 0);
+						}
+						this.lvup_dat_set(app, num16, 1);
+						this.bpw_gauge_add_sub(app, i, 900, 1);
+						if (num16 == 1)
+						{
+							this.otomon_hp_mp_reset(app);
+							this.sint_set2(app, app.scr_hensu, 400, 1121, this.sint_get2(app, app.scr_hensu, 4005 + (int)app.scr_hensu[249], 4043 + (int)app.scr_hensu[249]));
+							this.sint_set2(app, app.scr_hensu, 408, 1129, this.sint_get2(app, app.scr_hensu, 4005 + (int)app.scr_hensu[249], 4043 + (int)app.scr_hensu[249]));
+							app.scr_hensu[424] = app.scr_hensu[4081 + (int)app.scr_hensu[249]];
+							app.scr_hensu[416] = app.scr_hensu[4081 + (int)app.scr_hensu[249]];
+							// Table entries l = 8 to 13 line up with
+							// otomon_skill_kaihou_lv_tbl[0..5]. A skill is appended at
+							// now_get_skill_max when the new shown level equals the table level.
+							// It is stored as id + 1, matching the "- 1" applied wherever names
+							// and icons are looked up.
+							for (int l = 8; l < 14; l++)
+							{
+								if ((int)(app.scr_hensu[738 + num16] + 1) == this.otomon_skill_kaihou_lv_tbl[l - 8] && this.otomon_para_get(app, (int)app.scr_hensu[249], l) != -1)
+								{
+									int num19 = this.btl_tidx_get(app, 6);
+									app.btl_get_skill[num19][this.now_get_skill_max(app, num19)] = (short)(this.otomon_para_get(app, (int)app.scr_hensu[249], l) + 1);
+								}
+							}
+						}
+					}
+					else
+					{
+						app.scr_hensu[3629 + (int)app.scr_hensu[249]] += 1;
+						this.otomon_hp_mp_reset(app);
+						this.sint_set2(app, app.scr_hensu, 394 + num16, 1115 + num16, this.sint_get2(app, app.scr_hensu, 4005 + (int)app.scr_hensu[249], 4043 + (int)app.scr_hensu[249]));
+						this.sint_set2(app, app.scr_hensu, 402 + num16, 1123 + num16, this.sint_get2(app, app.scr_hensu, 4005 + (int)app.scr_hensu[249], 4043 + (int)app.scr_hensu[249]));
+						app.scr_hensu[418 + num16] = app.scr_hensu[4081 + (int)app.scr_hensu[249]];
+						app.scr_hensu[410 + num16] = app.scr_hensu[4081 + (int)app.scr_hensu[249]];
+					}
+					// HP is rewritten for the front-row entry. For areas 0 to 2 that is this
+					// member; for areas 3 and up it is the member in area minus 3. The base is
+					// parameter 6 of the member paired across rows, and parameter 8 of the
+					// levelling member is added to it.
+					int num20 = 0;
+					if ((int)app.btl_chr_area[i] < 3)
+					{
+						num20 = i;
+						if (app.scr_hensu[1050 + (int)app.btl_chr_area[i] + 3] != -1)
+						{
+							app.btl_chr_hp_write[num20] = this.chr_para_get(app, (int)app.scr_hensu[1050 + (int)app.btl_chr_area[i] + 3], 6);
+						}
+						app.btl_chr_hp_write[num20] += this.chr_para_get(app, num16, 8);
+					}
+					else
+					{
+						num20 = this.btl_area_chr_get(app, (int)((int)app.btl_chr_area[i] - 3));
+						app.btl_chr_hp_write[num20] = this.chr_para_get(app, (int)app.scr_hensu[1050 + (int)app.btl_chr_area[i] - 3], 6);
+						app.btl_chr_hp_write[num20] += this.chr_para_get(app, num16, 8);
+					}
+					app.btl_chr_hp[num20] = (app.btl_chr_hp_max[num20] = app.btl_chr_hp_write[num20]);
+					int num21 = app.btl_chr_sp_max[i] = (app.btl_chr_sp_write[i] = (int)app.scr_hensu[410 + num16]);
+					app.btl_chr_sp[i] = num21;
+				}
+			}
+			// Rank-up phase. The three element slots animate one at a time: a slot's counter
+			// advances only while the other lvup_ani counters are zero, so slot 0's pending ranks
+			// finish before slot 1 starts, and slot 1's before slot 2.
+			if ((app.result_phase & 1) != 0)
+			{
+				if (app.scr_hensu[864 + num16 * 4] != -1)
+				{
+					array2[0] = (int)app.scr_hensu[864 + num16 * 4];
+				}
+				if (app.scr_hensu[865 + num16 * 4] != -1)
+				{
+					array2[1] = (int)app.scr_hensu[865 + num16 * 4];
+				}
+				if (app.scr_hensu[866 + num16 * 4] != -1)
+				{
+					array2[2] = (int)app.scr_hensu[866 + num16 * 4];
+				}
+				num5 = 0;
+				if ((app.btl_chr_flg[i] & USER_KEY_BUTTON_MAX) != 0)
+				{
+					num5 -= KEY_DIR_ANA_ALL3;
+				}
+				if ((app.btl_chr_flg[i] & SYS_KEY_BUTTON_MOVE_END) != 0)
+				{
+					num5 -= KEY_DIR_ANA_ALL3;
+				}
+				if ((int)app.lvup_cnt[0][i] > 0 && (int)app.lvup_ani[1][i] == 0 && (int)app.lvup_ani[2][i] == 0 && (int)app.lvup_ani[3][i] == 0)
+				{
+					num4 = ((int)(USER_KEY_BUTTON_MAX - (int)app.lvup_ani[0][i] * 4) * -1);
+					if (i >= num15)
+					{
+						num4 = 702 + (USER_KEY_BUTTON_MAX - (int)app.lvup_ani[0][i] * 4);
+					}
+					this.window_draw(app, j + num4, k + 116 + num5, 262, KEY_DIR_ANA_ALL4, KEY_DIR_2, 3, 100);
+					this.__setColor(app, 16777215);
+					if (gameSystem.japan)
+					{
+						this._drawString(this.zoku_name_tbl[array2[0]] + "ランクＵＰ！", j + KEY_DIR_6 + num4, k + 116 + KEY_DIR_1 + num5);
+					}
+					else
+					{
+						this._drawString(this.e_zoku_name_tbl[array2[0]] + " rank up!", j + KEY_DIR_6 + num4, k + 116 + KEY_DIR_1 + num5);
+					}
+					app.lvup_ani[0][i] += 1;
+					if ((int)app.lvup_ani[0][i] > KEY_DIR_2)
+					{
+						num6 = array2[0];
+						app.lvup_cnt[0][i] -= 1;
+						app.lvup_ani[0][i] = 0;
+						// -4865 is ~0x1300, which clears bits 0x1000, 0x200 and 0x100 before 128
+						// is set. Each slot clears the other slots' bits, so at most one rank-up
+						// flag stays set and the first banner loop shows only the latest one.
+						app.btl_chr_flg[i] &= -4865;
+						app.btl_chr_flg[i] |= 128;
+						// The rank is stored zero-based. The panel shows it plus one and stops
+						// showing the points still needed once the shown value reaches 99.
+						app.scr_hensu[896 + num16 + num6 * 8] += 1;
+						if ((int)app.scr_hensu[KEY_DIR_6] >= 100)
+						{
+							this.magic_master_chk(app, i, num6);
+						}
+					}
+				}
+				else if ((int)app.lvup_cnt[1][i] > 0 && (int)app.lvup_ani[0][i] == 0 && (int)app.lvup_ani[2][i] == 0 && (int)app.lvup_ani[3][i] == 0)
+				{
+					num4 = ((int)(USER_KEY_BUTTON_MAX - (int)app.lvup_ani[1][i] * 4) * -1);
+					if (i >= num15)
+					{
+						num4 = 702 + (USER_KEY_BUTTON_MAX - (int)app.lvup_ani[1][i] * 4);
+					}
+					this.window_draw(app, j + num4, k + 116 + num5, 262, KEY_DIR_ANA_ALL4, KEY_DIR_2, 3, 100);
+					this.__setColor(app, 16777215);
+					if (gameSystem.japan)
+					{
+						this._drawString(this.zoku_name_tbl[array2[1]] + "ランクＵＰ！", j + KEY_DIR_6 + num4, k + 116 + KEY_DIR_1 + num5);
+					}
+					else
+					{
+						this._drawString(this.e_zoku_name_tbl[array2[1]] + " rank up!", j + KEY_DIR_6 + num4, k + 116 + KEY_DIR_1 + num5);
+					}
+					app.lvup_ani[1][i] += 1;
+					if ((int)app.lvup_ani[1][i] > KEY_DIR_2)
+					{
+						num7 = array2[1];
+						app.lvup_cnt[1][i] -= 1;
+						app.lvup_ani[1][i] = 0;
+						// -4737 is ~0x1280, which clears 0x1000, 0x200 and 128 before this slot's
+						// own flag is set.
+						app.btl_chr_flg[i] &= -4737;
+						app.btl_chr_flg[i] |= SYS_KEY_BUTTON_ON;
+						app.scr_hensu[896 + num16 + num7 * 8] += 1;
+						if ((int)app.scr_hensu[KEY_DIR_6] >= 100)
+						{
+							this.magic_master_chk(app, i, num7);
+						}
+					}
+				}
+				else if ((int)app.lvup_cnt[2][i] > 0 && (int)app.lvup_ani[0][i] == 0 && (int)app.lvup_ani[1][i] == 0 && (int)app.lvup_ani[3][i] == 0)
+				{
+					num4 = ((int)(USER_KEY_BUTTON_MAX - (int)app.lvup_ani[2][i] * 4) * -1);
+					if (i >= num15)
+					{
+						num4 = 702 + (USER_KEY_BUTTON_MAX - (int)app.lvup_ani[2][i] * 4);
+					}
+					this.window_draw(app, j + num4, k + 116 + num5, 262, KEY_DIR_ANA_ALL4, KEY_DIR_2, 3, 100);
+					this.__setColor(app, 16777215);
+					if (gameSystem.japan)
+					{
+						this._drawString(this.zoku_name_tbl[array2[2]] + "ランクＵＰ！", j + KEY_DIR_6 + num4, k + 116 + KEY_DIR_1 + num5);
+					}
+					else
+					{
+						this._drawString(this.e_zoku_name_tbl[array2[2]] + " rank up!", j + KEY_DIR_6 + num4, k + 116 + KEY_DIR_1 + num5);
+					}
+					app.lvup_ani[2][i] += 1;
+					if ((int)app.lvup_ani[2][i] > KEY_DIR_2)
+					{
+						num8 = array2[2];
+						app.lvup_cnt[2][i] -= 1;
+						app.lvup_ani[2][i] = 0;
+						// -4481 is ~0x1180, which clears 0x1000, 0x100 and 128 before this slot's
+						// own flag is set.
+						app.btl_chr_flg[i] &= -4481;
+						app.btl_chr_flg[i] |= SYS_KEY_BUTTON_OFF;
+						app.scr_hensu[896 + num16 + num8 * 8] += 1;
+						if ((int)app.scr_hensu[KEY_DIR_6] >= 100)
+						{
+							this.magic_master_chk(app, i, num8);
+						}
+					}
+				}
+			}
+		}
+		// The item list waits until phase bit 2 is set, at least one item was won, and no battle
+		// effect is still playing.
+		if ((app.result_phase & 2) != 0 && app.get_item_cnt > 0 && (app.battle_efe_idx == -1 || gameSystem.shared_data.efe_buff_data_efe_no[(int)app.battle_efe_idx] == -1))
+		{
+			int num9 = 0;
+			// Longer lists start higher: 120 px up for more than 7 items and 40 px up for more
+			// than 5. Rows are 32 px apart (num11 << 5).
+			int num10 = KEY_DIR_26;
+			if (app.get_item_cnt > 7)
+			{
+				num10 = -120;
+			}
+			else if (app.get_item_cnt > 5)
+			{
+				num10 = -40;
+			}
+			// The window grows over frames 1 to 8. The item names are drawn only once btlaniTime
+			// is held at 8, and the frame with btlaniTime 0 draws nothing.
+			if (app.btlaniTime != 0)
+			{
+				num9 = this.get_item_draw_height(app) - 1;
+				num = (KEY_DIR_ANA_ALL + num9 * KEY_DIR_22) / 8;
+				this.window_draw(app, 80, 226 + num10, 800, 70 + num9 * KEY_DIR_22 - num * (8 - (int)app.btlaniTime), 8, 1, 100);
+				this.set_font_type2(KEY_DIR_22);
+				this.__setColor(app, 16776960);
+				if (gameSystem.japan)
+				{
+					this.drawStringCenter("獲得アイテム", 480, 240 + num10);
+				}
+				else
+				{
+					this.drawStringCenter("Battle Spoils: ", 480, 240 + num10);
+				}
+			}
+			if ((int)app.btlaniTime == 8)
+			{
+				int num11 = 0;
+				string text2 = string.Empty;
+				this.set_font_type2(KEY_DIR_10);
+				this.__setColor(app, 16777215);
+				for (i = 0; i < (int)app.get_item_cnt; i++)
+				{
+					// Ids 100 to 199 are weapon entries. They show the stored weapon's name when
+					// getWepSetIdx is 0 or more, and otherwise a "can't carry" line built from the
+					// item name.
+					if ((int)app.getItem[i] < 100 || (int)app.getItem[i] >= 200)
+					{
+						if (gameSystem.japan)
+						{
+							text2 = this.item_nam_tbl[(int)app.getItem[i]];
+						}
+						else
+						{
+							text2 = this.e_item_nam_tbl[(int)app.getItem[i]];
+						}
+					}
+					else if ((int)app.getWepSetIdx[i] >= 0)
+					{
+						text2 = this.get_have_wep_name_code(app, (int)app.getWepSetIdx[i], 0);
+					}
+					else if (gameSystem.japan)
+					{
+						text2 = this.item_nam_tbl[(int)app.getItem[i]] + " は持ちきれない";
+					}
+					else
+					{
+						text2 = this.e_item_nam_tbl[(int)app.getItem[i]] + " is at max capacity...";
+					}
+					if ((int)app.getItem[i] < 100 || (int)app.getItem[i] >= 200)
+					{
+						this.drawStringCenter(text2, 480, 290 + (num11 << 5) + num10);
+					}
+					else
+					{
+						this._code_drawString2(app, text2, 480, 290 + (num11 << 5) + num10, 0, 1, 0);
+					}
+					num11++;
+				}
+			}
+			app.btlaniTime += 1;
+			if ((int)app.btlaniTime > 8)
+			{
+				app.btlaniTime = 8;
+			}
+		}
+		this.setClipPop();
+		gameSystem.shared_data.draw_counter = 0;
+	}
+}
