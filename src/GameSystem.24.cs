@@ -1,13 +1,11 @@
 using System.Text;
 
 public partial class gameSystem { 
-    private gameSystem.SHARED_DATA	shared_data;
     private int[]					 chr_name_col;
     private string[,]		shop_sel_msg_tbl;
     private string[,]		e_shop_sel_msg_tbl;
     private short[]			hensu_min_max_chk_tbl;
     private static int		code_analytics_value;
-    public static bool japan;
     /// <summary>
     /// Draws the speaker's name plate. A name_win_cod of 999 means no name window is shown.
     /// </summary>

@@ -1,5 +1,4 @@
 public partial class gameSystem {
-	gameSystem.SHARED_DATA	shared_data;
 
 	int gctrl_gchr_think (GameLib app, int num, int flg)
 	{

@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 
 public partial class gameSystem {
-	private SHARED_DATA shared_data;
 
 	/// <summary>
 	/// Percent multipliers, picked through chr_up_rank. Entry 0 is 100, which leaves the table

@@ -8,8 +8,6 @@ public partial class gameSystem
 {
 	public Texture2D[] tex_tbl;
 	public float[] layer_zoom={0.4f,0.5f,0.6666666f,1,2,0.5859375f};
-	public gameSystem.GameLib gameLibWork;
-	SHARED_DATA shared_data;
 	Hashtable uni;
 	public string nums = "0123456789";
 	byte touch_mode=0;
@@ -100,11 +98,7 @@ public partial class gameSystem
 "kakushi_e", "epilogue_e", "myroom_present_e"
 	};
 	string[][] data_in_bundle_tbl;
-	short[,] sel_btn_pos_tbl;
-	public static bool japan;
 	public static int[] num_keta_tbl;
-	static string[] ask_str;
-	static string[] e_ask_str;
 
     void SprReqSub(int no,int x,int y,int cutx,int cuty,int sizex,int sizey,int cenx,int ceny,int zoomx,int zoomy,int turn,int pri,int flg,int alpha,int rgb_alpha)
 	{

@@ -6,7 +6,6 @@ public partial class gameSystem
 
 #region gameSystem_RD_global
 
-public static bool japan = false;
 
 #endregion // gameSystem_RD_global
 
@@ -14,9 +13,7 @@ public static bool japan = false;
 #region gameSystem_RD_3d_global
 
 GameObject[] gcam_tbl;
-GameObject[] gobj2d_tbl;
 
-public Texture2D[] tex_tbl;
 
 int[] req_tno;
 Vector3[][] req_vert;
@@ -30,8 +27,6 @@ Font[] tex_font_res;
 
 int[][] save_clip;
 
-public GameLib gameLibWork;
-SHARED_DATA shared_data;
 float[][] btl_chr_amb_light_col_tbl;
 
 #endregion // gameSystem_RD_3d_global

@@ -37,7 +37,6 @@ public partial class gameSystem{
 	public static long                sys_key_old_cnt_w     = -1;
 	public static long                old_ev_time           = 0;
 
-	public static bool                japan                 = true;
 
 	public bool[]                     cam_flush_flg         = new bool[10];
 	public bool[]                     cobj_data_del_flg     = new bool[KEY_DIR_21];

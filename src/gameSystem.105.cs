@@ -23,36 +23,13 @@ public partial class gameSystem {
     public static int[, ,] sys_touch_on_buff = new int[2, 32, 3];
     public static int[] sys_touch_on_cnt = new int[2];
     public static int[] sys_touch_off_cnt = new int[2];
-    public static long[] sys_on_key_buff = new long[32];
-    public static long[] sys_off_key_buff = new long[32];
 
-    public static long[] last_sys_key_buff = new long[2];
-    public static long[] up_sys_key_buff = new long[2];
 
-    /// <summary>
-    /// Per-button columns: 0 is x, 1 is y, 2 is width and 3 is height, with -1 in column 0 marking
-    /// an unused slot. The stick reads columns 4 to 9.
-    /// </summary>
-    public static long[,] sys_button_key = new long[KEY_ALL_WORK_IDX, 10];
-    public static int[] sys_button_set_idx = new int[KEY_ALL_WORK_IDX];
     /// <summary>
     /// Slots 1 and 2 hold touch positions written on press, move and release. The analog handler
     /// reads slot 0 in soft-key mode and slot 2 while moving.
     /// </summary>
-    public static int[, ,] sys_button_set_move = new int[KEY_ALL_WORK_IDX, 3, 2];
-    /// <summary>
-    /// Per touch: last x, last y, and the button index that touch holds, or -1.
-    /// </summary>
-    public static int[,] sys_buton_old_posi = new int[2, 3];
-    /// <summary>
-    /// Selects the handler called for a button: 1 menu, 2 normal, 3 analog, and anything else none.
-    /// </summary>
-    public static int[] sys_key_proc = new int[KEY_ALL_WORK_IDX];
 
-    /// <summary>
-    /// Column 4 holds the button index this touch held before.
-    /// </summary>
-    public static long[,] touch_posi_work = new long[2, 5];
 
     static long[] key_idx_flg_tbl = new long[] {
          0, 0,             //  0
@@ -139,23 +116,14 @@ public partial class gameSystem {
 		0, (1L << 12) // 118	_KEY_DIR_U_LEFTUP	
     };
 
-    public static GameWork gameWork;
 
-    public static bool japan = false;
 
     public static KATAMUKI_KEY _katamuki_key_work;
     public static KATAMUKI _sys_katamuki;
     public static KATAMUKI _sys_now_katamuki;
 
-    public static long old_ev_time;
 
-    private SHARED_DATA shared_data = new SHARED_DATA();
 
-    /// <summary>
-    /// Three touch slots, with -1 marking a free slot.
-    /// </summary>
-    public volatile int[] old_mv_x = { -1, -1, -1 };
-    public volatile int[] old_mv_y = { -1, -1, -1 };
     public volatile int[] old_mv_x2 = { -1, -1, -1 };
     public volatile int[] old_mv_y2 = { -1, -1, -1 };
 

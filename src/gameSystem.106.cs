@@ -5,13 +5,6 @@ using UnityEngine;
  スマートデバイス上で色々するのに使うクラスのようです。
 */
 public partial class gameSystem {
-	public gameSystem.GameLib gameLibWork;
-	private gameSystem.SHARED_DATA shared_data;
-	private int[] flick_time;
-	private int[] touch_pos_x;
-	private int[] touch_pos_y;
-	private int[] last_touch_pos_x;
-	private int[] last_touch_pos_y;
 	private int[] first_touch_pos_x;
 	private int[] first_touch_pos_y;
 	private int[] drag_set_flg;
@@ -677,6 +670,4 @@ public partial class gameSystem {
 		return ret;
 	}
 
-	static public long old_key = 0;
-	public static gameSystem.GameWork gameWork;
 }

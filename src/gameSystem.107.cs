@@ -2,30 +2,6 @@ using UnityEngine;
 
 public partial class gameSystem {
 #region ◎アイテムドラム
-	public GameLib gameLibWork;
-	int[] drag_set_flg;
-	int[] drag_start_x;
-	int[] drag_start_y;
-	int[] drag_mode;
-	int[] drag_btn_mode;
-	int[] drag_btn_stat;
-	int[] drag_btn_width;
-	int[] drag_btn_height;
-	int[] drag_btn_list_all_num;
-	int[] drag_btn_retu;
-	int[] drag_btn_gyo;
-	int[] drag_btn_idx;
-	int[] drag_btn_add_idx;
-	int[] drag_btn_spdx;
-	int[] drag_btn_spdy;
-	int[] drag_btn_addx;
-	int[] drag_btn_addy;
-	int[] drag_btn_hoseix;
-	int[] drag_btn_hoseiy;
-	int[] drag_btn_hosei_addx;
-	int[] drag_btn_hosei_addy;
-	int[] drag_btn_add_posx;
-	int[] drag_btn_add_posy;
 	int[] drag_btn_select_idx;
 	int[] drag_btn_select_roll_cnt;
 	short[][] dram_roll_list;

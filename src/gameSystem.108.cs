@@ -3,17 +3,8 @@ using UnityEngine;
 public partial class gameSystem {
 	private int[][] check_key_dim_tbl;
 
-	public gameSystem.GameLib gameLibWork;
 
-	public volatile int[] old_mv_x;
-	public volatile int[] old_mv_y;
-	public volatile int[] old_mv_x2;
-	public volatile int[] old_mv_y2;
-	private	SHARED_DATA	shared_data;
 
-	private int[] flick_start_x = new int[3];
-	private int[] flick_start_y = new int[3];
-	private int[] flick_time = new int[3];
 	private int[] touch_pos_x = new int[3];
 	private int[] touch_pos_y = new int[3];
 	private int[] last_touch_pos_x = new int[3];
@@ -22,50 +13,12 @@ public partial class gameSystem {
 	private float[] double_touch_chk_time = new float[3];
 	private byte[] double_touch_stat = new byte[3];
 
-	private int[] drag_set_flg;
-	private int[]  drag_start_x;
-	private int[]  drag_start_y;
-	private int[]  drag_mode;
-	private int[]  drag_btn_mode;
-	private int[]  drag_btn_stat;
-	private int[]  drag_btn_width;
-	private int[]  drag_btn_height;
-	private int[]  drag_btn_list_all_num;
-	private int[]  drag_btn_retu;
-	private int[]  drag_btn_gyo;
-	private int[]  drag_btn_idx;
-	private int[]  drag_btn_add_idx;
-	private int[]  drag_btn_spdx;
-	private int[]  drag_btn_spdy;
-	private int[]  drag_btn_addx;
-	private int[]  drag_btn_addy;
-	private int[]  drag_btn_hoseix;
-	private int[]  drag_btn_hoseiy;
-	private int[]  drag_btn_hosei_addx;
-	private int[]  drag_btn_hosei_addy;
-	private int[]  drag_btn_add_posx;
-	private int[]  drag_btn_add_posy;
-	private int[]  drag_btn_select_idx;
-	private int[]  drag_btn_select_roll_cnt;
-	private sbyte[]  dram_roll_move_flg;
 
 
-	public static long[] sys_on_key_buff = new long[] {0,0};
-	public static long[] sys_off_key_buff = new long[] {-1,-1};
-	public static long[] last_sys_key_buff = new long[] {0,0};
-	public static long[] up_sys_key_buff = new long[] {0,0};
 
-	public static long[,] sys_button_key = new long[KEY_ALL_WORK_IDX,8];
 
-	public static int[,] sys_key_ana = new int[KEY_ALL_WORK_IDX,2];
 
-	public static int[] sys_button_set_idx    = new int[KEY_ALL_WORK_IDX];
-	public static int[,,] sys_button_set_move = new int[KEY_ALL_WORK_IDX,3,2];
-	public static int[] sys_key_proc		  = new int[KEY_ALL_WORK_IDX];
-	public static int[] sys_key_draw_proc	  = new int[KEY_ALL_WORK_IDX];
 
-	public static long sys_key_old_cnt;
-	public static long sys_key_old_cnt_w;
 
 	/// <summary>
 	/// Returns the tapped list slot, or -1 when there was no accepted tap. list_start always gets

@@ -3,8 +3,6 @@ using UnityEngine;
 
 public partial class gameSystem {
 
-	public gameSystem.GameLib  gameLibWork;
-	gameSystem.SHARED_DATA shared_data;
 
 	/*---------------------------------------------------
 	 * iCade

@@ -2,20 +2,13 @@ using UnityEngine;
 using System;
 public partial class gameSystem {
 
-	/// <summary>
-	/// layer_zoom[1] is the current zoom, stepped by case 21 and set to its target when the zoom
-	/// ends.
-	/// </summary>
-	public float[]layer_zoom={0.5f, 0.0f, 1.0f};	//めり込み画像をズーム表示するための変数
 	
-	private SHARED_DATA 		shared_data;
 	
 	private int[]		col_tbl={0, 0xffffff};
 	/// <summary>
 	/// Category start values used to pack scr_hensu[288].
 	/// </summary>
 	private short[]		item_base_tbl={ 0, 100, 200, 240, 280, 400 };
-	public static bool			japan;
 	private static string[] item_nam_tbl={
 		"何もない", "小さな薬", "薬", "大きな薬", "復活の玉", "元気の粉", "気付け薬", "浄化の玉", "運気の粉", "怪力の髪の毛", "時の鍵", "時の欠片", "魔の欠片", 
 		"古びた遺物", "試験管", "プラチナの鍵", "銀の鍵", "古びた鍵", "金の鍵", "青の証明", "赤の証明", "穴のあいた鍵", "シスターの金の鍵", "パル・メルの金の鍵", 

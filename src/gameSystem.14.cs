@@ -3,17 +3,8 @@ using UnityEngine.UI;
 
 public partial class gameSystem {
 
-	private gameSystem.SHARED_DATA shared_data;
-	private int[] soubi_idx_tbl;
-	private int[] soubi_type_tbl;
-	private int[] item_type_tbl;
 	private int[] stat_darw_list;
 	private short[] stat_darw_icon_tbl;
-	private int[][] item_dat_tbl;
-	/// <summary>
-	/// When set, labels are drawn in full-width characters.
-	/// </summary>
-	public static bool japan;
 	
 	private void ply_stat_one_draw_sub (gameSystem.GameLib app, int xx, int yy, int mode)
 	{

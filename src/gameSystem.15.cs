@@ -4,7 +4,6 @@ using System.IO;
 public partial class gameSystem
 {
 
-    private SHARED_DATA shared_data;                /* 共有データ */
 
     /* テーブルデータ */
     private string[][]   quest_setumei_tbl;         /* クエスト用説明文テーブル */
@@ -18,16 +17,6 @@ public partial class gameSystem
     private sbyte[][]    encount_hosuu_tbl;         /* 戦闘エンカウント歩数テーブル */
     private string[]     seisoku_point_name;        /* 生息地テーブル */
     private string[]  e_seisoku_point_name;        /* 生息地テーブル */
-    private string[][]   menu_sel_str_tbl;          /* メニューボーナス分岐用 */
-    private string[][]   e_menu_sel_str_tbl;        /* メニューボーナス分岐用 */
-    private string[][]   menu_sel_ans_str_tbl;      /* メニューボーナス分岐用 */
-    private string[][]   e_menu_sel_ans_str_tbl;    /* メニューボーナス分岐用 */
-    private int[][]      item_dat_tbl;              /* アイテムテーブル */
-    /// <summary>
-    /// True selects the Japanese tables and false the e_ tables. Each e_ table must match its pair
-    /// in shape.
-    /// </summary>
-    public static bool japan;
     /********************* ワールドマップ用共通 *************************/
 
     /* ミニマップ用文字列データテーブル */

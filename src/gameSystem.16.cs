@@ -11,11 +11,8 @@ public partial class gameSystem {
     /// </summary>
     private short[,] world_ptn_enc_tbl;
 
-    private short[] item_base_tbl;
 
-    private int[][] item_dat_tbl;
 
-    public static bool japan;
 
     /// <summary>
     /// Banner texts by map name index, used when japan is true; e_map_str is used otherwise.

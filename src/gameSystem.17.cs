@@ -4,13 +4,10 @@ public partial class gameSystem
 {
     sbyte[] game_center_save;
 
-    short[][] skill_data_tbl;
 
     int[] zoku_lv_idx;
 
-    int[] skl_start_tbl;
 
-    int[] skl_max_tbl;
 
     int[] skill_start_tbl;
 
@@ -18,14 +15,10 @@ public partial class gameSystem
 
     string name_str_tbl;
 
-    string[] otomon_name;
-    string[] e_otomon_name;
 
     short[] jewel_use_skill;
 
-    sbyte[][] map_item_max_tbl;
     
-    public static bool japan;
     static string[] chr_name_tbl;
 
     static string[] e_chr_name_tbl;

@@ -1,13 +1,7 @@
 public partial class gameSystem
 {
 	private int[] btl_cmd_bup_tbl;
-	private short[][] skill_data_tbl;
 	private short[] gattai_magic_ptn_tbl;
-	public static bool japan;
-	private static readonly string[] skill_name_tbl;
-	private static readonly string[] e_skill_name_tbl;
-	private static readonly string[] skill_setumei_tbl;
-	private static readonly string[] e_skill_setumei_tbl;
 
 	private void chr_skill_draw(GameLib app,int m_mode)
 	{

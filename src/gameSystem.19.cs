@@ -1,34 +1,23 @@
 public partial class gameSystem
 {
-	public float[] layer_zoom;
 
-	private SHARED_DATA shared_data;
 
 	private short[][] MyukaTbl;
 
 	private sbyte[][] KyukaTbl;
 
-	private short[] quest_narabi_tbl;
 
-	private int[] soubi_idx_tbl;
 
 	private int[] soubi_type_tbl2;
 
 	private short[] fld_menu_idx_tbl;
 
-	private string[][] menu_sel_str_tbl;
 
-	private string[][] e_menu_sel_str_tbl;
 
-	private string[][] menu_sel_ans_str_tbl;
 
-	private string[][] e_menu_sel_ans_str_tbl;
 
-	private int[][] item_dat_tbl;
 
-	private short[] amr_def_tbl;
 
-	public static bool japan;
 
 	/// <summary>
 	/// Previews how equipping item i_idx would change the hero's ATK/DEF/SPD/INT by equipping it

@@ -2,27 +2,11 @@ using UnityEngine;
 
 public partial class gameSystem
 {
-    /// <summary>
-    /// Row per map image index. [0] is the ice tile code compared with the tile under the
-    /// character, and [1] is passed on to map_ptn_no_get.
-    /// </summary>
-    private sbyte[][] KyukaTbl;
 
     private sbyte[] chr_soubi_wep_tbl;
 
-    /// <summary>
-    /// Column 1 is a skill type checked against effects 154 and 155. Column 2 at 9 or more makes
-    /// the skill cheaper under ouen_flg.
-    /// </summary>
-    private short[][] skill_data_tbl;
 
-    private short[] amr_def_tbl;
 
-    /// <summary>
-    /// Selects full-width glyphs ("－", "：") over ASCII in the time display and changes how one
-    /// panel icon is drawn.
-    /// </summary>
-    public static bool japan;
 
     /// <summary>
     /// Handles sliding on ice. On an ice tile, it searches for the farthest free step up to one

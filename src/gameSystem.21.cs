@@ -1,9 +1,5 @@
 public partial class gameSystem
 {
-    /// <summary>
-    /// Base item code per table number, added to the item offset of opcode 239.
-    /// </summary>
-    private short[] item_base_tbl;
 
     /// <summary>
     /// Resets message display state, first keeping the three current lines and their placement in

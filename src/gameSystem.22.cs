@@ -1,15 +1,10 @@
 public partial class gameSystem
 {
 	
-	private gameSystem.SHARED_DATA shared_data;
 	private short[] item_guild_shop_tbl;
-	private int[][] item_dat_tbl;
 	private int[] item_shop_tbl;
 	private int[] item_price_tbl;
-	public static bool japan;
 	private static short[, ] kakin_item_para;
-	private static string[] item_nam_tbl;
-	private static string[] e_item_nam_tbl;
 
 	
 	private void shop_menu_make(gameSystem.GameLib app, int num, int shop_no) {

@@ -9,10 +9,6 @@ public partial class gameSystem {
 	/*===========================*/
 	/* Class declaration */
 	/*===========================*/
-	SHARED_DATA						shared_data;							// data to be shared
-	int [] 							tbl_make_base;							//
-	int [] 							tbl_make_makFlg;						//
-	int [] 							col_tbl;								//
 	/*===============================*/
 	/* Only one when there is only one person formation				*/
 	/*===============================*/

@@ -7,8 +7,6 @@ using System.Text;
 
 public partial class gameSystem{
 	//----------- 製作 -------------------
-	private int [] tbl_make_base;
-	private int [] tbl_make_makFlg;
 	private short [] flg_eve_sys_set_cancel_tbl;
 //--------------------------------------------------------------
 //	scriptからのメッセージ：：ゲーム終息

@@ -1,33 +1,20 @@
 public partial class gameSystem
 {
-    private byte touch_mode;
 
 
-    private int[][] item_dat_tbl;
 
 
-    /// <summary>
-    /// Negative prices are shown as unsellable in sell lists.
-    /// </summary>
-    private int[] item_price_tbl;
 
 
-    /// <summary>
-    /// Selects the name tables and dialog text used.
-    /// </summary>
-    public static bool japan;
 
 
     /// <summary>
     /// Rows follow the shop rows. Column 3 is the bundle size and column 4 the holding cap.
     /// </summary>
-    private static short[,] kakin_item_para;
 
 
-    private static string[] item_nam_tbl;
 
 
-    private static string[] e_item_nam_tbl;
 
 
     /// <summary>

@@ -2,18 +2,10 @@ using UnityEngine;
 
 public partial class gameSystem
 {
-	private gameSystem.SHARED_DATA shared_data;
 	private short[][] ini_ply_data;
 	private sbyte[][] ini_zoku_data;
-	private int[] jewel_equ_idx_tbl;
-	private int[] zoku_lv_idx;
-	private short[][] otomon_para_tbl;
 	private sbyte[] otomon_next_lv;
-	private string name_str_tbl;
 	private short[] default_sinraido;
-	public static bool japan;
-	private static string[] chr_name_tbl;
-	private static string[] e_chr_name_tbl;
 	private bool isChangeEulaQuestion(gameSystem.GameLib app, int selNum)
 	{
 		bool result = false;

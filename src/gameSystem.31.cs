@@ -4,24 +4,14 @@ using Cube;
 
 public partial class gameSystem
 {
-	public float[] layer_zoom = new float[2];				 
 
-	SHARED_DATA  shared_data;								 
 
 	
-	int[] flick_start_x = new int[REAL_MAX];				 
-	int[] touch_pos_x = new int[REAL_MAX];				 
-	int[] touch_pos_y = new int[REAL_MAX];				 
-	int[] last_touch_pos_x = new int[REAL_MAX];			 
-	int[] last_touch_pos_y = new int[REAL_MAX];			 
-	byte  touch_mode;
 
 	
 
 	short[][][]  name_input_btn_tbl;	 
-	string  name_str_tbl;
 
-	public static bool japan;
 	
 	// key move
 	void touch_pos_chg_key(GameLib app, ref int mjoy, int spd)

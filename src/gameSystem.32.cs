@@ -1,20 +1,13 @@
 public partial class gameSystem
 {
-	private byte touch_mode;
 
-	private short[][][] name_input_btn_tbl;
 
 	private int[,] tougijyou_info_tbl;
 
-	private string[][] menu_sel_str_tbl;
 
-	private string[][] e_menu_sel_str_tbl;
 
-	private string[][] menu_sel_ans_str_tbl;
 
-	private string[][] e_menu_sel_ans_str_tbl;
 
-	private string name_str_tbl;
 
 	private string[] name_input_str_tbl;
 
@@ -24,7 +17,6 @@ public partial class gameSystem
 
 	private string[][] name_input_btn_str_tbl;
 
-	public static bool japan;
 
 	private void name_input_draw(gameSystem.GameLib app, int input_mode)
 	{

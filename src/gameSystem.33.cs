@@ -3,12 +3,8 @@ using UnityEngine.UI;
 
 public partial class gameSystem
 {
-	private SHARED_DATA shared_data;
-	private int[] drag_start_y;
-	private int[,] tougijyou_info_tbl;
 	private int[] tougijyou_syouhin_icon_tbl;
 	private int[] tougijyou_souki_icon_tbl;
-	private short[,] sel_btn_pos_tbl;
 	private string[] tougijyou_cup_tbl;
 	private string[] tougijyou_level_tbl;
 	private string[] e_tougijyou_cup_tbl;
@@ -22,9 +18,6 @@ public partial class gameSystem
 	private string[,] e_tougijyou_souki_list;
 	private string[] tougijyou_jyouken_list;
 	private string[] e_tougijyou_jyouken_list;
-	static public bool japan;
-	private static string[] ask_str;
-	private static string[] e_ask_str;
 
 	/// <summary>
 	/// selGrp picks the stage. 0 is rank choice, 1 is the cup and difficulty view, 2 adds the

@@ -3,7 +3,6 @@ public partial class gameSystem
 private int[][] layoutItemKakinTopMenuIdxTbl;
 private gameSystem.LayoutItem[][] layoutItemKakinTopMenu;
 private gameSystem.LayoutItem[][] e_layoutItemKakinTopMenu;
-public static bool japan;
 private void drawLayoutKakinMenuTop(gameSystem.GameLib app, int idx) {
   int itemIdx;
   int itemCount;

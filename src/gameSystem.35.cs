@@ -2,8 +2,6 @@ using UnityEngine;
 
 public partial class gameSystem
 {
-    public float[] layer_zoom;
-    private gameSystem.SHARED_DATA shared_data;
     private int[,] top_obj_make_tbl;
     private short[][] top_obj_make_area_tbl;
     private short[,] world_snow_area_tbl;

@@ -7,7 +7,6 @@ using SmartPhone.ui;
 // ゲーム システム
 public partial class gameSystem {
 
-	private SHARED_DATA shared_data;
 	private short[][] map_zoom_limit_tbl;
 	private short[,] world_ride_map_flg_idx_tbl;			// [mode, world]
 	private short[,] world_ride_pos_idx_tbl;				// [mode * 2 + pos_mode, world]
@@ -17,7 +16,6 @@ public partial class gameSystem {
 	private short[][] face_pos_tbl;
 	private short[] face_ptn_ofs_tbl;
 	
-	private short[][] skill_data_tbl;
 	
 	private short[] rwep_icon_tbl;
 	
@@ -28,7 +26,6 @@ public partial class gameSystem {
 
 	private string[] ace_fbx_name;
 
-	private static long[] key_idx_flg_tbl;
 
 	//------------------------------------
 	//

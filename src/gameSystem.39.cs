@@ -4,8 +4,6 @@ using System.IO.Compression;
 
 public partial class gameSystem {
 
-	public float[] layer_zoom;
-	private SHARED_DATA shared_data;
 	private short[][] kakusi_yuka_tbl;
 	private short[][][][] map_ani_ofs_tbl;
 	private sbyte[][] shake_pos_tbl;

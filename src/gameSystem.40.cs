@@ -5,10 +5,8 @@ public partial class gameSystem
 	//----------------gsys_draw.cs---------------
 
 	// カメラ設定に関する定数
-	public float[] layer_zoom = new float[4]{1f,1f,1f,0.5f};
 
 	// 共有データ構造体
-	SHARED_DATA shared_data;
 
 	short[]			chr_ptn;
 

@@ -5,7 +5,6 @@ using UnityEngine.SceneManagement;
 
 public partial class gameSystem {
 
-	SHARED_DATA shared_data;
 	/** キャラクタのパターン */
 	short[][] chr_ptn_tbl;
 	/** キャラクタの普通のパターンインデックス */

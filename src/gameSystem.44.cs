@@ -1,7 +1,6 @@
 using UnityEngine;
 
 public partial class gameSystem {
-	private SHARED_DATA shared_data;
 
 	private sbyte[][] move_point_tbl2;
 

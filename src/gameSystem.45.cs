@@ -4,7 +4,6 @@ using DeviceSHA1;
 
 public partial class gameSystem
 {
-	SHARED_DATA shared_data;
 	int[][] ply_act_ach_tbl;
 
 	/// <summary>

@@ -8,7 +8,6 @@ using UnityEngine.UI;
 public partial class gameSystem
 {
     private sbyte[][] move_point_tbl;
-    private sbyte[][] move_point_tbl2;
     private short[][] jmp_chk_hosei_tbl;
     private short[][] chr_ver_chk_tbl;
 

@@ -1,7 +1,5 @@
 public partial class gameSystem {
-    private sbyte[][] move_point_tbl;
     private short[][][] mag_bom_tbl;
-    private sbyte[][] map_flo_max_tbl;
 
     /// <summary>
     /// Walks a thrown object forward from the thrower's snapped position in direction muki for up

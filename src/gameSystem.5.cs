@@ -3,7 +3,6 @@ using UnityEngine.UI;
 
 public partial class gameSystem
 {
-	SHARED_DATA shared_data = null;
 
 	/// <summary>
 	/// Rows are picked by img_no (0 to 4) in draw_kazu_img_sub. The first column is passed as both
@@ -20,10 +19,6 @@ public partial class gameSystem
 		"O","I","II","III","IV","V","VI","VII","VIII","IX"
 	};
 
-	/// <summary>
-	/// When true, digits in a nonzero mode use num_str_large; when false, they use e_num_str_large.
-	/// </summary>
-	public static bool		japan = true;    // 英語版でtrue
 
 	//内部使用 v2表示エリア描画
 	void v2_ctrl_draw(GameLib app)

@@ -23,14 +23,10 @@ public partial class gameSystem {
 				* ここに書かれている変数がゲームライブラリとして働くくらい重要な意味を持っているものです 
 				* ゲームシステムで使う特別な事だけ自由に設定していいですが基本的にはいじってはならない変数です 
 				*------------------------------------------------------------------------------------------*/ 
-				public gameSystem.GameLib gameLibWork = new gameSystem.GameLib();	/* ゲームライブラリ構造体変数定義 */ 
 				 
-				private gameSystem.SHARED_DATA shared_data = new gameSystem.SHARED_DATA();	/* 実際に使うデータ 安心G専用変数 */ 
 				 
 				/* キャラパターンのテーブル(定位置キャラ ステップキャラ 待機キャラ 攻撃キャラ) */ 
-				private short[][] chr_ptn_idx_tbl;
 				/* ボス戦用アイテム状態テーブル */ 
-				private short[][] bos_war_item_stat_tbl;
 				/* ボス戦用アイテム名テーブル */ 
 				private string[] bos_war_item_name_tbl;
 				/* 蜘蛛の巣の揺らぎ処理用テーブル */ 

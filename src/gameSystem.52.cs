@@ -5,23 +5,13 @@ using System ;
 //
 
 public partial class gameSystem {
-    private long[][] spc_key_buff;
     public int[] file_cash_buff_size;
-    public GameLib gameLibWork;
-    private SHARED_DATA shared_data;
     private Delegate[][] menu_func_tbl;
-    private short[][][][] map_ani_ofs_tbl;
-    private string[][] map_atr_file_table;
     private string[][] map_png_name_tbl;
     private short[][] map_floor_num_tbl;
     private short[][] map_floor_num_sp_tbl;
     private short[][][] map_floor_num_sp_data;
-    private short[] mini_map_png_size_tbl;
-    private short[][] mini_map_png_data_tbl;
     private short[][] home_map_pos_tbl;
-    public static bool japan;
-    private static string[] map_str;
-    private static string[] e_map_str;
 
     //
     //  小地図表示処理

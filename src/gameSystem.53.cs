@@ -28,25 +28,15 @@ public partial class gameSystem {
 	public const int KEY_DIR_ANA_ALL = 50;
 
 	//-------------------------
-	private gameSystem.SHARED_DATA shared_data;
 
-	private short[][] face_pos_tbl;
-	private short[] face_ptn_ofs_tbl;
 	private short[] menu_bup_start_tbl;
 	private int[] stat_hyoujyou_start_tbl;
 	private short[,] stat_hyoujyou_ofs_tbl;
 	private short[][] otomon_hyoujyou_ofs_tbl;
 	
-	private int[] col_tbl;
 
-	private short[][][] gatya_rare_tbl; //2014_10_27追加
-	private short[][][][] gatya_seed_item_tbl; //2014_10_27追加
 
 	private int[] col_idx_tbl;
-	/// <summary>
-	/// Base strength per weapon, indexed by item number minus 100.
-	/// </summary>
-	private short[] wep_str_tbl;
 	
 
 	//------------------------
@@ -1095,7 +1085,6 @@ public partial class gameSystem {
 		return ret;
 	}
 
-	public static bool japan = true;
 	
 	private static string[] item_nam_tbl =
 	{

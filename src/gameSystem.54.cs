@@ -5,16 +5,7 @@ using UnityEngine;
 public partial class gameSystem 
 {
     #region VARIABLE
-    /// <summary>
-    /// Indexed by cam_layer when the two-page slide is drawn.
-    /// </summary>
-    public float[] layer_zoom;
 
-    /// <summary>
-    /// 0 plays the move sound when the choice changes. Any other value confirms the new choice at
-    /// once.
-    /// </summary>
-    byte touch_mode;
 
     /// <summary>
     /// Answer pairs drawn in the save confirm, indexed by txt_y. Both tables must keep 7 rows in
@@ -42,10 +33,6 @@ public partial class gameSystem
         new string[ 2 ]{ "No", "Continue with me?" }
     };
 
-    /// <summary>
-    /// Chooses between the Japanese and English strings and tables throughout both menus.
-    /// </summary>
-    public static bool japan = true;
 
     static string[] ask_str = new string[2]{ "タイトルに戻る", "キャンセル" };
     static string[] e_ask_str = new string[2]{ "Back to Title", "Cancel" };

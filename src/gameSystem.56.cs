@@ -34,23 +34,18 @@ using UnityEngine.EventSystems;
     using Unity.Notifications.iOS;
 #endif
 public partial class gameSystem {
-    private SHARED_DATA shared_data;
 
-    private byte touch_mode;
 
-    private int [] drag_start_y;
 
     private short [] help_ptn;
 
     private int [][] help_ptn_tbl;
 
-    private int [] col_tbl;
 
     private String[] help_head_setumei;
 
     private String[] e_help_head_setumei;
 
-    public static bool japan;
 
     private static String[] help_head;
 

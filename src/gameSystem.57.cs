@@ -2,13 +2,11 @@ using UnityEngine;
 using System;
 
 public partial class gameSystem {
-	SHARED_DATA shared_data = new SHARED_DATA();
 
 	short[][] map_jump_pos_tbl;
 	short[][] ship_jump_pos_tbl;
 	short[][] air_ship_jump_pos_tbl;
 	short[][] rikka_jump_pos_tbl;
-	short[][] skill_data_tbl;
 
 	void menu_item_warp_ctrl(GameLib app) {
 		int i;

@@ -4,7 +4,6 @@ using UnityEngine.UI;
 public partial class gameSystem
 {
   private int[] wep_para_use_tbl;
-  private int[] wep_atk_upper_idx;
 
   // -------------------------------------------------------------
   // ëïîıÉJÉXÉ^É}ÉCÉY

@@ -1,18 +1,7 @@
 public partial class gameSystem
 {
-	private int[] para_icon_tbl;
-	private int[] wep_para_use_tbl;
 	private string[] add_para_name;
 	private string[] e_add_para_name;
-	private string[][] menu_sel_str_tbl;
-	private string[][] e_menu_sel_str_tbl;
-	private string[][] menu_sel_ans_str_tbl;
-	private string[][] e_menu_sel_ans_str_tbl;
-	public static bool japan;
-	private static string[] item_nam_tbl;
-	private static string[] e_item_nam_tbl;
-	private static string[] item_setumei_tbl;
-	private static string[] e_item_setumei_tbl;
 
 	/// <summary>
 	/// Draws the workshop for the current state. selEqu 0 is the mode picker, 2 is the material

@@ -1,10 +1,6 @@
 using UnityEngine;
 public partial class gameSystem {
 	
-	public float[] layer_zoom;
-	gameSystem.SHARED_DATA shared_data;
-	short[][] chr_ptn_tbl;
-	short[][] chr_ptn_idx_tbl;
 	int[,] hukidasi_ptn_tbl;
 	int[][] pyon_spd_tbl;
 

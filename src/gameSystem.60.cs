@@ -1,9 +1,7 @@
 using System;
 
 public partial class gameSystem {
-    public float[] layer_zoom;
     private int[] job_icon_tbl;
-    private int[] zoku_lv_idx;
     private string[] personal_data_idx;
     private string[] e_personal_data_idx;
     private string[,] personal_data;
@@ -12,12 +10,6 @@ public partial class gameSystem {
     private string[] e_trust_skl_name_str;
     private string[] trust_skl_str;
     private string[] e_trust_skl_str;
-    private short[] amr_def_tbl;
-    private static long[] key_idx_flg_tbl;
-    /// <summary>
-    /// Selects the full-width Japanese strings; otherwise the English strings are used.
-    /// </summary>
-    public static bool japan;
 
     private void menu_custom_ret( GameLib app )
     {

@@ -3,8 +3,6 @@ using UnityEngine;
 
 public partial class gameSystem
 {
-    private sbyte[] otomon_skill_kaihou_lv_tbl;
-    public static bool japan;
     /// <summary>
     /// The KEY_DIR_6 / otomon_haken_flg path keeps the caller's cursor in itemIdxKeep and
     /// itemIdxStaKeep; menu_stat_skill_ret restores it. selEqu and selOpt keep the caller's selGrp

@@ -4,7 +4,6 @@ using UnityEngine.UI;
 
 
 public partial class gameSystem{
-	public float[] layer_zoom;
 
 	private int[][] gauge_memori_tbl;
 	private int[][] rireki_hen_tbl;
@@ -12,9 +11,6 @@ public partial class gameSystem{
 	private string[] rireki_str_tbl;
 	private string[] e_rireki_str_tbl;
 
-	public static bool japan					= true;		//ローカライズのため、国別で言語を切り替えるのに使用
-	private static string[] item_nam_tbl;
-	private static string[] e_item_nam_tbl;
 
 
 	private void menu_rireki_draw(GameLib app) {

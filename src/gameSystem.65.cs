@@ -1,8 +1,5 @@
 public partial class gameSystem
 {
-private short[][] skill_data_tbl;
-private short[] jewel_use_skill;
-public static bool japan;
 /// <summary>
 /// Per-frame input handler for the skill menu: category tabs, the skill list, the party row and
 /// touch page flicking. selSys picks the focus: 0 tabs, 1 list, 2 party row.

@@ -716,8 +716,4 @@ public partial class  gameSystem {
     /// Per map image index, the footprint pattern ranges read by CanFootPrint.
     /// </summary>
     private short[][] ashiato_pt_tbl;
-    /// <summary>
-    /// Per hop row, [0] is the start upward speed and [1] the amount taken off each step.
-    /// </summary>
-    private int[][] pyon_spd_tbl;
 }

@@ -5,15 +5,6 @@ using UnityEngine;
 /// ゲームの本体システム
 /// </summary>
 public partial class gameSystem {
-	/// <summary>
-	/// タップの情報を受け取る配列
-	/// </summary>
-	private int[] touch_pos_x;
-	private int[] touch_pos_y;
-	private int[] last_touch_pos_x;
-	private int[] last_touch_pos_y;
-	private int[] first_touch_pos_x;
-	private int[] first_touch_pos_y;
 
 	/// <summary>
 	/// テクスチャ
@@ -21,32 +12,14 @@ public partial class gameSystem {
 	private short[] sys03_ptn;
 
 	/// <summary>
-	/// スキル情報
-	/// </summary>
-	private short[][] skill_data_tbl;
-	/// <summary>
 	/// Byte values, so the EXP needed for the next level ranges from 0 to 255.
 	/// </summary>
 	private byte[] skl_next_exp_tbl;
 
-	/// <summary>
-	/// 各キャラクターの各属性レベル
-	/// </summary>
-	private int[] zoku_lv_idx;
 
-	private short[] gattai_magic_ptn_tbl;
 
-	public static bool japan;
 
-	/// <summary>
-	/// 名前を取得
-	/// </summary>
-	private static readonly string[] skill_name_tbl;
 
-	/// <summary>
-	/// 英語名を取得
-	/// </summary>
-	private static readonly string[] e_skill_name_tbl;
 
 	/// <summary>
 	/// スキルデータの表示

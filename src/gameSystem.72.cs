@@ -2,7 +2,6 @@ using UnityEngine;
 
 public partial class gameSystem : MonoBehaviour {
 
-	public const int KEY_DIR_6           = 20;
 	public const int KEY_DIR_9           = 23;
 	public const int KEY_DIR_10          = 24;
 	public const int KEY_DIR_15          = 29;
@@ -10,7 +9,6 @@ public partial class gameSystem : MonoBehaviour {
 	public const int KEY_DIR_21          = 35;
 	public const int KEY_DIR_23          = 37;
 	public const int KEY_DIR_24          = 38;
-	public const int KEY_DIR_25          = 39;
 	public const long _KEY_DIR_SELECT     = 1024L;
 	public const long _KEY_DIR_9          = 8388608L;
 	/// <summary>
@@ -25,7 +23,6 @@ public partial class gameSystem : MonoBehaviour {
 
 	private GameObject[] gobj2d_tbl = new GameObject[7];
 
-	private byte	touch_mode = 0;
 	private short[][] otomon_para_tbl =
 	{
 		new short[]{  0, 0, 0, 0, 0, 0, 1, 5 },			//	初期値
@@ -82,7 +79,6 @@ public partial class gameSystem : MonoBehaviour {
 		"Ocean View",
 	};
 
-	public static bool japan;
 
 	private static string[] item_nam_tbl =
 	{

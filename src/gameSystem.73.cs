@@ -1,24 +1,9 @@
-public class gameSystem
+public partial class gameSystem
 {
-    public const int KEY_DIR_SC_UP = 12;
-    /// <summary>
-    /// Also used as the shift of the rotation field in packed set-jewel entries.
-    /// </summary>
-    public const int KEY_DIR_SC_DN = 13;
-    public const int KEY_DIR_4 = 18;
-    public const int KEY_DIR_9 = 23;
-    public const int KEY_DIR_10 = 24;
     public const int KEY_DIR_13 = 27;
-    public const int KEY_DIR_16 = 30;
-    public const long _KEY_DIR_SELECT = 1024L;
     public const long _KEY_DIR_0 = 16384L;
     public const long _KEY_DIR_1 = 32768L;
     public const long _KEY_DIR_ANA_ALL3 = 4503599627370496L;
-    private byte touch_mode;
-    private int[] jewel_equ_idx_tbl;
-    private int[][] item_dat_tbl;
-    private short[,] hurts_type_size_tbl;
-    public static bool japan;
     /// <summary>
     /// Per-frame input handler for the jewel menu of the shown party member. selSubMnu 0 is the
     /// three-option top menu and 2 the remove-all confirmation. Otherwise selEqu picks the mode: 0

@@ -3,13 +3,8 @@ using RegExpPackage;
 
 public partial class gameSystem
 {
-	int[] jewel_equ_idx_tbl;
 	float[,] btl_cam_dat;
 	short[] tougijyou_senyou_monster;
-	int[][] item_dat_tbl;
-	short[][] jewel_efe_tbl;
-	short[,] hurts_type_size_tbl;
-	short[][] jewel_type_tbl;
 	
 //**************************************************
 // 宝石ﾘｽﾄ初期化

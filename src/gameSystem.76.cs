@@ -1,8 +1,6 @@
 using UnityEngine;
 
 public partial class gameSystem{
-	public byte[] cobj_ani_type;
-	public gameSystem.GameLib gameLibWork;
 	private short[] btbg00_ptn;
 	private short[] btbg01_ptn;
 	private short[] btbg02_ptn;
@@ -25,8 +23,6 @@ public partial class gameSystem{
 	private float[][] monster_pos_hosei;
 	private string[] btl_mon_cen_bone_tbl;
 	private string[] anime_name_tbl;
-	private string[] emy_anime_name_tbl;
-	private float[,] btl_mon_pos_dat;
 	private int[] chk_ani_name_tbl_idx_list;
 	private sbyte[] btl_btbg_tbl;
 	private sbyte[][] btl_btbg_chg_tbl;

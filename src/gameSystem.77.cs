@@ -1,18 +1,8 @@
 using UnityEngine;
 using System;
 public partial class gameSystem{
-    public Texture2D[] tex_tbl;
-    public byte[] cobj_ani_type;
-    private SHARED_DATA shared_data;
-    private short[][] skill_data_tbl;
-    private string[] anime_name_tbl;
-    private string[] emy_anime_name_tbl;
     private short[] anime_layer_tbl;
-    private float[,] btl_cam_dat;
     private int[][] chart_chk_tbl;
-    private byte[] wep_tex_chg_tbl;
-    private byte[] amr_tex_chg_tbl;
-    private string[] ace_fbx_name;
     private short[] ace_fbx_chg_tbl;
 
     private void btl_alpha_pos_rreset(GameLib app){

@@ -5,10 +5,6 @@ using UnityEngine.UI;
 
 
 public partial class gameSystem {
-	public byte[]      cobj_ani_type;
-	private short[][] skill_data_tbl;
-	private string[]      anime_name_tbl;
-	private string[]      emy_anime_name_tbl;
 	private string[]    c_ani_name;
 	private float[,]    btl_atk_snd_req_tbl;
 	/// <summary>

@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 public partial class gameSystem
 {
-	public static bool japan;
 	/// <summary>
 	/// Removes fighter idx from battle. Indices below btl_ply_max are party members and the rest
 	/// are monsters, so each side updates its own counters.

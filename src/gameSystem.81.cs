@@ -4,7 +4,6 @@ using UnityEngine.UI;
 
 public partial class gameSystem
 {
-    private short[][] skill_data_tbl;
 
 
     void ref_ere_del( GameLib app, int idx )

@@ -5,7 +5,6 @@ using UnityEngine.UI;
 public partial class gameSystem
 {
 	private short[,] sub_quest_mon_cnt;
-	private string[] emy_anime_name_tbl;
 
 	/// <summary>
 	/// Puts combatant idx into the dead state. idx below btl_ply_max is a player; any other idx is

@@ -1037,13 +1037,5 @@ public partial class gameSystem
         }
     }
     
-    /// <summary>
-    /// Rows are indexed by skillIdxSta.
-    /// </summary>
-    private short[][] skill_data_tbl;
 
-    /// <summary>
-    /// Selects the Japanese message text over the English one.
-    /// </summary>
-    public static bool japan;
 }

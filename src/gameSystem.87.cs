@@ -1,11 +1,7 @@
 public partial class gameSystem {
-	private short[][] skill_data_tbl;
 	private int[] stat_up_flg_list;
 	private int[] stat_down_flg_list;
 	private int[] stat_icon_list;
-	private int[] stat_darw_list;
-	private short[] stat_darw_icon_tbl;
-	private int[][] item_dat_tbl;
 	
 	/// <summary>
 	/// Each modifier works on the running value e, and every percent step truncates. Reordering

@@ -2,9 +2,6 @@ using UnityEngine;
 
 public partial class gameSystem
 {
-	private short[][] skill_data_tbl;
-	private int[][] item_dat_tbl;
-	private int[][] item_effect_no_tbl;
 
 	/// <summary>
 	/// Called once per tick for one status. mode picks how the status is cleared: 0 through

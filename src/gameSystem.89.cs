@@ -1,7 +1,5 @@
 public partial class gameSystem {
-	SHARED_DATA shared_data;
 	short[][] btl_mon_tap_aera_ofs_tbl;
-	short[][] skill_data_tbl;
 	short[] skl_hatudou_motion_type;
 	void btl_chr_icade_reset(GameLib app) {
 		for (int a = 0; a < app.btl_chr_max; a++) {

@@ -4,9 +4,7 @@ using UnityEngine.UI;
 using XInputDotNetPure;
 
 public partial class gameSystem {
-	public float[] layer_zoom;
 
-	SHARED_DATA shared_data;
 	short[] sys00_ptn;
 	short[] sys01_ptn;
 	short[] sys02_ptn;
@@ -17,12 +15,9 @@ public partial class gameSystem {
 	short[] kumo00_ptn;
 	short[] kumo01_ptn;
 	short[] kumo02_ptn;
-	short[][] chr_ptn_idx_tbl;
 	short[][] map_hit_tbl;
 	sbyte[][] map_png_tbl;
 	sbyte[][] snow_map_tbl;
-	short[][] top_obj_make_area_tbl;
-	short[] snow_chk_flg;
 	Vector3[] snow_efe_default_pos;
 
 	void player_main( GameLib app ){

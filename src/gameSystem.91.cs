@@ -2,21 +2,10 @@ using UnityEngine;
 using UnityEngine.UI;
 
 public partial class gameSystem {
-	private SHARED_DATA shared_data;
-	private short[] menu_bup_start_tbl;
-	private int[] btl_cmd_bup_tbl;
-	private short[][] skill_data_tbl;
-	private int[][] anime_link_tbl;
 	private int[][] b_key_tbl;
 	private int[] b_chk_area;
-	private int[][] item_dat_tbl;
-	public static bool japan;
-	private static readonly string[] skill_name_tbl;
-	private static readonly string[] e_skill_name_tbl;
 	private static string[] esc_ask_str;
 	private static string[] e_esc_ask_str;
-	private static string[] item_nam_tbl;
-	private static string[] e_item_nam_tbl;
 	/// <summary>
 	/// Queues a 2D effect into the ten-slot table; a slot is free while its column 0 is -1, and
 	/// when all ten are taken the request is dropped. Columns are effect number, x, y and a frame

@@ -7,21 +7,10 @@ using DeviceKit.Json.JsonFx;
 using UnityEngine.UI;
 
 public partial class gameSystem {
-	GameObject[] gobj2d_tbl;
-	short[][] skill_data_tbl;
 	int[] mon_icon_tbl;
-	int[][] item_dat_tbl;
-	int[][] item_effect_no_tbl;
 	short[] item_heal_hp_add_tbl;
 	short[] item_heal_mp_add_tbl;
-	int[][] item_heal_hmp_add_tbl;
 	short[] item_skill_gage_add_tbl;
-	/// <summary>
-	/// Picks item_nam_tbl over e_item_nam_tbl for the battle log.
-	/// </summary>
-	static public bool japan = false;
-	static string[] item_nam_tbl;
-	static string[] e_item_nam_tbl;
 	/// <summary>
 	/// Sets each fighter's row. Players take row 0 or 1 from the flag at 538 plus their member id.
 	/// Enemies with a pattern take row 0 for areas up to 8, row 1 for 9-11 and row 2 beyond.

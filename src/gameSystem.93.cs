@@ -2,13 +2,8 @@ using UnityEngine;
 using UnityEngine.UI;
 
 public partial class gameSystem{
-	private SHARED_DATA shared_data;
 
-	private short[][] skill_data_tbl;
-	private int[] tag_idx;
-	private int[][] item_effect_no_tbl;
 
-	public static bool japan = false;
 
 	private int nor_atk_tag_set(GameLib app,int act_chr_idx,int tag_idx){
 		int i;

@@ -2,16 +2,10 @@ using UnityEngine;
 
 public partial class gameSystem{
 
-    public float[] layer_zoom = new float[32];
-    SHARED_DATA	shared_data;
     short[][] world_ptn_btl_btbg_tbl;
-    short[][] skill_data_tbl;
     float[][][] btl_chr_pos_dat_sub;
     sbyte[][] bt_map_kousei_dat_sub;
     sbyte[][] bt_map_kousei_dat_sub2;
-    sbyte[] btl_btbg_tbl;
-    int[] skl_start_tbl;
-    int[] skl_max_tbl;
    
     private void magic_master_chk(gameSystem.GameLib app,int idx, int h_zoku)
     {

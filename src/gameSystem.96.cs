@@ -2,17 +2,12 @@ using UnityEngine;
 
 public partial class gameSystem
 {
-	private SHARED_DATA shared_data;
 	private short[] btl_ptn_start;
 	private short[][] btl_mon_thk_tbl;
 	private sbyte[][] btl_mon_tag_thk_tbl;
-	private string[] emy_anime_name_tbl;
 	private int[] game_lv_late;
-	private int[] slv_late;
 	private int[] game_lv_def_late;
 	private int[] game_lv_spd_late;
-	private short[] amr_def_tbl;
-	public static bool japan;
 
 	void pha_btl_ini2(GameLib app) {
 		int i, j, n, k, tid, hp, max_hp, mp, pw, atk, df, spi, aexp, agold, max_agl, agl, lv, ag1, page, alvl, hpai, ppai, mpai, pai;

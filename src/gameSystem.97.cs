@@ -1,4 +1,4 @@
-public class gameSystem
+public partial class gameSystem
 {
 	/// <summary>
 	/// Draws one frame of the results screen and also advances the banner counters and applies

@@ -7,14 +7,10 @@ using UnityEngine.UI;
 public partial class gameSystem {
 
 	private int old_font_size;
-	public gameSystem.GameLib gameLibWork;
-	private gameSystem.SHARED_DATA shared_data;
 
-	private sbyte[] img_load_type;
 	private int[] sin90_tbl;
 	private int[][] anime_link_tbl2;
 
-	public static bool japan;
 	public static string[] sftKeyTbl;
 
 	private int ani_link_req2(int ani_no, int x, int y, int z, int mode, int wait, float size, Vector3 tag, Vector3 tag2) {

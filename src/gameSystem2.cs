@@ -1,18 +1,10 @@
 using System;
 
 public partial class gameSystem {
-	SHARED_DATA shared_data;
 	// プレイヤーの基本パラメータ
-	short[][] ini_ply_data;
-	int[] jewel_equ_idx_tbl;
-	short[][] skill_data_tbl;
 	short[][] bt_map_kousei_dat;
-	short[] lv_toppa_bonus_taru_tbl;
 	short[] hanten_emy_model_tbl;
 	short[][] puchi_trust_data_tbl;
-	short[] gattai_magic_ptn_tbl;
-	int[][] item_effect_no_tbl;
-	int[][] soubi_kouka_tbl;
 
 	void btl_map_draw(GameLib app, int ofs_x, int ab_col, int mode) {
 		int i, j;

@@ -2,10 +2,6 @@ using UnityEngine;
 
 public partial class gameSystem
 {
-	public float[] layer_zoom;
-	private gameSystem.SHARED_DATA shared_data;
-	private short[] chr_ptn;
-	private short[][] chr_ptn_tbl;
 	private short[] map_bgm_tbl;
 	private void vib_time_set(gameSystem.GameLib app, int time)
 	{

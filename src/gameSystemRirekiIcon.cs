@@ -6,11 +6,7 @@ public partial class gameSystem
 	//-------------------------------------------------------------------
 	//	データ宣言
 	//-------------------------------------------------------------------
-	private   gameSystem.SHARED_DATA		shared_data;
 	private   int[]							top_msg_col_tbl;
-	private   short[][]						skill_data_tbl;
-	private   int[]							stat_darw_list;			// 状態異常の並び順
-	public	  static bool					japan = true;			// 国(和=true、英=false)
 	/*==================================================================*/
 	/* ミニマップを表示する												*/
 	/*==================================================================*/

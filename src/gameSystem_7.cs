@@ -2,15 +2,12 @@ using UnityEngine;
 public partial class gameSystem
 {
 	private short[][] monster_dat_tbl2;
-	private short[][] skill_data_tbl;
 	private float[] fuyuu_pos_ofs;
 	private string[] hako_name_tbl;
 	private string[] e_hako_name_tbl;
 	private string[] btl_msg_tbl;
 	private string[] e_btl_msg_tbl;
 	static public bool japan = false;
-	private static string[] item_nam_tbl;
-	private static string[] e_item_nam_tbl;
 	/// <summary>
 	/// Loads one summoned monster into monster_dat_tbl_uni. Fields 0-5 come from monster_dat_tbl2,
 	/// then one 32-bit field per file column from field 6 on. mon_no must be a valid row in both

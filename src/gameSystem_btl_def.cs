@@ -4,9 +4,6 @@ using Random = UnityEngine.Random;
 
 public partial class gameSystem
 {
-  public static bool japan;
-  private static string[] item_nam_tbl;
-  private static string[] e_item_nam_tbl;
   /// <summary>
   /// Builds the "effect triggered" log line from the item name table for the current language. A
   /// nonzero mode routes it through btl_msg_log_set2 instead of btl_msg_log_set.

@@ -10,16 +10,13 @@ using UnityEngine.UI;  // Uses
 
 public partial class gameSystem {
 
-	SHARED_DATA shared_data;
 	short[] quest_narabi_tbl;
-	int[] soubi_idx_tbl;
 	int[] soubi_type_tbl;
 	int[] item_type_tbl;
 	int[] bg_gauge_color_tbl = new int[]{0xfca22f,0xe28b28,0xc87421,0xb55d1a,
 								   0xa35213,0x91490c,0x7f4005,0x6d3600,
 								   0x5b2b00,0x492000,0x371500};
 	short[] wep_str_tbl;
-	short[] amr_def_tbl;
 	sbyte[][] map_item_max_tbl;
 
 	//----------------------------------------------------

@@ -7,7 +7,6 @@ using System.Security.Cryptography;
 public partial class gameSystem
 {
 	private short[] btl_mon_atk_efe_dat;
-	private short[][] skill_data_tbl;
 	private sbyte[] dam_move2;
 	private int[] ptn_col_tbl;
 	private int[,] num_size_tbl2;

@@ -2,30 +2,14 @@ using UnityEngine;
 
 public partial class gameSystem
 {
-    GameObject[] gobj2d_tbl;
     string[][] menu_sel_str_tbl;
     string[][] e_menu_sel_str_tbl;
-    string[][] menu_sel_ans_str_tbl;
-    string[][] e_menu_sel_ans_str_tbl;
     string[] otomon_name;
     string[] e_otomon_name;
-    string[] set_garden_type_name;
-    string[] e_set_garden_type_name;
     short[,] hurts_type_size_tbl;
 
-    /// <summary>
-    /// This is static and false by default, so every branch uses the English tables until something
-    /// sets it.
-    /// </summary>
-    public static bool japan = false;
 
-    /// <summary>
-    /// Static, so these tables are shared by all gameSystem instances. The description tables hold
-    /// two entries per item id.
-    /// </summary>
-    static string[] item_nam_tbl;
 
-    static string[] e_item_nam_tbl;
 
     static string[] item_setumei_tbl;
 

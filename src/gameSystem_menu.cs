@@ -3,13 +3,9 @@ using System;
 
 public partial class gameSystem
 {
-	string[][] menu_sel_ans_str_tbl;
 
-	SHARED_DATA shared_data;
 
-	string[][] e_menu_sel_ans_str_tbl;
 
-	public static bool japan;
 
 	/// <summary>
 	/// Indexed by the value from petit_trust_skill_get. The English table must keep the same length

@@ -12,27 +12,14 @@ partial class gameSystem {
 	//	アイテム
 	/*----------------------------------------------------------------------------*/
 
-	byte			touch_mode;
 
 	short[][]		map_escape_tbl;
 	int[]			item_grp_tbl;
 	short[][]		map_bit_tbl;
 	int[][]			mini_map_town_point;
-	string[][]		menu_sel_str_tbl;
-	string[][]		e_menu_sel_str_tbl;
-	string[][]		menu_sel_ans_str_tbl;
-	string[][]		e_menu_sel_ans_str_tbl;
-	int[][]			item_dat_tbl;
 	int[][]			item_effect_no_tbl;
-	public static bool japan;
 
-	static string[]	item_nam_tbl;
-	static string[]	e_item_nam_tbl;
-	static string[]	item_setumei_tbl;
-	static string[]	e_item_setumei_tbl;
 
-	static readonly string[]	mini_map_str;
-	static readonly string[]	e_mini_map_str;
 
 	/*------------------------------------------------------------
 	 ■ー：アイテムメニュー１[項目選択]

@@ -12,8 +12,6 @@ using UnityEngine.SceneManagement;      //シーン遷移
 public partial class gameSystem{
 
     int[] para_icon_tbl;
-    int[][] item_dat_tbl;
-    public static bool japan;
 
     /*◆ユーザー側で作った関数群◆*/
     /*武器*/

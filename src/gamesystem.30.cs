@@ -162,11 +162,8 @@ public partial class gameSystem
 		public int[] analog_push = new int[KEY_DIR_23];
 	}
 	
-	SHARED_DATA shared_data;
 	
 	//フリースクロールのためのバッファ退避
-	int[] last_touch_pos_x ;
-	int[] last_touch_pos_y ;  
 	
 	void menu_bup_img_set(GameLib app)
 	{

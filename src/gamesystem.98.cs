@@ -11,8 +11,6 @@ public partial class gameSystem {
 
 	public Vector3[]	efe_buff_hatudou_pos ;
 	public Vector3[]	efe_buff_target_pos ;
-	public GameLib		gameLibWork;
-	private SHARED_DATA shared_data;
 
 	readonly	short[][] btl_com_tbl = {
 		new short[]{ 3752,3753,4008,3096,0,108,3918 },
@@ -1082,7 +1080,6 @@ public	int	fix_div( int x ,int y	)
 
 
 
-	readonly	short[] item_base_tbl = { 0,50,100,200,300,400,500,600 };
 
 	private void initTbxPicChange( GameLib app )
 	{

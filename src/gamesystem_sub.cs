@@ -4,13 +4,8 @@ using UnityEngine.UI;
 
 public partial class gameSystem {
 
-	public byte[] cobj_ani_type;
 	
-	private short[][] skill_data_tbl;
-	private int[] ptn_col_tbl;
-	private int[,] num_size_tbl2;
 	
-	public static bool japan = false;
 	
 	/// <summary>
 	/// The counter check runs first and returns once a counter is set up. Otherwise, when the
