@@ -2,8 +2,6 @@ using UnityEngine;
 using System;
 using System.Xml.Serialization;
 using System.Security.Cryptography;
-using DeviceKit;
-using DeviceKit.Json.JsonFx;
 using UnityEngine.UI;
 
 public partial class gameSystem {

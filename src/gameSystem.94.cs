@@ -1,11 +1,9 @@
 using UnityEngine;
 
-using FlyingWormConsole3;
 using UnityEngine.UI;
 
 using System.Security.Cryptography;
 
-using AdsSet ;
 public partial class gameSystem {
 /// <summary>
 /// Runs only when the roll succeeds. A rnd of 100 or more passes whenever the roll falls in 0..99,
