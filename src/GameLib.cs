@@ -632,7 +632,7 @@ public partial class gameSystem
 		public bool tap_key_select;
 		public bool skl_effect_on;
 		public bool trans_chg_flg;
-		public sbyte ambient_light_chg_tim;
+		public byte ambient_light_chg_tim;
 		public sbyte scale_pow;
 		public  short btl_emy_max;
 		public  short btl_chr_max;

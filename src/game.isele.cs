@@ -1,6 +1,15 @@
 using System;
 
 public partial class gameSystem {
+    // Top menu: 1 while the share button has the focus.
+    int twitter_button_flg;
+    // Delayed bust-up image load: (wait << 4) | image number, 0 when none.
+    sbyte menu_stat_img_set_flg;
+    // Set to back out of the open sub-menu as soft key 1 does.
+    int menu_ret_req_flg;
+    // Stat-adjust items: item number, then the change for characters 1 to 4.
+    short[,] pre_item_para_chg_tbl = new short[0, 5];
+
     /// <summary>
     /// Per-frame pause-menu handler. Checks are ordered: close timer, item use / stat adjust, field
     /// skill use, open sub-menu, then the top menu. Exactly one of these branches handles input
@@ -2208,5 +2217,89 @@ public partial class gameSystem {
         }
         // Must stay last so every menu flag changed this frame is also raised in the draw flags.
         app.cptDrw |= app.mnuFlg;
+    }
+
+    /// <summary>
+    /// Records menu: five quests a page. Pages turn by flick or the page keys; a reached stage
+    /// is claimed by tapping its row or by the select key on the focused row, which gives the
+    /// stage's reward from trophy_housyuu_tbl and counts the stage in scr_hensu[4243 + quest].
+    /// </summary>
+    void menu_rireki_init(GameLib app) {
+        app.sftKeyChg = 3;
+        app.selGrp = 0;
+        app.selOpt = 0;
+        this.menu_flick_init(app);
+        app.sub_cock_draw_cancel_flg = 1;
+        this.add_menu(this.menu_rireki_ctrl, this.menu_rireki_draw, this.menu_rireki_ret);
+    }
+
+    void menu_rireki_ctrl(GameLib app) {
+        int p;
+        int sel = -1;
+        int max = japan ? rireki_str_tbl.Length : e_rireki_str_tbl.Length;
+        int page_max = (max + 4) / 5;
+        if ((app.menu_pos_spd_x == 0) && (req_efe_idx == 0)) {
+            p = this.menu_flick_chk(app, app.selGrp, page_max - 1);
+            if (p == 2) {
+                this.menu_flick_set(app, 0, app.selGrp, 1, 1);
+            }
+            else if (p == 3) {
+                this.menu_flick_set(app, page_max - 1, app.selGrp, 1, 1);
+            }
+            else if (((app.joyCnt & 128L) != 0L) || ((app.joyTrg & _KEY_DIR_SC_UP) != 0L)) {
+                this.snd_req_sub(app, KEY_DIR_9, 1);
+                if (app.selGrp > 0) {
+                    app.menu_pos_add_x = 0;
+                    app.menu_pos_spd_x = 1;
+                }
+                else {
+                    this.menu_flick_set(app, page_max - 1, app.selGrp, 1, 1);
+                }
+            }
+            else if (((app.joyCnt & 64L) != 0L) || ((app.joyTrg & _KEY_DIR_SC_DN) != 0L)) {
+                this.snd_req_sub(app, KEY_DIR_9, 1);
+                if (app.selGrp < page_max - 1) {
+                    app.menu_pos_add_x = 0;
+                    app.menu_pos_spd_x = -1;
+                }
+                else {
+                    this.menu_flick_set(app, 0, app.selGrp, 1, 1);
+                }
+            }
+            else if ((app.joyCnt & 1L) != 0L) {
+                this.snd_req_sub(app, KEY_DIR_9, 1);
+                app.selOpt = (app.selOpt + 4) % 5;
+            }
+            else if ((app.joyCnt & 8L) != 0L) {
+                this.snd_req_sub(app, KEY_DIR_9, 1);
+                app.selOpt = (app.selOpt + 1) % 5;
+            }
+            else if ((app.joyTrg & _KEY_DIR_SELECT) != 0L) {
+                sel = app.selOpt;
+            }
+            else {
+                for (p = 0; p < 5; p++) {
+                    if ((app.joyTrg & (1L << (KEY_DIR_2 + p))) != 0L) {
+                        sel = app.selOpt = p;
+                        break;
+                    }
+                }
+            }
+        }
+        if (sel >= 0) {
+            int idx = app.selGrp * 5 + sel;
+            if ((idx < max) && (app.scr_hensu[4243 + idx] < this.quest_clear_dankai_get(app, idx, this.rireki_hen_dat_get(app, idx)))) {
+                this.snd_req_sub(app, KEY_DIR_10, 1);
+                app.item_chk_cnt = 1;
+                this.item_chk(app, trophy_housyuu_tbl[idx * 3 + app.scr_hensu[4243 + idx]], 1);
+                app.scr_hensu[4243 + idx]++;
+            }
+        }
+        if (this.menu_flick_ctrl(app, ref app.selGrp, 1) != 0) {
+            if (app.menu_flick_jump_idx >= 0) {
+                app.selGrp = app.menu_flick_jump_idx;
+                app.menu_flick_jump_idx = -1;
+            }
+        }
     }
 }

@@ -6,7 +6,7 @@ using System.Linq;
 
 public partial class gameSystem
 {
-	public Texture2D[] tex_tbl;
+	public Texture2D[] tex_tbl = new Texture2D[200];
 	public float[] layer_zoom={0.4f,0.5f,0.6666666f,1,2,0.5859375f};
 	Hashtable uni;
 	public string nums = "0123456789";

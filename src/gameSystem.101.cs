@@ -6,6 +6,35 @@ using UnityEngine.UI;
 using UnityStandardAssets.ImageEffects;
 
 public partial class gameSystem {
+	// 2D描画レイヤー
+	Camera camera { get { return GetComponent<Camera>(); } }	// 本体のカメラ
+	GameObject gcam;				// 現在のレイヤーのカメラ
+	GameObject gobj2d;				// 現在のレイヤーのメッシュ
+	int cam_layer = 1;				// 1～6
+	float view_scale = 1.0f;
+	int g3d_req_cnt;
+	float pofs;
+	float draw_ofx;
+	float draw_ofy;
+	// マテリアル
+	Dictionary<long, int> mtl_dict;
+	int mtl_idx;
+	Material[] mtl_tbl = new Material[500];
+	int[] mtl_tcnt = new int[5000];
+	int[] mtl_flg = new int[5000];
+	int[] mtl_tno = new int[5000];
+	int[] mtl_s = new int[5000];
+	int[] req_mtl = new int[5000];
+	// ランタイムフォント
+	int font_render_flg;
+	string[] keep_read_tex_name = new string[200];
+	Dictionary<int, string> dynamic_font_tex_dict;
+	int tex_font_st;
+	int tex_font_ed;
+	int gms_sign_in_btn_ctrl_wait;
+	int gms_sign_in_btn_ctrl_draw;
+	int gms_sign_in_btn_ctrl_mode;
+
 	int game_center_data_save()
 	{
 		FileStream fs = null;
@@ -243,7 +272,7 @@ public partial class gameSystem {
 	}
 
 	public void ResetVortex() {
-		Vortex cam = GetCamera<Vortex>();
+		UnityStandardAssets.ImageEffects.Vortex cam = GetCamera<UnityStandardAssets.ImageEffects.Vortex>();
 		cam.angle = 0f;
 		cam.enabled = false;
 	}

@@ -1,5 +1,6 @@
 using UnityEngine;
 using System;
+using System.Collections.Generic;
 
 public partial class gameSystem
 {
@@ -12,22 +13,40 @@ public partial class gameSystem
 
 #region gameSystem_RD_3d_global
 
-GameObject[] gcam_tbl;
+GameObject[] gcam_tbl = new GameObject[7];
 
 
-int[] req_tno;
-Vector3[][] req_vert;
-Vector2[][] req_uv;
-Color[][] req_col;
-int[] req_vcnt;
-int[] req_flg;
+int[] req_tno = new int[5000];
+Vector3[][] req_vert = new Vector3[5000][];
+Vector2[][] req_uv = new Vector2[5000][];
+Color[][] req_col = new Color[5000][];
+int[] req_vcnt = new int[5000];
+int[] req_flg = new int[5000];
 
 // ランタイムフォント
-Font[] tex_font_res;
+Font[] tex_font_res = new Font[2];
 
-int[][] save_clip;
+int[][] save_clip = new int[10][];
 
-float[][] btl_chr_amb_light_col_tbl;
+// 戦闘背景ごとのキャラ環境光 (r,g,b,a)。背景19種、全て等倍
+float[][] btl_chr_amb_light_col_tbl = {
+	new float[]{1,1,1,1}, new float[]{1,1,1,1}, new float[]{1,1,1,1}, new float[]{1,1,1,1}, new float[]{1,1,1,1},
+	new float[]{1,1,1,1}, new float[]{1,1,1,1}, new float[]{1,1,1,1}, new float[]{1,1,1,1}, new float[]{1,1,1,1},
+	new float[]{1,1,1,1}, new float[]{1,1,1,1}, new float[]{1,1,1,1}, new float[]{1,1,1,1}, new float[]{1,1,1,1},
+	new float[]{1,1,1,1}, new float[]{1,1,1,1}, new float[]{1,1,1,1}, new float[]{1,1,1,1},
+};
+
+int req_cnt;		// 描画リクエスト数
+int clip_x, clip_y, clip_w, clip_h;
+int save_clip_idx;
+bool clip_enable_flg;
+float draw_pofs;
+int font_size;
+bool bold_flg;
+int bold_type;
+int bold_col;
+int end_cam_layer;
+Dictionary<int, FontStrReqPos> font_str_req_dict;
 
 #endregion // gameSystem_RD_3d_global
 

@@ -9,6 +9,53 @@ using mulova.unicore;
 
 public partial class gameSystem
 {
+	// 画面・タッチ座標
+	float view_x;
+	float view_y;
+	int disp_width;
+	int disp_height;
+	int screen_rotate;
+	int sys_width;
+	int sys_height;
+	int touch_offwidth;
+	int touch_offheight;
+	int touch_screen_width;
+	int touch_screen_height;
+	int calac_key_x = -9999;
+	int calac_key_y = -9999;
+	float canvas_scale = 1.0f;
+	float canvas_rotate;
+	public const int SYS_TOUCH_MAX = 32;	// sys_touch_on_buffの１バンク分
+	int sys_touch_swap;
+	int[] key_newx = new int[3];
+	int[] key_newy = new int[3];
+	int[] key_newidx = new int[3];
+	int[] key_flgp = new int[3];
+	int pinch_flg;
+	float pinch_dist;
+	float pinch_old_dist = 9999f;
+	int cam_shake_time;
+	int cam_shake_time2;
+	int not_render_flg;
+	bool lang_flg;
+	string model_name;
+	// 広告・課金
+	int admob_show_interstitial_flg;
+	int cb_show_interstitial_flg;
+	int admob_cancel_item_buy_chk;
+	int kakin_req_flg;
+	int kakin_ans_flg;
+	int kakin_cancel_flg;
+	int first_exec_flg;
+	public int next_pause_on;
+	public int next_pause_wait;
+	// 3Dオブジェクトのアニメーション (cobj_data_del_flgと同数)
+	int[] cobj_ani_st = new int[KEY_DIR_21];
+	int[] cobj_ani_ed = new int[KEY_DIR_21];
+	int[] cobj_ani_tim = new int[KEY_DIR_21];
+	int[] cobj_ani_stop = new int[KEY_DIR_21];
+	bool[] cobj_ani_loop_flg = new bool[KEY_DIR_21];
+
 
 	private void g3d_col_set_sub(GameObject obj, Color col)
 	{
@@ -278,7 +325,7 @@ public partial class gameSystem
 		this.flick_end_flg = 0;
 		// The back key takes priority; menu and iCade keys are checked only when back was not
 		// pressed this frame.
-		if (Input.GetKeyDown((KeyCode)this.KEY_DIR_13))
+		if (Input.GetKeyDown((KeyCode)KEY_DIR_13))
 		{
 			this.onKeyEventBack(0);
 		}
@@ -326,10 +373,10 @@ public partial class gameSystem
 				int num7 = 80;
 				if (touch.phase != TouchPhase.Moved)
 				{
-					num6 = this.KEY_DIR_12;
-					num7 = this.KEY_DIR_12;
+					num6 = KEY_DIR_12;
+					num7 = KEY_DIR_12;
 				}
-				if (gameLibWork.sys_save[this.KEY_DIR_4] == 0)
+				if (gameLibWork.sys_save[KEY_DIR_4] == 0)
 				{
 					// A fingerId below 3 is used directly as the slot. Higher ids are looked up by
 					// position with a search size of 1x and then 2x, and fall back to slot 2.
@@ -394,7 +441,7 @@ public partial class gameSystem
 					// Only the first two touches update touch_pos and spawn particles.
 					if (i < 2)
 					{
-						if (gameLibWork.sys_save[this.KEY_DIR_MENU] != 0 && admob_show_interstitial_flg == 0 && cb_show_interstitial_flg == 0)
+						if (gameLibWork.sys_save[KEY_DIR_MENU] != 0 && admob_show_interstitial_flg == 0 && cb_show_interstitial_flg == 0)
 						{
 							Glb.Wk.touch_particle.make_particle(num3, num4);
 						}
@@ -478,7 +525,7 @@ public partial class gameSystem
 									this.onTouchEventSub(num9, num3, num4, 2);
 									if (j < 2)
 									{
-										if (gameLibWork.sys_save[this.KEY_DIR_MENU] != 0 && admob_show_interstitial_flg == 0 && cb_show_interstitial_flg == 0)
+										if (gameLibWork.sys_save[KEY_DIR_MENU] != 0 && admob_show_interstitial_flg == 0 && cb_show_interstitial_flg == 0)
 										{
 											Glb.Wk.touch_particle.make_particle(num3, num4);
 										}
@@ -553,8 +600,8 @@ public partial class gameSystem
 			int num7 = 80;
 			if (!Input.GetMouseButton(0))
 			{
-				num6 = this.KEY_DIR_12;
-				num7 = this.KEY_DIR_12;
+				num6 = KEY_DIR_12;
+				num7 = KEY_DIR_12;
 			}
 			num3 = (int)Input.mousePosition.x;
 			num4 = (int)Input.mousePosition.y;
@@ -566,7 +613,7 @@ public partial class gameSystem
 			}
 			this.key_newx[index] = (int)(((float)num3 - view_x) / view_scale);
 			this.key_newy[index] = (int)(((float)num4 - view_y) / view_scale);
-			if (gameLibWork.sys_save[this.KEY_DIR_4] == 0)
+			if (gameLibWork.sys_save[KEY_DIR_4] == 0)
 			{
 				this.key_newidx[index] = 0;
 				if (this.key_newidx[index] >= 3)
@@ -606,7 +653,7 @@ public partial class gameSystem
 						sys_key_old_cnt += 1L;
 					}
 				}
-				if (gameLibWork.sys_save[this.KEY_DIR_MENU] != 0 && admob_show_interstitial_flg == 0 && cb_show_interstitial_flg == 0)
+				if (gameLibWork.sys_save[KEY_DIR_MENU] != 0 && admob_show_interstitial_flg == 0 && cb_show_interstitial_flg == 0)
 				{
 					Glb.Wk.touch_particle.make_particle(num3, num4);
 				}
@@ -683,7 +730,7 @@ public partial class gameSystem
 					}
 					if (j == 0)
 					{
-						if (gameLibWork.sys_save[this.KEY_DIR_MENU] != 0 && admob_show_interstitial_flg == 0 && cb_show_interstitial_flg == 0)
+						if (gameLibWork.sys_save[KEY_DIR_MENU] != 0 && admob_show_interstitial_flg == 0 && cb_show_interstitial_flg == 0)
 						{
 							Glb.Wk.touch_particle.make_particle(num3, num4);
 						}
@@ -961,15 +1008,15 @@ public partial class gameSystem
 				{
 					if (num3 == 0)
 					{
-						this.japan = true;
+						japan = true;
 					}
 					else
 					{
-						this.japan = false;
+						japan = false;
 					}
 				}
 			}
-			this.shared_data.sys_window_flg = this.KEY_DIR_18;
+			this.shared_data.sys_window_flg = KEY_DIR_18;
 			this.shared_data.syswindow_key_on_wait = 0;
 			this.shared_data.crack_flg = this.crack_chk();
 			model_name = Binding.model_name_get();
@@ -995,7 +1042,7 @@ public partial class gameSystem
 				{
 					this.shared_data.syswindow_key_on_wait = 0;
 				}
-				if (gameLibWork.heal_auto_pha == 0 && (this.shared_data.syswindow_key_on_wait > 0 || ((this.shared_data.sys_window_flg & 257) == 0 && (((this.shared_data.sys_window_flg & this.KEY_DIR_18) == 0 && this.shared_data.precious_menu_flg == 0 && this.shared_data.result_menu_flg == 0 && (this.shared_data.sys_window_flg & this.KEY_DIR_2) != 0) || (this.shared_data.sys_window_flg & this.KEY_DIR_ASTER) == 0))))
+				if (gameLibWork.heal_auto_pha == 0 && (this.shared_data.syswindow_key_on_wait > 0 || ((this.shared_data.sys_window_flg & 257) == 0 && (((this.shared_data.sys_window_flg & KEY_DIR_18) == 0 && this.shared_data.precious_menu_flg == 0 && this.shared_data.result_menu_flg == 0 && (this.shared_data.sys_window_flg & KEY_DIR_2) != 0) || (this.shared_data.sys_window_flg & KEY_DIR_ASTER) == 0))))
 				{
 					int num7 = select_btn_typ_get(gameLibWork);
 					if (num7 != 0)
@@ -1003,36 +1050,36 @@ public partial class gameSystem
 						int num8 = 100;
 						int x = 726 + this.disp_size_ofs;
 						int y = 448 + this.screen_ofy;
-						this.sys_key_req(10, x, y, (get_sys_image_size(0, 0) + this.KEY_DIR_26) * num8 / 100, (get_sys_image_size(0, 1) + this.KEY_DIR_26) * num8 / 100, 1, 2);
+						this.sys_key_req(10, x, y, (get_sys_image_size(0, 0) + KEY_DIR_26) * num8 / 100, (get_sys_image_size(0, 1) + KEY_DIR_26) * num8 / 100, 1, 2);
 					}
-					if (gameLibWork.sys_save[this.KEY_DIR_14] > 1 && gameLibWork.sys_save[this.KEY_DIR_17] == 0)
+					if (gameLibWork.sys_save[KEY_DIR_14] > 1 && gameLibWork.sys_save[KEY_DIR_17] == 0)
 					{
-						if ((this.shared_data.sys_window_flg & this.KEY_DIR_2) != 0 && this.shared_data.syswindow_key_on_wait < this.KEY_DIR_SC_DN)
+						if ((this.shared_data.sys_window_flg & KEY_DIR_2) != 0 && this.shared_data.syswindow_key_on_wait < KEY_DIR_SC_DN)
 						{
-							this.shared_data.syswindow_key_on_wait = this.KEY_DIR_SC_DN;
+							this.shared_data.syswindow_key_on_wait = KEY_DIR_SC_DN;
 						}
 						if ((gameLibWork.joy & DEF_KEY_MOVE) == 0L)
 						{
 							this.shared_data.key_deg = -1;
 						}
-						int num11 = this.KEY_DIR_30 + this.shared_data.key_disp_ofs[0].ofsX - this.disp_size_ofs;
+						int num11 = KEY_DIR_30 + this.shared_data.key_disp_ofs[0].ofsX - this.disp_size_ofs;
 						int num12 = 340 + this.shared_data.key_disp_ofs[0].ofsY + this.screen_ofy;
 						int num13 = 60;
 						int size_x = get_sys_image_size(2, 0);
 						int size_y = get_sys_image_size(2, 1);
-						if (gameLibWork.sys_save[this.KEY_DIR_14] == 3)
+						if (gameLibWork.sys_save[KEY_DIR_14] == 3)
 						{
-							size_x = size_x * this.KEY_ALL_WORK_IDX / 100;
-							size_y = size_y * this.KEY_ALL_WORK_IDX / 100;
+							size_x = size_x * KEY_ALL_WORK_IDX / 100;
+							size_y = size_y * KEY_ALL_WORK_IDX / 100;
 						}
 						// This marks the movement key as requested this frame; without it key_deg
 						// is reset after notify_ctrl.
 						num4 = 1;
 						this.sys_key_req_num_tag(0, 6);
-						this.sys_key_req(this.KEY_DIR_MOVE, num11 - num13 / 2, num12 - num13 / 2, size_x + num13, size_y + num13, 1, 3);
+						this.sys_key_req(KEY_DIR_MOVE, num11 - num13 / 2, num12 - num13 / 2, size_x + num13, size_y + num13, 1, 3);
 						if (gameLibWork.menu_return[0] == 0)
 						{
-							this.shared_data.menuKeyChk = this._KEY_DIR_SOFT1;
+							this.shared_data.menuKeyChk = _KEY_DIR_SOFT1;
 						}
 					}
 				}
@@ -1042,12 +1089,12 @@ public partial class gameSystem
 				}
 				if (gameLibWork.menu_return[0] == 1)
 				{
-					this.shared_data.menuKeyChk = this._KEY_DIR_SOFT1;
+					this.shared_data.menuKeyChk = _KEY_DIR_SOFT1;
 				}
 			}
 			else
 			{
-				this.shared_data.menuKeyChk = this._KEY_DIR_SOFT1;
+				this.shared_data.menuKeyChk = _KEY_DIR_SOFT1;
 			}
 			this.shared_data.sys_window_flg &= -914;
 			if (this.shared_data.syswindow_key_on_wait > 0)

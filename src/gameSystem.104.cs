@@ -3,6 +3,31 @@ using UnityEngine.UI;
 using UnityEngine.SceneManagement;
 
 public partial class gameSystem{
+	private static string ama_key_str;			// ゲームパッドのボタン名の前置き
+	private static string ama_key_str_back;
+	public static long sys_key_buff_idx;		// 0/1 交互
+	public static long end_off_key;
+	public static int SysScreenSizeX;
+	public static int SysScreenSizeY;
+	public static int sys_key_spd_x;
+	public static int sys_key_spd_y;
+	int xplay_flg;
+	int xplay_chk_cnt;
+	int touch_time;
+	int last_mv_x = -1;
+	int last_mv_y = -1;
+	int last_mv_timer;
+
+	// タッチ座標は論理座標(view_x, view_scale補正済み)で届くので、キャンバスは等倍・原点一致とする
+	void appCanvas(GameLib app) {
+		sys_width  = touch_screen_width  = screen_width;
+		sys_height = touch_screen_height = screen_height;
+		touch_offwidth = touch_offheight = 0;
+		canvas_scale  = 1.0f;
+		canvas_rotate = 0f;
+		calac_key_x = calac_key_y = -9999;
+	}
+
 	
 	private static string[] ama_key = {"Button0","Button1","Button2","Button3","left","right","leftshoulder","back","start",	
 									   "rightshoulder","lefttrigger","righttrigger","lthumbstick","rthumbstick",
@@ -20,7 +45,7 @@ public partial class gameSystem{
 	public static long[]      sys_off_key_buff      = new long[2];
 	public static long[]      last_sys_key_buff     = new long[2];
 	public static long[]      up_sys_key_buff       = new long[2];
-	public static long[,]     sys_button_key        = new long[KEY_ALL_WORK_IDX,16];
+	public long[,]            sys_button_key        = new long[KEY_ALL_WORK_IDX,16];
 	public static long[]      sys_req_release_req   = new long[KEY_DIR_MAX];
 	public static int[,]      sys_key_ana           = new int[KEY_ALL_WORK_IDX,2];
 	public static int[]       sys_button_set_idx    = new int[KEY_ALL_WORK_IDX];
@@ -50,6 +75,49 @@ public partial class gameSystem{
 	private int[]                     flick_time            = new int[4];
 
 
+
+	// Key indices: 0-13 system keys, KEY_DIR_N = N + 14, then menu, *, #, move and the analog pads.
+	public const int KEY_DIR_3        = 17;
+	public const int KEY_DIR_8        = 22;
+	public const int KEY_DIR_11       = 25;
+	public const int KEY_DIR_12       = 26;
+	public const int KEY_DIR_17       = 31;
+	public const int KEY_DIR_27       = 41;
+	public const int KEY_DIR_28       = 42;
+	public const int KEY_DIR_29       = 43;
+	public const int KEY_DIR_30       = 44;
+	public const int KEY_DIR_31       = 45;
+	public const int KEY_DIR_MENU     = 46;
+	public const int KEY_DIR_SHARP    = 48;
+	public const int KEY_DIR_MOVE     = 49;	//アナログ移動
+	public const int KEY_DIR_ANA_ALL2 = 51;
+	public const int KEY_DIR_ANA_ALL3 = 52;
+	public const int KEY_DIR_ANA_ALL4 = 53;
+	public const int KEY_DIR_MAX      = 56;
+	public const int KEY_LADDER       = 24;
+	public const int KEY_ALL_WORK_IDX = 120;	//ボタン登録数
+	// Key flags: _KEY_DIR_X == 1L << KEY_DIR_X.
+	public const long _KEY_DIR_DOWN_R   = 1L << 4;
+	public const long _KEY_DIR_SOFT1    = 1L << 8;
+	public const long _KEY_DIR_SC_UP    = 1L << KEY_DIR_SC_UP;
+	public const long _KEY_DIR_SC_DN    = 1L << KEY_DIR_SC_DN;
+	public const long _KEY_DIR_2        = 1L << KEY_DIR_2;
+	public const long _KEY_DIR_3        = 1L << KEY_DIR_3;
+	public const long _KEY_DIR_4        = 1L << KEY_DIR_4;
+	public const long _KEY_DIR_5        = 1L << KEY_DIR_5;
+	public const long _KEY_DIR_6        = 1L << KEY_DIR_6;
+	public const long _KEY_DIR_8        = 1L << KEY_DIR_8;
+	public const long _KEY_DIR_14       = 1L << KEY_DIR_14;
+	public const long _KEY_DIR_15       = 1L << KEY_DIR_15;
+	public const long _KEY_DIR_17       = 1L << KEY_DIR_17;
+	public const long _KEY_DIR_20       = 1L << KEY_DIR_20;
+	public const long _KEY_DIR_21       = 1L << KEY_DIR_21;
+	public const long _KEY_DIR_MENU     = 1L << KEY_DIR_MENU;
+	public const long _KEY_DIR_MOVE     = 1L << KEY_DIR_MOVE;
+	public const long _KEY_DIR_ANA_ALL2 = 1L << KEY_DIR_ANA_ALL2;
+	public const long _KEY_DIR_ANA_ALL4 = 1L << KEY_DIR_ANA_ALL4;
+	public const long _KEY_DIR_NUM      = (1L << 24) - (1L << 14);	//KEY_DIR_0～KEY_DIR_9
+	public const int SYS_KEY_BUTTON_MOVE_END = 1024;
 
 	/// <summary>
 	/// Flag bit for each key index. Indices must be 0 to 63.

@@ -31,94 +31,10 @@ public partial class gameSystem {
     /// </summary>
 
 
-    static long[] key_idx_flg_tbl = new long[] {
-         0, 0,             //  0
-         0, 0,             //  2
-		(1L << 24), 0, //  4   MB_B_UP
-		 0, (1L << 24), //  6   MB_B_DOWN
-		(1L << 18), 0, //  8   MB_B_RIGHT
-		 0, (1L << 18), // 10   MB_B_LEFT
-
-		 0, (1L << 19), // 12   MB_B_ABUTTON	決定
-		 0, (1L << 20), // 14   MB_B_BBUTTON
-		 0, (1L << 21), // 16
-
-		0, 0,           // 18
-		0, 0,           // 20
-		(1L << 28), 0, // 22   MB_B_CABUTTON  SELECTorSAVE
-		0, 0,           // 24
-		0, (1L << 29), // 26   MB_B_INFOBUTTON CANCEL
-		(1L << 34), 0, // 28
-
-		0, 0,           // 30
-		(1L << 30), 0, // 32   _MB_B_CHANGE_BUTTON  SWAP
-		(1L << 26), 0, // 34   _MB_B_BGON_BUTTON   ステータス
-		(1L << 31), 0, // 36   _MB_B_CHATSW_BUTTON 
-		0, (1L << 26), // 38   _MB_B_BGOFF_BUTTON  
-
-        //  _KEY_DIR_MOVE
-
-		(1L << 35), 0, // 40	
-		0, (1L << 25), // 42	
-		0, (1L << 33), // 44	
-		(1L << 16), 0, // 46   _MB_B_LROFF_BUTTON
-		(1L << 17), 0, // 48   _MB_B_LRON_BUTTON
-        //  _KEY_DIR_MOVE
-
-		0, (1L << 12), // 50	_KEY_DIR_D_DOWN	
-		0, (1L << 17|1L<<24), // 52	_KEY_DIR_R_DOWNUP	<->
-		0, (1L << 18|1L << 25), // 54	_KEY_DIR_D_LEFTDOWN	</_
-		0, (1L << 16|1L << 24), // 56	_KEY_DIR_U_UPDOWN	<^>
-		0, (1L << 16|1L << 25), // 58	_KEY_DIR_U_LEFTUP	\-<
-
-		0, (1L << 14), // 60	_KEY_DIR_L_LEFT	<	
-		0, (1L << 18|1L << 24), // 62	_KEY_DIR_L_LEFTRIGHT	<->
-		0, (1L << 16|1L << 18), // 64	_KEY_DIR_L_LEFTUP	^-<
-		0, (1L << 17|1L << 25), // 66	_KEY_DIR_DR_DOWNRIGHT	_\
-		0, (1L << 18|1L << 17), // 68	_KEY_DIR_DL_DOWNLEFT	/_
-
-		0, (1L << 11), // 70	_KEY_DIR_U_UP	^	
-		0, (1L << 16|1L << 17), // 72	_KEY_DIR_UR_UPRIGHT	<
-		0, (1L << 17), // 74	_KEY_DIR_R_RIGHT	>
-		0, (1L << 17|1L << 16), // 76	_KEY_DIR_DU_RIGHTUP	-\
-		0, (1L << 16|1L << 24), // 78	_KEY_DIR_R_RIGHTLEFT	>-<
-
-        //	ANA	0
-
-		0, (1L << 12), // 80	_KEY_DIR_D_DOWN	
-		0, (1L << 12), // 82	_KEY_DIR_R_DOWNUP	
-		0, (1L << 12), // 84	_KEY_DIR_D_LEFTDOWN	
-		0, (1L << 12), // 86	_KEY_DIR_U_UPDOWN	
-		0, (1L << 12), // 88	_KEY_DIR_U_LEFTUP
-
-        //	ANA	单位
-
-		0, (1L << 14), // 90	_KEY_DIR_L_LEFT	
-		0, (1L << 14), // 92	_KEY_DIR_L_LEFTRIGHT	
-		0, (1L << 14), // 94	_KEY_DIR_L_LEFTUP	
-		0, (1L << 14), // 96	_KEY_DIR_DR_DOWNRIGHT	
-		0, (1L << 14), // 98	_KEY_DIR_DL_DOWNLEFT	
-
-        //	ANA	#
-
-		0, (1L << 11), // 100	_KEY_DIR_U_UP	
-		0, (1L << 11), // 102	_KEY_DIR_UR_UPRIGHT	
-		0, (1L << 11), // 104	_KEY_DIR_R_RIGHT	
-		0, (1L << 11), // 106	_KEY_DIR_DU_RIGHTUP	
-		0, (1L << 11), // 108	_KEY_DIR_R_RIGHTLEFT	
-
-        //	ANA	4
-
-		0, (1L << 12), // 110	_KEY_DIR_D_DOWN	
-		0, (1L << 12), // 112	_KEY_DIR_R_DOWNUP	
-		0, (1L << 12), // 114	_KEY_DIR_D_LEFTDOWN	
-		0, (1L << 12), // 116	_KEY_DIR_U_UPDOWN	
-		0, (1L << 12) // 118	_KEY_DIR_U_LEFTUP	
-    };
 
 
 
-    public static KATAMUKI_KEY _katamuki_key_work;
+    public KATAMUKI_KEY _katamuki_key_work;
     public static KATAMUKI _sys_katamuki;
     public static KATAMUKI _sys_now_katamuki;
 
@@ -875,8 +791,8 @@ public partial class gameSystem {
         }
 
         if (ana_flg != 0) {
-            shared_data.analog_gage_x_w[ana_idx] = (float)sys_button_set_move[key_idx, 2, 0];
-            shared_data.analog_gage_y_w[ana_idx] = (float)sys_button_set_move[key_idx, 2, 1];
+            shared_data.analog_gage_x_w[ana_idx] = sys_button_set_move[key_idx, 2, 0];
+            shared_data.analog_gage_y_w[ana_idx] = sys_button_set_move[key_idx, 2, 1];
         }
     }
 

@@ -15,9 +15,9 @@ public partial class gameSystem
         {
             this.menu_ok_wait--;
         }
-        if (this.sys_key_clr_time > 0)
+        if (sys_key_clr_time > 0)
         {
-            this.sys_key_clr_time--;
+            sys_key_clr_time--;
         }
         this.l_code_escape_on = false;
         bool escflg = false;
@@ -84,7 +84,7 @@ public partial class gameSystem
                 // The angle is reversed and offset, then wrapped into 0..4095 by the two loops
                 // below before the sector lookup.
                 num12 = 4096 - num12;
-                num12 += this.SYS_KEY_BUTTON_OFF;
+                num12 += SYS_KEY_BUTTON_OFF;
                 // The circle is 4096 units split into eight sectors that alternate 607 and 417
                 // wide, because 4 × 607 + 4 × 417 = 4096. The four straight sectors are wider than
                 // the diagonal ones, and the last, unnamed sector ends at 4096.
@@ -192,10 +192,10 @@ public partial class gameSystem
             int num15 = (int)this.check_key_dim_tbl[this.check_dim_key_csr_x][this.check_dim_key_csr_y];
             if (num15 != -1)
             {
-                int num16 = (int)this.sys_button_key[num15, this.KEY_DIR_SC_DN];
-                if (num16 == this.KEY_DIR_SC_UP)
+                int num16 = (int)this.sys_button_key[num15, KEY_DIR_SC_DN];
+                if (num16 == KEY_DIR_SC_UP)
                 {
-                    int num17 = (int)this.sys_button_key[num15, this.KEY_DIR_SC_UP];
+                    int num17 = (int)this.sys_button_key[num15, KEY_DIR_SC_UP];
                     this.icade_opt_chg_num = num17;
                     this.icade_opt_chg_btn = this.icade_btn_num;
                     this.sys_key_flg = 0;
@@ -204,7 +204,7 @@ public partial class gameSystem
         }
         if (this.sys_menu_csr_select == 1)
         {
-            this.sys_key_clr_time = 2;
+            sys_key_clr_time = 2;
             this.sys_key_flg = 0;
             this.sys_menu_csr_select = 2;
             // num2 is dim_key_flg as it was at the start of this frame. When set, the confirm
@@ -254,7 +254,7 @@ public partial class gameSystem
         // held last frame and have since been released.
         this.reset_gpad_key = (this.old_gpad_key & (num20 ^ -1L) ^ -1L);
         this.new_gpad_key = num20;
-        if ((num21 & this._KEY_DIR_SELECT) == 0L)
+        if ((num21 & _KEY_DIR_SELECT) == 0L)
         {
             if (escflg || this.l_code_escape_on || num22 != 0L || this.sys_key_flg == 1)
             {
@@ -309,7 +309,7 @@ public partial class gameSystem
                 }
             }
         }
-        long num25 = this.icade_joy_data_get(this.KEY_DIR_SC_UP);
+        long num25 = this.icade_joy_data_get(KEY_DIR_SC_UP);
         num25 |= this.dim_key_tag_dir_btn_get(1920);
         num25 |= num20;
         num25 &= this.reset_gpad_key;
@@ -320,7 +320,7 @@ public partial class gameSystem
             num25 &= -129L;
             num25 &= -9L;
             num25 &= -2L;
-            this.reset_gpad_key |= (long)this.DEF_KEY_MOVE;
+            this.reset_gpad_key |= (long)DEF_KEY_MOVE;
         }
         if (this.zoom_up_down_flg_old > 0L)
         {
@@ -431,17 +431,17 @@ public partial class gameSystem
         {
             if (gameLibWork.joyCntPadCnt == 0L)
             {
-                gameLibWork.joyCntPad = (long)this._KEY_DIR_SELECT;
+                gameLibWork.joyCntPad = (long)_KEY_DIR_SELECT;
                 gameLibWork.joyCntPadCnt = 10L;
             }
             else if (gameLibWork.joyCntPadCnt < 5L)
             {
                 gameLibWork.joyCntPadCnt += 5L;
-                gameLibWork.joyCntPad = (long)this._KEY_DIR_SELECT;
+                gameLibWork.joyCntPad = (long)_KEY_DIR_SELECT;
             }
             // joyPad is level-triggered and is set on every held frame, unlike the pulsed
             // joyCntPad.
-            gameLibWork.joyPad = (long)this._KEY_DIR_SELECT;
+            gameLibWork.joyPad = (long)_KEY_DIR_SELECT;
         }
         this.st_select_key = 0L;
     }
@@ -483,25 +483,25 @@ public partial class gameSystem
             gameLibWork.joyNowTrg |= num2;
             this.icade_joy_mem |= num2;
         }
-        else if ((this.tag_typ_flg & this.SYS_KEY_BUTTON_OFF) != 0 && num == 2)
+        else if ((this.tag_typ_flg & SYS_KEY_BUTTON_OFF) != 0 && num == 2)
         {
-            long num3 = this.dim_key_tag_dir_btn_get(this.SYS_KEY_BUTTON_OFF);
+            long num3 = this.dim_key_tag_dir_btn_get(SYS_KEY_BUTTON_OFF);
             gameLibWork.joyTrg |= num3;
             gameLibWork.joyAddTrg |= num3;
             gameLibWork.joyNowTrg |= num3;
             this.icade_joy_mem |= num3;
         }
-        if ((this.tag_typ_flg & this.SYS_KEY_BUTTON_MOVE_END) != 0 && num == 3)
+        if ((this.tag_typ_flg & SYS_KEY_BUTTON_MOVE_END) != 0 && num == 3)
         {
-            long num4 = this.dim_key_tag_dir_btn_get(this.SYS_KEY_BUTTON_MOVE_END);
+            long num4 = this.dim_key_tag_dir_btn_get(SYS_KEY_BUTTON_MOVE_END);
             gameLibWork.joyTrg |= num4;
             gameLibWork.joyAddTrg |= num4;
             gameLibWork.joyNowTrg |= num4;
             this.icade_joy_mem |= num4;
         }
-        else if ((this.tag_typ_flg & this.SYS_KEY_BUTTON_ON) != 0 && num == 1)
+        else if ((this.tag_typ_flg & SYS_KEY_BUTTON_ON) != 0 && num == 1)
         {
-            long num5 = this.dim_key_tag_dir_btn_get(this.SYS_KEY_BUTTON_ON);
+            long num5 = this.dim_key_tag_dir_btn_get(SYS_KEY_BUTTON_ON);
             gameLibWork.joyTrg |= num5;
             gameLibWork.joyAddTrg |= num5;
             gameLibWork.joyNowTrg |= num5;
@@ -711,7 +711,7 @@ public partial class gameSystem
                             this.check_key_dim_min_idx = (int)this.check_key_dim_tbl[num8][num6];
                             if (this.check_key_dim_min_idx != -1)
                             {
-                                int num7 = (int)this.sys_button_key[this.check_key_dim_min_idx, this.KEY_DIR_SC_UP];
+                                int num7 = (int)this.sys_button_key[this.check_key_dim_min_idx, KEY_DIR_SC_UP];
                                 if (num7 == this.check_dim_key_csr_num)
                                 {
                                     num3 = num8;
@@ -759,11 +759,11 @@ public partial class gameSystem
         {
             num5 = (int)this.sys_button_key[idx, 0] / 4;
             num2 = (int)this.sys_button_key[idx, 1] / 4;
-            idx = num2 * this.SYS_KEY_BUTTON_MOVE_END + num5;
+            idx = num2 * SYS_KEY_BUTTON_MOVE_END + num5;
         }
-        for (int i = 0; i < this.KEY_ALL_WORK_IDX; i++)
+        for (int i = 0; i < KEY_ALL_WORK_IDX; i++)
         {
-            if (this.sys_button_key[i, this.KEY_DIR_SC_UP] != -1L)
+            if (this.sys_button_key[i, KEY_DIR_SC_UP] != -1L)
             {
                 int num3 = (int)this.sys_button_key[i, 11];
                 // Only button types 10 and 14-44 take part in the cursor grid.
@@ -803,7 +803,7 @@ public partial class gameSystem
                     case 44:
                         num5 = (int)this.sys_button_key[i, 0] / 4;
                         num2 = (int)this.sys_button_key[i, 1] / 4;
-                        int num4 = num2 * this.SYS_KEY_BUTTON_MOVE_END + num5;
+                        int num4 = num2 * SYS_KEY_BUTTON_MOVE_END + num5;
                         if (num4 < num && num4 > idx)
                         {
                             num = num4;
@@ -824,9 +824,9 @@ public partial class gameSystem
     /// </summary>
     private void sys_key_resize()
     {
-        for (int i = 0; i < this.KEY_ALL_WORK_IDX; i++)
+        for (int i = 0; i < KEY_ALL_WORK_IDX; i++)
         {
-            int num = (int)this.sys_button_key[i, this.KEY_DIR_SC_UP];
+            int num = (int)this.sys_button_key[i, KEY_DIR_SC_UP];
             if (num != -1)
             {
                 this.sys_button_key[i, 0] = this.sys_button_key[i, 4];
@@ -835,11 +835,11 @@ public partial class gameSystem
                 this.sys_button_key[i, 3] = this.sys_button_key[i, 7];
             }
         }
-        for (int j = 0; j < this.KEY_DIR_1; j++)
+        for (int j = 0; j < KEY_DIR_1; j++)
         {
-            for (int i = 0; i < this.KEY_ALL_WORK_IDX; i++)
+            for (int i = 0; i < KEY_ALL_WORK_IDX; i++)
             {
-                int num2 = (int)this.sys_button_key[i, this.KEY_DIR_SC_UP];
+                int num2 = (int)this.sys_button_key[i, KEY_DIR_SC_UP];
                 if (num2 != -1)
                 {
                     for (int k = 0; k < 4; k++)
@@ -864,10 +864,10 @@ public partial class gameSystem
                                 num6++;
                                 break;
                         }
-                        for (int l = 0; l < this.KEY_ALL_WORK_IDX; l++)
+                        for (int l = 0; l < KEY_ALL_WORK_IDX; l++)
                         {
-                            int num7 = (int)this.sys_button_key[l, this.KEY_DIR_SC_UP];
-                            int num8 = (int)this.sys_button_key[l, this.KEY_DIR_SC_DN];
+                            int num7 = (int)this.sys_button_key[l, KEY_DIR_SC_UP];
+                            int num8 = (int)this.sys_button_key[l, KEY_DIR_SC_DN];
                             if (num7 != -1 && i != l && num8 != 5)
                             {
                                 int num9 = (int)this.sys_button_key[l, 0];
@@ -909,13 +909,13 @@ public partial class gameSystem
         }
         this.sys_key_resize();
         int num2 = 0;
-        for (int num = 0; num < this.KEY_ALL_WORK_IDX; num++)
+        for (int num = 0; num < KEY_ALL_WORK_IDX; num++)
         {
-            int num3 = (int)this.sys_button_key[num, this.KEY_DIR_SC_UP];
+            int num3 = (int)this.sys_button_key[num, KEY_DIR_SC_UP];
             if (num3 != -1 && x >= this.sys_button_key[num, 0] && x < this.sys_button_key[num, 0] + this.sys_button_key[num, 2] && y >= this.sys_button_key[num, 1] && y < this.sys_button_key[num, 1] + this.sys_button_key[num, 3] && (action == 1 || action == 3))
             {
                 bool flag = false;
-                int num4 = (int)this.sys_button_key[num, this.KEY_DIR_SC_DN];
+                int num4 = (int)this.sys_button_key[num, KEY_DIR_SC_DN];
                 if (num4 == 1)
                 {
                     gameLibWork.selNum = (this.shared_data._selNum = num3);
@@ -927,7 +927,7 @@ public partial class gameSystem
                 }
                 // Once a button has been pressed, a type 5 button later in the scan ends the scan
                 // instead of adding a second press.
-                if (num2 > 0 && this.sys_button_key[num, this.KEY_DIR_SC_DN] == 5L)
+                if (num2 > 0 && this.sys_button_key[num, KEY_DIR_SC_DN] == 5L)
                 {
                     break;
                 }
@@ -960,14 +960,14 @@ public partial class gameSystem
 
     private void sys_key_time_chk()
     {
-        for (int i = 0; i < this.KEY_ALL_WORK_IDX; i++)
+        for (int i = 0; i < KEY_ALL_WORK_IDX; i++)
         {
-            int num = (int)this.sys_button_key[i, this.KEY_DIR_SC_UP];
+            int num = (int)this.sys_button_key[i, KEY_DIR_SC_UP];
             // Column 14 is a lifetime in calls. When it reaches 0 the button is deactivated by
             // setting its id column to -1.
             if (num != -1 && --this.sys_button_key[i, 14] <= 0L)
             {
-                this.sys_button_key[i, this.KEY_DIR_SC_UP] = -1L;
+                this.sys_button_key[i, KEY_DIR_SC_UP] = -1L;
             }
         }
     }
@@ -1047,7 +1047,7 @@ public partial class gameSystem
 
     private void icase_joy_act_clr()
     {
-        for (int i = 0; i < this.KEY_DIR_SC_UP; i++)
+        for (int i = 0; i < KEY_DIR_SC_UP; i++)
         {
             this.icade_joy_act[i] = 0;
         }
@@ -1080,7 +1080,7 @@ public partial class gameSystem
 
     private void icase_joy_act_req_set(int idx, int type)
     {
-        if (idx < 4 || idx >= this.KEY_DIR_SC_UP)
+        if (idx < 4 || idx >= KEY_DIR_SC_UP)
         {
             return;
         }
@@ -1142,7 +1142,7 @@ public partial class gameSystem
         this.icade_joy_act_chk[1] = 0;
         this.icade_joy_act_chk[2] = 0;
         this.icade_joy_act_chk[3] = 0;
-        for (int num = 4; num < this.KEY_DIR_SC_UP; num++)
+        for (int num = 4; num < KEY_DIR_SC_UP; num++)
         {
             int num2 = -1;
             for (int num3 = 102; num3 <= 108; num3++)
@@ -1177,7 +1177,7 @@ public partial class gameSystem
             return 0L;
         }
         int num3;
-        if (btnNum >= this.KEY_DIR_SC_UP)
+        if (btnNum >= KEY_DIR_SC_UP)
         {
             num3 = 4095;
         }
@@ -1186,7 +1186,7 @@ public partial class gameSystem
             num3 = 1 << btnNum;
         }
 
-        for (int i = 0; i < this.KEY_DIR_SC_UP; i++)
+        for (int i = 0; i < KEY_DIR_SC_UP; i++)
         {
             if ((num3 & 1 << i) != 0 && this.icade_button_selected[i])
             {
@@ -1211,9 +1211,9 @@ public partial class gameSystem
     private int sys_button_key_idx_get(int typ, int dat)
     {
         int result = -1;
-        for (int i = 0; i < this.KEY_ALL_WORK_IDX; i++)
+        for (int i = 0; i < KEY_ALL_WORK_IDX; i++)
         {
-            if (this.sys_button_key[i, this.KEY_DIR_SC_UP] != -1L && this.sys_button_key[i, typ] == (long)dat)
+            if (this.sys_button_key[i, KEY_DIR_SC_UP] != -1L && this.sys_button_key[i, typ] == (long)dat)
             {
                 result = i;
                 break;
@@ -1230,7 +1230,7 @@ public partial class gameSystem
         long num = 0L;
         if (tag != 0)
         {
-            int num2 = this.sys_button_key_idx_get(this.KEY_DIR_SC_DN, tag);
+            int num2 = this.sys_button_key_idx_get(KEY_DIR_SC_DN, tag);
             if (num2 != -1)
             {
                 int num3 = (int)this.sys_button_key[num2, 11];
@@ -1255,17 +1255,17 @@ public partial class gameSystem
         {
             num2 = 7;
         }
-        else if ((tagFlg & this.SYS_KEY_BUTTON_OFF) != 0 && this.icade_button_selected[2])
+        else if ((tagFlg & SYS_KEY_BUTTON_OFF) != 0 && this.icade_button_selected[2])
         {
             num2 = 9;
         }
         num |= this.dim_key_tag_joy_get(num2);
         num2 = 0;
-        if ((tagFlg & this.SYS_KEY_BUTTON_MOVE_END) != 0 && this.icade_button_selected[3])
+        if ((tagFlg & SYS_KEY_BUTTON_MOVE_END) != 0 && this.icade_button_selected[3])
         {
             num2 = 10;
         }
-        else if ((tagFlg & this.SYS_KEY_BUTTON_ON) != 0 && this.icade_button_selected[1])
+        else if ((tagFlg & SYS_KEY_BUTTON_ON) != 0 && this.icade_button_selected[1])
         {
             num2 = 8;
         }
@@ -1283,7 +1283,7 @@ public partial class gameSystem
         int result = -1;
         if (num != -1)
         {
-            result = (int)this.sys_button_key[num, this.KEY_DIR_SC_UP];
+            result = (int)this.sys_button_key[num, KEY_DIR_SC_UP];
         }
         return result;
     }
@@ -1297,7 +1297,7 @@ public partial class gameSystem
             gameLibWork.selNum = (this.shared_data._selNum = num);
             if (snd != 0)
             {
-                this.snd_req_sub(gameLibWork, this.KEY_DIR_9, 1);
+                this.snd_req_sub(gameLibWork, KEY_DIR_9, 1);
             }
         }
     }

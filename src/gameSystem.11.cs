@@ -5,6 +5,19 @@ using UnityEngine;
 
 public partial class gameSystem
 {
+    // Extra bust-up parts per character (bupChr): pattern offsets of parts 1 and 2 from the
+    // portrait id (-1: none), then the x/y offsets of part 1 and of part 2.
+    private short[][] bup_add_parts_ofs_tbl = new short[][]
+    {
+        new short[] { -1, -1, 0, 0, 0, 0 }, new short[] { -1, -1, 0, 0, 0, 0 }, new short[] { -1, -1, 0, 0, 0, 0 },
+        new short[] { -1, -1, 0, 0, 0, 0 }, new short[] { -1, -1, 0, 0, 0, 0 }, new short[] { -1, -1, 0, 0, 0, 0 },
+        new short[] { -1, -1, 0, 0, 0, 0 }, new short[] { -1, -1, 0, 0, 0, 0 }, new short[] { -1, -1, 0, 0, 0, 0 },
+        new short[] { -1, -1, 0, 0, 0, 0 }, new short[] { -1, -1, 0, 0, 0, 0 }, new short[] { -1, -1, 0, 0, 0, 0 },
+    };
+    // Replies of characters 1 to 4 to a stat-adjust item, two lines per pre_item_para_chg_tbl row.
+    private string[][] pre_response_tbl = new string[][] { new string[] { "", "" }, new string[] { "", "" }, new string[] { "", "" }, new string[] { "", "" } };
+    private string[][] e_pre_response_tbl = new string[][] { new string[] { "", "" }, new string[] { "", "" }, new string[] { "", "" }, new string[] { "", "" } };
+
     /// <summary>
     /// Draws every overlay layer that flg selects and returns a mask of the layers handled, plus
     /// any bits that the draw calls leave in app.clrDrw. The blocks run in a fixed order and each

@@ -391,12 +391,12 @@ private class LayoutItem {
     }
 };
 
-private class SHARED_DATA {
+private partial class SHARED_DATA {
     public long     menuKeyChk;
     public int[]    all_img = new int[256];
     public long 	analog_key_dir_flg			= 0;
 	public long 	analog_key_dir_flg_old		= 0;
-	public int[]	analog_gage_x_w = new int[4];
+	public int[]	analog_gage_x_w = new int[4];	// 移動後に更新した座標
 	public int[]	analog_gage_y_w = new int[4];
 	public float	sound_main_vol;
     public int		sound_init_flg;

@@ -9,28 +9,6 @@ public partial class gameSystem {
 	/// Category start values used to pack scr_hensu[288].
 	/// </summary>
 	private short[]		item_base_tbl={ 0, 100, 200, 240, 280, 400 };
-	private static string[] item_nam_tbl={
-		"何もない", "小さな薬", "薬", "大きな薬", "復活の玉", "元気の粉", "気付け薬", "浄化の玉", "運気の粉", "怪力の髪の毛", "時の鍵", "時の欠片", "魔の欠片", 
-		"古びた遺物", "試験管", "プラチナの鍵", "銀の鍵", "古びた鍵", "金の鍵", "青の証明", "赤の証明", "穴のあいた鍵", "シスターの金の鍵", "パル・メルの金の鍵", 
-		"へスティナの金の鍵", "プラチナの本", "銀の本", "古びた本", "無題の本", "推理小説", "日誌", "航海日誌", "賞状", "一体のエクスクァイヤー", "時の従者の身分証", "メイドの推薦状", 
-		"∞メリーさんの永遠のメリー", "夜を見る者の愛情", "蠍のお守り", "満足の証", "銀髪のおさげの毛", "切れた糸", "模造紙の切れ端", "焦げた鍵", "ノビレタン", "チクタクマンの飴", 
-		"ハロウマシンの回転扉", "黒マメ", "あめ愛", "試験管立て", "時計の壊れた部品", "空虚を孕みた者の指", "時計の蓋", "日記2", "1 次元おもちゃ", "鏡を埋める", 
-		"陽電子", "調整されたセクスタント", "彼の絵", "愛情のハンガー", "味のわかる者の舌", "穴のあいた時計", "三角形の歯車", "時計の部品", 
-		"愛情の人形", "愛情毒", "女の子のスキャン", "火の玉", "データキューブ", "謎の手紙", "数値データ", "入力ノズル", "加熱成分", "硬化剤", 
-		"3 次元のおもちゃ", "神の雫", "占星学の監獄の名前", "万能鍵", "教会の鍵", "赤い石", "トギレのエッセンス", "ミクラス石", 
-		"士人の招待状", "赤い実", "小さな人形", "青い実", "知りたがり屋の指", "時の剪定鋏", "小惑星の核", "静かな魂", "EXpage"
-	};
-	private static string[] e_item_nam_tbl={
-		"Nothing", "Small Potion", "Potion", "Big Potion", "Angel Feather", "Spirit Powder", "Aromatic Salts", "Holy Water", "Golden Powder", "Sweet Dreams", "Golden Key", "Golden Fragment", "Ebony Fragment", 
-		"Old artifact", "Test Tube", "Platinum Key", "Silver Key", "Old Key", "Gold Key", "Blue Certificate", "Red Certificate", "Damaged Key", "Gold Key of the Sister", "Gold Key of the Pale Mel", 
-		"Gold Key of Syn Hin", "Book of the Platinum", "Book of the Silver", "Old Book", "Untitled Book", "Mystery Novel", "Journal", "Navigation Log", "Award", "An Aquiere", "ClockCrow´s Badge", "Recommendation from the Maid", 
-		"∞Eternity of Marie", "Love of She Who Watches the Night", "Scorpius Lucky Charm", "Satisfaction", "Helena´s Hair", "Broken String", "Melba Paper", "Burnt Key", "Noville", "Candy of the ClockCrow", 
-		"Automatic Revolving Door", "Black Beans", "Amae", "Test Tube Stand", "Broken Clock Part", "Finger of the Dis-void", "Clock´s Lid", "Diary 2", "One-dimensional Toy", "Mirror of Silence", 
-		"Positron", "Adjusted Sextant", "Angdal´s Picture", "Hanger of the Love", "Tongue of Taster", "Broken Clock", "Triangular Gear", "Clock Gear", 
-		"Doll of Love", "Drug of Love", "Girl´s Scan", "Fireball", "Data Square", "Mysterious Note", "Numeric Data", "Input Nozzle", "Heating Component", "Hardening Agent", 
-		"3 次元のおもちゃ", "Divine Drop", "Name of the Bastille of Astrotheology", "Master Key", "Skeletal Key", "Red Stone", "Essence of Togire", "MX-042 Crystal", 
-		"Invitation from Shi-ro", "Red Fruits", "Small Doll", "Blue Fruits", "Finger of Curiosity", "Labyrinth Shear", "Asteroid Core", "Silent Soul", "EXpage"
-	};
 
 	/// <summary>
 	/// flg 1 adds, flg 0 removes, flg 2 and 3 only query and skip the name and scr_hensu[288]

@@ -350,8 +350,8 @@ public partial class gameSystem
                         sy = app.move_pos_y[w][app.move_pos_idx[w]];
 
                         if( num == 201 ) {
-                            sx = scroll_base_x_get( app , sx , 60 );
-                            sy = scroll_base_y_get( app , sy , 60 );
+                            sx = gctrl_scroll_base_x_get( app , sx , 60 );
+                            sy = gctrl_scroll_base_y_get( app , sy , 60 );
                         }
                         app.view_object_x  = sx;
                         app.view_object_y  = sy;

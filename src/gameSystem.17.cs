@@ -23,6 +23,11 @@ public partial class gameSystem
 
     static string[] e_chr_name_tbl;
 
+    // Pending analytics / achievement check: stat flag, tier flag index and the tier before.
+    int trppy_data_ana_ach_hidx = -1;
+    int trppy_data_ana_ach_fidx;
+    int trppy_data_ana_ach_fmem = -1;
+
     /// <summary>
     /// Recomputes achievement tiers from play statistics. idx -1 walks every id in idx_list; any
     /// other value checks only that id. A tier flag is only ever assigned when a threshold is

@@ -335,7 +335,7 @@ public partial class gameSystem
 							// first actor yields a combined technique (48..71), this character and
 							// its skill are stored as the second actor entry.
 							app.main_koudou_data[1, 0] = app.show_chr;
-							app.main_koudou_data[1, 3] = (int)app.have_item_list[app.itemIdx];
+							app.main_koudou_data[1, 3] = (short)app.have_item_list[app.itemIdx];
 						}
 					}
 

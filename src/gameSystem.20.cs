@@ -45,7 +45,7 @@ public partial class gameSystem
                 if (put_cod == this.KyukaTbl[mi][0] || st == this.KyukaTbl[mi][0] || j == this.KyukaTbl[mi][0] || i == this.KyukaTbl[mi][0])
                 {
                     vx = (vy = 0);
-                    this.GSYS.route_ctrl_init(1);
+                    GSYS.route_ctrl_init(1);
                     this.ply_next_pos_init(app);
                     // Facing codes: 0 right, 1 up, 2 left, 3 down, 4 up-right, 5 up-left, 6
                     // down-left, 7 down-right. Screen y grows downward.
@@ -251,7 +251,7 @@ public partial class gameSystem
                     }
                     else
                     {
-                        this.GSYS.route_key_wait = 0;
+                        GSYS.route_key_wait = 0;
                         app.mov_yuka_x[midx] = (app.mov_yuka_y[midx] = 0);
                         app.gchr_flg[cidx] &= ~2112;
                     }

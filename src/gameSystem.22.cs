@@ -5,6 +5,7 @@ public partial class gameSystem
 	private int[] item_shop_tbl;
 	private int[] item_price_tbl;
 	private static short[, ] kakin_item_para;
+	private int msg_skip_wait;		// frames that still swallow keys after a message line (5 at a new message)
 
 	
 	private void shop_menu_make(gameSystem.GameLib app, int num, int shop_no) {

@@ -6,6 +6,14 @@ using UnityEngine;
 
 public partial class gameSystem
 {
+	private int code_trophy_num;		// trophy number stashed by script id 3996 for 3997
+	// Orders for shuffled choice lines: row rnd_idx, entry f = the script line shown at place f.
+	// Rows 0-1 serve two lines, rows 0-7 three or four (rnd_msg_tmp holds 4), so every row keeps
+	// its first two, three and four entries each a full set of those lines.
+	private static readonly int[][] rnd_sel_tbl = {
+		new int[] {0, 1, 2, 3}, new int[] {1, 0, 2, 3}, new int[] {2, 0, 1, 3}, new int[] {1, 2, 0, 3},
+		new int[] {0, 2, 1, 3}, new int[] {2, 1, 0, 3}, new int[] {1, 0, 2, 3}, new int[] {0, 1, 2, 3},
+	};
 	/// <summary>
 	/// Steps the event script once per call. While a message is active it reveals text and handles
 	/// input, then returns 1. Otherwise it runs bytecode until a message starts or an opcode stops

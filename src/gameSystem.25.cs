@@ -20,6 +20,12 @@ using UnityEngine.Networking;
 #endif
 
 public partial class gameSystem {
+	// Escape points that depend on scr_hensu[268]: a map_escape_tbl row {9999, start, count} names
+	// count entries from start. ex_idx = scr_hensu[268] - 1 of the entry; ex = {map, x tile, y tile,
+	// next scr_hensu[260] or -1}. No map_escape_tbl row uses it yet, so both hold no entries.
+	private short[][] map_escape_ex_tbl = new short[0][];
+	private short[] map_escape_ex_idx_tbl = new short[0];
+
 	private int _code_drawString( GameLib app, string menustr, int start, int len, int x, int y, int put_flg, int put_cnt, int addH = 0, int strW = 0 )
 	{
 		int i;
@@ -1371,8 +1377,8 @@ public partial class gameSystem {
 										if ( app.scr_hensu[ 291 + k ] != (short)app.msg_num[ 0 ] )
 										{
 											o = app.msg_num[ 0 ];
-											map_stop_set( app, app.gchr_x[ o ] , app.gchr_y[ o ] );
-											scroll_base_pos_get( app, app.gchr_x[ o ] , app.gchr_y[ o ] );
+											gctrl_map_stop_set( app, app.gchr_x[ o ] , app.gchr_y[ o ] );
+											gctrl_scroll_base_pos_get( app, app.gchr_x[ o ] , app.gchr_y[ o ] );
 											app.v2_scr_x[ k ] = app.scr_x;
 											app.v2_scr_y[ k ] = app.scr_y;
 											app.v2_mini_scr_x[ k ] = app.mini_scr_x;

@@ -18,13 +18,18 @@ public partial class gameSystem
     private short[][] gatya_op_lv_tbl;
     private short[][][][] gatya_item_tbl;
     private short[][][][] gatya_seed_item_tbl;
+    // Package id of the application for the store review page.
+    private string pack_name
+    {
+        get { return Application.identifier; }
+    }
 
     #region REVIEW & KAKIN
 
     private void review_jump_set(gameSystem.GameLib app)
     {
         Application.OpenURL("market://details?id=" + this.pack_name);
-        app.review_flg = (byte)0;
+        app.review_flg = (sbyte)0;
         this.back_draw_cnt = (byte)3;
         if ((int)app.title_jump == 0)
             app.scr_flg[185] = (sbyte)1;
@@ -40,7 +45,7 @@ public partial class gameSystem
                 app.scr_hensu[277] = (short)0;
             }
             // -67108865 is ~(1 << 26), so only bit 26 of cptDrw is cleared.
-            app.cptDrw &= -67108865L;
+            app.cptDrw &= -67108865;
         }
     }
 
@@ -52,7 +57,7 @@ public partial class gameSystem
         app.selSubMnu = app.selAsk;
         if ((int)mode == 0)
         {
-            app.review_flg = (byte)1;
+            app.review_flg = (sbyte)1;
         }
         else
         {
@@ -78,8 +83,8 @@ public partial class gameSystem
             app.map_name_pha = (sbyte)0;
             app.itemIdxSta = (sbyte)0;
             app.itemIdx = (sbyte)0;
-            app.show_stat_sel = (byte)0;
-            app.show_chr = (byte)0;
+            app.show_stat_sel = (sbyte)0;
+            app.show_chr = (sbyte)0;
             app.selGrp = (sbyte)0;
             app.selCurPos = (sbyte)-1;
             app.selCurSubPos = (sbyte)-1;

@@ -25,6 +25,7 @@ public partial class gameSystem {
 	private byte[] amr_tex_chg_tbl;
 
 	private string[] ace_fbx_name;
+	private bool kakin_point_henkou;	// points changed in the shop: send them at the next save
 
 
 	//------------------------------------

@@ -4,6 +4,9 @@ using UnityEngine;
 
 public partial class gameSystem 
 {
+	int interstitial_request_cancel_flg = 0;	// 1:次のインタースティシャル広告を出さない
+	int menu_ret_cancel_flg = 0;			// 1:メニューから戻れない
+	int menu_func_exec_idx;					// 実行中のメニュー機能番号
     #region VARIABLE
 
 

@@ -315,6 +315,27 @@ public partial class gameSystem
         kill_menu();
     }
 
+    /// <summary>
+    /// Draws the quest tab: the page window that menu_quest_ctrl reads (ten quests a page, one on
+    /// tab 1) and the text of the quest under the cursor, greyed once cleared (flag 2).
+    /// </summary>
+    void menu_quest_draw(GameLib app)
+    {
+        int pages = app.show_quest != 1 ? (app.have_item_list_max + 10 - 1) / 10 : app.have_item_list_max;
+        int cur = app.show_quest != 1 ? app.itemIdxSta / 10 : app.itemIdxSta;
+        page_window_draw(app, 480, 94, KEY_DIR_14, KEY_DIR_22, pages, cur, app.menu_pos_add_x, 960);
+        window_draw(app, 0, 140, 960, 380, KEY_DIR_2, 0, 100);
+        if (app.have_item_list_max == 0) return;
+        int q = app.have_item_list[app.itemIdx];
+        string[] lines = japan ? quest_setumei_tbl[q] : e_quest_setumei_tbl[q];
+        __setColor(app, app.scr_flg[400 + q] == 2 ? 0x949494 : 0xffffff);
+        for (int w = 0; w < lines.Length; w++)
+        {
+            drawString_sub(app, get_quest_setumei_chg(app, lines[w]), 480, 170 + w * 30, 9);
+        }
+        __setColor(app, 0xffffff);
+    }
+
     void menu_quest_init(GameLib app)
     {
         app.show_quest = (sbyte)app.selSys;

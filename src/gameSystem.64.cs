@@ -5,11 +5,101 @@ using UnityEngine.UI;
 
 public partial class gameSystem{
 
-	private int[][] gauge_memori_tbl;
-	private int[][] rireki_hen_tbl;
-	private int[] trophy_housyuu_tbl;
-	private string[] rireki_str_tbl;
-	private string[] e_rireki_str_tbl;
+	// 実績ゲージ: 行 3 + n がクエスト n。[0] 満タンの値, [1] 0, 以降 (段階のしきい値, 0) の組
+	private int[][] gauge_memori_tbl = {
+		new int[] { 0, 0 }, new int[] { 0, 0 }, new int[] { 0, 0 },
+		new int[] { 100000, 0, 5000, 0, 50000, 0, 100000, 0 },
+		new int[] { 100000, 0, 5000, 0, 50000, 0, 100000, 0 },
+		new int[] { 100000, 0, 5000, 0, 50000, 0, 100000, 0 },
+		new int[] { 200, 0, 10, 0, 50, 0, 200, 0 },
+		new int[] { 100, 0, 10, 0, 50, 0, 100, 0 },
+		new int[] { 7, 0, 1, 0, 3, 0, 7, 0 },
+		new int[] { 999999, 0, 10000, 0, 100000, 0, 999999, 0 },
+		new int[] { 1000, 0, 10, 0, 100, 0, 1000, 0 },
+		new int[] { 280, 0, 50, 0, 100, 0, 280, 0 },
+		new int[] { 1000, 0, 10, 0, 100, 0, 1000, 0 },
+		new int[] { 999, 0, 10, 0, 100, 0, 999, 0 },
+		new int[] { 999, 0, 10, 0, 100, 0, 999, 0 },
+		new int[] { 999, 0, 10, 0, 100, 0, 999, 0 },
+		new int[] { 1000, 0, 10, 0, 100, 0, 1000, 0 },
+		new int[] { 1000, 0, 10, 0, 100, 0, 1000, 0 },
+		new int[] { 1000, 0, 10, 0, 100, 0, 1000, 0 },
+		new int[] { 1000, 0, 10, 0, 100, 0, 1000, 0 },
+		new int[] { 24, 0, 8, 0, 16, 0, 24, 0 },
+		new int[] { 38, 0, 10, 0, 20, 0, 38, 0 },
+		new int[] { 999, 0, 10, 0, 100, 0, 999, 0 },
+	};
+	// クエスト n の数える値: { scr_hensu の位置, 語数 (2:sint), 0, 最終目標 (0:なし) }
+	private int[][] rireki_hen_tbl = {
+		new int[] { 1097, 2, 0, 0 },
+		new int[] { 1099, 2, 0, 0 },
+		new int[] { 1101, 2, 0, 0 },
+		new int[] { 1012, 1, 0, 0 },
+		new int[] { 1009, 1, 0, 0 },
+		new int[] { 1085, 2, 0, 0 },
+		new int[] { 1103, 2, 0, 0 },
+		new int[] { 1010, 2, 0, 0 },
+		new int[] { 1105, 1, 0, 0 },
+		new int[] { 1005, 2, 0, 0 },
+		new int[] { 1078, 1, 0, 0 },
+		new int[] { 1049, 1, 0, 0 },
+		new int[] { 1048, 1, 0, 0 },
+		new int[] { 1003, 2, 0, 0 },
+		new int[] { 1007, 2, 0, 0 },
+		new int[] { 1073, 2, 0, 0 },
+		new int[] { 1037, 1, 0, 0 },
+		new int[] { 1038, 1, 0, 0 },
+		new int[] { 1039, 1, 0, 0 },
+		new int[] { 3590, 1, 0, 0 },
+	};
+	// クエスト n の段階ごとの報酬アイテム (n * 3 + 段階)
+	private int[] trophy_housyuu_tbl = {
+		0, 1, 2,
+		0, 1, 2,
+		0, 1, 2,
+		0, 1, 2,
+		0, 1, 2,
+		0, 1, 2,
+		0, 1, 2,
+		0, 1, 2,
+		0, 1, 2,
+		0, 1, 2,
+		0, 1, 2,
+		0, 1, 2,
+		0, 1, 2,
+		0, 1, 2,
+		0, 1, 2,
+		0, 1, 2,
+		0, 1, 2,
+		0, 1, 2,
+		0, 1, 2,
+		0, 1, 2,
+	};
+	private string[] rireki_str_tbl = {
+		"総与ダメージ", "総被ダメージ", "総回復量", "最大同時攻撃数", "月桂樹", "七王撃破回数", "５文字以上のコンボ解放数", "必殺技でトドメ", "アイテム使用回数", "御魔撃破回数", "ヤマタノオロチ撃破回数", "ヤマタノオロチ８体同時撃破", "連続撃破数", "記録１", "記録２", "記録３", "記録４", "記録５", "記録６", "記録７",
+	};
+	private string[] e_rireki_str_tbl = {
+		"Total damage dealt", "Total damage taken", "Total healing", "Most simultaneous attacks", "Laurels", "Seven Kings defeated", "Combos of 5+ letters", "Finishing blows with specials", "Items used", "Demons defeated", "Yamata no Orochi defeated", "Eight Orochi at once", "Defeat streak", "Record 1", "Record 2", "Record 3", "Record 4", "Record 5", "Record 6", "Record 7",
+	};
+
+	/// クエスト idx の現在の値
+	private Int64 rireki_hen_dat_get(GameLib app, int idx) {
+		int[] t = rireki_hen_tbl[idx];
+		if(t[1] == 2) return sint_get(app, app.scr_hensu, t[0]);
+		return app.scr_hensu[t[0]];
+	}
+
+	/// 目盛り付きゲージ: 行 tbl_idx の満タン値に対する now_cnt の割合を幅 wh で描き、先頭 memori 段階に目盛りを入れる
+	private void memori_gauge_draw(GameLib app, int x, int y, int wh, Int64 now_cnt, int tbl_idx, int memori) {
+		int[] t = gauge_memori_tbl[tbl_idx];
+		int max = t[0] > 0 ? t[0] : 1;
+		int w = (int)(Math.Min(Math.Max(now_cnt, 0), max) * wh / max);
+		fillRectRGB(x, y, wh, 12, 0x7f404040, 0, 1);
+		fillRectRGB(x, y, w, 12, 0x7f00c0ff, 0, 1);
+		for(int k = 0; k < memori && 2 + k * 2 < t.Length; k++) {
+			fillRectRGB(x + (int)((long)t[2 + k * 2] * wh / max) - 1, y - 2, 2, 16, 0x7fffffff, 0, 1);
+		}
+	}
 
 
 

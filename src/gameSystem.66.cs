@@ -2,6 +2,62 @@ using System;
 
 public partial class gameSystem
 {
+	int		menu_ret_snd_cancel_flg = 0;	// 1:メニュー戻りの音を鳴らさない
+	// 課金ショップの状態 (initKakinShop が初期化)
+	int		indexAutoSaveKakinShop = -1;	// 自動セーブのスロット, -1:セーブしない
+	int		memoPhaseKakinShop = -1;		// ポイント案内から戻るグループ
+	bool	isKoukokuClear = false;			// 広告無料化イベント中
+	bool	isDrawButtonKakinPointShop = false;
+	bool	isCheckKakinPoint = false;
+	int		memoKakinPoint;					// 比較用の金ポイント
+	bool	actWaitGoKakinPointThread = false;
+	int		retPhaGoKakinPointThread = -1;
+	// セーブ通知・サンクスダイアログ (空文字列:非表示)
+	string	codeNotifySaveNow = string.Empty;
+	float	timerNotifySaveNow;
+	string	codeThanksDialog = string.Empty;
+	float	timerThanksDialog;
+	int		phaThanksDialog;
+	// セーブ案内キャラ(シャーク)のセリフと表情
+	int		idxSaveCharMsg;
+	int		idxSaveCharHyo;
+	static string[] fukidasiShopMessageTable = {
+		"セーブしておいたよ！", "ポイントで冒険を便利にしよう！", "いつでも待ってるよ！",
+	};
+	static string[] e_fukidasiShopMessageTable = {
+		"Your game is saved!", "Use points to make your journey easier!", "I'll be waiting here!",
+	};
+	// 金ポイント案内 0:広告あり 1:広告なし 2:購入の復元
+	static string[] shopPointInMessageTable = {
+		"金ポイントを購入すると広告が表示されなくなります。\n購入画面へ進みますか？",
+		"金ポイントの購入画面へ進みますか？",
+		"購入の復元を行いますか？",
+	};
+	static string[] e_shopPointInMessageTable = {
+		"Buying gold points also turns off the ads.\nGo to the purchase screen?",
+		"Go to the gold point purchase screen?",
+		"Restore your purchases?",
+	};
+	// セーブ案内キャラの画像 (set1_003, 6 値で 1 パターン)
+	short[] st_bup05_ptn = new short[] {
+		0, 0, 256, 256, 128, 128,
+	};
+	// 課金ポイント購入ボタン (キー 44 は選択位置 2 の決定と同じ)
+	LayoutItem[] layoutItemButtonKakinPointShop = {
+		new LayoutItem(760, 560, 100, 100, 100, 100),
+		new LayoutItem(448, 0, 0, 100, 100, 100, 100, 44),
+		new LayoutItem("ポイント購入", -99999, -99999, 24, 0xffffff, 0, 9),
+	};
+	LayoutItem[] e_layoutItemButtonKakinPointShop = {
+		new LayoutItem(760, 560, 100, 100, 100, 100),
+		new LayoutItem(448, 0, 0, 100, 100, 100, 100, 44),
+		new LayoutItem("Buy Points", -99999, -99999, 24, 0xffffff, 0, 9),
+	};
+	// 課金UPサンクスダイアログ (画面中央)
+	LayoutItem[] layoutItemThanksDialog { get { return new LayoutItem[] {
+		new LayoutItem(480, 320, 100, 100, 100, 100),
+		new LayoutItem(japan ? "お買い上げありがとうございました！" : "Thank you for your purchase!", 0, -12, 24, 0xffffff, 0, 9),
+	}; } }
 /*
   メニュー管理
 */

@@ -4,6 +4,13 @@ using System.Collections.Generic;
 using UnityEngine.UI;
 
 public partial class gameSystem {
+    // 図鑑の表示用の並び (menu_zukan_init が作る)
+    private short[] mon_zukan_narabi_tbl_w;
+    private int mon_zukan_narabi_tbl_w_len;
+    private short[] mon_zukan_atama_tbl_w;
+    private int mon_zukan_atama_tbl_w_len;
+    private short[] otomon_zukan_narabi_tbl_w;
+    private int otomon_zukan_narabi_tbl_w_len;
 
     private short[]  bup12_ptn;
     private short[]  bup13_ptn;
@@ -138,7 +145,7 @@ public partial class gameSystem {
       app.genCnt2 = DateTime.Now.Second % 10 - 1;
       if (app.genCnt2 < 0)
         app.genCnt2 += 10;
-      app.genFlg2 = (byte) 0;
+      app.genFlg2 = (sbyte) 0;
       for (int index = 0; index < 4; ++index)
         app.now_monster_group_tbl[index] = (short) -1;
       int num1 = !app.otomon_zukan_flg ? this.mon_zukan_narabi_tbl_w_len : this.otomon_zukan_narabi_tbl_w_len;
@@ -372,7 +379,7 @@ public partial class gameSystem {
                 this.snd_req_sub(app, gameSystem.KEY_DIR_10, 1);
                 // One is added so that 0 stays free to mean no jump. The result is cast to a byte.
                 app.zukan_jump_flg = (byte) ((uint) (byte) (1 + (int) this.seisoku_point_tbl[(int) app.monster_dat_tbl[0][5], 2]));
-                app.genFlg = (byte) 0;
+                app.genFlg = (sbyte) 0;
                 this.menu_zukan_map_init(app);
               }
             }

@@ -3,11 +3,25 @@ using UnityEditor;
 #endif
 
 using UnityEngine;
+using System.Linq;
 #pragma warning disable 0219
 #pragma warning disable 0168
 #pragma warning disable 0414
 
 public partial class gameSystem{
+	// キー番号 -> キーのビット
+	private static long[] key_def_tbl = System.Linq.Enumerable.Range(0, 64).Select(n => 1L << n).ToArray();
+	// タイトルメニュー (2 は ttlDsp 0 の間は灰色)
+	private static string[] title_str_tbl = { "はじめから", "つづきから", "おまけ", "オプション" };
+	private static string[] e_title_str_tbl = { "New Game", "Continue", "Extras", "Options" };
+	// 図鑑の見出し (マーカー -2-n の n)
+	private static string[] zukan_kasira_str = { "あ", "か", "さ", "た", "な", "は", "ま", "や", "ら", "わ" };
+	private static string[] e_zukan_kasira_str = {
+		"A", "B", "C", "D", "E", "F", "G", "H", "I", "J", "K", "L", "M",
+		"N", "O", "P", "Q", "R", "S", "T", "U", "V", "W", "X", "Y", "Z",
+	};
+	private static string[] otomon_zukan_kasira_str = zukan_kasira_str;
+	private static string[] e_otomon_zukan_kasira_str = e_zukan_kasira_str;
 	private void menu_zukan_ret( GameLib app ){
 		
 		if( app.efe_draw_flg == 0 ){

@@ -5,6 +5,9 @@ using UnityEngine;
 /// ゲームの本体システム
 /// </summary>
 public partial class gameSystem {
+	// ページ窓のタッチ: 押したボタンと位置 (-1:なし)
+	private int page_window_touch_id = -1;
+	private int page_window_touch_idx = -1;
 
 	/// <summary>
 	/// テクスチャ

@@ -28,13 +28,13 @@ public partial class gameSystem
             // key in touch mode, confirms at once.
             if ((app.joyCnt & 1225L) == 0L && (app.joyTrg & 114688L) != 0L)
             {
-                num = gameSystem.get_sc_key_idx(app.joyTrg & 114688L);
+                num = get_sc_key_idx(app.joyTrg & 114688L);
                 if ((int)app.selSubPos != num)
                 {
                     app.selSubPos = unchecked((short)num);
                     if ((int)this.touch_mode == 0)
                     {
-                        gameSystem.snd_req_sub(app, 23, 1);
+                        snd_req_sub(app, 23, 1);
                     }
                     else
                     {
@@ -48,7 +48,7 @@ public partial class gameSystem
             }
             if ((app.joyTrg & 1024L) != 0L || num6 != 0)
             {
-                gameSystem.snd_req_sub(app, 24, 1);
+                snd_req_sub(app, 24, 1);
                 if ((int)app.selSubPos == 1)
                 {
                     if ((int)app.mnuMax != 0)
@@ -72,19 +72,19 @@ public partial class gameSystem
                         app.list_camera_cancel = 0;
                         // Drag buttons are rebuilt for the set list: mnuMax rows, 5 visible,
                         // starting at menu_idx_start.
-                        gameSystem.drag_button_init(1, 1, 358, 85, unchecked((int)app.mnuMax), 5, 1, unchecked((int)app.menu_idx_start));
-                        gameSystem.drag_button_idx_chk(1, unchecked((int)app.menu_idx_start));
+                        drag_button_init(1, 1, 358, 85, unchecked((int)app.mnuMax), 5, 1, unchecked((int)app.menu_idx_start));
+                        drag_button_idx_chk(1, unchecked((int)app.menu_idx_start));
                     }
                     else
                     {
                         app.dialogFlg = 2;
                         if (gameSystem.japan)
                         {
-                            gameSystem.dialog(app, "装備しているジュエルがありません！");
+                            dialog(app, "装備しているジュエルがありません！");
                         }
                         else
                         {
-                            gameSystem.dialog(app, "No jewels to set in rubix!");
+                            dialog(app, "No jewels to set in rubix!");
                         }
                     }
                 }
@@ -95,16 +95,16 @@ public partial class gameSystem
                         app.itemIdx = 0;
                         app.itemIdxSta = 0;
                         app.selSubMnu = 1;
-                        gameSystem.drag_button_init(1, 1, 358, 85, unchecked((int)app.have_item_list_max), 5, 1, unchecked((int)app.itemIdxSta));
-                        gameSystem.drag_button_idx_chk(1, unchecked((int)app.itemIdxSta));
+                        drag_button_init(1, 1, 358, 85, unchecked((int)app.have_item_list_max), 5, 1, unchecked((int)app.itemIdxSta));
+                        drag_button_idx_chk(1, unchecked((int)app.itemIdxSta));
                     }
                     else if (gameSystem.japan)
                     {
-                        gameSystem.dialog(app, "未装備のジュエルを所持していません！");
+                        dialog(app, "未装備のジュエルを所持していません！");
                     }
                     else
                     {
-                        gameSystem.dialog(app, "No unset jewels!");
+                        dialog(app, "No unset jewels!");
                     }
                 }
                 else if ((int)app.selSubPos == 2)
@@ -119,18 +119,18 @@ public partial class gameSystem
                         app.dialogFlg = 2;
                         if (gameSystem.japan)
                         {
-                            gameSystem.dialog(app, "装備しているジュエルがありません！");
+                            dialog(app, "装備しているジュエルがありません！");
                         }
                         else
                         {
-                            gameSystem.dialog(app, "No jewels to set in rubix!");
+                            dialog(app, "No jewels to set in rubix!");
                         }
                     }
                 }
             }
             else if ((app.joyCnt & 1L) != 0L)
             {
-                gameSystem.snd_req_sub(app, 23, 1);
+                snd_req_sub(app, 23, 1);
                 app.selSubPos -= unchecked((short)1);
                 // Up and down wrap around options 0..2.
                 if ((int)app.selSubPos < 0)
@@ -140,7 +140,7 @@ public partial class gameSystem
             }
             else if ((app.joyCnt & 8L) != 0L)
             {
-                gameSystem.snd_req_sub(app, 23, 1);
+                snd_req_sub(app, 23, 1);
                 app.selSubPos += unchecked((short)1);
                 if ((int)app.selSubPos >= 3)
                 {
@@ -168,17 +168,17 @@ public partial class gameSystem
             }
             if ((app.joyTrg & 1024L) != 0L || num6 == 1)
             {
-                gameSystem.snd_req_sub(app, 24, 1);
+                snd_req_sub(app, 24, 1);
                 app.selSubMnu = 0;
                 if ((int)app.selAsk != 0)
                 {
-                    gameSystem.all_del_jewl(app, unchecked((int)app.scr_hensu[269 + (int)app.show_chr]));
-                    gameSystem.jewel_list_reset(app);
+                    all_del_jewl(app, unchecked((int)app.scr_hensu[269 + (int)app.show_chr]));
+                    jewel_list_reset(app);
                 }
             }
             else if ((app.joyCnt & 192L) != 0L)
             {
-                gameSystem.snd_req_sub(app, 23, 1);
+                snd_req_sub(app, 23, 1);
                 app.selAsk = unchecked((sbyte)((int)(~unchecked((int)app.selAsk) & 1)));
             }
         }
@@ -204,15 +204,15 @@ public partial class gameSystem
             int num26;
             if (app.selSubMnu == 1 && (int)app.selEqu == 0)
             {
-                if ((app.joy & 4503599627370496L) != 0L && gameSystem.drag_button_stat_chk(1) == 0)
+                if ((app.joy & 4503599627370496L) != 0L && drag_button_stat_chk(1) == 0)
                 {
                     // Keeps the cursor on the same page row while the analog stick scrolls.
                     // Example: cursor 7 with page start 5 is row 2; if the start moves to 8, the
                     // cursor becomes 10.
                     num = (int)(app.itemIdx - app.itemIdxSta);
-                    gameSystem.analog_item_start_idx_move(app, 2, 168, 309, 96, 0, unchecked((int)app.have_item_list_max), 5, 1, ref app.itemIdxSta);
+                    analog_item_start_idx_move(app, 2, 168, 309, 96, 0, unchecked((int)app.have_item_list_max), 5, 1, ref app.itemIdxSta);
                     app.itemIdx = unchecked((short)((int)app.itemIdxSta + num));
-                    gameSystem.drag_button_idx_chk(1, unchecked((int)app.itemIdxSta));
+                    drag_button_idx_chk(1, unchecked((int)app.itemIdxSta));
                 }
                 else
                 {
@@ -230,7 +230,7 @@ public partial class gameSystem
                         {
                             // get_idx_equ_jewel gives the list index of the set jewel tied to the
                             // key, or a negative value when there is none.
-                            num = this.get_idx_equ_jewel(app, num5, gameSystem.get_sc_key_idx(app.joyTrg & 2199023190016L) - 2);
+                            num = this.get_idx_equ_jewel(app, num5, get_sc_key_idx(app.joyTrg & 2199023190016L) - 2);
                             if (num >= 0)
                             {
                                 num6 = 1;
@@ -268,7 +268,7 @@ public partial class gameSystem
                     }
                     if (num6 == 1 || num6 == 4)
                     {
-                        gameSystem.snd_req_sub(app, 24, 1);
+                        snd_req_sub(app, 24, 1);
                         if ((int)app.mnuMax > 0)
                         {
                             app.jewel_sel_no = unchecked((short)((int)(app.shop_item_list[(int)app.menu_csr] >> 6) & 127));
@@ -296,7 +296,7 @@ public partial class gameSystem
                             }
                             app.genFlg = -1;
                             app.list_camera_cancel = 0;
-                            gameSystem.drag_button_init(1, 1, 358, 85, unchecked((int)app.mnuMax), 5, 1, unchecked((int)app.menu_idx_start));
+                            drag_button_init(1, 1, 358, 85, unchecked((int)app.mnuMax), 5, 1, unchecked((int)app.menu_idx_start));
                             // Opening the set list from the unset list leaves the unset-list
                             // cursor at the top.
                             if (num6 == 4)
@@ -311,17 +311,17 @@ public partial class gameSystem
                             app.dialogFlg = 2;
                             if (gameSystem.japan)
                             {
-                                gameSystem.dialog(app, "装備中のジュエルがありません。");
+                                dialog(app, "装備中のジュエルがありません。");
                             }
                             else
                             {
-                                gameSystem.dialog(app, "No jewels set!");
+                                dialog(app, "No jewels set!");
                             }
                         }
                     }
                     else if ((app.joyCnt & 192L) != 0L)
                     {
-                        gameSystem.snd_req_sub(app, 23, 1);
+                        snd_req_sub(app, 23, 1);
                         app.selCurPos = 0;
                         // Left and right move focus between the list and its tab, and reset the
                         // button cursor.
@@ -329,23 +329,23 @@ public partial class gameSystem
                     }
                     else if (num6 != 5 && num6 != 4)
                     {
-                        app.itemIdx = gameSystem.item_list_ctrl_sub(app, app.itemIdx, app.itemIdxSta, 0, 5, 0, 1);
+                        app.itemIdx = item_list_ctrl_sub(app, app.itemIdx, app.itemIdxSta, 0, 5, 0, 1);
                         if ((app.joyTrg & 1024L) != 0L)
                         {
                             if ((int)app.have_item_list_max > 0)
                             {
-                                gameSystem.snd_req_sub(app, 24, 1);
+                                snd_req_sub(app, 24, 1);
                                 // Equip limit: item_dat_tbl[..][2] is the limit kind, and 0 means
                                 // no limit. Kinds 1 and 2 cap the count chk_jewel_set gives for
                                 // this member. Kind 3 takes its count from chk_jewel_all instead
                                 // and allows only one in the whole party. The size checks run only
                                 // after the limit passes.
-                                num7 = this.chk_jewel_set(app, num5, gameSystem.jewel_idx_get(unchecked((int)app.have_item_list[(int)app.itemIdx])), 1);
-                                num3 = this.jewel_size_chk(app, num5, gameSystem.jewel_idx_get(unchecked((int)app.have_item_list[(int)app.itemIdx])));
-                                num2 = unchecked((int)this.item_dat_tbl[gameSystem.jewel_idx_get(unchecked((int)app.have_item_list[(int)app.itemIdx]))][2]);
+                                num7 = this.chk_jewel_set(app, num5, jewel_idx_get(unchecked((int)app.have_item_list[(int)app.itemIdx])), 1);
+                                num3 = this.jewel_size_chk(app, num5, jewel_idx_get(unchecked((int)app.have_item_list[(int)app.itemIdx])));
+                                num2 = unchecked((int)this.item_dat_tbl[jewel_idx_get(unchecked((int)app.have_item_list[(int)app.itemIdx]))][2]);
                                 if (num2 == 3)
                                 {
-                                    num7 = this.chk_jewel_all(app, gameSystem.jewel_idx_get(unchecked((int)app.have_item_list[(int)app.itemIdx])));
+                                    num7 = this.chk_jewel_all(app, jewel_idx_get(unchecked((int)app.have_item_list[(int)app.itemIdx])));
                                 }
                                 if (num7 != 0 && num2 != 0 && (num2 <= num7 || (num2 == 3 && num7 >= 1)))
                                 {
@@ -354,20 +354,20 @@ public partial class gameSystem
                                     {
                                         if (num2 != 3)
                                         {
-                                            gameSystem.dialog(app, "これ以上、選択したジュエルは装備できません！");
+                                            dialog(app, "これ以上、選択したジュエルは装備できません！");
                                         }
                                         else
                                         {
-                                            gameSystem.dialog(app, "選択したジュエルはパーティに一人しか装備できません！");
+                                            dialog(app, "選択したジュエルはパーティに一人しか装備できません！");
                                         }
                                     }
                                     else if (num2 != 3)
                                     {
-                                        gameSystem.dialog(app, "Cannot set anymore jewels!");
+                                        dialog(app, "Cannot set anymore jewels!");
                                     }
                                     else
                                     {
-                                        gameSystem.dialog(app, "Only 1 in the party can equip it!");
+                                        dialog(app, "Only 1 in the party can equip it!");
                                     }
                                 }
                                 else if (num3 != 0)
@@ -375,11 +375,11 @@ public partial class gameSystem
                                     app.dialogFlg = 2;
                                     if (gameSystem.japan)
                                     {
-                                        gameSystem.dialog(app, "選択したジュエルが配置可能なエリアより大きいです！");
+                                        dialog(app, "選択したジュエルが配置可能なエリアより大きいです！");
                                     }
                                     else
                                     {
-                                        gameSystem.dialog(app, "Selected jewel is larger than area to set it!");
+                                        dialog(app, "Selected jewel is larger than area to set it!");
                                     }
                                 }
                                 else
@@ -409,18 +409,18 @@ public partial class gameSystem
                                         app.selEqu = 1;
                                         app.genFlg = -1;
                                         app.list_camera_cancel = 0;
-                                        gameSystem.drag_button_init(1, 1, 358, 85, unchecked((int)app.mnuMax), 5, 1, unchecked((int)app.menu_idx_start));
+                                        drag_button_init(1, 1, 358, 85, unchecked((int)app.mnuMax), 5, 1, unchecked((int)app.menu_idx_start));
                                     }
                                     else
                                     {
                                         app.dialogFlg = 2;
                                         if (gameSystem.japan)
                                         {
-                                            gameSystem.dialog(app, "選択したジュエルが配置可能なエリアより大きいです！");
+                                            dialog(app, "選択したジュエルが配置可能なエリアより大きいです！");
                                         }
                                         else
                                         {
-                                            gameSystem.dialog(app, "Selected jewel is larger than area to set it!");
+                                            dialog(app, "Selected jewel is larger than area to set it!");
                                         }
                                     }
                                 }
@@ -428,8 +428,8 @@ public partial class gameSystem
                         }
                         else if ((int)app.selCurSubPos == 0)
                         {
-                            gameSystem.jewel_csr_ctrl(app, 5, unchecked((int)app.have_item_list_max), 1);
-                            gameSystem.drag_button_idx_chk(1, unchecked((int)app.itemIdxSta));
+                            jewel_csr_ctrl(app, 5, unchecked((int)app.have_item_list_max), 1);
+                            drag_button_idx_chk(1, unchecked((int)app.itemIdxSta));
                         }
                     }
                 }
@@ -440,7 +440,7 @@ public partial class gameSystem
                 num2 = unchecked((int)(app.jewel_type_sizey - 1));
                 num25 = unchecked((int)app.jewel_sel_pos % 5);
                 num4 = unchecked((int)app.jewel_sel_pos / 5);
-                num22 = gameSystem.drag_ctrl(2, out num21, out num20, out num24, out num23, out num19, false, 7, 6);
+                num22 = drag_ctrl(2, out num21, out num20, out num24, out num23, out num19, false, 7, 6);
                 if (num22 != 18 && num23 != -1)
                 {
                     num18 = unchecked((int)app.jewel_sel_pos + (int)app.jewel_drag_pos_ofs);
@@ -673,7 +673,7 @@ public partial class gameSystem
                         {
                             if (this.chk_jewel_set_area(app, num5, unchecked((int)app.jewel_sel_pos)) != 0)
                             {
-                                gameSystem.snd_req_sub(app, 24, 1);
+                                snd_req_sub(app, 24, 1);
                                 if ((int)app.selEqu == 1)
                                 {
                                     this.set_jewel(app, num5, unchecked((int)app.jewel_sel_pos), unchecked((int)app.jewel_sel_no));
@@ -684,8 +684,8 @@ public partial class gameSystem
                                     // increment, so the count then covers it.
                                     app.shop_item_list[(int)app.mnuMax] = unchecked((short)((int)app.jewel_type_rotate << (int)gameSystem.KEY_DIR_SC_DN | (int)app.jewel_sel_no << 6 | (int)app.jewel_sel_pos));
                                     app.mnuMax++;
-                                    this.item_chk(app, gameSystem.jewel_idx_get(unchecked((int)app.jewel_sel_no)), 0);
-                                    gameSystem.jewel_list_reset(app);
+                                    this.item_chk(app, jewel_idx_get(unchecked((int)app.jewel_sel_no)), 0);
+                                    jewel_list_reset(app);
                                     app.selEqu = 0;
                                     app.selSys = 0;
                                     num = 0;
@@ -707,7 +707,7 @@ public partial class gameSystem
                                     }
                                     this.jewel_efe_set(app, num5, unchecked((int)app.jewel_sel_no), 0);
                                     app.genCnt = 0;
-                                    gameSystem.drag_button_init(1, 1, 358, 85, unchecked((int)app.have_item_list_max), 5, 1, unchecked((int)app.itemIdxSta));
+                                    drag_button_init(1, 1, 358, 85, unchecked((int)app.have_item_list_max), 5, 1, unchecked((int)app.itemIdxSta));
                                 }
                                 else
                                 {
@@ -739,7 +739,7 @@ public partial class gameSystem
                     {
                         if ((app.joyCnt & 1L) != 0L)
                         {
-                            gameSystem.snd_req_sub(app, 23, 1);
+                            snd_req_sub(app, 23, 1);
                             // Up on the top row or down on the bottom row hands the cursor to the
                             // side buttons. Left and right just stop at the edges.
                             if (num4 > 0)
@@ -754,7 +754,7 @@ public partial class gameSystem
                         }
                         else if ((app.joyCnt & 8L) != 0L)
                         {
-                            gameSystem.snd_req_sub(app, 23, 1);
+                            snd_req_sub(app, 23, 1);
                             if (num4 + num2 < unchecked((int)app.hurts_size_y - 1))
                             {
                                 app.jewel_sel_pos += unchecked((short)5);
@@ -769,13 +769,13 @@ public partial class gameSystem
                         {
                             if (num25 > 0)
                             {
-                                gameSystem.snd_req_sub(app, 23, 1);
+                                snd_req_sub(app, 23, 1);
                                 app.jewel_sel_pos -= unchecked((short)1);
                             }
                         }
                         else if ((app.joyCnt & 64L) != 0L)
                         {
-                            gameSystem.snd_req_sub(app, 23, 1);
+                            snd_req_sub(app, 23, 1);
                             if (num25 + num3 < unchecked((int)app.hurts_size_x - 1))
                             {
                                 app.jewel_sel_pos += unchecked((short)1);
@@ -784,12 +784,12 @@ public partial class gameSystem
                     }
                     else if ((app.joyCnt & 9L) != 0L)
                     {
-                        gameSystem.snd_req_sub(app, 23, 1);
+                        snd_req_sub(app, 23, 1);
                         app.selGrp = 0;
                     }
                     else if ((app.joyCnt & 64L) != 0L)
                     {
-                        gameSystem.snd_req_sub(app, 23, 1);
+                        snd_req_sub(app, 23, 1);
                         app.selCurPos -= unchecked((short)1);
                         if ((int)app.selCurPos < 0)
                         {
@@ -798,7 +798,7 @@ public partial class gameSystem
                     }
                     else if ((app.joyCnt & 128L) != 0L)
                     {
-                        gameSystem.snd_req_sub(app, 23, 1);
+                        snd_req_sub(app, 23, 1);
                         app.selCurPos += unchecked((short)1);
                         if ((int)app.selCurPos >= unchecked((int)app.jewel_sub_button_max))
                         {
@@ -828,7 +828,7 @@ public partial class gameSystem
                         }
                         if (num16 < 4)
                         {
-                            gameSystem.snd_req_sub(app, 24, 1);
+                            snd_req_sub(app, 24, 1);
                             this.jewel_type_area_set(app, app.jewel_sel_no, num11);
                             // The new size may hang over the board, so the position is pulled left
                             // and up just enough. Example on a 5 by 5 board: column 3 with new
@@ -848,7 +848,7 @@ public partial class gameSystem
                     }
                     else if ((int)app.selEqu == 2 && ((app.joyTrg & 32768L) != 0L || num7 == 2))
                     {
-                        gameSystem.snd_req_sub(app, 24, 1);
+                        snd_req_sub(app, 24, 1);
                         app.selGrp = 0;
                         // The removed entry is marked -1 before jewel_soubi_list_set rebuilds the
                         // list, and the saved slots are rewritten from the rebuilt list. The
@@ -869,8 +869,8 @@ public partial class gameSystem
                             num++;
                         }
                         this.jewel_efe_set(app, num5, unchecked((int)app.jewel_sel_no), 1);
-                        this.item_chk(app, gameSystem.jewel_idx_get(unchecked((int)app.jewel_sel_no)), 1);
-                        gameSystem.jewel_list_reset(app);
+                        this.item_chk(app, jewel_idx_get(unchecked((int)app.jewel_sel_no)), 1);
+                        jewel_list_reset(app);
                         // With no set jewels left, the set list has nothing to show, so control
                         // returns to the unset list.
                         if ((int)app.mnuMax <= 0)
@@ -881,7 +881,7 @@ public partial class gameSystem
                             app.selEqu = 0;
                             app.genFlg = unchecked((sbyte)1);
                             app.list_camera_cancel = 0;
-                            gameSystem.drag_button_init(1, 1, 358, 85, unchecked((int)app.have_item_list_max), 5, 1, unchecked((int)app.itemIdxSta));
+                            drag_button_init(1, 1, 358, 85, unchecked((int)app.have_item_list_max), 5, 1, unchecked((int)app.itemIdxSta));
                         }
                         else
                         {
@@ -889,14 +889,14 @@ public partial class gameSystem
                             app.jewel_sel_pos = unchecked((byte)((int)app.shop_item_list[(int)app.menu_csr] & 63));
                             this.jewel_type_area_set(app, app.jewel_sel_no, unchecked((int)((short)((app.shop_item_list[(int)app.menu_csr] >> (int)gameSystem.KEY_DIR_SC_DN & 7) - 1))));
                             app.selEqu = 3;
-                            gameSystem.drag_button_init(1, 1, 358, 85, unchecked((int)app.mnuMax), 5, 1, unchecked((int)app.menu_idx_start));
+                            drag_button_init(1, 1, 358, 85, unchecked((int)app.mnuMax), 5, 1, unchecked((int)app.menu_idx_start));
                         }
                     }
                 }
             }
             else if (app.selEqu == 3)
             {
-                if ((app.joy & 4503599627370496L) != 0L && gameSystem.drag_button_stat_chk(1) == 0)
+                if ((app.joy & 4503599627370496L) != 0L && drag_button_stat_chk(1) == 0)
                 {
                     // The shared list helpers work on itemIdx and itemIdxSta. The set-list cursor
                     // and page start are swapped into them, and the unset-list values are put back
@@ -907,9 +907,9 @@ public partial class gameSystem
                     app.itemIdx = app.menu_csr;
                     app.itemIdxSta = app.menu_idx_start;
                     num4 = unchecked((int)(app.itemIdx - app.itemIdxSta));
-                    gameSystem.analog_item_start_idx_move(app, 2, 168, 309, 96, 0, unchecked((int)app.mnuMax), 5, 1, ref app.itemIdxSta);
+                    analog_item_start_idx_move(app, 2, 168, 309, 96, 0, unchecked((int)app.mnuMax), 5, 1, ref app.itemIdxSta);
                     app.itemIdx = unchecked((short)((int)app.itemIdxSta + num4));
-                    gameSystem.drag_button_idx_chk(1, unchecked((int)app.itemIdxSta));
+                    drag_button_idx_chk(1, unchecked((int)app.itemIdxSta));
                     app.menu_csr = app.itemIdx;
                     app.menu_idx_start = app.itemIdxSta;
                     app.itemIdx = unchecked((short)num);
@@ -936,14 +936,14 @@ public partial class gameSystem
                     {
                         if ((app.joyCnt & 192L) != 0L)
                         {
-                            gameSystem.snd_req_sub(app, 23, 1);
+                            snd_req_sub(app, 23, 1);
                             app.selCurSubPos = unchecked((short)((int)~app.selCurSubPos & 1));
                             app.selCurPos = 0;
                         }
                     }
                     else if ((app.joyTrg & 16384L) != 0L || num7 == 1)
                     {
-                        gameSystem.snd_req_sub(app, 24, 1);
+                        snd_req_sub(app, 24, 1);
                         if ((int)app.have_item_list_max != 0)
                         {
                             app.genCnt = 0;
@@ -955,25 +955,25 @@ public partial class gameSystem
                             app.selSubPos = unchecked((short)0);
                             app.itemIdx = 0;
                             app.itemIdxSta = 0;
-                            gameSystem.drag_button_init(1, 1, 358, 85, unchecked((int)app.have_item_list_max), 5, 1, unchecked((int)app.itemIdxSta));
-                            gameSystem.drag_button_idx_chk(1, unchecked((int)app.itemIdxSta));
+                            drag_button_init(1, 1, 358, 85, unchecked((int)app.have_item_list_max), 5, 1, unchecked((int)app.itemIdxSta));
+                            drag_button_idx_chk(1, unchecked((int)app.itemIdxSta));
                         }
                         else
                         {
                             app.dialogFlg = 2;
                             if (gameSystem.japan)
                             {
-                                gameSystem.dialog(app, "未装備のジュエルを所持していません！");
+                                dialog(app, "未装備のジュエルを所持していません！");
                             }
                             else
                             {
-                                gameSystem.dialog(app, "No unset jewels!");
+                                dialog(app, "No unset jewels!");
                             }
                         }
                     }
                     else if ((app.joyTrg & 2199023190016L) != 0L)
                     {
-                        num = gameSystem.get_sc_key_idx(app.joyTrg & 2199023190016L) - 2;
+                        num = get_sc_key_idx(app.joyTrg & 2199023190016L) - 2;
                         num2 = unchecked((int)app.menu_csr);
                         num = this.get_idx_equ_jewel(app, num5, num);
                         if (num >= 0)
@@ -995,8 +995,8 @@ public partial class gameSystem
                                 app.jewel_sel_pos = unchecked((byte)((int)app.shop_item_list[(int)app.menu_csr] & 63));
                                 this.jewel_type_area_set(app, app.jewel_sel_no, unchecked((int)((short)((app.shop_item_list[(int)app.menu_csr] >> (int)gameSystem.KEY_DIR_SC_DN & 7) - 1))));
                             }
-                            gameSystem.drag_button_init(1, 1, 358, 85, unchecked((int)app.mnuMax), 5, 1, unchecked((int)app.menu_idx_start));
-                            gameSystem.drag_button_idx_chk(1, unchecked((int)app.menu_idx_start));
+                            drag_button_init(1, 1, 358, 85, unchecked((int)app.mnuMax), 5, 1, unchecked((int)app.menu_idx_start));
+                            drag_button_idx_chk(1, unchecked((int)app.menu_idx_start));
                         }
                     }
                     if (num7 == 0 && (int)app.mnuMax != 0)
@@ -1008,7 +1008,7 @@ public partial class gameSystem
                             num3 = unchecked((int)app.itemIdxSta);
                             app.itemIdx = app.menu_csr;
                             app.itemIdxSta = app.menu_idx_start;
-                            app.itemIdx = gameSystem.item_list_ctrl_sub(app, app.itemIdx, app.itemIdxSta, 2, 5, 0, 1);
+                            app.itemIdx = item_list_ctrl_sub(app, app.itemIdx, app.itemIdxSta, 2, 5, 0, 1);
                             app.menu_csr = app.itemIdx;
                             app.menu_idx_start = app.itemIdxSta;
                             app.itemIdx = unchecked((short)num);
@@ -1024,21 +1024,21 @@ public partial class gameSystem
                         // mode.
                         if ((app.joyTrg & 1024L) != 0L || num6 != 0)
                         {
-                            gameSystem.snd_req_sub(app, 24, 1);
+                            snd_req_sub(app, 24, 1);
                             app.selEqu = 2;
                             this.del_jewel(app, num5, unchecked((sbyte)((int)app.jewel_sel_pos)), app.jewel_sel_no);
                         }
                         else if (app.selEqu == 3)
                         {
                             num2 = unchecked((int)app.menu_csr);
-                            gameSystem.jewel_csr_ctrl(app, 5, unchecked((int)app.mnuMax), 0);
+                            jewel_csr_ctrl(app, 5, unchecked((int)app.mnuMax), 0);
                             if (num2 != unchecked((int)app.menu_csr))
                             {
                                 app.jewel_sel_no = unchecked((short)((int)(app.shop_item_list[(int)app.menu_csr] >> 6) & 127));
                                 app.jewel_sel_pos = unchecked((byte)((int)app.shop_item_list[(int)app.menu_csr] & 63));
                                 this.jewel_type_area_set(app, app.jewel_sel_no, unchecked((int)((short)((app.shop_item_list[(int)app.menu_csr] >> (int)gameSystem.KEY_DIR_SC_DN & 7) - 1))));
                             }
-                            gameSystem.drag_button_idx_chk(1, unchecked((int)app.menu_idx_start));
+                            drag_button_idx_chk(1, unchecked((int)app.menu_idx_start));
                         }
                     }
                 }
@@ -1096,7 +1096,7 @@ public partial class gameSystem
                 else
                 {
                     // Subtracting 27 (KEY_DIR_13) from the key index gives the party slot.
-                    num = gameSystem.get_sc_key_idx(app.joyTrg & 68169720922112L) - 27;
+                    num = get_sc_key_idx(app.joyTrg & 68169720922112L) - 27;
                 }
                 if ((int)app.show_chr != num)
                 {
@@ -1104,11 +1104,11 @@ public partial class gameSystem
                     // Shoulder buttons play the cursor sound, direct keys the confirm sound.
                     if (num6 != 0)
                     {
-                        gameSystem.snd_req_sub(app, 23, 1);
+                        snd_req_sub(app, 23, 1);
                     }
                     else
                     {
-                        gameSystem.snd_req_sub(app, 24, 1);
+                        snd_req_sub(app, 24, 1);
                     }
                     // In the set list, or while moving a jewel, a member with no set jewels cannot
                     // be picked. A dialog shows instead and show_chr stays.
@@ -1119,8 +1119,8 @@ public partial class gameSystem
                         array2[0] = unchecked((int)app.itemIdx);
                         array2[1] = unchecked((int)app.itemIdxSta);
                         app.show_chr = unchecked((sbyte)num);
-                        gameSystem.jewel_list_set(app, unchecked((int)app.scr_hensu[269 + (int)app.show_chr]));
-                        app.jewel_drag_flg = unchecked((sbyte)0);
+                        jewel_list_set(app, unchecked((int)app.scr_hensu[269 + (int)app.show_chr]));
+                        app.jewel_drag_flg = unchecked((byte)0);
                         num = 0;
                         // Board size comes from row 0 or 1 of hurts_type_size_tbl, chosen by
                         // whether sys_save[135 + id] is set for the member.
@@ -1154,8 +1154,8 @@ public partial class gameSystem
                                 app.selEqu = 3;
                                 app.genFlg = -1;
                                 app.list_camera_cancel = 0;
-                                gameSystem.drag_button_init(1, 1, 358, 85, unchecked((int)app.mnuMax), 5, 1, unchecked((int)app.menu_idx_start));
-                                gameSystem.drag_button_idx_chk(1, unchecked((int)app.menu_idx_start));
+                                drag_button_init(1, 1, 358, 85, unchecked((int)app.mnuMax), 5, 1, unchecked((int)app.menu_idx_start));
+                                drag_button_idx_chk(1, unchecked((int)app.menu_idx_start));
                                 if ((int)app.mnuMax != 0)
                                 {
                                     app.jewel_sel_no = unchecked((short)((int)(app.shop_item_list[(int)app.menu_csr] >> 6) & 127));
@@ -1180,11 +1180,11 @@ public partial class gameSystem
                         app.dialogFlg = 2;
                         if (gameSystem.japan)
                         {
-                            gameSystem.dialog(app, "装備しているジュエルがありません！");
+                            dialog(app, "装備しているジュエルがありません！");
                         }
                         else
                         {
-                            gameSystem.dialog(app, "No jewels set!");
+                            dialog(app, "No jewels set!");
                         }
                     }
                 }

@@ -299,16 +299,16 @@ public partial class gameSystem
 					}
 				} else {
 					
-					sel_fast	= chk_jewel_set(app, chr, ana_zoku1[efe0, 0]);
+					sel_fast	= chk_jewel_set(app, chr, ana_zoku1[efe0, 0], 0);
 					
-					sel_second	= chk_jewel_set(app, chr, ana_zoku1[efe0, 1]);
+					sel_second	= chk_jewel_set(app, chr, ana_zoku1[efe0, 1], 0);
 					
 					// When the second jewel of this attribute is not equipped, both slots are
 					// rebuilt from the jewels still equipped.
 					if ( sel_second == 0 ) {
 						
 						efe1 = 0;
-						if ( chk_jewel_set(app, chr, ana_zoku1[3, 0]) > 0 ) {
+						if ( chk_jewel_set(app, chr, ana_zoku1[3, 0], 0) > 0 ) {
 							efe1 = jewel_efe_tbl[jewel_have_tbl_idx_get(ana_zoku1[3, 0])][2];
 						}
 						
@@ -323,13 +323,13 @@ public partial class gameSystem
 							
 							if ( app.scr_hensu[864 + chr * 4] != j ) {
 								
-								if ( chk_jewel_set ( app, chr, ana_zoku1[j, 1]) != 0) {
+								if ( chk_jewel_set(app, chr, ana_zoku1[j, 1], 0) != 0) {
 									app.scr_hensu[865 + chr * 4 + ct0] = (short)j;
 									// 840 + ct0 * 8 pairs each level with its slot: ct0 0 gives
 									// 840 for slot 865, ct0 1 gives 848 for slot 866.
 									app.scr_hensu[840 + chr + ct0 * 8] = 99;
 									++ct0;
-								} else if ( chk_jewel_set ( app, chr, ana_zoku1[j, 0]) != 0) {
+								} else if ( chk_jewel_set(app, chr, ana_zoku1[j, 0], 0) != 0) {
 									
 									app.scr_hensu[865 + chr * 4 + ct0] = (short)j;
 									app.scr_hensu[840 + chr + ct0 * 8] = KEY_DIR_ANA_ALL;
@@ -383,7 +383,7 @@ public partial class gameSystem
 			
 			for ( i = 62; i < 100; ++i) {
 				
-				if ( chk_jewel_set(app, chr, i) != 0 ) {
+				if ( chk_jewel_set(app, chr, i, 0) != 0 ) {
 					ret = 1;
 					break;
 				}

@@ -5,6 +5,72 @@ public partial class gameSystem{
     private int[][] chart_chk_tbl;
     private short[] ace_fbx_chg_tbl;
 
+    // 3Dモデルのスロット (0-8 味方, 9-14 敵, 21-116 装飾, 118-131 影)
+    public GameObject[] cobj_data_obj=new GameObject[132];
+    public GameObject[] gobj3d_tbl=new GameObject[132];       // 読込元のモデル
+    public string[] keep_read_fbx_name=new string[132];       // スロットに読込済みのファイル名
+    public string[] cobj_ply_motion_name=new string[132];     // スロットで再生中のモーション名
+    public bool btl_release_tex_flg;
+    public bool btl_release_tex_flg2;
+
+    // モデル読込。同じ名前が読込済みならそのまま使う
+    public void fbx_data_read(int idx,string name){
+        if(cobj_data_obj[idx]!=null&&keep_read_fbx_name[idx]==name){
+            return;
+        }
+        if(cobj_data_obj[idx]!=null){
+            UnityEngine.Object.Destroy(cobj_data_obj[idx]);
+            cobj_data_obj[idx]=null;
+        }
+        string bundle_name=get_data_bundle_name(name);
+        if(bundle_name!=null){
+            AssetBundle assetBundle=AssetBundle.LoadFromFile(bundle_name);
+            gobj3d_tbl[idx]=assetBundle.LoadAsset(name) as GameObject;
+            assetBundle.Unload(false);
+        }
+        else{
+            gobj3d_tbl[idx]=Resources.Load(name) as GameObject;
+        }
+        keep_read_fbx_name[idx]=name;
+        cobj_ply_motion_name[idx]=string.Empty;
+        if(gobj3d_tbl[idx]!=null){
+            cobj_data_obj[idx]=(GameObject)UnityEngine.Object.Instantiate(gobj3d_tbl[idx]);
+        }
+    }
+
+    // child のモデルを parent のモデル内の name のノードにつなぐ
+    public void obj_parent_set(int parent,int child,string name){
+        if(cobj_data_obj[parent]==null||cobj_data_obj[child]==null){
+            return;
+        }
+        Transform node=cobj_data_obj[parent].transform;
+        foreach(Transform t in cobj_data_obj[parent].GetComponentsInChildren<Transform>()){
+            if(t.name==name){
+                node=t;
+                break;
+            }
+        }
+        cobj_data_obj[child].transform.parent=node;
+        cobj_data_obj[child].transform.localPosition=Vector3.zero;
+        cobj_data_obj[child].transform.localRotation=Quaternion.identity;
+    }
+
+    // モデルの全レンダラーにマテリアルを設定。tex_idx が負ならレンダラーのテクスチャのまま
+    public void set_material(int obj_idx,int tex_idx,int dblend,int flg,int reset_mode){
+        if(cobj_data_obj[obj_idx]==null){
+            return;
+        }
+        Material mat=makeMaterial(0,1,dblend,1,(tex_idx>=0)?flg:0,0,0,tex_idx,reset_mode);
+        if(mat==null){
+            return;
+        }
+        foreach(Renderer rend in cobj_data_obj[obj_idx].GetComponentsInChildren<Renderer>()){
+            Texture tex=(tex_idx>=0)?tex_tbl[tex_idx]:rend.material.mainTexture;
+            rend.material=new Material(mat);
+            rend.material.mainTexture=tex;
+        }
+    }
+
     private void btl_alpha_pos_rreset(GameLib app){
         int cnt;
         // For these camera types only the acting character, the head of the action queue, is

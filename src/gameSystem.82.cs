@@ -5,6 +5,7 @@ using UnityEngine.UI;
 public partial class gameSystem
 {
 	private short[,] sub_quest_mon_cnt;
+	public sbyte res_unload_req_flg;		// 1: 使わなくなったリソースの解放要求
 
 	/// <summary>
 	/// Puts combatant idx into the dead state. idx below btl_ply_max is a player; any other idx is

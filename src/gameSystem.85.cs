@@ -1,6 +1,13 @@
 using UnityEngine;
 
 public partial class gameSystem  {
+
+	// ダメージ数字の浮き上がり (カウンタ 14 から 0 へ、添字は 14 - カウンタ)
+	private int[] dam_move = { 0, 6, 12, 17, 21, 24, 26, 27, 26, 24, 22, 21, 20, 20, 20 };
+	// 上昇表示の浮き上がり (添字は 6 - カウンタ)
+	private int[] up_move = { 0, 5, 10, 14, 17, 19, 20 };
+	// 複数ダメージの表示位置 [x,y] (dam_draw_position 0-6)
+	private int[] multi_dam_pos = { 0, 0, -40, -30, 40, -30, -40, 30, 40, 30, 0, -60, 0, 60 };
 	// ダメージ関数
 	void dam_draw(GameLib app) {
 		int j,k,l;

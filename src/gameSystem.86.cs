@@ -23,7 +23,7 @@ public partial class gameSystem
 	
 
 
-	public byte[]cobj_ani_type = new byte[]{0,0,0,0,0,0};
+	public byte[]cobj_ani_type = new byte[132];	// cobj_data_obj のスロットごと
 	/// <summary>
 	/// Runs once per chest: only for monster slots with enemy numbers 220 to 225, not yet opened
 	/// and with btl_chr_agl 0, which it then sets from takara_spd. The animation object id is the

@@ -2,6 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 public partial class gameSystem{
+	private string del_motion_name = "";	// 消すモーション名
 
 
 
@@ -424,7 +425,7 @@ public partial class gameSystem{
 	    app.reflect_cnt =0;	//物理・魔法反射回数初期化
 	    app.reflect_cnt_keep =0;
 	    app.double_atk_death_time =-1;
-	    app.mov_chk_cnt = app.efe_chk_cnt = 0;
+	    app.mov_chk_cnt = (sbyte)(app.efe_chk_cnt = 0);
 	    app.btlaniTime2= -1;
 	    app.btl_shouhi_hp	 	=app.btl_shouhi_ep =0;
 

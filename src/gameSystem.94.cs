@@ -5,6 +5,12 @@ using UnityEngine.UI;
 using System.Security.Cryptography;
 
 public partial class gameSystem {
+
+	// 全滅メニュー [0:復活 1:リトライ 2:終了 3:アイテムで復活]。2 は逃走可の戦闘でタイトルへ、それ以外はあきらめる
+	private string[] retry_str = { "復活する", "リトライ", "タイトルへ", "アイテムで復活" };
+	private string[] e_retry_str = { "Revive", "Retry", "Back to title", "Revive with item" };
+	private string[] retry_str2 = { "復活する", "リトライ", "あきらめる", "アイテムで復活" };
+	private string[] e_retry_str2 = { "Revive", "Retry", "Give up", "Revive with item" };
 /// <summary>
 /// Runs only when the roll succeeds. A rnd of 100 or more passes whenever the roll falls in 0..99,
 /// and 200 also keeps the -50 value against enemies.
@@ -26,10 +32,10 @@ void para_all_down_set(GameLib app,int idx,int dat,int rnd,int wait,int mode) {
 		
 		// The four stats share one change value, and each wait is pushed later so the four changes
 		// play one after another.
-		para_chg_dat_set(app,idx,minus_num,wait,4,5,8,GSYS.KEY_DIR_1,nage_sita,1);
-		para_chg_dat_set(app,idx,minus_num,wait+GSYS.KEY_DIR_SC_UP,5,5,8,GSYS.KEY_DIR_2,nage_sita,1);
-		para_chg_dat_set(app,idx,minus_num,wait+GSYS.KEY_DIR_10,7,5,8,GSYS.KEY_DIR_4,nage_sita,1);
-		para_chg_dat_set(app,idx,minus_num,wait+GSYS.KEY_DIR_22,6,5,8,GSYS.KEY_DIR_3,nage_sita,1);
+		para_chg_dat_set(app,idx,minus_num,wait,4,5,8,KEY_DIR_1,nage_sita,1);
+		para_chg_dat_set(app,idx,minus_num,wait+KEY_DIR_SC_UP,5,5,8,KEY_DIR_2,nage_sita,1);
+		para_chg_dat_set(app,idx,minus_num,wait+KEY_DIR_10,7,5,8,KEY_DIR_4,nage_sita,1);
+		para_chg_dat_set(app,idx,minus_num,wait+KEY_DIR_22,6,5,8,KEY_DIR_3,nage_sita,1);
 		
 		app.attack_hit_flg = true;
 		
@@ -42,10 +48,10 @@ void para_all_down_set(GameLib app,int idx,int dat,int rnd,int wait,int mode) {
 /// </summary>
 void para_all_up_set(GameLib app,int idx,int dat,int wait) {
 	
-	para_chg_dat_set(app,idx,dat,wait,0,5,8,11,GSYS.KEY_DIR_ANA_ALL,1);
-	para_chg_dat_set(app,idx,dat,wait+GSYS.KEY_DIR_SC_UP,1,5,8,GSYS.KEY_DIR_SC_UP,GSYS.KEY_DIR_ANA_ALL,1);
-	para_chg_dat_set(app,idx,dat,wait+GSYS.KEY_DIR_10,2,5,8,GSYS.KEY_DIR_SC_DN,GSYS.KEY_DIR_ANA_ALL,1);
-	para_chg_dat_set(app,idx,dat,wait+GSYS.KEY_DIR_22,3,5,8,14,GSYS.KEY_DIR_ANA_ALL,1);
+	para_chg_dat_set(app,idx,dat,wait,0,5,8,11,KEY_DIR_ANA_ALL,1);
+	para_chg_dat_set(app,idx,dat,wait+KEY_DIR_SC_UP,1,5,8,KEY_DIR_SC_UP,KEY_DIR_ANA_ALL,1);
+	para_chg_dat_set(app,idx,dat,wait+KEY_DIR_10,2,5,8,KEY_DIR_SC_DN,KEY_DIR_ANA_ALL,1);
+	para_chg_dat_set(app,idx,dat,wait+KEY_DIR_22,3,5,8,14,KEY_DIR_ANA_ALL,1);
 	
 }
 	/// <summary>
@@ -245,7 +251,7 @@ void bad_stat_del(GameLib app,int idx) {
 					app.battle_flg = true;
 					app.battle_end_flg = false;
 					app.scr_flg[KEY_DIR_24] = 0;
-					if (GSYS.japan) {
+					if (japan) {
 						btl_msg_log_set(app,"全回復で復活！！",string.Empty,60);
 					}
 					else {
@@ -371,7 +377,7 @@ void bad_stat_del(GameLib app,int idx) {
 			GSYS.sys_key_req(14+i,80,184+i*82-9+82,800,KEY_DIR_MOVE,1,2);
 			app.sys_key_req_hosei_flg = 1;
 			if ((app.btl_esc_flg) || ((app.scr_hensu[276] != 0) && (app.scr_hensu[277] != 2))) {
-				if (GSYS.japan) {
+				if (japan) {
 					// String index 3 is the item-revive label, shown on entry 0 in place of index
 					// 0 when item 393 is held.
 					if ((GSYS.get_have_item_num(app,393,1) > 0) && (i == 0)) {
@@ -391,7 +397,7 @@ void bad_stat_del(GameLib app,int idx) {
 				}
 			}
 			else {
-				if (GSYS.japan) {
+				if (japan) {
 					if ((GSYS.get_have_item_num(app,393,1) > 0) && (i == 0)) {
 						drawString_sub(app,retry_str2[3],480,186+i*82+82,cmode);
 					}

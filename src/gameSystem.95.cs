@@ -112,7 +112,7 @@ if (app.def_chr_obj_num<app.sys_save[43])
         // Zero becomes 2; any nonzero value is kept.
         if (app.scr_hensu[261]==0)
         {
-            app.scr_hensu[261]=(int)(app.scr_hensu[261]+2);
+            app.scr_hensu[261]=(short)(app.scr_hensu[261]+2);
         }
         app.scr_flg[59]=((sbyte)0);
         app.snow_btl_map_flg=(false);
@@ -290,7 +290,7 @@ if (app.def_chr_obj_num<app.sys_save[43])
         app.emy_iwa_num=((sbyte)0);
         app.emy_takara_num=((sbyte)0);
         app.gamPha=(75);
-        app.ply_fbx_load_idx=((sbyte)0);
+        app.ply_fbx_load_idx=((byte)0);
         draw_now_loading(app,app.sysTim,b_icade_col_par_get());
     }
 }

@@ -1,5 +1,13 @@
 public partial class gameSystem
 {
+
+	// ビット 0x40 (mnuFlg で 0x40 を消す箇所、char_font_set のエフェクト入力ビット) として使われる値
+	public const int USER_KEY_BUTTON_MAX = 64;
+	// 属性名 (6 属性、アイコン 75-80 の順)
+	private string[] zoku_name_tbl = { "属性１", "属性２", "属性３", "属性４", "属性５", "属性６" };
+	private string[] e_zoku_name_tbl = { "Element 1", "Element 2", "Element 3", "Element 4", "Element 5", "Element 6" };
+	// 属性ランク 0-98 から次のランクまでに要るポイント
+	private short[] ply_next_skill_lv = { 10,20,30,40,50,60,70,80,90,100,110,120,130,140,150,160,170,180,190,200,210,220,230,240,250,260,270,280,290,300,310,320,330,340,350,360,370,380,390,400,410,420,430,440,450,460,470,480,490,500,510,520,530,540,550,560,570,580,590,600,610,620,630,640,650,660,670,680,690,700,710,720,730,740,750,760,770,780,790,800,810,820,830,840,850,860,870,880,890,900,910,920,930,940,950,960,970,980,990 };
 	/// <summary>
 	/// Draws one frame of the results screen and also advances the banner counters and applies
 	/// level, rank and skill gains, so each call moves the screen state forward by one frame.
@@ -424,11 +432,11 @@ public partial class gameSystem
 				{
 					if (gameSystem.japan)
 					{
-						text = string.Format("{0}を習得！", this.skill_name_tbl[(int)(app.btl_get_skill[i][(int)app.get_skill_tbl_idx[i]] - 1)]);
+						text = string.Format("{0}を習得！", skill_name_tbl[(int)(app.btl_get_skill[i][(int)app.get_skill_tbl_idx[i]] - 1)]);
 					}
 					else
 					{
-						text = string.Format("{0} learned!", this.e_skill_name_tbl[(int)(app.btl_get_skill[i][(int)app.get_skill_tbl_idx[i]] - 1)]);
+						text = string.Format("{0} learned!", e_skill_name_tbl[(int)(app.btl_get_skill[i][(int)app.get_skill_tbl_idx[i]] - 1)]);
 					}
 					this.window_draw(app, j + num4, k + 116, 414, KEY_DIR_ANA_ALL4, KEY_DIR_2, 3, 100);
 					this.draw_ptn_sub2(app, this.get_skill_icon((int)(app.btl_get_skill[i][(int)app.get_skill_tbl_idx[i]] - 1)), j + KEY_DIR_20 + num4, k + 116 + 6, KEY_DIR_ALL, KEY_DIR_ALL, 0, 100, 100, 0, 0, 0, 0, 0, 0);
@@ -440,11 +448,11 @@ public partial class gameSystem
 				{
 					if (gameSystem.japan)
 					{
-						text = string.Format("{0}を習得！", this.skill_name_tbl[(int)(app.btl_get_skill[i][(int)(app.get_skill_tbl_idx[i] - 1)] - 1)]);
+						text = string.Format("{0}を習得！", skill_name_tbl[(int)(app.btl_get_skill[i][(int)(app.get_skill_tbl_idx[i] - 1)] - 1)]);
 					}
 					else
 					{
-						text = string.Format("{0} learned!", this.e_skill_name_tbl[(int)(app.btl_get_skill[i][(int)(app.get_skill_tbl_idx[i] - 1)] - 1)]);
+						text = string.Format("{0} learned!", e_skill_name_tbl[(int)(app.btl_get_skill[i][(int)(app.get_skill_tbl_idx[i] - 1)] - 1)]);
 					}
 					this.window_draw(app, j + num4, k + 116, 414, KEY_DIR_ANA_ALL4, KEY_DIR_2, 3, 100);
 					this.draw_ptn_sub2(app, this.get_skill_icon((int)(app.btl_get_skill[i][(int)(app.get_skill_tbl_idx[i] - 1)] - 1)), j + KEY_DIR_20 + num4, k + 116 + 6, KEY_DIR_ALL, KEY_DIR_ALL, 0, 100, 100, 0, 0, 0, 0, 0, 0);
@@ -561,11 +569,11 @@ public partial class gameSystem
 					string empty = string.Empty;
 					if (gameSystem.japan)
 					{
-						empty = string.Format("{0}を習得！", this.skill_name_tbl[(int)(app.btl_get_skill[i][(int)app.get_skill_tbl_idx[i]] - 1)]);
+						empty = string.Format("{0}を習得！", skill_name_tbl[(int)(app.btl_get_skill[i][(int)app.get_skill_tbl_idx[i]] - 1)]);
 					}
 					else
 					{
-						empty = string.Format("{0} learned!", this.e_skill_name_tbl[(int)(app.btl_get_skill[i][(int)app.get_skill_tbl_idx[i]] - 1)]);
+						empty = string.Format("{0} learned!", e_skill_name_tbl[(int)(app.btl_get_skill[i][(int)app.get_skill_tbl_idx[i]] - 1)]);
 					}
 					this.window_draw(app, j + num4, k + 116, 414, KEY_DIR_ANA_ALL4, KEY_DIR_2, 3, 100);
 					this.draw_ptn_sub2(app, this.get_skill_icon((int)(app.btl_get_skill[i][(int)app.get_skill_tbl_idx[i]] - 1)), j + KEY_DIR_20 + num4, k + 116 + 6, KEY_DIR_ALL, KEY_DIR_ALL, 0, 100, 100, 0, 0, 0, 0, 0, 0);
@@ -821,7 +829,7 @@ public partial class gameSystem
 		}
 		// The item list waits until phase bit 2 is set, at least one item was won, and no battle
 		// effect is still playing.
-		if ((app.result_phase & 2) != 0 && app.get_item_cnt > 0 && (app.battle_efe_idx == -1 || gameSystem.shared_data.efe_buff_data_efe_no[(int)app.battle_efe_idx] == -1))
+		if ((app.result_phase & 2) != 0 && app.get_item_cnt > 0 && (app.battle_efe_idx == -1 || shared_data.efe_buff_data_efe_no[(int)app.battle_efe_idx] == -1))
 		{
 			int num9 = 0;
 			// Longer lists start higher: 120 px up for more than 7 items and 40 px up for more
@@ -868,11 +876,11 @@ public partial class gameSystem
 					{
 						if (gameSystem.japan)
 						{
-							text2 = this.item_nam_tbl[(int)app.getItem[i]];
+							text2 = item_nam_tbl[(int)app.getItem[i]];
 						}
 						else
 						{
-							text2 = this.e_item_nam_tbl[(int)app.getItem[i]];
+							text2 = e_item_nam_tbl[(int)app.getItem[i]];
 						}
 					}
 					else if ((int)app.getWepSetIdx[i] >= 0)
@@ -881,11 +889,11 @@ public partial class gameSystem
 					}
 					else if (gameSystem.japan)
 					{
-						text2 = this.item_nam_tbl[(int)app.getItem[i]] + " は持ちきれない";
+						text2 = item_nam_tbl[(int)app.getItem[i]] + " は持ちきれない";
 					}
 					else
 					{
-						text2 = this.e_item_nam_tbl[(int)app.getItem[i]] + " is at max capacity...";
+						text2 = e_item_nam_tbl[(int)app.getItem[i]] + " is at max capacity...";
 					}
 					if ((int)app.getItem[i] < 100 || (int)app.getItem[i] >= 200)
 					{
@@ -905,6 +913,6 @@ public partial class gameSystem
 			}
 		}
 		this.setClipPop();
-		gameSystem.shared_data.draw_counter = 0;
+		shared_data.draw_counter = 0;
 	}
 }

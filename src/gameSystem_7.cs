@@ -61,7 +61,7 @@ public partial class gameSystem
 					app.monster_dat_tbl[num4][num6] = this.monster_dat_tbl2[num5][num6];
 				}
 				// Column 3 of the base table serves as the enemy level.
-				app.btl_emy_lv[num4] = (int)this.monster_dat_tbl2[num5][3];
+				app.btl_emy_lv[num4] = (short)this.monster_dat_tbl2[num5][3];
 				for (int num7 = 0; num7 < num3; num7++)
 				{
 					num = 4 + (num5 * num3 + num7) * 4;

@@ -2,6 +2,21 @@
 // [main][git][anim][skill][drama][effect][3D]
 public partial class gameSystem
 {
+
+	// 画面上のキャラ中心座標 [エリア][x,y]。0-5 味方、6-14 敵、15/24/42 から大型モデル用
+	private short[][] btl_chr_cen_pos_tbl = { new short[]{320,470},new short[]{480,470},new short[]{640,470},new short[]{320,540},new short[]{480,540},new short[]{640,540},new short[]{240,200},new short[]{480,200},new short[]{720,200},new short[]{240,260},new short[]{480,260},new short[]{720,260},new short[]{240,320},new short[]{480,320},new short[]{720,320},new short[]{240,200},new short[]{480,200},new short[]{720,200},new short[]{240,260},new short[]{480,260},new short[]{720,260},new short[]{240,320},new short[]{480,320},new short[]{720,320},new short[]{240,200},new short[]{480,200},new short[]{720,200},new short[]{240,260},new short[]{480,260},new short[]{720,260},new short[]{240,320},new short[]{480,320},new short[]{720,320},new short[]{240,200},new short[]{480,200},new short[]{720,200},new short[]{240,260},new short[]{480,260},new short[]{720,260},new short[]{240,320},new short[]{480,320},new short[]{720,320},new short[]{240,200},new short[]{480,200},new short[]{720,200},new short[]{240,260},new short[]{480,260},new short[]{720,260},new short[]{240,320},new short[]{480,320},new short[]{720,320} };
+	// モンスター画像番号ごとの当たり枠 [幅,高さ] とモデルの大きさ (0:通常 1,2,4,6,8:大型)
+	// 大きさの分からない画像は味方と同じ 70x114 (読むだけなので一行を共有)
+	private short[][] btl_mon_size_tbl = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Repeat(new short[]{ 70, 114 }, 256));
+	private byte[] btl_mon_model_size = new byte[256];
+	// 第３形態テクスチャのモンスター (色<<8|画像番号)
+	private short[] boss_tex_chg_monster = new short[0];
+	// カチン系テクスチャのモンスター (色<<8|画像番号, テクスチャ) の組
+	private short[] kachin_tex_chg_monster = new short[0];
+	// エフェクトレイヤー (emy_anime_name_tbl の順)
+	private int[] emy_anime_layer_tbl = { 0, 1 };
+	private int[] emy_anime_layer_tbl2 = { 0, 1, 2, 2, 3 };
+	public bool emy_tex_png_flg;
 	/*
 		[--]	表示系
 		[01]	バトル状態
@@ -164,13 +179,13 @@ public partial class gameSystem
 			app.btl_act_que_time_cnt[sp_idx] = (short)(0);
 			app.btl_act_que_tbl[sp_idx] = (short)(0);
 			app.btl_chr_turn[sp_idx] = (short)(0);
-			app.btl_ref_draw_time[sp_idx] = (short)(0);
-			app.btl_chr_vector[sp_idx] = (short)(0);
+			app.btl_ref_draw_time[sp_idx] = (sbyte)(0);
+			app.btl_chr_vector[sp_idx] = (sbyte)(0);
 			app.over_kill_num[sp_idx] = (short)(0);
-			app.renkei_atk_chr_idx[sp_idx] = (short)(0);
+			app.renkei_atk_chr_idx[sp_idx] = (sbyte)(0);
 			app.btl_chr_lv[sp_idx] = (sbyte)(0);
 			app.skl_count[sp_idx] = (int)(0);
-			app.btl_chr_ptn_chg_req[sp_idx] = (short)(-1);
+			app.btl_chr_ptn_chg_req[sp_idx] = (sbyte)(-1);
 			btl_chr_clear( app, sp_idx );
 			app.btl_chr_flg2[sp_idx] = (int)(0);
 			app.btl_chr_flg3[sp_idx] = (int)(0);
@@ -225,9 +240,9 @@ public partial class gameSystem
 			app.btl_emy_skill[sp_idx][2] = -120;
 			app.btl_emy_skill[sp_idx][3] = -120;
 			app.btl_emy_skill[sp_idx][4] = -120;
-			app.btl_mst_skl_tbl_no[sp_idx] = (short)(0);
+			app.btl_mst_skl_tbl_no[sp_idx] = (sbyte)(0);
 			app.emy_req_use_item[sp_idx] = -1;
-			app.btl_chr_death_turn[sp_idx] = (short)(0);
+			app.btl_chr_death_turn[sp_idx] = (sbyte)(0);
 			app.skill_fore_use_flg[sp_idx] = (sbyte)(0);
 			app.tag_lock_idx[sp_idx] = (sbyte)(-1);
 			app.btl_emy_atk_tag[sp_idx] = (int)(0);
@@ -515,12 +530,12 @@ public partial class gameSystem
 		app.btl_toppa_klv			= (short)0;
 		app.btl_get_kp				= 0;
 		app.draw_stat_str_chg_tim	=
-		app.emy_draw_stat_str_chg_tim = (short)0;
+		app.emy_draw_stat_str_chg_tim = (sbyte)0;
 		app.btl_high_total_dam2		= (long)0;
 		app.btl_total_dam2			= (long)0;
 		app.voice_req_dat			= (short)-1;
 		app.voice_req_wait			= (short)0;
-		app.auto_chg_wait			= (short)0;
+		app.auto_chg_wait			= (sbyte)0;
 		app.rupi_dam_goukei			= (long)0;
 		app.moshasu_chr_idx			= -1;
 		app.com_set_selUse			= -1;

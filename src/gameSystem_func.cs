@@ -18,6 +18,7 @@ public partial class gameSystem {
 								   0x5b2b00,0x492000,0x371500};
 	short[] wep_str_tbl;
 	sbyte[][] map_item_max_tbl;
+	short[][][] eve_field_map_tbl;	// [map slot][event row][word], built by make_eve_field_map_tbl
 
 	//----------------------------------------------------
 	//	追加イベント用テーブル作成

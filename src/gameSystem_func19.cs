@@ -12,6 +12,7 @@ public partial class gameSystem
 	private int[,] num_size_tbl2;
 	private int[] tag_idx;
 	private short[] nor_atk_efe_no_tbl;
+	private Vector3 now_act_ply_scale;		// 行動中キャラの大きさ
 
 	private void btl_kazu_ani_draw( GameLib app , int idx , int psX , int psY , int keta , int col , int img_no )
 		{

@@ -1,9 +1,21 @@
 using UnityEngine;
-using UnityEngine.UI;
 using System;
 
 public partial class gameSystem
 {
+	// Category of each draw page: 0 normal draw, 1 eleven-draw, 2 ticket draw. Row 0 while
+	// scr_hensu[KEY_DIR_6] is below 88 (two pages), row 1 from then on (three pages).
+	private short[,] gatya_category_tbl = new short[2, 3]
+	{
+		{ 0, 2, 2 },
+		{ 0, 1, 2 },
+	};
+	// Rarity rows shown on one page of the draw list.
+	private int gatya_item_draw_cnt = 2;
+	// Camera shake: set id of the shake in progress (-1: none) and whether it runs.
+	private int cam_shake_set_id = -1;
+	private bool cam_shake_flg;
+
 	/// <summary>
 	/// Runs once per frame for the premium shop screen. selSys 0 handles the top menu and selSys 1
 	/// the group chosen in selGrp. Every path ends by calling returnLockJoy.

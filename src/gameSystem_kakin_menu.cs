@@ -1,5 +1,45 @@
 public partial class gameSystem
 {
+    // Pages of weapon odds in the draw list (ceiling of rarity rows / gatya_item_draw_cnt).
+    private int gatya_item_page;
+    // Rarity labels, lowest first; weapon draws read them one entry further on.
+    private string[] gatya_rare_str_tbl = new string[] { "★", "★★", "★★★", "★★★★", "★★★★★" };
+    private string[] e_gatya_rare_str_tbl = new string[] { "★", "★★", "★★★", "★★★★", "★★★★★" };
+    // First-visit notes of the shop, one per group (exchange, draws, purchase).
+    private string[] kakinShopMessageTable = new string[]
+    {
+        "神聖石と便利アイテムを\n交換できます。",
+        "アクアチケットや神聖石を使用して\n強力な武器・ジュエル・ともモンジュエルを\n練成することができます。",
+        "神聖石の購入はこちらから行えます。\n神聖石の購入は有料コンテンツです。",
+    };
+    private string[] e_kakinShopMessageTable = new string[]
+    {
+        "Use Holy Stones to purchase an item.",
+        "Various weapons and jewels can be won playing Safe\nCrackers through the use of Tickets or Holy Stones.",
+        "Purchase the Ad Eliminator or Holy Stones.\nBoth of these are paid download content.",
+    };
+    // Rules page of the draw categories 0 and 2, and of the eleven-draw category 1.
+    private string[] gatya_help = new string[]
+    {
+        "アクアチケットや神聖石を使用して練成に挑戦できます。",
+        "出現するアイテムと確率は「リスト」で確認できます。",
+    };
+    private string[] e_gatya_help = new string[]
+    {
+        "Play Safe Crackers using Tickets or Holy Stones.",
+        "Check the items and their rates in the List.",
+    };
+    private string[] gatya_ace_help = new string[]
+    {
+        "神聖石を使用して１１回続けて練成に挑戦できます。",
+        "出現するアイテムと確率は「リスト」で確認できます。",
+    };
+    private string[] e_gatya_ace_help = new string[]
+    {
+        "Use Holy Stones and play Safe Crackers 11 times.",
+        "Check the items and their rates in the List.",
+    };
+
     private void kakin_menu_draw(GameLib app, int flg)
     {
         int pageIdx;

@@ -3,6 +3,10 @@ using System;
 
 public partial class gameSystem
 {
+	// 控え編成: scr_hensu の位置
+	const int kh_party = 269;	// 前列 3 + 後列 3 のキャラクタ番号 (-1:空き)
+	const int kh_user = 269;	// 先頭キャラクタ
+	const int kh_use = 4200;	// キャラクタ番号ごとの列 (0/1)
 
 
 

@@ -387,7 +387,7 @@ public partial class gameSystem{
         //魔法具の粉衣出来る　１９度増えたシステム
         if (mode >= 0)
         {
-            if (get_have_item_num(app, 380) > 0)
+            if (get_have_item_num(app, 380, 1) > 0)
             {
                 app.shop_price_list[app.mnuMax] = 0;
                 // 9999 can match neither an owned-list index (below 150) nor 150 + chr.

@@ -123,11 +123,8 @@ public partial class gameSystem
 	}
 
 	// 共有データ
-	class SHARED_DATA
+	partial class SHARED_DATA
 	{
-		// キー補正座標
-		public Rambase.POINT[]	key_disp_ofs = new Rambase.POINT[KEY_DIR_22 + USER_KEY_BUTTON_MAX];
-					
 		public int				key_map_scroll;			// or位置指定 値はSCR＿DIRから計算してください。
 		public int				key_map_scroll_chk;		// or位置指定の範囲チェック
 		public int				key_count;				// キー押下最大数
@@ -156,9 +153,6 @@ public partial class gameSystem
 		public int[] analog_gage_y_pos = new int[KEY_DIR_23];
 		public int[] analog_gage_x_pos2 = new int[KEY_DIR_23]; // 0:未起動　
 		public int[] analog_gage_y_pos2 = new int[KEY_DIR_23];
-		//// 移動後に更新した座標
-		public int[] analog_gage_x_w = new int[KEY_DIR_23];
-		public int[] analog_gage_y_w = new int[KEY_DIR_23];
 		public int[] analog_push = new int[KEY_DIR_23];
 	}
 	

@@ -2,7 +2,21 @@ using UnityEngine;
 
 public partial class gameSystem {
 
-	private int[] itemNumTbxTbl;
+	private int[] itemNumTbxTbl = new int[32];	// 宝箱のアイテム番号 (最大32)
+	private int itemNumTbxTblMax;				// itemNumTbxTbl の有効数
+
+	public int req_efe_idx2;					// effect_request2 で数えるエフェクト数
+	private bool efe_cam_idx_off_flg;
+
+	// 行動中キャラのモデル (2 は第二の行動者、act_mode 付きエフェクト用)
+	private byte now_act_ply_obj_idx, now_act_ply_obj_idx2;
+	private GameObject now_act_ply_obj, now_act_ply_obj2;
+	private string now_ply_motion_name = "", now_ply_motion_name2 = "";
+	private Vector3 now_act_ply_pos, now_act_ply_pos2;
+
+	// 入力ロック中に退避したキー
+	private bool isJoyLock;
+	private long memJoy, memJoyTrg, memJoyCnt;
 
 	// 画像の制御
 	private ImgCtrl[]	imgCtrl = null;
@@ -472,8 +486,8 @@ public	int	fix_div( int x ,int y	)
 			y = gameLibWork.efe_pos[1];
 			z = gameLibWork.efe_pos[2];
 		}			
-		efe_cam_idx = -1;
-		efe_cam_time = 2;
+		gameLibWork.efe_cam_idx = -1;
+		gameLibWork.efe_cam_time = 2;
 
 		efe_cam_idx_off_flg = false;
 		

@@ -791,7 +791,7 @@ public partial class gameSystem {
 				else{
 					app.btl_chr_ptn_chg[i] = -1;
 					app.btl_chr_ptn_chg_req[i] = -1;
-					app.btl_chr_flg[i] &= ~0x80000000;
+					app.btl_chr_flg[i] &= 0x7fffffff;
 					app.other_flg |= 512;
 				}
 			}
