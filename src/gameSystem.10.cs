@@ -2,9 +2,42 @@
  * gameSystemクラス
  */
 public partial class gameSystem {
-	private	int[][]	win_col_tbl;
-	private	int[]	win_col_ptn_tbl;
-	private	short[,]	sel_btn_pos_tbl;
+	// Window colours 0..11: fill colour, (unused), gradient top and bottom colours.
+	private	int[][]	win_col_tbl = new int[][]
+	{
+		new int[] { 3539071, 3539071, 3693126, 1979178 },
+		new int[] { 3539071, 3539071, 3693126, 1979178 },
+		new int[] { 3539071, 3539071, 3693126, 1979178 },
+		new int[] { 3539071, 3539071, 3693126, 1979178 },
+		new int[] { 3539071, 3539071, 3693126, 1979178 },
+		new int[] { 3539071, 3539071, 3693126, 1979178 },
+		new int[] { 3539071, 3539071, 3693126, 1979178 },
+		new int[] { 3539071, 3539071, 3693126, 1979178 },
+		new int[] { 3539071, 3539071, 3693126, 1979178 },
+		new int[] { 3539071, 3539071, 3693126, 1979178 },
+		new int[] { 3539071, 3539071, 3693126, 1979178 },
+		new int[] { 3539071, 3539071, 3693126, 1979178 }
+	};
+	// Fill pattern of window colours 0..11.
+	private	int[]	win_col_ptn_tbl = new int[] { 211, 211, 211, 211, 211, 211, 211, 211, 211, 211, 211, 211 };
+	// Button rows, centred in the 944-wide window: x offset, width, step. Rows 0..4 text
+	// buttons (1..5 of them), 5..9 portraits (1..5), 10..12 cursor layout (1..3 columns).
+	private	short[,]	sel_btn_pos_tbl = new short[13, 3]
+	{
+		{ 332, 280, 300 },
+		{ 182, 280, 300 },
+		{ 92, 240, 260 },
+		{ 42, 200, 220 },
+		{ 19, 170, 184 },
+		{ 397, 150, 170 },
+		{ 312, 150, 170 },
+		{ 227, 150, 170 },
+		{ 142, 150, 170 },
+		{ 57, 150, 170 },
+		{ 352, 240, 260 },
+		{ 222, 240, 260 },
+		{ 92, 240, 260 }
+	};
 
 	private	void	window_draw( gameSystem.GameLib app, int x, int y, int wh, int ht, int mode, int col_num, int rgb_alpha )
 	{

@@ -8,10 +8,10 @@ public partial class gameSystem
 {
 	public Texture2D[] tex_tbl = new Texture2D[200];
 	public float[] layer_zoom={0.4f,0.5f,0.6666666f,1,2,0.5859375f};
-	Hashtable uni;
+	Hashtable uni = new Hashtable();	// Shift-JIS → Unicode
 	public string nums = "0123456789";
 	byte touch_mode=0;
-	sbyte[] img_load_type;
+	sbyte[] img_load_type = new sbyte[256];	// all_imgと同数
 	/// <summary>
 	/// texture_tbl and e_texture_tbl are indexed in parallel, so entries must stay aligned between
 	/// the two.
@@ -97,8 +97,12 @@ public partial class gameSystem
 "warning_e", "sonota_e", "battle_e", "shopping_e", "gm_over_e",
 "kakushi_e", "epilogue_e", "myroom_present_e"
 	};
-	string[][] data_in_bundle_tbl;
-	public static int[] num_keta_tbl;
+	// data01～data17.binに入っているファイル名 (@は部分一致)。登録なしはResourcesから読む
+	string[][] data_in_bundle_tbl = {
+		new string[0], new string[0], new string[0], new string[0], new string[0], new string[0], new string[0], new string[0], new string[0],
+		new string[0], new string[0], new string[0], new string[0], new string[0], new string[0], new string[0], new string[0],
+	};
+	public static int[] num_keta_tbl = { 0, 10, 100, 1000, 10000, 100000, 1000000, 10000000, 100000000, 1000000000 };	// 桁数分の10の累乗
 
     void SprReqSub(int no,int x,int y,int cutx,int cuty,int sizex,int sizey,int cenx,int ceny,int zoomx,int zoomy,int turn,int pri,int flg,int alpha,int rgb_alpha)
 	{

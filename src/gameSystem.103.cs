@@ -4,8 +4,6 @@ using System.Net.Security;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
-using mulova.commons;
-using mulova.unicore;
 
 public partial class gameSystem
 {
@@ -968,7 +966,7 @@ public partial class gameSystem
 		// cancelled.
 		if (kakin_req_flg == 0 || kakin_ans_flg != 0 || kakin_cancel_flg != 0)
 		{
-			paint(gameLibWork);
+			paint_sub(gameLibWork);
 		}
 		else if (kakin_req_flg == 6)
 		{

@@ -117,7 +117,6 @@ public partial class gameSystem{
 	public const long _KEY_DIR_ANA_ALL2 = 1L << KEY_DIR_ANA_ALL2;
 	public const long _KEY_DIR_ANA_ALL4 = 1L << KEY_DIR_ANA_ALL4;
 	public const long _KEY_DIR_NUM      = (1L << 24) - (1L << 14);	//KEY_DIR_0～KEY_DIR_9
-	public const int SYS_KEY_BUTTON_MOVE_END = 1024;
 
 	/// <summary>
 	/// Flag bit for each key index. Indices must be 0 to 63.

@@ -6,6 +6,13 @@ using System.Runtime.InteropServices;
 /// システム用　constant
 /// </summary>
 public partial class gameSystem {
+    int sys_touch_now_idx;      // 今回再生するバンク
+    long in_key_work;
+    long out_key_work;
+    int key_ctrl_move_flg;
+    int key_reset_buff_idx;
+    int sensor_data_in;
+
     /// <summary>
     /// 四方向
     /// </summary>

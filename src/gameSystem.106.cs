@@ -5,6 +5,12 @@ using UnityEngine;
  スマートデバイス上で色々するのに使うクラスのようです。
 */
 public partial class gameSystem {
+	long backKeyTrg;
+	long backKeyChk;
+	int backKeyPadFlg;
+	int backKeyOnFlg;
+	long menuKeyTrg;
+
 	private int[] first_touch_pos_x;
 	private int[] first_touch_pos_y;
 	private int[] drag_set_flg;

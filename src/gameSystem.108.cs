@@ -1,6 +1,8 @@
 using UnityEngine;
 
 public partial class gameSystem {
+	bool double_touch_chk_flg;
+
 	private int[][] check_key_dim_tbl;
 
 

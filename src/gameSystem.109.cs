@@ -4,6 +4,84 @@ using UnityEngine;
 
 public partial class gameSystem
 {
+    // ボタンごとのキー (行0～3:方向 上右下左、行4～10:sys_save[102]～[108]の機能)。-2:戻る -3:メニュー
+    long[][] icade_joy_tbl = {
+        new long[]{ 1L }, new long[]{ 64L }, new long[]{ 8L }, new long[]{ 128L },
+        new long[]{ _KEY_DIR_SELECT },      // 102 決定
+        new long[]{ -2L },                  // 103 戻る
+        new long[]{ -3L },                  // 104 メニュー
+        new long[]{ 1L << 9 },              // 105 要求時 (キー9)
+        new long[]{ _KEY_DIR_2 },           // 106 要求時
+        new long[]{ 0L },                   // 107
+        new long[]{ _KEY_DIR_1 },           // 108 要求時
+    };
+
+    // ゲームパッド・ディムキー
+    public const int SYS_KEY_BUTTON_MOVE_END = 1024;
+    int sys_key_flg;
+    int sys_key_wait;
+    int sys_move_key_timer;
+    int sys_key_req_num = -1;
+    int sys_key_req_tag;
+    int tag_typ_flg;
+    int dim_key_flg;
+    int menu_ok_wait;
+    int not_game_pad_time;
+    int sys_menu_csr_add_x;
+    int sys_menu_csr_add_y;
+    int sys_menu_csr_add_x_old;
+    int sys_menu_csr_add_y_old;
+    int sys_menu_csr_select_idx;
+    int check_dim_key_csr_x;
+    int check_dim_key_csr_y;
+    int check_dim_key_csr_num = -1;
+    int check_dim_key_csr_num_chg_wait;
+    int check_key_dim_x;
+    int check_key_dim_y;
+    int check_key_dim_x_max;
+    int check_key_dim_y_max;
+    int check_key_dim_sx;
+    int check_key_dim_sy;
+    int check_key_dim_min_x = 9999;
+    int check_key_dim_min_y = 9999;
+    int check_key_dim_min_idx = -1;
+    int icade_btn_num = -1;
+    int icade_btn_on_cnt;
+    int icade_cur_loop_typ;
+    int icade_cur_snd_ok = 1;
+    int icade_not_flip_flg;
+    int icade_page_over;
+    int icade_page_over_x;
+    int icade_page_over_y;
+    int ios_save_scut_flg;
+    int ios_btag_scut_flg;
+    int zoom_up_flg;
+    int zoom_down_flg;
+    long zoom_up_down_flg_old;
+    bool code_escape_on;
+    bool code_menu_on;
+    bool l_code_escape_on;
+    long icade_joy_mem;
+    long real_ana_key;
+    long real_ana_key_old;
+    long real_ana_key_trg;
+    long global_joy;
+    long global_trg;
+    long new_gpad_key;
+    long old_gpad_key;
+    long reset_gpad_key;
+    long st_select_key;
+    long trb_button_ret;
+    long map_trb_button_ret;
+    long battle_auto_wait;
+    long battle_auto_trg;
+    long battle_semi_auto_trg;
+    long battle_waza_trg;
+    long battle_auto_cancel;
+    sbyte[] icade_joy_act = new sbyte[KEY_DIR_SC_UP];        // ボタン0～11の実行要求 (type+1)
+    sbyte[] icade_joy_act_chk = new sbyte[KEY_DIR_SC_UP];    // 1:要求時のみ有効
+    sbyte[] icade_joy_data_idx = new sbyte[KEY_DIR_SC_UP];   // icade_joy_tblの行
+
     /// <summary>
     /// Runs once per frame. It reads the stick and buttons, counts down the timers, turns menu
     /// confirm, back and cursor steps into joy bits, and clears the per-frame tag requests at the

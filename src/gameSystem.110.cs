@@ -2,6 +2,15 @@ using UnityEngine;
 
 
 public partial class gameSystem {
+	long chk_real_ana_key;
+	long chk_real_ana_key_old;
+	long chk_real_ana_key_trg;
+	int sys_menu_csr_select;
+	int icade_btn_num_trg = -1;
+	int icade_opt_chg_btn = -1;
+	int icade_opt_chg_num;
+	int icade_button_type_now = -1;
+
 
 
 	/*---------------------------------------------------

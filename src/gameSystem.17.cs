@@ -2,26 +2,35 @@ using System;
 
 public partial class gameSystem
 {
-    sbyte[] game_center_save;
+    // Achievement bits, 64 of them (8 bytes in the save).
+    sbyte[] game_center_save = new sbyte[8];
 
+    // scr_hensu base of the level of attributes 0..2, 8 characters each.
+    int[] zoku_lv_idx = new int[] { 896, 904, 912 };
 
-    int[] zoku_lv_idx;
+    // First skill of each character's own skills, one entry past the last.
+    int[] skill_start_tbl = new int[] { 138, 146, 154, 162, 170, 178, 186 };
 
+    // Level from which otomon skill slots 8..13 open.
+    sbyte[] otomon_skill_kaihou_lv_tbl = new sbyte[] { 1, 2, 3, 4, 5, 6 };
 
+    // Name characters by code: A-Z 0-25, a-z 26-51, digits and marks 52-66 (one slot each), then
+    // (two slots each) hiragana 67-147, katakana 148-228, Greek 229-252 and 253-276, symbols 277-321.
+    string name_str_tbl = "ABCDEFGHIJKLMNOPQRSTUVWXYZabcdefghijklmnopqrstuvwxyz0123456789!?-.&"
+        + "あいうえおかきくけこさしすせそたちつてとなにぬねのはひふへほまみむめもやゆよらりるれろわをんがぎぐげござじずぜぞだぢづでどばびぶべぼぱぴぷぺぽぁぃぅぇぉっゃゅょゎ"
+        + "アイウエオカキクケコサシスセソタチツテトナニヌネノハヒフヘホマミムメモヤユヨラリルレロワヲンガギグゲゴザジズゼゾダヂヅデドバビブベボパピプペポァィゥェォッャュョヮ"
+        + "ΑΒΓΔΕΖΗΘΙΚΛΜΝΞΟΠΡΣΤΥΦΧΨΩαβγδεζηθικλμνξοπρστυφχψω"
+        + "！？＃＄％＆＊＋－＝／＼＿～・：；，．＠＾｜（）［］｛｝＜＞「」『』【】♪☆★○●◎◇◆□";
 
-    int[] skill_start_tbl;
+    // Skill of jewels 62..99.
+    short[] jewel_use_skill = new short[] {
+        186, 187, 188, 189, 190, 191, 192, 193, 194, 195, 196, 197, 198, 199, 200, 201, 202, 203, 204,
+        205, 206, 207, 208, 209, 210, 211, 212, 213, 214, 215, 216, 217, 218, 219, 220, 221, 222, 223 };
 
-    sbyte[] otomon_skill_kaihou_lv_tbl;
+    // Default names by character id (0..4 party, 10 and 33 the two guests).
+    static string[] chr_name_tbl = new string[34] { "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "" };
 
-    string name_str_tbl;
-
-
-    short[] jewel_use_skill;
-
-    
-    static string[] chr_name_tbl;
-
-    static string[] e_chr_name_tbl;
+    static string[] e_chr_name_tbl = new string[34] { "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "" };
 
     // Pending analytics / achievement check: stat flag, tier flag index and the tier before.
     int trppy_data_ana_ach_hidx = -1;

@@ -1,7 +1,9 @@
 public partial class gameSystem
 {
-	private int[] btl_cmd_bup_tbl;
-	private short[] gattai_magic_ptn_tbl;
+	// Command bust-up pattern of characters 0..5 (status bust-up sets).
+	private int[] btl_cmd_bup_tbl = new int[] { 530, 554, 578, 602, 626, 650 };
+	// Component skill pairs of combined techniques KEY_DIR_SHARP + i (KEY_DIR_10 pairs); -1: none.
+	private short[] gattai_magic_ptn_tbl = new short[] { -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1 };
 
 	private void chr_skill_draw(GameLib app,int m_mode)
 	{

@@ -5,6 +5,95 @@ using UnityEngine;
 
 public partial class gameSystem
 {
+	// ---- 外部データのダウンロード ----
+	// data00(BGM)～data19(SE)の20ファイル。分割数1は分割なし
+	int[] sub_download_file_tbl = { 1, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1 };
+	string[] download_file_ext_tbl = {
+		"bin", "bin", "bin", "bin", "bin", "bin", "bin", "bin", "bin", "bin",
+		"bin", "bin", "bin", "bin", "bin", "bin", "bin", "bin", "bin", "bin",
+	};
+	short[] data_download_tbl = new short[20];			// 取得するファイル番号の列
+	int[] data_download_sub_idx = new int[20];
+	int[] data_download_sub_max = new int[20];
+	short[,] data_download_sub_tbl = new short[20, 100];	// 分割番号 (X00～X99)
+	int data_download_idx;
+	int data_download_max;
+	int data_download_retry_cnt;
+	int data_download_progress;
+	int final_gage_len;
+	int coroutine_make_flg;
+	int coroutine_make_flg_req = -1;
+	int storage_mode;					// 0:本体 1:外部ストレージ
+	string sdcard_path;					// 外部ストレージのパス (無ければnull)
+	string mem_path { get { return Application.persistentDataPath + "/"; } }	// 本体のパス
+	int dl_all_size;					// MB
+	// ---- タイトル・広告 ----
+	long game_q_save_data = -1L;
+	int msg_show_flg;
+	int back_draw_cnt;
+	int back_enable_flg;
+	int daily_bonus_flg;
+	int otoiawase_wait;
+	int selNumMemEula;
+	int btl_ad_show_type;
+	int btl_ad_banner_show_flg;
+	int ad_banner_request_cancel;
+	int game_load_admob_cancel_flg;
+	public bool game_btl_flg;
+	float movie_loop_cnt;
+	string ver_str = string.Empty;
+	// 読み込み手順 (4で終了)  1:タイトル 2:マップ
+	int[][] get_res_mode_tbl = {
+		new int[]{ 1, 2, 3, 7, 9, 4 },
+		new int[]{ 11, 8, 4 },
+	};
+	// ロゴ表示の次のフェーズと、キャラ読み込みを行うカウント
+	int[] logo_pha_chg = { 5 };
+	int[] logo_cnt_tim = { 30 };
+	short[] title_new_ptn = null;		// パターン表なし
+	short[] kumo03_ptn = null;
+	// 利用規約
+	const string EULA_VER = "1.0";
+	string analytics_privacy_url = "https://";
+	string[] eula_qes_msg_str = { "利用規約とプライバシーポリシーをご確認ください。", "同意いただける場合は「同意する」を選んでください。" };
+	string[] e_eula_qes_msg_str = { "Please read the terms of use and privacy policy.", "Select \"Agree\" if you accept them." };
+	string[] eula_qes_str = { "同意しない", "同意する" };
+	string[] e_eula_qes_str = { "Disagree", "Agree" };
+	string[] eula_pp_str = { "利用規約・プライバシーポリシー", "Ver.{0}" };
+	string[] e_eula_pp_str = { "Terms of use / Privacy policy", "Ver.{0}" };
+	string[] analytics_qes_msg_str = { "サービス向上のため、利用状況の送信にご協力ください。", "送信される情報に個人を特定するものは含まれません。" };
+	string[] e_analytics_qes_msg_str = { "Please help us improve the service by sending usage data.", "No personally identifiable information is sent." };
+	string[] analytics_qes_str = { "送信しない", "送信する" };
+	string[] e_analytics_qes_str = { "Do not send", "Send" };
+	string[] shokai_msg_str = { "ご案内", "" };
+	string[] e_shokai_msg_str = { "Information", "" };
+	// 外部データの削除・ダウンロード・再ダウンロードの選択肢
+	string[] res_del_str = { "本体のデータを削除", "外部ストレージのデータを削除", "キャンセル" };
+	string[] e_res_del_str = { "Delete data on the device", "Delete data on external storage", "Cancel" };
+	string[] res_down_str = { "外部ストレージに保存", "本体に保存", "キャンセル" };
+	string[] e_res_down_str = { "Save to external storage", "Save to the device", "Cancel" };
+	string[] res_redown_str = { "再ダウンロード", "終了" };
+	string[] e_res_redown_str = { "Download again", "Quit" };
+	// プロローグ (色番号, 文)
+	string[][] prologue2_str = { new string[]{ "0", "" } };
+
+	public void set_fps(int fps) {
+		Application.targetFrameRate = fps;
+	}
+
+	public string eulaVer() {
+		return EULA_VER;
+	}
+
+	// 現在の版の利用規約に同意済みでなければtrue
+	public bool eulaCheck() {
+		return !File.Exists(mem_path + "eula_" + EULA_VER);
+	}
+
+	public void eulaCheckOK() {
+		File.WriteAllText(mem_path + "eula_" + EULA_VER, EULA_VER);
+	}
+
 	/// <summary>
 	/// Runs one frame of the whole game. Each early return ends the frame before any phase logic,
 	/// so their order decides what wins: first-frame init, then forced blank frames, then the game

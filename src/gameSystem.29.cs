@@ -6,6 +6,9 @@ using UnityEngine.UI;
 
 public partial class gameSystem
 {
+    int draw_cut_bai_flg;       // 1:切り出し座標を２倍
+    int disp_size_ofs;          // 横長画面の時の表示位置補正 (screen_ofx)
+
     /// <summary>
     /// Fills the inner rows of jagged work tables. The outer arrays must already exist with at
     /// least as many slots as each loop count. effect_work_init runs last, after every table here

@@ -110,7 +110,7 @@ public partial class gameSystem
 		app.title_jump = 0;
 		app.btl_jump = 0;
 		app.image_ptn[1] = this.get_ply_ptn(app, (int)app.scr_hensu[1058]);
-		app.startGameTime = gameSystem.currentTimeMillis();
+		app.startGameTime = this.currentTimeMillis();
 		app.suspendTime = 0L;
 		app.map_name_idx = -1;
 		app.map_name_cancel = 0;
@@ -230,7 +230,7 @@ public partial class gameSystem
 				this.select_shop_item(app, (int)app.scr_hensu[301]);
 			}
 			this.cock_disp(app);
-			gameSystem.str_canvas_flush();
+			this.str_canvas_flush();
 			if (app.dialogFlg == 1)
 			{
 				// Only dialogFlg 1 skips the full-screen dimming fill drawn in the other cases.

@@ -2,20 +2,28 @@ public partial class gameSystem
 {
 
 
-	private int[,] tougijyou_info_tbl;
+	// Arena entry (cup * 3 + difficulty): recommended level and entry fee in gold.
+	private int[,] tougijyou_info_tbl = new int[12, 2] { { 5, 100 }, { 10, 200 }, { 15, 300 }, { 20, 400 }, { 25, 500 }, { 30, 600 }, { 35, 700 }, { 40, 800 }, { 45, 900 }, { 50, 1000 }, { 55, 1100 }, { 60, 1200 } };
 
+	// Name input. Left column: modes 0..2 and "ret" (delete); right column: modes 3..5 and the
+	// confirm button; the symbol page's page back, page forward, return and delete buttons.
+	private string[] name_input_str_tbl = new string[] { "ABC", "abc", "123", "ret" };
 
+	private string[] name_input_str2_tbl = new string[] { "かな", "カナ", "記号", "OK" };
 
+	private string[] name_input_str3_tbl = new string[] { "<", ">", "Back", "Del" };
 
-
-
-	private string[] name_input_str_tbl;
-
-	private string[] name_input_str2_tbl;
-
-	private string[] name_input_str3_tbl;
-
-	private string[][] name_input_btn_str_tbl;
+	// Button labels by mode: capitals, small letters, digits and marks, hiragana, katakana and
+	// the 45 symbols (three pages).
+	private string[][] name_input_btn_str_tbl = new string[][]
+	{
+		new string[] { "ABC", "DEF", "GHI", "JKL", "MNO", "PQR", "STU", "VWX", "YZ", "ΑΒΓΔ", "ΕΖΗΘ", "ΙΚΛΜ", "ΝΞΟΠ", "ΡΣΤΥ", "ΦΧΨΩ" },
+		new string[] { "abc", "def", "ghi", "jkl", "mno", "pqr", "stu", "vwx", "yz", "αβγδ", "εζηθ", "ικλμ", "νξοπ", "ρστυ", "φχψω" },
+		new string[] { "0", "1", "2", "3", "4", "5", "6", "7", "8", "9", "!", "?", "-", ".", "&" },
+		new string[] { "あ", "か", "さ", "た", "な", "は", "ま", "や", "ら", "わ" },
+		new string[] { "ア", "カ", "サ", "タ", "ナ", "ハ", "マ", "ヤ", "ラ", "ワ" },
+		new string[] { "！", "？", "＃", "＄", "％", "＆", "＊", "＋", "－", "＝", "／", "＼", "＿", "～", "・", "：", "；", "，", "．", "＠", "＾", "｜", "（", "）", "［", "］", "｛", "｝", "＜", "＞", "「", "」", "『", "』", "【", "】", "♪", "☆", "★", "○", "●", "◎", "◇", "◆", "□" },
+	};
 
 
 	private void name_input_draw(gameSystem.GameLib app, int input_mode)

@@ -1,8 +1,22 @@
 public partial class gameSystem 
 {
-private int[][] layoutItemKakinTopMenuIdxTbl;
-private gameSystem.LayoutItem[][] layoutItemKakinTopMenu;
-private gameSystem.LayoutItem[][] e_layoutItemKakinTopMenu;
+// Shop top menu: the buttons of each layout, and one button per group (exchange, draws,
+// purchase, restore, store page) in the form of layoutItemButtonKakinPointShop.
+private int[][] layoutItemKakinTopMenuIdxTbl = new int[][] { new int[] { 0, 1, 2, 3, 4 } };
+private gameSystem.LayoutItem[][] layoutItemKakinTopMenu = new gameSystem.LayoutItem[][] {
+  new gameSystem.LayoutItem[] { new gameSystem.LayoutItem(480, 130, 100, 100, 100, 100), new gameSystem.LayoutItem(448, 0, 0, 100, 100, 100, 100, 14), new gameSystem.LayoutItem("交換", -99999, -99999, 24, 0xffffff, 0, 9) },
+  new gameSystem.LayoutItem[] { new gameSystem.LayoutItem(480, 220, 100, 100, 100, 100), new gameSystem.LayoutItem(448, 0, 0, 100, 100, 100, 100, 15), new gameSystem.LayoutItem("練成", -99999, -99999, 24, 0xffffff, 0, 9) },
+  new gameSystem.LayoutItem[] { new gameSystem.LayoutItem(480, 310, 100, 100, 100, 100), new gameSystem.LayoutItem(448, 0, 0, 100, 100, 100, 100, 16), new gameSystem.LayoutItem("神聖石の購入", -99999, -99999, 24, 0xffffff, 0, 9) },
+  new gameSystem.LayoutItem[] { new gameSystem.LayoutItem(480, 400, 100, 100, 100, 100), new gameSystem.LayoutItem(448, 0, 0, 100, 100, 100, 100, 17), new gameSystem.LayoutItem("情報取得", -99999, -99999, 24, 0xffffff, 0, 9) },
+  new gameSystem.LayoutItem[] { new gameSystem.LayoutItem(480, 490, 100, 100, 100, 100), new gameSystem.LayoutItem(448, 0, 0, 100, 100, 100, 100, 18), new gameSystem.LayoutItem("Google Play", -99999, -99999, 24, 0xffffff, 0, 9) }
+};
+private gameSystem.LayoutItem[][] e_layoutItemKakinTopMenu = new gameSystem.LayoutItem[][] {
+  new gameSystem.LayoutItem[] { new gameSystem.LayoutItem(480, 130, 100, 100, 100, 100), new gameSystem.LayoutItem(448, 0, 0, 100, 100, 100, 100, 14), new gameSystem.LayoutItem("Exchange", -99999, -99999, 24, 0xffffff, 0, 9) },
+  new gameSystem.LayoutItem[] { new gameSystem.LayoutItem(480, 220, 100, 100, 100, 100), new gameSystem.LayoutItem(448, 0, 0, 100, 100, 100, 100, 15), new gameSystem.LayoutItem("Safe Crackers", -99999, -99999, 24, 0xffffff, 0, 9) },
+  new gameSystem.LayoutItem[] { new gameSystem.LayoutItem(480, 310, 100, 100, 100, 100), new gameSystem.LayoutItem(448, 0, 0, 100, 100, 100, 100, 16), new gameSystem.LayoutItem("Purchase", -99999, -99999, 24, 0xffffff, 0, 9) },
+  new gameSystem.LayoutItem[] { new gameSystem.LayoutItem(480, 400, 100, 100, 100, 100), new gameSystem.LayoutItem(448, 0, 0, 100, 100, 100, 100, 17), new gameSystem.LayoutItem("Restore", -99999, -99999, 24, 0xffffff, 0, 9) },
+  new gameSystem.LayoutItem[] { new gameSystem.LayoutItem(480, 490, 100, 100, 100, 100), new gameSystem.LayoutItem(448, 0, 0, 100, 100, 100, 100, 18), new gameSystem.LayoutItem("Google Play", -99999, -99999, 24, 0xffffff, 0, 9) }
+};
 private void drawLayoutKakinMenuTop(gameSystem.GameLib app, int idx) {
   int itemIdx;
   int itemCount;

@@ -2,22 +2,119 @@ using UnityEngine;
 
 public partial class gameSystem
 {
-    private int[,] top_obj_make_tbl;
-    private short[][] top_obj_make_area_tbl;
-    private short[,] world_snow_area_tbl;
-    private short[,] world_snow_area_tbl2;
-    private short[] snow_chk_flg;
-    private int[] kumo2_col_tbl;
-    private int[,,] kumo2_ctrl_tbl;
-    private short[] gatya_price_tbl;
-    private short[] gatya_10_price_tbl;
-    private short[][][] gatya_rare_tbl;
-    private short[][] gatya_atk_tbl;
-    private short[][][] gatya_op_tbl;
-    private short[] gatya_op_num_tbl;
-    private short[][] gatya_op_lv_tbl;
-    private short[][][][] gatya_item_tbl;
-    private short[][][][] gatya_seed_item_tbl;
+    // Map clouds: rows 0..7 type 0 (patterns 525..527), rows 8..15 type 2 (pattern 528): x from
+    // the scroll position, pattern, x and y speed (x 65535).
+    private int[,] top_obj_make_tbl = new int[16, 4]
+    {
+        { 0, 525, 32767, 65535 }, { 120, 525, 32767, 65535 }, { 240, 525, 32767, 65535 }, { 360, 525, 32767, 65535 }, { 480, 525, 32767, 65535 }, { 600, 525, 32767, 65535 }, { 720, 525, 32767, 65535 }, { 840, 525, 32767, 65535 },
+        { 0, 528, 16383, 32767 }, { 120, 528, 16383, 32767 }, { 240, 528, 16383, 32767 }, { 360, 528, 16383, 32767 }, { 480, 528, 16383, 32767 }, { 600, 528, 16383, 32767 }, { 720, 528, 16383, 32767 }, { 840, 528, 16383, 32767 }
+    };
+    // Maps 3..36: cloud type, then the stop areas that show it (none listed: no clouds).
+    private short[][] top_obj_make_area_tbl = new short[][]
+    {
+        new short[] { 0 },
+        new short[] { 0 },
+        new short[] { 0 },
+        new short[] { 0 },
+        new short[] { 0 },
+        new short[] { 0 },
+        new short[] { 0 },
+        new short[] { 0 },
+        new short[] { 0 },
+        new short[] { 0 },
+        new short[] { 0 },
+        new short[] { 0 },
+        new short[] { 0 },
+        new short[] { 0 },
+        new short[] { 0 },
+        new short[] { 0 },
+        new short[] { 0 },
+        new short[] { 0 },
+        new short[] { 0 },
+        new short[] { 0 },
+        new short[] { 0 },
+        new short[] { 0 },
+        new short[] { 0 },
+        new short[] { 0 },
+        new short[] { 0 },
+        new short[] { 0 },
+        new short[] { 0 },
+        new short[] { 0 },
+        new short[] { 0 },
+        new short[] { 0 },
+        new short[] { 0 },
+        new short[] { 0 },
+        new short[] { 0 },
+        new short[] { 0 }
+    };
+    // Snow rectangles [x0, y0, x1, y1] of maps 0 and 1 (an empty one where none is known).
+    private short[,] world_snow_area_tbl = new short[1, 4] { { 0, 0, 0, 0 } };
+    private short[,] world_snow_area_tbl2 = new short[1, 4] { { 0, 0, 0, 0 } };
+    // scr_flg that stops the snow of each map 0..36; 1999 is a flag nothing sets.
+    private short[] snow_chk_flg = new short[37] { 1999, 1999, 1999, 1999, 1999, 1999, 1999, 1999, 1999, 1999, 1999, 1999, 1999, 1999, 1999, 1999, 1999, 1999, 1999, 1999, 1999, 1999, 1999, 1999, 1999, 1999, 1999, 1999, 1999, 1999, 1999, 1999, 1999, 1999, 1999, 1999, 1999 };
+    // Cloud tint of maps 3..36.
+    private int[] kumo2_col_tbl = new int[34] { 0xffffff, 0xffffff, 0xffffff, 0xffffff, 0xffffff, 0xffffff, 0xffffff, 0xffffff, 0xffffff, 0xffffff, 0xffffff, 0xffffff, 0xffffff, 0xffffff, 0xffffff, 0xffffff, 0xffffff, 0xffffff, 0xffffff, 0xffffff, 0xffffff, 0xffffff, 0xffffff, 0xffffff, 0xffffff, 0xffffff, 0xffffff, 0xffffff, 0xffffff, 0xffffff, 0xffffff, 0xffffff, 0xffffff, 0xffffff };
+    // Type-2 cloud kinds 0..7: alpha, y scale and x scale, each (from, to, cycle in frames).
+    private int[,,] kumo2_ctrl_tbl = new int[8, 3, 3]
+    {
+        { { 60, 100, 120 }, { 90, 110, 180 }, { 90, 110, 240 } },
+        { { 60, 100, 120 }, { 90, 110, 180 }, { 90, 110, 240 } },
+        { { 60, 100, 120 }, { 90, 110, 180 }, { 90, 110, 240 } },
+        { { 60, 100, 120 }, { 90, 110, 180 }, { 90, 110, 240 } },
+        { { 60, 100, 120 }, { 90, 110, 180 }, { 90, 110, 240 } },
+        { { 60, 100, 120 }, { 90, 110, 180 }, { 90, 110, 240 } },
+        { { 60, 100, 120 }, { 90, 110, 180 }, { 90, 110, 240 } },
+        { { 60, 100, 120 }, { 90, 110, 180 }, { 90, 110, 240 } }
+    };
+    // Holy stones for one draw: weapon draw of levels 0..2, spirit draw.
+    private short[] gatya_price_tbl = new short[] { 50, 50, 50, 50 };
+    // Eleven draws: tickets, holy stones for weapons, holy stones for spirits.
+    private short[] gatya_10_price_tbl = new short[] { 10, 500, 500 };
+    // Weights in percent by rank 0..3: [0] weapon rarity, [1] option group, [2] option level,
+    // [3] spirit rarity.
+    private short[][][] gatya_rare_tbl = new short[][][]
+    {
+        new short[][] { new short[] { 60, 30, 9, 1 }, new short[] { 60, 30, 9, 1 }, new short[] { 60, 30, 9, 1 }, new short[] { 60, 30, 9, 1 } },
+        new short[][] { new short[] { 50, 30, 20 }, new short[] { 50, 30, 20 }, new short[] { 50, 30, 20 }, new short[] { 50, 30, 20 } },
+        new short[][] { new short[] { 50, 30, 15, 5 }, new short[] { 50, 30, 15, 5 }, new short[] { 50, 30, 15, 5 }, new short[] { 50, 30, 15, 5 } },
+        new short[][] { new short[] { 60, 30, 9, 1 }, new short[] { 60, 30, 9, 1 }, new short[] { 60, 30, 9, 1 }, new short[] { 60, 30, 9, 1 } }
+    };
+    // Attack of a drawn weapon by rank and rarity.
+    private short[][] gatya_atk_tbl = new short[][]
+    {
+        new short[] { 10, 20, 30, 40 },
+        new short[] { 20, 40, 60, 80 },
+        new short[] { 30, 60, 90, 120 },
+        new short[] { 40, 80, 120, 160 }
+    };
+    // Options (1-based add_para_name) of groups 0..2 by rank.
+    private short[][][] gatya_op_tbl = new short[][][]
+    {
+        new short[][] { new short[] { 1, 2, 3, 4 }, new short[] { 5, 6, 7, 8 }, new short[] { 9, 10, 11, 12 } },
+        new short[][] { new short[] { 1, 2, 3, 4 }, new short[] { 5, 6, 7, 8 }, new short[] { 9, 10, 11, 12 } },
+        new short[][] { new short[] { 1, 2, 3, 4 }, new short[] { 5, 6, 7, 8 }, new short[] { 9, 10, 11, 12 } },
+        new short[][] { new short[] { 1, 2, 3, 4 }, new short[] { 5, 6, 7, 8 }, new short[] { 9, 10, 11, 12 } }
+    };
+    // Options a weapon may get, by rank.
+    private short[] gatya_op_num_tbl = new short[] { 1, 2, 3, 4 };
+    // Option levels by rank (weights in gatya_rare_tbl[2]).
+    private short[][] gatya_op_lv_tbl = new short[][] { new short[] { 1, 2, 3, 4 }, new short[] { 1, 2, 3, 4 }, new short[] { 1, 2, 3, 4 }, new short[] { 1, 2, 3, 4 } };
+    // Weapons by rank, type 0..4 and rarity 0..3.
+    private short[][][][] gatya_item_tbl = new short[][][][]
+    {
+        new short[][][] { new short[][] { new short[] { 27, 28 }, new short[] { 82, 84 }, new short[] { 86, 96 }, new short[] { 99, 29 } }, new short[][] { new short[] { 27, 28 }, new short[] { 82, 84 }, new short[] { 86, 96 }, new short[] { 99, 29 } }, new short[][] { new short[] { 27, 28 }, new short[] { 82, 84 }, new short[] { 86, 96 }, new short[] { 99, 29 } }, new short[][] { new short[] { 27, 28 }, new short[] { 82, 84 }, new short[] { 86, 96 }, new short[] { 99, 29 } }, new short[][] { new short[] { 27, 28 }, new short[] { 82, 84 }, new short[] { 86, 96 }, new short[] { 99, 29 } } },
+        new short[][][] { new short[][] { new short[] { 27, 28 }, new short[] { 82, 84 }, new short[] { 86, 96 }, new short[] { 99, 29 } }, new short[][] { new short[] { 27, 28 }, new short[] { 82, 84 }, new short[] { 86, 96 }, new short[] { 99, 29 } }, new short[][] { new short[] { 27, 28 }, new short[] { 82, 84 }, new short[] { 86, 96 }, new short[] { 99, 29 } }, new short[][] { new short[] { 27, 28 }, new short[] { 82, 84 }, new short[] { 86, 96 }, new short[] { 99, 29 } }, new short[][] { new short[] { 27, 28 }, new short[] { 82, 84 }, new short[] { 86, 96 }, new short[] { 99, 29 } } },
+        new short[][][] { new short[][] { new short[] { 27, 28 }, new short[] { 82, 84 }, new short[] { 86, 96 }, new short[] { 99, 29 } }, new short[][] { new short[] { 27, 28 }, new short[] { 82, 84 }, new short[] { 86, 96 }, new short[] { 99, 29 } }, new short[][] { new short[] { 27, 28 }, new short[] { 82, 84 }, new short[] { 86, 96 }, new short[] { 99, 29 } }, new short[][] { new short[] { 27, 28 }, new short[] { 82, 84 }, new short[] { 86, 96 }, new short[] { 99, 29 } }, new short[][] { new short[] { 27, 28 }, new short[] { 82, 84 }, new short[] { 86, 96 }, new short[] { 99, 29 } } },
+        new short[][][] { new short[][] { new short[] { 27, 28 }, new short[] { 82, 84 }, new short[] { 86, 96 }, new short[] { 99, 29 } }, new short[][] { new short[] { 27, 28 }, new short[] { 82, 84 }, new short[] { 86, 96 }, new short[] { 99, 29 } }, new short[][] { new short[] { 27, 28 }, new short[] { 82, 84 }, new short[] { 86, 96 }, new short[] { 99, 29 } }, new short[][] { new short[] { 27, 28 }, new short[] { 82, 84 }, new short[] { 86, 96 }, new short[] { 99, 29 } }, new short[][] { new short[] { 27, 28 }, new short[] { 82, 84 }, new short[] { 86, 96 }, new short[] { 99, 29 } } }
+    };
+    // Spirit draws by rank and rarity 0..3: choices of (item, count) pairs.
+    private short[][][][] gatya_seed_item_tbl = new short[][][][]
+    {
+        new short[][][] { new short[][] { new short[] { 24, 1 }, new short[] { 25, 1 }, new short[] { 26, 1 } }, new short[][] { new short[] { 117, 1 }, new short[] { 118, 1 }, new short[] { 119, 1 } }, new short[][] { new short[] { 125, 1 }, new short[] { 126, 1 }, new short[] { 127, 1 } }, new short[][] { new short[] { 141, 1 }, new short[] { 142, 1 }, new short[] { 143, 1 } } },
+        new short[][][] { new short[][] { new short[] { 24, 1 }, new short[] { 25, 1 }, new short[] { 26, 1 } }, new short[][] { new short[] { 117, 1 }, new short[] { 118, 1 }, new short[] { 119, 1 } }, new short[][] { new short[] { 125, 1 }, new short[] { 126, 1 }, new short[] { 127, 1 } }, new short[][] { new short[] { 141, 1 }, new short[] { 142, 1 }, new short[] { 143, 1 } } },
+        new short[][][] { new short[][] { new short[] { 24, 1 }, new short[] { 25, 1 }, new short[] { 26, 1 } }, new short[][] { new short[] { 117, 1 }, new short[] { 118, 1 }, new short[] { 119, 1 } }, new short[][] { new short[] { 125, 1 }, new short[] { 126, 1 }, new short[] { 127, 1 } }, new short[][] { new short[] { 141, 1 }, new short[] { 142, 1 }, new short[] { 143, 1 } } },
+        new short[][][] { new short[][] { new short[] { 24, 1 }, new short[] { 25, 1 }, new short[] { 26, 1 } }, new short[][] { new short[] { 117, 1 }, new short[] { 118, 1 }, new short[] { 119, 1 } }, new short[][] { new short[] { 125, 1 }, new short[] { 126, 1 }, new short[] { 127, 1 } }, new short[][] { new short[] { 141, 1 }, new short[] { 142, 1 }, new short[] { 143, 1 } } }
+    };
     // Package id of the application for the store review page.
     private string pack_name
     {

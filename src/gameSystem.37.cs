@@ -4,10 +4,85 @@ using System.Collections.Generic;
 using System.Collections;
 using System.Runtime.CompilerServices;
 using UnityEngine.UI;
-using AOT;
 using System.Text;
 
 public partial class gameSystem {
+    // ツイート画面
+    int twitter_req_stat;                   // 0 : 閉じている、1 : 開く途中、2 : 入力待ち
+    int twitter_req_time;                   // 開くフレーム数
+    int twitter_req_mode;                   // 0 : 毎日、1,2 : 練成、4..7 : ダメージ記録
+    int twitter_sel_idx;                    // 0 : やめる、1 : つぶやく
+
+    // データのダウンロード
+    string dl_fname;                        // サーバー上のファイル名の頭
+    int data_download_end_flg;              // 0 : 処理中、1 : 成功、2 : 通信失敗、3 : 書き込み失敗
+    short data_download_progress_add;       // 処理中ファイルの進み (%)
+    float data_download_progress_keep;      // 前回の進み (0..1)
+    int data_download_progress_time_out;    // 進みが止まっているフレーム数
+    DateTime photon_www_time_out;           // 通信の期限
+    long www_load_size;                     // 受け取ったバイト数
+    int coroutine_pha;                      // マップ読み込みの段階 (1 : 画像も読む、2 : 後半)
+
+    /// <summary>
+    /// マップの敵グループを読む (ファイル種類 2 : 横数、縦数 (2 バイトずつ)、1 マス 1 バイト、-1 : 敵なし)
+    /// </summary>
+    private void map_emy_tbl_get(gameSystem.GameLib app, int map_no, int pla_no)
+    {
+        int len = this.map_data_read(app, 2, this.gctrl_map_idx_get(app, map_no, pla_no), app.any_buff);
+        int w = 0, h = 0;
+        if (len > 4)
+        {
+            w = app.any_buff[0] & 0xff;
+            h = app.any_buff[2] & 0xff;
+        }
+        for (int i = 0; i < app.map_emy_data.Length && app.map_emy_data[i] != null; i++)
+        {
+            for (int j = 0; j < app.map_emy_data[i].Length; j++)
+            {
+                app.map_emy_data[i][j] = (sbyte)((i < w && j < h) ? app.any_buff[4 + j * w + i] : -1);
+            }
+        }
+    }
+
+    /// <summary>
+    /// マップの上乗せパーツを読む (ファイル種類 1 : 上乗せ、5 : 前面枠。形式はパーツファイルと同じで 0xffff は空き)
+    /// </summary>
+    private void map_ex_ptn_tbl_get(gameSystem.GameLib app, int map_no, int pla_no)
+    {
+        int idx = this.gctrl_map_idx_get(app, map_no, pla_no);
+        for (int layer = 0; layer < 2; layer++)
+        {
+            int len = this.map_data_read(app, (layer == 0) ? 1 : 5, idx, app.any_buff);
+            int w = 0, h = 0;
+            if (len > 4)
+            {
+                w = app.any_buff[0] & 0xff;
+                h = app.any_buff[2] & 0xff;
+            }
+            for (int i = 0; i < app.map_ex_data.Length && app.map_ex_data[i] != null; i++)
+            {
+                for (int j = 0; j < app.map_ex_data[i].Length; j++)
+                {
+                    int ptn = 0xffff;
+                    if (i < w && j < h)
+                    {
+                        int p = 4 + (j * w + i) * 2;
+                        ptn = ((app.any_buff[p + 1] & 0xff) << 8) | (app.any_buff[p] & 0xff);
+                    }
+                    if (layer == 0)
+                    {
+                        app.map_ex_data[i][j] = (sbyte)((ptn == 0xffff) ? -1 : ptn);
+                        app.map_ex_data_hit[i][j] = (short)((ptn == 0xffff) ? 0 : app.chgWlk[ptn]);
+                    }
+                    else
+                    {
+                        app.map_ex2_data[i][j] = (sbyte)((ptn == 0xffff) ? -1 : ptn);
+                    }
+                }
+            }
+        }
+    }
+
     /// <summary>
     /// Runs the share dialog. State 1 counts 5 opening frames, state 2 takes input, and state 0 is
     /// closed. num2 is 1 to close without sharing and 2 to share.
@@ -107,7 +182,7 @@ public partial class gameSystem {
                                 // Mode 0 is the daily share. daily_chk with mode 1 both tests and
                                 // records today's date, so the reward is granted at most once per
                                 // calendar day, while the share link opens every time.
-                                text = string.Format("【アスディバインハーツ２】ただいま{0}を冒険中！", this.map_str[(int)app.scr_hensu[260]]);
+                                text = string.Format("【アスディバインハーツ２】ただいま{0}を冒険中！", gameSystem.map_str[(int)app.scr_hensu[260]]);
                                 this.twitter_url_req(app, new string[]
                                 {
                                 text,
@@ -116,7 +191,7 @@ public partial class gameSystem {
                             }
                             else
                             {
-                                text = string.Format("Playing Asdivine Hearts 2 in {0}!", this.e_map_str[(int)app.scr_hensu[260]]);
+                                text = string.Format("Playing Asdivine Hearts 2 in {0}!", gameSystem.e_map_str[(int)app.scr_hensu[260]]);
                                 this.twitter_url_req(app, new string[]
                                 {
                                 text,
@@ -234,7 +309,7 @@ public partial class gameSystem {
         {
             case 1:
                 {
-                    gameSystem.fillRectRGB(0, 0, 960, 640, -1308622848, 0, 1);
+                    this.fillRectRGB(0, 0, 960, 640, -1308622848, 0, 1);
                     if (this.twitter_req_time < 5)
                     {
                         // The window grows from its centre. 359 and 140 are half of 718 and 280,
@@ -248,7 +323,7 @@ public partial class gameSystem {
                 }
             case 2:
                 {
-                    gameSystem.fillRectRGB(0, 0, 960, 640, -1308622848, 0, 1);
+                    this.fillRectRGB(0, 0, 960, 640, -1308622848, 0, 1);
                     this.window_draw(app, 121, 143, 718, 280, KEY_DIR_2, 0, 100);
                     this.__setColor(app, 16777215);
                     this.setShadowColor(app, 0);

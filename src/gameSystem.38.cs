@@ -9,6 +9,36 @@ using UnityEngine.Rendering;
 
 
 public partial class gameSystem {
+	int data_download_hash_chk_flg;			// 0 : MD5 を調べる、1 : ファイルがあればよい
+	int map_img_set_cnt;					// map_img_set の段階 (Glb.Def.IMG_MAP_SET_*)
+	short[] sys08_ptn;						// "set" 画像のパターン (sys00_ptn などと同じ形)
+
+	// iCade 設定 : iCade 使用、決定ボタン、キャンセルボタン
+	bool icade_active;
+	sbyte[] icade_opt_idx_cnt = { 2, 1, 1 };			// 項目ごとの選択肢の数
+	sbyte[] icade_opt_syssave_idx = { 101, 102, 103, 0 };	// sys_save の位置 (0 で終わり)
+	sbyte[] icade_opt_typ_tbl = { 0, 1, 1 };			// 0 : ON/OFF、1 : ボタン登録
+	string[] icade_opt_str = { "iCade", "決定ボタン", "キャンセルボタン" };
+	string[] e_icade_opt_str = { "iCade", "Confirm button", "Cancel button" };
+	// ボタン 4..11 の名前
+	string[] icade_opt_btn_str = { "ボタン１", "ボタン２", "ボタン３", "ボタン４", "ボタン５", "ボタン６", "ボタン７", "ボタン８" };
+	string[] e_icade_opt_btn_str = { "Button 1", "Button 2", "Button 3", "Button 4", "Button 5", "Button 6", "Button 7", "Button 8" };
+
+	// 種 KEY_DIR_15..KEY_DIR_24 の収穫までの時間 (時間)
+	int[] ueki_syuukaku_time = { 6, 6, 6, 6, 6, 6, 12, 12, 24, 24 };
+
+	// マップごとの場所の数 (場所 0..3、mapNum = マップ * 4 + 場所 と同じ並び)
+	static int[] map_pla_cnt_tbl = map_pla_cnt_tbl_make();
+	static int[] map_pla_cnt_tbl_make() {
+		int[] tbl = new int[KEY_DIR_27];
+		for (int i = 0; i < tbl.Length; i++) {
+			tbl[i] = 4;
+		}
+		return tbl;
+	}
+	// ワープ 11 バイトの行き先 (map_worp の位置、負 : 読み飛ばし)
+	static int[] worp_data_get_tbl = { 0, 1, 2, 3, 4, 5, 6, 7, 8, 9, 10 };
+
 	/// <summary>
 	/// ダウンロードデータの上書きが可能かチェックしながら保存
 	/// path    : 保存先パス名

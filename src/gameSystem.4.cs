@@ -3,6 +3,12 @@ using UnityEngine;
 using UnityEngine.UI;
 
 public partial class gameSystem {
+	int map_ad_banner_show_flg;
+	int map_ad_banner_show_end_flg;
+	// クエスト名 (quest_narabi_tblの0～102)
+	string[] quest_name_tbl = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Repeat(string.Empty, 103));
+	string[] e_quest_name_tbl = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Repeat(string.Empty, 103));
+
 	private void save_item_draw(GameLib app,int idx,int x,int y,int sel)
 	{
 		int i;
@@ -1083,7 +1089,7 @@ public partial class gameSystem {
 	{
 		// The low byte of the map entry is the base index, and the place number is an offset from
 		// it.
-		int ret=(map_dat_tbl[map_no]&0xff)+pla_no;
+		int ret=gctrl_map_idx_get(app,map_no,pla_no);
 		return ret;
 	}
 

@@ -29,14 +29,21 @@ public partial class gameSystem {
 
 	//-------------------------
 
-	private short[] menu_bup_start_tbl;
-	private int[] stat_hyoujyou_start_tbl;
-	private short[,] stat_hyoujyou_ofs_tbl;
-	private short[][] otomon_hyoujyou_ofs_tbl;
+	// 仲間 0..5 のバストアップ先頭パターン (menu_bup_img_set の読み込み先, 24 個ずつ) と 6: ともモン (675)
+	private short[] menu_bup_start_tbl = { 530, 554, 578, 602, 626, 650, 675 };
+	// 表情パターンの先頭: 体の次 (+1) から, ともモンは 679 の次
+	private int[] stat_hyoujyou_start_tbl = { 531, 555, 579, 603, 627, 651, 680 };
+	// 表情の位置 { 1 枚目 x, y, 2 枚目 x, y } (バストアップ原点から)
+	private short[,] stat_hyoujyou_ofs_tbl = new short[7, 4];
+	// ともモン 33..37 の表情位置 { x, y, 大表示 x, y }
+	private short[][] otomon_hyoujyou_ofs_tbl = {
+		new short[4], new short[4], new short[4], new short[4], new short[4]
+	};
 	
 
 
-	private int[] col_idx_tbl;
+	// 武器スロット数 0..4 ごとの名前の色 (%C)
+	private int[] col_idx_tbl = { 0, 1, 2, 3, 4 };
 	
 
 	//------------------------

@@ -1,5 +1,4 @@
 using UnityEngine;
-using RegExpPackage;
 
 public partial class gameSystem
 {

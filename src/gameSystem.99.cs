@@ -5,6 +5,13 @@ using UnityEngine;
 using UnityEngine.UI;
 
 public partial class gameSystem {
+	int draw_pos_bai_flg;		// 1:描画座標を２倍
+	float req_efe_speed = 1f;
+	float req_efe_delay;
+	float req_efe_size = 1f;
+	GameObject now_tag_obj;
+	Vector3 now_tag_pos;
+
 
 	private int old_font_size;
 

@@ -273,6 +273,103 @@ public partial class gameSystem {
 		// The pause flag lasts a single frame.
 		app.btl_pause_flg = 0;
 	}
+	/// <summary>
+	/// One step of the battle: runs the handler of the current btl_pha (the phase list heads
+	/// gameSystem_BattleProc.cs). The command window (2), the skill and item menus (6 to 9) and
+	/// the flee window (49) move the phase on themselves.
+	/// </summary>
+	private void btl_main(GameLib app) {
+		int i;
+		switch (app.btl_pha) {
+		case 0:		// entry walk-in: ends once no move request is pending
+			if (!app.chr_move_flg) {
+				app.btl_start_mov = false;
+				app.btl_pha = 5;
+			}
+			break;
+		case 5:		// [26] next actor: wipe-outs end the battle, else the turn clock runs
+			if (living_chr_get(app, 1) == 0) {
+				btl_pha_result_ini_set(app);
+				break;
+			}
+			if (living_chr_get(app, 0) == 0) {
+				app.zenmetu_flg = true;
+				app.battle_end_flg = true;
+				app.gamPha = 71;
+				break;
+			}
+			que_tbl_move_chk(app);
+			if (!app.act_chr_flg) {
+				break;
+			}
+			app.act_chr_flg = false;
+			btl_data_ini(app);
+			i = app.btl_act_que_tbl[0];
+			if (i >= app.btl_ply_max) {
+				// Enemy turn: normal attack on the front target (as btl_tuigeki_chk sets it).
+				fast_tag_set(app, 0);
+				app.Attack_Target = (short)app.selUse;
+				btl_attack_dat_set(app);
+				app.Attack_Target = (short)nor_atk_tag_set(app, i, app.Attack_Target);
+			} else if (app.btl_auto_flg) {
+				auto_brain_set(app, i);
+			} else {
+				semi_auto_msg_get(app, i);
+				app.btl_pha = 2;
+			}
+			break;
+		case 4:		// [13][16] attack: each target's effect resolves as btlaniTime runs out
+			if (app.btlaniTime > 0) {
+				app.btlaniTime--;
+			}
+			for (i = 0;i < app.tag_set_idx_max;i++) {
+				if (app.btl_tag_set_tbl[i] != -1) {
+					btl_efe_draw(app, app.btl_tag_set_tbl[i]);
+				}
+			}
+			if (app.btlaniTime == 0) {
+				app.btl_pha = KEY_DIR_18;
+			}
+			break;
+		case KEY_DIR_18:	// [14][17] damage shown: the action ends when numbers and moves are done
+			if (!app.draw_dam_num_chk && !app.chr_move_flg) {
+				btl_act_end(app, 0);
+			}
+			break;
+		case 16:	// fled: the battle ends
+			app.gamPha = KEY_DIR_ASTER;
+			break;
+		case 19:	// [19] results: drawn by cock_wrt (0x800) until the screen is tapped
+			app.result_start_flg = true;
+			app.cptDrw |= 0x800;
+			if ((app.joyTrg & (1 << 14)) != 0) {
+				app.gamPha = KEY_DIR_ASTER;
+			}
+			break;
+		}
+	}
+	/// <summary>
+	/// Per-frame drawing of the fighters: screen points from their models, the party's idle
+	/// loops, the enemies through emy_draw_ptn_sub with their HP bars, then the target marks.
+	/// </summary>
+	private void btl_char_disp(GameLib app) {
+		int i, obj;
+		for (i = 0;i < app.btl_chr_max;i++) {
+			if (i < app.btl_ply_max) {
+				obj = app.scr_hensu[1050 + app.btl_chr_area[i]];
+				btl_chr_2d_pos_set(app, i, obj);
+				g3d_req(GSYS.cobj_data_obj[obj]);
+				btl_chr_ani_ctrl(app, obj, 0);
+			} else {
+				btl_chr_2d_pos_set(app, i, 9 + i - app.btl_ply_max);
+				emy_draw_ptn_sub(app, i, app.btl_chr_img_no[i], 0, app.btl_chr_down_x[i], app.btl_chr_down_y[i], 0, 0);
+				if (app.btl_chr_hp[i] > 0) {
+					emy_hp_bar_draw(app, i);
+				}
+			}
+		}
+		tag_sel_draw(app);
+	}
 	private void pha_btl_end_ini(GameLib app) {
 		app.gamPha = KEY_DIR_23;
 		__setColor(app, 0x000000);

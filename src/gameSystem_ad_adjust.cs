@@ -1,7 +1,48 @@
 using UnityEngine;
-using MiniJSON;
 
 public partial class gameSystem {
+	// 広告の要求
+	int interstitial_request_flg;			// 1 : sys_save[70] が 0 でも出す
+	int interstitial_request_end_flg;		// 1 : 要求処理済み
+	int interstitial_request_wait;
+	int show_interstitial_end_flg;			// 1 : 表示が終わった
+	int admob_show_interstitial_scene;
+	int ad_banner_request_flg;				// 位置 + 1 (0 : 要求なし)
+	int ad_banner_request_dat;				// 最後に要求した位置
+	int ad_banner_request_size;
+	int ad_banner_request_scene;
+	bool network_act;						// 最後に調べた通信状態
+	int news_flg;							// 1 : ニュース表示中
+
+	// Web ビュー
+	int web_view_ctrl_pha;					// 1 : 開く要求、2 : 表示中、3 : 通信不可
+	int web_view_window_x, web_view_window_y, web_view_window_w, web_view_window_h;
+	string web_view_url;
+	int web_view_ml, web_view_mt, web_view_mr, web_view_md;	// カメラ端からの余白
+	bool web_view_open;						// 開いている
+	int web_view_page;						// スクロールしたページ数
+
+	// url を開く (余白 ml, mt, mr, md の窓)
+	public void webViewReq(string url, int ml, int mt, int mr, int md) {
+		web_view_open = true;
+		web_view_page = 0;
+		Application.OpenURL(url);
+	}
+	public void webViewExit() {
+		web_view_open = false;
+		web_view_page = 0;
+	}
+	public void webViewPageUp() {
+		if (web_view_open && web_view_page > 0) {
+			web_view_page--;
+		}
+	}
+	public void webViewPageDown() {
+		if (web_view_open) {
+			web_view_page++;
+		}
+	}
+
 	//広告
 	void interstitial_req(GameLib app, int interstitial_type, int scene = 0){
 		// Runs only while the end flag is clear. A completed pass sets it again, so further calls

@@ -1,8 +1,80 @@
 using UnityEngine;
-using MiniJSON;
 using System;
 
 public partial class gameSystem {
+	// ゲームセンター(GPG)の進行
+	int game_center_access;						// 0 : 何もしない、1.. : 処理段階
+	int game_center_access_mode;				// 1 : リーダーボード表示、2 : 実績表示、0 : 表示なし
+	int game_center_chk_timer;
+	int gc_authenticateLocalPlayer_result;		// -1 : 待ち、1 : 成功、0 : 失敗
+	int gc_signin_chk_flg;						// 1 : サインイン確認済み
+	int loop_trophy;							// 実績の種類 (trophy_tbl の列 0)
+	int idx_trophy;								// 実績番号
+	int all_trophy_cnt;							// trophy_tbl の行数
+	sbyte[] game_center_save_trans = new sbyte[8];		// 送信済みビット
+	sbyte[] game_center_save_back = new sbyte[8];		// 送信中のコピー
+	sbyte[] game_center_save_back_trans = new sbyte[8];
+	bool gpg_sign_in_flg;						// サインイン成功
+
+	// 実績 : {種類, 番号}、-1 で終わり。achievement_id_tbl と通知の表は同じ並び
+	static int[][] trophy_tbl = trophy_tbl_make();
+	static string[] achievement_id_tbl = trophy_str_make("achievement_{0:D2}");
+	static string[][] notify_achievement_tbl = trophy_msg_make("実績解除", "実績 {0} を達成しました");
+	static string[][] e_notify_achievement_tbl = trophy_msg_make("Achievement unlocked", "Achievement {0} completed");
+	static string ns_msg_null = "";
+
+	// 実績は KEY_DIR_21 個 (種類 0、番号 0..)
+	static int[][] trophy_tbl_make() {
+		int[][] tbl = new int[KEY_DIR_21 + 1][];
+		for (int i = 0; i < KEY_DIR_21; i++) {
+			tbl[i] = new int[] { 0, i };
+		}
+		tbl[KEY_DIR_21] = new int[] { -1, -1 };
+		return tbl;
+	}
+	static string[] trophy_str_make(string fmt) {
+		string[] tbl = new string[KEY_DIR_21];
+		for (int i = 0; i < KEY_DIR_21; i++) {
+			tbl[i] = string.Format(fmt, i + 1);
+		}
+		return tbl;
+	}
+	static string[][] trophy_msg_make(string tit, string mes) {
+		string[] m = trophy_str_make(mes);
+		string[][] tbl = new string[KEY_DIR_21][];
+		for (int i = 0; i < KEY_DIR_21; i++) {
+			tbl[i] = new string[] { tit, m[i] };
+		}
+		return tbl;
+	}
+
+	// 画面上部の通知 (10 件のリング)
+	string[] notify_tit = new string[10];
+	string[] notify_mes = new string[10];
+	bool[] notify_lok = new bool[10];
+	int notify_draw_idx, notify_req_idx, notify_req_cnt, notify_pha;
+	bool notify_pause;
+	string notify_draw_tit, notify_draw_mes;
+	int notify_x, notify_y, notify_w, notify_h, notify_th, notify_mh, notify_dy, notify_spd, notify_wait;
+	int n_icon_x, n_icon_w;
+
+	// GPG (UnityEngine.Social)
+	public bool gpg_stat_chk() {
+		return gpg_sign_in_flg && Social.localUser.authenticated;
+	}
+	public void gpg_sign_in() {
+		Social.localUser.Authenticate((bool success) => { gpg_sign_in_flg = success; });
+	}
+	public void gpg_sign_out() {
+		gpg_sign_in_flg = false;
+	}
+	public void gpg_achievement_set(string identifier, float percent) {
+		Social.ReportProgress(identifier, percent, (bool success) => { });
+	}
+	public void gpg_achievement_show() {
+		Social.ShowAchievementsUI();
+	}
+
 	//GPG
 	void game_center_ctrl_init(GameLib app){
 		game_center_access = 0;

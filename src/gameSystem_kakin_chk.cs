@@ -3,11 +3,12 @@ using System;
 
 public partial class gameSystem
 {
-	// Category of each draw page: 0 normal draw, 1 eleven-draw, 2 ticket draw. Row 0 while
-	// scr_hensu[KEY_DIR_6] is below 88 (two pages), row 1 from then on (three pages).
+	// Category of each draw page: 0 weapons for holy stones, 1 jewels (spirits), 2 weapons for
+	// tickets. Row 0 while scr_hensu[KEY_DIR_6] is below 88 (two pages; the holy-stone weapon
+	// draw opens later), row 1 from then on (three pages).
 	private short[,] gatya_category_tbl = new short[2, 3]
 	{
-		{ 0, 2, 2 },
+		{ 1, 2, 2 },
 		{ 0, 1, 2 },
 	};
 	// Rarity rows shown on one page of the draw list.

@@ -18,25 +18,25 @@ public partial class gameSystem
         "Various weapons and jewels can be won playing Safe\nCrackers through the use of Tickets or Holy Stones.",
         "Purchase the Ad Eliminator or Holy Stones.\nBoth of these are paid download content.",
     };
-    // Rules page of the draw categories 0 and 2, and of the eleven-draw category 1.
+    // Rules page of the weapon draws (categories 0 and 2) and of the jewel draw (category 1).
     private string[] gatya_help = new string[]
     {
-        "アクアチケットや神聖石を使用して練成に挑戦できます。",
+        "アクアチケットや神聖石を使用して武器の練成に挑戦できます。",
         "出現するアイテムと確率は「リスト」で確認できます。",
     };
     private string[] e_gatya_help = new string[]
     {
-        "Play Safe Crackers using Tickets or Holy Stones.",
+        "Play Safe Crackers for weapons using Tickets or Holy Stones.",
         "Check the items and their rates in the List.",
     };
     private string[] gatya_ace_help = new string[]
     {
-        "神聖石を使用して１１回続けて練成に挑戦できます。",
+        "神聖石を使用してジュエルの練成に挑戦できます。",
         "出現するアイテムと確率は「リスト」で確認できます。",
     };
     private string[] e_gatya_ace_help = new string[]
     {
-        "Use Holy Stones and play Safe Crackers 11 times.",
+        "Play Safe Crackers for jewels using Holy Stones.",
         "Check the items and their rates in the List.",
     };
 

@@ -76,7 +76,7 @@ public class iTween
 			if (target == null || latest[key] != id) yield break;
 			elapsed += Time.deltaTime;
 			float p = time <= 0f ? 1f : Mathf.Clamp01(elapsed / time);
-			apply(ease == "linear" ? p : p >= 1f ? 1f : 1f - Mathf.Pow(2f, -10f * p));
+			apply(ease == "linear" ? p : p >= 1f ? 1f : 1f - (float)Math.Pow(2.0, -10.0 * p));
 			if (p >= 1f) { latest.Remove(key); yield break; }
 		}
 	}

@@ -16,13 +16,12 @@ namespace UnityEngine
 
 	public sealed class AssetBundle : Object
 	{
-		byte[] data;
 		public static AssetBundle LoadFromFile(string path)
 		{
 			if (!File.Exists(path)) return null;
-			return new AssetBundle { data = File.ReadAllBytes(path), name = Path.GetFileName(path) };
+			return new AssetBundle { name = Path.GetFileName(path) };
 		}
 		public Object LoadAsset(string name) { return null; }
-		public void Unload(bool unloadAllLoadedObjects) { data = null; }
+		public void Unload(bool unloadAllLoadedObjects) { DestroyImmediate(this); }
 	}
 }

@@ -334,7 +334,7 @@ namespace UnityEngine
 			get { Vector3 s = lscale; for (Transform p = parentT; p != null; p = p.parentT) s = Vector3.Scale(s, p.lscale); return s; }
 		}
 		public Vector3 forward { get { return rotation * Vector3.forward; } set { rotation = Quaternion.LookRotation(value); } }
-		public Vector3 up { get { return rotation * Vector3.up; } }
+		public Vector3 up { get { return rotation * Vector3.up; } set { rotation = Quaternion.FromToRotation(Vector3.up, value); } }
 		public Vector3 right { get { return rotation * Vector3.right; } }
 
 		public Vector3 TransformPoint(Vector3 p) { return localToWorldMatrix.MultiplyPoint3x4(p); }
@@ -403,23 +403,30 @@ namespace UnityEngine
 		}
 
 		/// <summary>
-		/// Host call, once a frame: every running coroutine whose wait is over takes one step
-		/// (yield null / a number / WaitForEndOfFrame wait one frame; WaitForSeconds waits for Time.time;
-		/// a nested IEnumerator runs inside; a Coroutine, WWW, UnityWebRequest operation or
-		/// CustomYieldInstruction is waited on until done). Coroutines of destroyed or inactive
-		/// behaviours stop, as in Unity.
+		/// Host call, once a frame (after Update): every running coroutine whose wait is over takes one step.
+		/// yield null / a number / WaitForEndOfFrame wait one frame; WaitForSeconds waits for Time.time; a
+		/// nested IEnumerator runs inside at once; a Coroutine, WWW, AsyncOperation or CustomYieldInstruction
+		/// is waited on until done. A coroutine started during a frame took its first step in StartCoroutine
+		/// and goes on next frame. Coroutines of destroyed or inactive behaviours stop; one that throws is
+		/// logged and stops, as in Unity.
 		/// </summary>
 		public static void StepCoroutines()
 		{
+			stepNo++;
+			stepping = true;
 			foreach (Coroutine c in running.ToArray())
 			{
 				if (c.finished) continue;
+				if (c.skipAt == stepNo) continue;
 				if (c.owner != null && (c.owner.destroyed || !c.owner.gameObject.activeInHierarchy)) { c.Stop(); continue; }
 				if (c.Waiting()) continue;
 				c.Step();
 			}
 			running.RemoveAll(c => c.finished);
+			stepping = false;
 		}
+		internal static int stepNo;
+		internal static bool stepping;
 		/// <summary>How many coroutines are running (for the host and tests).</summary>
 		public static int runningCoroutines { get { return running.FindAll(c => !c.finished).Count; } }
 
@@ -435,6 +442,8 @@ namespace UnityEngine
 		object waitOn;
 		float waitUntil;
 		internal bool finished;
+		// the frame step that must pass it by: one started during a frame took its first step at once
+		internal readonly int skipAt = MonoBehaviour.stepping ? MonoBehaviour.stepNo : MonoBehaviour.stepNo + 1;
 
 		internal Coroutine(MonoBehaviour owner, IEnumerator routine) { this.owner = owner; stack.Push(routine); }
 		internal bool Runs(IEnumerator routine) { return stack.Count > 0 && stack.ToArray()[stack.Count - 1] == routine; }
@@ -451,13 +460,18 @@ namespace UnityEngine
 
 		internal void Step()
 		{
+			try { Run(); }
+			catch (Exception e) { Stop(); Debug.LogError(e); }
+		}
+		void Run()
+		{
 			waitOn = null;
 			while (stack.Count > 0)
 			{
 				IEnumerator top = stack.Peek();
 				if (!top.MoveNext()) { stack.Pop(); continue; }	// the caller goes on at once
 				object y = top.Current;
-				if (y is IEnumerator) { stack.Push((IEnumerator)y); continue; }
+				if (y is IEnumerator && !(y is CustomYieldInstruction)) { stack.Push((IEnumerator)y); continue; }
 				waitOn = y;
 				if (y is WaitForSeconds) waitUntil = Time.time + ((WaitForSeconds)y).seconds;
 				return;

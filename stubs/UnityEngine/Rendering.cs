@@ -23,6 +23,7 @@ namespace UnityEngine
 		public float near { get { return nearClipPlane; } set { nearClipPlane = value; } }
 		public float far { get { return farClipPlane; } set { farClipPlane = value; } }
 		public float depth { get; set; }
+		public bool useOcclusionCulling { get; set; } = true;
 		public int cullingMask { get; set; } = -1;
 		public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
 		public Color backgroundColor { get; set; } = new Color(0.19215687f, 0.3019608f, 0.4745098f, 0f);
@@ -30,7 +31,34 @@ namespace UnityEngine
 		public int pixelHeight { get { return (int)(Mathf.Clamp01(rect.height) * Screen.height); } }
 		public float aspect { get { return pixelHeight == 0 ? 1f : (float)pixelWidth / pixelHeight; } }
 
-		// half extents of the view at distance 1 (perspective) or in world units (orthographic)
+		Matrix4x4? view;
+		/// <summary>The world-to-camera matrix (camera space looks down -z); set, it overrides the transform.</summary>
+		public Matrix4x4 worldToCameraMatrix
+		{
+			get
+			{
+				if (view.HasValue) return view.Value;
+				Matrix4x4 flip = Matrix4x4.identity; flip.m22 = -1f;
+				return flip * Matrix4x4.TRS(transform.position, transform.rotation, Vector3.one).inverse;
+			}
+			set { view = value; }
+		}
+		public void ResetWorldToCameraMatrix() { view = null; }
+		/// <summary>The first enabled camera on an active object tagged "MainCamera".</summary>
+		public static Camera main
+		{
+			get
+			{
+				foreach (GameObject g in GameObject.live)
+				{
+					Camera c = g.GetComponent<Camera>();
+					if (c != null && c.enabled && g.activeInHierarchy && g.tag == "MainCamera") return c;
+				}
+				return null;
+			}
+		}
+
+		// half extents of the view at a distance (perspective) or in world units (orthographic)
 		void Half(float dist, out float hw, out float hh)
 		{
 			hh = orthographic ? orthographicSize : dist * Mathf.Tan(fieldOfView * Mathf.Deg2Rad * 0.5f);
@@ -38,17 +66,17 @@ namespace UnityEngine
 		}
 		public Vector3 WorldToViewportPoint(Vector3 p)
 		{
-			Vector3 l = Quaternion.Inverse(transform.rotation) * (p - transform.position);
+			Vector3 c = worldToCameraMatrix.MultiplyPoint3x4(p);
 			float hw, hh;
-			Half(l.z, out hw, out hh);
-			return new Vector3(l.x / hw * 0.5f + 0.5f, l.y / hh * 0.5f + 0.5f, l.z);
+			Half(-c.z, out hw, out hh);
+			return new Vector3(c.x / hw * 0.5f + 0.5f, c.y / hh * 0.5f + 0.5f, -c.z);
 		}
 		public Vector3 ViewportToWorldPoint(Vector3 v)
 		{
 			float hw, hh;
 			Half(v.z, out hw, out hh);
-			Vector3 l = new Vector3((v.x - 0.5f) * 2f * hw, (v.y - 0.5f) * 2f * hh, v.z);
-			return transform.position + transform.rotation * l;
+			Vector3 c = new Vector3((v.x - 0.5f) * 2f * hw, (v.y - 0.5f) * 2f * hh, -v.z);
+			return worldToCameraMatrix.inverse.MultiplyPoint3x4(c);
 		}
 		public Vector3 WorldToScreenPoint(Vector3 p)
 		{
@@ -97,7 +125,7 @@ namespace UnityEngine
 			set { while (subMeshes.Count < value) subMeshes.Add(new int[0]); if (value >= 1) subMeshes.RemoveRange(value, subMeshes.Count - value); }
 		}
 		public void SetTriangles(int[] tris, int submesh) { subMeshes[submesh] = tris; }
-		public int[] GetTriangles(int submesh) { return subMeshes[submesh]; }
+		public void Clear() { vertices = new Vector3[0]; uv = new Vector2[0]; colors = new Color[0]; triangles = new int[0]; }
 	}
 
 	public sealed class Shader : Object

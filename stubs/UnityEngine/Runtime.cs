@@ -117,6 +117,8 @@ namespace UnityEngine
 		public static string temporaryCachePath { get { return Dir(ref cache, "cache"); } set { cache = value; } }
 		/// <summary>The host machine's platform: a desktop player (settable by the host or a test).</summary>
 		public static RuntimePlatform platform { get; set; } = RuntimePlatform.LinuxPlayer;
+		/// <summary>The frame rate the game asks for; the host may read it to pace its frames.</summary>
+		public static int targetFrameRate { get; set; } = -1;
 		/// <summary>The application's package name (settable by the host).</summary>
 		public static string identifier { get; set; } = "com.example.game";
 		/// <summary>URLs the game asked to open, in order (no browser is started).</summary>
