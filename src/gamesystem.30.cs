@@ -8,6 +8,113 @@ using Rect = Pnt.Rect;
 /// </summary>
 public partial class gameSystem
 {
+	// ---- タップ移動の経路 (マス単位, 1マス60) ----
+	int route_cnt;					// 経由点数 (0:経路なし)
+	int route_idx;					// 次に返す経由点
+	int route_tx = -1, route_ty = -1;	// 目的地 (座標)
+	int[] route_x = new int[4096];
+	int[] route_y = new int[4096];
+
+	// mode 3 は経路がある時だけ取り消して1を返す。それ以外は常に取り消す
+	public int route_ctrl_init(int mode)
+	{
+		int ret = (route_cnt > 0) ? 1 : 0;
+		if (mode != 3 || ret != 0) {
+			route_cnt = route_idx = 0;
+			route_tx = route_ty = -1;
+		}
+		return ret;
+	}
+
+	// 経由点に着いたら次の経由点を目標にする
+	public void route_ctrl_exec()
+	{
+		GameLib app = gameLibWork;
+		int x = app.gchr_x[app.plyIdx];
+		int y = app.gchr_y[app.plyIdx];
+		if (route_cnt > 0 && app.ply_next_pos_x == x && app.ply_next_pos_y == y) {
+			Pnt.Point2D next = next_map_posi_ctrl(x, y);
+			if (next.x != -1) {
+				ply_next_pos_set(app, next.x, next.y, -2);
+			}
+		}
+	}
+
+	// 現在の目標(ply_next_pos)への経路の次の経由点。無ければ(-1,-1)
+	public Pnt.Point2D next_map_posi_ctrl(int x, int y)
+	{
+		GameLib app = gameLibWork;
+		int px = app.ply_next_pos_x, py = app.ply_next_pos_y;
+		// 目標が経路の目的地でも今の経由点でもなければ作り直す
+		if (px != -1 && py != -1 && (px != route_tx || py != route_ty) &&
+			(route_idx == 0 || px != route_x[route_idx - 1] * 60 || py != route_y[route_idx - 1] * 60)) {
+			route_make(app, x / 60, y / 60, px, py);
+		}
+		// 今いるマスの経由点は飛ばす
+		while (route_idx < route_cnt && route_x[route_idx] * 60 == x && route_y[route_idx] * 60 == y) {
+			route_idx++;
+		}
+		if (route_idx >= route_cnt) {
+			route_ctrl_init(0);
+			return new Pnt.Point2D(-1, -1);
+		}
+		route_idx++;
+		return new Pnt.Point2D(route_x[route_idx - 1] * 60, route_y[route_idx - 1] * 60);
+	}
+
+	// 幅優先で歩けるマスをたどる。たどれない時は目的地だけを経由点にする
+	void route_make(GameLib app, int sx, int sy, int tx, int ty)
+	{
+		int w = app.map_size_x, h = app.map_size_y;
+		int gx = tx / 60, gy = ty / 60;
+		route_tx = tx;
+		route_ty = ty;
+		route_cnt = route_idx = 0;
+		if (sx < 0 || sy < 0 || sx >= w || sy >= h || gx < 0 || gy < 0 || gx >= w || gy >= h) {
+			route_x[0] = gx; route_y[0] = gy; route_cnt = 1;
+			return;
+		}
+		int[] from = new int[w * h];
+		for (int i = 0; i < from.Length; i++) from[i] = -1;
+		int[] que = new int[w * h];
+		int qh = 0, qt = 0;
+		from[sx + sy * w] = sx + sy * w;
+		que[qt++] = sx + sy * w;
+		int[] dx = { 0, 1, 0, -1 };
+		int[] dy = { -1, 0, 1, 0 };
+		while (qh < qt && from[gx + gy * w] == -1) {
+			int c = que[qh++];
+			for (int d = 0; d < 4; d++) {
+				int nx = c % w + dx[d], ny = c / w + dy[d];
+				if (nx < 0 || ny < 0 || nx >= w || ny >= h || from[nx + ny * w] != -1) continue;
+				// 目的地は歩けなくても良い (話しかけ・調べる)
+				if ((nx != gx || ny != gy) && map_hit_get(app, app.plyIdx, nx, ny, 0) >= app.atrWlk[1]) continue;
+				from[nx + ny * w] = c;
+				que[qt++] = nx + ny * w;
+			}
+		}
+		if (from[gx + gy * w] == -1) {
+			route_x[0] = gx; route_y[0] = gy; route_cnt = 1;
+			return;
+		}
+		int n = 0;
+		for (int c = gx + gy * w; c != sx + sy * w && n < route_x.Length; c = from[c]) n++;
+		route_cnt = n;
+		for (int c = gx + gy * w; c != sx + sy * w && n > 0; c = from[c]) {
+			n--;
+			route_x[n] = c % w;
+			route_y[n] = c / w;
+		}
+	}
+
+	// (x,y)から(dx,dy)方向の隣のマスが歩ければ1
+	public int easy_map_chk(int x, int y, int dx, int dy)
+	{
+		GameLib app = gameLibWork;
+		int hit = map_hit_get(app, app.plyIdx, (x + dx * 60) / 60, (y + dy * 60) / 60, 0);
+		return (hit < app.atrWlk[1]) ? 1 : 0;
+	}
+
 	/// <summary>
 	/// Order matters: get_sc_key_idx returns the first matching entry and tap_key_get selects
 	/// entries by position, so entries must not be reordered.
