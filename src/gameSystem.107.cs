@@ -2,14 +2,14 @@ using UnityEngine;
 
 public partial class gameSystem {
 #region ◎アイテムドラム
-	int[] drag_btn_select_idx;
-	int[] drag_btn_select_roll_cnt;
-	short[][] dram_roll_list;
-	string[][] dram_roll_str_list;
-	short[][] dram_roll_icon_list;
-	int[] dram_roll_width;
-	int[] dram_roll_height;
-	sbyte[] dram_roll_move_flg;
+	int[] drag_btn_select_idx = new int[3];	// ドラッグ枠3つ分
+	int[] drag_btn_select_roll_cnt = new int[3];
+	short[][] dram_roll_list = new short[3][];
+	string[][] dram_roll_str_list = new string[3][];
+	short[][] dram_roll_icon_list = new short[3][];
+	int[] dram_roll_width = new int[3];
+	int[] dram_roll_height = new int[3];
+	sbyte[] dram_roll_move_flg = new sbyte[3];
 	// ドラム＆リスト用ドラッグ制御 戻り値 -1:通常 KEY_DIR_4時:押下値
 	int drag_button_ctrl(int drag_id, ref int list_start, ref int list_idx, bool flick_on, int dist)
 	{

@@ -3,7 +3,7 @@ using UnityEngine;
 public partial class gameSystem {
 	bool double_touch_chk_flg;
 
-	private int[][] check_key_dim_tbl;
+	private int[][] check_key_dim_tbl = new int[10][];	// 10x10 (行はcheck_dim_key_initで確保)
 
 
 

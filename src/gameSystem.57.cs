@@ -3,10 +3,17 @@ using System;
 
 public partial class gameSystem {
 
-	short[][] map_jump_pos_tbl;
-	short[][] ship_jump_pos_tbl;
-	short[][] air_ship_jump_pos_tbl;
-	short[][] rikka_jump_pos_tbl;
+	// 町 (mini_map_str の番号) ごとのワープ先 { x, y } (60 ドット単位): 人, 船, 飛空艇, 陸上の乗り物
+	short[][] map_jump_pos_tbl = jump_pos_tbl_make();
+	short[][] ship_jump_pos_tbl = jump_pos_tbl_make();
+	short[][] air_ship_jump_pos_tbl = jump_pos_tbl_make();
+	short[][] rikka_jump_pos_tbl = jump_pos_tbl_make();
+
+	static short[][] jump_pos_tbl_make() {
+		short[][] tbl = new short[mini_map_str.Length][];
+		for (int i = 0; i < tbl.Length; i++) tbl[i] = new short[2];
+		return tbl;
+	}
 
 	void menu_item_warp_ctrl(GameLib app) {
 		int i;

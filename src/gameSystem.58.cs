@@ -3,7 +3,8 @@ using UnityEngine.UI;
 
 public partial class gameSystem
 {
-  private int[] wep_para_use_tbl;
+  // 移植の絞り込みで順に選ぶ付与効果 (add_para_name の 1 始まりの番号)
+  private int[] wep_para_use_tbl = { 1, 2, 3, 4, 5, 6, 7, 8, 9, 10, 11, 12, 13, 14, 15, 16, 17, 18, 19, 20 };
 
   // -------------------------------------------------------------
   // ëïîıÉJÉXÉ^É}ÉCÉY

@@ -1,7 +1,14 @@
 public partial class gameSystem
 {
-	private string[] add_para_name;
-	private string[] e_add_para_name;
+	// 武器の付与効果 1..21 の名前 ([番号 - 1])
+	private string[] add_para_name = para_name_make("付与効果", 21);
+	private string[] e_add_para_name = para_name_make("Effect ", 21);
+
+	static string[] para_name_make(string head, int num) {
+		string[] ret = new string[num];
+		for (int i = 0; i < num; i++) ret[i] = head + (i + 1);
+		return ret;
+	}
 
 	/// <summary>
 	/// Draws the workshop for the current state. selEqu 0 is the mode picker, 2 is the material

@@ -15,3 +15,30 @@ public partial class gameSystem
 	/// </summary>
 	public static gameSystem GSYS;
 }
+
+/*
+ *
+ * Unity から呼ばれるメッセージ
+ *
+ */
+public partial class gameSystem
+{
+	// 起動 : 実行中インスタンスを登録し、画面サイズとシステムを初期化する
+	void Start()
+	{
+		GSYS = this;
+		set_screen_size();
+		game_sys_init();
+	}
+
+	// 毎フレーム : 終了要求を見てから、描画抑止カウントと 1 フレーム分のゲーム処理
+	void Update()
+	{
+		if (Glb.Wk.system_kill_flg == 1) {
+			UnityEngine.Application.Quit();
+			return;
+		}
+		not_flip_cnt_ctrl();
+		game_exec();
+	}
+}

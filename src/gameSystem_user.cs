@@ -11,7 +11,8 @@ using UnityEngine.SceneManagement;      //シーン遷移
 
 public partial class gameSystem{
 
-    int[] para_icon_tbl;
+    // 付与効果 1..21 のアイコン ([番号 - 1])
+    int[] para_icon_tbl = new int[21];
 
     /*◆ユーザー側で作った関数群◆*/
     /*武器*/

@@ -7,9 +7,9 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum WrapMode { Default = 0, Once = 1, Clamp = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
+	public enum WrapMode { Default = 0, Loop = 2, ClampForever = 8 }
 	public enum AnimationCullingType { AlwaysAnimate = 0, BasedOnRenderers = 1 }
-	public enum QueueMode { CompleteOthers = 0, PlayNow = 2 }
+	public enum QueueMode { CompleteOthers = 0 }
 
 	public sealed class AnimationClip : Object
 	{
@@ -24,15 +24,13 @@ namespace UnityEngine
 		public string name { get; set; }
 		public bool enabled { get; set; }
 		public float time { get; set; }
-		public float speed { get; set; } = 1f;
 		public float weight { get; set; }
 		public int layer { get; set; }
 		public WrapMode wrapMode { get; set; }
 		public float length { get { return clip.length; } }
-		public float normalizedTime { get { return length > 0f ? time / length : 0f; } set { time = value * length; } }
 	}
 
-	public sealed class Animation : Behaviour, IEnumerable
+	public sealed class Animation : Behaviour
 	{
 		static readonly List<Animation> all = new List<Animation>();
 		readonly List<AnimationState> states = new List<AnimationState>();
@@ -53,7 +51,6 @@ namespace UnityEngine
 		public bool playAutomatically { get; set; } = true;
 		public AnimationCullingType cullingType { get; set; }
 		public WrapMode wrapMode { get; set; }
-		public IEnumerator GetEnumerator() { return states.GetEnumerator(); }
 		/// <summary>The state of a clip by name, or null when it has no such clip.</summary>
 		public AnimationState this[string name] { get { return states.Find(s => s.name == name); } }
 		public void AddClip(AnimationClip c, string name)
@@ -62,9 +59,8 @@ namespace UnityEngine
 			states.Add(new AnimationState(c, name));
 			if (clip == null) clip = c;
 		}
-		public bool isPlaying { get { return states.Exists(s => s.enabled); } }
+		bool isPlaying { get { return states.Exists(s => s.enabled); } }
 		public bool IsPlaying(string name) { AnimationState s = this[name]; return s != null && s.enabled; }
-		public bool Play() { return clip != null && Play(states.Find(s => s.clip == clip).name); }
 		public bool Play(string name)
 		{
 			AnimationState st = this[name];
@@ -86,7 +82,7 @@ namespace UnityEngine
 		{
 			AnimationState st = this[name];
 			if (st == null) return null;
-			if (mode == QueueMode.PlayNow || !isPlaying) Play(name); else queued.Add(name);
+			if (!isPlaying) Play(name); else queued.Add(name);
 			return st;
 		}
 		public void Rewind(string name) { AnimationState s = this[name]; if (s != null) s.time = 0f; }
@@ -98,9 +94,9 @@ namespace UnityEngine
 			foreach (AnimationState s in states)
 			{
 				if (!s.enabled) continue;
-				s.time += dt * s.speed;
+				s.time += dt;
 				WrapMode m = s.wrapMode == WrapMode.Default ? wrapMode : s.wrapMode;
-				if (s.time < s.length || m == WrapMode.Loop || m == WrapMode.PingPong || m == WrapMode.ClampForever) continue;
+				if (s.time < s.length || m == WrapMode.Loop || m == WrapMode.ClampForever) continue;
 				s.enabled = false; s.time = 0f;
 			}
 			if (!isPlaying && queued.Count > 0) { string n = queued[0]; queued.RemoveAt(0); Play(n); }

@@ -10,16 +10,12 @@ namespace UnityStandardAssets.ImageEffects
 
 	public class Twirl : ImageEffectBase
 	{
-		public Vector2 radius = new Vector2(0.3f, 0.3f);
 		public float angle = 50f;
-		public Vector2 center = new Vector2(0.5f, 0.5f);
 	}
 
 	public class Vortex : ImageEffectBase
 	{
-		public Vector2 radius = new Vector2(0.4f, 0.4f);
 		public float angle = 50f;
-		public Vector2 center = new Vector2(0.5f, 0.5f);
 	}
 
 	public class SepiaTone : ImageEffectBase { }
@@ -27,13 +23,10 @@ namespace UnityStandardAssets.ImageEffects
 	public class VignetteAndChromaticAberration : PostEffectsBase
 	{
 		public float intensity = 0.036f;
-		public float chromaticAberration = 0.2f;
-		public float blur = 0f;
 	}
 
 	public class Bloom : PostEffectsBase
 	{
 		public float bloomIntensity = 0.5f;
-		public float bloomThreshold = 0.5f;
 	}
 }

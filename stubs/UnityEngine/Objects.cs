@@ -19,7 +19,6 @@ namespace UnityEngine
 		string objName;
 
 		public virtual string name { get { return objName; } set { objName = value; } }
-		public HideFlags hideFlags { get; set; }
 		public int GetInstanceID() { return id; }
 		public override string ToString() { return name + " (" + GetType().FullName + ")"; }
 		public override bool Equals(object o) { return ReferenceEquals(this, o) || (o == null && destroyed); }
@@ -50,31 +49,7 @@ namespace UnityEngine
 		}
 		internal virtual void OnDestroyed() { destroyed = true; }
 
-		public static void DontDestroyOnLoad(Object target) { }
-
 		public static Object Instantiate(Object original) { return CloneObject(original); }
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
-		{
-			Object o = CloneObject(original);
-			Transform t = TransformOf(o);
-			if (t != null) { t.position = position; t.rotation = rotation; }
-			return o;
-		}
-		public static Object Instantiate(Object original, Transform parent)
-		{
-			Object o = CloneObject(original);
-			Transform t = TransformOf(o);
-			if (t != null) t.SetParent(parent, false);
-			return o;
-		}
-		public static T Instantiate<T>(T original) where T : Object { return (T)CloneObject(original); }
-		static Transform TransformOf(Object o)
-		{
-			GameObject g = o as GameObject;
-			if (g != null) return g.transform;
-			Component c = o as Component;
-			return c != null ? c.transform : null;
-		}
 		static Object CloneObject(Object original)
 		{
 			if (!Alive(original)) throw new ArgumentException("The Object you want to instantiate is null.");
@@ -93,8 +68,6 @@ namespace UnityEngine
 		// A plain asset copy (materials, textures, meshes ...); types holding arrays copy them.
 		internal virtual Object Copy() { Object o = (Object)MemberwiseClone(); return o; }
 	}
-
-	public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSaveInEditor = 4, NotEditable = 8, DontSaveInBuild = 16, DontUnloadUnusedAsset = 32, DontSave = 52, HideAndDontSave = 61 }
 
 	public sealed class GameObject : Object
 	{
@@ -130,7 +103,6 @@ namespace UnityEngine
 			activeFlag = state;
 			foreach (Transform c in transform) c.gameObject.SetActiveRecursively(state);
 		}
-		public bool CompareTag(string t) { return tag == t; }
 
 		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
 		public Component AddComponent(Type type)
@@ -193,11 +165,6 @@ namespace UnityEngine
 			}
 			return null;
 		}
-		public static GameObject FindWithTag(string tag)
-		{
-			foreach (GameObject g in live) if (g.activeInHierarchy && g.tag == tag) return g;
-			return null;
-		}
 
 		internal override void OnDestroyed()
 		{
@@ -251,16 +218,12 @@ namespace UnityEngine
 		public T[] GetComponentsInChildren<T>() { return owner.GetComponentsInChildren<T>(); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive) { return owner.GetComponentsInChildren<T>(includeInactive); }
 		public T[] GetComponents<T>() { return owner.GetComponents<T>(); }
-		public bool CompareTag(string t) { return owner.tag == t; }
 	}
 
 	public class Behaviour : Component
 	{
 		public bool enabled { get; set; } = true;
-		public bool isActiveAndEnabled { get { return enabled && gameObject.activeInHierarchy; } }
 	}
-
-	public enum Space { World = 0, Self = 1 }
 
 	public class Transform : Component, IEnumerable
 	{
@@ -273,7 +236,6 @@ namespace UnityEngine
 		public IEnumerator GetEnumerator() { return Children().GetEnumerator(); }
 
 		public Transform parent { get { return parentT; } set { SetParent(value, true); } }
-		public Transform root { get { Transform t = this; while (t.parentT != null) t = t.parentT; return t; } }
 		public int childCount { get { return children.Count; } }
 		public Transform GetChild(int i) { return children[i]; }
 		public void SetParent(Transform p) { SetParent(p, true); }
@@ -291,7 +253,6 @@ namespace UnityEngine
 			}
 		}
 		static float Div(float a, float b) { return b == 0f ? a : a / b; }
-		public void DetachChildren() { foreach (Transform c in Children()) c.SetParent(null, true); }
 		/// <summary>Finds a child by name, or by a path "a/b" of child names.</summary>
 		public Transform Find(string n)
 		{
@@ -305,13 +266,10 @@ namespace UnityEngine
 			}
 			return t;
 		}
-		public Transform FindChild(string n) { return Find(n); }
-		public bool IsChildOf(Transform p) { for (Transform t = this; t != null; t = t.parentT) if (t == p) return true; return false; }
 
 		public Vector3 localPosition { get { return lpos; } set { lpos = value; } }
 		public Quaternion localRotation { get { return lrot; } set { lrot = value; } }
 		public Vector3 localScale { get { return lscale; } set { lscale = value; } }
-		public Vector3 localEulerAngles { get { return lrot.eulerAngles; } set { lrot = Quaternion.Euler(value); } }
 
 		public Matrix4x4 localToWorldMatrix
 		{
@@ -333,34 +291,19 @@ namespace UnityEngine
 		{
 			get { Vector3 s = lscale; for (Transform p = parentT; p != null; p = p.parentT) s = Vector3.Scale(s, p.lscale); return s; }
 		}
-		public Vector3 forward { get { return rotation * Vector3.forward; } set { rotation = Quaternion.LookRotation(value); } }
 		public Vector3 up { get { return rotation * Vector3.up; } set { rotation = Quaternion.FromToRotation(Vector3.up, value); } }
-		public Vector3 right { get { return rotation * Vector3.right; } }
 
 		public Vector3 TransformPoint(Vector3 p) { return localToWorldMatrix.MultiplyPoint3x4(p); }
 		public Vector3 InverseTransformPoint(Vector3 p) { return worldToLocalMatrix.MultiplyPoint3x4(p); }
-		public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
-		public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
 
-		public void Translate(Vector3 d) { Translate(d, Space.Self); }
-		public void Translate(Vector3 d, Space space) { position += space == Space.Self ? TransformDirection(d) : d; }
-		public void Translate(float x, float y, float z) { Translate(new Vector3(x, y, z)); }
-		public void Rotate(Vector3 euler) { Rotate(euler, Space.Self); }
-		public void Rotate(Vector3 euler, Space space)
-		{
-			Quaternion q = Quaternion.Euler(euler);
-			if (space == Space.Self) lrot = lrot * q;
-			else rotation = q * rotation;
-		}
-		public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z)); }
-		public void Rotate(Vector3 axis, float angle) { rotation = rotation * Quaternion.AngleAxis(angle, axis); }
+		/// <summary>Rotates by Euler angles about the object's own axes.</summary>
+		public void Rotate(Vector3 euler) { lrot = lrot * Quaternion.Euler(euler); }
 		public void LookAt(Vector3 target) { LookAt(target, Vector3.up); }
 		public void LookAt(Vector3 target, Vector3 worldUp)
 		{
 			Vector3 d = target - position;
 			if (d.sqrMagnitude > 1e-10f) rotation = Quaternion.LookRotation(d, worldUp);
 		}
-		public void LookAt(Transform target) { LookAt(target.position); }
 
 		internal override Component CloneComponent() { throw new InvalidOperationException(); }
 	}
@@ -370,8 +313,6 @@ namespace UnityEngine
 		// Coroutines still running, in start order.
 		static readonly List<Coroutine> running = new List<Coroutine>();
 
-		public bool useGUILayout { get; set; } = true;
-
 		public Coroutine StartCoroutine(IEnumerator routine)
 		{
 			Coroutine c = new Coroutine(this, routine);
@@ -379,17 +320,7 @@ namespace UnityEngine
 			c.Step();
 			return c;
 		}
-		public Coroutine StartCoroutine(string methodName)
-		{
-			System.Reflection.MethodInfo m = GetType().GetMethod(methodName,
-				System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
-			return StartCoroutine((IEnumerator)m.Invoke(this, null));
-		}
 		public void StopCoroutine(Coroutine c) { if (c != null) c.Stop(); }
-		public void StopCoroutine(IEnumerator routine)
-		{
-			foreach (Coroutine c in running.ToArray()) if (c.Runs(routine)) c.Stop();
-		}
 		public void StopAllCoroutines()
 		{
 			foreach (Coroutine c in running.ToArray()) if (c.owner == this) c.Stop();
@@ -429,8 +360,6 @@ namespace UnityEngine
 		internal static bool stepping;
 		/// <summary>How many coroutines are running (for the host and tests).</summary>
 		public static int runningCoroutines { get { return running.FindAll(c => !c.finished).Count; } }
-
-		public static void print(object message) { Debug.Log(message); }
 	}
 
 	public class YieldInstruction { }
@@ -446,7 +375,6 @@ namespace UnityEngine
 		internal readonly int skipAt = MonoBehaviour.stepping ? MonoBehaviour.stepNo : MonoBehaviour.stepNo + 1;
 
 		internal Coroutine(MonoBehaviour owner, IEnumerator routine) { this.owner = owner; stack.Push(routine); }
-		internal bool Runs(IEnumerator routine) { return stack.Count > 0 && stack.ToArray()[stack.Count - 1] == routine; }
 		internal void Stop() { finished = true; stack.Clear(); }
 
 		internal bool Waiting()
@@ -499,6 +427,5 @@ namespace UnityEngine
 	public class AsyncOperation : YieldInstruction
 	{
 		public bool isDone { get; internal set; }
-		public float progress { get { return isDone ? 1f : 0f; } }
 	}
 }

@@ -7,9 +7,9 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum CameraClearFlags { Skybox = 1, Color = 2, SolidColor = 2, Depth = 3, Nothing = 4 }
-	public enum TextureFormat { Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
-	public enum FilterMode { Point = 0, Bilinear = 1, Trilinear = 2 }
+	public enum CameraClearFlags { Skybox = 1, Depth = 3 }
+	public enum TextureFormat { ARGB32 = 5 }
+	public enum FilterMode { Point = 0, Bilinear = 1 }
 
 	public sealed class Camera : Behaviour
 	{
@@ -43,7 +43,6 @@ namespace UnityEngine
 			}
 			set { view = value; }
 		}
-		public void ResetWorldToCameraMatrix() { view = null; }
 		/// <summary>The first enabled camera on an active object tagged "MainCamera".</summary>
 		public static Camera main
 		{
@@ -78,15 +77,6 @@ namespace UnityEngine
 			Vector3 c = new Vector3((v.x - 0.5f) * 2f * hw, (v.y - 0.5f) * 2f * hh, -v.z);
 			return worldToCameraMatrix.inverse.MultiplyPoint3x4(c);
 		}
-		public Vector3 WorldToScreenPoint(Vector3 p)
-		{
-			Vector3 v = WorldToViewportPoint(p);
-			return new Vector3(rect.x * Screen.width + v.x * pixelWidth, rect.y * Screen.height + v.y * pixelHeight, v.z);
-		}
-		public Vector3 ScreenToWorldPoint(Vector3 s)
-		{
-			return ViewportToWorldPoint(new Vector3((s.x - rect.x * Screen.width) / pixelWidth, (s.y - rect.y * Screen.height) / pixelHeight, s.z));
-		}
 	}
 
 	public class Renderer : Component
@@ -101,7 +91,6 @@ namespace UnityEngine
 			get { return mats.Length > 0 ? mats[0] : null; }
 			set { if (mats.Length == 0) mats = new Material[1]; mats[0] = value; }
 		}
-		public Material sharedMaterial { get { return material; } set { material = value; } }
 		internal override Component CloneComponent() { Renderer r = (Renderer)base.CloneComponent(); r.mats = (Material[])mats.Clone(); return r; }
 	}
 	public class MeshRenderer : Renderer { }
@@ -109,7 +98,6 @@ namespace UnityEngine
 	public sealed class MeshFilter : Component
 	{
 		public Mesh mesh { get; set; }
-		public Mesh sharedMesh { get { return mesh; } set { mesh = value; } }
 	}
 
 	public sealed class Mesh : Object
@@ -158,11 +146,9 @@ namespace UnityEngine
 
 	public sealed class Texture2D : Texture
 	{
-		public TextureFormat format { get; private set; }
-		public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
 		public Texture2D(int width, int height, TextureFormat format, bool mipmap)
 		{
-			this.width = width; this.height = height; this.format = format;
+			this.width = width; this.height = height;
 		}
 		/// <summary>Takes the size of a PNG or JPEG image; other data is refused (false), as in Unity.</summary>
 		public bool LoadImage(byte[] data)
@@ -232,7 +218,6 @@ namespace UnityEngine
 	public sealed class GUITexture : Behaviour
 	{
 		public Color color { get; set; } = new Color(0.5f, 0.5f, 0.5f, 0.5f);
-		public Texture texture { get; set; }
 	}
 
 	/// <summary>Legacy particle emitter component.</summary>

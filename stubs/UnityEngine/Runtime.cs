@@ -17,20 +17,16 @@ namespace UnityEngine
 	{
 		public int fingerId { get; set; }
 		public Vector2 position { get; set; }
-		public Vector2 deltaPosition { get; set; }
-		public float deltaTime { get; set; }
-		public int tapCount { get; set; }
 		public TouchPhase phase { get; set; }
 	}
 
 	public enum KeyCode
 	{
-		None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
-		Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
-		A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
+		A = 97, B = 98, F = 102, G = 103, H = 104, I = 105, J = 106, K = 107, L = 108, M = 109, N = 110, O = 111, P = 112,
+		R = 114, T = 116, U = 117, V = 118, X = 120, Y = 121,
 		UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276, PageUp = 280, PageDown = 281,
-		F1 = 282, F2, F3, F4, F5, F6, F7, F8, F9, F10, F11, F12,
-		RightShift = 303, LeftShift = 304, Menu = 319, Mouse0 = 323, Mouse1 = 324, Mouse2 = 325, JoystickButton0 = 330
+		F1 = 282, F2 = 283, F3 = 284, F4 = 285, F5 = 286, F6 = 287,
+		RightShift = 303, LeftShift = 304, Menu = 319, JoystickButton0 = 330
 	}
 
 	/// <summary>Input of this frame, as the host set it.</summary>
@@ -82,7 +78,6 @@ namespace UnityEngine
 		public static float deltaTime { get; set; } = 1f / 30f;
 		public static float time { get; set; }
 		public static int frameCount { get; set; }
-		public static float timeScale { get; set; } = 1f;
 		public static float realtimeSinceStartup
 		{
 			get { return realtime ?? (float)clock.Elapsed.TotalSeconds; }
@@ -98,8 +93,7 @@ namespace UnityEngine
 
 	public enum RuntimePlatform
 	{
-		OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsWebPlayer = 5, WindowsEditor = 7,
-		IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16
+		OSXEditor = 0, WindowsPlayer = 2, WindowsWebPlayer = 5, WindowsEditor = 7, Android = 11, LinuxPlayer = 13
 	}
 
 	public static class Application
@@ -132,8 +126,8 @@ namespace UnityEngine
 		public static string graphicsDeviceName { get { return "Null Device"; } }
 	}
 
-	public enum FullScreenMovieControlMode { Full = 0, Minimal = 1, CancelOnInput = 2, Hidden = 3 }
-	public enum FullScreenMovieScalingMode { None = 0, AspectFit = 1, AspectFill = 2, Fill = 3 }
+	public enum FullScreenMovieControlMode { CancelOnInput = 2 }
+	public enum FullScreenMovieScalingMode { AspectFill = 2, Fill = 3 }
 
 	/// <summary>Phone features: no movie plays and nothing vibrates; the requests are counted for tests.</summary>
 	public static class Handheld

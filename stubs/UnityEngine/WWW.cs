@@ -10,18 +10,15 @@ namespace UnityEngine
 {
 	public sealed class WWW : CustomYieldInstruction, IDisposable
 	{
-		public string url { get; private set; }
 		public string error { get; private set; }
 		public byte[] bytes { get; private set; }
 		public bool isDone { get; private set; }
-		public string text { get { return bytes == null ? "" : Encoding.UTF8.GetString(bytes); } }
 		public float progress { get { return isDone ? 1f : 0f; } }
 		public int bytesDownloaded { get { return bytes == null ? 0 : bytes.Length; } }
 		public override bool keepWaiting { get { return !isDone; } }
 
 		public WWW(string url)
 		{
-			this.url = url;
 			string root = Environment.GetEnvironmentVariable("GAME_SERVER_DIR");
 			string file = null;
 			Uri uri;
