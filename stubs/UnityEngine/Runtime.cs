@@ -17,13 +17,15 @@ namespace UnityEngine
 	{
 		public int fingerId { get; set; }
 		public Vector2 position { get; set; }
+		public int tapCount { get; set; }
 		public TouchPhase phase { get; set; }
 	}
 
 	public enum KeyCode
 	{
-		A = 97, B = 98, F = 102, G = 103, H = 104, I = 105, J = 106, K = 107, L = 108, M = 109, N = 110, O = 111, P = 112,
-		R = 114, T = 116, U = 117, V = 118, X = 120, Y = 121,
+		None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
+		Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
+		A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
 		UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276, PageUp = 280, PageDown = 281,
 		F1 = 282, F2 = 283, F3 = 284, F4 = 285, F5 = 286, F6 = 287,
 		RightShift = 303, LeftShift = 304, Menu = 319, JoystickButton0 = 330
@@ -118,6 +120,9 @@ namespace UnityEngine
 		/// <summary>URLs the game asked to open, in order (no browser is started).</summary>
 		public static readonly List<string> openedURLs = new List<string>();
 		public static void OpenURL(string url) { openedURLs.Add(url); Debug.Log("Application.OpenURL: " + url); }
+		/// <summary>Set by Quit: the host ends its frame loop when it sees it.</summary>
+		public static bool quitRequested { get; private set; }
+		public static void Quit() { quitRequested = true; }
 	}
 
 	public static class SystemInfo
