@@ -1,7 +1,5 @@
 using UnityEngine;
 
-using Cube;
-
 public partial class gameSystem
 {
 
@@ -11,6 +9,116 @@ public partial class gameSystem
 	
 
 	short[][][]  name_input_btn_tbl;	 
+
+	// ---- tap route: next_map_posi_get plans, next_map_posi_ctrl hands out the points ----
+	public int		route_key_wait;					// frames a new route is still refused (set by route_ctrl_init(1))
+	short[]			route_pos_x, route_pos_y;		// route start, turning points and end, in pixels
+	int				route_pos_cnt;					// points held
+	int				route_pos_idx;					// next point to hand out
+	int				route_old_x = -1, route_old_y = -1;		// player position the last route was asked from
+	int				route_old_gx = -1, route_old_gy = -1;	// last KEY_DIR_16 grid point the player stood on
+
+	public void next_map_old_set(int x, int y)
+	{
+		route_old_x = x;
+		route_old_y = y;
+	}
+
+	public void next_map_posi_set_old(int gx, int gy)
+	{
+		route_old_gx = gx;
+		route_old_gy = gy;
+	}
+
+	// Plans a route on 60-pixel tiles from the player at (x,y) to the tile at (tx,ty), shortest
+	// first, through tiles under atrWlk[1] with the height rule of the walk check. Returns the end
+	// tile in pixels; negated when the tapped tile cannot be stood on (a character, a wall, no
+	// way there) and the reachable tile nearest to it stands in; -1,-1 for no route.
+	public Pnt.Point2D next_map_posi_get(int x, int y, int tx, int ty, int hit_obj)
+	{
+		GameLib app = gameLibWork;
+		int w = app.map_size_x, h = app.map_size_y;
+		int i, cur, nxt, sx, sy, ex, ey, cx, cy, nx, ny, hd, best, best_d, d;
+
+		route_pos_cnt = route_pos_idx = 0;
+		// Mid-step, the route starts from the grid point the player last stood on.
+		if((x % KEY_DIR_16 != 0 || y % KEY_DIR_16 != 0) && x == route_old_x && y == route_old_y && route_old_gx >= 0) {
+			x = route_old_gx * KEY_DIR_16;
+			y = route_old_gy * KEY_DIR_16;
+		}
+		sx = (x + 29) / 60;
+		sy = (y + 29) / 60;
+		ex = tx / 60;
+		ey = ty / 60;
+		if(route_key_wait > 0 || x < 0 || y < 0 || sx >= w || sy >= h) {
+			return new Pnt.Point2D(-1, -1);
+		}
+		// A character (not a warp point) or 9999 on the tapped tile: stop beside it.
+		bool end_ok = (hit_obj < 0 || (hit_obj >= 1000 && hit_obj != 9999));
+		int[] prev = new int[w * h];
+		int[] que = new int[w * h];
+		for(i = 0; i < w * h; i++) {
+			prev[i] = -1;
+		}
+		int qh = 0, qt = 0;
+		que[qt++] = sx + sy * w;
+		prev[sx + sy * w] = sx + sy * w;
+		best = sx + sy * w;
+		best_d = System.Math.Abs(ex - sx) + System.Math.Abs(ey - sy);
+		while(qh < qt) {
+			cur = que[qh++];
+			cx = cur % w;
+			cy = cur / w;
+			d = System.Math.Abs(ex - cx) + System.Math.Abs(ey - cy);
+			if(d < best_d && (d > 0 || end_ok)) {
+				best = cur;
+				best_d = d;
+			}
+			for(i = 0; i < 4; i++) {
+				nx = cx + (i == 0 ? 1 : i == 1 ? -1 : 0);
+				ny = cy + (i == 2 ? 1 : i == 3 ? -1 : 0);
+				nxt = nx + ny * w;
+				if(nx < 0 || ny < 0 || nx >= w || ny >= h || prev[nxt] != -1) {
+					continue;
+				}
+				if((nx == ex && ny == ey && !end_ok) || map_hit_get(app, app.plyIdx, nx, ny, 0) >= app.atrWlk[1]) {
+					continue;
+				}
+				// One level up or down only off (or onto) a stair; move type 11 ignores heights.
+				hd = (app.map_dat_height[nx][ny] & 0xf) - (app.map_dat_height[cx][cy] & 0xf);
+				if(hd != 0 && app.gchr_move_type[app.plyIdx] != 11 &&
+				   (hd * hd != 1 || !toti_kaidan_chk(app, hd > 0 ? map_hit_get(app, app.plyIdx, cx, cy, 0) : map_hit_get(app, app.plyIdx, nx, ny, 0)))) {
+					continue;
+				}
+				prev[nxt] = cur;
+				que[qt++] = nxt;
+			}
+		}
+		// Back from the end to the start, keeping the start, the turns and the end.
+		int n = 0;
+		for(cur = best; ; cur = prev[cur]) {
+			que[n++] = cur;
+			if(cur == prev[cur]) {
+				break;
+			}
+		}
+		route_pos_x = new short[n];
+		route_pos_y = new short[n];
+		for(i = n - 1; i >= 0; i--) {
+			if(i == 0 || i == n - 1 || (que[i + 1] % w != que[i - 1] % w && que[i + 1] / w != que[i - 1] / w)) {
+				route_pos_x[route_pos_cnt] = (short)(que[i] % w * 60);
+				route_pos_y[route_pos_cnt] = (short)(que[i] / w * 60);
+				route_pos_cnt++;
+			}
+		}
+		cx = best % w * 60;
+		cy = best / w * 60;
+		// (column 0 cannot carry the sign and is handed out as it is)
+		if(best != ex + ey * w && cx > 0) {
+			return new Pnt.Point2D(-cx, -cy);
+		}
+		return new Pnt.Point2D(cx, cy);
+	}
 
 	
 	// key move

@@ -14,7 +14,7 @@ public partial class gameSystem
     /// Answer pairs drawn in the save confirm, indexed by txt_y. Both tables must keep 7 rows in
     /// the same order.
     /// </summary>
-    string[ ][ ] menu_sel_ans_str_tbl = new string[ 7 ][ ]{
+    string[ ][ ] menu_sel_ans_str_tbl = sel_ans_tbl_make( new string[ 7 ][ ]{
         new string[ 2 ]{ "誑げ", "冪" },
         new string[ 2 ]{ "冪k", "誑げ" },
         new string[ 2 ]{ "冪k", "誑げ" },
@@ -22,11 +22,11 @@ public partial class gameSystem
         new string[ 2 ]{ "冪k", "誑げ" },
         new string[ 2 ]{ "?||", "冪k" },
         new string[ 2 ]{ "冪k", "誑げ?羚s?v?C?‗?M?修択?オ譽汚?蟯?＠?H" }
-    };
+    }, new string[ 2 ]{ "はい", "いいえ" }, new string[ 3 ]{ "並び順", "作戦", "隊列" } );
     /// <summary>
     /// English rows, in the same order as the table above.
     /// </summary>
-    string[ ][ ] e_menu_sel_ans_str_tbl = new string[ 7 ][ ]{
+    string[ ][ ] e_menu_sel_ans_str_tbl = sel_ans_tbl_make( new string[ 7 ][ ]{
         new string[ 2 ]{ "Yes", "No" },
         new string[ 2 ]{ "No", "Yes" },
         new string[ 2 ]{ "No", "Yes" },
@@ -34,7 +34,7 @@ public partial class gameSystem
         new string[ 2 ]{ "No", "Yes" },
         new string[ 2 ]{ "||", "No" },
         new string[ 2 ]{ "No", "Continue with me?" }
-    };
+    }, new string[ 2 ]{ "Yes", "No" }, new string[ 3 ]{ "Order", "Tactics", "Formation" } );
 
 
     static string[] ask_str = new string[2]{ "タイトルに戻る", "キャンセル" };

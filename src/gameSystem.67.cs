@@ -12,19 +12,72 @@ public partial class gameSystem {
     private short[] otomon_zukan_narabi_tbl_w;
     private int otomon_zukan_narabi_tbl_w_len;
 
-    private short[]  bup12_ptn;
-    private short[]  bup13_ptn;
-    private short[] mon_zukan_narabi_tbl;
-    private short[] mon_zukan_atama_tbl;
-    private short[] otomon_zukan_narabi_tbl;
-    private float[,] zukan_cam_tbl;
-    private float[,] zukan_mon_cam_tbl;
-    private float[,] mon_zukan_scale_tbl;
+    // ともモン 36, 37 の大きな絵 (1404 から 体と表情 0..4 の 6 枚, 1 枚 6 個)
+    private short[]  bup12_ptn = new short[6 * 6];
+    private short[]  bup13_ptn = new short[6 * 6];
+    // 図鑑の並び: 見出し -2-n (n = zukan_kasira_str の番号) に続けてその行のモンスター番号
+    private short[] mon_zukan_narabi_tbl = mon_zukan_narabi_make();
+    // 見出しの行位置 (日本語)
+    private short[] mon_zukan_atama_tbl = mon_zukan_atama_make();
+    // ともモン図鑑の並び (0..37)
+    private short[] otomon_zukan_narabi_tbl = mon_zukan_seq_make(0, 38);
+    // 図鑑のカメラ { 位置 x, y, z, 角度 x, y, z, 画角 } (行 0 を使う)
+    private float[,] zukan_cam_tbl = { { 0f, 1f, -5f, 5f, 0f, 0f, 30f } };
+    // モンスター (番号の下位 8 ビット) ごとのカメラ位置 { x, y }
+    private float[,] zukan_mon_cam_tbl = zukan_float_tbl_make(0f, 1f);
+    // モンスターごとの表示倍率 { x, y }
+    private float[,] mon_zukan_scale_tbl = zukan_float_tbl_make(1.5f, 1.5f);
     
-    private string[] emy_anime_name_tbl;
+    // 敵モデルのアニメーション名: 0 待機, 1 ダメージ, 2 攻撃, 3 攻撃２, 4 死亡
+    private string[] emy_anime_name_tbl = { "wait", "damage", "attack", "attack2", "dead" };
     
-    private static readonly string[] monster_name_tbl;
-    private static readonly string[] e_monster_name_tbl;
+    // モンスター名 (グループ番号 0..999)
+    private static readonly string[] monster_name_tbl = mon_name_make("モンスター");
+    private static readonly string[] e_monster_name_tbl = mon_name_make("Monster ");
+
+    // 図鑑に載るモンスター数 (見出し 1 つに 30 体)
+    private const int MON_ZUKAN_NUM = 360;
+
+    private static short[] mon_zukan_seq_make(int start, int num) {
+      short[] ret = new short[num];
+      for (int i = 0; i < num; ++i)
+        ret[i] = (short) (start + i);
+      return ret;
+    }
+
+    private static short[] mon_zukan_narabi_make() {
+      int per = MON_ZUKAN_NUM / zukan_kasira_str.Length;
+      List<short> list = new List<short>();
+      for (int i = 0; i < zukan_kasira_str.Length; ++i) {
+        list.Add((short) (-2 - i));
+        list.AddRange(mon_zukan_seq_make(i * per, per));
+      }
+      return list.ToArray();
+    }
+
+    private static short[] mon_zukan_atama_make() {
+      int per = MON_ZUKAN_NUM / zukan_kasira_str.Length;
+      short[] ret = new short[zukan_kasira_str.Length];
+      for (int i = 0; i < ret.Length; ++i)
+        ret[i] = (short) (i * (per + 1));
+      return ret;
+    }
+
+    private static float[,] zukan_float_tbl_make(float x, float y) {
+      float[,] ret = new float[256, 2];
+      for (int i = 0; i < 256; ++i) {
+        ret[i, 0] = x;
+        ret[i, 1] = y;
+      }
+      return ret;
+    }
+
+    private static string[] mon_name_make(string head) {
+      string[] ret = new string[1000];
+      for (int i = 0; i < ret.Length; ++i)
+        ret[i] = head + i.ToString("D3");
+      return ret;
+    }
     
     /// <summary>
     /// Builds the display order, the headword positions and the visible row list for whichever book

@@ -15,7 +15,7 @@ public partial class gameSystem{
 	private static string[] title_str_tbl = { "はじめから", "つづきから", "おまけ", "オプション" };
 	private static string[] e_title_str_tbl = { "New Game", "Continue", "Extras", "Options" };
 	// 図鑑の見出し (マーカー -2-n の n)
-	private static string[] zukan_kasira_str = { "あ", "か", "さ", "た", "な", "は", "ま", "や", "ら", "わ" };
+	private static string[] zukan_kasira_str = { "あ", "か", "さ", "た", "な", "は", "ま", "や", "ら", "わ", "その他", "特別" };
 	private static string[] e_zukan_kasira_str = {
 		"A", "B", "C", "D", "E", "F", "G", "H", "I", "J", "K", "L", "M",
 		"N", "O", "P", "Q", "R", "S", "T", "U", "V", "W", "X", "Y", "Z",

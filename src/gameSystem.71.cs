@@ -12,12 +12,19 @@ public partial class gameSystem {
 	/// <summary>
 	/// テクスチャ
 	/// </summary>
-	private short[] sys03_ptn;
+	private short[] sys03_ptn = new short[30 * 6];
 
 	/// <summary>
 	/// Byte values, so the EXP needed for the next level ranges from 0 to 255.
 	/// </summary>
-	private byte[] skl_next_exp_tbl;
+	private byte[] skl_next_exp_tbl = skl_next_exp_make();
+
+	// スキルごと (skill_data_tbl の行) の次のレベルまでの経験値
+	private static byte[] skl_next_exp_make() {
+		byte[] ret = new byte[137];
+		for (int i = 0; i < ret.Length; i++) ret[i] = 100;
+		return ret;
+	}
 
 
 

@@ -2,8 +2,20 @@ using UnityEngine;
 
 public partial class gameSystem
 {
-	float[,] btl_cam_dat;
-	short[] tougijyou_senyou_monster;
+	// 戦闘カメラの種類ごと { 位置 x, y, z, 角度 x, y, z, 画角 }
+	float[,] btl_cam_dat = btl_cam_dat_make();
+	// 闘技場だけに出るモンスター
+	short[] tougijyou_senyou_monster = new short[0];
+
+	static float[,] btl_cam_dat_make()
+	{
+		float[] def = { 0f, 1.5f, -6f, 10f, 0f, 0f, 30f };
+		float[,] ret = new float[40, 7];
+		for (int i = 0; i < 40; i++) {
+			for (int j = 0; j < 7; j++) ret[i, j] = def[j];
+		}
+		return ret;
+	}
 	
 //**************************************************
 // 宝石ﾘｽﾄ初期化

@@ -1,32 +1,32 @@
 using UnityEngine;
 
 public partial class gameSystem{
-	private short[] btbg00_ptn;
-	private short[] btbg01_ptn;
-	private short[] btbg02_ptn;
-	private short[] btbg03_ptn;
-	private short[] btbg04_ptn;
-	private short[] btbg05_ptn;
-	private short[] btbg06_ptn;
-	private short[] btbg07_ptn;
-	private short[] btbg08_ptn;
-	private short[] btbg09_ptn;
-	private short[] btbg10_ptn;
-	private short[] btbg11_ptn;
-	private short[] btbg12_ptn;
-	private short[] btbg13_ptn;
-	private short[] btbg14_ptn;
-	private short[] btbg15_ptn;
-	private short[] btbg16_ptn;
-	private short[] btbg17_ptn;
-	private short[] btbg18_ptn;
-	private float[][] monster_pos_hosei;
-	private string[] btl_mon_cen_bone_tbl;
-	private string[] anime_name_tbl;
-	private int[] chk_ani_name_tbl_idx_list;
-	private sbyte[] btl_btbg_tbl;
-	private sbyte[][] btl_btbg_chg_tbl;
-	private short[] non_center_mov_efe_tbl;
+	private short[] btbg00_ptn = { 0, 0, 960, 640 };
+	private short[] btbg01_ptn = { 0, 0, 960, 640 };
+	private short[] btbg02_ptn = { 0, 0, 960, 640 };
+	private short[] btbg03_ptn = { 0, 0, 960, 640 };
+	private short[] btbg04_ptn = { 0, 0, 960, 640 };
+	private short[] btbg05_ptn = { 0, 0, 960, 640 };
+	private short[] btbg06_ptn = { 0, 0, 960, 640 };
+	private short[] btbg07_ptn = { 0, 0, 960, 640 };
+	private short[] btbg08_ptn = { 0, 0, 960, 640 };
+	private short[] btbg09_ptn = { 0, 0, 960, 640 };
+	private short[] btbg10_ptn = { 0, 0, 960, 640 };
+	private short[] btbg11_ptn = { 0, 0, 960, 640 };
+	private short[] btbg12_ptn = { 0, 0, 960, 640 };
+	private short[] btbg13_ptn = { 0, 0, 960, 640 };
+	private short[] btbg14_ptn = { 0, 0, 960, 640 };
+	private short[] btbg15_ptn = { 0, 0, 960, 640 };
+	private short[] btbg16_ptn = { 0, 0, 960, 640 };
+	private short[] btbg17_ptn = { 0, 0, 960, 640 };
+	private short[] btbg18_ptn = { 0, 0, 960, 640 };
+	private float[][] monster_pos_hosei = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Repeat(new float[3], 256));	// 画像番号ごとの x,y,z 補正
+	private string[] btl_mon_cen_bone_tbl = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Repeat("", 256));	// "" は中心ボーンなし
+	private string[] anime_name_tbl = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Select(System.Linq.Enumerable.Range(0, KEY_DIR_31), i => i.ToString()));	// 戦闘モーション名 (番号順)
+	private int[] chk_ani_name_tbl_idx_list = new int[0];
+	private sbyte[] btl_btbg_tbl = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Select(System.Linq.Enumerable.Range(0, 19), i => (sbyte)i));	// 固定フィールド → 背景 0-18
+	private sbyte[][] btl_btbg_chg_tbl = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Repeat(new sbyte[]{ -1 }, 19));	// 先頭が負: 場所による切り替えなし
+	private short[] non_center_mov_efe_tbl = new short[0];
 	private void btl_chr_scale_req_chk2(gameSystem.GameLib app)
 	{
 		int i;

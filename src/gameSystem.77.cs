@@ -1,9 +1,9 @@
 using UnityEngine;
 using System;
 public partial class gameSystem{
-    private short[] anime_layer_tbl;
-    private int[][] chart_chk_tbl;
-    private short[] ace_fbx_chg_tbl;
+    private short[] anime_layer_tbl = new short[KEY_DIR_31 + 9];	// [モーション + モデル]
+    private int[][] chart_chk_tbl = { new int[]{ 0, -1, 0 } };
+    private short[] ace_fbx_chg_tbl = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Select(System.Linq.Enumerable.Range(250, KEY_DIR_2), i => (short)i));	// ace_fbx_name は 250 から
 
     // 3Dモデルのスロット (0-8 味方, 9-14 敵, 21-116 装飾, 118-131 影)
     public GameObject[] cobj_data_obj=new GameObject[132];

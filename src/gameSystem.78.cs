@@ -5,16 +5,16 @@ using UnityEngine.UI;
 
 
 public partial class gameSystem {
-	private string[]    c_ani_name;
-	private float[,]    btl_atk_snd_req_tbl;
+	private string[]    c_ani_name = { "0", "1" };	// anime_name_tbl の待機ループと変化
+	private float[,]    btl_atk_snd_req_tbl = new float[9, 2];
 	/// <summary>
 	/// Skill numbers allowed into the type 11 list.
 	/// </summary>
-	private int[] sup_skill_tbl;
+	private int[] sup_skill_tbl = new int[0];
 	/// <summary>
 	/// Column 8 or 9 effect codes that koudou_ply_chk refuses for automatic use.
 	/// </summary>
-	private short[] jidou_non_use_skill_kouka_list;
+	private short[] jidou_non_use_skill_kouka_list = new short[0];
 
 	/// <summary>
 	/// Enemy objects sit at cobj_data_obj[9 + emy_idx], and btl_emy_ani_idx_chk takes emy_idx +

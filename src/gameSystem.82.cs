@@ -4,7 +4,7 @@ using UnityEngine.UI;
 
 public partial class gameSystem
 {
-	private short[,] sub_quest_mon_cnt;
+	private short[,] sub_quest_mon_cnt = new short[0, 5];
 	public sbyte res_unload_req_flg;		// 1: 使わなくなったリソースの解放要求
 
 	/// <summary>

@@ -1,7 +1,7 @@
 public partial class gameSystem {
-	private int[] stat_up_flg_list;
-	private int[] stat_down_flg_list;
-	private int[] stat_icon_list;
+	private int[] stat_up_flg_list = { 1, 2, 4, 8 };	// 素早さ,力,守り,精神 (st_icon_draw_num_get の組)
+	private int[] stat_down_flg_list = { 16, 32, 64, 128 };
+	private int[] stat_icon_list = { 222, 223, 224, 225 };
 	
 	/// <summary>
 	/// Each modifier works on the running value e, and every percent step truncates. Reordering

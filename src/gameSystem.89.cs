@@ -1,6 +1,6 @@
 public partial class gameSystem {
-	short[][] btl_mon_tap_aera_ofs_tbl;
-	short[] skl_hatudou_motion_type;
+	short[][] btl_mon_tap_aera_ofs_tbl = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Repeat(new short[5], 256));	// 画像番号ごとのタップ枠補正
+	short[] skl_hatudou_motion_type = new short[137];	// skill_data_tbl の行数
 	void btl_chr_icade_reset(GameLib app) {
 		for (int a = 0; a < app.btl_chr_max; a++) {
 			// Once btl_short_cut_num reaches KEY_DIR_2, only party members get their tint reset

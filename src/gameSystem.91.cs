@@ -2,10 +2,10 @@ using UnityEngine;
 using UnityEngine.UI;
 
 public partial class gameSystem {
-	private int[][] b_key_tbl;
-	private int[] b_chk_area;
-	private static string[] esc_ask_str;
-	private static string[] e_esc_ask_str;
+	private int[][] b_key_tbl = { new int[]{ 14, 15, 16 }, new int[]{ 17, 18, 19 }, new int[]{ 20, 21, 22 }, new int[]{ 23, 24, 25 } };
+	private int[] b_chk_area = { 6, 7, 8, 9 };
+	private static string[] esc_ask_str = { "はい", "いいえ" };
+	private static string[] e_esc_ask_str = { "Yes", "No" };
 	/// <summary>
 	/// Queues a 2D effect into the ten-slot table; a slot is free while its column 0 is -1, and
 	/// when all ten are taken the request is dropped. Columns are effect number, x, y and a frame

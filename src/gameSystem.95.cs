@@ -2,10 +2,10 @@ using UnityEngine;
 
 public partial class gameSystem{
 
-    short[][] world_ptn_btl_btbg_tbl;
-    float[][][] btl_chr_pos_dat_sub;
-    sbyte[][] bt_map_kousei_dat_sub;
-    sbyte[][] bt_map_kousei_dat_sub2;
+    short[][] world_ptn_btl_btbg_tbl = new short[0][];	// [下限, 上限, 背景]
+    float[][][] btl_chr_pos_dat_sub = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Select(System.Linq.Enumerable.Range(0, 7), n => System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Select(System.Linq.Enumerable.Range(0, 6), j => new float[]{ -2.0f - j % 3 * 1.2f, 0, j / 3 * 1.2f - 1.2f, 0, 90, 0 }))));
+    sbyte[][] bt_map_kousei_dat_sub = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Select(System.Linq.Enumerable.Range(0, 19), i => new sbyte[]{ (sbyte)i }));
+    sbyte[][] bt_map_kousei_dat_sub2 = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Select(System.Linq.Enumerable.Range(0, 19), i => new sbyte[]{ (sbyte)i }));
    
     private void magic_master_chk(gameSystem.GameLib app,int idx, int h_zoku)
     {

@@ -2,12 +2,12 @@ using UnityEngine;
 
 public partial class gameSystem
 {
-	private short[] btl_ptn_start;
-	private short[][] btl_mon_thk_tbl;
-	private sbyte[][] btl_mon_tag_thk_tbl;
-	private int[] game_lv_late;
-	private int[] game_lv_def_late;
-	private int[] game_lv_spd_late;
+	private short[] btl_ptn_start = new short[64];
+	private short[][] btl_mon_thk_tbl = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Repeat(new short[]{ 0 }, 256));
+	private sbyte[][] btl_mon_tag_thk_tbl = { new sbyte[]{ 100, 0 } };
+	private int[] game_lv_late = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Repeat(100, 10));	// 難易度ごとの率 (%)
+	private int[] game_lv_def_late = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Repeat(100, 10));
+	private int[] game_lv_spd_late = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Repeat(100, 10));
 
 	void pha_btl_ini2(GameLib app) {
 		int i, j, n, k, tid, hp, max_hp, mp, pw, atk, df, spi, aexp, agold, max_agl, agl, lv, ag1, page, alvl, hpai, ppai, mpai, pai;

@@ -19,12 +19,12 @@ public partial class gameSystem {
 	private int fonty;
 	private Color req_col2;
 	private long game_q_save_flg;
-	public byte[] cam_flush_num;
-	public byte[] cam_flush_tim;
-	public Color[] cam_flush_col;
-	private short[,] btl_bgm_bos_tbl;
-	private static string[] ask_str2;
-	private static string[] e_ask_str2;
+	public byte[] cam_flush_num = new byte[10];	// cam_flush_flg と同じ数
+	public byte[] cam_flush_tim = new byte[10];
+	public Color[] cam_flush_col = new Color[10];
+	private short[,] btl_bgm_bos_tbl = new short[0, 2];	// [戦闘番号, 曲]
+	private static string[] ask_str2 = { "はい", "いいえ" };
+	private static string[] e_ask_str2 = { "Yes", "No" };
 	private void pha_btl_ini3(GameLib app) {
 		app.gamPha = KEY_DIR_20;
 		int i;

@@ -2,7 +2,7 @@ using UnityEngine;
 public partial class gameSystem
 {
 	private short[][] monster_dat_tbl2;
-	private float[] fuyuu_pos_ofs;
+	private float[] fuyuu_pos_ofs = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Select(System.Linq.Enumerable.Range(0, 40), i => 0.1f * (float)System.Math.Sin(i * System.Math.PI / 20)));	// 40 フレームで一周
 	private string[] hako_name_tbl;
 	private string[] e_hako_name_tbl;
 	private string[] btl_msg_tbl;

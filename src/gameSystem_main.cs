@@ -2,11 +2,43 @@ using UnityEngine;
 
 public partial class gameSystem
 {
-    string[][] menu_sel_str_tbl;
-    string[][] e_menu_sel_str_tbl;
+    // 確認ウィンドウの文 (行ごとに 2 行), menu_sel_ans_str_tbl と同じ行番号
+    string[][] menu_sel_str_tbl = sel_str_tbl_make("よろしいですか？", "{0}でよろしいですか？");
+    string[][] e_menu_sel_str_tbl = sel_str_tbl_make("Are you sure?", "{0}: are you sure?");
+
+    const int SEL_STR_TBL_NUM = USER_KEY_BUTTON_MAX + 1;
+    // [0] に {0} を埋める行
+    static int[] sel_str_fmt_rows = { 16, KEY_DIR_ANA_ALL3, KEY_DIR_MAX, 57, 59 };
+    // 仲間を選ぶ行 (答えは %P)
+    static int[] sel_ans_party_rows = { 10, 16, 0x18, KEY_DIR_19, KEY_DIR_20, KEY_DIR_MENU, KEY_DIR_MOVE };
+
+    static string[][] sel_str_tbl_make(string str, string fmt)
+    {
+        string[][] tbl = new string[SEL_STR_TBL_NUM][];
+        for (int i = 0; i < tbl.Length; i++)
+        {
+            tbl[i] = new string[] { (System.Array.IndexOf(sel_str_fmt_rows, i) >= 0) ? fmt : str, "" };
+        }
+        return tbl;
+    }
+
+    // head の行の後ろを def (仲間を選ぶ行は %P) で埋め, 作戦メニューの行 (KEY_DIR_7) はタブ名 tab
+    static string[][] sel_ans_tbl_make(string[][] head, string[] def, string[] tab)
+    {
+        string[][] tbl = new string[SEL_STR_TBL_NUM][];
+        for (int i = 0; i < tbl.Length; i++)
+        {
+            if (i < head.Length) tbl[i] = head[i];
+            else if (i == KEY_DIR_7) tbl[i] = tab;
+            else if (System.Array.IndexOf(sel_ans_party_rows, i) >= 0) tbl[i] = new string[] { "%P" };
+            else tbl[i] = def;
+        }
+        return tbl;
+    }
     string[] otomon_name;
     string[] e_otomon_name;
-    short[,] hurts_type_size_tbl;
+    // 宝石盤の形 0, 1 の大きさ { 幅, 高さ }
+    short[,] hurts_type_size_tbl = { { 4, 4 }, { 5, 5 } };
 
 
 

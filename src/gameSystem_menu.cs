@@ -37,8 +37,9 @@ public partial class gameSystem
 		"Stat Change"
 	};
 
-	private static readonly string[] skill_setumei_tbl;
-	private static readonly string[] e_skill_setumei_tbl;
+	// スキルごとに 2 行の説明 (skill_data_tbl の行 * 2 + 行)
+	private static readonly string[] skill_setumei_tbl = new string[ 137 * 2 ].Select( s => "" ).ToArray();
+	private static readonly string[] e_skill_setumei_tbl = new string[ 137 * 2 ].Select( s => "" ).ToArray();
 
 	void menu_narabi_ctrl(GameLib app)
 	{

@@ -34,7 +34,14 @@ public partial class gameSystem {
     /// <summary>
     /// Rows are read by pos_mov_efe_chk and multiplied by 100 into effect units.
     /// </summary>
-    readonly	float[,]	btl_mon_pos_dat ={{0f,0,0},{-1.2f,0,0}, {-1.2f,0,0}, {-5.2f,0,0},{-5.2f,0,0},{-5.2f,0,0},{-6f,0,0},{-6f,0,0},{-6f,0,0}};
+    readonly	float[,]	btl_mon_pos_dat = btl_mon_pos_dat_make(new float[,]{{0f,0,0},{-1.2f,0,0}, {-1.2f,0,0}, {-5.2f,0,0},{-5.2f,0,0},{-5.2f,0,0},{-6f,0,0},{-6f,0,0},{-6f,0,0}});
+	// emy_pos_get_sub reads 45 rows (5 size blocks of 9 areas) of x,y,z and rotation x,y,z:
+	// every block repeats the 9 areas, with no rotation.
+	static float[,] btl_mon_pos_dat_make(float[,] b) {
+		float[,] t = new float[45, 6];
+		for (int i = 0; i < 45; i++) for (int j = 0; j < 3; j++) t[i, j] = b[i % 9, j];
+		return t;
+	}
 
 	private int act_chr_chk( GameLib app, int idx ) {
 		int	res = 0;

@@ -14,7 +14,7 @@ namespace UnityEngine
 	public class Object
 	{
 		static int nextId;
-		readonly int id = ++nextId;
+		int id = ++nextId;
 		internal bool destroyed;
 		string objName;
 
@@ -36,12 +36,6 @@ namespace UnityEngine
 		public static implicit operator bool(Object o) { return Alive(o); }
 
 		public static void Destroy(Object obj) { DestroyImmediate(obj); }
-		public static void Destroy(Object obj, float t)
-		{
-			if (t <= 0f) DestroyImmediate(obj);
-			else MonoBehaviour.Schedule(Delay(obj, t));
-		}
-		static IEnumerator Delay(Object obj, float t) { yield return new WaitForSeconds(t); DestroyImmediate(obj); }
 		public static void DestroyImmediate(Object obj)
 		{
 			if (!Alive(obj)) return;
@@ -65,8 +59,8 @@ namespace UnityEngine
 			o.name = original.name + "(Clone)";
 			return o;
 		}
-		// A plain asset copy (materials, textures, meshes ...); types holding arrays copy them.
-		internal virtual Object Copy() { Object o = (Object)MemberwiseClone(); return o; }
+		// A field-by-field copy with its own id (assets; components override CloneComponent where needed).
+		internal Object Copy() { Object o = (Object)MemberwiseClone(); o.id = ++nextId; return o; }
 	}
 
 	public sealed class GameObject : Object
@@ -325,7 +319,7 @@ namespace UnityEngine
 		{
 			foreach (Coroutine c in running.ToArray()) if (c.owner == this) c.Stop();
 		}
-		/// <summary>A coroutine owned by no behaviour (delayed Destroy and the like).</summary>
+		/// <summary>A coroutine owned by no behaviour (the plugins' tweens and callbacks).</summary>
 		internal static void Schedule(IEnumerator routine)
 		{
 			Coroutine c = new Coroutine(null, routine);
