@@ -9,6 +9,8 @@ public partial class gameSystem
 	
 
 	short[][][]  name_input_btn_tbl;	 
+	int				zoom_tx = -1, zoom_ty = -1;		// tile tapped while zoomed, routed once the zoom is back to 1 (-1: none)
+	int				flick_end_flg;					// 1 when a flick has just ended: the last touch counts as a tap
 
 	// ---- tap route: next_map_posi_get plans, next_map_posi_ctrl hands out the points ----
 	public int		route_key_wait;					// frames a new route is still refused (set by route_ctrl_init(1))

@@ -1,7 +1,15 @@
 public partial class gameSystem
 {
 
-    private int[][] soubi_kouka_tbl;
+    // 装備・宝石 (アイテム番号 - 100) の効果 { 効果 1 の種類, 効果 2 の種類, 効果 1 の量, 効果 2 の量 }, 種類 -1 はなし
+    private int[][] soubi_kouka_tbl = soubi_kouka_tbl_make();
+
+    private static int[][] soubi_kouka_tbl_make()
+    {
+        int[][] tbl = new int[300][];
+        for (int i = 0; i < tbl.Length; i++) tbl[i] = new int[] { -1, -1, 0, 0 };
+        return tbl;
+    }
 
 
 

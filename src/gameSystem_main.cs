@@ -35,17 +35,38 @@ public partial class gameSystem
         }
         return tbl;
     }
-    string[] otomon_name;
-    string[] e_otomon_name;
+    // ともモン 0..37 の名前 (1..33 は otomon_para_tbl の並び)
+    string[] otomon_name = otomon_name_make(new string[] {
+        "ギンギン", "アラアラ", "リキリキ", "ドキドキ", "ルンルン", "クキクキ", "ゾクゾク", "コドコド",
+        "バビバビ", "ユラユラ", "タプタプ", "ヌラヌラ", "ユルユル", "ムカムカ", "ヤルヤル", "ヌルヌル",
+        "ギリギリ", "グフグフ", "ネムネム", "ムキムキ", "イラ", "ピュンピュン", "ヘラヘラ", "キビキビ",
+        "ムキムキ", "モテモテ", "モゾムゾ", "ユルユル", "ノロノロ", "イライラ", "ビュンビュン", "ムラムラ", "ユルユル" }, "ともモン");
+    string[] e_otomon_name = otomon_name_make(new string[] {
+        "Gingin", "Araara", "Rikiriki", "Dokidoki", "Runrun", "Kukikuki", "Zokuzoku", "Kodokodo",
+        "Babibabi", "Yurayura", "Taputapu", "Nuranura", "Yuruyuru", "Mukamuka", "Yaruyaru", "Nurunuru",
+        "Girigiri", "Gufugufu", "Nemunemu", "Mukimuki", "Ira", "Pyunpyun", "Herahera", "Kibikibi",
+        "Mukimuki", "Motemote", "Mozomuzo", "Yuruyuru", "Noronoro", "Iraira", "Byunbyun", "Muramura", "Yuruyuru" }, "Buddy ");
+
+    // 0 と 34..37 は head + 番号
+    static string[] otomon_name_make(string[] names, string head)
+    {
+        string[] ret = new string[38];
+        for (int i = 0; i < ret.Length; i++)
+        {
+            ret[i] = (i >= 1 && i <= names.Length) ? names[i - 1] : head + i;
+        }
+        return ret;
+    }
     // 宝石盤の形 0, 1 の大きさ { 幅, 高さ }
     short[,] hurts_type_size_tbl = { { 4, 4 }, { 5, 5 } };
 
 
 
 
-    static string[] item_setumei_tbl;
+    // アイテムごとに 2 行の説明 (番号 * 2 + 行)
+    static string[] item_setumei_tbl = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Repeat("", 400 * 2));
 
-    static string[] e_item_setumei_tbl;
+    static string[] e_item_setumei_tbl = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Repeat("", 400 * 2));
 
     void menu_farm_draw(GameLib app)
     {

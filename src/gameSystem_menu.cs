@@ -38,8 +38,8 @@ public partial class gameSystem
 	};
 
 	// スキルごとに 2 行の説明 (skill_data_tbl の行 * 2 + 行)
-	private static readonly string[] skill_setumei_tbl = new string[ 137 * 2 ].Select( s => "" ).ToArray();
-	private static readonly string[] e_skill_setumei_tbl = new string[ 137 * 2 ].Select( s => "" ).ToArray();
+	private static readonly string[] skill_setumei_tbl = System.Linq.Enumerable.ToArray( System.Linq.Enumerable.Repeat( "", 137 * 2 ) );
+	private static readonly string[] e_skill_setumei_tbl = System.Linq.Enumerable.ToArray( System.Linq.Enumerable.Repeat( "", 137 * 2 ) );
 
 	void menu_narabi_ctrl(GameLib app)
 	{

@@ -18,9 +18,9 @@ partial class gameSystem {
 	// アイテムのタブ 0..4 → item_list_make のグループ
 	int[]			item_grp_tbl			= { 0, 1, 2, 3, 4 };
 	// 町 (mini_map_str の番号) の訪問ビット 2 つ (scr_hensu[312] から, 負: なし)
-	short[][]		map_bit_tbl				= map_bit_tbl_make();
+	short[][]		map_bit_tbl				= map_bit_tbl_make( mini_map_town_point );
 	// ワールド 0..2 のワープ先の町
-	int[][]			mini_map_town_point		= {
+	static int[][]	mini_map_town_point		= {
 		new int[]{ 3, 5, 7, 8, 10 },
 		new int[]{ 11, 12, 14, 15, 16, 19 },
 		new int[]{ 21, 22, 24, 26, 27 }
@@ -43,11 +43,11 @@ partial class gameSystem {
 	}
 
 	// mini_map_town_point に載る町に順にビット 0, 1, 2 … を割り当てる
-	short[][] map_bit_tbl_make()
+	static short[][] map_bit_tbl_make( int[][] town_tbl )
 	{
 		short[][] tbl = short_tbl_make( mini_map_str.Length, new short[]{ -1, -1 } );
 		short bit = 0;
-		foreach( int[] town in mini_map_town_point ) {
+		foreach( int[] town in town_tbl ) {
 			foreach( int t in town ) tbl[ t ][ 0 ] = bit++;
 		}
 		return tbl;
