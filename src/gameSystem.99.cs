@@ -15,10 +15,31 @@ public partial class gameSystem {
 
 	private int old_font_size;
 
-	private int[] sin90_tbl;
+	// sin 0～90度 (16.16固定小数、sin90_tbl[90] == _KEY_DIR_2)
+	private int[] sin90_tbl = sin90_tbl_make();
+	// anime_link_tbl と同じ連鎖。先頭2つ (0) の後に (エフェクト番号, ウェイト) の組、-1 で終わり
 	private int[][] anime_link_tbl2;
 
-	public static string[] sftKeyTbl;
+	// ソフトキーラベル 42 個 (0:なし 3:戻る)。_setSoftLabel が文字列から番号を引くので全て別の文字列
+	public static string[] sftKeyTbl = sftKeyTbl_make();
+
+	static int[] sin90_tbl_make() {
+		int[] tbl = new int[91];
+		for (int i = 0; i <= 90; i++) {
+			tbl[i] = (int)Math.Round(Math.Sin(i * Math.PI / 180.0) * 65536.0);
+		}
+		return tbl;
+	}
+
+	static string[] sftKeyTbl_make() {
+		string[] tbl = new string[42];
+		for (int i = 0; i < 42; i++) {
+			tbl[i] = i.ToString();
+		}
+		tbl[0] = "";
+		tbl[3] = "戻る";
+		return tbl;
+	}
 
 	private int ani_link_req2(int ani_no, int x, int y, int z, int mode, int wait, float size, Vector3 tag, Vector3 tag2) {
 		int i;
