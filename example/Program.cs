@@ -44,6 +44,7 @@ public class Host
 	{
 		Directory.CreateDirectory(dataDir);
 		Application.persistentDataPath = Path.GetFullPath(dataDir);
+		Application.dataPath = AppContext.BaseDirectory;
 		if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("GAME_SERVER_DIR")))
 			Environment.SetEnvironmentVariable("GAME_SERVER_DIR", Path.Combine(AppContext.BaseDirectory, "server"));
 		Screen.width = 960;

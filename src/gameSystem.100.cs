@@ -7,7 +7,7 @@ using System.Linq;
 public partial class gameSystem
 {
 	public Texture2D[] tex_tbl = new Texture2D[200];
-	public float[] layer_zoom={0.4f,0.5f,0.6666666f,1,2,0.5859375f};
+	public float[] layer_zoom={0.4f,0.5f,0.6666666f,1,2,0.5859375f,1};	// cam_layer 1～6 (g2d_init で1に)
 	Hashtable uni = new Hashtable();	// Shift-JIS → Unicode
 	public string nums = "0123456789";
 	byte touch_mode=0;

@@ -42,8 +42,8 @@ public partial class gameSystem {
 
 
     public KATAMUKI_KEY _katamuki_key_work;
-    public static KATAMUKI _sys_katamuki;
-    public static KATAMUKI _sys_now_katamuki;
+    public static KATAMUKI _sys_katamuki = new KATAMUKI();
+    public static KATAMUKI _sys_now_katamuki = new KATAMUKI();
 
 
 

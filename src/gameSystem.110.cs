@@ -660,5 +660,29 @@ public partial class gameSystem {
 	 *  3:イベント(0:プレス,1:リリース)
 	 *  4:押下中の特殊ボタンに指定するbit値
 	 */
-	static short[][] icade_key_code_tbl;
+	static short[][] icade_key_code_tbl = icade_key_code_tbl_make();
+
+	// iCade : 4～11 (Y H U J I K O L) の押下で一般ボタン4～11 ON、16～23 (T R F N M P G V) の押下で OFF
+	// 24～27 : アナログ 上右下左 (ボタン0～3)、プレス/リリース
+	// 28～33 : ゲームパッド、34 : Enter、35～40 : F1～F6 (sys_save[102]～ に登録したボタン)、プレス/リリース
+	static short[][] icade_key_code_tbl_make()
+	{
+		short[][] tbl = new short[51][];
+		int n = 0;
+		for(int i = 4; i <= 11; i++) {
+			tbl[n++] = new short[] { (short)i, 0, (short)i, 0, 0 };
+			tbl[n++] = new short[] { (short)(i + 12), 1, (short)i, 0, 0 };
+		}
+		for(int i = 24; i <= 40; i++) {
+			short idx = (short)(i - 24);
+			short typ = 1;
+			if(i >= 28) { idx = (short)(0x1000 | (102 + i - 28)); typ = 2; }
+			if(i == 34) { idx = 0x1000 | 102; typ = 3; }
+			if(i >= 35) { idx = (short)(0x1000 | (103 + i - 35)); typ = 3; }
+			tbl[n++] = new short[] { (short)i, 0, idx, 0, typ };
+			tbl[n++] = new short[] { (short)i, 1, idx, 1, typ };
+		}
+		tbl[n] = new short[] { -1, 0, 0, 0, 0 };
+		return tbl;
+	}
 }

@@ -564,8 +564,8 @@ private class PTN_DRAW {
 
 private class GCHR_PTN_CTRL {
     public PTN_DRAW[] tbl;      // パターン切替指定アドレス
-    public short[] cut;         // パターン番号
-    public short num;           // 切り替え数
+    public short[] cut = new short[6];  // パターン番号 (1パターン6個)
+    public short num = -1;      // 切り替え数 (-1:空き)
     public short img;           // 表示画像番号
     public short ptn_idx;       // パターンセットのインデックス
     public short ptn_cnt;       // パターンセットのカウンタ
@@ -704,7 +704,7 @@ public class ObjAniReq{
 
 	public int	wait;			// mode = 1 のみ有効。0:等倍　-:遅く +:早く 内部の byte case 変換にある数値以内
 	public float	fade_time;		// フェードイン時間 byte[0] のフェードスピードと違うので注意
-	public string 	ani_name;		// 名称。"stand"など
+	public string 	ani_name = "";	// 名称。"stand"など
 
 }
 

@@ -27,6 +27,43 @@ public partial class gameSystem
 	string sdcard_path;					// 外部ストレージのパス (無ければnull)
 	string mem_path { get { return Application.persistentDataPath + "/"; } }	// 本体のパス
 	int dl_all_size;					// MB
+	// ---- 角すべり (chr_nuru_move_chk) ----
+	// cel_move_cnt 4 (1歩15ドット) 用。向き 0～3:右上左下 4～7:右上 左上 左下 右下 の8行、各行 {x, y, すべる向き} の列
+	// 0:1歩先 (速い移動の短い1歩、斜めは途中の点)  1:{-1,-2} で0を mov_hit_chk
+	// 以後、横へ1歩ずらす候補の組 : 直進は左右(上下)へずらして1歩先が空けば、斜めは各軸の1歩が空けばすべる
+	// 組の終わりは {-1,0}、最後の組は {-1,-1}
+	static readonly short[][][] nuru_chk_tbl_base = nuru_chk_tbl_make(15);
+	static short[][][] nuru_chk_tbl_make(int step)
+	{
+		int[] vx = { 1, 0, -1, 0, 1, -1, -1, 1 };
+		int[] vy = { 0, -1, 0, 1, -1, -1, 1, 1 };
+		short[][][] tbl = new short[8][][];
+		for (int v = 0; v < 8; v++) {
+			int[] a, b;
+			if (v >= 4) {
+				a = new int[] { vx[v] * step, 0, (vx[v] > 0) ? 0 : 2 };
+				b = new int[] { 0, vy[v] * step, (vy[v] < 0) ? 1 : 3 };
+			}
+			else if ((v & 1) != 0) {
+				a = new int[] { step, 0, 0 };
+				b = new int[] { -step, 0, 2 };
+			}
+			else {
+				a = new int[] { 0, -step, 1 };
+				b = new int[] { 0, step, 3 };
+			}
+			int[][] rows = {
+				new int[] { vx[v] * step, vy[v] * step, v }, new int[] { -1, -2, 0 },
+				a, new int[] { -1, 0, 0 },
+				b, new int[] { -1, -1, 0 },
+			};
+			tbl[v] = new short[rows.Length][];
+			for (int i = 0; i < rows.Length; i++) {
+				tbl[v][i] = new short[] { (short)rows[i][0], (short)rows[i][1], (short)rows[i][2] };
+			}
+		}
+		return tbl;
+	}
 	// ---- タイトル・広告 ----
 	long game_q_save_data = -1L;
 	int msg_show_flg;

@@ -96,7 +96,7 @@ public partial class gameSystem
                     // blocked, w2 stays 1.
                     for (; i < (int)gameSystem.cel_move_cnt; i++)
                     {
-                        w2 = this.mov_hit_chk(app, cidx, (short)(app.gchr_x[cidx] + vx), (short)(app.gchr_y[cidx] + vy), (int)app.gchr_move_muki[cidx], 0);
+                        w2 = this.mov_hit_chk(app, cidx, (short)(app.gchr_x[cidx] + vx), (short)(app.gchr_y[cidx] + vy), app.gchr_move_muki[cidx], 0);
                         // A hit result at or above atrWlk[1], or with bit 8192 set, counts as
                         // blocked.
                         if (w2 >= (int)app.atrWlk[1] || ((int)w2 & 8192) != 0)
@@ -176,10 +176,10 @@ public partial class gameSystem
                             j = 3;
                             i = 2;
                         }
-                        w2 = this.mov_hit_chk(app, cidx, (short)(app.gchr_x[cidx] + w3), app.gchr_y[cidx], (int)app.gchr_move_muki[cidx], 0);
+                        w2 = this.mov_hit_chk(app, cidx, (short)(app.gchr_x[cidx] + w3), app.gchr_y[cidx], app.gchr_move_muki[cidx], 0);
                         if (w2 >= (int)app.atrWlk[1] || ((int)w2 & 8192) != 0)
                         {
-                            w2 = this.mov_hit_chk(app, cidx, app.gchr_x[cidx], (short)(app.gchr_y[cidx] + st), (int)app.gchr_move_muki[cidx], 0);
+                            w2 = this.mov_hit_chk(app, cidx, app.gchr_x[cidx], (short)(app.gchr_y[cidx] + st), app.gchr_move_muki[cidx], 0);
                             if (w2 >= (int)app.atrWlk[1] || ((int)w2 & 8192) != 0)
                             {
                                 w2 = 1;
@@ -204,7 +204,7 @@ public partial class gameSystem
                             i = 0;
                             for (; i < (int)gameSystem.cel_move_cnt; i++)
                             {
-                                w2 = this.mov_hit_chk(app, cidx, (short)(app.gchr_x[cidx] + vx), (short)(app.gchr_y[cidx] + vy), (int)app.gchr_move_muki[cidx], 0);
+                                w2 = this.mov_hit_chk(app, cidx, (short)(app.gchr_x[cidx] + vx), (short)(app.gchr_y[cidx] + vy), app.gchr_move_muki[cidx], 0);
                                 if (w2 >= (int)app.atrWlk[1] || ((int)w2 & 8192) != 0)
                                 {
                                     w2 = 1;

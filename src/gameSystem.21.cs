@@ -751,7 +751,7 @@ public partial class gameSystem
                                         // the map is redrawn.
                                         app.gchr_flg[chr_no] = (short)((int)app.gchr_flg[chr_no] & -17);
                                         this.gchr_Reset(app, chr_no);
-                                        this.chr_idx_search(app, chr_no, (int)app.gchr_x[chr_no], (int)app.gchr_y[chr_no], 1);
+                                        this.chr_idx_search(app, chr_no, app.gchr_x[chr_no], app.gchr_y[chr_no], 1);
                                         app.map_rewrite_flg = 1;
                                         hit = 1;
                                     }

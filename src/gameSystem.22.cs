@@ -250,7 +250,7 @@ public partial class gameSystem
 				}
 				app.player_walk_end_flg_bk = 0;
 				app.player_walk_end_flg = 0;
-				app.bk_talk_id = talk_chk(app, (int)app.plyIdx, (int)app.gchr_x[(int)app.plyIdx], (int)app.gchr_y[(int)app.plyIdx], (int)app.gchr_move_muki[(int)app.plyIdx], 0);
+				app.bk_talk_id = talk_chk(app, (int)app.plyIdx, app.gchr_x[(int)app.plyIdx], app.gchr_y[(int)app.plyIdx], app.gchr_move_muki[(int)app.plyIdx], 0);
 				app.scr_voice_req_flg = 0;
 				app.scr_tbox_msg_flg = 0;
 			}

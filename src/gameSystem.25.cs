@@ -13,7 +13,6 @@ using UnityEngine.EventSystems;
 
 using UnityStandardAssets.ImageEffects;
 
-using Yarn.Unity;
 using UnityEngine.Video;
 #if UNITY_2018_2_OR_NEWER
 using UnityEngine.Networking;

@@ -2,10 +2,47 @@ using UnityEngine;
 
 public partial class gameSystem
 {
-	private short[][] ini_ply_data;
-	private sbyte[][] ini_zoku_data;
-	private sbyte[] otomon_next_lv;
-	private short[] default_sinraido;
+	// 仲間の初期データ (行0～5:ニューゲーム、行8～12:リセット時の0～4)
+	// 0:レベル(0から) 1:基本属性 2,3:追加属性 4,5:初期装備 6:初期宝石 7:なし 8～16:初期スキル (-1:なし)
+	private short[][] ini_ply_data = ini_ply_data_make();
+	// 属性レベル (zoku_lv_idx の3つ)、行は ini_ply_data と同じ
+	private sbyte[][] ini_zoku_data = ini_zoku_data_make();
+	// オトモンの次のレベルまでの経験値 (レベル0～98)
+	private sbyte[] otomon_next_lv = otomon_next_lv_make();
+	// 信頼度 (scr_hensu[39]～[43]) の初期値
+	private short[] default_sinraido = new short[5];
+
+	static short[][] ini_ply_data_make()
+	{
+		short[][] tbl = new short[13][];
+		for (int i = 0; i < tbl.Length; i++)
+		{
+			tbl[i] = new short[17];
+			for (int j = 2; j < 17; j++)
+			{
+				tbl[i][j] = -1;
+			}
+		}
+		return tbl;
+	}
+	static sbyte[][] ini_zoku_data_make()
+	{
+		sbyte[][] tbl = new sbyte[13][];
+		for (int i = 0; i < tbl.Length; i++)
+		{
+			tbl[i] = new sbyte[3];
+		}
+		return tbl;
+	}
+	static sbyte[] otomon_next_lv_make()
+	{
+		sbyte[] tbl = new sbyte[99];
+		for (int i = 0; i < tbl.Length; i++)
+		{
+			tbl[i] = (sbyte)(i + 1);
+		}
+		return tbl;
+	}
 	private bool isChangeEulaQuestion(gameSystem.GameLib app, int selNum)
 	{
 		bool result = false;

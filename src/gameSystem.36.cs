@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 //
-using SmartPhone.ui;
 
 //
 // ゲーム システム

@@ -3,6 +3,7 @@ using System.IO.Compression;
 // サブシステムクラス
 
 public partial class gameSystem {
+	int kumo_stop;	/* くもの移動停止 */
 
 	private short[][] kakusi_yuka_tbl;
 	private short[][][][] map_ani_ofs_tbl;
@@ -160,7 +161,7 @@ public partial class gameSystem {
 
 		shared_data.sys_spc_col_flg = 2;
 
-		mini_map_wait	= 0;	// ミニマップWAIT
+		app.mini_map_wait	= 0;	// ミニマップWAIT
 		kumo_stop = 0;	//くもの移動を　初期化させる。
 
 		acs = map_file_tbl_idx_get(app, map_no,pla_no);

@@ -2,6 +2,8 @@ using UnityEngine;
 
 public partial class gameSystem
 {
+	int mini_map_posi = -1;
+	int mini_map_posi_w = -1;
 	//----------------gsys_draw.cs---------------
 
 	// カメラ設定に関する定数

@@ -4,6 +4,12 @@ using UnityEngine.UI;
 public partial class gameSystem
 {
 	/// <summary>
+	/// Steps a character takes to cross one 60-pixel cell; a map start sets it to 4 again.
+	/// </summary>
+	int cel_move_cnt = 4;
+	int move_time_cnter;
+	int move_time_cnter_w;
+	/// <summary>
 	/// Returns the first enclosing area in kakoi_num whose pixel rectangle holds the character's
 	/// top-left point, or -1. Left and top edges count; right and bottom do not.
 	/// </summary>

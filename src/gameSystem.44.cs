@@ -1,6 +1,10 @@
 using UnityEngine;
 
 public partial class gameSystem {
+	/// <summary>
+	/// Probe points per direction, taken from nuru_chk_tbl_base when a map starts.
+	/// </summary>
+	short[][][] nuru_chk_tbl;
 
 	private sbyte[][] move_point_tbl2;
 

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using DeviceSHA1;
 
 public partial class gameSystem
 {

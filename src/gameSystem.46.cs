@@ -7,6 +7,7 @@ using UnityEngine.UI;
 
 public partial class gameSystem
 {
+	int warp_chk_flg;
     private sbyte[][] move_point_tbl;
     private short[][] jmp_chk_hosei_tbl;
     private short[][] chr_ver_chk_tbl;

@@ -1,14 +1,15 @@
-using AdMobTag;
-using Cnf;
-using DbgUtil;
-using GFrame;
-using MemClass;
 using System.Runtime.CompilerServices;
 using UnityEngine;
 using UnityEngine.UI;
 
 public partial class gameSystem
 {
+    private long game_synch_timer;
+    private long game_synch_timer_old;
+    private int mag_trg_cnt;
+    private int mag_trg_flg;
+    private int old_select_out_flg;
+    private int player_old_mov;
     /// <summary>
     /// Runs one frame of field control for the current leader. It returns 10 on the frame the party
     /// leader is switched and 0 otherwise. Every early return skips the movement code, the slide

@@ -1,10 +1,24 @@
 using UnityEngine; 
 
 public partial class gameSystem {
+	int cobweb_ctrl_cnt;	/* 蜘蛛の巣処理数 */
+	int spc_key_st;
+	int spc_key_ed;
+	gameSystem.COBWEB_TCB cobweb_mag_lock;
+	/// <summary>
+	/// Fields of one spc_key_buff slot: key, frames left, repeat count, last direction, x and y.
+	/// </summary>
+	public const int SPC_KEY_MUTI = 6;
+	static long[][] make_multi_array(int n, int m)
+	{
+		long[][] a = new long[n][];
+		for (int i = 0; i < n; i++) a[i] = new long[m];
+		return a;
+	}
 				/// <summary>
 				/// Single slot; gchr_ptn_ctrl_idx_get only searches index 0.
 				/// </summary>
-				private gameSystem.GCHR_PTN_CTRL[] gchr_ptn_ctrl_work = new gameSystem.GCHR_PTN_CTRL[1];			/* アニメーション制御バッファ */ 
+				private gameSystem.GCHR_PTN_CTRL[] gchr_ptn_ctrl_work = { new gameSystem.GCHR_PTN_CTRL() };			/* アニメーション制御バッファ */ 
 				 
 				private long[][] spc_key_buff = make_multi_array(8,gameSystem.SPC_KEY_MUTI); /* スペシャルのユーザバッファ */ 
 				 

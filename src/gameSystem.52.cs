@@ -5,6 +5,15 @@ using System ;
 //
 
 public partial class gameSystem {
+    private int delegate_idx;
+    private sbyte[] file_cash_buff;
+    private int map_name_pos_y;
+    /* scr_flg の番号: 37 乗り物の種類、219 メニュー禁止 */
+    enum scr_flg { SHIP_RID = 37, MNU_FLG = 219 }
+    /* scr_flg[SHIP_RID] の値 */
+    enum ride_number { RID_SHIP = 1, RID_AIR = 2, RID_RKA = 5 }
+    /* 降りるボタンの文字パターン番号 */
+    enum str_tbl { e_system_man245_idx = 245, e_system_man247_idx = 247 }
     public int[] file_cash_buff_size;
     private Delegate[][] menu_func_tbl;
     private string[][] map_png_name_tbl;
@@ -406,7 +415,7 @@ public partial class gameSystem {
         int ww = get_str_width(str) + 16 * 2;
         int wh = 40;
         int wx = (screen_width - ww) / 2;
-        int wy = cock_draw_alpha - 100;
+        int wy = app.cock_draw_alpha - 100;
         // Records the banner's bottom edge. The two 160x50 end caps come from font texture 2
         // (source y 0 and 50) and are centred on the left and right edges.
         map_name_pos_y = wy + wh;

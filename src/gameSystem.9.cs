@@ -1,9 +1,9 @@
 using System.Timers;
 using UnityEngine;
 using UnityEngine.UI;
-using XInputDotNetPure;
 
 public partial class gameSystem {
+	long game_q_save_wait;	/* 形跡書き込みのウェイト */
 
 	short[] sys00_ptn;
 	short[] sys01_ptn;

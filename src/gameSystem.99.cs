@@ -18,7 +18,19 @@ public partial class gameSystem {
 	// sin 0～90度 (16.16固定小数、sin90_tbl[90] == _KEY_DIR_2)
 	private int[] sin90_tbl = sin90_tbl_make();
 	// anime_link_tbl と同じ連鎖。先頭2つ (0) の後に (エフェクト番号, ウェイト) の組、-1 で終わり
-	private int[][] anime_link_tbl2;
+	private int[][] anime_link_tbl2_work;
+	private int[][] anime_link_tbl2 {
+		get {
+			if (anime_link_tbl2_work == null) {
+				anime_link_tbl2_work = new int[anime_link_tbl.Length][];
+				for (int i = 0; i < anime_link_tbl.Length; i++) {
+					anime_link_tbl2_work[i] = new int[anime_link_tbl[i].Length + 2];
+					Array.Copy(anime_link_tbl[i], 0, anime_link_tbl2_work[i], 2, anime_link_tbl[i].Length);
+				}
+			}
+			return anime_link_tbl2_work;
+		}
+	}
 
 	// ソフトキーラベル 42 個 (0:なし 3:戻る)。_setSoftLabel が文字列から番号を引くので全て別の文字列
 	public static string[] sftKeyTbl = sftKeyTbl_make();

@@ -2,6 +2,8 @@ using UnityEngine;
 
 public partial class gameSystem
 {
+	int chr_draw_scale_half_flg;
+	int zoom_normal_flg;
 	private short[] map_bgm_tbl;
 	private void vib_time_set(gameSystem.GameLib app, int time)
 	{

@@ -506,7 +506,24 @@ public partial class gameSystem
 							,16,61,1,31,7,58};
 
   int[] jewel_equ_idx_tbl = new int[]{(602),(613),(624),(635),(646),(657)};
-	short[][] jewel_efe_tbl;
+	// 宝石の効果 (行は宝石番号、scr_hensu の bit6～12 で 128 行)
+	// [0] 0:属性 ([1]属性 [2]レベル) 1:(能力, 値)の組 2:効果なし 3:(補正, 値)の組
+	// 属性の宝石はアイテム 250～258 (ana_zoku1) : 属性0～2 が 250+属性*2 (Lv50)・+1 (Lv99)、全属性が 257 (Lv50)・258 (Lv99)
+	short[][] jewel_efe_tbl = jewel_efe_tbl_make();
+	static short[][] jewel_efe_tbl_make()
+	{
+		short[][] tbl = new short[128][];
+		for (int i = 0; i < tbl.Length; i++) {
+			tbl[i] = new short[] { 2 };
+		}
+		for (int i = 0; i < 9; i++) {
+			if (i == 6) continue;
+			short zoku = (short)((i < 6) ? i / 2 : 3);
+			short lv = (short)((i == 7 || (i < 6 && (i & 1) == 0)) ? KEY_DIR_ANA_ALL : 99);
+			tbl[KEY_DIR_24 + i] = new short[] { 0, zoku, lv };
+		}
+		return tbl;
+	}
 	void draw_menu_icon_button(GameLib app, int ptn, int x, int y, int scale, int key_req, int alpha, int rgb_alpha, int ofx, int ofy, int ofw, int ofh)
 	{
 		// Up to 100, the pattern is drawn once at rgb_alpha. Above 100, it is drawn at 100 and

@@ -2,6 +2,78 @@ using UnityEngine;
 
 public partial class gameSystem
 {
+    /* マップイベント ヘッダ (終端コード + イベント番号) */
+    const int MAPEVT_MAX = 2;
+    /* scr_action_chk の makFlg: 1 全ブロック記録、2 続きから検索 */
+    const int MAPEVT_CHK_MAKE_1 = 1;
+    const int MAPEVT_CHK_MAKE_2 = 2;
+    /* bos_war_item_stat_tbl のタイプ (列 0) */
+    const int ITEM_BOS_WAR_TYP_VITAL_UP = 1;
+    const int ITEM_BOS_WAR_TYP_PROTECT_UP = 2;
+    const int ITEM_BOS_WAR_TYP_MOVE_UP = 3;
+    const int ITEM_BOS_WAR_TYP_POWER_UP = 4;
+    const int ITEM_BOS_WAR_TYP_SLOT_UP = 5;
+    /* スロット追加先 (列 7): 0 は何もしない */
+    const int ITEM_WAR_SLOT_ADD_NONE = 0;
+    const int ITEM_WAR_SLOT_ADD_TRACK = 1;
+    /* 落下オブジェクト番号と位置セットの基準; 足す値がそのまま番号、セル */
+    const int FALL_BASE = 0;
+    const int CHR_POS_SET_0 = 0;
+    const int CHR_POS_SET_1 = 0;
+    const int CHR_POS_SET_2 = 0;
+    /* 向き 0 右 1 上 2 左 3 下 */
+    const int EVE_DEF_UP = 1;
+    /* item_dat_tbl TYPE: ply_getItem_chk が見る bit 16 */
+    const int ITEM_DAT_TYP_BATTLE = 16;
+    const int MSG_BTL_ITM_001 = 1;
+    const int MSG_BTL_ITM_002 = 2;
+    const int MSG_BTL_ITM_003 = 3;
+    const int MSG_BTL_ITM_004 = 4;
+    const int MSG_BTL_ITM_005 = 5;
+    const int MSG_BTL_ITM_006 = 6;
+    const int MSG_BTL_ITM_007 = 7;
+    const int MSG_BTL_ITM_008 = 8;
+    const int MSG_BTL_ITM_009 = 9;
+    const int MSG_BTL_ITM_010 = 10;
+    const int MSG_BTL_ITM_011 = 11;
+    const int MSG_BTL_ITM_012 = 12;
+    const int MSG_BTL_ITM_013 = 13;
+    const int MSG_BTL_ITM_014 = 14;
+    const int MSG_BTL_ITM_015 = 15;
+    const int MSG_BTL_ITM_016 = 16;
+    const int MSG_BTL_ITM_017 = 17;
+    const int MSG_BTL_ITM_018 = 18;
+    const int MSG_BTL_ITM_019 = 19;
+    const int MSG_BTL_ITM_020 = 20;
+    const int MSG_BTL_ITM_021 = 21;
+    const int MSG_BTL_ITM_022 = 22;
+    const int MSG_BTL_ITM_023 = 23;
+    const int MSG_BTL_ITM_024 = 24;
+    const int MSG_BTL_ITM_025 = 25;
+    const int MSG_BTL_ITM_026 = 26;
+    const int MSG_BTL_ITM_027 = 27;
+    const int MSG_BTL_ITM_028 = 28;
+    const int MSG_BTL_ITM_029 = 29;
+    const int MSG_BTL_ITM_030 = 30;
+    const int MSG_BTL_ITM_031 = 31;
+    const int MSG_BTL_ITM_032 = 32;
+    const int MSG_BTL_ITM_033 = 33;
+    const int MSG_BTL_ITM_034 = 34;
+    const int MSG_BTL_ITM_035 = 35;
+    const int MSG_BTL_ITM_036 = 36;
+    const int MSG_BTL_ITM_037 = 37;
+    const int MSG_BTL_ITM_038 = 38;
+    const int MSG_BTL_ITM_039 = 39;
+    const int MSG_BTL_ITM_040 = 40;
+    const int MSG_BTL_ITM_041 = 41;
+    /* scr_hensu[4000] のシステムフラグ */
+    const int SH_BIT_0002 = 0x0002;
+    const int SH_BIT_0008 = 0x0008;
+    const int SH_BIT_0020 = 0x0020;
+    const int SH_BIT_0040 = 0x0040;
+    const int SH_BIT_0080 = 0x0080;
+    const int SH_BIT_0400 = 0x0400;
+    const int SH_BIT_0800 = 0x0800;
     int[] tbl_make_base = { 404 + MAPEVT_MAX, MAPEVT_MAX };
     int[] tbl_make_makFlg =
 	{
