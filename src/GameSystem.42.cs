@@ -449,7 +449,7 @@ public partial class gameSystem {
 
 					// Only the first command slot of each waypoint is run.
 					for (cnt2 = 0; cnt2 < 1; cnt2++) {
-						switch (app.move_cmd_para[char_id][app.move_pos_idx[char_id]][cnt2][0]) {
+						switch ((char)app.move_cmd_para[char_id][app.move_pos_idx[char_id]][cnt2][0]) {
 						case 'E':
 							efe_set (app, app.move_cmd_para[char_id][app.move_pos_idx[char_id]][cnt2][1], app.move_cmd_para[char_id][app.move_pos_idx[char_id]][cnt2][2], app.move_cmd_para[char_id][app.move_pos_idx[char_id]][cnt2][3], app.move_cmd_para[char_id][app.move_pos_idx[char_id]][cnt2][4], app.move_cmd_para[char_id][app.move_pos_idx[char_id]][cnt2][5]);
 							break;

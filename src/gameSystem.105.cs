@@ -377,6 +377,8 @@ public partial class gameSystem {
         sys_katamui_sensor_ctrl();
     }
 
+    const float PI = 3.14159265f;	// line_rad_get の角度 (ラジアン) を度にする
+
     /// <summary>
     /// 傾きの角度を得る
     /// </summary>

@@ -102,13 +102,13 @@ public partial class gameSystem {
                         // Pixel displacement divided by pixels per step gives the steps taken on
                         // this axis, and an axis moved less than one step still counts as 1. With
                         // 15 px per step, a 30 px move in x and 15 px in y gives move_num 3.
-                        move_x = (app.gchr_x[app.plyIdx] - app.ply_old_x) / (60 / (int)gameSystem.cel_move_cnt);
+                        move_x = (app.gchr_x[app.plyIdx] - app.ply_old_x) / (60 / (int)cel_move_cnt);
                         if (move_x < 0) {
                             move_x *= -1;
                         } else if (move_x == 0) {
                             move_x = 1;
                         }
-                        move_y = (app.gchr_y[app.plyIdx] - app.ply_old_y) / (60 / (int)gameSystem.cel_move_cnt);
+                        move_y = (app.gchr_y[app.plyIdx] - app.ply_old_y) / (60 / (int)cel_move_cnt);
                         if (move_y < 0) {
                             move_y *= -1;
                         } else if (move_y == 0) {
@@ -148,13 +148,13 @@ public partial class gameSystem {
                         int n_flg = 0;
                         move_num = 1;
                         if (ply_move_mode != 0) {
-                            move_x = (app.gchr_x[app.plyIdx] - app.ply_old_x) / (60 / (int)gameSystem.cel_move_cnt);
+                            move_x = (app.gchr_x[app.plyIdx] - app.ply_old_x) / (60 / (int)cel_move_cnt);
                             if (move_x < 0) {
                                 move_x *= -1;
                             } else if (move_x == 0) {
                                 move_x = 1;
                             }
-                            move_y = (app.gchr_y[app.plyIdx] - app.ply_old_y) / (60 / (int)gameSystem.cel_move_cnt);
+                            move_y = (app.gchr_y[app.plyIdx] - app.ply_old_y) / (60 / (int)cel_move_cnt);
                             if (move_y < 0) {
                                 move_y *= -1;
                             } else if (move_y == 0) {

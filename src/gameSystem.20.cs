@@ -94,7 +94,7 @@ public partial class gameSystem
                     // Shrinks the step by 60 / cel_move_cnt per blocked probe until one is free.
                     // With cel_move_cnt at 4, the probes are 60, 45, 30 and 15. If every probe is
                     // blocked, w2 stays 1.
-                    for (; i < (int)gameSystem.cel_move_cnt; i++)
+                    for (; i < (int)cel_move_cnt; i++)
                     {
                         w2 = this.mov_hit_chk(app, cidx, (short)(app.gchr_x[cidx] + vx), (short)(app.gchr_y[cidx] + vy), app.gchr_move_muki[cidx], 0);
                         // A hit result at or above atrWlk[1], or with bit 8192 set, counts as
@@ -114,22 +114,22 @@ public partial class gameSystem
                             {
                                 if (vx > 0)
                                 {
-                                    vx -= 60 / (int)gameSystem.cel_move_cnt;
+                                    vx -= 60 / (int)cel_move_cnt;
                                 }
                                 else
                                 {
-                                    vx += 60 / (int)gameSystem.cel_move_cnt;
+                                    vx += 60 / (int)cel_move_cnt;
                                 }
                             }
                             if (vy != 0)
                             {
                                 if (vy > 0)
                                 {
-                                    vy -= 60 / (int)gameSystem.cel_move_cnt;
+                                    vy -= 60 / (int)cel_move_cnt;
                                 }
                                 else
                                 {
-                                    vy += 60 / (int)gameSystem.cel_move_cnt;
+                                    vy += 60 / (int)cel_move_cnt;
                                 }
                             }
                         }
@@ -144,8 +144,8 @@ public partial class gameSystem
                         {
                             vx = cs_no;
                             vy = -cs_no;
-                            w3 = 60 / (int)gameSystem.cel_move_cnt;
-                            st = -(60 / (int)gameSystem.cel_move_cnt);
+                            w3 = 60 / (int)cel_move_cnt;
+                            st = -(60 / (int)cel_move_cnt);
                             j = 1;
                             i = 0;
                         }
@@ -153,8 +153,8 @@ public partial class gameSystem
                         {
                             vx = cs_no;
                             vy = cs_no;
-                            w3 = 60 / (int)gameSystem.cel_move_cnt;
-                            st = 60 / (int)gameSystem.cel_move_cnt;
+                            w3 = 60 / (int)cel_move_cnt;
+                            st = 60 / (int)cel_move_cnt;
                             j = 3;
                             i = 0;
                         }
@@ -162,8 +162,8 @@ public partial class gameSystem
                         {
                             vx = -cs_no;
                             vy = -cs_no;
-                            w3 = -(60 / (int)gameSystem.cel_move_cnt);
-                            st = -(60 / (int)gameSystem.cel_move_cnt);
+                            w3 = -(60 / (int)cel_move_cnt);
+                            st = -(60 / (int)cel_move_cnt);
                             j = 1;
                             i = 2;
                         }
@@ -171,8 +171,8 @@ public partial class gameSystem
                         {
                             vx = -cs_no;
                             vy = cs_no;
-                            w3 = -(60 / (int)gameSystem.cel_move_cnt);
-                            st = 60 / (int)gameSystem.cel_move_cnt;
+                            w3 = -(60 / (int)cel_move_cnt);
+                            st = 60 / (int)cel_move_cnt;
                             j = 3;
                             i = 2;
                         }
@@ -202,7 +202,7 @@ public partial class gameSystem
                             // The shrink search runs again on the single-axis vector, starting
                             // from a full cell.
                             i = 0;
-                            for (; i < (int)gameSystem.cel_move_cnt; i++)
+                            for (; i < (int)cel_move_cnt; i++)
                             {
                                 w2 = this.mov_hit_chk(app, cidx, (short)(app.gchr_x[cidx] + vx), (short)(app.gchr_y[cidx] + vy), app.gchr_move_muki[cidx], 0);
                                 if (w2 >= (int)app.atrWlk[1] || ((int)w2 & 8192) != 0)
@@ -220,22 +220,22 @@ public partial class gameSystem
                                     {
                                         if (vx > 0)
                                         {
-                                            vx -= 60 / (int)gameSystem.cel_move_cnt;
+                                            vx -= 60 / (int)cel_move_cnt;
                                         }
                                         else
                                         {
-                                            vx += 60 / (int)gameSystem.cel_move_cnt;
+                                            vx += 60 / (int)cel_move_cnt;
                                         }
                                     }
                                     if (vy != 0)
                                     {
                                         if (vy > 0)
                                         {
-                                            vy -= 60 / (int)gameSystem.cel_move_cnt;
+                                            vy -= 60 / (int)cel_move_cnt;
                                         }
                                         else
                                         {
-                                            vy += 60 / (int)gameSystem.cel_move_cnt;
+                                            vy += 60 / (int)cel_move_cnt;
                                         }
                                     }
                                 }

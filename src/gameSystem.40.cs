@@ -325,7 +325,7 @@ public partial class gameSystem
 		app.scr_flg[KEY_DIR_1]		= 0;
 		app.iniMesFlg = 0;
 		app.selSys = app.selMnu = app.selItm = app.selEqu = 0;
-		app.mnuFlg = app.plyDth	= app.magSelFlg	= 0;
+		app.mnuFlg = app.plyDth	= 0; app.magSelFlg	= 0;
 		app.squ_hit_cnt			= 0;
 
 		app.brkChrIdx = -1;

@@ -6,7 +6,7 @@ public partial class gameSystem
 	/// <summary>
 	/// Steps a character takes to cross one 60-pixel cell; a map start sets it to 4 again.
 	/// </summary>
-	int cel_move_cnt = 4;
+	short cel_move_cnt = 4;
 	int move_time_cnter;
 	int move_time_cnter_w;
 	/// <summary>
@@ -586,8 +586,8 @@ public partial class gameSystem
                         		if(speed > 60/cel_move_cnt){
                         			speed = 60/cel_move_cnt;
                         		}
-                        		key_x = muki_pos_get(app,0,app.gchr_x[ny],(int)code,speed);
-                        		key_y = muki_pos_get(app,1,app.gchr_y[ny],(int)code,speed);
+                        		key_x = muki_pos_get(app,0,app.gchr_x[ny],code,speed);
+                        		key_y = muki_pos_get(app,1,app.gchr_y[ny],code,speed);
                         		i = mov_hit_chk(app,ny,key_x,key_y,code,0);
                         		if(i < app.atrWlk[1] && (i & 8192) == 0 && psh_chk(app,ny)){
                         			key_x_w = muki_pos_get(app,0,app.gchr_x[ny],(int)code,60);

@@ -23,11 +23,17 @@ public partial class gameSystem
  */
 public partial class gameSystem
 {
-	// 起動 : 実行中インスタンスを登録し、画面サイズとシステムを初期化する
+	// 起動 : 実行中インスタンスを登録し、画面・描画・ワーク・常駐画像を用意してからシステムを初期化する
 	void Start()
 	{
 		GSYS = this;
 		set_screen_size();
+		g2d_init(960, 640);
+		font_init();
+		app_mem_init(gameLibWork);
+		app_image_load();
+		image_set_tbl(KEY_DIR_1);
+		image_set_tbl(KEY_DIR_2);
 		game_sys_init();
 	}
 
@@ -39,6 +45,8 @@ public partial class gameSystem
 			return;
 		}
 		not_flip_cnt_ctrl();
+		req_init();
 		game_exec();
+		req_end();
 	}
 }

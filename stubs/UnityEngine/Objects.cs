@@ -44,6 +44,13 @@ namespace UnityEngine
 		internal virtual void OnDestroyed() { destroyed = true; }
 
 		public static Object Instantiate(Object original) { return CloneObject(original); }
+		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
+		{
+			Object o = CloneObject(original);
+			GameObject g = o as GameObject ?? (o as Component)?.gameObject;
+			if (g != null) { g.transform.position = position; g.transform.rotation = rotation; }
+			return o;
+		}
 		static Object CloneObject(Object original)
 		{
 			if (!Alive(original)) throw new ArgumentException("The Object you want to instantiate is null.");
