@@ -1,10 +1,11 @@
 using System.Text;
 
 public partial class gameSystem { 
-    private int[]					 chr_name_col;
-    private string[,]		shop_sel_msg_tbl;
-    private string[,]		e_shop_sel_msg_tbl;
-    private short[]			hensu_min_max_chk_tbl;
+    private int[]					 chr_name_col = fill_tbl(12, 0xffffff);	// name plate colour: speakers 0..10, 11 the others
+    // shop greeting line by shop (scr_hensu[250], one per item_shop_tbl bit): inn, buy, sell, other (none known)
+    private string[,]		shop_sel_msg_tbl = fill_tbl2(32, new string[] { "", "", "", "" });
+    private string[,]		e_shop_sel_msg_tbl = fill_tbl2(32, new string[] { "", "", "", "" });
+    private short[]			hensu_min_max_chk_tbl = new short[0];	// (variable, min, max) triples (none known)
     private static int		code_analytics_value;
     /// <summary>
     /// Draws the speaker's name plate. A name_win_cod of 999 means no name window is shown.

@@ -3,8 +3,9 @@ using UnityEngine.UI;
 
 public partial class gameSystem {
 
-	private int[] stat_darw_list;
-	private short[] stat_darw_icon_tbl;
+	// ailment bits drawn as icons and their patterns, same order (none known)
+	private int[] stat_darw_list = new int[0];
+	private short[] stat_darw_icon_tbl = new short[0];
 	
 	private void ply_stat_one_draw_sub (gameSystem.GameLib app, int xx, int yy, int mode)
 	{

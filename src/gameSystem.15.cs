@@ -6,17 +6,24 @@ public partial class gameSystem
 
 
     /* テーブルデータ */
-    private string[][]   quest_setumei_tbl;         /* クエスト用説明文テーブル */
-    private string[][] e_quest_setumei_tbl;         /* クエスト用説明文テーブル英語 */
-    private int[]        world_map_img_tbl;         /* 世界地図テーブル */
-    private short[,]     seisoku_point_tbl;         /* 生息地ポイントテーブル */
-    private int[][]      world_point_tbl;           /* ワールドマップポイントテーブル */
-    private int[]        point_col_tb;              /* ポイント色テーブル */
-    private short[,]     world_point_str_pos_tbl;   /* 表示文字列表示位置テーブル */
-    private short[][]    map_pos_tbl;               /* ワールドマップ座標テーブル */
-    private sbyte[][]    encount_hosuu_tbl;         /* 戦闘エンカウント歩数テーブル */
-    private string[]     seisoku_point_name;        /* 生息地テーブル */
-    private string[]  e_seisoku_point_name;        /* 生息地テーブル */
+    // quest 0..112 (quest_narabi_tbl), one line each (no text known)
+    private string[][]   quest_setumei_tbl = fill_rows(113, new string[] { "？？？" });         /* クエスト用説明文テーブル */
+    private string[][] e_quest_setumei_tbl = fill_rows(113, new string[] { "???" });         /* クエスト用説明文テーブル英語 */
+    // set_NNN image of worlds 0..2 (numbers no other image uses)
+    private int[]        world_map_img_tbl = { 12, 13, 14 };         /* 世界地図テーブル */
+    // habitat 0..27: x, y, world to jump to (none known: -1, no jump)
+    private short[,]     seisoku_point_tbl = fill_tbl2(28, new short[] { -1, -1, -1 });         /* 生息地ポイントテーブル */
+    // points 0..45 (45 is read by itself): x, y, marker, name on, world (none known: -1 hides)
+    private int[][]      world_point_tbl = fill_rows(46, new int[] { -1, -1, -1, 0, 0 });           /* ワールドマップポイントテーブル */
+    // marker pattern (162, the first of the 162..164 markers)
+    private int[]        point_col_tb = { 162 };              /* ポイント色テーブル */
+    private short[,]     world_point_str_pos_tbl = new short[46, 4];   /* 表示文字列表示位置テーブル */
+    // warp 3.. -> world map tile (none known)
+    private short[][]    map_pos_tbl = fill_rows(KEY_DIR_27 - 3, new short[] { 0, 0 });               /* ワールドマップ座標テーブル */
+    // by map: upper and lower step base, those of the field (25..39, 19..38)
+    private sbyte[][]    encount_hosuu_tbl = fill_rows(KEY_DIR_27, new sbyte[] { 25, 19 });         /* 戦闘エンカウント歩数テーブル */
+    private string[]     seisoku_point_name = fill_tbl(28, "？？？");        /* 生息地テーブル */
+    private string[]  e_seisoku_point_name = fill_tbl(28, "???");        /* 生息地テーブル */
     /********************* ワールドマップ用共通 *************************/
 
     /* ミニマップ用文字列データテーブル */

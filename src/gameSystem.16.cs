@@ -2,14 +2,25 @@ public partial class gameSystem {
     /// <summary>
     /// Per-map sprite rows read by map_chr_img_set and map_chr_img_set2.
     /// </summary>
-    private short[][] map_mon_png_tbl;
+    // by map (none known: -1 ends the row at once)
+    private short[][] map_mon_png_tbl = fill_rows(KEY_DIR_27, new short[] { -1 });
 
-    private short[][] map_monster_group_tbl;
+    // by enemy group 0..127 (map_emy_data is sbyte): the battle parties of the group
+    private short[][] map_monster_group_tbl = monster_group_tbl_make();
+    private static short[][] monster_group_tbl_make() {
+        // One party a group, the group's own number.
+        short[][] tbl = new short[128][];
+        for (int i = 0; i < tbl.Length; i++) {
+            tbl[i] = new short[] { (short)i };
+        }
+        return tbl;
+    }
 
     /// <summary>
     /// Rows of lowest tile, highest tile and rate bonus, searched in order by encounter_chk.
     /// </summary>
-    private short[,] world_ptn_enc_tbl;
+    // no tile range known: the base rate applies
+    private short[,] world_ptn_enc_tbl = new short[0, 3];
 
 
 
@@ -17,9 +28,10 @@ public partial class gameSystem {
     /// <summary>
     /// Banner texts by map name index, used when japan is true; e_map_str is used otherwise.
     /// </summary>
-    private static string[] map_str;
+    // by map name index 0..36 (scr_hensu[260]) (no names known)
+    private static string[] map_str = fill_tbl(37, "？？？");
 
-    private static string[] e_map_str;
+    private static string[] e_map_str = fill_tbl(37, "???");
 
     /// <summary>
     /// Picks the encounter rate from the tile and the sensor setting, counts steps, counts down to

@@ -2,15 +2,19 @@ public partial class gameSystem
 {
 
 
-	private short[][] MyukaTbl;
+	// by map tile set (map_png_name_tbl row): first and last push tile, layer (-1: none)
+	private short[][] MyukaTbl = fill_rows(MAP_NUM_MAX, new short[] { -1, -1, 0 });
 
-	private sbyte[][] KyukaTbl;
+	// by map tile set: ice tile, layer (-1: none)
+	private sbyte[][] KyukaTbl = fill_rows(MAP_NUM_MAX, new sbyte[] { -1, 0 });
 
 
 
-	private int[] soubi_type_tbl2;
+	// saikyou_soubi_set slot 0, 1 -> equip mode (weapon, armour)
+	private int[] soubi_type_tbl2 = { 0, 1 };
 
-	private short[] fld_menu_idx_tbl;
+	// field menu icons 0..9 and 10..17 (none known: the menu icon 43)
+	private short[] fld_menu_idx_tbl = fill_tbl(18, (short)43);
 
 
 

@@ -3,7 +3,8 @@ using UnityEngine;
 public partial class gameSystem
 {
 
-    private sbyte[] chr_soubi_wep_tbl;
+    // weapon type by character 0..12 (none known: 0)
+    private sbyte[] chr_soubi_wep_tbl = new sbyte[13];
 
 
 

@@ -1,10 +1,14 @@
 public partial class gameSystem
 {
 	
-	private short[] item_guild_shop_tbl;
-	private int[] item_shop_tbl;
-	private int[] item_price_tbl;
-	private static short[, ] kakin_item_para;
+	// price, item pairs (none known)
+	private short[] item_guild_shop_tbl = new short[0];
+	// shop bits by item 0..338 (none known)
+	private int[] item_shop_tbl = new int[339];
+	// price by item (none known: -1, not sold)
+	private int[] item_price_tbl = fill_tbl(400, -1);
+	// point shop rows: price, -, item, set size, cap (none known)
+	private static short[, ] kakin_item_para = new short[0, 5];
 	private int msg_skip_wait;		// frames that still swallow keys after a message line (5 at a new message)
 
 	

@@ -7,7 +7,8 @@ using System.Text;
 
 public partial class gameSystem{
 	//----------- 製作 -------------------
-	private short [] flg_eve_sys_set_cancel_tbl;
+	// events never marked (none known)
+	private short [] flg_eve_sys_set_cancel_tbl = new short[0];
 //--------------------------------------------------------------
 //	scriptからのメッセージ：：ゲーム終息
 //--------------------------------------------------------------

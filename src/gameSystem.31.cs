@@ -8,15 +8,61 @@ public partial class gameSystem
 
 	
 
-	short[][][]  name_input_btn_tbl;	 
+	// Name input keys by mode (0 ABC, 1 abc, 2 123, 3 kana, 4 katakana, 5 symbols): each key's
+	// name_str_tbl codes in press order, as the labels of name_input_btn_str_tbl.
+	short[][][]  name_input_btn_tbl = name_input_btn_tbl_make();
+	// kana keys as (start, count) runs in the 81-code kana block: a, ka, sa, ta, na, ha, ma, ya, ra, wa
+	static readonly int[][] name_input_kana_key = {
+		new int[] {0, 5, 71, 5}, new int[] {5, 5, 46, 5}, new int[] {10, 5, 51, 5}, new int[] {15, 5, 76, 1, 56, 5},
+		new int[] {20, 5}, new int[] {25, 5, 61, 5, 66, 5}, new int[] {30, 5}, new int[] {35, 3, 77, 3},
+		new int[] {38, 5}, new int[] {43, 3, 80, 1},
+	};
+	static short[][][] name_input_btn_tbl_make()
+	{
+		short[][][] tbl = new short[6][][];
+		int m, k, j;
+		for(m = 0; m < 2; m++) {
+			// nine Latin keys of three letters (YZ two), then six Greek keys of four
+			tbl[m] = new short[15][];
+			for(k = 0; k < 15; k++) {
+				tbl[m][k] = new short[k < 8 ? 3 : k == 8 ? 2 : 4];
+				for(j = 0; j < tbl[m][k].Length; j++) {
+					tbl[m][k][j] = (short)(k < 9 ? m * 26 + k * 3 + j : 229 + m * 24 + (k - 9) * 4 + j);
+				}
+			}
+		}
+		tbl[2] = new short[15][];
+		for(k = 0; k < 15; k++) {
+			tbl[2][k] = new short[] {(short)(52 + k)};
+		}
+		for(m = 3; m < 5; m++) {
+			tbl[m] = new short[10][];
+			for(k = 0; k < 10; k++) {
+				int[] run = name_input_kana_key[k];
+				int n = 0;
+				for(j = 1; j < run.Length; j += 2) {
+					n += run[j];
+				}
+				tbl[m][k] = new short[n];
+				n = 0;
+				for(j = 0; j < run.Length; j += 2) {
+					for(int c = 0; c < run[j + 1]; c++) {
+						tbl[m][k][n++] = (short)(67 + (m - 3) * 81 + run[j] + c);
+					}
+				}
+			}
+		}
+		tbl[5] = new short[45][];
+		for(k = 0; k < 45; k++) {
+			tbl[5][k] = new short[] {(short)(277 + k)};
+		}
+		return tbl;
+	}
 	int				zoom_tx = -1, zoom_ty = -1;		// tile tapped while zoomed, routed once the zoom is back to 1 (-1: none)
 	int				flick_end_flg;					// 1 when a flick has just ended: the last touch counts as a tap
 
-	// ---- tap route: next_map_posi_get plans, next_map_posi_ctrl hands out the points ----
-	public int		route_key_wait;					// frames a new route is still refused (set by route_ctrl_init(1))
-	short[]			route_pos_x, route_pos_y;		// route start, turning points and end, in pixels
-	int				route_pos_cnt;					// points held
-	int				route_pos_idx;					// next point to hand out
+	// ---- tap route: next_map_posi_get picks the end tile, next_map_posi_ctrl walks there ----
+	public int		route_key_wait;					// frames a new tap route is still refused (0: none)
 	int				route_old_x = -1, route_old_y = -1;		// player position the last route was asked from
 	int				route_old_gx = -1, route_old_gy = -1;	// last KEY_DIR_16 grid point the player stood on
 
@@ -32,17 +78,16 @@ public partial class gameSystem
 		route_old_gy = gy;
 	}
 
-	// Plans a route on 60-pixel tiles from the player at (x,y) to the tile at (tx,ty), shortest
-	// first, through tiles under atrWlk[1] with the height rule of the walk check. Returns the end
-	// tile in pixels; negated when the tapped tile cannot be stood on (a character, a wall, no
-	// way there) and the reachable tile nearest to it stands in; -1,-1 for no route.
+	// Searches the 60-pixel tiles the player at (x,y) can walk to (under atrWlk[1], with the height
+	// rule of the walk check) for the end of a route to the tile at (tx,ty). Returns the end tile in
+	// pixels; negated when the tapped tile cannot be stood on (a character, a wall, no way there)
+	// and the reachable tile nearest to it stands in; -1,-1 for no route.
 	public Pnt.Point2D next_map_posi_get(int x, int y, int tx, int ty, int hit_obj)
 	{
 		GameLib app = gameLibWork;
 		int w = app.map_size_x, h = app.map_size_y;
 		int i, cur, nxt, sx, sy, ex, ey, cx, cy, nx, ny, hd, best, best_d, d;
 
-		route_pos_cnt = route_pos_idx = 0;
 		// Mid-step, the route starts from the grid point the player last stood on.
 		if((x % KEY_DIR_16 != 0 || y % KEY_DIR_16 != 0) && x == route_old_x && y == route_old_y && route_old_gx >= 0) {
 			x = route_old_gx * KEY_DIR_16;
@@ -94,23 +139,6 @@ public partial class gameSystem
 				}
 				prev[nxt] = cur;
 				que[qt++] = nxt;
-			}
-		}
-		// Back from the end to the start, keeping the start, the turns and the end.
-		int n = 0;
-		for(cur = best; ; cur = prev[cur]) {
-			que[n++] = cur;
-			if(cur == prev[cur]) {
-				break;
-			}
-		}
-		route_pos_x = new short[n];
-		route_pos_y = new short[n];
-		for(i = n - 1; i >= 0; i--) {
-			if(i == 0 || i == n - 1 || (que[i + 1] % w != que[i - 1] % w && que[i + 1] / w != que[i - 1] / w)) {
-				route_pos_x[route_pos_cnt] = (short)(que[i] % w * 60);
-				route_pos_y[route_pos_cnt] = (short)(que[i] / w * 60);
-				route_pos_cnt++;
 			}
 		}
 		cx = best % w * 60;

@@ -6,24 +6,53 @@ using System.IO;
 // ゲーム システム
 public partial class gameSystem {
 
-	private short[][] map_zoom_limit_tbl;
-	private short[,] world_ride_map_flg_idx_tbl;			// [mode, world]
-	private short[,] world_ride_pos_idx_tbl;				// [mode * 2 + pos_mode, world]
+	// maps 3..: (area, limit) pairs (none known: 10)
+	private short[][] map_zoom_limit_tbl = fill_rows(KEY_DIR_27 - 3, new short[0]);
+	// the ride flags 54, 58, 65 of modes 1..3 serve every world
+	private short[,] world_ride_map_flg_idx_tbl = { { -1, -1, -1 }, { 54, 54, 54 }, { 58, 58, 58 }, { 65, 65, 65 } };			// [mode, world]
+	// the ride position variables and facing flags the callers pass (253/254, 243/244, 245/246; flags 39, 40, 31) serve every world
+	private short[,] world_ride_pos_idx_tbl = { { 253, 253, 253 }, { 254, 254, 254 }, { 243, 243, 243 }, { 244, 244, 244 }, { 245, 245, 245 }, { 246, 246, 246 }, { KEY_DIR_25, KEY_DIR_25, KEY_DIR_25 }, { KEY_DIR_26, KEY_DIR_26, KEY_DIR_26 }, { KEY_DIR_17, KEY_DIR_17, KEY_DIR_17 } };				// [mode * 2 + pos_mode, world]
 
-	private short[] title_bg_y_tbl;
-	private int[] title_bg_spd_tbl;
-	private short[][] face_pos_tbl;
-	private short[] face_ptn_ofs_tbl;
+	private short[] title_bg_y_tbl = { 100, 200, 300, 400 };
+	private int[] title_bg_spd_tbl = { 65535 / 2, 65535, 65535 * 3 / 2 };
+	// by bust character 0..48 (bup_num_tbl): eye x, y, mouth x, y (none known)
+	private short[][] face_pos_tbl = fill_rows(49, new short[4]);
+	// eyes 1..18 at 0, mouths 1..18 at 18, blush 0..17 at 36
+	private short[] face_ptn_ofs_tbl = face_ptn_ofs_tbl_make();
+	private static short[] face_ptn_ofs_tbl_make() {
+		// The face parts follow the bust pattern in that order.
+		short[] tbl = new short[54];
+		for (int i = 0; i < tbl.Length; i++) {
+			tbl[i] = (short)(i + 1);
+		}
+		return tbl;
+	}
 	
 	
-	private short[] rwep_icon_tbl;
+	// the icons of weapon rows 2..6 in get_item_icon
+	private short[] rwep_icon_tbl = { 54, 55, 56, 57, 58 };
 	
-	private int[][] top_half_area_tbl;
-	private string[][] map_ptn_file_tbl;
-	private byte[] wep_tex_chg_tbl;
-	private byte[] amr_tex_chg_tbl;
+	// no tinted areas known
+	private int[][] top_half_area_tbl = new int[0][];
+	// by map place (gctrl_map_idx_get) and file kind 0..5
+	private string[][] map_ptn_file_tbl = map_ptn_file_tbl_make();
+	private static string[][] map_ptn_file_tbl_make() {
+		// Named like the other data files: kind and place, e.g. "map2_005".
+		string[][] tbl = new string[KEY_DIR_27 * 4][];
+		for (int i = 0; i < tbl.Length; i++) {
+			tbl[i] = new string[6];
+			for (int j = 0; j < 6; j++) {
+				tbl[i][j] = string.Format("map{0}_{1:D3}", j, i);
+			}
+		}
+		return tbl;
+	}
+	// no look variants known
+	private byte[] wep_tex_chg_tbl = new byte[100];
+	private byte[] amr_tex_chg_tbl = new byte[50];
 
-	private string[] ace_fbx_name;
+	// items 250..338 (no models known)
+	private string[] ace_fbx_name = fill_tbl(89, string.Empty);
 	private bool kakin_point_henkou;	// points changed in the shop: send them at the next save
 
 

@@ -10,7 +10,9 @@ public partial class gameSystem
 
 	// 共有データ構造体
 
-	short[]			chr_ptn;
+	// キャラ画像の切り出し: 1 パターン 6 個 (x, y, w, h, ずらし x, y)、1024 パターン (433 番まで使う)。
+	// 切り出し位置は画像の側に無いので 0。
+	short[]			chr_ptn = new short[1024 * 6];
 
 	int[] mark_alpha_tbl = new int[] {100, 90, 75, 60, 50, 60, 75, 90, 100, 100};
 

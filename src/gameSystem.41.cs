@@ -5,14 +5,30 @@ using UnityEngine.SceneManagement;
 
 public partial class gameSystem {
 
-	/** キャラクタのパターン */
-	short[][] chr_ptn_tbl;
-	/** キャラクタの普通のパターンインデックス */
-	short[][] chr_ptn_idx_tbl;
-	/** キャラクタのダメージのパターン */
-	short[] dam_ptn_tbl;
-	/** キャラクタのダメージの中心座標 */
-	short[][] dam_cen_tbl;
+	/** キャラクタのパターン: 画像番号 (image_ptn 0-110) 別に 向き*4+コマ の 16 個、4x4 のシート順 */
+	short[][] chr_ptn_tbl = chr_ptn_tbl_make(111);
+	/** キャラクタの普通のパターンインデックス: {image_ptn の初期値 (chr_ptn_tbl の行), 画像スロット 0} */
+	short[][] chr_ptn_idx_tbl = chr_ptn_idx_tbl_make(111);
+	/** キャラクタのダメージのパターン: 属性 0-5、属性 1 は 2 コマ (391, 392)、396 は中心 5 番 */
+	short[] dam_ptn_tbl = { 390, 391, 393, 394, 395, 396 };
+	/** キャラクタのダメージの中心座標 (ずらし無し) */
+	short[][] dam_cen_tbl = make_short_rows(6, 2);
+
+	static short[][] chr_ptn_tbl_make(int n)
+	{
+		short[][] t = new short[n][];
+		for (int i = 0; i < n; i++) {
+			t[i] = new short[16];
+			for (short j = 0; j < 16; j++) t[i][j] = j;
+		}
+		return t;
+	}
+	static short[][] chr_ptn_idx_tbl_make(int n)
+	{
+		short[][] t = new short[n][];
+		for (short i = 0; i < n; i++) t[i] = new short[]{ i, 0 };
+		return t;
+	}
 
 	/** 画面にキャラクタを表示する
 	   @param app アプリオブジェクト

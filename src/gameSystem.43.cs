@@ -590,12 +590,12 @@ public partial class gameSystem
                         		key_y = muki_pos_get(app,1,app.gchr_y[ny],code,speed);
                         		i = mov_hit_chk(app,ny,key_x,key_y,code,0);
                         		if(i < app.atrWlk[1] && (i & 8192) == 0 && psh_chk(app,ny)){
-                        			key_x_w = muki_pos_get(app,0,app.gchr_x[ny],(int)code,60);
-                        			key_y_w = muki_pos_get(app,1,app.gchr_y[ny],(int)code,60);
-                        			key_x_w_bak = muki_pos_get(app,0,app.gchr_x[num],(int)code,60);
-                        			key_y_w_bak = muki_pos_get(app,1,app.gchr_y[num],(int)code,60);
-                        			key_x_bak = muki_pos_get(app,0,app.gchr_x[num],(int)code,speed);
-                        			key_y_bak = muki_pos_get(app,1,app.gchr_y[num],(int)code,speed);
+                        			key_x_w = muki_pos_get(app,0,app.gchr_x[ny],code,60);
+                        			key_y_w = muki_pos_get(app,1,app.gchr_y[ny],code,60);
+                        			key_x_w_bak = muki_pos_get(app,0,app.gchr_x[num],code,60);
+                        			key_y_w_bak = muki_pos_get(app,1,app.gchr_y[num],code,60);
+                        			key_x_bak = muki_pos_get(app,0,app.gchr_x[num],code,speed);
+                        			key_y_bak = muki_pos_get(app,1,app.gchr_y[num],code,speed);
                         			// Even codes move horizontally, so the player's and the
                         			// block's y both take the block's new y. Odd codes do the same
                         			// for x. This keeps player and block in line on the cross

@@ -6,9 +6,19 @@ public partial class gameSystem {
 	/// </summary>
 	short[][][] nuru_chk_tbl;
 
-	private sbyte[][] move_point_tbl2;
+	/// <summary>
+	/// All four corners per straight facing (0 right, 1 up, 2 left, 3 down), leading edge first.
+	/// Corner codes: 0 top-left, 1 top-right, 2 bottom-left, 3 bottom-right.
+	/// </summary>
+	private sbyte[][] move_point_tbl2 = {
+		new sbyte[]{ 1, 3, 0, 2 },
+		new sbyte[]{ 0, 1, 2, 3 },
+		new sbyte[]{ 0, 2, 1, 3 },
+		new sbyte[]{ 2, 3, 0, 1 },
+	};
 
-	private sbyte[] ply_act_kyori_tbl;
+	/* 投げる距離 (マス) を重さ % 10 別に; 0 は投げられない、重いほど近い */
+	private sbyte[] ply_act_kyori_tbl = { 0, 4, 3, 2, 1, 1, 1, 1, 1, 1 };
 
 private int gctrl_gchr_move_add(GameLib app, int num, int mode, int eve)
 {

@@ -3,7 +3,16 @@ using UnityEngine.UI;
 
 public partial class gameSystem
 {
-	int[][] ply_act_ach_tbl;
+	/// <summary>
+	/// Vertical step per frame of a throw arc; row 0 for ply_act_ach_max 4, rows 1-3 for 5-7, each
+	/// with max + 1 steps that rise and fall back to the start height.
+	/// </summary>
+	int[][] ply_act_ach_tbl = {
+		new int[]{ -20, -10, 0, 10, 20 },
+		new int[]{ -20, -12, -4, 4, 12, 20 },
+		new int[]{ -24, -16, -8, 0, 8, 16, 24 },
+		new int[]{ -28, -20, -12, -4, 4, 12, 20, 28 },
+	};
 
 	/// <summary>
 	/// Advances character num by one frame of its scripted action, picked by ply_act_flg. The

@@ -8,9 +8,29 @@ using UnityEngine.UI;
 public partial class gameSystem
 {
 	int warp_chk_flg;
-    private sbyte[][] move_point_tbl;
-    private short[][] jmp_chk_hosei_tbl;
-    private short[][] chr_ver_chk_tbl;
+    /// <summary>
+    /// Leading corners per direction: 0 right, 1 up, 2 left, 3 down take two, the diagonals 4
+    /// (+x,-y), 5 (-x,-y), 6 (-x,+y) and 7 (+x,+y) three. Corner codes as in move_point_tbl2.
+    /// </summary>
+    private sbyte[][] move_point_tbl = {
+        new sbyte[]{ 1, 3 }, new sbyte[]{ 0, 1 }, new sbyte[]{ 0, 2 }, new sbyte[]{ 2, 3 },
+        new sbyte[]{ 0, 1, 3 }, new sbyte[]{ 1, 0, 2 }, new sbyte[]{ 0, 2, 3 }, new sbyte[]{ 1, 3, 2 },
+    };
+    /* ジャンプ確認の 2 点目のずれ (x, y); 上下は横へ 1 マス分、左右は縦へ 1 マス分 */
+    private short[][] jmp_chk_hosei_tbl = {
+        new short[]{ 0, 59 }, new short[]{ 59, 0 }, new short[]{ 0, 59 }, new short[]{ 59, 0 },
+        new short[]{ 0, 0 }, new short[]{ 0, 0 }, new short[]{ 0, 0 }, new short[]{ 0, 0 },
+    };
+    /// <summary>
+    /// For two hit corners, the side they share (0 right, 1 top, 2 left, 3 bottom), which picks
+    /// the axis to snap; -1 for the same or opposite corners.
+    /// </summary>
+    private short[][] chr_ver_chk_tbl = {
+        new short[]{ -1, 1, 2, -1 },
+        new short[]{ 1, -1, -1, 0 },
+        new short[]{ 2, -1, -1, 3 },
+        new short[]{ -1, 0, 3, -1 },
+    };
 
     /// <summary>
     /// Returns the tile value of the blocking corner, or of the last corner tested. A value at or

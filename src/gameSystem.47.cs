@@ -1,5 +1,6 @@
 public partial class gameSystem {
-    private short[][][] mag_bom_tbl;
+    /* 爆発の弾 {dx, dy, 時間, 角度, 速さ}; 行 0 だけ使う。中心に 1 発、dx -1 で終端 */
+    private short[][][] mag_bom_tbl = { new short[][]{ new short[]{ 0, 0, 16, 0, 0 }, new short[]{ -1, 0, 0, 0, 0 } } };
 
     /// <summary>
     /// Walks a thrown object forward from the thrower's snapped position in direction muki for up

@@ -4,6 +4,17 @@ using UnityEngine.UI;
 
 public partial class gameSystem
 {
+    /// <summary>
+    /// Per map image group (gctrl_map_png_idx_get): first and last damaging floor pattern and the
+    /// layer to read. -1 in column 0 means the group has no damaging floor.
+    /// </summary>
+    private static short[,] map_dmg_ptn_tbl = map_dmg_ptn_make(MAP_NUM_MAX);
+    static short[,] map_dmg_ptn_make(int n)
+    {
+        short[,] t = new short[n, 3];
+        for (int i = 0; i < n; i++) { t[i, 0] = -1; t[i, 1] = -1; }
+        return t;
+    }
     private long game_synch_timer;
     private long game_synch_timer_old;
     private int mag_trg_cnt;
@@ -214,11 +225,11 @@ public partial class gameSystem
         // search looks past it for another one.
         if (app.ply_atr_now_eve_set_flg)
         {
-            int hit_idx = this.gctrl_chr_idx_search(app, (int)app.plyIdx, (int)app.gchr_x[(int)app.plyIdx], (int)app.gchr_y[(int)app.plyIdx], 4);
+            int hit_idx = this.gctrl_chr_idx_search(app, (int)app.plyIdx, app.gchr_x[(int)app.plyIdx], app.gchr_y[(int)app.plyIdx], 4);
             if (hit_idx == app.worp_chr_idx)
             {
                 app.now_hit_worp_idx = (short)app.worp_hit_idx;
-                hit_idx = this.gctrl_chr_idx_search_sub(app, (int)app.plyIdx, (int)app.gchr_x[(int)app.plyIdx], (int)app.gchr_y[(int)app.plyIdx], 4, 1);
+                hit_idx = this.gctrl_chr_idx_search_sub(app, (int)app.plyIdx, app.gchr_x[(int)app.plyIdx], app.gchr_y[(int)app.plyIdx], 4, 1);
             }
             if (hit_idx >= 0)
             {
@@ -352,7 +363,7 @@ public partial class gameSystem
             app.top_chg_flg++;
             if (app.top_chg_flg <= 3 || app.top_chg_flg >= KEY_DIR_SC_UP)
             {
-                app.gchr_object_z[(int)app.plyIdx] -= gameSystem.pyon_spd_tbl[5][1];
+                app.gchr_object_z[(int)app.plyIdx] -= this.pyon_spd_tbl[5][1];
                 app.gchr_z[(int)app.plyIdx] += app.gchr_object_z[(int)app.plyIdx];
                 if (app.gchr_z[(int)app.plyIdx] <= 0)
                 {
@@ -525,7 +536,7 @@ public partial class gameSystem
                 }
                 else
                 {
-                    talk_idx = this.talk_chk(app, (int)app.plyIdx, (int)app.gchr_x[(int)app.plyIdx], (int)app.gchr_y[(int)app.plyIdx], app.gchr_move_muki[(int)app.plyIdx], 0);
+                    talk_idx = this.talk_chk(app, (int)app.plyIdx, app.gchr_x[(int)app.plyIdx], app.gchr_y[(int)app.plyIdx], app.gchr_move_muki[(int)app.plyIdx], 0);
                     if (talk_idx > 0)
                     {
                         // Character type 11 can only be talked to while scr_flg[KEY_DIR_23] is 2
@@ -633,7 +644,7 @@ public partial class gameSystem
                     // With no talk target, the attribute ahead decides: range up to atrWlk[3]
                     // starts action 9 or 11, and range up to atrWlk[5] starts a slide unless
                     // spike_chk holds.
-                    int atr_hit = this.talk_chk(app, (int)app.plyIdx, (int)app.gchr_x[(int)app.plyIdx], (int)app.gchr_y[(int)app.plyIdx], app.gchr_muki[(int)app.plyIdx], 3);
+                    int atr_hit = this.talk_chk(app, (int)app.plyIdx, app.gchr_x[(int)app.plyIdx], app.gchr_y[(int)app.plyIdx], app.gchr_muki[(int)app.plyIdx], 3);
                     app.gchr_flg[(int)app.plyIdx] &= -32769;
                     if (atr_hit >= 0)
                     {
@@ -701,16 +712,16 @@ public partial class gameSystem
                     app.gchr_talk_flg[app.gchr_talk_id] = -1;
                     app.gchr_talk_id = -1;
                 }
-                talk_idx = this.talk_chk(app, (int)app.plyIdx, (int)app.gchr_x[(int)app.plyIdx], (int)app.gchr_y[(int)app.plyIdx], app.gchr_move_muki[(int)app.plyIdx], 1);
+                talk_idx = this.talk_chk(app, (int)app.plyIdx, app.gchr_x[(int)app.plyIdx], app.gchr_y[(int)app.plyIdx], app.gchr_move_muki[(int)app.plyIdx], 1);
                 // When not sliding and nothing lies along the move direction, the facing direction
                 // is tried as well.
                 if (app.ply_srp_cnt == 0 && talk_idx == -1)
                 {
-                    talk_idx = this.talk_chk(app, (int)app.plyIdx, (int)app.gchr_x[(int)app.plyIdx], (int)app.gchr_y[(int)app.plyIdx], app.gchr_muki[(int)app.plyIdx], 1);
+                    talk_idx = this.talk_chk(app, (int)app.plyIdx, app.gchr_x[(int)app.plyIdx], app.gchr_y[(int)app.plyIdx], app.gchr_muki[(int)app.plyIdx], 1);
                 }
                 if (talk_idx == -1)
                 {
-                    this.ship_btn_ctrl(app, this.talk_chk(app, (int)app.plyIdx, (int)app.gchr_x[(int)app.plyIdx], (int)app.gchr_y[(int)app.plyIdx], app.gchr_move_muki[(int)app.plyIdx], SYS_KEY_BUTTON_ON));
+                    this.ship_btn_ctrl(app, this.talk_chk(app, (int)app.plyIdx, app.gchr_x[(int)app.plyIdx], app.gchr_y[(int)app.plyIdx], app.gchr_move_muki[(int)app.plyIdx], SYS_KEY_BUTTON_ON));
                 }
                 else
                 {
@@ -720,7 +731,7 @@ public partial class gameSystem
                 {
                     if (app.move_lop_chr >= 0 && app.scr_msg_wait == 3 && (app.joyTrg & _KEY_DIR_SELECT) != 0L)
                     {
-                        talk_idx = this.chr_touch_chk(app, (int)app.plyIdx, (int)app.gchr_x[(int)app.plyIdx], (int)app.gchr_y[(int)app.plyIdx]);
+                        talk_idx = this.chr_touch_chk(app, (int)app.plyIdx, app.gchr_x[(int)app.plyIdx], app.gchr_y[(int)app.plyIdx]);
                         if (talk_idx == app.move_lop_chr)
                         {
                             this.move_lop_end_set(app, app.move_lop_chr);
@@ -915,9 +926,9 @@ public partial class gameSystem
                                 this.sel_ctrl_sub_init(app, 2, (int)app.selMnu, 10, 5, 1);
                                 // The leader's position and facing are saved so they can be
                                 // restored when the menu closes.
-                                app.scr_hensu[294] = (int)app.gchr_object_x[(int)app.plyIdx];
-                                app.scr_hensu[295] = (int)app.gchr_object_y[(int)app.plyIdx];
-                                app.scr_hensu[1110] = (int)app.gchr_muki[(int)app.plyIdx];
+                                app.scr_hensu[294] = app.gchr_object_x[(int)app.plyIdx];
+                                app.scr_hensu[295] = app.gchr_object_y[(int)app.plyIdx];
+                                app.scr_hensu[1110] = app.gchr_muki[(int)app.plyIdx];
                                 app.cur_col = 0;
                                 app.show_stat_sel = 0;
                                 app.show_chr = 0;
@@ -959,9 +970,9 @@ public partial class gameSystem
                                 app.mnuFlg = KEY_DIR_SHARP;
                                 app.sftKeyChg2 = 0;
                                 app.scr_hensu[7] = 1;
-                                app.scr_hensu[294] = (int)app.gchr_object_x[(int)app.plyIdx];
-                                app.scr_hensu[295] = (int)app.gchr_object_y[(int)app.plyIdx];
-                                app.scr_hensu[1110] = (int)app.gchr_muki[(int)app.plyIdx];
+                                app.scr_hensu[294] = app.gchr_object_x[(int)app.plyIdx];
+                                app.scr_hensu[295] = app.gchr_object_y[(int)app.plyIdx];
+                                app.scr_hensu[1110] = app.gchr_muki[(int)app.plyIdx];
                                 app.selMnu = 10;
                                 app.selSys = 0;
                                 app.player_max = (sbyte)this.player_num_get(app);
@@ -1027,9 +1038,9 @@ public partial class gameSystem
                                     app.mnuFlg = KEY_DIR_SHARP;
                                     app.sftKeyChg2 = 0;
                                     app.scr_hensu[7] = 1;
-                                    app.scr_hensu[294] = (int)app.gchr_object_x[(int)app.plyIdx];
-                                    app.scr_hensu[295] = (int)app.gchr_object_y[(int)app.plyIdx];
-                                    app.scr_hensu[1110] = (int)app.gchr_muki[(int)app.plyIdx];
+                                    app.scr_hensu[294] = app.gchr_object_x[(int)app.plyIdx];
+                                    app.scr_hensu[295] = app.gchr_object_y[(int)app.plyIdx];
+                                    app.scr_hensu[1110] = app.gchr_muki[(int)app.plyIdx];
                                     app.selMnu = 9;
                                     app.player_max = (sbyte)this.player_num_get(app);
                                     app.map_name_pha = 0;
@@ -1094,7 +1105,7 @@ public partial class gameSystem
                             app.sftKeyChg2 = 0;
                             shared_data._selNum = -1;
                             shared_data.syswindow_key_on_wait = 1;
-                            shared_data.sys_window_flg &= 4294967279u;
+                            shared_data.sys_window_flg &= ~0x10;
                         }
                         else if (app.movKey == 0 && app.ply_next_pos_x == -1 && app.ply_next_pos_y == -1 && (app.joy & 512L) != 0L && app.sys_save[KEY_DIR_MAX] != 0)
                         {
@@ -1197,7 +1208,7 @@ public partial class gameSystem
                                             }
                                             else if ((int)app.gchr_move_muki[(int)app.plyIdx] != (int)app.gchr_muki[(int)app.plyIdx])
                                             {
-                                                sbyte talk_muki = this.move_muki_get(app, (int)app.gchr_x[(int)app.plyIdx], (int)app.gchr_y[(int)app.plyIdx], (int)app.gchr_x[talk_idx], (int)app.gchr_y[talk_idx]);
+                                                sbyte talk_muki = this.move_muki_get(app, app.gchr_x[(int)app.plyIdx], app.gchr_y[(int)app.plyIdx], app.gchr_x[talk_idx], app.gchr_y[talk_idx]);
                                                 app.gchr_move_muki[(int)app.plyIdx] = (app.gchr_muki[(int)app.plyIdx] = talk_muki);
                                             }
                                             app.map_name_pha = 0;
@@ -1207,7 +1218,7 @@ public partial class gameSystem
                                     {
                                         if ((int)app.scr_flg[KEY_DIR_23] == 0)
                                         {
-                                            talk_idx = this.talk_chk(app, (int)app.plyIdx, (int)app.gchr_x[(int)app.plyIdx], (int)app.gchr_y[(int)app.plyIdx], app.gchr_move_muki[(int)app.plyIdx], SYS_KEY_BUTTON_ON);
+                                            talk_idx = this.talk_chk(app, (int)app.plyIdx, app.gchr_x[(int)app.plyIdx], app.gchr_y[(int)app.plyIdx], app.gchr_move_muki[(int)app.plyIdx], SYS_KEY_BUTTON_ON);
                                             // A result of 2 or 3 starts boarding only when the
                                             // matching ride flag is set. Boarding begins with the
                                             // climb from offset 0.
@@ -1374,7 +1385,7 @@ public partial class gameSystem
                                 app.top_chg_flg = 0;
                                 if (app.top_chg_x != app.gchr_x[(int)app.plyIdx] || app.top_chg_y != app.gchr_y[(int)app.plyIdx])
                                 {
-                                    if (touch_x != -1 && this.player_num_get(app) > 1 && gameSystem.get_distance(app.gchr_x[(int)app.plyIdx] + KEY_DIR_16, app.gchr_y[(int)app.plyIdx] + KEY_DIR_16, touch_x + (int)app.scr_x, touch_y + (int)app.scr_y) < KEY_DIR_16)
+                                    if (touch_x != -1 && this.player_num_get(app) > 1 && this.get_distance(app.gchr_x[(int)app.plyIdx] + KEY_DIR_16, app.gchr_y[(int)app.plyIdx] + KEY_DIR_16, touch_x + (int)app.scr_x, touch_y + (int)app.scr_y) < KEY_DIR_16)
                                     {
                                         app.top_chg_x = app.gchr_x[(int)app.plyIdx];
                                         app.top_chg_y = app.gchr_y[(int)app.plyIdx];
@@ -1382,10 +1393,10 @@ public partial class gameSystem
                                 }
                                 else if (touch_x != -1)
                                 {
-                                    if (gameSystem.get_distance(app.gchr_x[(int)app.plyIdx] + KEY_DIR_16, app.gchr_y[(int)app.plyIdx] + KEY_DIR_16, touch_x + (int)app.scr_x, touch_y + (int)app.scr_y) < KEY_DIR_16)
+                                    if (this.get_distance(app.gchr_x[(int)app.plyIdx] + KEY_DIR_16, app.gchr_y[(int)app.plyIdx] + KEY_DIR_16, touch_x + (int)app.scr_x, touch_y + (int)app.scr_y) < KEY_DIR_16)
                                     {
                                         app.top_chg_flg = 1;
-                                        app.gchr_object_z[(int)app.plyIdx] = gameSystem.pyon_spd_tbl[5][0];
+                                        app.gchr_object_z[(int)app.plyIdx] = this.pyon_spd_tbl[5][0];
                                     }
                                     app.top_chg_x = -1;
                                     app.top_chg_y = -1;
@@ -1393,7 +1404,7 @@ public partial class gameSystem
                             }
                             // Any movement attempt while zoomed in resets the zoom and throws away
                             // this frame's movement and touch destination.
-                            if ((key_bit != 0 || (app.sys_save[KEY_DIR_14] <= 1 && gameSystem.touch_pos_x[0] != -1)) && this.layer_zoom[1] != 1f)
+                            if ((key_bit != 0 || (app.sys_save[KEY_DIR_14] <= 1 && this.touch_pos_x[0] != -1)) && this.layer_zoom[1] != 1f)
                             {
                                 key_bit = 0;
                                 app.joy = 0L;
@@ -1590,7 +1601,7 @@ public partial class gameSystem
                             app.gchr_stp_cnt[(int)app.plyIdx] = 0;
                             app.ply_jmp_cnt = 0;
                         }
-                        app.scr_hensu[242] = (int)app.gchr_muki[(int)app.plyIdx];
+                        app.scr_hensu[242] = app.gchr_muki[(int)app.plyIdx];
                         if (mov_dir >= 0)
                         {
                             if (this.cobweb_ctrl_cnt > 0 && this.cobweb_speed_down_chk(app, (int)app.gchr_x[(int)app.plyIdx], (int)app.gchr_y[(int)app.plyIdx]) != -1)
@@ -1679,7 +1690,7 @@ public partial class gameSystem
                                                 break;
                                         }
                                         sbyte chk_dir = (sbyte)mov_dir;
-                                        int hit_atr = this.talk_chk(app, (int)app.plyIdx, (int)app.gchr_object_x[(int)app.plyIdx], (int)app.gchr_object_y[(int)app.plyIdx], chk_dir, 99);
+                                        int hit_atr = this.talk_chk(app, (int)app.plyIdx, app.gchr_object_x[(int)app.plyIdx], app.gchr_object_y[(int)app.plyIdx], chk_dir, 99);
                                         app.gchr_spd[(int)app.plyIdx] = (short)spd;
                                         if (hit_atr >= 0)
                                         {
@@ -1727,7 +1738,7 @@ public partial class gameSystem
                                                 if (app.ply_hit_mv_cnt < wait_max)
                                                 {
                                                     app.ply_hit_mv_cnt++;
-                                                    if (app.ply_hit_mv_cnt > KEY_DIR_SC_UP && (gameSystem.srnd(app) & KEY_DIR_1) == 0)
+                                                    if (app.ply_hit_mv_cnt > KEY_DIR_SC_UP && (this.srnd(app) & KEY_DIR_1) == 0)
                                                     {
                                                         if (this.spc_key_info(app) != 0)
                                                         {
@@ -1890,7 +1901,7 @@ public partial class gameSystem
             }
             if (app.scr_flg[KEY_DIR_23] != 0)
             {
-                this.ship_btn_ctrl(app, this.talk_chk(app, (int)app.plyIdx, (int)app.gchr_x[(int)app.plyIdx], (int)app.gchr_y[(int)app.plyIdx], app.gchr_move_muki[(int)app.plyIdx], SYS_KEY_BUTTON_ON));
+                this.ship_btn_ctrl(app, this.talk_chk(app, (int)app.plyIdx, app.gchr_x[(int)app.plyIdx], app.gchr_y[(int)app.plyIdx], app.gchr_move_muki[(int)app.plyIdx], SYS_KEY_BUTTON_ON));
             }
         }
         // The slide counter drops only on frames where coasting ran.

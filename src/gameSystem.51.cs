@@ -42,13 +42,13 @@ public partial class gameSystem {
 				/* キャラパターンのテーブル(定位置キャラ ステップキャラ 待機キャラ 攻撃キャラ) */ 
 				/* ボス戦用アイテム状態テーブル */ 
 				/* ボス戦用アイテム名テーブル */ 
-				private string[] bos_war_item_name_tbl;
+				private string[] bos_war_item_name_tbl = { "", "体力", "防御", "移動力", "攻撃", "スロット" };	/* bos_war_item_stat_tbl 列 12 (タイプ順) */
 				/* 蜘蛛の巣の揺らぎ処理用テーブル */ 
-				private short[] cobweb_yure_tbl;
+				private short[] cobweb_yure_tbl = { 0, 1 };	/* sysTim & 1 で交互 */
 				/* ミニマップ用データサイズテーブル */ 
-				private short[] mini_map_png_size_tbl;
+				private short[] mini_map_png_size_tbl = { 1 };
 				/* ミニマップ用データテーブル */ 
-				private short[][] mini_map_png_data_tbl;
+				private short[][] mini_map_png_data_tbl = { new short[]{ -1, 0, 0, 0 } };	/* マップ番号, サイズ番号, x, y; -1 で終端 */
 
 				private void bos_war_item_ckpt_draw(gameSystem.GameLib app)
 				{

@@ -14,13 +14,16 @@ public partial class gameSystem {
     enum ride_number { RID_SHIP = 1, RID_AIR = 2, RID_RKA = 5 }
     /* 降りるボタンの文字パターン番号 */
     enum str_tbl { e_system_man245_idx = 245, e_system_man247_idx = 247 }
-    public int[] file_cash_buff_size;
-    private Delegate[][] menu_func_tbl;
-    private string[][] map_png_name_tbl;
-    private short[][] map_floor_num_tbl;
-    private short[][] map_floor_num_sp_tbl;
-    private short[][][] map_floor_num_sp_data;
-    private short[][] home_map_pos_tbl;
+    public int[] file_cash_buff_size = new int[1];	/* キャッシュは 0 番だけ */
+    /* メニューの重ね数 8 段; 各段 ctrl, draw, ret */
+    private Delegate[][] menu_func_tbl = { new Delegate[3], new Delegate[3], new Delegate[3], new Delegate[3], new Delegate[3], new Delegate[3], new Delegate[3], new Delegate[3] };
+    /* マップ画像のグループ; 各マップの画像が 1 グループ (行番号 = マップ番号) */
+    private string[][] map_png_name_tbl = map_png_name_make(MAP_NUM_MAX);
+    /* 行 (マップ番号>>2) 0-63、列 0-3 階数 (0 は表示なし)、列 9 地区名 */
+    private short[][] map_floor_num_tbl = make_short_rows(64, 10);
+    private short[][] map_floor_num_sp_tbl = { new short[]{ -1, 0, 0 } };	/* マップ番号, タイプ, データ番号 */
+    private short[][][] map_floor_num_sp_data = { new short[][]{ new short[]{ 99, 0 } } };	/* 階数, 地区名; 99 で終端 */
+    private short[][] home_map_pos_tbl = { new short[]{ -1 } };	/* マップ番号; -1 で終端 */
 
     //
     //  小地図表示処理

@@ -1,8 +1,25 @@
 using UnityEngine;
 public partial class gameSystem {
 	
-	int[,] hukidasi_ptn_tbl;
-	int[][] pyon_spd_tbl;
+	/// <summary>
+	/// Balloon icon per pattern number (pat - 1): the pattern after the balloon frames 132-136, and
+	/// -1 in column 1 for a still icon.
+	/// </summary>
+	int[,] hukidasi_ptn_tbl = {
+		{ 137, -1 }, { 138, -1 }, { 139, -1 }, { 140, -1 }, { 141, -1 },
+		{ 142, -1 }, { 143, -1 }, { 144, -1 }, { 145, -1 }, { 146, -1 },
+		{ 147, -1 }, { 148, -1 }, { 149, -1 }, { 150, -1 }, { 151, -1 },
+		{ 152, -1 }, { 153, -1 }, { 154, -1 }, { 155, -1 }, { 156, -1 },
+	};
+	/// <summary>
+	/// Hop rows (gchr_old_z / 10, 0-12 so the packed value fits a sbyte): start speed and the drop
+	/// per step. Values stay within sbyte range, as the hop code casts them.
+	/// </summary>
+	int[][] pyon_spd_tbl = {
+		new int[]{ 8, 8 }, new int[]{ 16, 8 }, new int[]{ 24, 8 }, new int[]{ 32, 8 }, new int[]{ 40, 8 },
+		new int[]{ 48, 8 }, new int[]{ 56, 8 }, new int[]{ 64, 8 }, new int[]{ 72, 8 }, new int[]{ 80, 8 },
+		new int[]{ 88, 8 }, new int[]{ 96, 8 }, new int[]{ 104, 8 },
+	};
 
 	void gchr_disp(GameLib app, int num)
 	{

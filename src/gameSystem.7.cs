@@ -89,7 +89,7 @@ public partial class  gameSystem {
                 app.gchr_muki[num] &= 3;
                 if (app.gchr_talk_flg[num] != -1)
                 {
-                    app.gchr_talk_flg[num] = (int)app.gchr_muki[num];
+                    app.gchr_talk_flg[num] = app.gchr_muki[num];
                 }
                 if (app.gchr_muki[num] == app.gchr_rot_muki[num] && app.gchr_rot_add[num] < 3)
                 {
@@ -203,8 +203,8 @@ public partial class  gameSystem {
                 // character back to the scripted coordinates.
                 if (yukaIdx != -1 && (app.mov_yuka_x[yukaIdx] != 0 || app.mov_yuka_y[yukaIdx] != 0))
                 {
-                    app.move_pos_x[moveChrIdx][(int)app.move_pos_idx[moveChrIdx]] = (int)app.gchr_object_x[num];
-                    app.move_pos_y[moveChrIdx][(int)app.move_pos_idx[moveChrIdx]] = (int)app.gchr_object_y[num];
+                    app.move_pos_x[moveChrIdx][(int)app.move_pos_idx[moveChrIdx]] = app.gchr_object_x[num];
+                    app.move_pos_y[moveChrIdx][(int)app.move_pos_idx[moveChrIdx]] = app.gchr_object_y[num];
                 }
                 // The character counts as arrived only once no fade or blend is still running.
                 if (this.move_char_exec_chk(app, moveChrIdx, num) == 0)
@@ -223,7 +223,7 @@ public partial class  gameSystem {
         {
             if (app.gchr_move_type[num] >= 10 && app.gchr_move_type[num] <= 13)
             {
-                this.gctrl_gchr_move(app, num, (int)app.gchr_move_muki[num], 60, 1, (int)app.gchr_spd[num], 60);
+                this.gctrl_gchr_move(app, num, app.gchr_move_muki[num], 60, 1, (int)app.gchr_spd[num], 60);
             }
             // pshChr is cleared before the event lookup so the end of the push is handled once.
             // scr_hensu[11] gets the object index. scr_hensu[13] gets 5 plus the image offset from
@@ -315,7 +315,7 @@ public partial class  gameSystem {
                                 app.gchr_muki[num] = (sbyte)((int)(deg + 45) / 90 & 3);
                                 if (app.gchr_talk_flg[num] != -1)
                                 {
-                                    app.gchr_talk_flg[num] = (int)app.gchr_muki[num];
+                                    app.gchr_talk_flg[num] = app.gchr_muki[num];
                                 }
                                 this.gctrl_play_muki_set(app, num);
                                 changed = 1;
@@ -326,7 +326,7 @@ public partial class  gameSystem {
                             app.gchr_muki[num] = app.move_muki[moveChrIdx][(int)app.move_pos_idx[moveChrIdx]];
                             if (app.gchr_talk_flg[num] != -1)
                             {
-                                app.gchr_talk_flg[num] = (int)app.gchr_muki[num];
+                                app.gchr_talk_flg[num] = app.gchr_muki[num];
                             }
                             this.gctrl_play_muki_set(app, num);
                             changed = 1;
@@ -400,12 +400,12 @@ public partial class  gameSystem {
                     if (app.move_draw_ofx[moveChrIdx][(int)app.move_pos_idx[moveChrIdx]] != 0)
                     {
                         // Draw offsets accumulate across points rather than being set.
-                        app.gchr_ofs_x[num] += (int)app.move_draw_ofx[moveChrIdx][(int)app.move_pos_idx[moveChrIdx]];
+                        app.gchr_ofs_x[num] += app.move_draw_ofx[moveChrIdx][(int)app.move_pos_idx[moveChrIdx]];
                         changed = 1;
                     }
                     if (app.move_draw_ofy[moveChrIdx][(int)app.move_pos_idx[moveChrIdx]] != 0)
                     {
-                        app.gchr_ofs_y[num] += (int)app.move_draw_ofy[moveChrIdx][(int)app.move_pos_idx[moveChrIdx]];
+                        app.gchr_ofs_y[num] += app.move_draw_ofy[moveChrIdx][(int)app.move_pos_idx[moveChrIdx]];
                         changed = 1;
                     }
                     if (app.move_ang_cnt[moveChrIdx][(int)app.move_pos_idx[moveChrIdx]] != 0)
@@ -436,7 +436,7 @@ public partial class  gameSystem {
                         app.move_alpha_spd[moveChrIdx] = 0;
                         if (alphaTime <= 0)
                         {
-                            app.gchr_alpha[num] = (int)alpha;
+                            app.gchr_alpha[num] = alpha;
                         }
                         else if (app.gchr_alpha[num] != (int)alpha)
                         {
@@ -452,7 +452,7 @@ public partial class  gameSystem {
                     }
                     if (app.move_blend_add[moveChrIdx][(int)app.move_pos_idx[moveChrIdx]] != -1)
                     {
-                        app.move_blend_add_base[moveChrIdx] = (int)app.move_blend_add[moveChrIdx][(int)app.move_pos_idx[moveChrIdx]];
+                        app.move_blend_add_base[moveChrIdx] = app.move_blend_add[moveChrIdx][(int)app.move_pos_idx[moveChrIdx]];
                         sbyte blendTime = app.move_blend_add_time[moveChrIdx][(int)app.move_pos_idx[moveChrIdx]];
                         app.move_blend_add_cnt_max[moveChrIdx] = (int)((int)app.move_blend_add_cnt[moveChrIdx][(int)app.move_pos_idx[moveChrIdx]] << 12);
                         app.move_blend_add_cnt_now[moveChrIdx] = 0;
@@ -715,5 +715,6 @@ public partial class  gameSystem {
     /// <summary>
     /// Per map image index, the footprint pattern ranges read by CanFootPrint.
     /// </summary>
-    private short[][] ashiato_pt_tbl;
+    /* 画像グループ別 足跡の付くパターン範囲 (下限, 上限) の組; -1 は無し */
+    private short[][] ashiato_pt_tbl = make_short_rows(MAP_NUM_MAX, 1, -1);
 }

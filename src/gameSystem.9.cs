@@ -5,20 +5,33 @@ using UnityEngine.UI;
 public partial class gameSystem {
 	long game_q_save_wait;	/* 形跡書き込みのウェイト */
 
-	short[] sys00_ptn;
-	short[] sys01_ptn;
-	short[] sys02_ptn;
-	short[] sys04_ptn;
-	short[] sys05_ptn;
-	short[] sys06_ptn;
-	short[] sys07_ptn;
-	short[] kumo00_ptn;
-	short[] kumo01_ptn;
-	short[] kumo02_ptn;
-	short[][] map_hit_tbl;
-	sbyte[][] map_png_tbl;
-	sbyte[][] snow_map_tbl;
-	Vector3[] snow_efe_default_pos;
+	// "set" 画像のパターン表: 1 パターン 4 個 (x, y, w, h)。個数は次の表の開始番号まで
+	// (sys00 0-398, sys01 399-451, sys02 452-456, sys04 487-489, sys05 490-501, sys06 502,
+	// sys07 503-505, 雲 525-527 と 528-530)。切り出し位置は画像の側に無いので 0。
+	short[] sys00_ptn = new short[399 * 4];
+	short[] sys01_ptn = new short[53 * 4];
+	short[] sys02_ptn = new short[5 * 4];
+	short[] sys04_ptn = new short[3 * 4];
+	short[] sys05_ptn = new short[12 * 4];
+	short[] sys06_ptn = new short[1 * 4];
+	short[] sys07_ptn = new short[3 * 4];
+	short[] kumo00_ptn = new short[3 * 4];
+	short[] kumo01_ptn = new short[3 * 4];
+	short[] kumo02_ptn = new short[3 * 4];
+	/* 乗り物の着地・乗船できる当たり値の上限 (599 は制限無し、atrWlk と同じ) */
+	short[][] map_hit_tbl = { new short[]{ 599 } };
+	sbyte[][] map_png_tbl = { new sbyte[]{ 0 } };	/* map_hit_tbl の行 */
+	/* マップ 3 以降 (scr_hensu[299]-3) の雪エリア: 99 全体、負は無し、他はエリア番号 */
+	sbyte[][] snow_map_tbl = snow_map_make(MAP_NUM_MAX - 3);
+	/* 雪エミッタ 5 個の初期位置 (100 px が 1.0) */
+	Vector3[] snow_efe_default_pos = { new Vector3(-8.8f, 0f, 0f), new Vector3(-6.4f, 0f, 0f), new Vector3(-4.0f, 0f, 0f), new Vector3(-1.6f, 0f, 0f), new Vector3(0.8f, 0f, 0f) };
+
+	static sbyte[][] snow_map_make(int n)
+	{
+		sbyte[][] t = new sbyte[n][];
+		for (int i = 0; i < n; i++) t[i] = new sbyte[]{ -1 };
+		return t;
+	}
 
 	void player_main( GameLib app ){
 		bool eve_go;

@@ -857,7 +857,7 @@ public partial class gameSystem {
 						app.worp_name_bk = (sbyte)(app.worp_map_name[i]-1);
 					}
 					if(app.worp_bit_num[i] > 0){
-						app.worp_bit_bk = (short)app.worp_bit_num[i];
+						app.worp_bit_bk = app.worp_bit_num[i];
 					}
 			  	}
 			  	return (int)sct_kn;

@@ -4,7 +4,8 @@ public partial class gameSystem
 {
 	int chr_draw_scale_half_flg;
 	int zoom_normal_flg;
-	private short[] map_bgm_tbl;
+	/* マップ 3-36 の曲番号 (scr_hensu[299]-3); 曲の割り当ては無いので 0 (マップ 0 と同じ) */
+	private short[] map_bgm_tbl = new short[MAP_NUM_MAX - 3];
 	private void vib_time_set(gameSystem.GameLib app, int time)
 	{
 		// Vibrates only when enabled in sys_save[3], and a time of 99 never vibrates.

@@ -10,14 +10,39 @@ using UnityEngine.UI;  // Uses
 
 public partial class gameSystem {
 
-	short[] quest_narabi_tbl;
-	int[] soubi_type_tbl;
-	int[] item_type_tbl;
+	// Filled tables: num entries of val / num rows each a copy of row (tables whose entries nothing tells apart)
+	static T[] fill_tbl<T>(int num, T val) {
+		T[] tbl = new T[num];
+		for(int i = 0; i < num; i++) tbl[i] = val;
+		return tbl;
+	}
+	static T[][] fill_rows<T>(int num, T[] row) {
+		T[][] tbl = new T[num][];
+		for(int i = 0; i < num; i++) tbl[i] = (T[])row.Clone();
+		return tbl;
+	}
+	static T[,] fill_tbl2<T>(int num, T[] row) {
+		T[,] tbl = new T[num, row.Length];
+		for(int i = 0; i < num; i++) for(int j = 0; j < row.Length; j++) tbl[i, j] = row[j];
+		return tbl;
+	}
+
+	// quests 0..112 in list order (get_now_quest: 0..87, 88..102, 103..112)
+	short[] quest_narabi_tbl = quest_narabi_tbl_make();
+	static short[] quest_narabi_tbl_make() {
+		short[] tbl = new short[113];
+		for(int i = 0; i < tbl.Length; i++) tbl[i] = (short)i;
+		return tbl;
+	}
+	// equip mode 0..7 (soubi_idx_tbl) -> item_type_tbl kind: weapon, armour, accessory, bit-256 gear, twice
+	int[] soubi_type_tbl = { 0, 1, 2, 3, 0, 1, 2, 3 };
+	// item_dat_tbl TYPE bit of each kind (1 weapon, 2 armour, 4 accessory, 256 the fourth, as get_have_item_num reads them)
+	int[] item_type_tbl = { 1, 2, 4, 256 };
 	int[] bg_gauge_color_tbl = new int[]{0xfca22f,0xe28b28,0xc87421,0xb55d1a,
 								   0xa35213,0x91490c,0x7f4005,0x6d3600,
 								   0x5b2b00,0x492000,0x371500};
-	short[] wep_str_tbl;
-	sbyte[][] map_item_max_tbl;
+	short[] wep_str_tbl = new short[100];				// attack of weapons 100..199 (none known: 0)
+	sbyte[][] map_item_max_tbl = fill_rows(KEY_DIR_27, new sbyte[4]);	// items per map and place 0..3 (none known)
 	short[][][] eve_field_map_tbl;	// [map slot][event row][word], built by make_eve_field_map_tbl
 
 	//----------------------------------------------------

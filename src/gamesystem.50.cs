@@ -86,23 +86,23 @@ public partial class gameSystem
     /// </summary>
     short[][] bos_war_item_stat_tbl = new short[][]
     {
-    //タイプ    体力     防御     移動力     攻撃     体力先     防御先     スロット追加先   スロット追加   無敵化時間
-        new short[]{    0,      0,      0,      0,      0,      0,      0,  ITEM_WAR_SLOT_ADD_NONE,          0,          3 },
-        new short[]{    ITEM_BOS_WAR_TYP_VITAL_UP,      30,      0,      0,      0,      0,      0,  ITEM_WAR_SLOT_ADD_NONE,          0,          3 },
-        new short[]{    ITEM_BOS_WAR_TYP_PROTECT_UP,      0,      15,      0,      0,      0,      0,  ITEM_WAR_SLOT_ADD_NONE,          0,          3 },
-        new short[]{    ITEM_BOS_WAR_TYP_MOVE_UP,      0,      0,      30,      0,      0,      0,  ITEM_WAR_SLOT_ADD_NONE,          0,          3 },
-        new short[]{    ITEM_BOS_WAR_TYP_POWER_UP,      0,      0,      0,      20,      0,      0,  ITEM_WAR_SLOT_ADD_NONE,          0,          3 },
-        new short[]{    ITEM_BOS_WAR_TYP_SLOT_UP,      0,      0,      0,      0,      0,      0,  ITEM_WAR_SLOT_ADD_TRACK,          1,          3 },
+    //タイプ    体力     防御     移動力     攻撃     体力先     防御先     スロット追加先   スロット追加   無敵化時間   アイコン   絵   名前
+        new short[]{    0,      0,      0,      0,      0,      0,      0,  ITEM_WAR_SLOT_ADD_NONE,          0,          3,     0,     0,     -1 },
+        new short[]{    ITEM_BOS_WAR_TYP_VITAL_UP,      30,      0,      0,      0,      0,      0,  ITEM_WAR_SLOT_ADD_NONE,          0,          3,     1,     1,     1 },
+        new short[]{    ITEM_BOS_WAR_TYP_PROTECT_UP,      0,      15,      0,      0,      0,      0,  ITEM_WAR_SLOT_ADD_NONE,          0,          3,     2,     2,     2 },
+        new short[]{    ITEM_BOS_WAR_TYP_MOVE_UP,      0,      0,      30,      0,      0,      0,  ITEM_WAR_SLOT_ADD_NONE,          0,          3,     3,     3,     3 },
+        new short[]{    ITEM_BOS_WAR_TYP_POWER_UP,      0,      0,      0,      20,      0,      0,  ITEM_WAR_SLOT_ADD_NONE,          0,          3,     4,     4,     4 },
+        new short[]{    ITEM_BOS_WAR_TYP_SLOT_UP,      0,      0,      0,      0,      0,      0,  ITEM_WAR_SLOT_ADD_TRACK,          1,          3,     5,     5,     5 },
         //体力回復
-        new short[]{    ITEM_BOS_WAR_TYP_VITAL_UP,      30,      0,      0,      0,      0,      0,  ITEM_WAR_SLOT_ADD_NONE,          0,          3 },
-        new short[]{    ITEM_BOS_WAR_TYP_VITAL_UP,      -10,      0,      0,      0,      0,      0,  ITEM_WAR_SLOT_ADD_NONE,          0,          3 },
+        new short[]{    ITEM_BOS_WAR_TYP_VITAL_UP,      30,      0,      0,      0,      0,      0,  ITEM_WAR_SLOT_ADD_NONE,          0,          3,     1,     1,     1 },
+        new short[]{    ITEM_BOS_WAR_TYP_VITAL_UP,      -10,      0,      0,      0,      0,      0,  ITEM_WAR_SLOT_ADD_NONE,          0,          3,     1,     1,     1 },
         //能力アップの上がるパラメータと自分パーティの誰に上がるか
-        new short[]{    ITEM_BOS_WAR_TYP_VITAL_UP,      30,      0,      0,      0,      1,      0,  ITEM_WAR_SLOT_ADD_NONE,          0,          3 },
-        new short[]{    ITEM_BOS_WAR_TYP_VITAL_UP,      30,      0,      0,      0,      2,      0,  ITEM_WAR_SLOT_ADD_NONE,          0,          3 },
-        new short[]{    ITEM_BOS_WAR_TYP_PROTECT_UP,      0,      15,      0,      0,      0,      1,  ITEM_WAR_SLOT_ADD_NONE,          0,          3 },
-        new short[]{    ITEM_BOS_WAR_TYP_PROTECT_UP,      0,      15,      0,      0,      0,      2,  ITEM_WAR_SLOT_ADD_NONE,          0,          3 },
-        new short[]{    ITEM_BOS_WAR_TYP_MOVE_UP,      0,      0,      30,      0,      0,      0,  ITEM_WAR_SLOT_ADD_NONE,          0,          3 },
-        new short[]{    ITEM_BOS_WAR_TYP_MOVE_UP,      0,      0,      1,      0,      0,      0,  ITEM_WAR_SLOT_ADD_NONE,          0,          3 },
+        new short[]{    ITEM_BOS_WAR_TYP_VITAL_UP,      30,      0,      0,      0,      1,      0,  ITEM_WAR_SLOT_ADD_NONE,          0,          3,     1,     1,     1 },
+        new short[]{    ITEM_BOS_WAR_TYP_VITAL_UP,      30,      0,      0,      0,      2,      0,  ITEM_WAR_SLOT_ADD_NONE,          0,          3,     1,     1,     1 },
+        new short[]{    ITEM_BOS_WAR_TYP_PROTECT_UP,      0,      15,      0,      0,      0,      1,  ITEM_WAR_SLOT_ADD_NONE,          0,          3,     2,     2,     2 },
+        new short[]{    ITEM_BOS_WAR_TYP_PROTECT_UP,      0,      15,      0,      0,      0,      2,  ITEM_WAR_SLOT_ADD_NONE,          0,          3,     2,     2,     2 },
+        new short[]{    ITEM_BOS_WAR_TYP_MOVE_UP,      0,      0,      30,      0,      0,      0,  ITEM_WAR_SLOT_ADD_NONE,          0,          3,     3,     3,     3 },
+        new short[]{    ITEM_BOS_WAR_TYP_MOVE_UP,      0,      0,      1,      0,      0,      0,  ITEM_WAR_SLOT_ADD_NONE,          0,          3,     3,     3,     3 },
     };
 
 //落ちるエリア
