@@ -1,5 +1,6 @@
 // The host's part, what Unity does for the game: it lays out the scene objects the game looks up (the main
-// camera, which carries the gameSystem component, and the touch particle), calls its messages (Start
+// camera, which carries the gameSystem component, the first 2D layer's camera with its image effects, and the
+// touch particle), calls its messages (Start
 // once, then Update every frame), steps coroutines and animations, and sets Time, Screen and Input each frame
 // from standard input, one line a frame:
 //   a KeyCode name (up, down, left, right, enter, escape, space, A, Alpha1, ...)  press that key this frame
@@ -52,6 +53,13 @@ public class Host
 		GameObject cam = new GameObject("Main Camera");
 		cam.tag = "MainCamera";
 		cam.AddComponent<Camera>();
+		GameObject layer1 = new GameObject("camera 1");
+		layer1.AddComponent<Camera>();
+		layer1.AddComponent<UnityStandardAssets.ImageEffects.Twirl>();
+		layer1.AddComponent<UnityStandardAssets.ImageEffects.Vortex>();
+		layer1.AddComponent<UnityStandardAssets.ImageEffects.VignetteAndChromaticAberration>();
+		layer1.AddComponent<UnityStandardAssets.ImageEffects.SepiaTone>();
+		layer1.AddComponent<UnityStandardAssets.ImageEffects.Bloom>();
 		new GameObject("Particle2").AddComponent<ParticleScript2>();
 		game = cam.AddComponent<gameSystem>();
 		Send("Awake");

@@ -4,7 +4,7 @@ public partial class gameSystem {
 	/// <summary>
 	/// Probe points per direction, taken from nuru_chk_tbl_base when a map starts.
 	/// </summary>
-	short[][][] nuru_chk_tbl;
+	short[][][] nuru_chk_tbl = nuru_chk_tbl_base;
 
 	/// <summary>
 	/// All four corners per straight facing (0 right, 1 up, 2 left, 3 down), leading edge first.

@@ -19,7 +19,7 @@ public partial class gameSystem {
 	private long memJoy, memJoyTrg, memJoyCnt;
 
 	// 画像の制御
-	private ImgCtrl[]	imgCtrl = null;
+	private ImgCtrl[]	imgCtrl = new ImgCtrl[4];	// 同時に動く画像 (保存通知とその背景、お礼ダイアログ)
 
 	public int	search_fixpi ;
 
