@@ -29,7 +29,7 @@ public static class Program
 			else if (w[0] == "tap" && w.Length == 3) host.Tap(float.Parse(w[1]), float.Parse(w[2]));
 			else host.Key(w[0]);
 		}
-		Console.WriteLine("frames: " + Time.frameCount + ", phase: " + host.game.gameLibWork.gamPha);
+		Console.WriteLine("frames: " + Time.frameCount + ", phase: " + host.game.gameLibWork.gamPha + "/" + host.game.gameLibWork.gamMod);
 		return 0;
 	}
 }
@@ -77,6 +77,7 @@ public class Host
 	{
 		Time.deltaTime = 1f / Glb.Def.FPS;
 		Time.time += Time.deltaTime;
+		Time.realtimeSinceStartup = Time.time;
 		Time.frameCount++;
 		Send("Update");
 		MonoBehaviour.StepCoroutines();

@@ -38,7 +38,7 @@ public partial class gameSystem
 		game_sys_init();
 	}
 
-	// 毎フレーム : 終了要求を見てから、描画抑止カウントと 1 フレーム分のゲーム処理
+	// 毎フレーム : 終了要求を見てから、描画抑止カウント、描画リクエストを開いて 1 フレーム分のゲーム処理、描画して閉じる
 	void Update()
 	{
 		if (Glb.Wk.system_kill_flg == 1) {
@@ -47,7 +47,29 @@ public partial class gameSystem
 		}
 		not_flip_cnt_ctrl();
 		req_init();
+		g2d_req_init(layer_zoom[cam_layer]);
 		game_exec();
+		req_flush(1);
 		req_end();
+		coroutine_make();
+	}
+
+	// 要求されたコルーチンを起動する (1 : マップ読み込み 画像から、2 : マップ読み込み 後半のみ、3 : データダウンロード、4 : データチェック)
+	void coroutine_make()
+	{
+		switch (coroutine_make_flg) {
+		case 1:
+		case 2:
+			coroutine_pha = coroutine_make_flg;
+			StartCoroutine(coroutine_map_res_read(gameLibWork));
+			break;
+		case 3:
+			StartCoroutine(coroutine_data_download(gameLibWork));
+			break;
+		case 4:
+			StartCoroutine(coroutine_data_chk(gameLibWork));
+			break;
+		}
+		coroutine_make_flg = 0;
 	}
 }
