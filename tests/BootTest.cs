@@ -1,0 +1,33 @@
+using System;
+using System.IO;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+public partial class gameSystem
+{
+	/// <summary>The game started as the example starts it, one frame at a time.</summary>
+	public class BootTest
+	{
+		static void Frames(Host host, int n)
+		{
+			for (int i = 0; i < n; i++) host.Frame();
+		}
+
+		[Fact]
+		public void FirstInstallDownloadsItsDataAndReachesTheTitle()
+		{
+			string dir = Path.Combine(Path.GetTempPath(), "boot-" + Guid.NewGuid().ToString("N"));
+			Host host = new Host(dir);
+			GameLib app = host.game.gameLibWork;
+			Frames(host, 15);
+			Assert.Equal(61, app.gamPha);		// the data check asks to download
+			host.Tap(480, 302);				// first choice: device memory
+			Frames(host, 150);
+			Assert.True(host.game.chk_md5(Path.Combine(dir, "data19.bin"), Path.Combine(dir, "data19_hs.bin")));
+			host.Tap(480, 220);				// "Start game"
+			Frames(host, 60);
+			Assert.Equal(7, app.gamPha);
+		}
+	}
+}
