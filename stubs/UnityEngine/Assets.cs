@@ -14,6 +14,7 @@ namespace UnityEngine
 		public static Object Load(string path)
 		{
 			string dir = Path.Combine(Application.dataPath, "Resources", Path.GetDirectoryName(path));
+			System.Console.WriteLine("RESLOAD " + path + " frame " + Time.frameCount); //TMPLOG
 			if (!Directory.Exists(dir)) return null;
 			foreach (string file in Directory.GetFiles(dir, Path.GetFileName(path) + ".*")) {
 				Object asset = null;
