@@ -87,8 +87,8 @@ public partial class gameSystem
 	// ロゴ表示の次のフェーズと、キャラ読み込みを行うカウント
 	int[] logo_pha_chg = { 5 };
 	int[] logo_cnt_tim = { 30 };
-	short[] title_new_ptn = null;		// パターン表なし
-	short[] kumo03_ptn = null;
+	short[] title_new_ptn = ptn_cell_tbl(1, null);	// タイトルロゴ 524
+	short[] kumo03_ptn = ptn_cell_tbl(3, null);	// タイトルの裏の雲 529
 	// 利用規約
 	const string EULA_VER = "1.0";
 	string analytics_privacy_url = "https://";

@@ -11,7 +11,7 @@ using UnityEngine.Rendering;
 public partial class gameSystem {
 	int data_download_hash_chk_flg;			// 0 : MD5 を調べる、1 : ファイルがあればよい
 	int map_img_set_cnt;					// map_img_set の段階 (Glb.Def.IMG_MAP_SET_*)
-	short[] sys08_ptn;						// "set" 画像のパターン (sys00_ptn などと同じ形)
+	short[] sys08_ptn = ptn_cell_tbl(18, null);	// "set" 画像のパターン 506-523 (sys00_ptn などと同じ形)
 
 	// iCade 設定 : iCade 使用、決定ボタン、キャンセルボタン
 	bool icade_active;

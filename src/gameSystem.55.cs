@@ -11,50 +11,51 @@ using UnityEditor ;	// seek
  */
 		public partial class gameSystem
 		{
-			// オプション: 行 -> 項目番号 (行 3 難易度, 4 BGM, 5 SE, 8 キー表示, 9 設定)
-			private static int[] opt_dat_idx = { 0, 1, 2, 3, 4, 5, 6, 7, 8, 9 };
+			// オプション: 行 -> 項目番号 (行 3 難易度, 4 BGM, 5 SE, 8 キー表示, 9 設定)。音量の項目番号は
+			// snd_vol_chg_idx のチャンネル (BGM 0, SE 1) を兼ねる
+			private static int[] opt_dat_idx = { 4, 5, 2, 3, 0, 1, 6, 7, 8, 9 };
 			// 項目番号 -> sys_save の位置 (-1:値なし)
-			private static int[] sys_sav_tbl = { 3, KEY_DIR_4, KEY_DIR_14, KEY_DIR_16, 2, KEY_DIR_12, KEY_DIR_8, KEY_DIR_31, KEY_SENSOR_INIT, -1 };
+			private static int[] sys_sav_tbl = { 2, KEY_DIR_12, KEY_DIR_14, KEY_DIR_16, 3, KEY_DIR_4, KEY_DIR_8, KEY_DIR_31, KEY_SENSOR_INIT, -1 };
 			// 項目番号 -> 値の数 (音量は 0..100)
-			private static int[] opt_idx_cnt = { 3, 2, 2, 3, 101, 101, 2, 2, 4, 1 };
+			private static int[] opt_idx_cnt = { 101, 101, 2, 3, 3, 2, 2, 2, 4, 1 };
 			private static string[] opt_idx_str = {
-				"メッセージ速度", "戦闘アニメ", "振動", "難易度", "ＢＧＭ", "ＳＥ", "オートセーブ", "カーソル記憶", "キー表示", "設定",
+				"ＢＧＭ", "ＳＥ", "振動", "難易度", "メッセージ速度", "戦闘アニメ", "オートセーブ", "カーソル記憶", "キー表示", "設定",
 			};
 			private static string[] e_opt_idx_str = {
-				"Text Speed", "Battle Animation", "Vibration", "Difficulty", "BGM", "SE", "Autosave", "Cursor Memory", "Key Display", "Settings",
+				"BGM", "SE", "Vibration", "Difficulty", "Text Speed", "Battle Animation", "Autosave", "Cursor Memory", "Key Display", "Settings",
 			};
 			private static string[][] opt_dat_str = {
-				new string[] { "遅い", "普通", "速い" }, new string[] { "ＯＮ", "ＯＦＦ" }, new string[] { "ＯＮ", "ＯＦＦ" },
-				new string[] { "ノーマル", "ハード", "イージー" }, new string[] { "" }, new string[] { "" },
+				new string[] { "" }, new string[] { "" }, new string[] { "ＯＮ", "ＯＦＦ" },
+				new string[] { "ノーマル", "ハード", "イージー" }, new string[] { "遅い", "普通", "速い" }, new string[] { "ＯＮ", "ＯＦＦ" },
 				new string[] { "ＯＦＦ", "ＯＮ" }, new string[] { "ＯＮ", "ＯＦＦ" },
 				new string[] { "タイプ１", "タイプ２", "タイプ３", "タイプ４" }, new string[] { "▶" },
 			};
 			private static string[][] e_opt_dat_str = {
-				new string[] { "Slow", "Normal", "Fast" }, new string[] { "ON", "OFF" }, new string[] { "ON", "OFF" },
-				new string[] { "Normal", "Hard", "Easy" }, new string[] { "" }, new string[] { "" },
+				new string[] { "" }, new string[] { "" }, new string[] { "ON", "OFF" },
+				new string[] { "Normal", "Hard", "Easy" }, new string[] { "Slow", "Normal", "Fast" }, new string[] { "ON", "OFF" },
 				new string[] { "OFF", "ON" }, new string[] { "ON", "OFF" },
 				new string[] { "Type 1", "Type 2", "Type 3", "Type 4" }, new string[] { ">" },
 			};
 			// 項目番号 * 3 + 行
 			private static string[] opt_setumei_tbl = {
-				"メッセージの表示速度を変更します。", "", "",
-				"戦闘アニメの表示を切り替えます。", "", "",
-				"振動のＯＮ／ＯＦＦを切り替えます。", "", "",
-				"難易度を変更します。", "", "",
 				"ＢＧＭの音量を変更します。", "", "",
 				"効果音の音量を変更します。", "", "",
+				"振動のＯＮ／ＯＦＦを切り替えます。", "", "",
+				"難易度を変更します。", "", "",
+				"メッセージの表示速度を変更します。", "", "",
+				"戦闘アニメの表示を切り替えます。", "", "",
 				"オートセーブのＯＮ／ＯＦＦを切り替えます。", "", "",
 				"カーソル位置を記憶するか切り替えます。", "", "",
 				"画面のキーの表示を変更します。", "", "",
 				"詳細な設定を行います。", "", "",
 			};
 			private static string[] e_opt_setumei_tbl = {
-				"Changes the text display speed.", "", "",
-				"Turns battle animations on or off.", "", "",
-				"Turns vibration on or off.", "", "",
-				"Changes the difficulty.", "", "",
 				"Changes the BGM volume.", "", "",
 				"Changes the sound effect volume.", "", "",
+				"Turns vibration on or off.", "", "",
+				"Changes the difficulty.", "", "",
+				"Changes the text display speed.", "", "",
+				"Turns battle animations on or off.", "", "",
 				"Turns autosave on or off.", "", "",
 				"Sets whether the cursor position is kept.", "", "",
 				"Changes how the on-screen keys are shown.", "", "",

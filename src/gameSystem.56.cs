@@ -38,7 +38,7 @@ public partial class gameSystem {
 
 
     // ヘルプ画像 (1438 から) の矩形
-    private short [] help_ptn = new short[12];
+    private short [] help_ptn = ptn_cell_tbl(3, null);
 
     // ヘルプ本文の "#NNN" が指す絵 { パターン (負: なし), x, y }
     private int [][] help_ptn_tbl = { new int[] { 1438, 480, 0 }, new int[] { 1439, 480, 0 } };

@@ -12,7 +12,7 @@ public partial class gameSystem {
 	/// <summary>
 	/// テクスチャ
 	/// </summary>
-	private short[] sys03_ptn = new short[30 * 6];
+	private short[] sys03_ptn = ptn_cell_tbl(30, null);	// 457-486 (次の sys04_ptn は 487 から)
 
 	/// <summary>
 	/// Byte values, so the EXP needed for the next level ranges from 0 to 255.

@@ -23,7 +23,7 @@ public partial class gameSystem : MonoBehaviour {
 
 	private GameObject[] gobj2d_tbl = new GameObject[7];
 
-	private short[][] otomon_para_tbl =
+	private short[][] otomon_para_tbl = otomon_para_tbl_make(new short[][]
 	{
 		new short[]{  0, 0, 0, 0, 0, 0, 1, 5 },			//	初期値
 		new short[]{  4, 1, 2, 0, 0, 2, 1, 3 },			//	1.ギンギン
@@ -59,7 +59,17 @@ public partial class gameSystem : MonoBehaviour {
 		new short[]{ 94, 8,12,10, 2, 2,37,41 },			//	31.ビュンビュン
 		new short[]{ 97, 4,20,10, 8, 2,34,41 },			//	32.ムラムラ
 		new short[]{ 100, 2,13,10, 8, 2,33,41 },		//  33.ユルユル
-	};
+	});
+	// ともモン 0..37 (scr_hensu[3629 + 番号]): 行の無い 34..37 は初期値の行、列 8..13 (スキル) は分からない: -1 (無し)
+	static short[][] otomon_para_tbl_make(short[][] head)
+	{
+		short[][] tbl = new short[38][];
+		for (int i = 0; i < tbl.Length; i++) {
+			tbl[i] = new short[]{ 0, 0, 0, 0, 0, 0, 0, 0, -1, -1, -1, -1, -1, -1 };
+			head[i < head.Length ? i : 0].CopyTo(tbl[i], 0);
+		}
+		return tbl;
+	}
 
 	private short[] otomon_get_gcoin_tbl = { 15, 25, 35, 50 };
 

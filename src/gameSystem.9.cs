@@ -7,17 +7,40 @@ public partial class gameSystem {
 
 	// "set" 画像のパターン表: 1 パターン 4 個 (x, y, w, h)。個数は次の表の開始番号まで
 	// (sys00 0-398, sys01 399-451, sys02 452-456, sys04 487-489, sys05 490-501, sys06 502,
-	// sys07 503-505, 雲 525-527 と 528-530)。切り出し位置は画像の側に無いので 0。
-	short[] sys00_ptn = new short[399 * 4];
-	short[] sys01_ptn = new short[53 * 4];
-	short[] sys02_ptn = new short[5 * 4];
-	short[] sys04_ptn = new short[3 * 4];
-	short[] sys05_ptn = new short[12 * 4];
-	short[] sys06_ptn = new short[1 * 4];
-	short[] sys07_ptn = new short[3 * 4];
-	short[] kumo00_ptn = new short[3 * 4];
-	short[] kumo01_ptn = new short[3 * 4];
-	short[] kumo02_ptn = new short[3 * 4];
+	// sys07 503-505, 雲 525-527 と 528-530)。切り出し位置は失われたので各パターン画像左上 10x10
+	// (window_draw の辺の幅 /10)、ウインドウ枠の部品は window_draw の配置の寸法。
+	short[] sys00_ptn = ptn_cell_tbl(399, sys00_size_tbl);
+	short[] sys01_ptn = ptn_cell_tbl(53, null);
+	short[] sys02_ptn = ptn_cell_tbl(5, null);
+	short[] sys04_ptn = ptn_cell_tbl(3, null);
+	short[] sys05_ptn = ptn_cell_tbl(12, null);
+	short[] sys06_ptn = ptn_cell_tbl(1, null);
+	short[] sys07_ptn = ptn_cell_tbl(3, null);
+	short[] kumo00_ptn = ptn_cell_tbl(3, null);
+	short[] kumo01_ptn = ptn_cell_tbl(3, null);
+	short[] kumo02_ptn = ptn_cell_tbl(3, null);
+	// 寸法の分かる部品 { 番号, 幅, 高さ }: 枠の角 30 (KEY_DIR_16)、辺 10、中央の印 (ht/2-9, KEY_DIR_5)、
+	// 下線 209 (幅 603, 高さ 4)、ボタン枠の角 35 (KEY_DIR_21) と辺 4
+	static short[,] sys00_size_tbl = {
+		{ 183, 30, 30 }, { 184, 10, 30 }, { 185, 30, 30 }, { 186, 30, 10 }, { 187, 30, 10 }, { 188, 30, 30 },
+		{ 189, 10, 30 }, { 190, 30, 30 }, { 191, 30, 30 }, { 192, 30, 30 }, { 193, 30, 30 }, { 194, 30, 30 },
+		{ 196, 19, 18 }, { 197, 19, 18 }, { 209, 603, 4 }, { 267, 35, 35 }, { 268, 35, 35 }, { 269, 35, 35 },
+		{ 270, 35, 35 }, { 271, 4, 35 }, { 272, 35, 4 }, { 273, 4, 35 }, { 274, 35, 4 }, { 316, 30, 30 }, { 317, 30, 30 },
+	};
+
+	static short[] ptn_cell_tbl(int n, short[,] size_tbl)
+	{
+		short[] t = new short[n * 4];
+		for (int i = 0; i < n; i++) {
+			t[i * 4 + 2] = 10;
+			t[i * 4 + 3] = 10;
+		}
+		for (int i = 0; size_tbl != null && i < size_tbl.GetLength(0); i++) {
+			t[size_tbl[i, 0] * 4 + 2] = size_tbl[i, 1];
+			t[size_tbl[i, 0] * 4 + 3] = size_tbl[i, 2];
+		}
+		return t;
+	}
 	/* 乗り物の着地・乗船できる当たり値の上限 (599 は制限無し、atrWlk と同じ) */
 	short[][] map_hit_tbl = { new short[]{ 599 } };
 	sbyte[][] map_png_tbl = { new sbyte[]{ 0 } };	/* map_hit_tbl の行 */

@@ -4,7 +4,7 @@ public partial class gameSystem {
 	// プレイヤーの基本パラメータ
 	short[][] bt_map_kousei_dat = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Repeat(new short[]{ 1, 1, 1408, 0, 0, 0, 0, 1, 1, 0, 0 }, 19));	// 背景 1 枚 (パターン 1408)
 	short[] hanten_emy_model_tbl = new short[0];
-	short[][] puchi_trust_data_tbl;
+	short[][] puchi_trust_data_tbl = fill_rows(KEY_DIR_14, new short[]{ 5, 5 });	// スキル 114.. の条件 [前, 後] (分からない: 5 は合わない)
 
 	void btl_map_draw(GameLib app, int ofs_x, int ab_col, int mode) {
 		int i, j;

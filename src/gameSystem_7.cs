@@ -1,12 +1,15 @@
 using UnityEngine;
 public partial class gameSystem
 {
-	private short[][] monster_dat_tbl2;
+	// モンスター 0..999 の { 絵 (色<<8 | 形), 大きさ 0-4, ?, LV, ?, 生息地 (-1 なし) } (どれも分からない)
+	private short[][] monster_dat_tbl2 = fill_rows(1000, new short[]{ 0, 0, 0, 1, 0, -1 });
 	private float[] fuyuu_pos_ofs = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Select(System.Linq.Enumerable.Range(0, 40), i => 0.1f * (float)System.Math.Sin(i * System.Math.PI / 20)));	// 40 フレームで一周
-	private string[] hako_name_tbl;
-	private string[] e_hako_name_tbl;
-	private string[] btl_msg_tbl;
-	private string[] e_btl_msg_tbl;
+	// 敵 220..225 の箱の名前 (分からない)
+	private string[] hako_name_tbl = fill_tbl(6, "？？？");
+	private string[] e_hako_name_tbl = fill_tbl(6, "???");
+	// btl_msg_set を呼ぶ所が無く、メッセージは分からない
+	private string[] btl_msg_tbl = new string[0];
+	private string[] e_btl_msg_tbl = new string[0];
 	static public bool japan = false;
 	/// <summary>
 	/// Loads one summoned monster into monster_dat_tbl_uni. Fields 0-5 come from monster_dat_tbl2,

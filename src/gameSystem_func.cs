@@ -38,6 +38,18 @@ public partial class gameSystem {
 	int[] soubi_type_tbl = { 0, 1, 2, 3, 0, 1, 2, 3 };
 	// item_dat_tbl TYPE bit of each kind (1 weapon, 2 armour, 4 accessory, 256 the fourth, as get_have_item_num reads them)
 	int[] item_type_tbl = { 1, 2, 4, 256 };
+	// items 0..399 (item_nam_tbl) { TYPE, kind, effect, wearer bits / jewel (shape << 8) | colour }, by the ranges of
+	// get_item_icon, get_soubi_dat and jewel_idx_get: weapons 100-199 and armour 200-249 fit everyone, jewels 62-99
+	// and 250-338 shape 0 colour 0, the rest 32 (listed, no use); no effect is known (0)
+	int[][] item_dat_tbl = item_dat_tbl_make();
+	static int[][] item_dat_tbl_make() {
+		int[][] tbl = new int[400][];
+		for(int i = 0; i < tbl.Length; i++) {
+			int typ = (i < 62 || i >= 339) ? 32 : (i < 100 || i >= 250) ? 4 : (i < 200) ? 1 : 2;
+			tbl[i] = new int[]{ typ, 0, 0, (typ < 4) ? 0xFF : 0 };
+		}
+		return tbl;
+	}
 	int[] bg_gauge_color_tbl = new int[]{0xfca22f,0xe28b28,0xc87421,0xb55d1a,
 								   0xa35213,0x91490c,0x7f4005,0x6d3600,
 								   0x5b2b00,0x492000,0x371500};

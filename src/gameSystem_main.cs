@@ -9,8 +9,8 @@ public partial class gameSystem
     const int SEL_STR_TBL_NUM = USER_KEY_BUTTON_MAX + 1;
     // [0] に {0} を埋める行
     static int[] sel_str_fmt_rows = { 16, KEY_DIR_ANA_ALL3, KEY_DIR_MAX, 57, 59 };
-    // 仲間を選ぶ行 (答えは %P)
-    static int[] sel_ans_party_rows = { 10, 16, 0x18, KEY_DIR_19, KEY_DIR_20, KEY_DIR_MENU, KEY_DIR_MOVE };
+    // 仲間を選ぶ行 (答えは %P; 0, 3 は menu_main_draw の仲間選び)
+    static int[] sel_ans_party_rows = { 0, 3, 10, 16, 0x18, KEY_DIR_19, KEY_DIR_20, KEY_DIR_MENU, KEY_DIR_MOVE };
 
     static string[][] sel_str_tbl_make(string str, string fmt)
     {
@@ -28,7 +28,7 @@ public partial class gameSystem
         string[][] tbl = new string[SEL_STR_TBL_NUM][];
         for (int i = 0; i < tbl.Length; i++)
         {
-            if (i < head.Length) tbl[i] = head[i];
+            if (i < head.Length && System.Array.IndexOf(sel_ans_party_rows, i) < 0) tbl[i] = head[i];
             else if (i == KEY_DIR_7) tbl[i] = tab;
             else if (System.Array.IndexOf(sel_ans_party_rows, i) >= 0) tbl[i] = new string[] { "%P" };
             else tbl[i] = def;

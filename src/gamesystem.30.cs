@@ -813,8 +813,9 @@ public partial class gameSystem
 		return zoku_idx;
 	}
 	
-	int[] skl_start_tbl = new int[]{ 1, 72, 114, };
-	int[] skl_max_tbl = new int[]{ 71, 41, 24, };
+	// 属性 0..3 (use_skill_list_set の zoku bit), 4 + 武器の型 0..4 (bskill_master_chk); 3 以降は分からない: 空
+	int[] skl_start_tbl = new int[]{ 1, 72, 114, 0, 0, 0, 0, 0, 0, };
+	int[] skl_max_tbl = new int[]{ 71, 41, 24, 0, 0, 0, 0, 0, 0, };
 
 	// キー表示位置の補正（9999は変更しない）
 	void key_pos_chg(int ofx, int ofy)

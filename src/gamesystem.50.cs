@@ -23,7 +23,7 @@ public partial class gameSystem
     const int CHR_POS_SET_2 = 0;
     /* 向き 0 右 1 上 2 左 3 下 */
     const int EVE_DEF_UP = 1;
-    /* item_dat_tbl TYPE: ply_getItem_chk が見る bit 16 */
+    /* btl_item_dat_tbl TYPE: ply_getItem_chk が見る bit 16 */
     const int ITEM_DAT_TYP_BATTLE = 16;
     const int MSG_BTL_ITM_001 = 1;
     const int MSG_BTL_ITM_002 = 2;
@@ -203,9 +203,10 @@ public partial class gameSystem
     };
 
     /// <summary>
-    /// Indexed directly by item number. ply_getItem_chk tests bit 16 of TYPE.
+    /// Indexed directly by item number. ply_getItem_chk tests bit 16 of TYPE. The battle items'
+    /// own table (TYPE, U_TBL, MSG_NO); the general item table is item_dat_tbl (gameSystem_func.cs).
     /// </summary>
-    int[][] item_dat_tbl = new int[][]
+    int[][] btl_item_dat_tbl = new int[][]
     {	/* TYPE, U_TBL, MSG_NO */
         new int[]{ ITEM_DAT_TYP_BATTLE, 0, MSG_BTL_ITM_001 },
         new int[]{ ITEM_DAT_TYP_BATTLE, 0, MSG_BTL_ITM_002 },
@@ -1400,8 +1401,8 @@ public partial class gameSystem
             int type;
             int uTbl;
             // Bit 0x4000 marks a battle item whose low 12 bits index bos_war_item_stat_tbl. The
-            // return skips item_dat_tbl, so such items need no row there. Other items index
-            // item_dat_tbl directly and must be below its 41 rows.
+            // return skips btl_item_dat_tbl, so such items need no row there. Other items index
+            // btl_item_dat_tbl directly and must be below its 41 rows.
             if ((item & (0x4000)) != 0)
             {
                 item &= 0x0FFF;/* 戦闘アイテムテーブル番号 */
@@ -1414,11 +1415,11 @@ public partial class gameSystem
                 return;
             }
 
-            type = item_dat_tbl[item][0] & 16;
+            type = btl_item_dat_tbl[item][0] & 16;
 
             if (type != 0)
             {
-                uTbl = item_dat_tbl[item][2];
+                uTbl = btl_item_dat_tbl[item][2];
                 app.selUse = 0;
             }
             else
