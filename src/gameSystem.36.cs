@@ -34,14 +34,14 @@ public partial class gameSystem {
 	
 	// no tinted areas known
 	private int[][] top_half_area_tbl = new int[0][];
-	// by map place (gctrl_map_idx_get) and file kind 0..5
+	// by map place (gctrl_map_idx_get) and file kind 0..6 (6: heights, gctrl_map_height_get)
 	private string[][] map_ptn_file_tbl = map_ptn_file_tbl_make();
 	private static string[][] map_ptn_file_tbl_make() {
 		// Named like the other data files: kind and place, e.g. "map2_005".
 		string[][] tbl = new string[KEY_DIR_27 * 4][];
 		for (int i = 0; i < tbl.Length; i++) {
-			tbl[i] = new string[6];
-			for (int j = 0; j < 6; j++) {
+			tbl[i] = new string[7];
+			for (int j = 0; j < 7; j++) {
 				tbl[i][j] = string.Format("map{0}_{1:D3}", j, i);
 			}
 		}

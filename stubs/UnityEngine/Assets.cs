@@ -14,14 +14,14 @@ namespace UnityEngine
 		public static Object Load(string path)
 		{
 			string dir = Path.Combine(Application.dataPath, "Resources", Path.GetDirectoryName(path));
-			System.Console.WriteLine("RESLOAD " + path + " frame " + Time.frameCount); //TMPLOG
 			if (!Directory.Exists(dir)) return null;
 			foreach (string file in Directory.GetFiles(dir, Path.GetFileName(path) + ".*")) {
 				Object asset = null;
 				switch (Path.GetExtension(file)) {
 				case ".ttf": asset = new Font { material = new Material((Shader)null) { mainTexture = new Texture2D(1, 1, TextureFormat.ARGB32, false) } }; break;
 				case ".png": Texture2D tex = new Texture2D(1, 1, TextureFormat.ARGB32, false); tex.LoadImage(File.ReadAllBytes(file)); asset = tex; break;
-				case ".bytes": case ".txt": asset = new TextAsset(File.ReadAllText(file)); break;
+				case ".bytes": asset = new TextAsset(File.ReadAllBytes(file)); break;
+				case ".txt": asset = new TextAsset(File.ReadAllText(file)); break;
 				}
 				if (asset != null) { asset.name = Path.GetFileName(path); return asset; }
 			}

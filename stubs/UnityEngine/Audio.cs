@@ -23,6 +23,7 @@ namespace UnityEngine
 	public sealed class TextAsset : Object
 	{
 		public TextAsset(string text) { bytes = System.Text.Encoding.UTF8.GetBytes(text); }
+		public TextAsset(byte[] data) { bytes = data; }
 		public byte[] bytes { get; private set; }
 	}
 }
