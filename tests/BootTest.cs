@@ -1,4 +1,3 @@
-using System;
 using System.IO;
 using Xunit;
 
@@ -9,24 +8,19 @@ public partial class gameSystem
 	/// <summary>The game started as the example starts it, one frame at a time.</summary>
 	public class BootTest
 	{
-		static void Frames(Host host, int n)
-		{
-			for (int i = 0; i < n; i++) host.Frame();
-		}
-
 		[Fact]
 		public void FirstInstallDownloadsItsDataAndReachesTheTitle()
 		{
-			string dir = Path.Combine(Path.GetTempPath(), "boot-" + Guid.NewGuid().ToString("N"));
-			Host host = new Host(dir);
+			string dir = TestGame.NewDir();
+			Host host = TestGame.New(dir);
 			GameLib app = host.game.gameLibWork;
-			Frames(host, 15);
+			TestGame.Frames(host, 15);
 			Assert.Equal(61, app.gamPha);		// the data check asks to download
 			host.Tap(480, 302);				// first choice: device memory
-			Frames(host, 150);
+			TestGame.Frames(host, 150);
 			Assert.True(host.game.chk_md5(Path.Combine(dir, "data19.bin"), Path.Combine(dir, "data19_hs.bin")));
 			host.Tap(480, 220);				// "Start game"
-			Frames(host, 60);
+			TestGame.Frames(host, 60);
 			Assert.Equal(7, app.gamPha);
 		}
 	}
