@@ -1,8 +1,7 @@
 // The host's part, what Unity does for the game: it lays out the scene objects the game looks up (the main
 // camera, which carries the gameSystem component, the first 2D layer's camera with its image effects, and the
-// touch particle), calls its messages (Start
-// once, then Update every frame), steps coroutines and animations, and sets Time, Screen and Input each frame
-// from standard input, one line a frame:
+// touch particle), calls its messages (Start once, then Update every frame), steps coroutines and animations,
+// and sets Time, Screen and Input each frame from standard input, one line a frame:
 //   a KeyCode name (up, down, left, right, enter, escape, space, A, Alpha1, ...)  press that key this frame
 //   tap X Y        touch (and click) at X, Y, origin bottom left; the touch ends the next frame
 //   wait N         N frames with no input
