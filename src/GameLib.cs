@@ -478,10 +478,11 @@ public partial class gameSystem
 		public sbyte atk_dam_late;
 		public  short efe_chk_cnt;
 		public sbyte mov_chk_cnt;
-		public sbyte get_exp_late;
-		public sbyte get_gold_late;
-		public sbyte get_exp_late2;
-		public sbyte get_gold_late2;
+		// Experience and gold multipliers of the result (late + late2 - 1); 1 is "x1", as a short-cut battle sets them.
+		public sbyte get_exp_late = 1;
+		public sbyte get_gold_late = 1;
+		public sbyte get_exp_late2 = 1;
+		public sbyte get_gold_late2 = 1;
 		public sbyte damage_wait;
 		public sbyte keep_bgm_no;
 		public sbyte keep_bgm_wait;

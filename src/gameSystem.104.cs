@@ -188,6 +188,9 @@ public partial class gameSystem{
 		obj_del_flg_ini();
 		
 		gameLibWork.vib_cnt = 0;
+		// The play stream 0 (srnd) is seeded from the clock at each start, as stream 1 is on the first boot;
+		// an unseeded xorshift gives 0 for ever.
+		set_seed(gameLibWork, 0, System.DateTime.Now.Millisecond + 1);
 		
 		sjis_tbl_set();
 		appCanvas(gameLibWork);

@@ -179,7 +179,8 @@ public partial class gameSystem
             kakin_menu_draw(app, flg);
             rcFlg |= 0x4000000;
         }
-        if (((flg & 0x10) != 0) && (app.kakin_shop_flg == 0))
+        // 0x20 is the open menu (mnuFlg KEY_DIR_18) and 0x10 an open sub-menu on top of it.
+        if (((flg & 0x20) != 0) && (app.kakin_shop_flg == 0))
         {
             menu_main_draw(app, 0, flg);
             if ((flg & 8) == 0)
@@ -187,7 +188,7 @@ public partial class gameSystem
                 rcFlg |= 0x10;
             }
         }
-        if ((flg & 8) != 0)
+        if ((flg & 0x10) != 0)
         {
             menu_exec(app, 1);
             rcFlg |= 8;

@@ -54,10 +54,10 @@ public partial class gameSystem
         }
         for (idx = 0; idx < 4; idx++)
         {
-            app.monster_dat_tbl[idx] = new int[8];
-            app.btl_mon_ev_cnt[idx] = new sbyte[6];
+            app.monster_dat_tbl[idx] = new int[KEY_DIR_8];	// btl_init clears KEY_DIR_8 columns
+            app.btl_mon_ev_cnt[idx] = new sbyte[KEY_DIR_6];	// loops run to KEY_DIR_6
             app.steal_end_chk[idx] = new bool[3];
-            app.btl_mon_ev_chk[idx] = new bool[6];
+            app.btl_mon_ev_chk[idx] = new bool[KEY_DIR_6];
             app.btl_emy_skill[idx] = new short[5];
         }
         for (idx = 0; idx < 300; idx++)
@@ -83,9 +83,9 @@ public partial class gameSystem
         }
         for (idx = 0; idx < KEY_DIR_SC_UP; idx++)
         {
-            app.btl_chr_stat_counter[idx] = new sbyte[0x18];
-            app.btl_stat_chk_start_cnt[idx] = new sbyte[0x18];
-            app.btl_stat_chk_max_cnt[idx] = new sbyte[0x18];
+            app.btl_chr_stat_counter[idx] = new sbyte[KEY_DIR_24];	// counters 0..37 (btl_chr_clear), 32 is used
+            app.btl_stat_chk_start_cnt[idx] = new sbyte[KEY_DIR_24];
+            app.btl_stat_chk_max_cnt[idx] = new sbyte[KEY_DIR_24];
         }
         for (idx = 0; idx < KEY_DIR_2; idx++)
         {
@@ -169,6 +169,13 @@ public partial class gameSystem
             // key_disp_ofs[0] is read by cock_waku_draw to place the analog stick, so these
             // objects must exist before the first HUD draw.
             shared_data.key_disp_ofs[idx] = new KeyOfs();
+        }
+        for (idx = 0; idx < 5; idx++)
+        {
+            // The five snow emitters (snow_draw, snow_dat_reset, btl_snow_stop): blank objects,
+            // their particle asset is lost.
+            app.snow_obj[idx] = new GameObject("snow " + idx);
+            app.snow_obj[idx].AddComponent<ParticleEmitter>();
         }
         effect_work_init();
     }

@@ -21,7 +21,7 @@ public partial class gameSystem {
 
 	// スキルごと (skill_data_tbl の行) の次のレベルまでの経験値
 	private static byte[] skl_next_exp_make() {
-		byte[] ret = new byte[137];
+		byte[] ret = new byte[224];
 		for (int i = 0; i < ret.Length; i++) ret[i] = 100;
 		return ret;
 	}

@@ -2,7 +2,9 @@ using UnityEngine;
 using UnityEngine.UI;
 
 public partial class gameSystem {
-	private int[][] b_key_tbl = { new int[]{ 14, 15, 16 }, new int[]{ 17, 18, 19 }, new int[]{ 20, 21, 22 }, new int[]{ 23, 24, 25 } };
+	// Touch keys of the command buttons, by layout row: row 0 has four right-hand buttons, the others three;
+	// row 1 (left column) is shown beside each of the others, so its keys differ from theirs.
+	private int[][] b_key_tbl = { new int[]{ 14, 15, 16, 17 }, new int[]{ 18, 19, 20 }, new int[]{ 21, 22, 23 }, new int[]{ 24, 25, 26 } };
 	private int[] b_chk_area = { 6, 7, 8, 9 };
 	private static string[] esc_ask_str = { "はい", "いいえ" };
 	private static string[] e_esc_ask_str = { "Yes", "No" };

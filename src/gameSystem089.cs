@@ -295,7 +295,7 @@ public partial class gameSystem {
 			if (living_chr_get(app, 0) == 0) {
 				app.zenmetu_flg = true;
 				app.battle_end_flg = true;
-				app.gamPha = 71;
+				app.gamPha = 38;	// the game-over menu (revive, retry, quit), which clears zenmetu_flg on revival
 				break;
 			}
 			que_tbl_move_chk(app);
@@ -305,6 +305,8 @@ public partial class gameSystem {
 			app.act_chr_flg = false;
 			btl_data_ini(app);
 			i = app.btl_act_que_tbl[0];
+			// The actor's next wait starts over from the full bar (as for a revived fighter).
+			app.btl_act_que_time_cnt[i] = app.btl_act_stn_time * KEY_DIR_26;
 			if (i >= app.btl_ply_max) {
 				// Enemy turn: normal attack on the front target (as btl_tuigeki_chk sets it).
 				fast_tag_set(app, 0);
@@ -316,6 +318,18 @@ public partial class gameSystem {
 			} else {
 				semi_auto_msg_get(app, i);
 				app.btl_pha = 2;
+			}
+			break;
+		case 2:		// [02] command window: the attack button (pattern 65, the third on the right) or select on it
+					// attacks the enemy in front, as auto_brain_set's attack does; the other buttons' menus are lost
+			if ((app.joyTrg & (1L << b_key_tbl[0][2])) != 0 || ((app.joyTrg & _KEY_DIR_SELECT) != 0 && app.selBtlBk == 2)) {
+				i = app.btl_act_que_tbl[0];
+				app.btl_com_dat = 1;
+				fast_tag_set(app, 1);
+				btl_attack_dat_set(app);
+				btl_target_reset(app);
+				app.Attack_Target = target_reset(app, app.selUse + app.btl_ply_max, 0);
+				app.Attack_Target = (short)nor_atk_tag_set(app, i, app.Attack_Target);
 			}
 			break;
 		case 4:		// [13][16] attack: each target's effect resolves as btlaniTime runs out
@@ -339,11 +353,19 @@ public partial class gameSystem {
 		case 16:	// fled: the battle ends
 			app.gamPha = KEY_DIR_ASTER;
 			break;
-		case 19:	// [19] results: drawn by cock_wrt (0x800) until the screen is tapped
+		case 19:	// [18][19] results: drawn by cock_wrt (0x800); the first tap hands each member the battle's
+					// experience (result_phase bit 1: the draw then shows the pending level-ups), the next ends the battle
 			app.result_start_flg = true;
 			app.cptDrw |= 0x800;
 			if ((app.joyTrg & (1 << 14)) != 0) {
-				app.gamPha = KEY_DIR_ASTER;
+				if ((app.result_phase & 1) == 0) {
+					for (i = 0;i < app.btl_ply_max;i++) {
+						exp_dat_set(app, i, app.btl_get_exp + app.btl_get_exp_bonus);
+					}
+					app.result_phase |= 1;
+				} else {
+					app.gamPha = KEY_DIR_ASTER;
+				}
 			}
 			break;
 		}

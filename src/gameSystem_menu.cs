@@ -12,10 +12,11 @@ public partial class gameSystem
 
 
 	/// <summary>
-	/// Indexed by the value from petit_trust_skill_get. The English table must keep the same length
-	/// and order.
+	/// Indexed by skill number (a skill_data_tbl row, 0..223). The names kept are those of the
+	/// petit skills, which petit_trust_skill_get numbers from 114; the others are lost and blank.
+	/// The English table must keep the same length and order.
 	/// </summary>
-	private static readonly string[] skill_name_tbl =
+	private static readonly string[] skill_name_tbl = skill_name_tbl_make( new string[]
 	{
 		"ＨＰ回復", "自動ＨＰ回復", "ＨＰ大回復",
 		"ＳＰ回復", "自動ＳＰ回復",
@@ -23,9 +24,9 @@ public partial class gameSystem
 		"自動ブロック", "自動コンボ", "アイテムドロップ上昇",
 		"属性付加（雷）", "属性付加（水）", "属性付加（紅）", "属性付加（黄）", "属性付加（緑）",
 		"無能力変化"
-	};
+	} );
 
-	private static readonly string[] e_skill_name_tbl =
+	private static readonly string[] e_skill_name_tbl = skill_name_tbl_make( new string[]
 	{
 		"HP Recovery", "Auto HP Recovery", "HP Greater Recovery",
 		"SP Recovery", "Auto SP Recovery",
@@ -35,11 +36,18 @@ public partial class gameSystem
 		"Attribute Addition (Fire)", "Attribute Addition (Earth)",
 		 "Attribute Addition (Air)",
 		"Stat Change"
-	};
+	} );
+
+	static string[] skill_name_tbl_make( string[] petit )
+	{
+		string[] tbl = System.Linq.Enumerable.ToArray( System.Linq.Enumerable.Repeat( "", 224 ) );
+		Array.Copy( petit, 0, tbl, 114, petit.Length );
+		return tbl;
+	}
 
 	// スキルごとに 2 行の説明 (skill_data_tbl の行 * 2 + 行)
-	private static readonly string[] skill_setumei_tbl = System.Linq.Enumerable.ToArray( System.Linq.Enumerable.Repeat( "", 137 * 2 ) );
-	private static readonly string[] e_skill_setumei_tbl = System.Linq.Enumerable.ToArray( System.Linq.Enumerable.Repeat( "", 137 * 2 ) );
+	private static readonly string[] skill_setumei_tbl = System.Linq.Enumerable.ToArray( System.Linq.Enumerable.Repeat( "", 224 * 2 ) );
+	private static readonly string[] e_skill_setumei_tbl = System.Linq.Enumerable.ToArray( System.Linq.Enumerable.Repeat( "", 224 * 2 ) );
 
 	void menu_narabi_ctrl(GameLib app)
 	{

@@ -31,6 +31,7 @@ public partial class gameSystem
 		g2d_init(960, 640);
 		font_init();
 		app_mem_init(gameLibWork);
+		gctrl_mem_init(gameLibWork);
 		initImgCtrl();
 		app_image_load();
 		image_set_tbl(KEY_DIR_1);

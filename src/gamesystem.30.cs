@@ -121,7 +121,10 @@ public partial class gameSystem
 	/// </summary>
 	private static long[] sc_key_tbl = {
 		iGame.KEY_DIR_SC_UP, iGame.KEY_DIR_SC_DN, iGame.KEY_DIR_1, iGame.KEY_DIR_2, iGame.KEY_DIR_3, iGame.KEY_DIR_4, iGame.KEY_DIR_MENU, iGame.KEY_DIR_SHARP, iGame.KEY_DIR_ASTER,
-		iGame.KEY_DIR_ANA_ALL3, iGame.KEY_DIR_ANA_ALL4
+		iGame.KEY_DIR_ANA_ALL3, iGame.KEY_DIR_ANA_ALL4,
+		// The rest of the tap keys, up to the highest the masks ask for (1L << 45 is index 31).
+		1L << 25, 1L << 26, 1L << 27, 1L << 28, 1L << 29, 1L << 30, 1L << 31, 1L << 32, 1L << 33, 1L << 34,
+		1L << 35, 1L << 36, 1L << 37, 1L << 38, 1L << 39, 1L << 40, 1L << 41, 1L << 42, 1L << 43, 1L << 44, 1L << 45
 	};
 	
 	// key request area
@@ -187,7 +190,7 @@ public partial class gameSystem
 	long tap_key_get(int keySta, int keyCnt)
 	{
 		// keySta counts from 14, which maps to sc_key_tbl[0]; for example, keySta 16 with keyCnt 3
-		// ORs entries 2 to 4. keySta - 14 + keyCnt must not exceed the table length of 11, or the
+		// ORs entries 2 to 4. keySta - 14 + keyCnt must not exceed the table length of 32, or the
 		// indexing throws.
 		keySta -= 14;
 		long key = 0;
@@ -646,7 +649,9 @@ public partial class gameSystem
 		}
 	}
 
-	short[][] skill_data_tbl = {
+	// Skill numbers run to 223 (the attribute extension list reads 186..223); the rows past the
+	// 137 kept are lost and stay zero.
+	short[][] skill_data_tbl = skill_data_tbl_pad(new short[][] {
 		new short[]{ 201, 195, 0, 0, 0, 0, 0, 45, 7, 0, 0, 0, 1,},
 		new short[]{ 202, 195, 0, 0, 0, 0, 0, 50, 7, 0, 0, 0, 1,},
 		new short[]{ 203, 195, 0, 0, 0, 0, 0, 55, 7, 0, 0, 0, 1,},
@@ -784,7 +789,14 @@ public partial class gameSystem
 		new short[]{ 336, 232, 231, 0, 0, 0, 0, 8, 21, 0, 0, 0, 1,},
 		new short[]{ 337, 177, 233, 0, 0, 0, 0, 3, 21, 0, 0, 0, 1,},
 		new short[]{ 338, 177, 233, 0, 0, 0, 0, 3, 21, 0, 0, 0, 1,},
-	};
+	});
+
+	static short[][] skill_data_tbl_pad(short[][] kept) {
+		short[][] tbl = new short[224][];
+		for (int i = 0; i < tbl.Length; i++) tbl[i] = (i < kept.Length) ? kept[i] : new short[13];
+		return tbl;
+	}
+
 	// モンスター表示
 	void menu_stat_img_set(GameLib app, int chr)
 	{

@@ -23,8 +23,8 @@ public partial class gameSystem {
 
 	public int	search_fixpi ;
 
-	public Vector3[]	efe_buff_hatudou_pos ;
-	public Vector3[]	efe_buff_target_pos ;
+	public Vector3[]	efe_buff_hatudou_pos = new Vector3[200];
+	public Vector3[]	efe_buff_target_pos = new Vector3[200];
 
 	readonly	short[][] btl_com_tbl = {
 		new short[]{ 3752,3753,4008,3096,0,108,3918 },
