@@ -9,11 +9,6 @@ public partial class gameSystem
 	/// with the attack button until the enemy falls, the results hand out the experience, back to the field.</summary>
 	public class BattleJobTest
 	{
-		static void Frames(Host host, int n)
-		{
-			for (int i = 0; i < n; i++) host.Frame();
-		}
-
 		/// <summary>Test data: the monster table file the battle reads (set1_022), one monster, 16 fields:
 		/// HP 30, strength 5, defence 1, speed 5, 10 experience, 10 gold.</summary>
 		static void WriteMonsters(string dir)
@@ -28,18 +23,12 @@ public partial class gameSystem
 		[Fact]
 		public void EventBattleIsFoughtWonAndPaysExperience()
 		{
-			string dir = Path.Combine(Path.GetTempPath(), "btl-" + Guid.NewGuid().ToString("N"));
-			gameWork = new GameWork();
-			Host host = new Host(dir);
+			string dir;
+			Host host = TestGame.Field(out dir);
 			gameSystem g = host.game;
 			GameLib app = g.gameLibWork;
 			WriteMonsters(dir);
-			g.set_seed(app, 0, 1);
-			Frames(host, 15); host.Tap(480, 302); Frames(host, 150); host.Tap(480, 220); Frames(host, 60);
-			host.Tap(480, 215); Frames(host, 30); host.Tap(480, 206); Frames(host, 30);	// New Game: the licence
-			host.Tap(480, 84); Frames(host, 3); host.Tap(480, 84); Frames(host, 20);		// accepted
-			host.Tap(356, 219); Frames(host, 3); host.Tap(356, 219); Frames(host, 20);	// Normal
-			Assert.Equal(13, app.gamPha);							// on the field
+			g.set_seed(app, 0, 7);							// a seed that draws group 152 as one enemy
 			// The event script's battle command \G(G=0,P=152,F=1)\ as the message parser runs it.
 			byte[] cmd = System.Text.Encoding.ASCII.GetBytes("\\G(G=0,P=152,F=1)\\");
 			int at = app.scr_data.Length - 100;
@@ -60,9 +49,9 @@ public partial class gameSystem
 			Assert.Equal(0, app.btl_chr_hp[1]);
 			Assert.True(app.btl_chr_hp[0] > 0);
 			Assert.Equal(10, app.btl_get_exp);
-			Frames(host, 20); host.Tap(480, 320); Frames(host, 20);			// experience handed out
+			TestGame.Frames(host, 20); host.Tap(480, 320); TestGame.Frames(host, 20);			// experience handed out
 			Assert.Equal(10, g.sint_get(app, app.scr_hensu, 808));
-			host.Tap(480, 320); Frames(host, 20);
+			host.Tap(480, 320); TestGame.Frames(host, 20);
 			Assert.Equal(13, app.gamPha);							// back on the field
 		}
 	}

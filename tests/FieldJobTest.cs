@@ -1,5 +1,3 @@
-using System;
-using System.IO;
 using Xunit;
 
 public partial class gameSystem
@@ -7,31 +5,25 @@ public partial class gameSystem
 	/// <summary>A new game as the example plays it, through to the first map, where the player walks.</summary>
 	public class FieldJobTest
 	{
-		static void Frames(Host host, int n)
-		{
-			for (int i = 0; i < n; i++) host.Frame();
-		}
-
 		[Fact]
 		public void NewGameStandsThePlayerOnTheFirstMapAndInputMovesIt()
 		{
-			string dir = Path.Combine(Path.GetTempPath(), "field-" + Guid.NewGuid().ToString("N"));
-			Host host = new Host(dir);
+			Host host = TestGame.New(TestGame.NewDir());
 			GameLib app = host.game.gameLibWork;
-			Frames(host, 15);
+			TestGame.Frames(host, 15);
 			host.Tap(480, 302);				// first choice: device memory
-			Frames(host, 150);
+			TestGame.Frames(host, 150);
 			host.Tap(480, 220);				// "Start game"
-			Frames(host, 100);
+			TestGame.Frames(host, 100);
 			Assert.Equal(7, app.gamPha);			// the title
 			host.Tap(483, 206);				// "New Game"
-			Frames(host, 30);
+			TestGame.Frames(host, 30);
 			Assert.Equal(113, app.gamPha);		// the terms asked first
 			host.Tap(480, 70);				// "Agree"
-			Frames(host, 30);
+			TestGame.Frames(host, 30);
 			Assert.Equal(57, app.gamPha);			// difficulty
 			host.Tap(356, 219);				// "Normal"
-			Frames(host, 40);
+			TestGame.Frames(host, 40);
 			Assert.Equal(13, app.gamPha);			// the field
 			Assert.Equal(0, app.scr_hensu[299]);
 			Assert.Equal(new[] { 30, 30 }, new int[] { app.map_size_x, app.map_size_y });
@@ -40,7 +32,7 @@ public partial class gameSystem
 			Assert.Equal(new[] { 900, 900 }, new int[] { app.gchr_x[p], app.gchr_y[p] });	// tile 15, 15 of the map's script
 			int scr_x = app.scr_x;
 			host.Key("right");
-			Frames(host, 2);
+			TestGame.Frames(host, 2);
 			Assert.Equal(915, (int)app.gchr_x[p]);		// one step
 			Assert.Equal(900, (int)app.gchr_y[p]);
 			Assert.Equal(scr_x + 15, app.scr_x);		// the map scrolls with the player
@@ -48,7 +40,7 @@ public partial class gameSystem
 			// A tap two tiles below the player: the route search walks it there, tile by tile.
 			int tx = app.gchr_x[p] - app.scr_x + 30, ty = app.gchr_y[p] + 120 - app.scr_y + 30;
 			host.Tap(tx, 640 - ty);
-			Frames(host, 20);
+			TestGame.Frames(host, 20);
 			Assert.Equal(new[] { 900, 1020 }, new int[] { app.gchr_x[p], app.gchr_y[p] });
 			Assert.Equal(13, app.gamPha);
 		}

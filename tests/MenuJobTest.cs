@@ -6,41 +6,12 @@ public partial class gameSystem
 	/// <summary>Menu jobs driven from a new game: the field's menu button, then the menus' own taps.</summary>
 	public class MenuJobTest
 	{
-		/// <summary>A tap on the centre of the area a draw registered for key k this frame.</summary>
-		static void TapKey(Host h, int k)
-		{
-			gameSystem g = h.game;
-			long x = g.sys_button_key[k, 0], y = g.sys_button_key[k, 1], w = g.sys_button_key[k, 2], ht = g.sys_button_key[k, 3];
-			Assert.True(x != -1 && w > 0, "key " + k + " is not registered");
-			h.Tap((x + w / 2f) * g.view_scale + g.view_x, 640 - ((y + ht / 2f) * g.view_scale + g.view_y));
-		}
-
-		/// <summary>Title, New Game, the licence accepted, Normal: the field. The blank data holds
-		/// no map characters, so the player's slot is stood in (one character), as a loaded map has.</summary>
-		static Host Field()
-		{
-			string dir;
-			Host h = TestGame.Title(out dir);
-			TapKey(h, 10);				// press to start
-			TestGame.Frames(h, 30);
-			TapKey(h, 14);				// New Game
-			TestGame.Frames(h, 20);
-			TapKey(h, 15);				// accept the licence
-			TestGame.Frames(h, 20);
-			TapKey(h, 15);				// Normal
-			TestGame.Frames(h, 30);
-			GameLib app = h.game.gameLibWork;
-			Assert.Equal(KEY_DIR_SC_DN, app.gamPha);
-			if (app.eveChrCnt == 0) app.eveChrCnt = 1;
-			TestGame.Frames(h, 5);
-			return h;
-		}
-
 		/// <summary>The field's menu button (soft key 1) and the slide-in.</summary>
 		static Host MainMenu()
 		{
-			Host h = Field();
-			TapKey(h, 8);
+			string dir;
+			Host h = TestGame.Field(out dir);
+			TestGame.TapKey(h, 8);
 			TestGame.Frames(h, 12);
 			Assert.Equal(KEY_DIR_18, h.game.gameLibWork.mnuFlg);
 			return h;
@@ -53,16 +24,16 @@ public partial class gameSystem
 			gameSystem g = h.game;
 			GameLib app = g.gameLibWork;
 			for (int k = 14; k < 24; k++) Assert.NotEqual(-1L, g.sys_button_key[k, 0]);	// ten icons
-			TapKey(h, 14);				// items
+			TestGame.TapKey(h, 14);				// items
 			TestGame.Frames(h, 5);
 			Assert.Equal(0, app.selMnu);
 			Assert.Equal(KEY_DIR_18 | KEY_DIR_2, app.mnuFlg);
 			Assert.Equal(1, g.delegate_idx);
-			TapKey(h, 8);				// back to the icons
+			TestGame.TapKey(h, 8);				// back to the icons
 			TestGame.Frames(h, 5);
 			Assert.Equal(KEY_DIR_18, app.mnuFlg);
 			Assert.Equal(0, g.delegate_idx);
-			TapKey(h, 8);				// close
+			TestGame.TapKey(h, 8);				// close
 			TestGame.Frames(h, 15);
 			Assert.Equal(0, app.mnuFlg);
 		}
@@ -73,12 +44,12 @@ public partial class gameSystem
 			Host h = MainMenu();
 			gameSystem g = h.game;
 			GameLib app = g.gameLibWork;
-			TapKey(h, 15);				// equipment
+			TestGame.TapKey(h, 15);				// equipment
 			TestGame.Frames(h, 5);
 			Assert.Equal(1, app.selMnu);
 			Assert.Equal(1, app.show_chr_sel);
 			Assert.Equal(1, g.delegate_idx);
-			TapKey(h, 14);				// the first character's slots
+			TestGame.TapKey(h, 14);				// the first character's slots
 			TestGame.Frames(h, 5);
 			Assert.Equal(2, g.delegate_idx);
 			TestGame.Frames(h, 30);
@@ -91,14 +62,14 @@ public partial class gameSystem
 			string dir;
 			Host h = TestGame.Title(out dir);
 			GameLib app = h.game.gameLibWork;
-			TapKey(h, 10);
+			TestGame.TapKey(h, 10);
 			TestGame.Frames(h, 30);
-			TapKey(h, 17);				// Option: the first tap selects, the second decides
+			TestGame.TapKey(h, 17);				// Option: the first tap selects, the second decides
 			TestGame.Frames(h, 5);
-			TapKey(h, 17);
+			TestGame.TapKey(h, 17);
 			TestGame.Frames(h, 10);
 			Assert.Equal(KEY_DIR_5, app.gamPha);
-			TapKey(h, 13);				// next page
+			TestGame.TapKey(h, 13);				// next page
 			TestGame.Frames(h, 20);
 			Assert.Equal(4, app.selOptSta);
 		}
@@ -109,7 +80,7 @@ public partial class gameSystem
 			Host h = MainMenu();
 			gameSystem g = h.game;
 			GameLib app = g.gameLibWork;
-			TapKey(h, 23);				// the point shop icon: locked while the copy is not genuine
+			TestGame.TapKey(h, 23);				// the point shop icon: locked while the copy is not genuine
 			TestGame.Frames(h, 5);
 			Assert.Equal(9, app.selMnu);
 			Assert.Equal(KEY_DIR_18, app.mnuFlg);

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using UnityEngine;
+using Xunit;
 
 public partial class gameSystem
 {
@@ -45,6 +46,33 @@ public partial class gameSystem
 			host.Tap(480, 220);
 			Frames(host, 60);
 			return host;
+		}
+
+		/// <summary>A tap on the centre of the area a draw registered for key k this frame.</summary>
+		public static void TapKey(Host h, int k)
+		{
+			gameSystem g = h.game;
+			long x = g.sys_button_key[k, 0], y = g.sys_button_key[k, 1], w = g.sys_button_key[k, 2], ht = g.sys_button_key[k, 3];
+			Assert.True(x != -1 && w > 0, "key " + k + " is not registered");
+			h.Tap((x + w / 2f) * g.view_scale + g.view_x, 640 - ((y + ht / 2f) * g.view_scale + g.view_y));
+		}
+
+		/// <summary>Title, New Game, the licence accepted, Normal: the field.</summary>
+		public static Host Field(out string dir)
+		{
+			Host h = Title(out dir);
+			TapKey(h, 10);				// press to start
+			Frames(h, 30);
+			TapKey(h, 14);				// New Game
+			Frames(h, 20);
+			TapKey(h, 15);				// accept the licence
+			Frames(h, 20);
+			TapKey(h, 15);				// Normal
+			Frames(h, 30);
+			GameLib app = h.game.gameLibWork;
+			Assert.Equal(KEY_DIR_SC_DN, app.gamPha);
+			Frames(h, 5);
+			return h;
 		}
 
 		/// <summary>The component alone, no Start: its tables and field defaults.</summary>
