@@ -336,7 +336,7 @@ public partial class gameSystem {
             }
         }
         // Characters revealed so far. num17 is the total length of the lines already passed.
-        int num16 = app.scr_msg_put_cnt / KEY_DIR_6;
+        int num16 = app.scr_msg_put_cnt / 6;		// 6 units a character (scr_go_sub)
         int num17 = 0;
         app.scr_keep_msg_idx2 = 1;
         int num18 = 0;
@@ -400,7 +400,7 @@ public partial class gameSystem {
                 this._code_drawString(app, app.scr_msg[i], 0, 65535, num5 + num12, num7 + i * (num11 + num13), 0, num20, 0, 0);
                 
                 num17 += (int)app.scr_msg_cnt[i];
-                num16 = app.scr_msg_put_cnt / KEY_DIR_6;
+                num16 = app.scr_msg_put_cnt / 6;
                 app.scr_keep_msg_idx2 += 1;
             }
             // Once the whole message is out, a pending count above 4 is cut to 4, so the history

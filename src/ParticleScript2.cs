@@ -14,6 +14,8 @@ public class ParticleScript2 : MonoBehaviour
 								float se_vol, string par_name, int mode, bool mo_flg) {
 		GameObject res = Resources.Load(name) as GameObject;
 		if (res == null) {
+			// エフェクトが無い: 出た時点で終わり、再生中の数 (req_efe_idx) から外す
+			if (gameSystem.GSYS.req_efe_idx > 0) gameSystem.GSYS.req_efe_idx--;
 			return;
 		}
 		GameObject obj = (GameObject)Instantiate(res, new Vector3(x, y, z), Quaternion.Euler(0f, rot_y, 0f));

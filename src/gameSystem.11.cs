@@ -78,7 +78,7 @@ public partial class gameSystem
             }
             rcFlg |= 2;
         }
-        if ((flg & 0x4000) != 0)
+        if ((flg & 0x400) != 0)		// 0x400: the message text (msg_flg_tbl; name input clears 0x408)
         {
             scr_msg_code_set(app);
             if ((((app.efe_draw_flg & 0x7f) == 2) ||
@@ -96,7 +96,7 @@ public partial class gameSystem
                     flg = flg & ~8;
                 }
             }
-            rcFlg |= 0x4000;
+            rcFlg |= 0x400;
         }
         if ((app.scr_flg[0xec] != 0) &&
             ((app.gamPha == 13) ||
@@ -610,10 +610,10 @@ public partial class gameSystem
         if ((flg & 0x800) != 0)
         {
             btl_draw_result(app);
-            // Clearing 0x4000 skips scr_msg_draw and scr_name_draw further down. scr_msg_code_set
-            // in the earlier 0x4000 block has already run for this frame, because it comes before
+            // Clearing 0x400 skips scr_msg_draw and scr_name_draw further down. scr_msg_code_set
+            // in the earlier 0x400 block has already run for this frame, because it comes before
             // this point.
-            flg = flg & ~0x4000;
+            flg = flg & ~0x400;
             rcFlg |= 0x800;
         }
         if ((flg & 4) != 0)
@@ -907,7 +907,7 @@ public partial class gameSystem
             }
             if (app.shop_sel_flg != 0)
             {
-                if (app.shop_sel_flg < 7)
+                if (app.shop_sel_flg < KEY_DIR_7)
                 {
                     if ((app.shop_mode == 1) && (app.shop_sell_type == 0))
                     {
@@ -1098,7 +1098,7 @@ public partial class gameSystem
                         // chk_num is the number of units added per step. It is 1 except in mode 8,
                         // where it is the pack size. keta is the holding limit in mode 8: pack
                         // size + para[csr, 4] - 1. For example, pack 5 and limit 10 give 14.
-                        if (app.shop_sel_flg < 7)
+                        if (app.shop_sel_flg < KEY_DIR_7)
                         {
                             chk_num = 1;
                             keta = 99;
@@ -1565,38 +1565,38 @@ public partial class gameSystem
                 }
                 else
                 {
-                    // From state 7 on, a completion message covers the whole screen. State 7 reads
-                    // "bought", 10 and 14 read "exchanged", 8 reads "sold", and any other state
-                    // shows no text. Key 14 spans the whole screen.
+                    // From state KEY_DIR_7 (21, select_shop_item's result stages) on, a completion
+                    // message covers the whole screen. 21 reads "bought", 24 and 28 read "exchanged",
+                    // 22 reads "sold", and any other state shows no text. Key 14 spans the whole screen.
                     fillRectRGB(0, 0, 960, 640, 0x7f000000, 0, 1);
                     window_draw(app, 8, 0xcd, 0x3b0, 230, 8, 0, 100);
                     __setColor(app, 0xffffff);
                     if (japan)
                     {
-                        if (app.shop_sel_flg == 7)
+                        if (app.shop_sel_flg == KEY_DIR_7)
                         {
                             drawString_sub(app, "購入しました。", 480, 0x133, 9);
                         }
-                        else if ((app.shop_sel_flg == 10) ||
-                            (app.shop_sel_flg == 14))
+                        else if ((app.shop_sel_flg == KEY_DIR_10) ||
+                            (app.shop_sel_flg == KEY_DIR_14))
                         {
                             drawString_sub(app, "交換しました。", 480, 0x133, 9);
                         }
-                        else if (app.shop_sel_flg == 8)
+                        else if (app.shop_sel_flg == KEY_DIR_8)
                         {
                             drawString_sub(app, "売却しました。", 480, 0x133, 9);
                         }
                     }
-                    else if (app.shop_sel_flg == 7)
+                    else if (app.shop_sel_flg == KEY_DIR_7)
                     {
                         drawString_sub(app, "Made the purchase!", 480, 0x133, 9);
                     }
-                    else if ((app.shop_sel_flg == 10) ||
-                        (app.shop_sel_flg == 14))
+                    else if ((app.shop_sel_flg == KEY_DIR_10) ||
+                        (app.shop_sel_flg == KEY_DIR_14))
                     {
                         drawString_sub(app, "Made the exchange!", 480, 0x133, 9);
                     }
-                    else if (app.shop_sel_flg == 8)
+                    else if (app.shop_sel_flg == KEY_DIR_8)
                     {
                         drawString_sub(app, "Made the sale!", 480, 0x133, 9);
                     }
@@ -1765,19 +1765,19 @@ public partial class gameSystem
                 }
             }
         }
-        if ((flg & 0x4000) != 0)
+        if ((flg & 0x400) != 0)
         {
             scr_msg_draw(app);
             // Bits in app.cptDrw are merged into flg at this point. The name block and the 0x8000
             // text block below can therefore run even if the caller did not request them. Moving
             // this line below those blocks would lose that effect.
             flg |= app.cptDrw;
-            rcFlg |= 0x4000;
+            rcFlg |= 0x400;
         }
-        if ((flg & 0x4000) != 0)
+        if ((flg & 0x400) != 0)
         {
             scr_name_draw(app);
-            rcFlg |= 0x4000;
+            rcFlg |= 0x400;
         }
         if ((flg & 0x8000) != 0)
         {

@@ -28,10 +28,10 @@ public partial class gameSystem {
     /// <summary>
     /// Banner texts by map name index, used when japan is true; e_map_str is used otherwise.
     /// </summary>
-    // by map name index 0..36 (scr_hensu[260]) (no names known)
-    private static string[] map_str = fill_tbl(37, "？？？");
+    // by map name index 0..36 (scr_hensu[260]), 41: an empty save slot (save_item_make) (no names known)
+    private static string[] map_str = fill_tbl(42, "？？？");
 
-    private static string[] e_map_str = fill_tbl(37, "???");
+    private static string[] e_map_str = fill_tbl(42, "???");
 
     /// <summary>
     /// Picks the encounter rate from the tile and the sensor setting, counts steps, counts down to

@@ -793,7 +793,8 @@ public partial class gameSystem
 					if(n == 0){
 						if(app.efe_draw_flg == 0 || (app.efe_draw_flg & 0x80) != 0) {
 							if(shared_data.effect_req_cnt <= app.tefe_lock_cnt || app.gamPha == 8){
-								if(app.msg_null_flg == 0 && !app.mov_next_flg && ((app.joyCntPad & SYS_KEY_BUTTON_ON) != 0 || (app.joyCnt & SYS_KEY_BUTTON_ON) != 0) || (app.mov_next_flg && (app.move_chr_cnt == 0 || (app.move_aft_eve != -1 && app.move_chr_cnt == 1)) || (app.msg_null_flg == 1 && (app.efe_draw_flg & 0x80) != 0 && app.efe_draw_key_wait == 0))) {
+								// The select bit (key 10, the whole screen under a message window; the pad pulse in joyCntPad).
+								if(app.msg_null_flg == 0 && !app.mov_next_flg && ((app.joyCntPad & _KEY_DIR_SELECT) != 0 || (app.joyCnt & _KEY_DIR_SELECT) != 0) || (app.mov_next_flg && (app.move_chr_cnt == 0 || (app.move_aft_eve != -1 && app.move_chr_cnt == 1)) || (app.msg_null_flg == 1 && (app.efe_draw_flg & 0x80) != 0 && app.efe_draw_key_wait == 0))) {
 									if(app.joyCntPad == 0) {
 										app.joyCntPadCnt = 10;
 									}

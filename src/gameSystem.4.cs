@@ -660,6 +660,7 @@ public partial class gameSystem {
 			}
 		}
 		
+		interstitial_show_ctrl();		// 要求された全画面広告
 		// While any ad is up, all input is cleared every frame. Only a non-move key press sets the
 		// end flag, and only once the flag reads 9999.
 		if ( admob_show_interstitial_flg != 0 || cb_show_interstitial_flg != 0 || map_ad_banner_show_flg != 0 )

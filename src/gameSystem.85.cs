@@ -4,8 +4,8 @@ public partial class gameSystem  {
 
 	// ダメージ数字の浮き上がり (カウンタ 14 から 0 へ、添字は 14 - カウンタ)
 	private int[] dam_move = { 0, 6, 12, 17, 21, 24, 26, 27, 26, 24, 22, 21, 20, 20, 20 };
-	// 上昇表示の浮き上がり (添字は 6 - カウンタ)
-	private int[] up_move = { 0, 5, 10, 14, 17, 19, 20 };
+	// 上昇表示の浮き上がり (カウンタ KEY_DIR_6 (para_chg_dat_set の表示時間 20) から 0 へ、添字は KEY_DIR_6 - カウンタ)
+	private int[] up_move = { 0, 5, 10, 14, 17, 19, 20, 20, 20, 20, 20, 20, 20, 20, 20, 20, 20, 20, 20, 20, 20 };
 	// 複数ダメージの表示位置 [x,y] (dam_draw_position 0-6)
 	private int[] multi_dam_pos = { 0, 0, -40, -30, 40, -30, -40, 30, 40, 30, 0, -60, 0, 60 };
 	// ダメージ関数
@@ -414,22 +414,22 @@ public partial class gameSystem  {
 										}
 									} else if(app.req_dam_tbl[j][2] != 4) {
 										if(app.req_dam_tbl[j][2] == 11) {
-											// up_move is indexed by 6 - counter, so these kinds
-											// need a counter that starts at 6 or less.
-											draw_ptn_sub(app,226,x,y - up_move[6 - app.req_dam_tbl[j][3]],100,100,0);
-											draw_ptn_sub(app,201,x - 14,y - up_move[6 - app.req_dam_tbl[j][3]],100,100,0);
+											// up_move is indexed by KEY_DIR_6 - counter: these kinds
+											// come from para_chg_dat_set with a time of 20.
+											draw_ptn_sub(app,226,x,y - up_move[KEY_DIR_6 - app.req_dam_tbl[j][3]],100,100,0);
+											draw_ptn_sub(app,201,x - 14,y - up_move[KEY_DIR_6 - app.req_dam_tbl[j][3]],100,100,0);
 											
 										} else if(app.req_dam_tbl[j][2] == 12) {
-											draw_ptn_sub(app,226,x,y - up_move[6 - app.req_dam_tbl[j][3]],100,100,0);
-											draw_ptn_sub(app,199,x - 14,y - up_move[6 - app.req_dam_tbl[j][3]],100,100,0);
+											draw_ptn_sub(app,226,x,y - up_move[KEY_DIR_6 - app.req_dam_tbl[j][3]],100,100,0);
+											draw_ptn_sub(app,199,x - 14,y - up_move[KEY_DIR_6 - app.req_dam_tbl[j][3]],100,100,0);
 											
 										} else if(app.req_dam_tbl[j][2] == 13) {
-											draw_ptn_sub(app,226,x,y - up_move[6 - app.req_dam_tbl[j][3]],100,100,0);
-											draw_ptn_sub(app,200,x - 14,y - up_move[6 - app.req_dam_tbl[j][3]],100,100,0);
+											draw_ptn_sub(app,226,x,y - up_move[KEY_DIR_6 - app.req_dam_tbl[j][3]],100,100,0);
+											draw_ptn_sub(app,200,x - 14,y - up_move[KEY_DIR_6 - app.req_dam_tbl[j][3]],100,100,0);
 											
 										} else if(app.req_dam_tbl[j][2] == 14) {
-											draw_ptn_sub(app,226,x,y - up_move[6 - app.req_dam_tbl[j][3]],100,100,0);
-											draw_ptn_sub(app,202,x - 14,y - up_move[6 - app.req_dam_tbl[j][3]],100,100,0);
+											draw_ptn_sub(app,226,x,y - up_move[KEY_DIR_6 - app.req_dam_tbl[j][3]],100,100,0);
+											draw_ptn_sub(app,202,x - 14,y - up_move[KEY_DIR_6 - app.req_dam_tbl[j][3]],100,100,0);
 											
 										} else if(app.req_dam_tbl[j][2] != 5) {
 											if(app.req_dam_tbl[j][2] == 1) {

@@ -78,6 +78,22 @@ public partial class gameSystem {
 		interstitial_request_flg = 0;
 		interstitial_request_end_flg = 1;
 	}
+	// 要求された全画面広告を出す (1 : 要求 → 9999 : 表示中)。閉じられたら (show_interstitial_end_flg) 要求を下ろす
+	void interstitial_show_ctrl(){
+		if(admob_show_interstitial_flg == 1 || cb_show_interstitial_flg == 1){
+			if(admob_show_interstitial_flg == 1) admob_show_interstitial_flg = 9999;
+			else cb_show_interstitial_flg = 9999;
+			ChartboostMain.GetInstance().ShowInterstitial(admob_show_interstitial_scene);
+		}else if(show_interstitial_end_flg != 0){
+			admob_show_interstitial_flg = 0;
+			cb_show_interstitial_flg = 0;
+			show_interstitial_end_flg = 0;
+		}
+	}
+	// SDK から : 全画面広告が閉じられた
+	public static void closeInterstitial(){
+		Glb.Wk.game_system.show_interstitial_end_flg = 1;
+	}
 	void interstitial_load_request(GameLib app, int ignore_flg = 0, int scene = 0){
 		if(app.sys_save[70] != 0 || ignore_flg != 0){
 			if(!ad_disable_chk()){

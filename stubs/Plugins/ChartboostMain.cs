@@ -1,7 +1,7 @@
 // Stand-in for the ad SDK wrapper `ChartboostMain` (banners, interstitials, rewarded videos). Ads never
-// load and never show: a banner request fails (status 2), and a rewarded video asked to show is reported
-// closed at the next frame, by calling the game's static gameSystem.closeRewardBasedVideo() as the SDK's
-// close callback does (the host steps it with MonoBehaviour.StepCoroutines()).
+// load and never show: a banner request fails (status 2), and an interstitial or a rewarded video asked to
+// show is reported closed at the next frame, by calling the game's static gameSystem.closeInterstitial() or
+// gameSystem.closeRewardBasedVideo() as the SDK's close callback does (the host steps it with MonoBehaviour.StepCoroutines()).
 using System;
 using System.Collections;
 using System.Reflection;
@@ -22,6 +22,7 @@ public class ChartboostMain
 	public int get_ad_banner_stat() { return bannerStat; }
 	public void ShowBanner() { bannerVisible = false; }
 	public void HideBanner() { bannerVisible = false; }
+	public void ShowInterstitial(int scene) { MonoBehaviour.Schedule(ReportClosed("closeInterstitial")); }
 	public void RequestRewardBasedVideo() { }
 	public void RequestRewardBasedVideoDraw() { MonoBehaviour.Schedule(ReportClosed("closeRewardBasedVideo")); }
 
