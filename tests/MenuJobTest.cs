@@ -6,21 +6,10 @@ public partial class gameSystem
 	/// <summary>Menu jobs driven from a new game: the field's menu button, then the menus' own taps.</summary>
 	public class MenuJobTest
 	{
-		/// <summary>The field's menu button (soft key 1) and the slide-in.</summary>
-		static Host MainMenu()
-		{
-			string dir;
-			Host h = TestGame.Field(out dir);
-			TestGame.TapKey(h, 8);
-			TestGame.Frames(h, 12);
-			Assert.Equal(KEY_DIR_18, h.game.gameLibWork.mnuFlg);
-			return h;
-		}
-
 		[Fact]
 		public void MainMenuOpensAndTheItemMenuOpensFromIt()
 		{
-			Host h = MainMenu();
+			Host h = TestGame.MainMenu();
 			gameSystem g = h.game;
 			GameLib app = g.gameLibWork;
 			for (int k = 14; k < 24; k++) Assert.NotEqual(-1L, g.sys_button_key[k, 0]);	// ten icons
@@ -41,7 +30,7 @@ public partial class gameSystem
 		[Fact]
 		public void EquipmentMenuOpensForTheChosenCharacter()
 		{
-			Host h = MainMenu();
+			Host h = TestGame.MainMenu();
 			gameSystem g = h.game;
 			GameLib app = g.gameLibWork;
 			TestGame.TapKey(h, 15);				// equipment
@@ -77,7 +66,7 @@ public partial class gameSystem
 		[Fact]
 		public void PointShopStaysLockedAndAnswersUnpaid()
 		{
-			Host h = MainMenu();
+			Host h = TestGame.MainMenu();
 			gameSystem g = h.game;
 			GameLib app = g.gameLibWork;
 			TestGame.TapKey(h, 23);				// the point shop icon: locked while the copy is not genuine

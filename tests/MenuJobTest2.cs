@@ -6,16 +6,6 @@ public partial class gameSystem
 	/// <summary>Status, skill, jewel and farm menus driven from the main menu with their own keys.</summary>
 	public class MenuJobTest2
 	{
-		static Host MainMenu()
-		{
-			string dir;
-			Host h = TestGame.Field(out dir);
-			TestGame.TapKey(h, 8);
-			TestGame.Frames(h, 12);
-			Assert.Equal(KEY_DIR_18, h.game.gameLibWork.mnuFlg);
-			return h;
-		}
-
 		static void Tap(Host h, int k, int n)
 		{
 			TestGame.TapKey(h, k);
@@ -37,7 +27,7 @@ public partial class gameSystem
 		[Fact]
 		public void StatusMenuOpensFromTheSystemMenuPagesAndShowsSkills()
 		{
-			Host h = MainMenu();
+			Host h = TestGame.MainMenu();
 			gameSystem g = h.game;
 			GameLib app = g.gameLibWork;
 			Tap(h, 21, 5);				// system icon
@@ -66,7 +56,7 @@ public partial class gameSystem
 		[Fact]
 		public void SkillMenuListsLearnedSkillsPagesAndRefusesABattleSkill()
 		{
-			Host h = MainMenu();
+			Host h = TestGame.MainMenu();
 			gameSystem g = h.game;
 			GameLib app = g.gameLibWork;
 			int chr = app.scr_hensu[1050];
@@ -112,7 +102,7 @@ public partial class gameSystem
 		[Fact]
 		public void JewelMenuSetsAJewelOnTheBoardAndTakesAllOff()
 		{
-			Host h = MainMenu();
+			Host h = TestGame.MainMenu();
 			gameSystem g = h.game;
 			GameLib app = g.gameLibWork;
 			int chr = app.scr_hensu[269];
@@ -155,7 +145,7 @@ public partial class gameSystem
 		[Fact]
 		public void FarmSetsAPlanterPlantsASeedAndHarvestsIt()
 		{
-			Host h = MainMenu();
+			Host h = TestGame.MainMenu();
 			gameSystem g = h.game;
 			GameLib app = g.gameLibWork;
 			app.scr_hensu[KEY_DIR_6] = 100;		// the story far enough for the farm and a planter

@@ -166,7 +166,7 @@ public partial class gameSystem
 			g.item_shop_tbl[2] |= 1; g.item_price_tbl[2] = 25;				// test data: shop 0 sells item 2
 			int gold = g.sint_get(app, app.scr_hensu, 308);
 			app.scr_hensu[303] = 0;
-			RunMessageCommand(g, app, "\\G(G=1,P=1)\\");
+			TestGame.RunMessageCommand(g, app, "\\G(G=1,P=1)\\");
 			TestGame.Frames(h, 3);
 			Assert.Equal(new[] { 3, 1, 1 }, new[] { (int)app.scr_hensu[276], (int)app.scr_hensu[301], (int)app.mnuMax });
 			TestGame.TapKey(h, 14);
@@ -184,29 +184,6 @@ public partial class gameSystem
 			Assert.Equal(new[] { 0, 0 }, new[] { (int)app.scr_hensu[301], (int)app.scr_hensu[276] });
 		}
 
-		/// <summary>An event script message command (\G(...)\ etc.) as the message parser runs it.</summary>
-		static void RunMessageCommand(gameSystem g, GameLib app, string text)
-		{
-			byte[] cmd = System.Text.Encoding.ASCII.GetBytes(text);
-			int at = app.scr_data.Length - 100;
-			for (int i = 0; i < cmd.Length; i++) app.scr_data[at + i] = (sbyte)cmd[i];
-			app.scr_msg_idx = at;
-			g.msg_game_set(app);
-			app.scr_msg_idx = -1;
-			app.scr_msg_wait = 5;
-		}
-
-		/// <summary>Test data: the monster table file the battle reads (set1_022), one monster: HP 30, strength 5,
-		/// defence 1, speed 5, 10 experience, 10 gold (as the battle job test writes it).</summary>
-		static void WriteMonsters(string dir)
-		{
-			int[] f = new int[16];
-			f[0] = 30; f[2] = 5; f[3] = 1; f[4] = 1; f[5] = 1; f[6] = 5; f[8] = 10; f[9] = 10;
-			System.Collections.Generic.List<byte> b = new System.Collections.Generic.List<byte> { 1, 0, 16, 0 };
-			foreach (int v in f) b.AddRange(BitConverter.GetBytes(v));
-			System.IO.File.WriteAllBytes(System.IO.Path.Combine(dir, "set1_022"), b.ToArray());
-		}
-
 		/// <summary>The arena: the event's \G(G=5)\ opens it, a cup and a difficulty are picked and paid for,
 		/// the arena script's battle is fought under the arena's rules, its pay comes as in any battle.</summary>
 		[Fact]
@@ -216,11 +193,11 @@ public partial class gameSystem
 			Host h = TestGame.Field(out dir);
 			gameSystem g = h.game;
 			GameLib app = g.gameLibWork;
-			WriteMonsters(dir);
+			TestGame.WriteMonsters(dir);
 			app.scr_flg[120] = 1;										// cup A's easy round won before: normal open
 			int gold = g.sint_get(app, app.scr_hensu, 308);
 			int fee = g.tougijyou_info_tbl[1, 1];							// cup A, normal
-			RunMessageCommand(g, app, "\\G(G=5)\\");
+			TestGame.RunMessageCommand(g, app, "\\G(G=5)\\");
 			TestGame.Frames(h, 3);
 			Assert.Equal(new[] { 3, 5, 0 }, new[] { (int)app.scr_hensu[276], (int)app.scr_hensu[277], (int)app.selGrp });
 			Assert.NotEqual(-1L, g.sys_button_key[0, 0]);					// cups B and C locked (key 0)
@@ -248,7 +225,7 @@ public partial class gameSystem
 			Assert.Equal(1, app.scr_flg[200]);							// the early bonus still applies
 			// The arena script's first round: \G(G=0,P=152,F=1)\ as in the battle job.
 			g.set_seed(app, 0, 7);
-			RunMessageCommand(g, app, "\\G(G=0,P=152,F=1)\\");
+			TestGame.RunMessageCommand(g, app, "\\G(G=0,P=152,F=1)\\");
 			int n = 0;
 			while (app.gamPha != 34 && n++ < 200) h.Frame();
 			Assert.Equal(new[] { 1, 1 }, new[] { (int)app.btl_ply_max, (int)app.btl_emy_max });
@@ -278,7 +255,7 @@ public partial class gameSystem
 			GameLib app = g.gameLibWork;
 			int fee = g.tougijyou_info_tbl[0, 1];
 			g.sint_set(app, app.scr_hensu, 308, fee - 1);
-			RunMessageCommand(g, app, "\\G(G=5)\\");
+			TestGame.RunMessageCommand(g, app, "\\G(G=5)\\");
 			TestGame.Frames(h, 3);
 			TestGame.TapKey(h, 14);										// cup A
 			TestGame.Frames(h, 3);
