@@ -7,8 +7,8 @@ public partial class gameSystem
 		/************************************************/
 		public sbyte lock_flg;
 		/// <summary>
-		/// No field in this file has an initializer, so at allocation each one holds its type's
-		/// default: 0, false, '\0' or null. Every field is a public mutable field with no range
+		/// Apart from the four result multipliers (get_exp_late and its kin, 1), no field in this file
+		/// has an initializer, so at allocation each one holds its type's default: 0, false, '\0' or null. Every field is a public mutable field with no range
 		/// check, so any caller can store any value the type allows. Strings start null:
 		/// concatenation treats null as empty, but member access such as Length throws
 		/// NullReferenceException until a value is assigned.

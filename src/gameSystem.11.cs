@@ -907,7 +907,7 @@ public partial class gameSystem
             }
             if (app.shop_sel_flg != 0)
             {
-                if (app.shop_sel_flg < KEY_DIR_7)
+                if (app.shop_sel_flg < 21)
                 {
                     if ((app.shop_mode == 1) && (app.shop_sell_type == 0))
                     {
@@ -1098,7 +1098,7 @@ public partial class gameSystem
                         // chk_num is the number of units added per step. It is 1 except in mode 8,
                         // where it is the pack size. keta is the holding limit in mode 8: pack
                         // size + para[csr, 4] - 1. For example, pack 5 and limit 10 give 14.
-                        if (app.shop_sel_flg < KEY_DIR_7)
+                        if (app.shop_sel_flg < 21)
                         {
                             chk_num = 1;
                             keta = 99;
@@ -1565,7 +1565,7 @@ public partial class gameSystem
                 }
                 else
                 {
-                    // From state KEY_DIR_7 (21, select_shop_item's result stages) on, a completion
+                    // From state 21 (select_shop_item's result stages) on, a completion
                     // message covers the whole screen. 21 reads "bought", 24 and 28 read "exchanged",
                     // 22 reads "sold", and any other state shows no text. Key 14 spans the whole screen.
                     fillRectRGB(0, 0, 960, 640, 0x7f000000, 0, 1);
@@ -1573,30 +1573,30 @@ public partial class gameSystem
                     __setColor(app, 0xffffff);
                     if (japan)
                     {
-                        if (app.shop_sel_flg == KEY_DIR_7)
+                        if (app.shop_sel_flg == 21)
                         {
                             drawString_sub(app, "購入しました。", 480, 0x133, 9);
                         }
-                        else if ((app.shop_sel_flg == KEY_DIR_10) ||
-                            (app.shop_sel_flg == KEY_DIR_14))
+                        else if ((app.shop_sel_flg == 24) ||
+                            (app.shop_sel_flg == 28))
                         {
                             drawString_sub(app, "交換しました。", 480, 0x133, 9);
                         }
-                        else if (app.shop_sel_flg == KEY_DIR_8)
+                        else if (app.shop_sel_flg == 22)
                         {
                             drawString_sub(app, "売却しました。", 480, 0x133, 9);
                         }
                     }
-                    else if (app.shop_sel_flg == KEY_DIR_7)
+                    else if (app.shop_sel_flg == 21)
                     {
                         drawString_sub(app, "Made the purchase!", 480, 0x133, 9);
                     }
-                    else if ((app.shop_sel_flg == KEY_DIR_10) ||
-                        (app.shop_sel_flg == KEY_DIR_14))
+                    else if ((app.shop_sel_flg == 24) ||
+                        (app.shop_sel_flg == 28))
                     {
                         drawString_sub(app, "Made the exchange!", 480, 0x133, 9);
                     }
-                    else if (app.shop_sel_flg == KEY_DIR_8)
+                    else if (app.shop_sel_flg == 22)
                     {
                         drawString_sub(app, "Made the sale!", 480, 0x133, 9);
                     }

@@ -91,7 +91,7 @@ public partial class gameSystem
 	short[] kumo03_ptn = ptn_cell_tbl(3, null);	// タイトルの裏の雲 529
 	// 利用規約
 	const string EULA_VER = "1.0";
-	string analytics_privacy_url = "https://";
+	string analytics_privacy_url = string.Empty;	// the address is lost
 	string[] eula_qes_msg_str = { "利用規約とプライバシーポリシーをご確認ください。", "同意いただける場合は「同意する」を選んでください。" };
 	string[] e_eula_qes_msg_str = { "Please read the terms of use and privacy policy.", "Select \"Agree\" if you accept them." };
 	string[] eula_qes_str = { "同意しない", "同意する" };

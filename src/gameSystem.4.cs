@@ -1088,8 +1088,8 @@ public partial class gameSystem {
 
 	private int map_idx_get(GameLib app,int map_no,int pla_no)
 	{
-		// The low byte of the map entry is the base index, and the place number is an offset from
-		// it.
+		// The map's base index (the places of the maps before it) plus the place number as an
+		// offset, as gctrl_map_idx_get counts it.
 		int ret=gctrl_map_idx_get(app,map_no,pla_no);
 		return ret;
 	}

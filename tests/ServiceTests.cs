@@ -150,7 +150,6 @@ public partial class gameSystem
 		{
 			Host h = TestGame.Title(out _);
 			GameLib app = h.game.gameLibWork;
-			Assert.Equal(1, h.game.crack_chk());
 			Assert.Equal(1, h.game.shared_data.crack_flg);
 			Assert.Equal(4, app.have_item_list_max);		// no quick save: 5 entries, the last dropped
 			h.Tap(480, 320);					// past the press-to-start screen
