@@ -7,7 +7,8 @@ public partial class gameSystem
 		/************************************************/
 		public sbyte lock_flg;
 		/// <summary>
-		/// Apart from the four result multipliers (get_exp_late and its kin, 1), no field in this file
+		/// Apart from the four result multipliers (get_exp_late and its kin, 1) and menu_flick_jump_idx
+		/// (-1, no jump), no field in this file
 		/// has an initializer, so at allocation each one holds its type's default: 0, false, '\0' or null. Every field is a public mutable field with no range
 		/// check, so any caller can store any value the type allows. Strings start null:
 		/// concatenation treats null as empty, but member access such as Length throws
@@ -1176,7 +1177,7 @@ public partial class gameSystem
 		public sbyte bup_all_clr_flg;
 		public byte zukan_jump_flg;
 		public byte encount_off_mode;
-		public int menu_flick_jump_idx;
+		public int menu_flick_jump_idx = -1;		// page a flick jumps to, -1: none (as menu_flick_init sets it)
 		public int menu_flick_jump_csr;
 		public sbyte max_use_flg;
 		public sbyte item_dust_flg;
