@@ -92,25 +92,25 @@ public partial class gameSystem
 	// 利用規約
 	const string EULA_VER = "1.0";
 	string analytics_privacy_url = string.Empty;	// the address is lost
-	string[] eula_qes_msg_str = { "利用規約とプライバシーポリシーをご確認ください。", "同意いただける場合は「同意する」を選んでください。" };
-	string[] e_eula_qes_msg_str = { "Please read the terms of use and privacy policy.", "Select \"Agree\" if you accept them." };
-	string[] eula_qes_str = { "同意しない", "同意する" };
-	string[] e_eula_qes_str = { "Disagree", "Agree" };
-	string[] eula_pp_str = { "利用規約・プライバシーポリシー", "Ver.{0}" };
-	string[] e_eula_pp_str = { "Terms of use / Privacy policy", "Ver.{0}" };
-	string[] analytics_qes_msg_str = { "サービス向上のため、利用状況の送信にご協力ください。", "送信される情報に個人を特定するものは含まれません。" };
-	string[] e_analytics_qes_msg_str = { "Please help us improve the service by sending usage data.", "No personally identifiable information is sent." };
-	string[] analytics_qes_str = { "送信しない", "送信する" };
-	string[] e_analytics_qes_str = { "Do not send", "Send" };
-	string[] shokai_msg_str = { "ご案内", "" };
-	string[] e_shokai_msg_str = { "Information", "" };
-	// 外部データの削除・ダウンロード・再ダウンロードの選択肢
-	string[] res_del_str = { "本体のデータを削除", "外部ストレージのデータを削除", "キャンセル" };
-	string[] e_res_del_str = { "Delete data on the device", "Delete data on external storage", "Cancel" };
-	string[] res_down_str = { "外部ストレージに保存", "本体に保存", "キャンセル" };
-	string[] e_res_down_str = { "Save to external storage", "Save to the device", "Cancel" };
-	string[] res_redown_str = { "再ダウンロード", "終了" };
-	string[] e_res_redown_str = { "Download again", "Quit" };
+	// 文面は失われた。選択肢は2つ、データの選択肢は最後がキャンセル (本体のデータを使う / 終了)
+	string[] eula_qes_msg_str = { "" };
+	string[] e_eula_qes_msg_str = { "" };
+	string[] eula_qes_str = { "", "" };
+	string[] e_eula_qes_str = { "", "" };
+	string[] eula_pp_str = { "", "" };
+	string[] e_eula_pp_str = { "", "" };
+	string[] analytics_qes_msg_str = { "" };
+	string[] e_analytics_qes_msg_str = { "" };
+	string[] analytics_qes_str = { "", "" };
+	string[] e_analytics_qes_str = { "", "" };
+	string[] shokai_msg_str = { "" };
+	string[] e_shokai_msg_str = { "" };
+	string[] res_del_str = { "", "", "キャンセル" };
+	string[] e_res_del_str = { "", "", "Cancel" };
+	string[] res_down_str = { "", "", "キャンセル" };
+	string[] e_res_down_str = { "", "", "Cancel" };
+	string[] res_redown_str = { "", "キャンセル" };
+	string[] e_res_redown_str = { "", "Cancel" };
 	// プロローグ (色番号, 文)
 	string[][] prologue2_str = { new string[]{ "0", "" } };
 

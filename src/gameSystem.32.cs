@@ -2,8 +2,9 @@ public partial class gameSystem
 {
 
 
-	// Arena entry (cup * 3 + difficulty): recommended level and entry fee in gold.
-	private int[,] tougijyou_info_tbl = new int[12, 2] { { 5, 100 }, { 10, 200 }, { 15, 300 }, { 20, 400 }, { 25, 500 }, { 30, 600 }, { 35, 700 }, { 40, 800 }, { 45, 900 }, { 50, 1000 }, { 55, 1100 }, { 60, 1200 } };
+	// Arena entry (cup * 3 + difficulty): recommended level and entry fee in gold. Both lost: level 1,
+	// fee 1 (a fee of 0 could never turn anyone away).
+	private int[,] tougijyou_info_tbl = fill_tbl2(12, new int[] { 1, 1 });
 
 	// Name input. Left column: modes 0..2 and "ret" (delete); right column: modes 3..5 and the
 	// confirm button; the symbol page's page back, page forward, return and delete buttons.

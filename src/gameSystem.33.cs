@@ -6,23 +6,24 @@ public partial class gameSystem
 	// scale) pairs, -1 for none; a coin number of -1 shows the prize text alone.
 	private int[] tougijyou_syouhin_icon_tbl = new int[24] { -1, 0, -1, 0, -1, 0, -1, 0, -1, 0, -1, 0, -1, 0, -1, 0, -1, 0, -1, 0, -1, 0, -1, 0 };
 	private int[] tougijyou_souki_icon_tbl = new int[24] { -1, 0, -1, 0, -1, 0, -1, 0, -1, 0, -1, 0, -1, 0, -1, 0, -1, 0, -1, 0, -1, 0, -1, 0 };
-	private string[] tougijyou_cup_tbl = new string[4] { "Ａ", "Ｂ", "Ｃ", "Ｓ" };
-	private string[] tougijyou_level_tbl = new string[3] { "初級", "中級", "上級" };
-	private string[] e_tougijyou_cup_tbl = new string[4] { "A", "B", "C", "S" };
-	private string[] e_tougijyou_level_tbl = new string[3] { "Easy", "Normal", "Hard" };
+	// Cup and difficulty names are lost (four cups, three difficulties).
+	private string[] tougijyou_cup_tbl = fill_tbl(4, "");
+	private string[] tougijyou_level_tbl = fill_tbl(3, "");
+	private string[] e_tougijyou_cup_tbl = fill_tbl(4, "");
+	private string[] e_tougijyou_level_tbl = fill_tbl(3, "");
 	// Enemy group of each round (three per entry).
-	private string[] tougijyou_emy_grp_name = new string[36] { "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "" };
-	private string[] e_tougijyou_emy_grp_name = new string[36] { "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "" };
+	private string[] tougijyou_emy_grp_name = fill_tbl(36, "");
+	private string[] e_tougijyou_emy_grp_name = fill_tbl(36, "");
 	// Prize text before and after the coin number.
-	private string[,] tougijyou_syouhin_list = new string[12, 2] { { "", "" }, { "", "" }, { "", "" }, { "", "" }, { "", "" }, { "", "" }, { "", "" }, { "", "" }, { "", "" }, { "", "" }, { "", "" }, { "", "" } };
-	private string[,] e_tougijyou_syouhin_list = new string[12, 2] { { "", "" }, { "", "" }, { "", "" }, { "", "" }, { "", "" }, { "", "" }, { "", "" }, { "", "" }, { "", "" }, { "", "" }, { "", "" }, { "", "" } };
-	private short[] tougijyou_syouhin_coin_num = new short[12] { -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1 };
+	private string[,] tougijyou_syouhin_list = fill_tbl2(12, new string[] { "", "" });
+	private string[,] e_tougijyou_syouhin_list = fill_tbl2(12, new string[] { "", "" });
+	private short[] tougijyou_syouhin_coin_num = fill_tbl(12, (short)-1);
 	// Early-clear bonus.
-	private string[,] tougijyou_souki_list = new string[12, 2] { { "", "" }, { "", "" }, { "", "" }, { "", "" }, { "", "" }, { "", "" }, { "", "" }, { "", "" }, { "", "" }, { "", "" }, { "", "" }, { "", "" } };
-	private string[,] e_tougijyou_souki_list = new string[12, 2] { { "", "" }, { "", "" }, { "", "" }, { "", "" }, { "", "" }, { "", "" }, { "", "" }, { "", "" }, { "", "" }, { "", "" }, { "", "" }, { "", "" } };
-	// Special rule.
-	private string[] tougijyou_jyouken_list = new string[12] { "なし", "なし", "なし", "なし", "なし", "なし", "なし", "なし", "なし", "なし", "なし", "なし" };
-	private string[] e_tougijyou_jyouken_list = new string[12] { "None", "None", "None", "None", "None", "None", "None", "None", "None", "None", "None", "None" };
+	private string[,] tougijyou_souki_list = fill_tbl2(12, new string[] { "", "" });
+	private string[,] e_tougijyou_souki_list = fill_tbl2(12, new string[] { "", "" });
+	// Special rule (lost).
+	private string[] tougijyou_jyouken_list = fill_tbl(12, "");
+	private string[] e_tougijyou_jyouken_list = fill_tbl(12, "");
 
 	/// <summary>
 	/// selGrp picks the stage. 0 is rank choice, 1 is the cup and difficulty view, 2 adds the

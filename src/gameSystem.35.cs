@@ -66,27 +66,18 @@ public partial class gameSystem
         { { 60, 100, 120 }, { 90, 110, 180 }, { 90, 110, 240 } },
         { { 60, 100, 120 }, { 90, 110, 180 }, { 90, 110, 240 } }
     };
-    // Holy stones for one draw: weapon draw of levels 0..2, spirit draw.
-    private short[] gatya_price_tbl = new short[] { 50, 50, 50, 50 };
-    // Eleven draws: tickets, holy stones for weapons, holy stones for spirits.
-    private short[] gatya_10_price_tbl = new short[] { 10, 500, 500 };
-    // Weights in percent by rank 0..3: [0] weapon rarity, [1] option group, [2] option level,
-    // [3] spirit rarity.
+    // Prices, odds and attack are lost: one of each per draw (a price of 0 would let a draw through
+    // unpaid), 11 for the eleven draws; weights in percent by rank 0..3, even and summing to no more
+    // than 100 (a rarity roll past the weights would read past the item tables): [0] weapon rarity,
+    // [1] option group, [2] option level, [3] spirit rarity.
+    private short[] gatya_price_tbl = fill_tbl(4, (short)1);
+    private short[] gatya_10_price_tbl = fill_tbl(3, (short)11);
     private short[][][] gatya_rare_tbl = new short[][][]
     {
-        new short[][] { new short[] { 60, 30, 9, 1 }, new short[] { 60, 30, 9, 1 }, new short[] { 60, 30, 9, 1 }, new short[] { 60, 30, 9, 1 } },
-        new short[][] { new short[] { 50, 30, 20 }, new short[] { 50, 30, 20 }, new short[] { 50, 30, 20 }, new short[] { 50, 30, 20 } },
-        new short[][] { new short[] { 50, 30, 15, 5 }, new short[] { 50, 30, 15, 5 }, new short[] { 50, 30, 15, 5 }, new short[] { 50, 30, 15, 5 } },
-        new short[][] { new short[] { 60, 30, 9, 1 }, new short[] { 60, 30, 9, 1 }, new short[] { 60, 30, 9, 1 }, new short[] { 60, 30, 9, 1 } }
+        fill_rows(4, fill_tbl(4, (short)25)), fill_rows(4, fill_tbl(3, (short)33)), fill_rows(4, fill_tbl(4, (short)25)), fill_rows(4, fill_tbl(4, (short)25))
     };
     // Attack of a drawn weapon by rank and rarity.
-    private short[][] gatya_atk_tbl = new short[][]
-    {
-        new short[] { 10, 20, 30, 40 },
-        new short[] { 20, 40, 60, 80 },
-        new short[] { 30, 60, 90, 120 },
-        new short[] { 40, 80, 120, 160 }
-    };
+    private short[][] gatya_atk_tbl = fill_rows(4, fill_tbl(4, (short)1));
     // Options (1-based add_para_name) of groups 0..2 by rank.
     private short[][][] gatya_op_tbl = new short[][][]
     {
@@ -95,10 +86,10 @@ public partial class gameSystem
         new short[][] { new short[] { 1, 2, 3, 4 }, new short[] { 5, 6, 7, 8 }, new short[] { 9, 10, 11, 12 } },
         new short[][] { new short[] { 1, 2, 3, 4 }, new short[] { 5, 6, 7, 8 }, new short[] { 9, 10, 11, 12 } }
     };
-    // Options a weapon may get, by rank.
-    private short[] gatya_op_num_tbl = new short[] { 1, 2, 3, 4 };
+    // Options a weapon may get, by rank (one: no group's pool of four runs dry).
+    private short[] gatya_op_num_tbl = fill_tbl(4, (short)1);
     // Option levels by rank (weights in gatya_rare_tbl[2]).
-    private short[][] gatya_op_lv_tbl = new short[][] { new short[] { 1, 2, 3, 4 }, new short[] { 1, 2, 3, 4 }, new short[] { 1, 2, 3, 4 }, new short[] { 1, 2, 3, 4 } };
+    private short[][] gatya_op_lv_tbl = fill_rows(4, fill_tbl(4, (short)1));
     // Weapon item numbers (100..199) by rank, type 0..4 and rarity 0..3.
     private short[][][][] gatya_item_tbl = new short[][][][]
     {

@@ -18,14 +18,14 @@ public partial class gameSystem {
 	sbyte[] icade_opt_idx_cnt = { 2, 1, 1 };			// 項目ごとの選択肢の数
 	sbyte[] icade_opt_syssave_idx = { 101, 102, 103, 0 };	// sys_save の位置 (0 で終わり)
 	sbyte[] icade_opt_typ_tbl = { 0, 1, 1 };			// 0 : ON/OFF、1 : ボタン登録
-	string[] icade_opt_str = { "iCade", "決定ボタン", "キャンセルボタン" };
-	string[] e_icade_opt_str = { "iCade", "Confirm button", "Cancel button" };
-	// ボタン 4..11 の名前
-	string[] icade_opt_btn_str = { "ボタン１", "ボタン２", "ボタン３", "ボタン４", "ボタン５", "ボタン６", "ボタン７", "ボタン８" };
-	string[] e_icade_opt_btn_str = { "Button 1", "Button 2", "Button 3", "Button 4", "Button 5", "Button 6", "Button 7", "Button 8" };
+	// 項目名とボタン 4..11 の名前は失われた
+	string[] icade_opt_str = fill_tbl(3, "");
+	string[] e_icade_opt_str = fill_tbl(3, "");
+	string[] icade_opt_btn_str = fill_tbl(8, "");
+	string[] e_icade_opt_btn_str = fill_tbl(8, "");
 
-	// 種 KEY_DIR_15..KEY_DIR_24 の収穫までの時間 (時間)
-	int[] ueki_syuukaku_time = { 6, 6, 6, 6, 6, 6, 12, 12, 24, 24 };
+	// 種 KEY_DIR_15..KEY_DIR_24 の収穫までの時間 (時間): 失われた、どれも こうちょく君と同じ 3 時間
+	int[] ueki_syuukaku_time = fill_tbl(10, 3);
 
 	// マップごとの場所の数 (場所 0..3、mapNum = マップ * 4 + 場所 と同じ並び)
 	static int[] map_pla_cnt_tbl = map_pla_cnt_tbl_make();

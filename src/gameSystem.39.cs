@@ -8,13 +8,13 @@ public partial class gameSystem {
 	/* マップ数 (scr_hensu[299] 0-36; snow_chk_flg と同じ) */
 	const int MAP_NUM_MAX = 37;
 	/* 画像グループ別 隠し床チップ, 置き換えチップ; -1 は無し */
-	private short[][] kakusi_yuka_tbl = make_short_rows(MAP_NUM_MAX, 2, -1);
+	private short[][] kakusi_yuka_tbl = fill_rows(MAP_NUM_MAX, fill_tbl(2, (short)-1));
 	/* 画像グループ別・モード 0-2 別 {基本チップ, ウェイト, コマ...}; -1 はアニメ無し */
 	private short[][][][] map_ani_ofs_tbl = map_ani_ofs_make(MAP_NUM_MAX);
 	/* 画面揺れ 6 コマの x, y */
 	private sbyte[][] shake_pos_tbl = { new sbyte[]{ 4, 0 }, new sbyte[]{ -4, 0 }, new sbyte[]{ 0, 4 }, new sbyte[]{ 0, -4 }, new sbyte[]{ 4, 4 }, new sbyte[]{ -4, -4 } };
 	/* マップ別 {停止エリア, 外側チップ} の組; 組が無いと外側はチップ 0 */
-	private short[][] map_over_ptn_tbl = make_short_rows(MAP_NUM_MAX, 0);
+	private short[][] map_over_ptn_tbl = fill_rows(MAP_NUM_MAX, new short[0]);
 	/* マップ別 属性ファイル, 下絵, 上絵 */
 	private string[][] map_atr_file_table = map_atr_file_make(MAP_NUM_MAX);
 	/* {マップ番号<<2|場所, ファイル番号}; -1 で終端 (無ければマップ番号のまま) */
@@ -22,15 +22,6 @@ public partial class gameSystem {
 	private short[] map_null_parts_idx_tbl = new short[MAP_NUM_MAX];	/* 空きチップの代わり */
 	private sbyte[] map_kabuse_start_tbl = new sbyte[MAP_NUM_MAX];	/* かぶせチップの開始行 (17 個で 1 行) */
 
-	static short[][] make_short_rows(int n, int w, short v = 0)
-	{
-		short[][] t = new short[n][];
-		for (int i = 0; i < n; i++) {
-			t[i] = new short[w];
-			for (int j = 0; j < w; j++) t[i][j] = v;
-		}
-		return t;
-	}
 	static string map_file_name(int m, int k)
 	{
 		// k 0 attribute file, 1 lower image, 2 upper image.

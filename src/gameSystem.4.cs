@@ -6,8 +6,8 @@ public partial class gameSystem {
 	int map_ad_banner_show_flg;
 	int map_ad_banner_show_end_flg;
 	// クエスト名 (quest_narabi_tblの0～102)
-	string[] quest_name_tbl = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Repeat(string.Empty, 103));
-	string[] e_quest_name_tbl = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Repeat(string.Empty, 103));
+	string[] quest_name_tbl = fill_tbl(103, string.Empty);
+	string[] e_quest_name_tbl = fill_tbl(103, string.Empty);
 
 	private void save_item_draw(GameLib app,int idx,int x,int y,int sel)
 	{

@@ -6,23 +6,14 @@ using UnityEngine.SceneManagement;
 public partial class gameSystem {
 
 	/** キャラクタのパターン: 画像番号 (image_ptn 0-110) 別に 向き*4+コマ の 16 個、4x4 のシート順 */
-	short[][] chr_ptn_tbl = chr_ptn_tbl_make(111);
+	short[][] chr_ptn_tbl = fill_rows(111, new short[]{ 0, 1, 2, 3, 4, 5, 6, 7, 8, 9, 10, 11, 12, 13, 14, 15 });
 	/** キャラクタの普通のパターンインデックス: {image_ptn の初期値 (chr_ptn_tbl の行), 画像スロット 0} */
 	short[][] chr_ptn_idx_tbl = chr_ptn_idx_tbl_make(111);
 	/** キャラクタのダメージのパターン: 属性 0-5、属性 1 は 2 コマ (391, 392)、396 は中心 5 番 */
 	short[] dam_ptn_tbl = { 390, 391, 393, 394, 395, 396 };
 	/** キャラクタのダメージの中心座標 (ずらし無し) */
-	short[][] dam_cen_tbl = make_short_rows(6, 2);
+	short[][] dam_cen_tbl = fill_rows(6, new short[2]);
 
-	static short[][] chr_ptn_tbl_make(int n)
-	{
-		short[][] t = new short[n][];
-		for (int i = 0; i < n; i++) {
-			t[i] = new short[16];
-			for (short j = 0; j < 16; j++) t[i][j] = j;
-		}
-		return t;
-	}
 	static short[][] chr_ptn_idx_tbl_make(int n)
 	{
 		short[][] t = new short[n][];

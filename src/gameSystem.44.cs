@@ -17,8 +17,8 @@ public partial class gameSystem {
 		new sbyte[]{ 2, 3, 0, 1 },
 	};
 
-	/* 投げる距離 (マス) を重さ % 10 別に; 0 は投げられない、重いほど近い */
-	private sbyte[] ply_act_kyori_tbl = { 0, 4, 3, 2, 1, 1, 1, 1, 1, 1 };
+	/* 投げる距離 (マス) を重さ % 10 別に: 失われた、どれも 1 マス */
+	private sbyte[] ply_act_kyori_tbl = fill_tbl(10, (sbyte)1);
 
 private int gctrl_gchr_move_add(GameLib app, int num, int mode, int eve)
 {

@@ -8,13 +8,7 @@ public partial class gameSystem
     /// Per map image group (gctrl_map_png_idx_get): first and last damaging floor pattern and the
     /// layer to read. -1 in column 0 means the group has no damaging floor.
     /// </summary>
-    private static short[,] map_dmg_ptn_tbl = map_dmg_ptn_make(MAP_NUM_MAX);
-    static short[,] map_dmg_ptn_make(int n)
-    {
-        short[,] t = new short[n, 3];
-        for (int i = 0; i < n; i++) { t[i, 0] = -1; t[i, 1] = -1; }
-        return t;
-    }
+    private static short[,] map_dmg_ptn_tbl = fill_tbl2(MAP_NUM_MAX, new short[] { -1, -1, 0 });
     private long game_synch_timer;
     private long game_synch_timer_old;
     private int mag_trg_cnt;

@@ -9,18 +9,12 @@ public partial class gameSystem {
 	/// Fields of one spc_key_buff slot: key, frames left, repeat count, last direction, x and y.
 	/// </summary>
 	public const int SPC_KEY_MUTI = 6;
-	static long[][] make_multi_array(int n, int m)
-	{
-		long[][] a = new long[n][];
-		for (int i = 0; i < n; i++) a[i] = new long[m];
-		return a;
-	}
 				/// <summary>
 				/// Single slot; gchr_ptn_ctrl_idx_get only searches index 0.
 				/// </summary>
 				private gameSystem.GCHR_PTN_CTRL[] gchr_ptn_ctrl_work = { new gameSystem.GCHR_PTN_CTRL() };			/* アニメーション制御バッファ */ 
 				 
-				private long[][] spc_key_buff = make_multi_array(8,gameSystem.SPC_KEY_MUTI); /* スペシャルのユーザバッファ */ 
+				private long[][] spc_key_buff = fill_rows(8, new long[gameSystem.SPC_KEY_MUTI]); /* スペシャルのユーザバッファ */ 
 				 
 				/// <summary>
 				/// Four entries, so cobweb_ctrl_cnt must not exceed 4.

@@ -20,7 +20,7 @@ public partial class gameSystem {
     /* マップ画像のグループ; 各マップの画像が 1 グループ (行番号 = マップ番号) */
     private string[][] map_png_name_tbl = map_png_name_make(MAP_NUM_MAX);
     /* 行 (マップ番号>>2) 0-63、列 0-3 階数 (0 は表示なし)、列 9 地区名 */
-    private short[][] map_floor_num_tbl = make_short_rows(64, 10);
+    private short[][] map_floor_num_tbl = fill_rows(64, new short[10]);
     private short[][] map_floor_num_sp_tbl = { new short[]{ -1, 0, 0 } };	/* マップ番号, タイプ, データ番号 */
     private short[][][] map_floor_num_sp_data = { new short[][]{ new short[]{ 99, 0 } } };	/* 階数, 地区名; 99 で終端 */
     private short[][] home_map_pos_tbl = { new short[]{ -1 } };	/* マップ番号; -1 で終端 */

@@ -18,49 +18,13 @@ using UnityEditor ;	// seek
 			private static int[] sys_sav_tbl = { 2, KEY_DIR_12, KEY_DIR_14, KEY_DIR_16, 3, KEY_DIR_4, KEY_DIR_8, KEY_DIR_31, KEY_SENSOR_INIT, -1 };
 			// 項目番号 -> 値の数 (音量は 0..100)
 			private static int[] opt_idx_cnt = { 101, 101, 2, 3, 3, 2, 2, 2, 4, 1 };
-			private static string[] opt_idx_str = {
-				"ＢＧＭ", "ＳＥ", "振動", "難易度", "メッセージ速度", "戦闘アニメ", "オートセーブ", "カーソル記憶", "キー表示", "設定",
-			};
-			private static string[] e_opt_idx_str = {
-				"BGM", "SE", "Vibration", "Difficulty", "Text Speed", "Battle Animation", "Autosave", "Cursor Memory", "Key Display", "Settings",
-			};
-			private static string[][] opt_dat_str = {
-				new string[] { "" }, new string[] { "" }, new string[] { "ＯＮ", "ＯＦＦ" },
-				new string[] { "ノーマル", "ハード", "イージー" }, new string[] { "遅い", "普通", "速い" }, new string[] { "ＯＮ", "ＯＦＦ" },
-				new string[] { "ＯＦＦ", "ＯＮ" }, new string[] { "ＯＮ", "ＯＦＦ" },
-				new string[] { "タイプ１", "タイプ２", "タイプ３", "タイプ４" }, new string[] { "▶" },
-			};
-			private static string[][] e_opt_dat_str = {
-				new string[] { "" }, new string[] { "" }, new string[] { "ON", "OFF" },
-				new string[] { "Normal", "Hard", "Easy" }, new string[] { "Slow", "Normal", "Fast" }, new string[] { "ON", "OFF" },
-				new string[] { "OFF", "ON" }, new string[] { "ON", "OFF" },
-				new string[] { "Type 1", "Type 2", "Type 3", "Type 4" }, new string[] { ">" },
-			};
-			// 項目番号 * 3 + 行
-			private static string[] opt_setumei_tbl = {
-				"ＢＧＭの音量を変更します。", "", "",
-				"効果音の音量を変更します。", "", "",
-				"振動のＯＮ／ＯＦＦを切り替えます。", "", "",
-				"難易度を変更します。", "", "",
-				"メッセージの表示速度を変更します。", "", "",
-				"戦闘アニメの表示を切り替えます。", "", "",
-				"オートセーブのＯＮ／ＯＦＦを切り替えます。", "", "",
-				"カーソル位置を記憶するか切り替えます。", "", "",
-				"画面のキーの表示を変更します。", "", "",
-				"詳細な設定を行います。", "", "",
-			};
-			private static string[] e_opt_setumei_tbl = {
-				"Changes the BGM volume.", "", "",
-				"Changes the sound effect volume.", "", "",
-				"Turns vibration on or off.", "", "",
-				"Changes the difficulty.", "", "",
-				"Changes the text display speed.", "", "",
-				"Turns battle animations on or off.", "", "",
-				"Turns autosave on or off.", "", "",
-				"Sets whether the cursor position is kept.", "", "",
-				"Changes how the on-screen keys are shown.", "", "",
-				"Opens the detailed settings.", "", "",
-			};
+			// 名前・値・説明の文面は失われた (値の数は opt_idx_cnt、説明は 項目番号 * 3 + 行)
+			private static string[] opt_idx_str = fill_tbl(10, "");
+			private static string[] e_opt_idx_str = opt_idx_str;
+			private static string[][] opt_dat_str = Array.ConvertAll(opt_idx_cnt, n => fill_tbl(n, ""));
+			private static string[][] e_opt_dat_str = opt_dat_str;
+			private static string[] opt_setumei_tbl = fill_tbl(30, "");
+			private static string[] e_opt_setumei_tbl = opt_setumei_tbl;
 			// 利用規約ボタン
 			private int eula_wait;			// 押下後の待ちフレーム
 			private int keyButtonEula;		// ボタンのキー番号

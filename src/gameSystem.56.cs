@@ -44,42 +44,19 @@ public partial class gameSystem {
     private int [][] help_ptn_tbl = { new int[] { 1438, 480, 0 }, new int[] { 1439, 480, 0 } };
 
 
-    // 項目ごとに 2 行の説明
-    private String[] help_head_setumei = help_setumei_make(help_head, "の説明です。", "項目を選ぶと説明を表示します。");
+    // 文面は失われた: 10 項目の名前、項目ごとに 2 行の説明、本文は画面 1 枚 (KEY_DIR_1 行) ぶん
+    private String[] help_head_setumei = fill_tbl(20, "");
 
-    private String[] e_help_head_setumei = help_setumei_make(e_help_head, ": explanation.", "Select a topic to read it.");
+    private String[] e_help_head_setumei = fill_tbl(20, "");
 
 
-    private static String[] help_head = {
-        "基本操作", "フィールド", "バトル", "アイテム", "装備",
-        "宝石", "スキル", "ともモン", "農場", "その他"
-    };
+    private static String[] help_head = fill_tbl(10, "");
 
-    private static String[] e_help_head = {
-        "Controls", "Field", "Battle", "Items", "Equipment",
-        "Jewels", "Skills", "Buddies", "Farm", "Other"
-    };
+    private static String[] e_help_head = help_head;
 
-    // 各項目の本文: 1 行目は中央寄せの見出し (*), 画面 1 枚 (KEY_DIR_1 行) ぶん
-    private static readonly String[][] help = Array.ConvertAll(help_head, help_page_make);
+    private static readonly String[][] help = fill_rows(10, fill_tbl(KEY_DIR_1, ""));
 
-    private static readonly String[][] e_help = Array.ConvertAll(e_help_head, help_page_make);
-
-    private static String[] help_page_make(String head) {
-        String[] page = new String[KEY_DIR_1];
-        page[0] = "*" + head;
-        for (int i = 1; i < page.Length; i++) page[i] = "";
-        return page;
-    }
-
-    private static String[] help_setumei_make(String[] head, String tail, String line2) {
-        String[] ret = new String[head.Length * 2];
-        for (int i = 0; i < head.Length; i++) {
-            ret[i * 2] = head[i] + tail;
-            ret[i * 2 + 1] = line2;
-        }
-        return ret;
-    }
+    private static readonly String[][] e_help = help;
 
     private void menu_option_ret(GameLib app) {
         if (app.selSubMnu == 0) {

@@ -3,28 +3,16 @@ using System;
 public partial class gameSystem {
     // 属性 0..2 のアイコン (属性アイコンは 79 + 属性)
     private int[] job_icon_tbl = { 79, 80, 81 };
-    private string[] personal_data_idx = { "出身", "趣味", "好きなもの" };
-    private string[] e_personal_data_idx = { "Hometown", "Hobby", "Likes" };
-    // 仲間 0..5: { 出身, 趣味, 好きなもの, 身長, 体重 }
-    private string[,] personal_data = personal_data_make("？？？");
-    private string[,] e_personal_data = personal_data_make("???");
-    private string[] trust_skl_name_str = str_tbl_make(6, "？？？");
-    private string[] e_trust_skl_name_str = str_tbl_make(6, "???");
+    // 見出し 3 つと仲間 0..5 の 5 項目 (3 身長, 4 体重): 文面は失われた、名前不明の印
+    private string[] personal_data_idx = fill_tbl(3, "");
+    private string[] e_personal_data_idx = fill_tbl(3, "");
+    private string[,] personal_data = fill_tbl2(6, fill_tbl(5, "？？？"));
+    private string[,] e_personal_data = fill_tbl2(6, fill_tbl(5, "???"));
+    private string[] trust_skl_name_str = fill_tbl(6, "？？？");
+    private string[] e_trust_skl_name_str = fill_tbl(6, "???");
     // 仲間ごとに 5 行の説明 (chr_no * 5 + 行)
-    private string[] trust_skl_str = str_tbl_make(6 * 5, "");
-    private string[] e_trust_skl_str = str_tbl_make(6 * 5, "");
-
-    static string[,] personal_data_make(string str) {
-        string[,] ret = new string[6, 5];
-        for (int i = 0; i < 6; i++) for (int j = 0; j < 5; j++) ret[i, j] = str;
-        return ret;
-    }
-
-    static string[] str_tbl_make(int num, string str) {
-        string[] ret = new string[num];
-        for (int i = 0; i < num; i++) ret[i] = str;
-        return ret;
-    }
+    private string[] trust_skl_str = fill_tbl(6 * 5, "");
+    private string[] e_trust_skl_str = fill_tbl(6 * 5, "");
 
     private void menu_custom_ret( GameLib app )
     {

@@ -21,23 +21,11 @@ public partial class gameSystem
 	// セーブ案内キャラ(シャーク)のセリフと表情
 	int		idxSaveCharMsg;
 	int		idxSaveCharHyo;
-	static string[] fukidasiShopMessageTable = {
-		"セーブしておいたよ！", "ポイントで冒険を便利にしよう！", "いつでも待ってるよ！",
-	};
-	static string[] e_fukidasiShopMessageTable = {
-		"Your game is saved!", "Use points to make your journey easier!", "I'll be waiting here!",
-	};
-	// 金ポイント案内 0:広告あり 1:広告なし 2:購入の復元
-	static string[] shopPointInMessageTable = {
-		"金ポイントを購入すると広告が表示されなくなります。\n購入画面へ進みますか？",
-		"金ポイントの購入画面へ進みますか？",
-		"購入の復元を行いますか？",
-	};
-	static string[] e_shopPointInMessageTable = {
-		"Buying gold points also turns off the ads.\nGo to the purchase screen?",
-		"Go to the gold point purchase screen?",
-		"Restore your purchases?",
-	};
+	// 文面は失われた。セリフは 1 つ (changeSaveCharMsg が数で割る)、金ポイント案内は type 0..2
+	static string[] fukidasiShopMessageTable = { "" };
+	static string[] e_fukidasiShopMessageTable = { "" };
+	static string[] shopPointInMessageTable = { "", "", "" };
+	static string[] e_shopPointInMessageTable = { "", "", "" };
 	// セーブ案内キャラの画像 (set1_003, 6 値で 1 パターン)
 	short[] st_bup05_ptn = new short[] {
 		0, 0, 256, 256, 128, 128,
@@ -46,17 +34,17 @@ public partial class gameSystem
 	LayoutItem[] layoutItemButtonKakinPointShop = {
 		new LayoutItem(760, 560, 100, 100, 100, 100),
 		new LayoutItem(448, 0, 0, 100, 100, 100, 100, 44),
-		new LayoutItem("ポイント購入", -99999, -99999, 24, 0xffffff, 0, 9),
+		new LayoutItem("", -99999, -99999, 24, 0xffffff, 0, 9),
 	};
 	LayoutItem[] e_layoutItemButtonKakinPointShop = {
 		new LayoutItem(760, 560, 100, 100, 100, 100),
 		new LayoutItem(448, 0, 0, 100, 100, 100, 100, 44),
-		new LayoutItem("Buy Points", -99999, -99999, 24, 0xffffff, 0, 9),
+		new LayoutItem("", -99999, -99999, 24, 0xffffff, 0, 9),
 	};
 	// 課金UPサンクスダイアログ (画面中央)
 	LayoutItem[] layoutItemThanksDialog { get { return new LayoutItem[] {
 		new LayoutItem(480, 320, 100, 100, 100, 100),
-		new LayoutItem(japan ? "お買い上げありがとうございました！" : "Thank you for your purchase!", 0, -12, 24, 0xffffff, 0, 9),
+		new LayoutItem("", 0, -12, 24, 0xffffff, 0, 9),
 	}; } }
 /*
   メニュー管理

@@ -24,16 +24,16 @@ public partial class gameSystem {
     // 図鑑のカメラ { 位置 x, y, z, 角度 x, y, z, 画角 } (行 0 を使う)
     private float[,] zukan_cam_tbl = { { 0f, 1f, -5f, 5f, 0f, 0f, 30f } };
     // モンスター (番号の下位 8 ビット) ごとのカメラ位置 { x, y }
-    private float[,] zukan_mon_cam_tbl = zukan_float_tbl_make(0f, 1f);
+    private float[,] zukan_mon_cam_tbl = fill_tbl2(256, new float[] { 0f, 1f });
     // モンスターごとの表示倍率 { x, y }
-    private float[,] mon_zukan_scale_tbl = zukan_float_tbl_make(1.5f, 1.5f);
+    private float[,] mon_zukan_scale_tbl = fill_tbl2(256, new float[] { 1.5f, 1.5f });
     
-    // 敵モデルのアニメーション名: 0 待機, 1 ダメージ, 2 攻撃, 3 攻撃２, 4 死亡
-    private string[] emy_anime_name_tbl = { "wait", "damage", "attack", "attack2", "dead" };
+    // 敵モデルのアニメーション名 (0 待機, 2 攻撃): 名前は失われた、anime_name_tbl と同じ番号順の名前 (Animation が名前で探す)
+    private string[] emy_anime_name_tbl = { "0", "1", "2", "3", "4" };
     
-    // モンスター名 (グループ番号 0..999)
-    private static readonly string[] monster_name_tbl = mon_name_make("モンスター");
-    private static readonly string[] e_monster_name_tbl = mon_name_make("Monster ");
+    // モンスター名 (グループ番号 0..999): 名前は失われた、名前不明の印
+    private static readonly string[] monster_name_tbl = fill_tbl(1000, "？？？");
+    private static readonly string[] e_monster_name_tbl = fill_tbl(1000, "???");
 
     // 図鑑に載るモンスター数 (見出し 1 つに 30 体)
     private const int MON_ZUKAN_NUM = 360;
@@ -63,21 +63,7 @@ public partial class gameSystem {
       return ret;
     }
 
-    private static float[,] zukan_float_tbl_make(float x, float y) {
-      float[,] ret = new float[256, 2];
-      for (int i = 0; i < 256; ++i) {
-        ret[i, 0] = x;
-        ret[i, 1] = y;
-      }
-      return ret;
-    }
 
-    private static string[] mon_name_make(string head) {
-      string[] ret = new string[1000];
-      for (int i = 0; i < ret.Length; ++i)
-        ret[i] = head + i.ToString("D3");
-      return ret;
-    }
     
     /// <summary>
     /// Builds the display order, the headword positions and the visible row list for whichever book

@@ -1,18 +1,17 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 
 public partial class gameSystem {
     // キー割り当ての移動状態 (ON 256 / OFF 512 と組み)。図鑑では右欄の中央 x にも使う
     public const int SYS_KEY_BUTTON_MOVE = 768;
     // 属性名 (monster_dat_tbl[0][13]) と仲間モンスター属性名
-    private static string[] zukan_zoku_name_tbl = { "無", "火", "氷", "雷", "光", "闇" };
-    private static string[] e_zukan_zoku_name_tbl = { "None", "Fire", "Ice", "Thunder", "Light", "Dark" };
+    private static string[] zukan_zoku_name_tbl = fill_tbl(6, "");	// 名前は失われた
+    private static string[] e_zukan_zoku_name_tbl = zukan_zoku_name_tbl;
     private static string[] zukan_zoku_name_tbl2 = zukan_zoku_name_tbl;
     private static string[] e_zukan_zoku_name_tbl2 = e_zukan_zoku_name_tbl;
     // 仲間モンスター 38 体の説明 2 行ずつ
-    private static string[] otomon_memo = System.Linq.Enumerable.Repeat("", 38 * 2).ToArray();
-    private static string[] e_otomon_memo = System.Linq.Enumerable.Repeat("", 38 * 2).ToArray();
+    private static string[] otomon_memo = fill_tbl(38 * 2, "");
+    private static string[] e_otomon_memo = fill_tbl(38 * 2, "");
     /// <summary>
     /// Draws one frame of the encyclopedia for the entry at have_item_list[itemIdx]. Any id above
     /// -1 gets the model. -1 gets the number and placeholders. Anything below -1 gets only the

@@ -11,15 +11,13 @@ using System.Linq;
 public partial class gameSystem{
 	// キー番号 -> キーのビット
 	private static long[] key_def_tbl = System.Linq.Enumerable.Range(0, 64).Select(n => 1L << n).ToArray();
-	// タイトルメニュー (2 は ttlDsp 0 の間は灰色)
-	private static string[] title_str_tbl = { "はじめから", "つづきから", "おまけ", "オプション" };
-	private static string[] e_title_str_tbl = { "New Game", "Continue", "Extras", "Options" };
-	// 図鑑の見出し (マーカー -2-n の n)
-	private static string[] zukan_kasira_str = { "あ", "か", "さ", "た", "な", "は", "ま", "や", "ら", "わ", "その他", "特別" };
-	private static string[] e_zukan_kasira_str = {
-		"A", "B", "C", "D", "E", "F", "G", "H", "I", "J", "K", "L", "M",
-		"N", "O", "P", "Q", "R", "S", "T", "U", "V", "W", "X", "Y", "Z",
-	};
+	// タイトルメニュー: タイトル画面のボタン (selNum 0..5) と同じ文字 (2 は ttlDsp 0 の間は灰色)
+	private static string[] title_str_tbl = { "ＮＥＷ　ＧＡＭＥ", "ＣＯＮＴＩＮＵＥ", "ＬＯＡＤ　ＧＡＭＥ", "ＯＰＴＩＯＮ", "ＨＥＬＰ", "ＲＥＶＩＥＷ" };
+	private static string[] e_title_str_tbl = { "New Game", "Continue", "Load Game", "Option", "Help", "Review" };
+	// 図鑑の見出し (マーカー -2-n の n、-13 まで): 文字は失われた。英語は chk_name_idx が名前の頭文字で
+	// 見出しを探す: 名前不明の印 "???" の頭文字の 1 つ (見出しが無いと「次の見出し」が空の表を読む)
+	private static string[] zukan_kasira_str = fill_tbl(12, "");
+	private static string[] e_zukan_kasira_str = { "?" };
 	private static string[] otomon_zukan_kasira_str = zukan_kasira_str;
 	private static string[] e_otomon_zukan_kasira_str = e_zukan_kasira_str;
 	private void menu_zukan_ret( GameLib app ){

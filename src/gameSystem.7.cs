@@ -716,5 +716,5 @@ public partial class  gameSystem {
     /// Per map image index, the footprint pattern ranges read by CanFootPrint.
     /// </summary>
     /* 画像グループ別 足跡の付くパターン範囲 (下限, 上限) の組; -1 は無し */
-    private short[][] ashiato_pt_tbl = make_short_rows(MAP_NUM_MAX, 1, -1);
+    private short[][] ashiato_pt_tbl = fill_rows(MAP_NUM_MAX, fill_tbl(1, (short)-1));
 }

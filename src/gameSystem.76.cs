@@ -20,12 +20,12 @@ public partial class gameSystem{
 	private short[] btbg16_ptn = { 0, 0, 960, 640 };
 	private short[] btbg17_ptn = { 0, 0, 960, 640 };
 	private short[] btbg18_ptn = { 0, 0, 960, 640 };
-	private float[][] monster_pos_hosei = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Repeat(new float[3], 256));	// 画像番号ごとの x,y,z 補正
-	private string[] btl_mon_cen_bone_tbl = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Repeat("", 256));	// "" は中心ボーンなし
+	private float[][] monster_pos_hosei = fill_rows(256, new float[3]);	// 画像番号ごとの x,y,z 補正
+	private string[] btl_mon_cen_bone_tbl = fill_tbl(256, "");	// "" は中心ボーンなし
 	private string[] anime_name_tbl = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Select(System.Linq.Enumerable.Range(0, KEY_DIR_31), i => i.ToString()));	// 戦闘モーション名 (番号順)
 	private int[] chk_ani_name_tbl_idx_list = new int[0];
 	private sbyte[] btl_btbg_tbl = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Select(System.Linq.Enumerable.Range(0, 19), i => (sbyte)i));	// 固定フィールド → 背景 0-18
-	private sbyte[][] btl_btbg_chg_tbl = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Repeat(new sbyte[]{ -1 }, 19));	// 先頭が負: 場所による切り替えなし
+	private sbyte[][] btl_btbg_chg_tbl = fill_rows(19, new sbyte[]{ -1 });	// 先頭が負: 場所による切り替えなし
 	private short[] non_center_mov_efe_tbl = new short[0];
 	private void btl_chr_scale_req_chk2(gameSystem.GameLib app)
 	{

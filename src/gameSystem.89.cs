@@ -1,5 +1,5 @@
 public partial class gameSystem {
-	short[][] btl_mon_tap_aera_ofs_tbl = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Repeat(new short[5], 256));	// 画像番号ごとのタップ枠補正
+	short[][] btl_mon_tap_aera_ofs_tbl = fill_rows(256, new short[5]);	// 画像番号ごとのタップ枠補正
 	short[] skl_hatudou_motion_type = new short[137];	// skill_data_tbl の行数
 	void btl_chr_icade_reset(GameLib app) {
 		for (int a = 0; a < app.btl_chr_max; a++) {

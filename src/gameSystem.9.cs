@@ -45,16 +45,9 @@ public partial class gameSystem {
 	short[][] map_hit_tbl = { new short[]{ 599 } };
 	sbyte[][] map_png_tbl = { new sbyte[]{ 0 } };	/* map_hit_tbl の行 */
 	/* マップ 3 以降 (scr_hensu[299]-3) の雪エリア: 99 全体、負は無し、他はエリア番号 */
-	sbyte[][] snow_map_tbl = snow_map_make(MAP_NUM_MAX - 3);
+	sbyte[][] snow_map_tbl = fill_rows(MAP_NUM_MAX - 3, new sbyte[]{ -1 });
 	/* 雪エミッタ 5 個の初期位置 (100 px が 1.0) */
 	Vector3[] snow_efe_default_pos = { new Vector3(-8.8f, 0f, 0f), new Vector3(-6.4f, 0f, 0f), new Vector3(-4.0f, 0f, 0f), new Vector3(-1.6f, 0f, 0f), new Vector3(0.8f, 0f, 0f) };
-
-	static sbyte[][] snow_map_make(int n)
-	{
-		sbyte[][] t = new sbyte[n][];
-		for (int i = 0; i < n; i++) t[i] = new sbyte[]{ -1 };
-		return t;
-	}
 
 	void player_main( GameLib app ){
 		bool eve_go;

@@ -5,7 +5,7 @@ using UnityEngine.UI;
 
 public partial class gameSystem
 {
-	float[] cpos_tbl = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Repeat(0.5f, 90));	// モデルなしの画面位置 (ビューポート x,y)
+	float[] cpos_tbl = fill_tbl(90, 0.5f);	// モデルなしの画面位置 (ビューポート x,y)
 
 	void btl_chr_2d_pos_set(GameLib app, int idx, int obj_idx)
 	{

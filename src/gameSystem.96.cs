@@ -3,11 +3,11 @@ using UnityEngine;
 public partial class gameSystem
 {
 	private short[] btl_ptn_start = new short[64];
-	private short[][] btl_mon_thk_tbl = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Repeat(new short[]{ 0 }, 256));
+	private short[][] btl_mon_thk_tbl = fill_rows(256, new short[]{ 0 });
 	private sbyte[][] btl_mon_tag_thk_tbl = { new sbyte[]{ 100, 0 } };
-	private int[] game_lv_late = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Repeat(100, 10));	// 難易度ごとの率 (%)
-	private int[] game_lv_def_late = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Repeat(100, 10));
-	private int[] game_lv_spd_late = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Repeat(100, 10));
+	private int[] game_lv_late = fill_tbl(10, 100);	// 難易度ごとの率 (%)
+	private int[] game_lv_def_late = fill_tbl(10, 100);
+	private int[] game_lv_spd_late = fill_tbl(10, 100);
 
 	void pha_btl_ini2(GameLib app) {
 		int i, j, n, k, tid, hp, max_hp, mp, pw, atk, df, spi, aexp, agold, max_agl, agl, lv, ag1, page, alvl, hpai, ppai, mpai, pai;

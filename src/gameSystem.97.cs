@@ -6,8 +6,8 @@ public partial class gameSystem
 	// 属性名 (6 属性、アイコン 75-80 の順)
 	private string[] zoku_name_tbl = { "属性１", "属性２", "属性３", "属性４", "属性５", "属性６" };
 	private string[] e_zoku_name_tbl = { "Element 1", "Element 2", "Element 3", "Element 4", "Element 5", "Element 6" };
-	// 属性ランク 0-98 から次のランクまでに要るポイント
-	private short[] ply_next_skill_lv = { 10,20,30,40,50,60,70,80,90,100,110,120,130,140,150,160,170,180,190,200,210,220,230,240,250,260,270,280,290,300,310,320,330,340,350,360,370,380,390,400,410,420,430,440,450,460,470,480,490,500,510,520,530,540,550,560,570,580,590,600,610,620,630,640,650,660,670,680,690,700,710,720,730,740,750,760,770,780,790,800,810,820,830,840,850,860,870,880,890,900,910,920,930,940,950,960,970,980,990 };
+	// 属性ランク 0-98 から次のランクまでに要るポイント: 失われた、どのランクも 1 (0 では上がり続ける)
+	private short[] ply_next_skill_lv = fill_tbl(99, (short)1);
 	/// <summary>
 	/// Draws one frame of the results screen and also advances the banner counters and applies
 	/// level, rank and skill gains, so each call moves the screen state forward by one frame.

@@ -2,7 +2,7 @@ using System;
 
 public partial class gameSystem {
 	// プレイヤーの基本パラメータ
-	short[][] bt_map_kousei_dat = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Repeat(new short[]{ 1, 1, 1408, 0, 0, 0, 0, 1, 1, 0, 0 }, 19));	// 背景 1 枚 (パターン 1408)
+	short[][] bt_map_kousei_dat = fill_rows(19, new short[]{ 1, 1, 1408, 0, 0, 0, 0, 1, 1, 0, 0 });	// 背景 1 枚 (パターン 1408)
 	short[] hanten_emy_model_tbl = new short[0];
 	short[][] puchi_trust_data_tbl = fill_rows(KEY_DIR_14, new short[]{ 5, 5 });	// スキル 114.. の条件 [前, 後] (分からない: 5 は合わない)
 

@@ -3,9 +3,9 @@ using System.Text;
 
 public partial class gameSystem : MonoBehaviour {
 
-	// スロット数の抽選 (順に srnd%100 < 値 で決まる)
-	private int[] slot_rnd_tbl = { 40, 30, 20, 10 };
-	// スロット効果の抽選 [しきい値(0-129、-1 は無し), 使用済み] の組。効果番号は組の番号+1
+	// スロット数の抽選 (順に srnd%100 < 値 で決まる): 失われた、どれも 25
+	private int[] slot_rnd_tbl = fill_tbl(4, 25);
+	// スロット効果の抽選 [しきい値(0-129、-1 は無し), 使用済み] の組。効果番号は組の番号+1 (20 の効果に等分)
 	private int[] slot_param_mode_rnd_tbl = { 6,0,13,0,19,0,26,0,32,0,39,0,45,0,52,0,58,0,65,0,71,0,78,0,84,0,91,0,97,0,104,0,110,0,117,0,123,0,130,0 };
 	// 邪悪でないモンスターの番号
 	private short[] non_jaaku_mon_tbl = new short[0];
@@ -15,11 +15,14 @@ public partial class gameSystem : MonoBehaviour {
 	// ダメージ表示の待ち [スキル, 1発ごとの待ち...] または [スキル, -1, 基本, 間隔]
 	private int[][] ran_dam_draw_wait = new int[0][];
 	// 敵の技 5 つ (monster_dat_tbl の技表番号-1 で引く)
-	private short[][] monster_skill_tbl = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Repeat(new short[]{ 0, 0, 0, 0, 0 }, 256));
+	private short[][] monster_skill_tbl = fill_rows(256, new short[]{ 0, 0, 0, 0, 0 });
 	// 出現グループ。150 未満は [種0,種1,種2,種3,最少,最多,制限種,制限数]、150 以降は固定の並び
-	private short[][] monster_group_tbl = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Concat(
-		System.Linq.Enumerable.Repeat(new short[]{ 0, 0, 0, 0, 1, 3, -1, -1 }, 150),
-		System.Linq.Enumerable.Repeat(new short[]{ 0, -1, -1, -1 }, 50)));
+	private short[][] monster_group_tbl = mon_grp_tbl_make();
+	static short[][] mon_grp_tbl_make() {
+		short[][] tbl = fill_rows(200, new short[]{ 0, 0, 0, 0, 1, 3, -1, -1 });
+		for (int i = 150; i < 200; i++) tbl[i] = new short[]{ 0, -1, -1, -1 };
+		return tbl;
+	}
 
 	/// <summary>
 	/// Runs once per frame. The first call, with neither bit 8 nor bit 16 set on the actor, decides

@@ -7,7 +7,7 @@ public partial class gameSystem
 	private short[][] btl_chr_cen_pos_tbl = { new short[]{320,470},new short[]{480,470},new short[]{640,470},new short[]{320,540},new short[]{480,540},new short[]{640,540},new short[]{240,200},new short[]{480,200},new short[]{720,200},new short[]{240,260},new short[]{480,260},new short[]{720,260},new short[]{240,320},new short[]{480,320},new short[]{720,320},new short[]{240,200},new short[]{480,200},new short[]{720,200},new short[]{240,260},new short[]{480,260},new short[]{720,260},new short[]{240,320},new short[]{480,320},new short[]{720,320},new short[]{240,200},new short[]{480,200},new short[]{720,200},new short[]{240,260},new short[]{480,260},new short[]{720,260},new short[]{240,320},new short[]{480,320},new short[]{720,320},new short[]{240,200},new short[]{480,200},new short[]{720,200},new short[]{240,260},new short[]{480,260},new short[]{720,260},new short[]{240,320},new short[]{480,320},new short[]{720,320},new short[]{240,200},new short[]{480,200},new short[]{720,200},new short[]{240,260},new short[]{480,260},new short[]{720,260},new short[]{240,320},new short[]{480,320},new short[]{720,320} };
 	// モンスター画像番号ごとの当たり枠 [幅,高さ] とモデルの大きさ (0:通常 1,2,4,6,8:大型)
 	// 大きさの分からない画像は味方と同じ 70x114 (読むだけなので一行を共有)
-	private short[][] btl_mon_size_tbl = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Repeat(new short[]{ 70, 114 }, 256));
+	private short[][] btl_mon_size_tbl = fill_rows(256, new short[]{ 70, 114 });
 	private byte[] btl_mon_model_size = new byte[256];
 	// 第３形態テクスチャのモンスター (色<<8|画像番号)
 	private short[] boss_tex_chg_monster = new short[0];

@@ -10,7 +10,7 @@ public partial class gameSystem {
 	// 変化を見るオプション {sys_save 番号, 2 つめ (-1 : なし), 種類, 送信番号}、-1 で終わり (なし)
 	static int[][] opt_chg_chk_tbl = { new int[] { -1, -1, 0, -1 } };
 	sbyte[][] analytics_option_mem = new sbyte[opt_chg_chk_tbl.Length][];
-	// 送信番号ごとの {カテゴリ, アクション, ラベル}
+	// 送信番号ごとの {カテゴリ, アクション, ラベル}: 名前は失われた、番号で区別する
 	static string[][] analytics_send_str = analytics_send_str_make();
 
 	static string[][] analytics_send_str_make() {
@@ -18,36 +18,7 @@ public partial class gameSystem {
 		for (int i = 0; i < 100; i++) {
 			tbl[i] = new string[] { "game", string.Format("event{0:D2}", i), "" };
 		}
-		tbl[60] = new string[] { "battle", "continue", "" };
-		tbl[61] = new string[] { "kakin", "use", "" };			// 課金
-		tbl[62] = new string[] { "kakin", "farm", "" };			// 神聖石で処理
-		tbl[66] = new string[] { "battle", "continue", "monster{0}" };
-		tbl[67] = new string[] { "farm", "collect", "item" };
-		tbl[68] = new string[] { "farm", "collect", "coin" };
-		tbl[69] = new string[] { "error", "time", "future" };	// 未来の時刻
-		tbl[70] = new string[] { "item", "get", "98" };
-		tbl[71] = new string[] { "item", "get", "99" };
-		tbl[72] = new string[] { "menu", "warp", "item" };
-		tbl[73] = new string[] { "menu", "warp", "skill" };
-		tbl[74] = new string[] { "menu", "treasure", "" };
-		tbl[75] = new string[] { "gatya", "draw", "1" };
-		tbl[76] = new string[] { "gatya", "draw", "11" };
-		tbl[77] = new string[] { "gatya", "seed", "1" };
-		tbl[78] = new string[] { "gatya", "seed", "11" };
-		tbl[79] = new string[] { "gatya", "ticket", "1" };
-		tbl[80] = new string[] { "gatya", "ticket", "11" };
-		tbl[81] = new string[] { "ad", "cancel", "buy" };
-		tbl[82] = new string[] { "ad", "cancel", "" };
-		for (int i = 0; i < 4; i++) {
-			tbl[83 + i] = new string[] { "option", "setting", (i == 3) ? "1" : ((i == 2) ? "0" : (i + 2).ToString()) };
-		}
-		tbl[87] = new string[] { "option", "setting2", "on" };
-		tbl[88] = new string[] { "option", "setting2", "off" };
-		tbl[89] = new string[] { "option", "setting3", "off" };
-		tbl[90] = new string[] { "option", "setting3", "on" };
-		for (int i = 0; i < 8; i++) {
-			tbl[91 + i] = new string[] { "level", (i < 4) ? "up" : "down", (i % 4).ToString() };
-		}
+		tbl[66][2] = "{0}";		// analytics_send_idx_label_num が数 (scr_hensu[317]) を入れる書式
 		return tbl;
 	}
 

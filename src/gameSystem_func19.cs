@@ -9,7 +9,7 @@ public partial class gameSystem
 	private short[] btl_mon_atk_efe_dat = new short[256 * 3];
 	// dam_move と同じ浮き上がり。btl_kazu_ani_draw はコマを KEY_DIR_14 (28) まで進めるので 29 個、後は 20 のまま
 	private sbyte[] dam_move2 = { 0, 6, 12, 17, 21, 24, 26, 27, 26, 24, 22, 21, 20, 20, 20, 20, 20, 20, 20, 20, 20, 20, 20, 20, 20, 20, 20, 20, 20 };
-	private int[] ptn_col_tbl = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Repeat(0xffffff, 8));
+	private int[] ptn_col_tbl = fill_tbl(8, 0xffffff);
 	private int[,] num_size_tbl2 = { { 100, 32 }, { 100, 32 }, { 100, 32 }, { 100, 32 } };	// [大きさ, 間隔] 間隔は btl_kazu_ani_draw と同じ 32 (KEY_DIR_18)
 	private int[] tag_idx;
 	private short[] nor_atk_efe_no_tbl = new short[0];

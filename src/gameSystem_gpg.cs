@@ -18,9 +18,10 @@ public partial class gameSystem {
 
 	// 実績 : {種類, 番号}、-1 で終わり。achievement_id_tbl と通知の表は同じ並び
 	static int[][] trophy_tbl = trophy_tbl_make();
-	static string[] achievement_id_tbl = trophy_str_make("achievement_{0:D2}");
-	static string[][] notify_achievement_tbl = trophy_msg_make("実績解除", "実績 {0} を達成しました");
-	static string[][] e_notify_achievement_tbl = trophy_msg_make("Achievement unlocked", "Achievement {0} completed");
+	// ID と通知の文面は失われた: ID は実績ごとに別の文字列 (番号)、通知 {タイトル, 文} は空
+	static string[] achievement_id_tbl = trophy_str_make();
+	static string[][] notify_achievement_tbl = fill_rows(KEY_DIR_21, new string[] { "", "" });
+	static string[][] e_notify_achievement_tbl = notify_achievement_tbl;
 	static string ns_msg_null = "";
 
 	// 実績は KEY_DIR_21 個 (種類 0、番号 0..)
@@ -32,18 +33,10 @@ public partial class gameSystem {
 		tbl[KEY_DIR_21] = new int[] { -1, -1 };
 		return tbl;
 	}
-	static string[] trophy_str_make(string fmt) {
+	static string[] trophy_str_make() {
 		string[] tbl = new string[KEY_DIR_21];
 		for (int i = 0; i < KEY_DIR_21; i++) {
-			tbl[i] = string.Format(fmt, i + 1);
-		}
-		return tbl;
-	}
-	static string[][] trophy_msg_make(string tit, string mes) {
-		string[] m = trophy_str_make(mes);
-		string[][] tbl = new string[KEY_DIR_21][];
-		for (int i = 0; i < KEY_DIR_21; i++) {
-			tbl[i] = new string[] { tit, m[i] };
+			tbl[i] = i.ToString();
 		}
 		return tbl;
 	}

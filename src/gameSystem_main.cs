@@ -64,9 +64,9 @@ public partial class gameSystem
 
 
     // アイテムごとに 2 行の説明 (番号 * 2 + 行)
-    static string[] item_setumei_tbl = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Repeat("", 400 * 2));
+    static string[] item_setumei_tbl = fill_tbl(400 * 2, "");
 
-    static string[] e_item_setumei_tbl = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Repeat("", 400 * 2));
+    static string[] e_item_setumei_tbl = fill_tbl(400 * 2, "");
 
     void menu_farm_draw(GameLib app)
     {

@@ -40,14 +40,14 @@ public partial class gameSystem
 
 	static string[] skill_name_tbl_make( string[] petit )
 	{
-		string[] tbl = System.Linq.Enumerable.ToArray( System.Linq.Enumerable.Repeat( "", 224 ) );
+		string[] tbl = fill_tbl(224, "");
 		Array.Copy( petit, 0, tbl, 114, petit.Length );
 		return tbl;
 	}
 
 	// スキルごとに 2 行の説明 (skill_data_tbl の行 * 2 + 行)
-	private static readonly string[] skill_setumei_tbl = System.Linq.Enumerable.ToArray( System.Linq.Enumerable.Repeat( "", 224 * 2 ) );
-	private static readonly string[] e_skill_setumei_tbl = System.Linq.Enumerable.ToArray( System.Linq.Enumerable.Repeat( "", 224 * 2 ) );
+	private static readonly string[] skill_setumei_tbl = fill_tbl(224 * 2, "");
+	private static readonly string[] e_skill_setumei_tbl = fill_tbl(224 * 2, "");
 
 	void menu_narabi_ctrl(GameLib app)
 	{

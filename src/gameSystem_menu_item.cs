@@ -14,7 +14,7 @@ partial class gameSystem {
 
 
 	// マップ 0..36 (scr_hensu[260]) の脱出先 { マップ, x, y, 次の scr_hensu[260] (負: そのまま) }, マップが負なら脱出できない
-	short[][]		map_escape_tbl			= short_tbl_make( 37, new short[]{ -1, 0, 0, -1 } );
+	short[][]		map_escape_tbl			= fill_rows( 37, new short[]{ -1, 0, 0, -1 } );
 	// アイテムのタブ 0..4 → item_list_make のグループ
 	int[]			item_grp_tbl			= { 0, 1, 2, 3, 4 };
 	// 町 (mini_map_str の番号) の訪問ビット 2 つ (scr_hensu[312] から, 負: なし)
@@ -26,26 +26,12 @@ partial class gameSystem {
 		new int[]{ 21, 22, 24, 26, 27 }
 	};
 	// アイテムごとの効果 { エフェクト番号, 対象, 効果ビット, 値 }
-	int[][]			item_effect_no_tbl		= int_tbl_make( 400, 4 );
-
-	static short[][] short_tbl_make( int num, short[] def )
-	{
-		short[][] tbl = new short[ num ][];
-		for( int i = 0; i < num; i++ ) tbl[ i ] = (short[])def.Clone();
-		return tbl;
-	}
-
-	static int[][] int_tbl_make( int num, int width )
-	{
-		int[][] tbl = new int[ num ][];
-		for( int i = 0; i < num; i++ ) tbl[ i ] = new int[ width ];
-		return tbl;
-	}
+	int[][]			item_effect_no_tbl		= fill_rows( 400, new int[ 4 ] );
 
 	// mini_map_town_point に載る町に順にビット 0, 1, 2 … を割り当てる
 	static short[][] map_bit_tbl_make( int[][] town_tbl )
 	{
-		short[][] tbl = short_tbl_make( mini_map_str.Length, new short[]{ -1, -1 } );
+		short[][] tbl = fill_rows( mini_map_str.Length, new short[]{ -1, -1 } );
 		short bit = 0;
 		foreach( int[] town in town_tbl ) {
 			foreach( int t in town ) tbl[ t ][ 0 ] = bit++;

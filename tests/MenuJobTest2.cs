@@ -150,7 +150,7 @@ public partial class gameSystem
 			GameLib app = g.gameLibWork;
 			app.scr_hensu[KEY_DIR_6] = 100;		// the story far enough for the farm and a planter
 			Give(g, KEY_DIR_15, 1);			// a seed
-			Give(g, 377, 6);				// accelerators for its six hours
+			Give(g, 377, g.ueki_syuukaku_time[0]);	// accelerators for its hours
 			TestGame.Frames(h, 2);
 			Tap(h, 22, 5);				// farm icon
 			Assert.Equal("menu_farm_ctrl", Top(g));

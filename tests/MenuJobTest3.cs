@@ -52,17 +52,19 @@ public partial class gameSystem
 			Tap(h, 17, 10);				// records icon
 			Assert.Equal("menu_rireki_ctrl", Top(g));
 			Assert.Equal(0, app.selGrp);
-			int[] had = { app.scr_flg[660], app.scr_flg[661], app.scr_flg[662] };
+			int had = app.scr_flg[660 + g.trophy_housyuu_tbl[4 * 3]];
 			Tap(h, KEY_DIR_2 + 4, 5);			// quest 4's row: its first stage's reward
 			Assert.Equal(4, app.selOpt);
 			Assert.Equal(1, app.scr_hensu[4243 + 4]);
-			Assert.Equal(had[0] + 1, app.scr_flg[660 + g.trophy_housyuu_tbl[4 * 3]]);
+			Assert.Equal(had + 1, app.scr_flg[660 + g.trophy_housyuu_tbl[4 * 3]]);
+			had = app.scr_flg[660 + g.trophy_housyuu_tbl[4 * 3 + 1]];
 			Tap(h, KEY_DIR_2 + 4, 5);			// the second stage's
 			Assert.Equal(2, app.scr_hensu[4243 + 4]);
-			Assert.Equal(had[1] + 1, app.scr_flg[660 + g.trophy_housyuu_tbl[4 * 3 + 1]]);
+			Assert.Equal(had + 1, app.scr_flg[660 + g.trophy_housyuu_tbl[4 * 3 + 1]]);
+			had = app.scr_flg[660 + g.trophy_housyuu_tbl[4 * 3 + 2]];
 			Tap(h, KEY_DIR_2 + 4, 5);			// the third is not reached: nothing
 			Assert.Equal(2, app.scr_hensu[4243 + 4]);
-			Assert.Equal(had[2], app.scr_flg[662]);
+			Assert.Equal(had, app.scr_flg[660 + g.trophy_housyuu_tbl[4 * 3 + 2]]);
 			Tap(h, 13, 20);				// next page
 			Assert.Equal(1, app.selGrp);
 			Tap(h, 12, 20);				// previous page
@@ -131,14 +133,16 @@ public partial class gameSystem
 			Tap(h, 21, 5);				// system icon
 			Tap(h, 18, 10);				// its monster book entry (4)
 			Assert.Equal("menu_zukan_ctrl", Top(g));
-			Assert.Equal(0, app.have_item_list[1]);	// monster 0 listed, new
-			Assert.Equal(1, app.shop_price_list[1]);
-			Assert.Equal(-1, app.have_item_list[2]);	// monster 1 not met: a blank row
-			int[] idx = { 1, 4, 10, 21 };
+			// the rows of the met monsters, in the order the book's names sort them; the others are blank rows
+			System.Collections.Generic.List<int> idx = new System.Collections.Generic.List<int>();
+			for (int i = 0; i < app.have_item_list_max; i++) if (app.have_item_list[i] >= 0) idx.Add(i);
+			Assert.Equal(new int[] { 0, 3, 9, 20 }, System.Linq.Enumerable.OrderBy(idx.ConvertAll(i => (int)app.have_item_list[i]), m => m));
+			Assert.Equal(1, app.shop_price_list[idx[0]]);	// new
+			Assert.Equal(app.have_item_list_max - 5, System.Linq.Enumerable.Count(System.Linq.Enumerable.Take(app.have_item_list, app.have_item_list_max), m => m == -1));	// the others not met: blank rows, beside one headword
 			for (int n = 0; n < 4; n++) {
 				Tap(h, 20, 10);			// the next new one
 				Assert.Equal(idx[n], app.itemIdx);
-				Assert.Equal(idx[n], app.itemIdxSta);	// its page
+				Assert.Equal(Math.Min(idx[n], app.have_item_list_max - 6), app.itemIdxSta);	// its page
 				int mon = app.have_item_list[app.itemIdx];
 				Assert.NotEqual(0, g.byte_bit_get(app, app.scr_flg, 1331, 100, (mon << 1) + 1));	// seen
 				Assert.Equal(mon, app.now_monster_group_tbl[0]);
