@@ -10,43 +10,7 @@ public partial class gameSystem
         { 0, 528, 16383, 32767 }, { 120, 528, 16383, 32767 }, { 240, 528, 16383, 32767 }, { 360, 528, 16383, 32767 }, { 480, 528, 16383, 32767 }, { 600, 528, 16383, 32767 }, { 720, 528, 16383, 32767 }, { 840, 528, 16383, 32767 }
     };
     // Maps 3..36: cloud type, then the stop areas that show it (none listed: no clouds).
-    private short[][] top_obj_make_area_tbl = new short[][]
-    {
-        new short[] { 0 },
-        new short[] { 0 },
-        new short[] { 0 },
-        new short[] { 0 },
-        new short[] { 0 },
-        new short[] { 0 },
-        new short[] { 0 },
-        new short[] { 0 },
-        new short[] { 0 },
-        new short[] { 0 },
-        new short[] { 0 },
-        new short[] { 0 },
-        new short[] { 0 },
-        new short[] { 0 },
-        new short[] { 0 },
-        new short[] { 0 },
-        new short[] { 0 },
-        new short[] { 0 },
-        new short[] { 0 },
-        new short[] { 0 },
-        new short[] { 0 },
-        new short[] { 0 },
-        new short[] { 0 },
-        new short[] { 0 },
-        new short[] { 0 },
-        new short[] { 0 },
-        new short[] { 0 },
-        new short[] { 0 },
-        new short[] { 0 },
-        new short[] { 0 },
-        new short[] { 0 },
-        new short[] { 0 },
-        new short[] { 0 },
-        new short[] { 0 }
-    };
+    private short[][] top_obj_make_area_tbl = fill_rows(34, new short[] { 0 });
     // Snow rectangles [x0, y0, x1, y1] of maps 0 and 1 (an empty one where none is known).
     private short[,] world_snow_area_tbl = new short[1, 4] { { 0, 0, 0, 0 } };
     private short[,] world_snow_area_tbl2 = new short[1, 4] { { 0, 0, 0, 0 } };

@@ -6,17 +6,6 @@ public partial class gameSystem
 	/// <summary>Status, skill, jewel and farm menus driven from the main menu with their own keys.</summary>
 	public class MenuJobTest2
 	{
-		static void Tap(Host h, int k, int n)
-		{
-			TestGame.TapKey(h, k);
-			TestGame.Frames(h, n);
-		}
-
-		static string Top(gameSystem g)
-		{
-			return g.menu_func_tbl[g.delegate_idx - 1][0].Method.Name;
-		}
-
 		/// <summary>Adds n of an item as the game's item-add does (item_chk, flag 1).</summary>
 		static void Give(gameSystem g, int item, int n)
 		{
@@ -30,25 +19,25 @@ public partial class gameSystem
 			Host h = TestGame.MainMenu();
 			gameSystem g = h.game;
 			GameLib app = g.gameLibWork;
-			Tap(h, 21, 5);				// system icon
-			Assert.Equal("menu_sys_ctrl", Top(g));
-			Tap(h, 21, 10);				// its status entry (7)
-			Assert.Equal("menu_stat_ctrl", Top(g));
+			TestGame.Tap(h, 21, 5);				// system icon
+			Assert.Equal("menu_sys_ctrl", TestGame.Top(g));
+			TestGame.Tap(h, 21, 10);				// its status entry (7)
+			Assert.Equal("menu_stat_ctrl", TestGame.Top(g));
 			Assert.Equal(17, app.selMnu);
-			Tap(h, 17, 5);				// the first member
+			TestGame.Tap(h, 17, 5);				// the first member
 			Assert.Equal(0, app.show_chr);
-			Tap(h, 13, 15);				// next page
+			TestGame.Tap(h, 13, 15);				// next page
 			Assert.Equal(1, app.selGrp);
-			Tap(h, 12, 15);				// previous page
+			TestGame.Tap(h, 12, 15);				// previous page
 			Assert.Equal(0, app.selGrp);
-			Tap(h, 22, 10);				// the skill button
-			Assert.Equal("menu_stat_skill_ctrl", Top(g));
-			Tap(h, 8, 10);				// back to the status page
-			Assert.Equal("menu_stat_ctrl", Top(g));
+			TestGame.Tap(h, 22, 10);				// the skill button
+			Assert.Equal("menu_stat_skill_ctrl", TestGame.Top(g));
+			TestGame.Tap(h, 8, 10);				// back to the status page
+			Assert.Equal("menu_stat_ctrl", TestGame.Top(g));
 			Assert.Equal(0, app.show_chr);
-			Tap(h, 8, 10);				// back to the system menu
-			Assert.Equal("menu_sys_ctrl", Top(g));
-			Tap(h, 8, 10);
+			TestGame.Tap(h, 8, 10);				// back to the system menu
+			Assert.Equal("menu_sys_ctrl", TestGame.Top(g));
+			TestGame.Tap(h, 8, 10);
 			Assert.Equal(0, g.delegate_idx);
 			Assert.Equal(KEY_DIR_18, app.mnuFlg);
 		}
@@ -63,39 +52,39 @@ public partial class gameSystem
 			for (int s = 1; s <= 12; s++) {		// learned as the script's SKLSET learns them
 				g.sint_bit_set(app, app.scr_hensu, 602 + chr * KEY_DIR_1, KEY_DIR_1, s + 1, 1);
 			}
-			Tap(h, 19, 5);				// skill icon
-			Assert.Equal("menu_skill_ctrl", Top(g));
+			TestGame.Tap(h, 19, 5);				// skill icon
+			Assert.Equal("menu_skill_ctrl", TestGame.Top(g));
 			Assert.Equal(5, app.selMnu);
 			Assert.True(app.have_item_list_max >= 12);
 			Assert.Equal(1, app.have_item_list[0]);
-			Tap(h, 28, 5);				// the first member
+			TestGame.Tap(h, 28, 5);				// the first member
 			Assert.Equal(0, app.show_chr);
-			Tap(h, 14, 5);				// the first attribute tab
+			TestGame.Tap(h, 14, 5);				// the first attribute tab
 			Assert.Equal(0, app.selGrp);
-			Tap(h, 13, 20);				// next page of eight
+			TestGame.Tap(h, 13, 20);				// next page of eight
 			Assert.Equal(8, app.itemIdxSta);
-			Tap(h, 21, 5);				// second row of the page
+			TestGame.Tap(h, 21, 5);				// second row of the page
 			Assert.Equal(9, app.itemIdx);
 			int sp = app.scr_hensu[410 + chr];
-			Tap(h, 21, 5);				// again: decide; a battle skill is not used on the field
+			TestGame.Tap(h, 21, 5);				// again: decide; a battle skill is not used on the field
 			Assert.Equal(0, app.item_use_mode);
 			Assert.Equal(KEY_DIR_18 | KEY_DIR_2, app.mnuFlg);
 			Assert.Equal(sp, app.scr_hensu[410 + chr]);
-			Tap(h, 8, 5);				// back to the icons
+			TestGame.Tap(h, 8, 5);				// back to the icons
 			Assert.Equal(0, g.delegate_idx);
 			Assert.Equal(KEY_DIR_18, app.mnuFlg);
 			// The combined techniques, from the system menu's skill entry once the story allows it.
 			app.scr_hensu[KEY_DIR_6] = 100;
-			Tap(h, 21, 5);
-			Tap(h, 16, 10);
-			Assert.Equal("menu_skill_ctrl", Top(g));
+			TestGame.Tap(h, 21, 5);
+			TestGame.Tap(h, 16, 10);
+			Assert.Equal("menu_skill_ctrl", TestGame.Top(g));
 			Assert.True(app.gattai_list_flg);
 			Assert.Equal(24, app.have_item_list_max);
 			Assert.Equal(-48, app.have_item_list[0]);	// locked ones listed negated
-			Tap(h, 13, 20);				// next page
+			TestGame.Tap(h, 13, 20);				// next page
 			Assert.Equal(8, app.itemIdxSta);
-			Tap(h, 8, 10);				// back to the system menu
-			Assert.Equal("menu_sys_ctrl", Top(g));
+			TestGame.Tap(h, 8, 10);				// back to the system menu
+			Assert.Equal("menu_sys_ctrl", TestGame.Top(g));
 			Assert.False(app.gattai_list_flg);
 		}
 
@@ -110,12 +99,12 @@ public partial class gameSystem
 			for (int i = 0; i < 12; i++) Assert.Equal(-1, app.scr_hensu[slot + i]);
 			Give(g, 62, 1);				// the first jewel
 			Assert.Equal(1, app.scr_flg[660 + 62]);
-			Tap(h, 15, 5);				// equipment icon
-			Tap(h, 16, 3);				// the jewel board: select, then decide
-			Tap(h, 16, 10);
-			Assert.Equal("menu_jewel_ctrl", Top(g));
+			TestGame.Tap(h, 15, 5);				// equipment icon
+			TestGame.Tap(h, 16, 3);				// the jewel board: select, then decide
+			TestGame.Tap(h, 16, 10);
+			Assert.Equal("menu_jewel_ctrl", TestGame.Top(g));
 			Assert.Equal(1, app.have_item_list_max);
-			Tap(h, 14, 5);				// unset jewels
+			TestGame.Tap(h, 14, 5);				// unset jewels
 			Assert.Equal(1, app.selSubMnu);
 			h.Key("enter"); TestGame.Frames(h, 3);		// the pad takes over from touch
 			h.Key("enter"); TestGame.Frames(h, 5);		// the jewel picked up
@@ -128,18 +117,18 @@ public partial class gameSystem
 			Assert.Equal(0, (app.scr_hensu[slot] >> 6) & 127);	// jewel 0 (item 62) ...
 			Assert.Equal(0, app.scr_hensu[slot] & 63);			// ... at cell 0
 			Assert.Equal(1, g.chk_jewel_set(app, chr, 62, 0));
-			Tap(h, 8, 5);				// back to the three choices
+			TestGame.Tap(h, 8, 5);				// back to the three choices
 			Assert.Equal(0, app.selSubMnu);
-			Tap(h, 16, 3);				// take all off: select (pad mode), then decide
-			Tap(h, 16, 5);
+			TestGame.Tap(h, 16, 3);				// take all off: select (pad mode), then decide
+			TestGame.Tap(h, 16, 5);
 			Assert.Equal(2, app.selSubMnu);
-			Tap(h, 15, 5);				// yes
+			TestGame.Tap(h, 15, 5);				// yes
 			Assert.Equal(0, app.selSubMnu);
 			Assert.Equal(-1, app.scr_hensu[slot]);
 			Assert.Equal(1, app.scr_flg[660 + 62]);
 			Assert.Equal(1, app.have_item_list_max);
-			Tap(h, 8, 10);				// back to the equipment
-			Assert.Equal("menu_soubi_ctrl", Top(g));
+			TestGame.Tap(h, 8, 10);				// back to the equipment
+			Assert.Equal("menu_soubi_ctrl", TestGame.Top(g));
 		}
 
 		[Fact]
@@ -152,36 +141,36 @@ public partial class gameSystem
 			Give(g, KEY_DIR_15, 1);			// a seed
 			Give(g, 377, g.ueki_syuukaku_time[0]);	// accelerators for its hours
 			TestGame.Frames(h, 2);
-			Tap(h, 22, 5);				// farm icon
-			Assert.Equal("menu_farm_ctrl", Top(g));
-			Tap(h, 14, 3);				// the first plot: empty, so the facilities open
+			TestGame.Tap(h, 22, 5);				// farm icon
+			Assert.Equal("menu_farm_ctrl", TestGame.Top(g));
+			TestGame.Tap(h, 14, 3);				// the first plot: empty, so the facilities open
 			Assert.NotEqual(0, app.mnuFlg & SYS_KEY_BUTTON_ON);
-			Tap(h, 14, 3);				// planter
-			Tap(h, 22, 5);				// yes
+			TestGame.Tap(h, 14, 3);				// planter
+			TestGame.Tap(h, 22, 5);				// yes
 			Assert.Equal(1, app.scr_hensu[3530]);
-			Tap(h, 15, 5);				// the message
-			Tap(h, 14, 5);				// the plot again: the seed list
+			TestGame.Tap(h, 15, 5);				// the message
+			TestGame.Tap(h, 14, 5);				// the plot again: the seed list
 			Assert.Equal(3, app.selOpt);
 			Assert.Equal(KEY_DIR_15, app.have_item_list[0]);
-			Tap(h, 14, 5);				// the seed
-			Tap(h, 22, 3);				// yes: select, then decide
-			Tap(h, 22, 5);
+			TestGame.Tap(h, 14, 5);				// the seed
+			TestGame.Tap(h, 22, 3);				// yes: select, then decide
+			TestGame.Tap(h, 22, 5);
 			Assert.Equal(KEY_DIR_15, app.scr_hensu[3536]);
 			Assert.Equal(KEY_DIR_25, app.scr_hensu[3542]);
 			Assert.Equal(0, app.scr_flg[660 + KEY_DIR_15]);
 			int crop = app.scr_hensu[3548];
 			Assert.True(crop > 0);
-			Tap(h, 14, 3);				// the plot: not grown, so the accelerators are offered
-			Tap(h, 22, 3);
-			Tap(h, 22, 5);
+			TestGame.Tap(h, 14, 3);				// the plot: not grown, so the accelerators are offered
+			TestGame.Tap(h, 22, 3);
+			TestGame.Tap(h, 22, 5);
 			Assert.Equal(0, app.scr_flg[600 + 377 - 339]);
 			Assert.Equal(0, g.ueki_time_get(app, 0, 0) + g.ueki_time_get(app, 0, 1) + g.ueki_time_get(app, 0, 2));
-			Tap(h, 23, 5);				// the message
-			Tap(h, 14, 5);				// harvest
+			TestGame.Tap(h, 23, 5);				// the message
+			TestGame.Tap(h, 14, 5);				// harvest
 			Assert.Equal(0, app.scr_hensu[3536]);
 			Assert.Equal(crop, app.scr_flg[660 + KEY_DIR_25]);
-			Tap(h, 15, 5);				// the message
-			Tap(h, 8, 10);				// close the farm
+			TestGame.Tap(h, 15, 5);				// the message
+			TestGame.Tap(h, 8, 10);				// close the farm
 			Assert.Equal(0, g.delegate_idx);
 		}
 	}

@@ -6,17 +6,6 @@ public partial class gameSystem
 	/// <summary>Help from the title, the records (trophies), the gacha and the monster book, driven with their own keys.</summary>
 	public class MenuJobTest3
 	{
-		static void Tap(Host h, int k, int n)
-		{
-			TestGame.TapKey(h, k);
-			TestGame.Frames(h, n);
-		}
-
-		static string Top(gameSystem g)
-		{
-			return g.menu_func_tbl[g.delegate_idx - 1][0].Method.Name;
-		}
-
 		[Fact]
 		public void HelpOpensFromTheTitleShowsATopicAndGoesBack()
 		{
@@ -24,20 +13,20 @@ public partial class gameSystem
 			Host h = TestGame.Title(out dir);
 			gameSystem g = h.game;
 			GameLib app = g.gameLibWork;
-			Tap(h, 10, 30);				// press to start
-			Tap(h, 15, 5);				// Help: the first tap selects, the second decides
-			Tap(h, 15, 10);
+			TestGame.Tap(h, 10, 30);				// press to start
+			TestGame.Tap(h, 15, 5);				// Help: the first tap selects, the second decides
+			TestGame.Tap(h, 15, 10);
 			Assert.Equal(KEY_DIR_4, app.gamPha);
 			Assert.Equal(0, app.sys_menu_pha);
 			for (int t = 0; t < 10; t++) {
-				if (t > 0) Tap(h, 14 + t, 3);	// another topic: the first tap selects it
+				if (t > 0) TestGame.Tap(h, 14 + t, 3);	// another topic: the first tap selects it
 				Assert.Equal(t, app.help_sub_idx);
-				Tap(h, 14 + t, 5);			// the selected topic's tap opens its page
+				TestGame.Tap(h, 14 + t, 5);			// the selected topic's tap opens its page
 				Assert.Equal(1, app.sys_menu_pha);
-				Tap(h, 8, 5);				// back to the topics
+				TestGame.Tap(h, 8, 5);				// back to the topics
 				Assert.Equal(0, app.sys_menu_pha);
 			}
-			Tap(h, 8, 30);				// back to the title
+			TestGame.Tap(h, 8, 30);				// back to the title
 			Assert.Equal(7, app.gamPha);
 		}
 
@@ -49,27 +38,27 @@ public partial class gameSystem
 			GameLib app = g.gameLibWork;
 			app.scr_hensu[KEY_DIR_6] = 100;		// the story far enough for the records
 			app.scr_hensu[1009] = 50;			// quest 4 (laurels): stages 10 and 50 reached, 100 not
-			Tap(h, 17, 10);				// records icon
-			Assert.Equal("menu_rireki_ctrl", Top(g));
+			TestGame.Tap(h, 17, 10);				// records icon
+			Assert.Equal("menu_rireki_ctrl", TestGame.Top(g));
 			Assert.Equal(0, app.selGrp);
 			int had = app.scr_flg[660 + g.trophy_housyuu_tbl[4 * 3]];
-			Tap(h, KEY_DIR_2 + 4, 5);			// quest 4's row: its first stage's reward
+			TestGame.Tap(h, KEY_DIR_2 + 4, 5);			// quest 4's row: its first stage's reward
 			Assert.Equal(4, app.selOpt);
 			Assert.Equal(1, app.scr_hensu[4243 + 4]);
 			Assert.Equal(had + 1, app.scr_flg[660 + g.trophy_housyuu_tbl[4 * 3]]);
 			had = app.scr_flg[660 + g.trophy_housyuu_tbl[4 * 3 + 1]];
-			Tap(h, KEY_DIR_2 + 4, 5);			// the second stage's
+			TestGame.Tap(h, KEY_DIR_2 + 4, 5);			// the second stage's
 			Assert.Equal(2, app.scr_hensu[4243 + 4]);
 			Assert.Equal(had + 1, app.scr_flg[660 + g.trophy_housyuu_tbl[4 * 3 + 1]]);
 			had = app.scr_flg[660 + g.trophy_housyuu_tbl[4 * 3 + 2]];
-			Tap(h, KEY_DIR_2 + 4, 5);			// the third is not reached: nothing
+			TestGame.Tap(h, KEY_DIR_2 + 4, 5);			// the third is not reached: nothing
 			Assert.Equal(2, app.scr_hensu[4243 + 4]);
 			Assert.Equal(had, app.scr_flg[660 + g.trophy_housyuu_tbl[4 * 3 + 2]]);
-			Tap(h, 13, 20);				// next page
+			TestGame.Tap(h, 13, 20);				// next page
 			Assert.Equal(1, app.selGrp);
-			Tap(h, 12, 20);				// previous page
+			TestGame.Tap(h, 12, 20);				// previous page
 			Assert.Equal(0, app.selGrp);
-			Tap(h, 8, 10);				// back to the icons
+			TestGame.Tap(h, 8, 10);				// back to the icons
 			Assert.Equal(0, g.delegate_idx);
 			Assert.Equal(KEY_DIR_18, app.mnuFlg);
 		}
@@ -87,22 +76,22 @@ public partial class gameSystem
 			g.item_chk(app, 379, 1);			// two aqua tickets, the game's own currency
 			TestGame.RunMessageCommand(g, app, "\\G(G=8)\\");	// the event script's shop command
 			TestGame.Frames(h, 3);
-			Tap(h, 15, 3);				// the gacha: select, then decide
-			Tap(h, 15, 3);
+			TestGame.Tap(h, 15, 3);				// the gacha: select, then decide
+			TestGame.Tap(h, 15, 3);
 			Assert.Equal(1, app.selSys);
 			Assert.Equal(1, app.selGrp);
-			Tap(h, 14, 3);				// page 0 draws for holy stones: refused, none bought
+			TestGame.Tap(h, 14, 3);				// page 0 draws for holy stones: refused, none bought
 			Assert.Equal(4, app.dialogFlg);
 			Assert.Equal(0, app.selItm);
 			TestGame.Frames(h, 5);			// the dialog holds the keys a few frames
-			Tap(h, 15, 8);				// its OK
+			TestGame.Tap(h, 15, 8);				// its OK
 			Assert.Equal(0, app.dialogFlg);
-			Tap(h, 13, 20);				// next page: the ticket draw
+			TestGame.Tap(h, 13, 20);				// next page: the ticket draw
 			Assert.Equal(1, app.itemIdxSta);
-			Tap(h, 14, 3);				// draw once
+			TestGame.Tap(h, 14, 3);				// draw once
 			Assert.Equal(1, app.selItm);
 			Assert.Equal(1, app.kakin_gatya_flg);
-			Tap(h, 15, 3);				// yes
+			TestGame.Tap(h, 15, 3);				// yes
 			Assert.Equal(5, app.selItm);
 			Assert.Equal(1, g.get_have_item_num(app, 379, 0));	// one ticket paid
 			Assert.Equal(1, g.get_have_wep_num(app));			// a weapon got
@@ -111,13 +100,13 @@ public partial class gameSystem
 			Assert.InRange(w, 100, 199);
 			TestGame.Frames(h, 5);
 			Assert.Equal(1, app.genCnt);			// the result shown
-			Tap(h, 14, 3);				// on: draw again?
+			TestGame.Tap(h, 14, 3);				// on: draw again?
 			Assert.Equal(2, app.genCnt);
-			Tap(h, 14, 3);				// no
+			TestGame.Tap(h, 14, 3);				// no
 			Assert.Equal(0, app.selItm);
-			Tap(h, 8, 3);				// back to the shop's top
+			TestGame.Tap(h, 8, 3);				// back to the shop's top
 			Assert.Equal(0, app.selSys);
-			Tap(h, 8, 5);				// leave: the script goes on, back on the field
+			TestGame.Tap(h, 8, 5);				// leave: the script goes on, back on the field
 			Assert.Equal(0, app.scr_hensu[276]);
 			Assert.Equal(0, app.scr_hensu[277]);
 			Assert.Equal(0, g.kakin_dat_get(app));	// billing never paid: no points
@@ -130,9 +119,9 @@ public partial class gameSystem
 			gameSystem g = h.game;
 			GameLib app = g.gameLibWork;
 			foreach (int m in new int[] { 0, 3, 9, 20 }) g.mon_zukan_set(app, m, 0);	// met in battle
-			Tap(h, 21, 5);				// system icon
-			Tap(h, 18, 10);				// its monster book entry (4)
-			Assert.Equal("menu_zukan_ctrl", Top(g));
+			TestGame.Tap(h, 21, 5);				// system icon
+			TestGame.Tap(h, 18, 10);				// its monster book entry (4)
+			Assert.Equal("menu_zukan_ctrl", TestGame.Top(g));
 			// the rows of the met monsters, in the order the book's names sort them; the others are blank rows
 			System.Collections.Generic.List<int> idx = new System.Collections.Generic.List<int>();
 			for (int i = 0; i < app.have_item_list_max; i++) if (app.have_item_list[i] >= 0) idx.Add(i);
@@ -140,19 +129,19 @@ public partial class gameSystem
 			Assert.Equal(1, app.shop_price_list[idx[0]]);	// new
 			Assert.Equal(app.have_item_list_max - 5, System.Linq.Enumerable.Count(System.Linq.Enumerable.Take(app.have_item_list, app.have_item_list_max), m => m == -1));	// the others not met: blank rows, beside one headword
 			for (int n = 0; n < 4; n++) {
-				Tap(h, 20, 10);			// the next new one
+				TestGame.Tap(h, 20, 10);			// the next new one
 				Assert.Equal(idx[n], app.itemIdx);
 				Assert.Equal(Math.Min(idx[n], app.have_item_list_max - 6), app.itemIdxSta);	// its page
 				int mon = app.have_item_list[app.itemIdx];
 				Assert.NotEqual(0, g.byte_bit_get(app, app.scr_flg, 1331, 100, (mon << 1) + 1));	// seen
 				Assert.Equal(mon, app.now_monster_group_tbl[0]);
 			}
-			Tap(h, 21, 10);				// the next headword
+			TestGame.Tap(h, 21, 10);				// the next headword
 			Assert.True(app.have_item_list[app.itemIdx] < -1);
 			Assert.Equal(app.itemIdx, app.itemIdxSta);
-			Tap(h, 8, 10);				// back to the system menu
-			Assert.Equal("menu_sys_ctrl", Top(g));
-			Tap(h, 8, 10);
+			TestGame.Tap(h, 8, 10);				// back to the system menu
+			Assert.Equal("menu_sys_ctrl", TestGame.Top(g));
+			TestGame.Tap(h, 8, 10);
 			Assert.Equal(0, g.delegate_idx);
 		}
 	}

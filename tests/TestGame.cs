@@ -109,6 +109,19 @@ public partial class gameSystem
 			System.IO.File.WriteAllBytes(System.IO.Path.Combine(dir, "set1_022"), b.ToArray());
 		}
 
+		/// <summary>A tap on key k, then n frames.</summary>
+		public static void Tap(Host h, int k, int n)
+		{
+			TapKey(h, k);
+			Frames(h, n);
+		}
+
+		/// <summary>The ctrl method of the open menu on top of the menu stack.</summary>
+		public static string Top(gameSystem g)
+		{
+			return g.menu_func_tbl[g.delegate_idx - 1][0].Method.Name;
+		}
+
 		/// <summary>The component alone, no Start: its tables and field defaults.</summary>
 		public static gameSystem Bare()
 		{
