@@ -176,6 +176,16 @@ public partial class gameSystem
 		zoom_normal_flg = 0;
 		ad_banner_request_cancel = 0;
 		interstitial_request_end_flg = 0;
+		// 終了確認 : 戻るキーの要求 (1) で開き (2 : 準備、3 : 表示中、5 : タイトルへ)、その間ゲームは止まる。4 は閉じた (次の req_init で 0)
+		if (app.game_end_flg != 0 && app.game_end_flg != 4)
+		{
+			if (app.game_end_flg == 1)
+			{
+				app.game_end_flg = 2;
+			}
+			draw_end_dialog(app);
+			return;
+		}
 		if (app.dialogFlg != 0)
 		{
 			dialog(app, "rewrite");

@@ -661,6 +661,8 @@ public partial class gameSystem {
 		}
 		
 		interstitial_show_ctrl();		// 要求された全画面広告
+		ad_banner_show(app);			// 要求されたバナー広告
+		map_ad_banner_show_ctrl();		// マップ読み込み中のバナー
 		// While any ad is up, all input is cleared every frame. Only a non-move key press sets the
 		// end flag, and only once the flag reads 9999.
 		if ( admob_show_interstitial_flg != 0 || cb_show_interstitial_flg != 0 || map_ad_banner_show_flg != 0 )

@@ -265,6 +265,7 @@ public partial class gameSystem{
 			sys_key_req(KEY_DIR_SC_DN, 895, 290, KEY_DIR_ANA_ALL, 60, 1, 2);
 		}
 		if(app.menu_pos_add_x == 0) {
+			gpg_key_ctrl(app);
 			gpg_key_draw(app);
 		}
 	}

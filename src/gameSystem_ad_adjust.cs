@@ -147,6 +147,15 @@ public partial class gameSystem {
 			ChartboostMain.GetInstance().HideBanner();
 		}
 	}
+	// マップ読み込み中のバナー : 要求 (1) が SDK に渡り、読み込みに失敗 (状態 2) していなければ表示 (2)、次のフレームで
+	// 終わり (0)。出せないときはすぐ終わり。0 になるとマップの読み込みが進む
+	void map_ad_banner_show_ctrl(){
+		if(map_ad_banner_show_flg == 1 && ad_banner_request_flg == 0 && ChartboostMain.GetInstance().get_ad_banner_stat() != 2){
+			map_ad_banner_show_flg = 2;
+		}else if(map_ad_banner_show_flg == 1 || map_ad_banner_show_flg == 2){
+			map_ad_banner_show_flg = 0;
+		}
+	}
 	int ad_banner_request(GameLib app, int pos, int size = 0, int scene = 0){
 		// Any earlier pending request is dropped even when this one is refused. Returns 1 when
 		// queued, 0 when ads are off or bought.

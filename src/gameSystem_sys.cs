@@ -23,7 +23,7 @@ public partial class gameSystem
  */
 public partial class gameSystem
 {
-	// 起動 : 実行中インスタンスを登録し、画面・描画・ワーク・常駐画像を用意してからシステムを初期化する
+	// 起動 : 実行中インスタンスを登録し、画面・描画・ワーク・常駐画像を用意してからシステムを初期化し、実績の記録を読む
 	void Start()
 	{
 		GSYS = this;
@@ -37,6 +37,7 @@ public partial class gameSystem
 		image_set_tbl(KEY_DIR_1);
 		image_set_tbl(KEY_DIR_2);
 		game_sys_init();
+		game_center_ctrl_init(gameLibWork);
 	}
 
 	// 毎フレーム : 終了要求を見てから、描画抑止カウント、描画リクエストを開いて 1 フレーム分のゲーム処理、描画して閉じる

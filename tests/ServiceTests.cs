@@ -165,5 +165,77 @@ public partial class gameSystem
 			TestGame.Frames(h, 5);
 			Assert.Equal(3, app.selNum);
 		}
+
+		[Fact]
+		public void TheBackKeyIsIgnoredBeforeTheTitleGoesBackInAMenuAndClosesAnOpenQuitDialog()
+		{
+			Host h = TestGame.Started(out _);			// the boot: the back key is not enabled yet
+			h.Key("Escape");
+			TestGame.Frames(h, 3);
+			Assert.Equal(0, h.game.gameLibWork.game_end_flg);
+			h = TestGame.MainMenu();				// a menu with its back label: the back key goes back
+			GameLib app = h.game.gameLibWork;
+			TestGame.Frames(h, 1);
+			h.Key("Escape");
+			TestGame.Frames(h, 15);
+			Assert.Equal(0, app.game_end_flg);
+			Assert.Equal(0, app.mnuFlg);
+			h = TestGame.Title(out _);
+			app = h.game.gameLibWork;
+			h.Key("Escape");
+			TestGame.Frames(h, 3);
+			Assert.Equal(3, app.game_end_flg);
+			h.Key("Escape");					// again while the dialog is up: it closes
+			TestGame.Frames(h, 1);
+			Assert.Equal(0, app.game_end_flg);
+			Assert.Equal(7, app.gamPha);
+		}
+
+		static void RunGameCenter(gameSystem g)
+		{
+			for (int i = 0; i < 50 && g.game_center_ctrl(g.gameLibWork) != 0; i++) { }
+		}
+
+		[Fact]
+		public void AnAchievementUnlockedSignedOutWaitsThroughARestartAndIsReportedSignedIn()
+		{
+			string dir;
+			gameSystem g = TestGame.Started(out dir).game;
+			int reported = UnityEngine.Social.reported.Count;
+			g.scr_trophy_set(g.gameLibWork, 0, 5);		// as the event script's trophy command
+			RunGameCenter(g);					// signed out: nothing reported, the unlock kept
+			Assert.Equal(reported, UnityEngine.Social.reported.Count);
+			g = TestGame.New(dir).game;				// started again: the unlock read back
+			Assert.Equal(1, g.bit_data_get(g.game_center_save, 5, KEY_DIR_21));
+			g.gc_SignIn();
+			g.game_center_access_mode = 2;			// the achievements button
+			g.game_center_access = 1;
+			int shown = UnityEngine.Social.achievementsShown;
+			RunGameCenter(g);
+			Assert.Equal(new[] { "5:100" }, UnityEngine.Social.reported.GetRange(reported, UnityEngine.Social.reported.Count - reported));
+			Assert.Equal(shown + 1, UnityEngine.Social.achievementsShown);
+			Assert.Equal(1, g.bit_data_get(g.game_center_save_trans, 5, KEY_DIR_21));	// marked sent
+		}
+
+		[Fact]
+		public void TheMapLoadsBannerWaitEndsAtOnceWhileTheBannerIsHiddenAndItsRequestWaits()
+		{
+			gameSystem g = TestGame.Started(out _).game;
+			GameLib app = g.gameLibWork;
+			ChartboostMain cb = ChartboostMain.GetInstance();
+			app.sys_save[70] = 1;					// ads on
+			Assert.Equal(1, g.ad_banner_request(app, 0, 1, 1));	// as the map load asks
+			g.map_ad_banner_show_flg = 1;
+			app.gamPha = KEY_DIR_SC_UP;				// loading, with a dialog up: no banner now
+			app.dialogFlg = 1;
+			int requests = cb.bannerRequests;
+			g.ad_banner_show(app);
+			g.map_ad_banner_show_ctrl();
+			Assert.Equal(0, g.map_ad_banner_show_flg);		// the load goes on
+			Assert.Equal(requests, cb.bannerRequests);
+			app.dialogFlg = 0;					// the dialog closed: the request is handed on
+			g.ad_banner_show(app);
+			Assert.Equal(requests + 1, cb.bannerRequests);
+		}
 	}
 }

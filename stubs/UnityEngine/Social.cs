@@ -1,6 +1,6 @@
 // Stand-in for Unity's Social API (UnityEngine.Social, the game centre / Google Play Games sign-in). No sign-in
-// service is reached: the local user is never authenticated, Authenticate answers false, achievement reports
-// answer false and are recorded, and the achievements window only records that it was asked for.
+// service is reached: asked to authenticate, it signs in a local player; achievement reports succeed and are
+// recorded, and the achievements window only records that it was asked for (nothing is drawn).
 using System;
 using System.Collections.Generic;
 
@@ -15,14 +15,18 @@ namespace UnityEngine
 		public static void ReportProgress(string achievementID, double progress, Action<bool> callback)
 		{
 			reported.Add(achievementID + ":" + progress);
-			if (callback != null) callback(false);
+			if (callback != null) callback(true);
 		}
 		public static void ShowAchievementsUI() { achievementsShown++; }
 
 		public sealed class LocalUser
 		{
-			public bool authenticated { get { return false; } }
-			public void Authenticate(Action<bool> callback) { if (callback != null) callback(false); }
+			public bool authenticated { get; private set; }
+			public void Authenticate(Action<bool> callback)
+			{
+				authenticated = true;
+				if (callback != null) callback(true);
+			}
 		}
 	}
 }
