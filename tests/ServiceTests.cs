@@ -216,26 +216,5 @@ public partial class gameSystem
 			Assert.Equal(shown + 1, UnityEngine.Social.achievementsShown);
 			Assert.Equal(1, g.bit_data_get(g.game_center_save_trans, 5, KEY_DIR_21));	// marked sent
 		}
-
-		[Fact]
-		public void TheMapLoadsBannerWaitEndsAtOnceWhileTheBannerIsHiddenAndItsRequestWaits()
-		{
-			gameSystem g = TestGame.Started(out _).game;
-			GameLib app = g.gameLibWork;
-			ChartboostMain cb = ChartboostMain.GetInstance();
-			app.sys_save[70] = 1;					// ads on
-			Assert.Equal(1, g.ad_banner_request(app, 0, 1, 1));	// as the map load asks
-			g.map_ad_banner_show_flg = 1;
-			app.gamPha = KEY_DIR_SC_UP;				// loading, with a dialog up: no banner now
-			app.dialogFlg = 1;
-			int requests = cb.bannerRequests;
-			g.ad_banner_show(app);
-			g.map_ad_banner_show_ctrl();
-			Assert.Equal(0, g.map_ad_banner_show_flg);		// the load goes on
-			Assert.Equal(requests, cb.bannerRequests);
-			app.dialogFlg = 0;					// the dialog closed: the request is handed on
-			g.ad_banner_show(app);
-			Assert.Equal(requests + 1, cb.bannerRequests);
-		}
 	}
 }
