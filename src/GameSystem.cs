@@ -210,7 +210,7 @@ public partial class gameSystem {
 
 	private int[] soubi_idx_tbl =
 	{
-		722, 735, 748, 761, 432, 445, 458, 471
+		514, 522, 530, 466, 594, 445, 458, 471
 	};
 
 	/// <summary>
@@ -221,9 +221,10 @@ public partial class gameSystem {
 		50,75,100,150,200
 	};
 	/// <summary>
-	/// The row is the equipment id minus 100; the eight columns feed par[0..7] in all_stat_add.
+	/// The row is the equipment id minus 100; the eight columns feed par[0..7] in all_stat_add. Equipment
+	/// runs to 338 (jewels 250..338 in slot 2), so the rows past the 80 kept are blank.
 	/// </summary>
-	private short[][] equ_up_stat_tbl =
+	private short[][] equ_up_stat_tbl = pad_rows(239, 8, new short[][]
 			{
 				new short[]{ 0, 0, 0, 0, 0, 0, 0, 0 }, new short[]{ 0, 0, 0, 0, 0, 0, 0, 0 },
 				new short[]{ 0, 0, 0, 0, 0, 0, 0, 0 }, new short[]{ 0, 0, 0, 0, 0, 0, 0, 0 },
@@ -261,7 +262,7 @@ public partial class gameSystem {
 				new short[]{ 15, 10, 5, 0, 0, 0, 0, 0 }, new short[]{ 0, 0, 0, 0, 1, 0, 0, 0 },
 				new short[]{ 15, 15, 10, 5, 0, 0, 0, 0 }, new short[]{ 0, 0, 0, 0, 0, 1, 0, 0 },
 				new short[]{ 30, 30, 30, 30, 30, 30, 30, 30 }, new short[]{ 0, 0, 0, 0, 0, 0, 0, 0 }
-			};
+			});
 
 	/// <summary>
 	/// Flat amount added in all_stat_add to the index-7 value, picked by the equipment id in slot 1

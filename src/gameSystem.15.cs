@@ -13,8 +13,14 @@ public partial class gameSystem
     private int[]        world_map_img_tbl = { 12, 13, 14 };         /* 世界地図テーブル */
     // habitat 0..27: x, y, world to jump to (none known: -1, no jump)
     private short[,]     seisoku_point_tbl = fill_tbl2(28, new short[] { -1, -1, -1 });         /* 生息地ポイントテーブル */
-    // points 0..45 (45 is read by itself): x, y, marker, name on, world (none known: -1 hides)
-    private int[][]      world_point_tbl = fill_rows(46, new int[] { -1, -1, -1, 0, 0 });           /* ワールドマップポイントテーブル */
+    // points 0..45 (45 is read by itself): x, y, marker, name on, world (none known: -1 hides); the warp towns
+    // (mini_map_town_point) carry the marker and their world, as the warp list draws them
+    private int[][]      world_point_tbl = world_point_tbl_make(mini_map_town_point);           /* ワールドマップポイントテーブル */
+    static int[][] world_point_tbl_make(int[][] towns) {
+        int[][] tbl = fill_rows(46, new int[] { -1, -1, -1, 0, 0 });
+        for (int w = 0; w < towns.Length; w++) foreach (int t in towns[w]) tbl[t] = new int[] { -1, -1, 0, 0, w };
+        return tbl;
+    }
     // marker pattern (162, the first of the 162..164 markers)
     private int[]        point_col_tb = { 162 };              /* ポイント色テーブル */
     private short[,]     world_point_str_pos_tbl = new short[46, 4];   /* 表示文字列表示位置テーブル */

@@ -6,8 +6,8 @@ using UnityEngine.UI;
 
 public partial class gameSystem {
 	int[] mon_icon_tbl = new int[256];
-	short[] item_heal_hp_add_tbl = new short[8];	// 効果 1-8
-	short[] item_heal_mp_add_tbl = new short[5];	// 効果 9-13
+	short[] item_heal_hp_add_tbl = new short[8]{ 100, 0, 0, 0, 0, 0, 0, 0 };	// 効果 1-8 (100: the example of menu_ctrl's split)
+	short[] item_heal_mp_add_tbl = new short[5]{ 100, 0, 0, 0, 0 };	// 効果 9-13
 	short[] item_skill_gage_add_tbl = new short[4];	// 効果 0x42-0x45
 	/// <summary>
 	/// Sets each fighter's row. Players take row 0 or 1 from the flag at 538 plus their member id.

@@ -21,6 +21,15 @@ public partial class gameSystem {
 		for(int i = 0; i < num; i++) tbl[i] = (T[])row.Clone();
 		return tbl;
 	}
+	// The rows kept, then blank rows up to num, each at least width wide (tables whose later rows were lost)
+	static T[][] pad_rows<T>(int num, int width, T[][] kept) {
+		T[][] tbl = new T[num][];
+		for(int i = 0; i < num; i++) {
+			tbl[i] = new T[(i < kept.Length) ? System.Math.Max(width, kept[i].Length) : width];
+			if(i < kept.Length) kept[i].CopyTo(tbl[i], 0);
+		}
+		return tbl;
+	}
 	static T[,] fill_tbl2<T>(int num, T[] row) {
 		T[,] tbl = new T[num, row.Length];
 		for(int i = 0; i < num; i++) for(int j = 0; j < row.Length; j++) tbl[i, j] = row[j];
@@ -40,7 +49,8 @@ public partial class gameSystem {
 	int[] item_type_tbl = { 1, 2, 4, 256 };
 	// items 0..399 (item_nam_tbl) { TYPE, kind, effect, wearer bits / jewel (shape << 8) | colour }, by the ranges of
 	// get_item_icon, get_soubi_dat and jewel_idx_get: weapons 100-199 and armour 200-249 fit everyone, jewels 62-99
-	// and 250-338 shape 0 colour 0, the rest 32 (listed, no use); no effect is known (0)
+	// and 250-338 shape 0 colour 0, the rest 32 (listed, no use); the four a new game holds are used on the field
+	// (TYPE 16) with the effects menu_item_ctrl and menu_ctrl run
 	int[][] item_dat_tbl = item_dat_tbl_make();
 	static int[][] item_dat_tbl_make() {
 		int[][] tbl = new int[400][];
@@ -48,12 +58,16 @@ public partial class gameSystem {
 			int typ = (i < 62 || i >= 339) ? 32 : (i < 100 || i >= 250) ? 4 : (i < 200) ? 1 : 2;
 			tbl[i] = new int[]{ typ, 0, 0, (typ < 4) ? 0xFF : 0 };
 		}
+		tbl[3] = new int[]{ 16, 0, 1, 0 };			// HP (item_heal_hp_add_tbl[0])
+		tbl[8] = new int[]{ 16, 0, 9, 0 };			// SP (item_heal_mp_add_tbl[0])
+		tbl[12] = new int[]{ 16, 0, KEY_DIR_6, 0 };		// cures bad status
+		tbl[23] = new int[]{ 16, 0, KEY_DIR_29, 0 };	// the world map's towns (menu_item_warp_init)
 		return tbl;
 	}
 	int[] bg_gauge_color_tbl = new int[]{0xfca22f,0xe28b28,0xc87421,0xb55d1a,
 								   0xa35213,0x91490c,0x7f4005,0x6d3600,
 								   0x5b2b00,0x492000,0x371500};
-	short[] wep_str_tbl = new short[100];				// attack of weapons 100..199 (none known: 0)
+	short[] wep_str_tbl = pad_rows(1, 100, new short[][]{ new short[]{ 2 } })[0];	// attack of weapons 100..199 (none known: 0; 100 hits 2, as armour 200 defends 2)
 	sbyte[][] map_item_max_tbl = fill_rows(KEY_DIR_27, new sbyte[4]);	// items per map and place 0..3 (none known)
 	short[][][] eve_field_map_tbl;	// [map slot][event row][word], built by make_eve_field_map_tbl
 

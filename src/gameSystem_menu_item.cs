@@ -25,8 +25,16 @@ partial class gameSystem {
 		new int[]{ 11, 12, 14, 15, 16, 19 },
 		new int[]{ 21, 22, 24, 26, 27 }
 	};
-	// アイテムごとの効果 { エフェクト番号, 対象, 効果ビット, 値 }
-	int[][]			item_effect_no_tbl		= fill_rows( 400, new int[ 4 ] );
+	// アイテムごとの効果 { エフェクト番号, 対象, 効果ビット (1 HP, 2 SP), 値, スキル (効果 KEY_DIR_15) }: 3 と 8 (item_dat_tbl)
+	int[][]			item_effect_no_tbl		= item_effect_no_tbl_make();
+
+	static int[][] item_effect_no_tbl_make()
+	{
+		int[][] tbl = fill_rows( 400, new int[ 5 ] );
+		tbl[ 3 ] = new int[]{ 0, 0, 1, 100, 0 };
+		tbl[ 8 ] = new int[]{ 0, 0, 2, 100, 0 };
+		return tbl;
+	}
 
 	// mini_map_town_point に載る町に順にビット 0, 1, 2 … を割り当てる
 	static short[][] map_bit_tbl_make( int[][] town_tbl )

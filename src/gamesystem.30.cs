@@ -650,7 +650,7 @@ public partial class gameSystem
 	}
 
 	// Skill numbers run to 223 (the attribute extension list reads 186..223); the rows past the
-	// 137 kept are lost and stay zero.
+	// 137 kept are lost and stay zero but for two jewel skills. Columns run to 13 (the battle reads 12 and 13).
 	short[][] skill_data_tbl = skill_data_tbl_pad(new short[][] {
 		new short[]{ 201, 195, 0, 0, 0, 0, 0, 45, 7, 0, 0, 0, 1,},
 		new short[]{ 202, 195, 0, 0, 0, 0, 0, 50, 7, 0, 0, 0, 1,},
@@ -792,8 +792,10 @@ public partial class gameSystem
 	});
 
 	static short[][] skill_data_tbl_pad(short[][] kept) {
-		short[][] tbl = new short[224][];
-		for (int i = 0; i < tbl.Length; i++) tbl[i] = (i < kept.Length) ? kept[i] : new short[13];
+		short[][] tbl = pad_rows(224, 14, kept);
+		// { SP, attribute bits, type, target, -, -, level, power, effect, effect, -, cap (-1 none), -, - }
+		tbl[186] = new short[]{ 5, 0, 10, 0, 0, 0, 0, 100, 0, 0, 0, -1, 0, 0 };	// jewel 62: heals one member (type 10)
+		tbl[187] = new short[]{ 5, 0, 0, 0, 0, 0, 0, 100, 0, 0, 0, -1, 0, 0 };	// jewel 63: hits one enemy
 		return tbl;
 	}
 
