@@ -10,7 +10,9 @@ public partial class gameSystem
     // [0] に {0} を埋める行
     static int[] sel_str_fmt_rows = { 16, KEY_DIR_ANA_ALL3, KEY_DIR_MAX, 57, 59 };
     // 仲間を選ぶ行 (答えは %P; 0, 3 は menu_main_draw の仲間選び)
-    static int[] sel_ans_party_rows = { 0, 3, 10, 16, 0x18, KEY_DIR_19, KEY_DIR_20, KEY_DIR_MENU, KEY_DIR_MOVE };
+    static int[] sel_ans_party_rows = { 0, 3, 10, 0x18, KEY_DIR_19, KEY_DIR_20, KEY_DIR_MENU, KEY_DIR_MOVE };
+    // 答え 0 が「いいえ」の行: 16 はワープ先の確認 (menu_item_warp_ctrl は 0 で取りやめ; 名前入力の仲間選びも 16 を読む)
+    static int[] sel_ans_no_yes_rows = { 16 };
 
     static string[][] sel_str_tbl_make(string str, string fmt)
     {
@@ -22,7 +24,7 @@ public partial class gameSystem
         return tbl;
     }
 
-    // head の行の後ろを def (仲間を選ぶ行は %P) で埋め, 作戦メニューの行 (KEY_DIR_7) はタブ名 tab
+    // head の行の後ろを def (仲間を選ぶ行は %P, いいえ・はいの行は逆順) で埋め, 作戦メニューの行 (KEY_DIR_7) はタブ名 tab
     static string[][] sel_ans_tbl_make(string[][] head, string[] def, string[] tab)
     {
         string[][] tbl = new string[SEL_STR_TBL_NUM][];
@@ -31,6 +33,7 @@ public partial class gameSystem
             if (i < head.Length && System.Array.IndexOf(sel_ans_party_rows, i) < 0) tbl[i] = head[i];
             else if (i == KEY_DIR_7) tbl[i] = tab;
             else if (System.Array.IndexOf(sel_ans_party_rows, i) >= 0) tbl[i] = new string[] { "%P" };
+            else if (System.Array.IndexOf(sel_ans_no_yes_rows, i) >= 0) tbl[i] = new string[] { def[1], def[0] };
             else tbl[i] = def;
         }
         return tbl;

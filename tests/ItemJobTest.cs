@@ -6,7 +6,7 @@ public partial class gameSystem
 	public class ItemJobTest
 	{
 		[Fact]
-		public void TheWorldMapItemANewGameHoldsOpensTheTownList()
+		public void TheWorldMapItemANewGameHoldsTakesThePartyToAVisitedTown()
 		{
 			Host h = TestGame.MainMenu();
 			gameSystem g = h.game;
@@ -20,10 +20,20 @@ public partial class gameSystem
 			Assert.NotEqual(0, app.mnuFlg & (1 << 20));		// the world map drawn
 			Assert.Equal(1, app.mnuMax);				// the town the new game has visited
 			Assert.Equal(mini_map_town_point[0][0], app.shop_item_list[0]);
-			TestGame.Tap(h, 8, 5);				// back: nothing spent
-			Assert.Equal("menu_item_ctrl", TestGame.Top(g));
-			Assert.Equal(0, app.mnuFlg & (1 << 20));
+			h.Key("enter"); TestGame.Frames(h, 5);		// the pad takes over from touch
+			h.Key("enter"); TestGame.Frames(h, 5);		// the town: are you sure?
+			Assert.Equal(1, app.genFlg);
+			TestGame.Tap(h, 14, 5);				// no: back to the towns, nothing spent
+			Assert.Equal(0, app.genFlg);
 			Assert.Equal(5, g.get_have_item_num(app, 23, 0));
+			h.Key("enter"); TestGame.Frames(h, 5);		// the pad again, the town again
+			h.Key("enter"); TestGame.Frames(h, 5);
+			TestGame.Tap(h, 15, 5);				// yes
+			TestGame.Frames(h, 60);
+			Assert.Equal(0, g.delegate_idx);			// the menus closed, on the field
+			Assert.Equal(0, app.mnuFlg);
+			Assert.Equal(KEY_DIR_SC_DN, app.gamPha);
+			Assert.Equal(4, g.get_have_item_num(app, 23, 0));	// one spent
 		}
 	}
 }
