@@ -75,13 +75,13 @@ public partial class gameSystem
 			GameLib app = g.gameLibWork;
 			Give(app, g, 100, 1);
 			Give(app, g, 200, 1);
-			int atk = g.chr_para_get(app, 0, 0), def = g.chr_para_get(app, 0, 1);
+			int atk = g.get_equ_wep_atk(app, 0, 0), def = g.chr_para_get(app, 0, 1);	// the status screen's ATK and DEF
 			TestGame.Tap(h, 15, 5);				// equipment
 			TestGame.Tap(h, 14, 10);			// the weapon slot: its list
 			TestGame.Tap(h, 14, 10);			// the weapon
 			Assert.Equal(100, app.scr_hensu[514]);
-			Assert.True(g.chr_para_get(app, 0, 0) > atk);
-			Assert.Equal(atk + g.wep_str_tbl[0], g.chr_para_get(app, 0, 0));
+			Assert.True(g.get_equ_wep_atk(app, 0, 0) > atk);
+			Assert.Equal(atk + g.wep_str_tbl[0], g.get_equ_wep_atk(app, 0, 0));
 			TestGame.Tap(h, 15, 5);				// the armour slot: select, then open
 			TestGame.Tap(h, 15, 10);
 			TestGame.Tap(h, 14, 10);			// the armour
@@ -93,7 +93,7 @@ public partial class gameSystem
 			Assert.Equal(9999, app.have_item_list[0]);
 			TestGame.Tap(h, 14, 10);
 			Assert.Equal(-1, app.scr_hensu[514]);
-			Assert.Equal(atk, g.chr_para_get(app, 0, 0));
+			Assert.Equal(atk, g.get_equ_wep_atk(app, 0, 0));
 			Assert.Equal(1, g.get_have_wep_num(app));		// back in the bag
 		}
 
