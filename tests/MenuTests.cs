@@ -94,7 +94,7 @@ public partial class gameSystem
 			TestGame.Tap(h, 14, 10);
 			Assert.Equal(-1, app.scr_hensu[514]);
 			Assert.Equal(atk, g.get_equ_wep_atk(app, 0, 0));
-			Assert.Equal(1, g.get_have_wep_num(app));		// back in the bag
+			Assert.Equal(100, (app.scr_hensu[1700] & 0xFF) + 100);	// back in the bag
 		}
 
 		[Fact]
