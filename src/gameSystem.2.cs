@@ -469,6 +469,7 @@ public partial class gameSystem
 						app.kakin_hensu[2] = 1;
 						kakin_dat_set(app, 0, 1);
 					}
+					opt_default_set(app, true);
 					snd_vol_chg(app);
 					app.gamMod = 1;
 					goto case 1;
@@ -2041,7 +2042,8 @@ public partial class gameSystem
 		{
 			int drawBack = 1;
 			// The first frame loads fonts and starts a real-time clock, which Time.timeScale does
-			// not affect. After one second the fade runs for 5 frames, then phase 2.
+			// not affect. After one second the fade runs for 5 frames, then phase 2, or on a first
+			// start the intro (78) and the analytics consent, which come back through the data check.
 			if (!app.fade_read_flg)
 			{
 				char_font_set(app, 1);
@@ -2056,7 +2058,7 @@ public partial class gameSystem
 			}
 			if (app.fade_cnt >= 5 && Time.realtimeSinceStartup - app.logoTime >= 1f)
 			{
-				app.gamPha = 2;
+				app.gamPha = app.gamIniFlg2 ? 78 : 2;
 				drawBack = 0;
 				app.gamIniFlg3 = false;
 			}

@@ -182,10 +182,10 @@ public partial class gameSystem
 
     private void snd_vol_chg(GameLib app)
     {
-        // sys_save[2], [12] and [13] hold volumes as percents; 75 becomes 0.75. Only the first one
-        // is also kept in shared_data.sound_main_vol.
+        // sys_save[2], [KEY_DIR_12] and [KEY_DIR_13] hold volumes as percents; 75 becomes 0.75. Only the
+        // first one is also kept in shared_data.sound_main_vol.
         shared_data.sound_main_vol = (((float)app.sys_save[2]) / 100f);
-        SndDrv.vol_set(shared_data.sound_main_vol, (((float)app.sys_save[12]) / 100f), (((float)app.sys_save[13]) / 100f));
+        SndDrv.vol_set(shared_data.sound_main_vol, (((float)app.sys_save[KEY_DIR_12]) / 100f), (((float)app.sys_save[KEY_DIR_13]) / 100f));
     }
     
     /// <summary>
@@ -379,7 +379,7 @@ public partial class gameSystem
                             num2 = 0x1d4 + screen_ofy;
                             select_btn_draw(app, sel_type, num, num2, col);
                         }
-                        if ((app.sys_save[KEY_DIR_14] > 1) && (app.sys_save[0x11] == 0))
+                        if ((app.sys_save[KEY_DIR_14] > 1) && (app.sys_save[KEY_DIR_17] == 0))
                         {
                             num = (30 + shared_data.key_disp_ofs[0].ofsX) - disp_size_ofs;
                             num2 = (340 + shared_data.key_disp_ofs[0].ofsY) + screen_ofy;

@@ -11,19 +11,19 @@ using UnityEditor ;	// seek
  */
 		public partial class gameSystem
 		{
-			// オプション: 行 -> 項目番号 (行 3 難易度, 4 BGM, 5 SE, 8 キー表示, 9 設定)。音量の項目番号は
-			// snd_vol_chg_idx のチャンネル (BGM 0, SE 1) を兼ねる
-			private static int[] opt_dat_idx = { 4, 5, 2, 3, 0, 1, 6, 7, 8, 9 };
+			// オプション: 行 -> 項目番号 (行 2 解析の送信, 3 難易度, 4 BGM, 5 SE, 8 キー表示, 9 設定, 10 ツイッター連携)。
+			// 音量の項目番号は snd_vol_chg_idx のチャンネル (BGM 0, SE 1) を兼ねる。行 7 はページに出ない (2 ページ目は 3 行)
+			private static int[] opt_dat_idx = { 4, 5, 2, 3, 0, 1, 6, 7, 8, 9, 10 };
 			// 項目番号 -> sys_save の位置 (-1:値なし)
-			private static int[] sys_sav_tbl = { 2, KEY_DIR_12, KEY_DIR_14, KEY_DIR_16, 3, KEY_DIR_4, KEY_DIR_8, KEY_DIR_31, KEY_SENSOR_INIT, -1 };
-			// 項目番号 -> 値の数 (音量は 0..100)
-			private static int[] opt_idx_cnt = { 101, 101, 2, 3, 3, 2, 2, 2, 4, 1 };
+			private static int[] sys_sav_tbl = { 2, KEY_DIR_12, KEY_DIR_SHARP, KEY_DIR_11, 3, KEY_DIR_4, KEY_DIR_8, KEY_DIR_31, KEY_DIR_14, -1, 72 };
+			// 項目番号 -> 値の数 (音量は 0..100、難易度は 4 段、キー表示は 4 種)
+			private static int[] opt_idx_cnt = { 101, 101, 2, 4, 2, 2, 2, 2, 4, 1, 2 };
 			// 名前・値・説明の文面は失われた (値の数は opt_idx_cnt、説明は 項目番号 * 3 + 行)
-			private static string[] opt_idx_str = fill_tbl(10, "");
+			private static string[] opt_idx_str = fill_tbl(opt_idx_cnt.Length, "");
 			private static string[] e_opt_idx_str = opt_idx_str;
 			private static string[][] opt_dat_str = Array.ConvertAll(opt_idx_cnt, n => fill_tbl(n, ""));
 			private static string[][] e_opt_dat_str = opt_dat_str;
-			private static string[] opt_setumei_tbl = fill_tbl(30, "");
+			private static string[] opt_setumei_tbl = fill_tbl(opt_idx_cnt.Length * 3, "");
 			private static string[] e_opt_setumei_tbl = opt_setumei_tbl;
 			// 利用規約ボタン
 			private int eula_wait;			// 押下後の待ちフレーム
@@ -268,6 +268,52 @@ using UnityEditor ;	// seek
 
 				initButtonEula(app);
 			}
+			/// オプションの初期値 (all : 音量のほかも)。新しい記録もこの値で始まる
+			private void opt_default_set(GameLib app, bool all)
+			{
+				int n_chk,p;
+
+				app.sys_save[2]=KEY_DIR_26;
+				app.sys_save[KEY_DIR_12]=60;
+				app.sys_save[KEY_DIR_13]=0;
+				for(n_chk=0;n_chk<2;n_chk++)
+				{
+					snd_vol_chg_idx(n_chk, app.sys_save[sys_sav_tbl[opt_dat_idx[4+n_chk]]]);
+				}
+
+				if(all)
+				{
+					app.sys_save[3]=1;
+					app.sys_save[KEY_DIR_4]=0;
+					app.sys_save[KEY_DIR_14]=0;
+					app.sys_save[KEY_DIR_16]=0;
+					app.sys_save[KEY_DIR_31]=0;
+					app.sys_save[KEY_DIR_8]=1;
+					app.sys_save[KEY_DIR_30]=100;
+					app.sys_save[KEY_DIR_MENU]=1;
+					app.sys_save[KEY_DIR_28]=0;
+					app.sys_save[KEY_DIR_15]=1;
+					app.sys_save[KEY_DIR_ANA_ALL2]=0;
+					app.sys_save[KEY_DIR_ANA_ALL4]=0;
+					app.sys_save[KEY_SENSOR_INIT]=2;
+					app.sys_save[KEY_DIR_ALL]=1;
+					app.sys_save[KEY_DIR_MAX]=1;
+					app.sys_save[61]=1;
+					app.sys_save[62]=0;
+					app.sys_save[63]=0;
+					app.sys_save[USER_KEY_BUTTON_MAX]=1;
+					app.sys_save[65]=1;
+					app.sys_save[67]=0;
+					app.sys_save[6]=1;
+					p=200;
+					while(p<244)
+					{
+						app.sys_save[p]=0;
+						p++;
+					}
+					key_pos_chg(0,0);
+				}
+			}
 			private void menu_option_ctrl(GameLib app)
 			{
 				long[] bar_key_tbl ={_KEY_DIR_ANA_ALL2 ,_KEY_DIR_ANA_ALL3 ,_KEY_DIR_ANA_ALL4 };
@@ -282,7 +328,7 @@ using UnityEditor ;	// seek
 
 				/* 行数設定 */
 				win_num=4;
-				flk_siz=KEY_DIR_8;
+				flk_siz=opt_dat_idx.Length;
 
 				int option_max = opt_dat_idx.Length;
 
@@ -614,46 +660,7 @@ using UnityEditor ;	// seek
 										app.selSubMnu=0;
 										if(app.selAsk==0)
 										{
-											app.sys_save[2]=KEY_DIR_26;
-											app.sys_save[KEY_DIR_12]=60;
-											app.sys_save[KEY_DIR_13]=0;
-											for(n_chk=0;n_chk<2;n_chk++)
-											{
-												snd_vol_chg_idx(n_chk, app.sys_save[sys_sav_tbl[opt_dat_idx[4+n_chk]]]);
-											}
-
-											if(app.selOpt==99)
-											{
-												app.sys_save[3]=1;
-												app.sys_save[KEY_DIR_4]=0;
-												app.sys_save[KEY_DIR_14]=0;
-												app.sys_save[KEY_DIR_16]=0;
-												app.sys_save[KEY_DIR_31]=0;
-												app.sys_save[KEY_DIR_8]=1;
-												app.sys_save[KEY_DIR_30]=100;
-												app.sys_save[KEY_DIR_MENU]=1;
-												app.sys_save[KEY_DIR_28]=0;
-												app.sys_save[KEY_DIR_15]=1;
-												app.sys_save[KEY_DIR_ANA_ALL2]=0;
-												app.sys_save[KEY_DIR_ANA_ALL4]=0;
-												app.sys_save[KEY_SENSOR_INIT]=2;
-												app.sys_save[KEY_DIR_ALL]=1;
-												app.sys_save[KEY_DIR_MAX]=1;
-												app.sys_save[61]=1;
-												app.sys_save[62]=0;
-												app.sys_save[63]=0;
-												app.sys_save[USER_KEY_BUTTON_MAX]=1;
-												app.sys_save[65]=1;
-												app.sys_save[67]=0;
-												app.sys_save[6]=1;
-												p=200;
-												while(p<244)
-												{
-													app.sys_save[p]=0;
-													p++;
-												}
-												key_pos_chg(0,0);
-											}
+											opt_default_set(app, app.selOpt==99);
 											data_idx_save( app, app.sys_save,0,0,SYS_KEY_BUTTON_ON);
 										}
 									}
@@ -751,7 +758,7 @@ using UnityEditor ;	// seek
 				int count=1;
 				int x0;
 
-				int flik_siz=KEY_DIR_8;
+				int flik_siz=opt_dat_idx.Length;
 				int pager=(flik_siz+4-1)/4;
 				int xi=1;
 

@@ -20,6 +20,10 @@ public partial class gameSystem
 			TestGame.Frames(host, 150);
 			Assert.True(host.game.chk_md5(Path.Combine(dir, "data19.bin"), Path.Combine(dir, "data19_hs.bin")));
 			host.Tap(480, 220);				// "Start game"
+			TestGame.Frames(host, 135);
+			host.Tap(480, 320);				// a first start: the intro, then the analytics consent
+			TestGame.Frames(host, 15);
+			host.Tap(480, 70);
 			TestGame.Frames(host, 60);
 			Assert.Equal(7, app.gamPha);
 		}

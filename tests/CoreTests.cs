@@ -124,5 +124,66 @@ public partial class gameSystem
 			app.scr_hensu[KEY_DIR_6] = 92;
 			Assert.Equal(12, g.lv_base_data_get(app, 0, 3, 0));		// stat 0 halved, rounding down
 		}
+
+		[Fact]
+		public void OptionPageTabsOpenThePagesTheRowsFill()
+		{
+			GameLib app;
+			Host h = OptionJobTest.FieldOptions(out app);
+			int pages = (opt_dat_idx.Length + 3) / 4;
+			for (int j = pages - 1; j >= 0; j--) {
+				h.Tap(480 - (pages - 1) * 18 + j * 36, 640 - 141);		// tab j's centre, as page_window_draw lays them out
+				TestGame.Frames(h, 20);
+				Assert.Equal(4 * j, app.selOptSta);
+			}
+		}
+
+		[Fact]
+		public void DifficultyRowStepsThroughTheFourLevelsAndIsRefusedInBattle()
+		{
+			GameLib app;
+			Host h = OptionJobTest.FieldOptions(out app);
+			app.btl_jump = 1;					// the option screen opened from a battle
+			OptionJobTest.Change(h, KEY_DIR_2 + 3);
+			Assert.Equal(1, app.sys_save[KEY_DIR_11]);
+			app.btl_jump = 0;
+			foreach (int lv in new[] { 2, 3, 0, 1 }) {		// Hard, Expert, Easy, Normal
+				TestGame.Tap(h, KEY_DIR_2 + 3, 3);
+				Assert.Equal(lv, app.sys_save[KEY_DIR_11]);
+			}
+		}
+
+		[Fact]
+		public void AnalyticsSendOnlyWhileTheConsentSaysYes()
+		{
+			gameSystem g = TestGame.Started(out _).game;
+			GameLib app = g.gameLibWork;
+			app.sys_save[KEY_DIR_SHARP] = 1;
+			g.analytics_setting(app);
+			int n = Binding.AnalyticsSent.Count;
+			g.analytics_send_idx(app, 70, 1L);
+			Assert.Equal(n + 1, Binding.AnalyticsSent.Count);
+			app.sys_save[KEY_DIR_SHARP] = 0;		// no: nothing is sent, though the SDK is still on
+			g.analytics_send_idx(app, 70, 1L);
+			Assert.Equal(n + 1, Binding.AnalyticsSent.Count);
+			g.analytics_setting(app);
+			Assert.False(Binding.AnalyticsOn);
+		}
+
+		[Fact]
+		public void TheShareDayCheckPassesOncePerCalendarDay()
+		{
+			gameSystem g = TestGame.Started(out _).game;
+			GameLib app = g.gameLibWork;
+			Assert.Equal(1, g.daily_chk(app, 1));		// no day stored: passes and stores today
+			Assert.Equal(0, g.daily_chk(app, 1));
+			DateTime y = DateTime.Now.AddDays(-1);
+			g.bdat_set(app, app.sys_save, 73, y.Year, 2);
+			app.sys_save[75] = (sbyte)y.Month;
+			app.sys_save[76] = (sbyte)y.Day;
+			Assert.Equal(1, g.daily_chk(app, 0));		// a day later; mode 0 only looks
+			Assert.Equal(1, g.daily_chk(app, 1));
+			Assert.Equal(0, g.daily_chk(app, 0));
+		}
 	}
 }

@@ -35,7 +35,8 @@ public partial class gameSystem
 			return host;
 		}
 
-		/// <summary>Through the first download to the title screen, as the boot test goes.</summary>
+		/// <summary>Through the first download, the intro and the analytics consent (agreed) to the title
+		/// screen, as the boot test goes.</summary>
 		public static Host Title(out string dir)
 		{
 			dir = NewDir();
@@ -44,6 +45,10 @@ public partial class gameSystem
 			host.Tap(480, 302);
 			Frames(host, 150);
 			host.Tap(480, 220);
+			Frames(host, 135);			// the intro takes a tap after 3 seconds
+			host.Tap(480, 320);
+			Frames(host, 15);
+			host.Tap(480, 70);
 			Frames(host, 60);
 			return host;
 		}
