@@ -2,9 +2,10 @@ using UnityEngine;
 using UnityEngine.UI;
 
 public partial class gameSystem {
-	// Touch keys of the command buttons, by layout row: row 0 has four right-hand buttons, the others three;
-	// row 1 (left column) is shown beside each of the others, so its keys differ from theirs.
-	private int[][] b_key_tbl = { new int[]{ 14, 15, 16, 17 }, new int[]{ 18, 19, 20 }, new int[]{ 21, 22, 23 }, new int[]{ 24, 25, 26 } };
+	// Touch keys of the command buttons, by layout row (row 1 is the left column, shown beside each of the
+	// others): one key per action, so 66 guard 14, 61 item 15, 65 skill 16, 63 attack 17, 74 auto 18 (the
+	// key of the auto button that takes its place), 67 flee 20, 73 the planned action 21, 88 the pair action 22.
+	private int[][] b_key_tbl = { new int[]{ 14, 15, 16, 17 }, new int[]{ 20, 18, 21 }, new int[]{ 14, 16, 17 }, new int[]{ 15, 16, 22 } };
 	private int[] b_chk_area = { 6, 7, 8, 9 };
 	private static string[] esc_ask_str = { "はい", "いいえ" };
 	private static string[] e_esc_ask_str = { "Yes", "No" };

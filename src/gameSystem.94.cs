@@ -244,6 +244,7 @@ void bad_stat_del(GameLib app,int idx) {
 						}
 					}
 					for (i = 0;i < GSYS.leader_num_get(app);i++) {
+						revival_set(app,i,100);		// full HP, back in the turn queue
 						app.btl_chr_flg3[i] |= 128;
 					}
 					GSYS.tr_gauge_add(app,100,0,0);

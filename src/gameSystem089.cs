@@ -275,11 +275,15 @@ public partial class gameSystem {
 	}
 	/// <summary>
 	/// One step of the battle: runs the handler of the current btl_pha (the phase list heads
-	/// gameSystem_BattleProc.cs). The command window (2), the skill and item menus (6 to 9) and
-	/// the flee window (49) move the phase on themselves.
+	/// gameSystem_BattleProc.cs). Phase 24 (KEY_DIR_24, a tutorial chart) is run by btl_chart_draw.
+	/// The auto button (key 18, shown while auto battle is on) turns it off in any phase.
 	/// </summary>
 	private void btl_main(GameLib app) {
-		int i;
+		int i, j, n;
+		long k;
+		if (app.btl_auto_flg_keep && (app.joyTrg & (1L << 18)) != 0) {
+			app.btl_auto_flg_keep = false;
+		}
 		switch (app.btl_pha) {
 		case 0:		// entry walk-in: ends once no move request is pending
 			if (!app.chr_move_flg) {
@@ -308,28 +312,151 @@ public partial class gameSystem {
 			// The actor's next wait starts over from the full bar (as for a revived fighter).
 			app.btl_act_que_time_cnt[i] = app.btl_act_stn_time * KEY_DIR_26;
 			if (i >= app.btl_ply_max) {
-				// Enemy turn: normal attack on the front target (as btl_tuigeki_chk sets it).
-				fast_tag_set(app, 0);
-				app.Attack_Target = (short)app.selUse;
-				btl_attack_dat_set(app);
-				app.Attack_Target = (short)nor_atk_tag_set(app, i, app.Attack_Target);
+				// Enemy turn: each of its own skills (btl_emy_skill, where -120 and 0 are none) and the normal
+				// attack are equally likely. A skill takes the party's skill path on the side its type aims at
+				// (10 and 11, the healing types, at its own), the attack the front target as btl_tuigeki_chk sets it.
+				for (j = n = 0; n < 5; n++) {
+					if (app.btl_emy_skill[i - app.btl_ply_max][n] > 0) {
+						app.have_item_list[j++] = app.btl_emy_skill[i - app.btl_ply_max][n];
+					}
+				}
+				n = (int)((uint)srnd(app) % (uint)(j + 1));
+				if (n < j) {
+					app.skillIdxSta = app.have_item_list[n];
+					j = (skill_data_tbl[app.skillIdxSta][2] == 10 || skill_data_tbl[app.skillIdxSta][2] == 11) ? 1 : 0;
+					fast_tag_set(app, j);
+					btl_skill_use_dat_set(app, n, app.selUse + j * app.btl_ply_max);
+				} else {
+					fast_tag_set(app, 0);
+					app.Attack_Target = (short)app.selUse;
+					btl_attack_dat_set(app);
+					app.Attack_Target = (short)nor_atk_tag_set(app, i, app.Attack_Target);
+				}
 			} else if (app.btl_auto_flg) {
 				auto_brain_set(app, i);
 			} else {
 				semi_auto_msg_get(app, i);
+				// The chosen enemy (com_set_selUse, cleared when it falls) is the front one until another is chosen.
+				if (app.com_set_selUse == -1) {
+					app.com_set_selUse = fast_area_tag_get(app, 1, 0, 0) - app.btl_ply_max;
+					app.com_set_area_check = (sbyte)(app.btl_chr_area[app.com_set_selUse + app.btl_ply_max] - 6);
+				}
 				app.btl_pha = 2;
+				btl_chart_draw_chk(app, 0);
 			}
 			break;
-		case 2:		// [02] command window: the attack button (pattern 65, the third on the right) or select on it
-					// attacks the enemy in front, as auto_brain_set's attack does; the other buttons' menus are lost
-			if ((app.joyTrg & (1L << b_key_tbl[0][2])) != 0 || ((app.joyTrg & _KEY_DIR_SELECT) != 0 && app.selBtlBk == 2)) {
-				i = app.btl_act_que_tbl[0];
+		case 2:		// [02][07] command window (btl_cock_draw): up/down move the cursor, left/right switch columns,
+					// select or a button's key (b_key_tbl) acts; a berserker attacks
+			i = app.btl_act_que_tbl[0];
+			if ((app.joyCnt & 192) != 0) {
+				app.btl_com_pha ^= 1;
+				sel_ctrl_sub_init(app, 0, app.selBtlBk, (app.btl_com_pha == 0 && app.scr_hensu[KEY_DIR_6] < 100) ? 4 : 3, 1, 1);
+			}
+			app.selBtlBk = sel_ctrl(app);
+			k = app.joyTrg;
+			if ((k & _KEY_DIR_SELECT) != 0) {
+				j = b_key_tbl[app.btl_com_pha == 1 ? 1 : app.scr_hensu[KEY_DIR_6] < 100 ? 0 : 2 + app.koudou_nyuuryoku_idx][app.selBtlBk];
+				// unless the button is greyed or hidden, by btl_cock_draw's rules
+				if ((app.scr_hensu[317] != 150 || j == 16) && (j == 17 || j == 18 || j > 20 || btl_flg_chk(app, i, 1073741824, 2) == 0)
+						&& (j != 16 || btl_stat_chk(app, i, 2048) == 0) && (j != 20 || app.btl_esc_flg)) {
+					k = 1L << j;
+				}
+			}
+			if (berserker_chk(app, i) != 0) {
+				k = 1L << 17;
+			}
+			if ((k & (1L << 21)) != 0) {	// 73: the planned action of semi_auto_msg (scr_hensu[984 + member]) takes its button's way
+				j = app.scr_hensu[984 + app.scr_hensu[1050 + app.btl_chr_area[i]]];
+				k = 1L << btl_semi_auto_key_tbl[j < btl_semi_auto_key_tbl.Length ? j : 2];
+			}
+			switch (get_sc_key_idx(k & 0x7FC000L) + 14) {
+			case 17:	// 63 attack: the normal attack on the chosen enemy
 				app.btl_com_dat = 1;
 				fast_tag_set(app, 1);
 				btl_attack_dat_set(app);
 				btl_target_reset(app);
 				app.Attack_Target = target_reset(app, app.selUse + app.btl_ply_max, 0);
 				app.Attack_Target = (short)nor_atk_tag_set(app, i, app.Attack_Target);
+				break;
+			case 14:	// 66 guard, as auto_brain_set's guard
+				def_action_set(app);
+				app.btl_pha = 5;
+				break;
+			case 16:	// 65 skill: the skill menu on the member's last skill, on to phases 6/7
+			case 15:	// 61 item: the item menu, on to phases 6/7
+				btl_menu_open(app, i, (k & (1L << 16)) != 0);
+				break;
+			case 20:	// 67 flee: its window
+				app.btl_pha = 49;
+				app.genFlg = 0;
+				break;
+			case 18:	// 74 auto: auto battle from this turn on, until its key
+				app.btl_auto_flg = app.btl_auto_flg_keep = true;
+				auto_brain_set(app, i);
+				break;
+			case 22:	// 88 with the first entered action (pair input), as auto_brain_set's action 7: beside a guard it
+						// guards, else it is kept as action 7 of a combo, which beside an attack attacks at once
+				if (app.main_koudou_data[0, 1] == 0) {
+					goto case 14;
+				}
+				btl_main_char_cmd_keep(app, i, 7, 0, app.selUse + app.btl_ply_max);
+				app.bcombo_ply_flg = true;
+				app.bcombo_num_idx = 0;
+				app.bcombo_num_max = 1;
+				if (app.main_koudou_data[0, 1] == 3) {
+					goto case 17;
+				}
+				app.btl_pha = 5;
+				break;
+			}
+			break;
+		case 8:		// [03][04] the skill and item menus, drawn by cptDrw 4 (btl_skill_item_menu) while they are open;
+		case 9:		// back (the return button) brings back the command window and its cursor
+			app.cptDrw |= 4;
+			if ((app.joyTrg & _KEY_DIR_SOFT1) != 0) {
+				app.btl_pha = 2;
+				app.sftKeyChg = 0;
+				sel_ctrl_sub_init(app, 0, app.selBtlBk, (app.scr_hensu[KEY_DIR_6] < 100) ? 4 : 3, 1, 1);
+			} else if (app.btl_pha == 8) {
+				menu_skill_ctrl(app);
+			} else {
+				menu_item_ctrl(app);
+			}
+			break;
+		case 6:		// [08] target choice (tag_sel_draw sets the targets from selUse): keys 14 to 16 the members,
+		case 7:		// 19 to 22 the enemies by area, the cursor keys step; select or a second tap uses it, back returns
+			j = get_sc_key_idx(app.joyTrg & (app.btl_pha == 6 ? 0x1C000L : 0x780000L));
+			k = app.joyTrg & _KEY_DIR_SELECT;
+			if (j != -1) {
+				j = (app.btl_pha == 6) ? j : area_emy_idx_get(app, j + 1) - app.btl_ply_max;
+				if (j == app.selUse) {
+					k = 1;
+				}
+				app.selUse = j;
+			} else if ((app.joyCnt & DEF_KEY_MOVE) != 0) {
+				app.selUse = btl_tag_sel_step(app, (app.joyCnt & 129) != 0 ? -1 : 1);
+			}
+			i = (app.btl_pha == 6) ? app.selUse : app.selUse + app.btl_ply_max;
+			if (k != 0) {
+				if (app.btl_com_dat == 3) {
+					btl_item_use_dat_set(app, app.itemIdx, 1, i);
+				} else {
+					btl_skill_use_dat_set(app, app.itemIdx, i);
+				}
+				app.sftKeyChg = 0;
+			} else if ((app.joyTrg & _KEY_DIR_SOFT1) != 0) {
+				app.btl_chr_flg[app.btl_act_que_tbl[0]] &= ~4;
+				app.btl_pha = app.ret_btl_pha[--app.ret_btl_pha_idx];
+			}
+			break;
+		case 49:	// [05] flee window (keys 18 yes, 19 no; genFlg bit 0 the cursor): after yes btl_escape_set
+					// runs each frame until it ends in 16, or in 5 when cut off
+			if ((app.btl_chr_flg[app.btl_act_que_tbl[0]] & 24) != 0 || (app.joyTrg & (1L << 18)) != 0 || ((app.joyTrg & _KEY_DIR_SELECT) != 0 && (app.genFlg & 1) == 0)) {
+				btl_escape_set(app, 0);
+			} else if ((app.joyTrg & ((1L << 19) | _KEY_DIR_SELECT | _KEY_DIR_SOFT1)) != 0) {
+				app.btl_pha = 2;
+			} else if ((app.joyCnt & 192) != 0) {
+				app.genFlg ^= 1;
 			}
 			break;
 		case 4:		// [13][16] attack: each target's effect resolves as btlaniTime runs out
@@ -354,21 +481,58 @@ public partial class gameSystem {
 			app.gamPha = KEY_DIR_ASTER;
 			break;
 		case 19:	// [18][19] results: drawn by cock_wrt (0x800); the first tap hands each member the battle's
-					// experience (result_phase bit 1: the draw then shows the pending level-ups), the next ends the battle
+					// experience (exp_dat_set counts the levels, which the draw then raises one by one with their
+					// stats); once they are shown (party_lvup_ani_end_chk), the next tap ends the battle
 			app.result_start_flg = true;
 			app.cptDrw |= 0x800;
-			if ((app.joyTrg & (1 << 14)) != 0) {
-				if ((app.result_phase & 1) == 0) {
+			if ((app.joyTrg & (1 << 14)) != 0 && party_lvup_ani_end_chk(app, -1) == 0) {
+				if (app.genCnt == 0) {
 					for (i = 0;i < app.btl_ply_max;i++) {
 						exp_dat_set(app, i, app.btl_get_exp + app.btl_get_exp_bonus);
 					}
-					app.result_phase |= 1;
+					app.genCnt = 1;
 				} else {
 					app.gamPha = KEY_DIR_ASTER;
 				}
 			}
 			break;
 		}
+	}
+	// Button key of each planned command of semi_auto_msg_get: 0 guard, 1 item, 2 skill, 3 attack, 4 flee,
+	// 7 support (others, as 99, are skills)
+	private int[] btl_semi_auto_key_tbl = { 14, 15, 16, 17, 20, 16, 16, 22 };
+	/// <summary>
+	/// Opens the battle's skill menu (skl_pos_dat_get: the member's list, on its last skill) or item menu
+	/// (the held items) for fighter idx, with the return button; phase 8 or 9 runs it.
+	/// </summary>
+	private void btl_menu_open(GameLib app, int idx, bool skill) {
+		app.show_chr = (sbyte)idx;
+		if (skill) {
+			skl_pos_dat_get(app, idx, 0);
+			app.btl_pha = 8;
+		} else {
+			app.selGrp = 0;
+			item_list_make(app, 0);
+			sel_ctrl_init(app, 1, 0, 5);
+			app.item_show_mode = 1;
+			app.btl_pha = 9;
+		}
+		app.selSys = (app.have_item_list_max > 0) ? 1 : 0;
+		menu_flick_init(app);
+		page_window_touch_init(app);
+		app.sftKeyChg = 3;
+	}
+	/// <summary>
+	/// Steps the target of phases 6 and 7 by dir to the next one that can be chosen: a party slot that holds a
+	/// member (phase 6, selUse a party index) or a living enemy (phase 7, selUse an enemy index).
+	/// </summary>
+	private int btl_tag_sel_step(GameLib app, int dir) {
+		int n = (app.btl_pha == 6) ? leader_num_get(app) : app.btl_chr_max - app.btl_ply_max;
+		int i = app.selUse;
+		do {
+			i = (i + dir + n) % n;
+		} while (i != app.selUse && ((app.btl_pha == 6) ? app.scr_hensu[1050 + i] == -1 : app.btl_chr_hp[i + app.btl_ply_max] <= 0));
+		return i;
 	}
 	/// <summary>
 	/// Per-frame drawing of the fighters: screen points from their models, the party's idle

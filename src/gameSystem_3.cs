@@ -283,6 +283,23 @@ public partial class gameSystem{
 						}
 					}
 					break;
+				case 	KEY_DIR_10:
+					// Skills resolve once, on the frame the animation timer reaches 0: the healing types (10 and
+					// 11) restore heel_hp_damage_get's amount, the others deal btl_damage_get's skill damage, at
+					// least 1 to a target with a defence.
+					if( app.btlaniTime == 0 ){
+						d = app.btl_act_que_tbl[0];
+						if( (skill_data_tbl[app.skillIdxSta][2] == 10) || (skill_data_tbl[app.skillIdxSta][2] == 11) ){
+							app.btl_damage_point = -heel_hp_damage_get(app,app.btl_chr_mnd[d],app.skillIdxSta,d);
+						} else {
+							app.btl_damage_point = btl_damage_get(app,d,idx,0);
+							if( (app.btl_damage_point <= 0) && (app.btl_chr_def[idx] > -1) ){
+								app.btl_damage_point = 1;
+							}
+						}
+						dam_draw_req_sub(app,idx,app.btl_damage_point*-1,f,2);
+					}
+					break;
 				case 	13:
 					goto case 20;
 				case 	20:

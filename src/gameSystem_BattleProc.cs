@@ -460,7 +460,7 @@ public partial class gameSystem
 		app.takara_op_end				= false;
 
 		app.btl_menu_flg				= false;
-		app.btl_esc_flg					= false;
+		app.btl_esc_flg					= ( app.scr_hensu[276] == 0 );	// a field encounter, not an event battle: it can be fled
 		app.btl_all_esc_flg				= false;
 		app.btl_end_flg					= false;
 

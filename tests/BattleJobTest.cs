@@ -24,7 +24,7 @@ public partial class gameSystem
 			Assert.Equal(new[] { 1, 1 }, new[] { (int)app.btl_ply_max, (int)app.btl_emy_max });
 			Assert.Equal(30, app.btl_chr_hp[1]);
 			for (n = 0; app.btl_pha != 19 && n < 2000; n++) {
-				if (app.btl_pha == 2) host.Tap(890, 283);				// the attack button
+				if (app.btl_pha == 2) host.Tap(890, 171);				// the attack button
 				else host.Frame();
 			}
 			Assert.Equal(19, app.btl_pha);							// results

@@ -57,5 +57,190 @@ public partial class gameSystem
 			g.bpw_gauge_add_sub(app, 0, 40, 1);
 			Assert.Equal(40, (int)app.btl_chr_bp_write[0]);
 		}
+
+		// Battle commands (issue 7): a battle started by the event command, then its state set where the rule needs it.
+		static Host CommandWindow(out gameSystem g, out GameLib app)
+		{
+			string dir;
+			Host h = TestGame.Field(out dir);
+			TestGame.WriteMonsters(dir);
+			g = h.game;
+			app = g.gameLibWork;
+			return BattleCommandJobTest.Battle(h);
+		}
+
+		static void Press(gameSystem g, GameLib app, long trg)
+		{
+			app.joyTrg = trg;
+			app.joyCnt = 0;
+			g.btl_main(app);
+		}
+
+		[Fact]
+		public void SelectActsOnTheCursorsButtonUnlessTheDrawGreysItAndABerserkerAttacks()
+		{
+			gameSystem g; GameLib app;
+			Host h = CommandWindow(out g, out app);
+			app.selNum = 2;												// the cursor on skill (65), which status 2048 greys
+			app.btl_chr_stat[0] |= 2048;
+			Press(g, app, _KEY_DIR_SELECT);
+			Assert.Equal(2, app.btl_pha);
+			app.btl_chr_stat[0] &= ~2048;
+			app.scr_hensu[317] = 150;									// the skill tutorial: skill is the only live one
+			app.selNum = 0;
+			Press(g, app, _KEY_DIR_SELECT);
+			Assert.Equal(2, app.btl_pha);
+			app.selNum = 2;
+			Press(g, app, _KEY_DIR_SELECT);
+			Assert.Equal(8, app.btl_pha);
+			Press(g, app, _KEY_DIR_SOFT1);								// back: the command cursor where it was
+			Assert.Equal(new[] { 2, 2, 4 }, new[] { app.btl_pha, app.selNum, app.selMax });
+			app.scr_hensu[317] = 152;
+			app.joyCnt = 64;											// right: the left column, whose flee (0) is hidden here
+			app.joyTrg = 0;
+			g.btl_main(app);
+			Assert.Equal(1, (int)app.btl_com_pha);
+			app.selNum = 0;
+			Press(g, app, _KEY_DIR_SELECT);
+			Assert.Equal(2, app.btl_pha);
+			app.btl_chr_flg2[0] |= 2304;								// a berserker attacks unasked
+			Press(g, app, 0);
+			Assert.Equal(new[] { 4, 1 }, new[] { app.btl_pha, app.btl_com_dat });
+		}
+
+		[Fact]
+		public void FleeIsCutOffInAnEventBattleAndEscapesAFieldOne()
+		{
+			gameSystem g; GameLib app;
+			Host h = CommandWindow(out g, out app);
+			Assert.False(app.btl_esc_flg);
+			app.scr_hensu[984 + app.scr_hensu[1050 + app.btl_chr_area[0]]] = 4;	// 73, the planned action: flee
+			Press(g, app, 1L << 21);
+			Assert.Equal(49, app.btl_pha);
+			Press(g, app, 1L << 19);									// no
+			Assert.Equal(2, app.btl_pha);
+			Press(g, app, 1L << 21);
+			Press(g, app, 1L << 18);									// yes: cut off
+			Assert.Equal(16, app.btl_chr_flg[0] & 24);
+			for (int n = 0; app.btl_pha == 49 && n < 100; n++) h.Frame();
+			Assert.Equal(new[] { 5, 0 }, new[] { app.btl_pha, app.btl_chr_flg[0] & 20 });
+			for (int n = 0; app.btl_pha != 2 && n < 400; n++) h.Frame();
+			app.btl_esc_flg = true;										// as for a field encounter
+			TestGame.Frames(h, 3);
+			TestGame.Tap(h, 20, 1);										// 67 flee, then yes
+			Assert.Equal(49, app.btl_pha);
+			TestGame.Frames(h, 2);
+			TestGame.Tap(h, 18, 1);
+			Assert.Equal(8, app.btl_chr_flg[0] & 24);
+			for (int n = 0; app.gamPha != 13 && n < 200; n++) h.Frame();
+			Assert.Equal(new[] { 13, 1 }, new[] { app.gamPha, app.btl_chr_hp[1] > 0 ? 1 : 0 });
+		}
+
+		[Fact]
+		public void TargetChoiceBacksOutToTheMenuAndUsesTheSkillOrItemOnTheChosenTarget()
+		{
+			gameSystem g; GameLib app;
+			Host h = CommandWindow(out g, out app);
+			g.skill_data_tbl[1][0] = 0;								// skill 1, first in the list: no SP cost
+			TestGame.Tap(h, 16, 3);
+			TestGame.Tap(h, 20, 3);										// its row, picked at once
+			Assert.Equal(new[] { 7, 1, 4 }, new[] { app.btl_pha, app.skillIdxSta, app.btl_chr_flg[0] & 4 });
+			TestGame.Tap(h, 8, 3);										// back: the menu again, the skill unset
+			Assert.Equal(new[] { 8, 0 }, new[] { app.btl_pha, app.btl_chr_flg[0] & 4 });
+			TestGame.Tap(h, 20, 3);
+			TestGame.Tap(h, 19, 1);										// the only enemy, already chosen: used
+			Assert.Equal(new[] { 4, 2, 1 }, new[] { app.btl_pha, app.btl_com_dat, (int)app.btl_tag_set_tbl[0] });
+			for (int n = 0; app.btl_pha != 19 && n < 400; n++) h.Frame();
+			Assert.Equal(0, app.btl_chr_hp[1]);							// the skill's damage
+
+			h = CommandWindow(out g, out app);
+			g.item_dat_tbl[3] = new int[] { 32, 0, 1, 0 };				// item 3, first held: heal kind 1
+			g.item_effect_no_tbl[3] = new int[] { 0, 0, 1, 0, 0 };		// one member, heals HP
+			g.item_heal_hp_add_tbl[0] = 10;
+			app.btl_chr_hp[0] = app.btl_chr_hp_write[0] = 5;
+			TestGame.Tap(h, 15, 3);
+			TestGame.Tap(h, 19, 3);										// its row, picked at once: the members
+			Assert.Equal(6, app.btl_pha);
+			app.joyCnt = 8;												// the cursor steps over the only member
+			app.joyTrg = 0;
+			g.btl_main(app);
+			Assert.Equal(0, app.selUse);
+			TestGame.Tap(h, 14, 1);
+			Assert.Equal(new[] { 4, 3, 4 }, new[] { app.btl_pha, app.btl_com_dat, (int)app.scr_flg[663] });
+			for (int n = 0; app.btl_pha != 2 && n < 400; n++) h.Frame();
+			Assert.Equal(15, app.btl_chr_hp[0]);
+		}
+
+		[Fact]
+		public void EnemyTurnTakesASkillOfItsOwnThroughTheSkillPath()
+		{
+			gameSystem g; GameLib app;
+			Host h = CommandWindow(out g, out app);
+			for (int k = 0; k < 5; k++) app.btl_emy_skill[0][k] = 1;	// skill 1, which deals damage
+			int hp = app.btl_chr_hp[0];
+			for (int n = 0; (app.btl_pha != 4 || app.btl_act_que_tbl[0] != 1) && n < 2000; n++) {
+				if (app.btl_pha == 2) Press(g, app, 1L << 14);			// the member guards until the enemy acts
+				else h.Frame();
+			}
+			Assert.Equal(new[] { 1, 2, 1, 0 }, new[] { (int)app.btl_act_que_tbl[0], app.btl_com_dat, app.skillIdxSta, (int)app.btl_tag_set_tbl[0] });
+			for (int n = 0; app.btl_pha != 2 && n < 400; n++) h.Frame();
+			Assert.True(app.btl_chr_hp[0] < hp);
+		}
+
+		[Fact]
+		public void GuardMarksTheMemberAndHalvesTheDamageItTakes()
+		{
+			gameSystem g; GameLib app;
+			Host h = CommandWindow(out g, out app);
+			app.btl_chr_str[1] = 60;
+			g.set_seed(app, 0, 3);
+			int full = g.btl_damage_get(app, 1, 0, 0);
+			TestGame.Tap(h, 14, 1);
+			Assert.Equal(new[] { 1, 5 }, new[] { app.btl_chr_flg[0] & 1, app.btl_pha });
+			g.set_seed(app, 0, 3);
+			Assert.Equal(full >> 1, g.btl_damage_get(app, 1, 0, 0));
+		}
+
+		[Fact]
+		public void GameOverMenuRetriesRevivesOrQuits()
+		{
+			for (int choice = 0; choice < 3; choice++) {
+				gameSystem g; GameLib app;
+				Host h = CommandWindow(out g, out app);
+				app.scr_flg[654] = 1;									// a doll (item 393) for the revival
+				app.btl_chr_hp[0] = 0;
+				app.btl_pha = 5;
+				for (int n = 0; app.gamPha != 39 && n < 50; n++) h.Frame();
+				TestGame.Frames(h, 10);
+				TestGame.Tap(h, 14 + choice, 2);						// revive, retry or quit: picked, then decided
+				if (choice != 0) TestGame.Tap(h, 14 + choice, 2);
+				TestGame.Frames(h, 3);
+				Assert.Equal(1 + choice, (int)app.q_active2);
+				TestGame.Tap(h, 14, 2);									// yes: picked, then decided
+				TestGame.Tap(h, 14, 2);
+				for (int n = 0; app.gamPha == 39 && n < 50; n++) h.Frame();
+				TestGame.Frames(h, 10);
+				if (choice == 0) Assert.Equal(new[] { 34, 5, 0 }, new[] { app.gamPha, app.btl_pha, (int)app.scr_flg[654] });
+				if (choice == 1) Assert.Equal(new[] { 34, 30 }, new[] { app.gamPha, app.btl_chr_hp[1] });
+				if (choice == 2) Assert.Equal(7, app.gamPha);					// a must-win event battle: the title
+			}
+		}
+
+		[Fact]
+		public void TutorialChartHoldsTheBattleUntilTapped()
+		{
+			string dir;
+			Host h = TestGame.Field(out dir);
+			TestGame.WriteMonsters(dir);
+			GameLib app = h.game.gameLibWork;
+			app.scr_flg[0] = -1;										// chart_chk_tbl's row: flag 0 at -1
+			h.game.set_seed(app, 0, 7);
+			TestGame.RunMessageCommand(h.game, app, "\\G(G=0,P=152,F=1)\\");
+			for (int n = 0; app.btl_pha != KEY_DIR_24 && n < 400; n++) h.Frame();
+			TestGame.Frames(h, 10);
+			Assert.Equal(new[] { KEY_DIR_24, 1 }, new[] { app.btl_pha, (int)app.scr_flg[0] });
+			TestGame.Tap(h, 14, 2);
+			Assert.Equal(2, app.btl_pha);
+		}
 	}
 }

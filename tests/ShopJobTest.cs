@@ -233,7 +233,7 @@ public partial class gameSystem
 			Assert.False(app.btl_esc_flg);								// no escape from the arena
 			Assert.True(app.btl_chr_add_str[1] > 0);						// cup A normal: the enemies' stats raised
 			for (n = 0; app.btl_pha != 19 && n < 2000; n++) {
-				if (app.btl_pha == 2) h.Tap(890, 283);					// the attack button
+				if (app.btl_pha == 2) h.Tap(890, 171);					// the attack button
 				else h.Frame();
 			}
 			Assert.Equal(19, app.btl_pha);
