@@ -430,7 +430,7 @@ public partial class gameSystem {
 			if (j != -1) {
 				j = (app.btl_pha == 6) ? j : area_emy_idx_get(app, j + 1) - app.btl_ply_max;
 				if (j == app.selUse) {
-					k = 1;
+					k = _KEY_DIR_SELECT;
 				}
 				app.selUse = j;
 			} else if ((app.joyCnt & DEF_KEY_MOVE) != 0) {
@@ -508,6 +508,7 @@ public partial class gameSystem {
 	private void btl_menu_open(GameLib app, int idx, bool skill) {
 		app.show_chr = (sbyte)idx;
 		if (skill) {
+			use_zoku_set(app, app.scr_hensu[1050 + app.btl_chr_area[idx]], 0);
 			skl_pos_dat_get(app, idx, 0);
 			app.btl_pha = 8;
 		} else {

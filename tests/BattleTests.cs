@@ -172,6 +172,24 @@ public partial class gameSystem
 		}
 
 		[Fact]
+		public void HealingTypeSkillsRestoreWhatHeelHpDamageGetGives()
+		{
+			gameSystem g; GameLib app;
+			Host h = CommandWindow(out g, out app);
+			g.skill_data_tbl[1][0] = 0;
+			g.skill_data_tbl[1][2] = 10;								// skill 1 as a healing skill: on a member
+			g.skill_data_tbl[1][11] = -1;								// uncapped
+			app.btl_chr_hp[0] = app.btl_chr_hp_write[0] = 5;
+			int heal = g.heel_hp_damage_get(app, app.btl_chr_mnd[0], 1, 0);
+			TestGame.Tap(h, 16, 3);
+			TestGame.Tap(h, 20, 3);
+			Assert.Equal(6, app.btl_pha);
+			TestGame.Tap(h, 14, 1);
+			for (int n = 0; app.btl_pha != 2 && n < 400; n++) h.Frame();
+			Assert.Equal(5 + heal, app.btl_chr_hp[0]);
+		}
+
+		[Fact]
 		public void EnemyTurnTakesASkillOfItsOwnThroughTheSkillPath()
 		{
 			gameSystem g; GameLib app;
