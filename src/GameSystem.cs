@@ -210,7 +210,7 @@ public partial class gameSystem {
 
 	private int[] soubi_idx_tbl =
 	{
-		722, 735, 748, 761, 432, 445, 458, 471
+		514, 522, 530, 466, 594, 445, 458, 471
 	};
 
 	/// <summary>

@@ -4,7 +4,7 @@ public partial class gameSystem {
 
 	
 	
-	private int[]		col_tbl={0, 0xffffff};
+	private int[]		col_tbl={0, 0xffffff, 0xffffff, 0xffffff, 0xffffff, 0xffffff, 0xffffff, 0xffffff, 0xffffff, 0xffffff, 0xffffff, 0xffffff, 0xffffff, 0xffffff, 0xffffff, 0xffffff};	// 2-15 (message and item colours, 10 + item table) not known: white
 	/// <summary>
 	/// Category start values used to pack scr_hensu[288].
 	/// </summary>

@@ -3,10 +3,17 @@ public partial class gameSystem
 	
 	// price, item pairs (none known)
 	private short[] item_guild_shop_tbl = new short[0];
-	// shop bits by item 0..338 (none known)
-	private int[] item_shop_tbl = new int[339];
-	// price by item (none known: -1, not sold)
-	private int[] item_price_tbl = fill_tbl(400, -1);
+	// the shipped stock of shop 0 (the message command's): HP item, world map item, seed, jewel, weapon, armour
+	private static readonly int[] shop_stock = { 3, 23, 29, 62, 100, 200 };
+	// shop bits by item 0..338
+	private int[] item_shop_tbl = stock_tbl(339, 0, 1);
+	// price by item (-1, not sold)
+	private int[] item_price_tbl = stock_tbl(400, -1, 10);
+	static int[] stock_tbl(int num, int none, int val) {
+		int[] tbl = fill_tbl(num, none);
+		foreach (int i in shop_stock) tbl[i] = val;
+		return tbl;
+	}
 	// point shop rows: price, -, item, set size, cap (none known)
 	private static short[, ] kakin_item_para = new short[0, 5];
 	private int msg_skip_wait;		// frames that still swallow keys after a message line (5 at a new message)

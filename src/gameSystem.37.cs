@@ -35,11 +35,13 @@ public partial class gameSystem {
             w = app.any_buff[0] & 0xff;
             h = app.any_buff[2] & 0xff;
         }
+        app.map_emy_flg = 0;
         for (int i = 0; i < app.map_emy_data.Length && app.map_emy_data[i] != null; i++)
         {
             for (int j = 0; j < app.map_emy_data[i].Length; j++)
             {
                 app.map_emy_data[i][j] = (sbyte)((i < w && j < h) ? app.any_buff[4 + j * w + i] : -1);
+                if (app.map_emy_data[i][j] >= 0) app.map_emy_flg = 1;	// encounters run on a map with groups
             }
         }
     }

@@ -424,6 +424,7 @@ public partial class gameSystem {
 				app.btl_efe_obj_id_emy[i - app.btl_ply_max] = null;
 			}
 		}
+		efe_all_reset(0, 0);	// the battle's effects end with it, as on its defeat and escape paths
 		for (i = 0;i < app.btl_ply_max;i++) {
 			// Clamps each member's 394/1115 value to chr_para 8, and the 410 value to the sum of
 			// 418, 554 and 730.

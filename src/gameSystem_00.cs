@@ -15,12 +15,14 @@ public partial class gameSystem : MonoBehaviour {
 	// ダメージ表示の待ち [スキル, 1発ごとの待ち...] または [スキル, -1, 基本, 間隔]
 	private int[][] ran_dam_draw_wait = new int[0][];
 	// 敵の技 5 つ (monster_dat_tbl の技表番号-1 で引く)
-	private short[][] monster_skill_tbl = fill_rows(256, new short[]{ 0, 0, 0, 0, 0 });
+	private short[][] monster_skill_tbl = set_row(fill_rows(256, new short[]{ 0, 0, 0, 0, 0 }), 0, new short[]{ 187, 0, 0, 0, 0 });	// row 0: the shipped monster 1 hits with skill 187
 	// 出現グループ。150 未満は [種0,種1,種2,種3,最少,最多,制限種,制限数]、150 以降は固定の並び
 	private short[][] monster_group_tbl = mon_grp_tbl_make();
 	static short[][] mon_grp_tbl_make() {
 		short[][] tbl = fill_rows(200, new short[]{ 0, 0, 0, 0, 1, 3, -1, -1 });
 		for (int i = 150; i < 200; i++) tbl[i] = new short[]{ 0, -1, -1, -1 };
+		tbl[0] = new short[]{ 0, 1, 0, 1, 1, 2, -1, -1 };	// the shipped monsters 0 and 1: the first map's group, the event battle
+		tbl[150] = new short[]{ 0, 1, -1, -1 };
 		return tbl;
 	}
 

@@ -26,6 +26,11 @@ public partial class gameSystem {
 		for(int i = 0; i < num; i++) for(int j = 0; j < row.Length; j++) tbl[i, j] = row[j];
 		return tbl;
 	}
+	// A filled table whose row i the shipped data names
+	static T[][] set_row<T>(T[][] tbl, int i, T[] row) {
+		tbl[i] = row;
+		return tbl;
+	}
 
 	// quests 0..112 in list order (get_now_quest: 0..87, 88..102, 103..112)
 	short[] quest_narabi_tbl = quest_narabi_tbl_make();
@@ -54,7 +59,7 @@ public partial class gameSystem {
 								   0xa35213,0x91490c,0x7f4005,0x6d3600,
 								   0x5b2b00,0x492000,0x371500};
 	short[] wep_str_tbl = new short[100];				// attack of weapons 100..199 (none known: 0)
-	sbyte[][] map_item_max_tbl = fill_rows(KEY_DIR_27, new sbyte[4]);	// items per map and place 0..3 (none known)
+	sbyte[][] map_item_max_tbl = set_row(fill_rows(KEY_DIR_27, new sbyte[4]), 0, new sbyte[]{ 2, 0, 0, 0 });	// chests per map and place 0..3 (the shipped first map's two)
 	short[][][] eve_field_map_tbl;	// [map slot][event row][word], built by make_eve_field_map_tbl
 
 	//----------------------------------------------------

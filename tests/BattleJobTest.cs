@@ -1,12 +1,11 @@
 using System;
-using System.Collections.Generic;
-using System.IO;
 using Xunit;
 
 public partial class gameSystem
 {
-	/// <summary>The battle job: a new game on the field, a battle started by the event command, fought
-	/// with the attack button until the enemy falls, the results hand out the experience, back to the field.</summary>
+	/// <summary>The battle job: a new game on the field, the fighter's event battle (\G(G=0,P=150,F=1)\, the
+	/// shipped monsters 0 and 1), fought with the attack button until the enemies fall, the results hand out
+	/// the experience, back to the field.</summary>
 	public class BattleJobTest
 	{
 		[Fact]
@@ -16,25 +15,30 @@ public partial class gameSystem
 			Host host = TestGame.Field(out dir);
 			gameSystem g = host.game;
 			GameLib app = g.gameLibWork;
-			TestGame.WriteMonsters(dir);
-			g.set_seed(app, 0, 7);							// a seed that draws group 152 as one enemy
-			TestGame.RunMessageCommand(g, app, "\\G(G=0,P=152,F=1)\\");	// the event script's battle command
-			int n = 0;
-			while (app.gamPha != 34 && n++ < 200) host.Frame();
-			Assert.Equal(new[] { 1, 1 }, new[] { (int)app.btl_ply_max, (int)app.btl_emy_max });
-			Assert.Equal(30, app.btl_chr_hp[1]);
-			for (n = 0; app.btl_pha != 19 && n < 2000; n++) {
+			TestGame.TalkTo(host, TestGame.Fighter);
+			for (int n = 0; app.scr_msg_wait != 1 && n < 100; n++) host.Frame();
+			Assert.Equal("Fight!", app.scr_msg[0]);
+			TestGame.Next(host, 1);								// the page's end: the battle command
+			Assert.Equal(new[] { 0, 150 }, new int[] { app.scr_hensu[277], app.scr_hensu[317] });
+			int n2 = 0;
+			while (app.gamPha != 34 && n2++ < 200) host.Frame();
+			Assert.Equal(new[] { 1, 2 }, new[] { (int)app.btl_ply_max, (int)app.btl_emy_max });
+			Assert.Equal(new[] { 30, 30 }, new[] { app.btl_chr_hp[1], app.btl_chr_hp[2] });
+			Assert.False(app.btl_esc_flg);						// an event battle cannot be fled
+			Assert.Equal(187, app.btl_emy_skill[1][0]);			// monster 1 has its skill row
+			for (n2 = 0; app.btl_pha != 19 && n2 < 3000; n2++) {
 				if (app.btl_pha == 2) host.Tap(890, 283);				// the attack button
 				else host.Frame();
 			}
 			Assert.Equal(19, app.btl_pha);							// results
-			Assert.Equal(0, app.btl_chr_hp[1]);
+			Assert.Equal(new[] { 0, 0 }, new[] { app.btl_chr_hp[1], app.btl_chr_hp[2] });
 			Assert.True(app.btl_chr_hp[0] > 0);
-			Assert.Equal(10, app.btl_get_exp);
+			Assert.Equal(new[] { 20, 0 }, new[] { app.btl_get_exp, (int)app.get_item_cnt });	// no drops
 			TestGame.Frames(host, 20); host.Tap(480, 320); TestGame.Frames(host, 20);			// experience handed out
-			Assert.Equal(10, g.sint_get(app, app.scr_hensu, 808));
+			Assert.Equal(20, g.sint_get(app, app.scr_hensu, 808));
 			host.Tap(480, 320); TestGame.Frames(host, 20);
 			Assert.Equal(13, app.gamPha);							// back on the field
+			Assert.Equal(new[] { 0, 0 }, new int[] { app.scr_hensu[3], app.scr_hensu[276] });	// the event over
 		}
 	}
 }

@@ -1,76 +1,18 @@
 using System;
-using System.Collections.Generic;
-using System.IO;
-using System.Text;
 using Xunit;
 
 public partial class gameSystem
 {
-	/// <summary>The event-script job: a map script the test writes into its data folder shows a message,
-	/// a tap turns the page, a choice is tapped and both the text and the byte code branch on it.</summary>
+	/// <summary>The event-script jobs of the shipped first map, from a new game: a character's message with a
+	/// choice, name input, the chests, the warp to the second map and back.</summary>
 	public class EventJobTest
 	{
-		static void Add(List<byte> b, params int[] v) { foreach (int x in v) b.Add((byte)x); }
-		static void Text(List<byte> b, string s) { b.AddRange(Encoding.ASCII.GetBytes(s)); }
-
-		/// <summary>The first map's script file 001, read after the placeholder 000 whose label 0 jumps to label 1
-		/// (labels ff fc n; references fc n). Label 1 makes the map's characters (the placeholder's table at
-		/// label 2), shows message 5, then sets flag 150 to 1 when choice 0 was taken (scr_hensu[4] == 0), else
-		/// to 2, and idles at label 3. Message text: 0 a new line, \K the page's end, \P..\P a choice,
-		/// \U wait for the choice, \4000 + n the text of choice n, \E the end.</summary>
-		static void WriteScript(string dir)
+		static Host TalkTo(int x, out GameLib app, bool below = false)
 		{
-			WriteScript(dir, b => {
-				Text(b, "Hello there."); b.Add(0);
-				Text(b, "Shall we go?\\K");
-				Text(b, "\\PYes\\P"); b.Add(0);
-				Text(b, "\\PNo\\P\\U");
-				Text(b, "\\4000"); b.Add(0); Text(b, "Off we go.\\E");
-				Text(b, "\\4001"); b.Add(0); Text(b, "Maybe later.\\E");
-			});
-		}
-
-		static void WriteScript(string dir, Action<List<byte>> message)
-		{
-			byte[] res = File.ReadAllBytes(Path.Combine(AppContext.BaseDirectory, "Resources", "emstr_001.bytes"));
-			List<byte> b = new List<byte>();
-			Add(b, 0xff, 0xfc, 1);
-			Add(b, 6, 0xfc, 2);							// make the characters of table 2
-			Add(b, 2, 0xfc, 5);							// message 5
-			Add(b, 26, 247, 0, 4, 0, 0, 0, 0xfc, 6);		// scr_hensu[4] == 0: to label 6
-			Add(b, 23, 150, 0, 2, 0);						// scr_flg[150] = 2
-			Add(b, 1, 0xfc, 3);
-			Add(b, 0xff, 0xfc, 6);
-			Add(b, 23, 150, 0, 1, 0);						// scr_flg[150] = 1
-			Add(b, 0xff, 0xfc, 3, 0, 1, 0xfc, 3);			// label 3: stop, again
-			Add(b, 0xff, 0xfc, 5);
-			message(b);
-			int at = Array.IndexOf(res, (byte)0xff, 3);		// the placeholder's label 2 on
-			while (res[at + 2] != 2) at = Array.IndexOf(res, (byte)0xff, at + 1);
-			for (int i = at; i < res.Length; i++) b.Add(res[i]);
-			File.WriteAllBytes(Path.Combine(dir, "emstr_001"), b.ToArray());
-		}
-
-		/// <summary>The field with the test's script: the first download, New Game, the licence, Normal.</summary>
-		static Host FieldWithScript(out GameLib app, Action<string> write = null)
-		{
-			string dir = TestGame.NewDir();
-			Directory.CreateDirectory(dir);
-			(write ?? WriteScript)(dir);
-			Host h = TestGame.New(dir);
-			TestGame.Frames(h, 15);
-			h.Tap(480, 302);
-			TestGame.Frames(h, 150);
-			h.Tap(480, 220);
-			TestGame.Frames(h, 60);
-			TestGame.TapKey(h, 10);				// press to start
-			TestGame.Frames(h, 30);
-			TestGame.TapKey(h, 14);				// New Game
-			TestGame.Frames(h, 20);
-			TestGame.TapKey(h, 15);				// the licence
-			TestGame.Frames(h, 20);
-			TestGame.TapKey(h, 15);				// Normal
+			string dir;
+			Host h = TestGame.Field(out dir);
 			app = h.game.gameLibWork;
+			TestGame.TalkTo(h, x, below);
 			return h;
 		}
 
@@ -84,10 +26,11 @@ public partial class gameSystem
 		/// the choice page shows its two buttons.</summary>
 		static void ToChoice(Host h, GameLib app)
 		{
-			Until(h, () => app.gamPha == 13 && app.scr_msg_wait == 1);
-			TestGame.Frames(h, 8);						// new text holds the keys a few frames
-			Assert.Equal(new[] { "Hello there.", "Shall we go?" }, new[] { app.scr_msg[0], app.scr_msg[1] });
+			Until(h, () => app.scr_msg_wait == 1);
+			TestGame.Frames(h, 2);
+			Assert.Equal(new[] { "Hello.", "Shall we go?" }, new[] { app.scr_msg[0], app.scr_msg[1] });
 			Assert.True(app.scr_msg_put_cnt < app.scr_msg_cnt_max);		// still being typed out
+			TestGame.Frames(h, 6);						// new text holds the keys a few frames
 			TestGame.TapKey(h, 10);
 			Assert.Equal(app.scr_msg_cnt_max, app.scr_msg_put_cnt);
 			TestGame.Frames(h, 5);
@@ -99,30 +42,35 @@ public partial class gameSystem
 			Assert.Equal(4, app.uin_cnt_copy);						// two buttons, two marks each
 		}
 
+		/// <summary>The branch's text typed out, a tap ends the message and the event: the player walks again.</summary>
+		static void ToEnd(Host h, GameLib app)
+		{
+			Until(h, () => app.scr_msg_put_cnt == app.scr_msg_cnt_max);
+			TestGame.Frames(h, 5);
+			TestGame.Next(h);
+			Assert.Equal(new[] { -1, 0, 0 }, new int[] { app.scr_msg_idx, app.scr_msg_wait, app.scr_hensu[3] });
+			Assert.False(h.game.Scr_lock_chk(app));
+		}
+
 		[Fact]
 		public void TappingTheSelectedChoiceTakesIt()
 		{
 			GameLib app;
-			Host h = FieldWithScript(out app);
+			Host h = TalkTo(TestGame.Talker, out app);
 			ToChoice(h, app);
 			Assert.Equal(0, app.sel_idx);
 			TestGame.TapKey(h, 14);				// "Yes", already selected: taken
 			Until(h, () => app.scr_msg_wait == 1);
 			Assert.Equal(0, app.scr_hensu[4]);
 			Assert.Equal("Off we go.", app.scr_msg[0]);
-			Until(h, () => app.scr_msg_put_cnt == app.scr_msg_cnt_max);
-			TestGame.Frames(h, 5);
-			TestGame.TapKey(h, 10);				// the message ends, the byte code goes on
-			TestGame.Frames(h, 5);
-			Assert.Equal(new[] { -1, 0 }, new int[] { app.scr_msg_idx, app.scr_msg_wait });
-			Assert.Equal(1, app.scr_flg[150]);
+			ToEnd(h, app);
 		}
 
 		[Fact]
 		public void TheOtherChoiceIsPickedThenTaken()
 		{
 			GameLib app;
-			Host h = FieldWithScript(out app);
+			Host h = TalkTo(TestGame.Talker, out app);
 			ToChoice(h, app);
 			TestGame.TapKey(h, 15);				// "No": the cursor moves to it
 			TestGame.Frames(h, 3);
@@ -131,12 +79,7 @@ public partial class gameSystem
 			Until(h, () => app.scr_msg_wait == 1);
 			Assert.Equal(1, app.scr_hensu[4]);
 			Assert.Equal("Maybe later.", app.scr_msg[0]);
-			Until(h, () => app.scr_msg_put_cnt == app.scr_msg_cnt_max);
-			TestGame.Frames(h, 5);
-			TestGame.TapKey(h, 10);
-			TestGame.Frames(h, 5);
-			Assert.Equal(new[] { -1, 0 }, new int[] { app.scr_msg_idx, app.scr_msg_wait });
-			Assert.Equal(2, app.scr_flg[150]);
+			ToEnd(h, app);
 			Assert.Equal(13, app.gamPha);
 		}
 
@@ -147,19 +90,16 @@ public partial class gameSystem
 			TestGame.Frames(h, 3);
 		}
 
-		/// <summary>The script's message command \G(G=4,P=0)\ opens the name input for the party's first
+		/// <summary>The character's message command \G(G=4,P=0)\ opens the name input for the party's first
 		/// member; keys typed with taps, OK, Yes: the name is stored and the message goes on with it.</summary>
 		[Fact]
 		public void NameInputFromTheScriptStoresTheTypedName()
 		{
 			GameLib app;
-			Host h = FieldWithScript(out app, dir => WriteScript(dir, b => {
-				Text(b, "Your name?\\K");
-				Text(b, "\\G(G=4,P=0)\\K");
-				Text(b, "Hello, Wn0AW!\\E");				// Wn0A..W: up to 10 letters of name 0
-			}));
-			Until(h, () => app.gamPha == 13 && app.scr_msg_wait == 1);
+			Host h = TalkTo(TestGame.Namer, out app);
+			Until(h, () => app.scr_msg_wait == 1);
 			TestGame.Frames(h, 40);
+			Assert.Equal("Your name?", app.scr_msg[0]);
 			TestGame.TapKey(h, 10);
 			TestGame.Frames(h, 10);
 			Assert.Equal(new[] { 5, 3, 4 }, new int[] { app.scr_msg_wait, app.scr_hensu[276], app.scr_hensu[277] });
@@ -188,6 +128,55 @@ public partial class gameSystem
 			Until(h, () => app.scr_msg_wait == 1);
 			Assert.Equal("Hello, BO!", app.scr_msg[0]);				// the message goes on with the name
 			Assert.Equal(0, app.scr_hensu[276]);
+		}
+
+		/// <summary>The first chest gives 100 gold, the second two of item 379; each shows open and gives no more.</summary>
+		[Fact]
+		public void ChestsGiveGoldAndAnItemOnce()
+		{
+			GameLib app;
+			Host h = TalkTo(TestGame.GoldChest, out app, true);
+			gameSystem g = h.game;
+			int gold = 30000, chest = 11;							// the gold chest's slot, the item chest's 12
+			Until(h, () => app.scr_msg_wait == 1);
+			Assert.Equal(gold + 100, g.sint_get(app, app.scr_hensu, 308));
+			Assert.Equal(new[] { 66, 1 }, new[] { (int)app.gchr_image_num[chest], (app.gchr_flg[chest] >> 29) & 1 });	// open, no event
+			Assert.Equal("100 gold", app.code_put_work_str[0]);
+			ToEnd(h, app);
+			TestGame.Face(h, true);								// once more: nothing
+			TestGame.Frames(h, 10);
+			Assert.Equal(new[] { 0, 0 }, new int[] { app.scr_hensu[3], app.scr_msg_wait });
+			Assert.Equal(gold + 100, g.sint_get(app, app.scr_hensu, 308));
+			TestGame.Walk(h, "right", 1);
+			TestGame.Face(h, true);								// the second chest
+			Until(h, () => app.scr_msg_wait == 1);
+			Assert.Equal(2, g.get_have_item_num(app, 379, 0));
+			Assert.Equal(68, app.gchr_image_num[chest + 1]);
+			ToEnd(h, app);
+			Assert.Equal(2, g.sint_bit_get(app, app.scr_hensu, 319, 2, 1) + g.sint_bit_get(app, app.scr_hensu, 319, 2, 2));	// both kept as opened
+		}
+
+		/// <summary>Three tiles right of the start the warp takes the player to the second map's tile 13, 15;
+		/// one tile left of that its own warp brings the player back beside the first.</summary>
+		[Fact]
+		public void TheWarpGoesToTheSecondMapAndBack()
+		{
+			string dir;
+			Host h = TestGame.Field(out dir);
+			GameLib app = h.game.gameLibWork;
+			int p = app.plyIdx;
+			TestGame.Walk(h, "right", 3);
+			for (int n = 0; (app.gamPha != 13 || app.mapNum != 1) && n < 200; n++) h.Frame();
+			TestGame.Frames(h, 5);
+			Assert.Equal(new[] { 0, 1, 13 }, new int[] { app.scr_hensu[299], app.scr_hensu[300], app.gamPha });
+			Assert.Equal(new[] { 780, 900 }, new int[] { app.gchr_x[p], app.gchr_y[p] });
+			Assert.Equal(-1, app.map_emy_data[15][15]);				// no monsters there
+			TestGame.Walk(h, "left", 1);
+			for (int n = 0; (app.gamPha != 13 || app.mapNum != 0) && n < 200; n++) h.Frame();
+			TestGame.Frames(h, 5);
+			Assert.Equal(new[] { 0, 0, 13 }, new int[] { app.scr_hensu[299], app.scr_hensu[300], app.gamPha });
+			Assert.Equal(new[] { 1020, 900 }, new int[] { app.gchr_x[p], app.gchr_y[p] });
+			Assert.Equal(14, app.eveChrCnt);						// the first map's characters again
 		}
 	}
 }

@@ -41,5 +41,95 @@ public partial class gameSystem
 			for (int i = 0; i < KEY_DIR_2 - 2; i++) g.move_chr_make_idx_get(app, 300 + i);
 			Assert.Equal(-1, g.move_chr_make_idx_get(app, 250));			// table full
 		}
+
+		/// <summary>Farm rules (the story step and the items set by hand): accelerators for the seed's hours ripen it
+		/// at once, and the harvest empties the plot and hands over the crop.</summary>
+		[Fact]
+		public void AcceleratorsRipenAPlantedSeedForItsHarvest()
+		{
+			Host h = TestGame.MainMenu();
+			gameSystem g = h.game;
+			GameLib app = g.gameLibWork;
+			app.scr_hensu[KEY_DIR_6] = 100;		// the story far enough for the farm and a planter
+			app.item_chk_cnt = 1;
+			g.item_chk(app, KEY_DIR_15, 1);		// a seed
+			app.item_chk_cnt = g.ueki_syuukaku_time[0];
+			g.item_chk(app, 377, 1);			// accelerators for its hours
+			TestGame.Frames(h, 2);
+			TestGame.Tap(h, 22, 5);				// farm icon
+			Assert.Equal("menu_farm_ctrl", TestGame.Top(g));
+			TestGame.Tap(h, 14, 3);				// the first plot: empty, so the facilities open
+			Assert.NotEqual(0, app.mnuFlg & SYS_KEY_BUTTON_ON);
+			TestGame.Tap(h, 14, 3);				// planter
+			TestGame.Tap(h, 22, 5);				// yes
+			Assert.Equal(1, app.scr_hensu[3530]);
+			TestGame.Tap(h, 15, 5);				// the message
+			TestGame.Tap(h, 14, 5);				// the plot again: the seed list
+			Assert.Equal(3, app.selOpt);
+			Assert.Equal(KEY_DIR_15, app.have_item_list[0]);
+			TestGame.Tap(h, 14, 5);				// the seed
+			TestGame.Tap(h, 22, 3);				// yes: select, then decide
+			TestGame.Tap(h, 22, 5);
+			Assert.Equal(KEY_DIR_15, app.scr_hensu[3536]);
+			Assert.Equal(KEY_DIR_25, app.scr_hensu[3542]);
+			Assert.Equal(0, app.scr_flg[660 + KEY_DIR_15]);
+			int crop = app.scr_hensu[3548];
+			Assert.True(crop > 0);
+			TestGame.Tap(h, 14, 3);				// the plot: not grown, so the accelerators are offered
+			TestGame.Tap(h, 22, 3);
+			TestGame.Tap(h, 22, 5);
+			Assert.Equal(0, app.scr_flg[600 + 377 - 339]);
+			Assert.Equal(0, g.ueki_time_get(app, 0, 0) + g.ueki_time_get(app, 0, 1) + g.ueki_time_get(app, 0, 2));
+			TestGame.Tap(h, 23, 5);				// the message
+			TestGame.Tap(h, 14, 5);				// harvest
+			Assert.Equal(0, app.scr_hensu[3536]);
+			Assert.Equal(crop, app.scr_flg[660 + KEY_DIR_25]);
+			TestGame.Tap(h, 15, 5);				// the message
+			TestGame.Tap(h, 8, 10);				// close the farm
+			Assert.Equal(0, g.delegate_idx);
+		}
+
+		/// <summary>Records rules (the story step and a count set by hand): a reached stage's reward is given once,
+		/// a stage not reached gives nothing.</summary>
+		[Fact]
+		public void RecordsGiveAReachedStagesRewardOnce()
+		{
+			Host h = TestGame.MainMenu();
+			gameSystem g = h.game;
+			GameLib app = g.gameLibWork;
+			app.scr_hensu[KEY_DIR_6] = 100;		// the story far enough for the records
+			app.scr_hensu[1009] = 50;			// quest 4 (laurels): stages 10 and 50 reached, 100 not
+			TestGame.Tap(h, 17, 10);				// records icon
+			Assert.Equal("menu_rireki_ctrl", TestGame.Top(g));
+			int had = app.scr_flg[660 + g.trophy_housyuu_tbl[4 * 3]];
+			TestGame.Tap(h, KEY_DIR_2 + 4, 5);			// quest 4's row: its first stage's reward
+			Assert.Equal(4, app.selOpt);
+			Assert.Equal(1, app.scr_hensu[4243 + 4]);
+			Assert.Equal(had + 1, app.scr_flg[660 + g.trophy_housyuu_tbl[4 * 3]]);
+			had = app.scr_flg[660 + g.trophy_housyuu_tbl[4 * 3 + 1]];
+			TestGame.Tap(h, KEY_DIR_2 + 4, 5);			// the second stage's
+			Assert.Equal(2, app.scr_hensu[4243 + 4]);
+			Assert.Equal(had + 1, app.scr_flg[660 + g.trophy_housyuu_tbl[4 * 3 + 1]]);
+			had = app.scr_flg[660 + g.trophy_housyuu_tbl[4 * 3 + 2]];
+			TestGame.Tap(h, KEY_DIR_2 + 4, 5);			// the third is not reached: nothing
+			Assert.Equal(2, app.scr_hensu[4243 + 4]);
+			Assert.Equal(had, app.scr_flg[660 + g.trophy_housyuu_tbl[4 * 3 + 2]]);
+		}
+
+		/// <summary>A new game's equipment: the hero wears the starting weapon (ini_ply_data), every other slot
+		/// (soubi_idx_tbl) is empty (-1), and taking off an empty slot gives no item.</summary>
+		[Fact]
+		public void ANewGameWearsItsStartingGearAndEmptySlotsGiveNothing()
+		{
+			string dir;
+			GameLib app = TestGame.Field(out dir).game.gameLibWork;
+			gameSystem g = GSYS;
+			Assert.Equal(100, app.scr_hensu[g.soubi_idx_tbl[0]]);
+			for (int m = 1; m < 5; m++) Assert.Equal(-1, app.scr_hensu[g.soubi_idx_tbl[m]]);
+			g.item_soubi(app, 1, 9999, 0, -1, 0);				// the armour slot taken off
+			Assert.Equal(-1, app.scr_hensu[g.soubi_idx_tbl[1]]);
+			Assert.Equal(0, g.get_have_item_num(app, 0, 0));
+			Assert.Equal(4, app.have_item_list_max);			// still the four items a new game holds
+		}
 	}
 }

@@ -1,3 +1,4 @@
+using System;
 using Xunit;
 
 public partial class gameSystem
@@ -43,6 +44,50 @@ public partial class gameSystem
 			TestGame.Frames(host, 20);
 			Assert.Equal(new[] { 900, 1020 }, new int[] { app.gchr_x[p], app.gchr_y[p] });
 			Assert.Equal(13, app.gamPha);
+		}
+
+		/// <summary>Two tiles up from the start, the wall at tile 17, 13 stops the player walking right on tile 16.</summary>
+		[Fact]
+		public void AWallStopsThePlayer()
+		{
+			string dir;
+			Host h = TestGame.Field(out dir);
+			GameLib app = h.game.gameLibWork;
+			int p = app.plyIdx;
+			TestGame.Walk(h, "up", 2);
+			TestGame.Walk(h, "right", 3);
+			Assert.Equal(new[] { 960, 780 }, new int[] { app.gchr_x[p], app.gchr_y[p] });
+			TestGame.Walk(h, "down", 1);								// below it the way is open
+			TestGame.Walk(h, "right", 1);
+			Assert.Equal(1020, (int)app.gchr_x[p]);
+		}
+
+		/// <summary>Three tiles down from the start lies the monsters' band (group 0): walking there starts a
+		/// battle with the shipped monsters, which can be won and left back to the field.</summary>
+		[Fact]
+		public void WalkingAmongMonstersStartsARandomBattle()
+		{
+			string dir;
+			Host h = TestGame.Field(out dir);
+			GameLib app = h.game.gameLibWork;
+			Assert.Equal(1, app.map_emy_flg);
+			TestGame.Walk(h, "down", 3);
+			Assert.Equal(0, app.map_emy_data[15][18]);
+			int steps = 0;
+			for (; app.gamPha == 13 && app.map_effect_mode == 0 && steps < 400; steps++) {
+				h.Key("left");
+				h.Frame();
+			}
+			Assert.True(steps > 4);										// not at once: the countdown runs first
+			Assert.Equal(0, app.scr_hensu[317]);
+			for (int n = 0; app.gamPha != 34 && n < 200; n++) h.Frame();
+			Assert.True(app.btl_esc_flg);								// a random battle can be fled
+			Assert.InRange(app.btl_emy_max, 1, 2);
+			Assert.Equal(30, app.btl_chr_hp[app.btl_ply_max]);			// a shipped monster
+			int gold = h.game.sint_get(app, app.scr_hensu, 308);
+			TestGame.WinBattle(h);
+			Assert.Equal(13, app.gamPha);
+			Assert.Equal(gold + 10 * app.btl_emy_max, h.game.sint_get(app, app.scr_hensu, 308));
 		}
 	}
 }

@@ -45,6 +45,55 @@ public partial class gameSystem
 			Assert.Equal(KEY_DIR_18 | KEY_DIR_2, app.mnuFlg);
 		}
 
+		/// <summary>Closes the open menu: back to the icons, then the slide-out.</summary>
+		static void Close(Host h)
+		{
+			if (h.game.delegate_idx > 0) TestGame.Tap(h, 8, 10);
+			TestGame.Tap(h, 8, 15);
+			Assert.Equal(0, h.game.gameLibWork.mnuFlg);
+		}
+
+		/// <summary>The memo's quest tab is empty on a new game; after the elder's story step it lists quest 0.</summary>
+		[Fact]
+		public void TheMemoListsTheQuestTheStoryStarts()
+		{
+			Host h = TestGame.MainMenu();
+			gameSystem g = h.game;
+			GameLib app = g.gameLibWork;
+			TestGame.Tap(h, 16, 10);				// memo
+			Assert.Equal("menu_memo_ctrl", TestGame.Top(g));
+			Assert.Equal(0, app.have_item_list_max);
+			Close(h);
+			TestGame.Story(h, false);
+			Assert.Equal(1, app.scr_flg[400]);
+			TestGame.Menu(h);
+			TestGame.Tap(h, 16, 10);
+			Assert.Equal(new[] { 1, 0 }, new int[] { app.have_item_list_max, app.have_item_list[0] });
+		}
+
+		/// <summary>The tactics menu's third tab (the companion's) stays shut until character 6 has joined the
+		/// party; after the companion beside the elder joins, it opens.</summary>
+		[Fact]
+		public void TheCompanionTabOpensOnceTheCompanionJoins()
+		{
+			Host h = TestGame.MainMenu();
+			gameSystem g = h.game;
+			GameLib app = g.gameLibWork;
+			TestGame.Tap(h, 20, 10);				// tactics
+			Assert.Equal("menu_senryaku_ctrl", TestGame.Top(g));
+			Assert.NotEqual(-1L, g.sys_button_key[35, 0]);
+			Assert.Equal(-1L, g.sys_button_key[36, 0]);		// the third tab: no key
+			Close(h);
+			TestGame.Story(h, true);
+			Assert.Equal(3, g.tairetu_idx_get(app, 6));		// in the back row
+			Assert.Equal(0, app.gchr_flg[10]);				// the companion's slot: gone from the map
+			TestGame.Menu(h);
+			TestGame.Tap(h, 20, 10);
+			TestGame.Tap(h, 36, 10);
+			Assert.Equal(new[] { 2, KEY_DIR_4 + 2 }, new int[] { app.selEqu, app.selMnu });
+			Assert.True(app.otomon_zukan_flg);
+		}
+
 		[Fact]
 		public void OptionMenuOpensFromTheTitle()
 		{

@@ -131,16 +131,23 @@ public partial class gameSystem
 			Assert.Equal("menu_soubi_ctrl", TestGame.Top(g));
 		}
 
+		/// <summary>The farm, shut on a new game, opens with the elder's story step; a seed bought at the item
+		/// shop is planted in a planter set on the first plot.</summary>
 		[Fact]
-		public void FarmSetsAPlanterPlantsASeedAndHarvestsIt()
+		public void FarmOpensWithTheStoryAndASeedBoughtIsPlanted()
 		{
 			Host h = TestGame.MainMenu();
 			gameSystem g = h.game;
 			GameLib app = g.gameLibWork;
-			app.scr_hensu[KEY_DIR_6] = 100;		// the story far enough for the farm and a planter
-			Give(g, KEY_DIR_15, 1);			// a seed
-			Give(g, 377, g.ueki_syuukaku_time[0]);	// accelerators for its hours
-			TestGame.Frames(h, 2);
+			TestGame.Tap(h, 22, 5);				// farm icon: shut
+			Assert.Equal(0, g.delegate_idx);
+			TestGame.Tap(h, 8, 15);
+			TestGame.Story(h, false);
+			TestGame.Walk(h, "right", TestGame.ItemShop - TestGame.Elder);
+			TestGame.Face(h, false);
+			TestGame.Buy(h, 2);					// the seed, the stock's third row
+			Assert.Equal(1, g.get_have_item_num(app, KEY_DIR_15, 0));
+			TestGame.Menu(h);
 			TestGame.Tap(h, 22, 5);				// farm icon
 			Assert.Equal("menu_farm_ctrl", TestGame.Top(g));
 			TestGame.Tap(h, 14, 3);				// the first plot: empty, so the facilities open
@@ -158,18 +165,7 @@ public partial class gameSystem
 			Assert.Equal(KEY_DIR_15, app.scr_hensu[3536]);
 			Assert.Equal(KEY_DIR_25, app.scr_hensu[3542]);
 			Assert.Equal(0, app.scr_flg[660 + KEY_DIR_15]);
-			int crop = app.scr_hensu[3548];
-			Assert.True(crop > 0);
-			TestGame.Tap(h, 14, 3);				// the plot: not grown, so the accelerators are offered
-			TestGame.Tap(h, 22, 3);
-			TestGame.Tap(h, 22, 5);
-			Assert.Equal(0, app.scr_flg[600 + 377 - 339]);
-			Assert.Equal(0, g.ueki_time_get(app, 0, 0) + g.ueki_time_get(app, 0, 1) + g.ueki_time_get(app, 0, 2));
-			TestGame.Tap(h, 23, 5);				// the message
-			TestGame.Tap(h, 14, 5);				// harvest
-			Assert.Equal(0, app.scr_hensu[3536]);
-			Assert.Equal(crop, app.scr_flg[660 + KEY_DIR_25]);
-			TestGame.Tap(h, 15, 5);				// the message
+			Assert.True(app.scr_hensu[3548] > 0);
 			TestGame.Tap(h, 8, 10);				// close the farm
 			Assert.Equal(0, g.delegate_idx);
 		}

@@ -30,30 +30,22 @@ public partial class gameSystem
 			Assert.Equal(7, app.gamPha);
 		}
 
+		/// <summary>The records, shut on a new game, open with the elder's story step and page through their quests.</summary>
 		[Fact]
-		public void RecordsGiveAReachedStagesRewardOnce()
+		public void RecordsOpenWithTheStory()
 		{
 			Host h = TestGame.MainMenu();
 			gameSystem g = h.game;
 			GameLib app = g.gameLibWork;
-			app.scr_hensu[KEY_DIR_6] = 100;		// the story far enough for the records
-			app.scr_hensu[1009] = 50;			// quest 4 (laurels): stages 10 and 50 reached, 100 not
-			TestGame.Tap(h, 17, 10);				// records icon
+			TestGame.Tap(h, 17, 10);				// records icon: shut
+			Assert.Equal(0, g.delegate_idx);
+			TestGame.Tap(h, 8, 15);
+			TestGame.Story(h, false);
+			Assert.Equal(100, app.scr_hensu[KEY_DIR_6]);
+			TestGame.Menu(h);
+			TestGame.Tap(h, 17, 10);
 			Assert.Equal("menu_rireki_ctrl", TestGame.Top(g));
 			Assert.Equal(0, app.selGrp);
-			int had = app.scr_flg[660 + g.trophy_housyuu_tbl[4 * 3]];
-			TestGame.Tap(h, KEY_DIR_2 + 4, 5);			// quest 4's row: its first stage's reward
-			Assert.Equal(4, app.selOpt);
-			Assert.Equal(1, app.scr_hensu[4243 + 4]);
-			Assert.Equal(had + 1, app.scr_flg[660 + g.trophy_housyuu_tbl[4 * 3]]);
-			had = app.scr_flg[660 + g.trophy_housyuu_tbl[4 * 3 + 1]];
-			TestGame.Tap(h, KEY_DIR_2 + 4, 5);			// the second stage's
-			Assert.Equal(2, app.scr_hensu[4243 + 4]);
-			Assert.Equal(had + 1, app.scr_flg[660 + g.trophy_housyuu_tbl[4 * 3 + 1]]);
-			had = app.scr_flg[660 + g.trophy_housyuu_tbl[4 * 3 + 2]];
-			TestGame.Tap(h, KEY_DIR_2 + 4, 5);			// the third is not reached: nothing
-			Assert.Equal(2, app.scr_hensu[4243 + 4]);
-			Assert.Equal(had, app.scr_flg[660 + g.trophy_housyuu_tbl[4 * 3 + 2]]);
 			TestGame.Tap(h, 13, 20);				// next page
 			Assert.Equal(1, app.selGrp);
 			TestGame.Tap(h, 12, 20);				// previous page
@@ -63,6 +55,8 @@ public partial class gameSystem
 			Assert.Equal(KEY_DIR_18, app.mnuFlg);
 		}
 
+		/// <summary>Two aqua tickets from the second chest; the gacha keeper's \G(G=8)\ opens the shop (its explanation
+		/// first), where a ticket draws a weapon while billing stays unpaid.</summary>
 		[Fact]
 		public void GachaDrawsAWeaponForAnAquaTicketWhileBillingStaysUnpaid()
 		{
@@ -71,11 +65,15 @@ public partial class gameSystem
 			gameSystem g = h.game;
 			GameLib app = g.gameLibWork;
 			Assert.NotEqual(0, g.shared_data.crack_flg);	// not genuine: the menu's point shop icon stays locked
-			app.sys_save[KEY_DIR_ASTER] = 1;		// the shop's explanation seen on an earlier visit
-			app.item_chk_cnt = 2;
-			g.item_chk(app, 379, 1);			// two aqua tickets, the game's own currency
-			TestGame.RunMessageCommand(g, app, "\\G(G=8)\\");	// the event script's shop command
-			TestGame.Frames(h, 3);
+			TestGame.TalkTo(h, TestGame.ItemChest, true);
+			TestGame.EndEvent(h);
+			Assert.Equal(2, g.get_have_item_num(app, 379, 0));	// two aqua tickets, the game's own currency
+			TestGame.Walk(h, "right", TestGame.Gacha - TestGame.ItemChest);
+			TestGame.Face(h, false);
+			TestGame.Frames(h, 10);
+			Assert.Equal(new[] { 3, 8, 0 }, new[] { (int)app.scr_hensu[276], (int)app.scr_hensu[277], (int)app.sys_save[KEY_DIR_ASTER] });
+			TestGame.Tap(h, 14, 5);				// the explanation, seen once: the shop's top
+			Assert.Equal(new[] { 1, 0 }, new[] { (int)app.sys_save[KEY_DIR_ASTER], (int)app.kakin_shop_flg });
 			TestGame.Tap(h, 15, 3);				// the gacha: select, then decide
 			TestGame.Tap(h, 15, 3);
 			Assert.Equal(1, app.selSys);

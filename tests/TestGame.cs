@@ -75,15 +75,131 @@ public partial class gameSystem
 			return h;
 		}
 
+		/// <summary>Presses a direction key, one frame each, until the player has walked n tiles, stands still or leaves the field.</summary>
+		public static void Walk(Host h, string key, int n)
+		{
+			GameLib app = h.game.gameLibWork;
+			int p = app.plyIdx, x = app.gchr_x[p], y = app.gchr_y[p], still = 0;
+			for (int i = 0; i < 200 && Math.Abs(app.gchr_x[p] - x) + Math.Abs(app.gchr_y[p] - y) < n * 60 && still < 8 && app.gamPha == 13; i++) {
+				int ox = app.gchr_x[p], oy = app.gchr_y[p];
+				h.Key(key);
+				h.Frame();
+				still = (ox == app.gchr_x[p] && oy == app.gchr_y[p]) ? still + 1 : 0;
+			}
+			Frames(h, 4);
+		}
+
+		/// <summary>The shipped first map's characters: row 11 (talked to from below) and row 13 (from above) by column.</summary>
+		public const int Talker = 11, Namer = 12, ItemShop = 13, ArmsShop = 14, Inn = 15, Arena = 16, Gacha = 17, Fighter = 18;
+		public const int Elder = 11, Friend = 12, GoldChest = 13, ItemChest = 14;
+
+		/// <summary>From the start (tile 15, 15) up to row 12, along it to column x, facing the character
+		/// above (row 11) or below (row 13), select: its event starts.</summary>
+		public static void TalkTo(Host h, int x, bool below = false)
+		{
+			Walk(h, "up", 3);
+			if (x != 15) Walk(h, x < 15 ? "left" : "right", Math.Abs(x - 15));
+			Face(h, below);
+		}
+
+		/// <summary>Turns up (or down) and presses select: the character there is talked to.</summary>
+		public static void Face(Host h, bool below)
+		{
+			h.Key(below ? "down" : "up");
+			Frames(h, 3);
+			h.Key("enter");
+			Frames(h, 2);
+		}
+
+		/// <summary>The message's page typed out whole, then a tap on the window (key 10) and n frames.</summary>
+		public static void Next(Host h, int n = 15)
+		{
+			GameLib app = h.game.gameLibWork;
+			for (int i = 0; (app.scr_msg_wait != 1 || app.scr_msg_put_cnt < app.scr_msg_cnt_max) && i < 200; i++) h.Frame();
+			Frames(h, 5);
+			Tap(h, 10, n);
+		}
+
+		/// <summary>A tap at a point of the game's 960x640 screen.</summary>
+		public static void TapAt(Host h, float x, float y)
+		{
+			gameSystem g = h.game;
+			h.Tap(x * g.view_scale + g.view_x, 640 - (y * g.view_scale + g.view_y));
+		}
+
+		/// <summary>The shop's quantity drum (drag area 2): row r of its five (2 the middle) chosen by a tap.</summary>
+		public static void TapDrum(Host h, int r)
+		{
+			gameSystem g = h.game;
+			TapAt(h, g.drag_area_x[2] + g.dram_roll_width[2] / 2f, g.drag_area_y[2] + g.drag_key_area_ofy[2] + r * g.drag_btn_height[2] + g.drag_btn_height[2] / 2f);
+		}
+
+		/// <summary>A shopkeeper just talked to: "Buy", one of the stock's row r bought, the shop left.</summary>
+		public static void Buy(Host h, int r)
+		{
+			Next(h, 10);
+			Tap(h, 14, 12);
+			Tap(h, 14 + r, 3);
+			Tap(h, 14 + r, 6);
+			TapDrum(h, 2);
+			Frames(h, 12);
+			Tap(h, 15, 2);
+			Assert.Equal(21, h.game.gameLibWork.shop_sel_flg);			// bought
+			Tap(h, 14, 3);
+			Tap(h, 8, 10);
+		}
+
+		/// <summary>The event's messages tapped away until it is over.</summary>
+		public static void EndEvent(Host h)
+		{
+			GameLib app = h.game.gameLibWork;
+			for (int i = 0; app.scr_hensu[3] != 0 && i < 10; i++) Next(h);
+			Assert.Equal(0, app.scr_hensu[3]);
+		}
+
+		/// <summary>The story step: the elder (row 13, column 11) talked to; then the companion beside him joins.</summary>
+		public static void Story(Host h, bool join)
+		{
+			TalkTo(h, Elder, true);
+			EndEvent(h);
+			if (!join) return;
+			Walk(h, "right", Friend - Elder);
+			Face(h, true);
+			EndEvent(h);
+		}
+
+		/// <summary>A battle from its start: the attack button until the results, tapped away back to the field.</summary>
+		public static void WinBattle(Host h)
+		{
+			GameLib app = h.game.gameLibWork;
+			for (int n = 0; app.gamPha != 34 && n < 200; n++) h.Frame();
+			Assert.Equal(34, app.gamPha);
+			for (int n = 0; app.btl_pha != 19 && n < 3000; n++) {
+				if (app.btl_pha == 2) h.Tap(890, 283);				// the attack button
+				else h.Frame();
+			}
+			Assert.Equal(19, app.btl_pha);
+			for (int n = 0; app.gamPha != 13 && n < 40; n++) {
+				Frames(h, 20);
+				h.Tap(480, 320);
+			}
+			Frames(h, 20);
+		}
+
 		/// <summary>The field's menu button (soft key 1) and the slide-in.</summary>
 		public static Host MainMenu()
 		{
 			string dir;
 			Host h = Field(out dir);
+			Menu(h);
+			return h;
+		}
+
+		public static void Menu(Host h)
+		{
 			TapKey(h, 8);
 			Frames(h, 12);
 			Assert.Equal(KEY_DIR_18, h.game.gameLibWork.mnuFlg);
-			return h;
 		}
 
 		/// <summary>An event script message command (\G(...)\ etc.) as the message parser runs it.</summary>
