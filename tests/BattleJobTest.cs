@@ -20,13 +20,12 @@ public partial class gameSystem
 			Assert.Equal("Fight!", app.scr_msg[0]);
 			TestGame.Next(host, 1);								// the page's end: the battle command
 			Assert.Equal(new[] { 0, 150 }, new int[] { app.scr_hensu[277], app.scr_hensu[317] });
-			int n2 = 0;
-			while (app.gamPha != 34 && n2++ < 200) host.Frame();
+			for (int n = 0; app.gamPha != 34 && n < 200; n++) host.Frame();
 			Assert.Equal(new[] { 1, 2 }, new[] { (int)app.btl_ply_max, (int)app.btl_emy_max });
 			Assert.Equal(new[] { 30, 30 }, new[] { app.btl_chr_hp[1], app.btl_chr_hp[2] });
 			Assert.False(app.btl_esc_flg);						// an event battle cannot be fled
 			Assert.Equal(187, app.btl_emy_skill[1][0]);			// monster 1 has its skill row
-			for (n2 = 0; app.btl_pha != 19 && n2 < 3000; n2++) {
+			for (int n = 0; app.btl_pha != 19 && n < 3000; n++) {
 				if (app.btl_pha == 2) host.Tap(890, 283);				// the attack button
 				else host.Frame();
 			}

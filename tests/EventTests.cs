@@ -56,25 +56,8 @@ public partial class gameSystem
 			app.item_chk_cnt = g.ueki_syuukaku_time[0];
 			g.item_chk(app, 377, 1);			// accelerators for its hours
 			TestGame.Frames(h, 2);
-			TestGame.Tap(h, 22, 5);				// farm icon
-			Assert.Equal("menu_farm_ctrl", TestGame.Top(g));
-			TestGame.Tap(h, 14, 3);				// the first plot: empty, so the facilities open
-			Assert.NotEqual(0, app.mnuFlg & SYS_KEY_BUTTON_ON);
-			TestGame.Tap(h, 14, 3);				// planter
-			TestGame.Tap(h, 22, 5);				// yes
-			Assert.Equal(1, app.scr_hensu[3530]);
-			TestGame.Tap(h, 15, 5);				// the message
-			TestGame.Tap(h, 14, 5);				// the plot again: the seed list
-			Assert.Equal(3, app.selOpt);
-			Assert.Equal(KEY_DIR_15, app.have_item_list[0]);
-			TestGame.Tap(h, 14, 5);				// the seed
-			TestGame.Tap(h, 22, 3);				// yes: select, then decide
-			TestGame.Tap(h, 22, 5);
-			Assert.Equal(KEY_DIR_15, app.scr_hensu[3536]);
-			Assert.Equal(KEY_DIR_25, app.scr_hensu[3542]);
-			Assert.Equal(0, app.scr_flg[660 + KEY_DIR_15]);
+			TestGame.PlantSeed(h);
 			int crop = app.scr_hensu[3548];
-			Assert.True(crop > 0);
 			TestGame.Tap(h, 14, 3);				// the plot: not grown, so the accelerators are offered
 			TestGame.Tap(h, 22, 3);
 			TestGame.Tap(h, 22, 5);

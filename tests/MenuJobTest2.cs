@@ -6,13 +6,6 @@ public partial class gameSystem
 	/// <summary>Status, skill, jewel and farm menus driven from the main menu with their own keys.</summary>
 	public class MenuJobTest2
 	{
-		/// <summary>Adds n of an item as the game's item-add does (item_chk, flag 1).</summary>
-		static void Give(gameSystem g, int item, int n)
-		{
-			g.gameLibWork.item_chk_cnt = n;
-			g.item_chk(g.gameLibWork, item, 1);
-		}
-
 		[Fact]
 		public void StatusMenuOpensFromTheSystemMenuPagesAndShowsSkills()
 		{
@@ -91,14 +84,17 @@ public partial class gameSystem
 		[Fact]
 		public void JewelMenuSetsAJewelOnTheBoardAndTakesAllOff()
 		{
-			Host h = TestGame.MainMenu();
+			string dir;
+			Host h = TestGame.Field(out dir);
 			gameSystem g = h.game;
 			GameLib app = g.gameLibWork;
 			int chr = app.scr_hensu[269];
 			int slot = g.jewel_equ_idx_tbl[chr];
 			for (int i = 0; i < 12; i++) Assert.Equal(-1, app.scr_hensu[slot + i]);
-			Give(g, 62, 1);				// the first jewel
+			TestGame.TalkTo(h, TestGame.ArmsShop);
+			TestGame.Buy(h, 0);					// the first jewel, the arms shop's first row
 			Assert.Equal(1, app.scr_flg[660 + 62]);
+			TestGame.Menu(h);
 			TestGame.Tap(h, 15, 5);				// equipment icon
 			TestGame.Tap(h, 16, 3);				// the jewel board: select, then decide
 			TestGame.Tap(h, 16, 10);
@@ -148,24 +144,7 @@ public partial class gameSystem
 			TestGame.Buy(h, 2);					// the seed, the stock's third row
 			Assert.Equal(1, g.get_have_item_num(app, KEY_DIR_15, 0));
 			TestGame.Menu(h);
-			TestGame.Tap(h, 22, 5);				// farm icon
-			Assert.Equal("menu_farm_ctrl", TestGame.Top(g));
-			TestGame.Tap(h, 14, 3);				// the first plot: empty, so the facilities open
-			Assert.NotEqual(0, app.mnuFlg & SYS_KEY_BUTTON_ON);
-			TestGame.Tap(h, 14, 3);				// planter
-			TestGame.Tap(h, 22, 5);				// yes
-			Assert.Equal(1, app.scr_hensu[3530]);
-			TestGame.Tap(h, 15, 5);				// the message
-			TestGame.Tap(h, 14, 5);				// the plot again: the seed list
-			Assert.Equal(3, app.selOpt);
-			Assert.Equal(KEY_DIR_15, app.have_item_list[0]);
-			TestGame.Tap(h, 14, 5);				// the seed
-			TestGame.Tap(h, 22, 3);				// yes: select, then decide
-			TestGame.Tap(h, 22, 5);
-			Assert.Equal(KEY_DIR_15, app.scr_hensu[3536]);
-			Assert.Equal(KEY_DIR_25, app.scr_hensu[3542]);
-			Assert.Equal(0, app.scr_flg[660 + KEY_DIR_15]);
-			Assert.True(app.scr_hensu[3548] > 0);
+			TestGame.PlantSeed(h);
 			TestGame.Tap(h, 8, 10);				// close the farm
 			Assert.Equal(0, g.delegate_idx);
 		}

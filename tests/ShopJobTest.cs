@@ -38,7 +38,7 @@ public partial class gameSystem
 			TestGame.TapKey(h, 14);										// the first row (the cursor's): chosen
 			TestGame.Frames(h, 6);
 			Assert.Equal(1, app.shop_sel_flg);							// how many
-			TestGame.TapDrum(h, 3);												// 2 on the drum: it rolls there
+			TestGame.TapDrum(h, 3);										// 2 on the drum: it rolls there
 			TestGame.Frames(h, 12);
 			Assert.Equal(11, app.shop_sel_flg);							// buy 2 for 20?
 			Assert.Equal(20, app.shop_all_price);
@@ -64,7 +64,7 @@ public partial class gameSystem
 			TestGame.Frames(h, 6);
 			Assert.Equal(2, app.shop_sel_flg);
 			Assert.Equal(7, app.have_item_list_max);						// up to the number held
-			TestGame.TapDrum(h, 2);												// 1
+			TestGame.TapDrum(h, 2);										// 1
 			TestGame.Frames(h, 3);
 			Assert.Equal(12, app.shop_sel_flg);
 			TestGame.TapKey(h, 15);
@@ -93,16 +93,10 @@ public partial class gameSystem
 			Host h = TestGame.Field(out dir);
 			gameSystem g = h.game;
 			GameLib app = g.gameLibWork;
-			TestGame.TalkTo(h, TestGame.ArmsShop);
-			Open(h, 0);
-			Assert.Equal(new[] { 62, 100, 200 }, new[] { (int)app.shop_item_list[0], (int)app.shop_item_list[1], (int)app.shop_item_list[2] });
 			Assert.Equal(0, g.get_have_wep_num(app));					// the starting weapon is worn, not held
-			TestGame.Tap(h, 15, 3);										// the weapon's row: the cursor, then chosen
-			TestGame.Tap(h, 15, 6);
-			TestGame.TapDrum(h, 2);												// 1
-			TestGame.Frames(h, 12);
-			TestGame.Tap(h, 15, 2);
-			Assert.Equal(21, app.shop_sel_flg);
+			TestGame.TalkTo(h, TestGame.ArmsShop);
+			TestGame.Buy(h, 1);											// the weapon's row
+			Assert.Equal(new[] { 62, 100, 200 }, new[] { (int)app.shop_item_list[0], (int)app.shop_item_list[1], (int)app.shop_item_list[2] });
 			Assert.Equal(1, g.get_have_wep_num(app));
 			Assert.Equal(100, (app.scr_hensu[1700] & 0xff) + 100);
 		}
@@ -153,8 +147,8 @@ public partial class gameSystem
 			TestGame.Walk(h, "left", TestGame.Fighter - TestGame.Inn);
 			TestGame.Face(h, false);
 			TestGame.Next(h);
-			Assert.Equal("Stay the night?", app.bk_scr_msg[0]);											// the choice: yes
-			TestGame.Tap(h, 14, 20);
+			Assert.Equal("Stay the night?", app.bk_scr_msg[0]);			// the question above the choice
+			TestGame.Tap(h, 14, 20);									// yes
 			Assert.Equal(max, g.sint_get2(app, app.scr_hensu, 394, 1115));
 			TestGame.Next(h);
 			Assert.Equal(0, app.scr_hensu[3]);
@@ -195,8 +189,7 @@ public partial class gameSystem
 			Assert.Equal(gold - fee, g.sint_get(app, app.scr_hensu, 308));
 			Assert.Equal(new[] { 0, 0, 1 }, new[] { (int)app.scr_hensu[18], (int)app.scr_hensu[19], (int)app.scr_flg[142] });
 			Assert.Equal(1, app.scr_flg[200]);							// the early bonus still applies
-			int n2 = 0;
-			while (app.gamPha != 34 && n2++ < 200) h.Frame();				// the script's round
+			for (int n = 0; app.gamPha != 34 && n < 200; n++) h.Frame();	// the script's round
 			Assert.Equal(new[] { 1, 2 }, new[] { (int)app.btl_ply_max, (int)app.btl_emy_max });
 			Assert.Equal(30, app.btl_chr_hp[1]);							// easy: HP at 100 %
 			Assert.False(app.btl_esc_flg);								// no escape from the arena

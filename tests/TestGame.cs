@@ -139,7 +139,7 @@ public partial class gameSystem
 		{
 			Next(h, 10);
 			Tap(h, 14, 12);
-			Tap(h, 14 + r, 3);
+			if (r != 0) Tap(h, 14 + r, 3);							// the cursor to it, then chosen
 			Tap(h, 14 + r, 6);
 			TapDrum(h, 2);
 			Frames(h, 12);
@@ -147,6 +147,30 @@ public partial class gameSystem
 			Assert.Equal(21, h.game.gameLibWork.shop_sel_flg);			// bought
 			Tap(h, 14, 3);
 			Tap(h, 8, 10);
+		}
+
+		/// <summary>From the main menu's icons, with a seed held: the farm, a planter on its first plot, the seed planted.</summary>
+		public static void PlantSeed(Host h)
+		{
+			GameLib app = h.game.gameLibWork;
+			Tap(h, 22, 5);				// farm icon
+			Assert.Equal("menu_farm_ctrl", Top(h.game));
+			Tap(h, 14, 3);				// the first plot: empty, so the facilities open
+			Assert.NotEqual(0, app.mnuFlg & SYS_KEY_BUTTON_ON);
+			Tap(h, 14, 3);				// planter
+			Tap(h, 22, 5);				// yes
+			Assert.Equal(1, app.scr_hensu[3530]);
+			Tap(h, 15, 5);				// the message
+			Tap(h, 14, 5);				// the plot again: the seed list
+			Assert.Equal(3, app.selOpt);
+			Assert.Equal(KEY_DIR_15, app.have_item_list[0]);
+			Tap(h, 14, 5);				// the seed
+			Tap(h, 22, 3);				// yes: select, then decide
+			Tap(h, 22, 5);
+			Assert.Equal(KEY_DIR_15, app.scr_hensu[3536]);
+			Assert.Equal(KEY_DIR_25, app.scr_hensu[3542]);
+			Assert.Equal(0, app.scr_flg[660 + KEY_DIR_15]);
+			Assert.True(app.scr_hensu[3548] > 0);					// the crop it will give
 		}
 
 		/// <summary>The event's messages tapped away until it is over.</summary>
