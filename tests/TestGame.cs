@@ -210,7 +210,7 @@ public partial class gameSystem
 			Frames(h, 20);
 		}
 
-		/// <summary>The field's menu button (soft key 1) and the slide-in.</summary>
+		/// <summary>A new game's field with the main menu open.</summary>
 		public static Host MainMenu()
 		{
 			string dir;
@@ -219,6 +219,7 @@ public partial class gameSystem
 			return h;
 		}
 
+		/// <summary>The field's menu button (soft key 1) and the slide-in.</summary>
 		public static void Menu(Host h)
 		{
 			TapKey(h, 8);
