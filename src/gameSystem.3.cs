@@ -23,7 +23,6 @@ public partial class gameSystem
 				tbl[i][j] = -1;
 			}
 		}
-		tbl[0][4] = 100;	// the hero starts with weapon 100
 		return tbl;
 	}
 	static sbyte[][] ini_zoku_data_make()

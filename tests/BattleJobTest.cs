@@ -3,7 +3,7 @@ using Xunit;
 
 public partial class gameSystem
 {
-	/// <summary>The battle job: a new game on the field, the fighter's event battle (\G(G=0,P=150,F=1)\, the
+	/// <summary>The battle job: a new game on the field, the fighter's event battle (\G(G=0,P=152,F=1)\, the
 	/// shipped monsters 0 and 1), fought with the attack button until the enemies fall, the results hand out
 	/// the experience, back to the field.</summary>
 	public class BattleJobTest
@@ -19,7 +19,7 @@ public partial class gameSystem
 			for (int n = 0; app.scr_msg_wait != 1 && n < 100; n++) host.Frame();
 			Assert.Equal("Fight!", app.scr_msg[0]);
 			TestGame.Next(host, 1);								// the page's end: the battle command
-			Assert.Equal(new[] { 0, 150 }, new int[] { app.scr_hensu[277], app.scr_hensu[317] });
+			Assert.Equal(new[] { 0, 152 }, new int[] { app.scr_hensu[277], app.scr_hensu[317] });
 			for (int n = 0; app.gamPha != 34 && n < 200; n++) host.Frame();
 			Assert.Equal(new[] { 1, 2 }, new[] { (int)app.btl_ply_max, (int)app.btl_emy_max });
 			Assert.Equal(new[] { 30, 30 }, new[] { app.btl_chr_hp[1], app.btl_chr_hp[2] });

@@ -154,12 +154,9 @@ public partial class gameSystem
 			Assert.Equal(0, app.btl_chr_hp[1]);							// the skill's damage
 
 			h = CommandWindow(out g, out app);
-			g.item_dat_tbl[3] = new int[] { 32, 0, 1, 0 };				// item 3, first held: heal kind 1
-			g.item_effect_no_tbl[3] = new int[] { 0, 0, 1, 0, 0 };		// one member, heals HP
-			g.item_heal_hp_add_tbl[0] = 10;
 			app.btl_chr_hp[0] = app.btl_chr_hp_write[0] = 5;
 			TestGame.Tap(h, 15, 3);
-			TestGame.Tap(h, 19, 3);										// its row, picked at once: the members
+			TestGame.Tap(h, 19, 3);										// item 3, first held, picked at once: the members
 			Assert.Equal(6, app.btl_pha);
 			app.joyCnt = 8;												// the cursor steps over the only member
 			app.joyTrg = 0;
@@ -168,7 +165,7 @@ public partial class gameSystem
 			TestGame.Tap(h, 14, 1);
 			Assert.Equal(new[] { 4, 3, 4 }, new[] { app.btl_pha, app.btl_com_dat, (int)app.scr_flg[663] });
 			for (int n = 0; app.btl_pha != 2 && n < 400; n++) h.Frame();
-			Assert.Equal(15, app.btl_chr_hp[0]);
+			Assert.Equal(System.Math.Min(app.btl_chr_hp_max[0], 5 + g.item_effect_no_tbl[3][3]), app.btl_chr_hp[0]);	// its heal
 		}
 
 		[Fact]

@@ -99,16 +99,15 @@ public partial class gameSystem
 			Assert.Equal(had, app.scr_flg[660 + g.trophy_housyuu_tbl[4 * 3 + 2]]);
 		}
 
-		/// <summary>A new game's equipment: the hero wears the starting weapon (ini_ply_data), every other slot
-		/// (soubi_idx_tbl) is empty (-1), and taking off an empty slot gives no item.</summary>
+		/// <summary>A new game's equipment (ini_ply_data): every slot (soubi_idx_tbl) is empty (-1), never item 0,
+		/// and taking off an empty slot gives no item.</summary>
 		[Fact]
-		public void ANewGameWearsItsStartingGearAndEmptySlotsGiveNothing()
+		public void ANewGameStartsWithEmptySlotsAndAnEmptySlotGivesNothing()
 		{
 			string dir;
 			GameLib app = TestGame.Field(out dir).game.gameLibWork;
 			gameSystem g = GSYS;
-			Assert.Equal(100, app.scr_hensu[g.soubi_idx_tbl[0]]);
-			for (int m = 1; m < 5; m++) Assert.Equal(-1, app.scr_hensu[g.soubi_idx_tbl[m]]);
+			for (int m = 0; m < 5; m++) Assert.Equal(-1, app.scr_hensu[g.soubi_idx_tbl[m]]);
 			g.item_soubi(app, 1, 9999, 0, -1, 0);				// the armour slot taken off
 			Assert.Equal(-1, app.scr_hensu[g.soubi_idx_tbl[1]]);
 			Assert.Equal(0, g.get_have_item_num(app, 0, 0));
