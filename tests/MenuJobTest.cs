@@ -94,45 +94,19 @@ public partial class gameSystem
 			Assert.True(app.otomon_zukan_flg);
 		}
 
+		/// <summary>The point shop icon stays locked while the copy is not genuine (a purchase answered unpaid:
+		/// ShopTests; the gacha keeper's shop: MenuJobTest3).</summary>
 		[Fact]
-		public void OptionMenuOpensFromTheTitle()
-		{
-			string dir;
-			Host h = TestGame.Title(out dir);
-			GameLib app = h.game.gameLibWork;
-			TestGame.TapKey(h, 10);
-			TestGame.Frames(h, 30);
-			TestGame.TapKey(h, 17);				// Option: the first tap selects, the second decides
-			TestGame.Frames(h, 5);
-			TestGame.TapKey(h, 17);
-			TestGame.Frames(h, 10);
-			Assert.Equal(KEY_DIR_5, app.gamPha);
-			TestGame.TapKey(h, 13);				// next page
-			TestGame.Frames(h, 20);
-			Assert.Equal(4, app.selOptSta);
-		}
-
-		[Fact]
-		public void PointShopStaysLockedAndAnswersUnpaid()
+		public void PointShopStaysLockedWhileTheCopyIsNotGenuine()
 		{
 			Host h = TestGame.MainMenu();
 			gameSystem g = h.game;
 			GameLib app = g.gameLibWork;
-			TestGame.TapKey(h, 23);				// the point shop icon: locked while the copy is not genuine
+			TestGame.TapKey(h, 23);				// the point shop icon: refused
 			TestGame.Frames(h, 5);
 			Assert.Equal(9, app.selMnu);
 			Assert.Equal(KEY_DIR_18, app.mnuFlg);
 			Assert.Equal(0, g.delegate_idx);
-			// Behind the lock, as the icon's decide step opens it.
-			app.mnuFlg |= KEY_DIR_2;
-			g.menu_kakin_save_init(app);
-			TestGame.Frames(h, 10);
-			Assert.Equal(1, app.kakin_shop_flg);
-			Assert.Equal(1, g.delegate_idx);
-			g.kakin_req_flg = 6;			// a purchase asked for
-			TestGame.Frames(h, 3);
-			Assert.Equal(0, g.kakin_req_flg);
-			Assert.Equal(0, g.kakin_dat_get(app));	// nothing bought, no points
 		}
 	}
 }

@@ -35,16 +35,18 @@ public partial class gameSystem
 			Assert.Equal(KEY_DIR_18, app.mnuFlg);
 		}
 
+		/// <summary>A new game's skill bits (602 on) share their words with the jewel slots (jewel_equ_idx_tbl),
+		/// which start empty (-1): every skill reads as learned. The combined techniques open with the story step.</summary>
 		[Fact]
 		public void SkillMenuListsLearnedSkillsPagesAndRefusesABattleSkill()
 		{
-			Host h = TestGame.MainMenu();
+			string dir;
+			Host h = TestGame.Field(out dir);
 			gameSystem g = h.game;
 			GameLib app = g.gameLibWork;
 			int chr = app.scr_hensu[1050];
-			for (int s = 1; s <= 12; s++) {		// learned as the script's SKLSET learns them
-				g.sint_bit_set(app, app.scr_hensu, 602 + chr * KEY_DIR_1, KEY_DIR_1, s + 1, 1);
-			}
+			TestGame.Story(h, false);
+			TestGame.Menu(h);
 			TestGame.Tap(h, 19, 5);				// skill icon
 			Assert.Equal("menu_skill_ctrl", TestGame.Top(g));
 			Assert.Equal(5, app.selMnu);
@@ -66,8 +68,7 @@ public partial class gameSystem
 			TestGame.Tap(h, 8, 5);				// back to the icons
 			Assert.Equal(0, g.delegate_idx);
 			Assert.Equal(KEY_DIR_18, app.mnuFlg);
-			// The combined techniques, from the system menu's skill entry once the story allows it.
-			app.scr_hensu[KEY_DIR_6] = 100;
+			// The combined techniques, from the system menu's skill entry, open since the story step.
 			TestGame.Tap(h, 21, 5);
 			TestGame.Tap(h, 16, 10);
 			Assert.Equal("menu_skill_ctrl", TestGame.Top(g));

@@ -110,23 +110,28 @@ public partial class gameSystem
 			Assert.Equal(0, g.kakin_dat_get(app));	// billing never paid: no points
 		}
 
+		/// <summary>The fighter's battle meets the shipped monsters 0 and 1; the book lists them as new.</summary>
 		[Fact]
 		public void MonsterBookListsSeenMonstersAndPagesToTheNewOnes()
 		{
-			Host h = TestGame.MainMenu();
+			string dir;
+			Host h = TestGame.Field(out dir);
 			gameSystem g = h.game;
 			GameLib app = g.gameLibWork;
-			foreach (int m in new int[] { 0, 3, 9, 20 }) g.mon_zukan_set(app, m, 0);	// met in battle
+			TestGame.TalkTo(h, TestGame.Fighter);
+			TestGame.Next(h, 1);					// "Fight!": the battle command
+			TestGame.WinBattle(h);
+			TestGame.Menu(h);
 			TestGame.Tap(h, 21, 5);				// system icon
 			TestGame.Tap(h, 18, 10);				// its monster book entry (4)
 			Assert.Equal("menu_zukan_ctrl", TestGame.Top(g));
 			// the rows of the met monsters, in the order the book's names sort them; the others are blank rows
 			System.Collections.Generic.List<int> idx = new System.Collections.Generic.List<int>();
 			for (int i = 0; i < app.have_item_list_max; i++) if (app.have_item_list[i] >= 0) idx.Add(i);
-			Assert.Equal(new int[] { 0, 3, 9, 20 }, System.Linq.Enumerable.OrderBy(idx.ConvertAll(i => (int)app.have_item_list[i]), m => m));
+			Assert.Equal(new int[] { 0, 1 }, System.Linq.Enumerable.OrderBy(idx.ConvertAll(i => (int)app.have_item_list[i]), m => m));
 			Assert.Equal(1, app.shop_price_list[idx[0]]);	// new
-			Assert.Equal(app.have_item_list_max - 5, System.Linq.Enumerable.Count(System.Linq.Enumerable.Take(app.have_item_list, app.have_item_list_max), m => m == -1));	// the others not met: blank rows, beside one headword
-			for (int n = 0; n < 4; n++) {
+			Assert.Equal(app.have_item_list_max - 3, System.Linq.Enumerable.Count(System.Linq.Enumerable.Take(app.have_item_list, app.have_item_list_max), m => m == -1));	// the others not met: blank rows, beside one headword
+			for (int n = 0; n < 2; n++) {
 				TestGame.Tap(h, 20, 10);			// the next new one
 				Assert.Equal(idx[n], app.itemIdx);
 				Assert.Equal(Math.Min(idx[n], app.have_item_list_max - 6), app.itemIdxSta);	// its page

@@ -54,10 +54,12 @@ public partial class gameSystem
 		[Fact]
 		public void TheRecordsScreenSignsInAndShowsTheAchievements()
 		{
-			Host h = TestGame.MainMenu();
+			string dir;
+			Host h = TestGame.Field(out dir);
 			gameSystem g = h.game;
 			GameLib app = g.gameLibWork;
-			app.scr_hensu[KEY_DIR_6] = 100;		// the story far enough for the records (the event scripts set it)
+			TestGame.Story(h, false);				// the elder's story step opens the records
+			TestGame.Menu(h);
 			TestGame.Tap(h, 17, 10);				// records icon
 			Assert.Equal("menu_rireki_ctrl", TestGame.Top(g));
 			Assert.False(g.gc_isGameCenterAvailable());
@@ -83,8 +85,8 @@ public partial class gameSystem
 			TestGame.Frames(h, 165);
 			GameLib app = h.game.gameLibWork;
 			Assert.Equal(7, app.gamPha);
-			// Ads on, as the game's event script switches them on; the shipped script does not yet, so this
-			// is the one piece of state the test sets.
+			// Ads on, as the game's event script switches them on (a variable set while flag 229 is up,
+			// scr_hensu_set); no shipped script line does, and nothing else sets it: the one state the test sets.
 			app.sys_save[70] = 1;
 			int requests = ChartboostMain.GetInstance().bannerRequests;
 			TestGame.TapKey(h, KEY_DIR_12);			// Continue
