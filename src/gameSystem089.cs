@@ -493,6 +493,7 @@ public partial class gameSystem {
 					app.genCnt = 1;
 				} else {
 					app.gamPha = KEY_DIR_ASTER;
+					app.battle_flg = false;		// back to the field's rules, as on fleeing
 				}
 			}
 			break;

@@ -5,6 +5,121 @@ public partial class gameSystem
 	/// <summary>Item jobs from a new game, through the field's main menu.</summary>
 	public class ItemJobTest
 	{
+		static int Hp(gameSystem g, GameLib app) { return g.sint_get2(app, app.scr_hensu, 394, 1115); }
+
+		/// <summary>A new game's field, the fighter's battle, again until one leaves the hero hurt (a level-up refills HP).</summary>
+		public static Host Hurt()
+		{
+			string dir;
+			Host h = TestGame.Field(out dir);
+			gameSystem g = h.game;
+			GameLib app = g.gameLibWork;
+			TestGame.TalkTo(h, TestGame.Fighter);
+			for (int k = 0; k < 8 && Hp(g, app) == g.chr_para_get(app, 0, 8); k++) {
+				if (k > 0) TestGame.Face(h, false);
+				TestGame.Next(h, 1);
+				TestGame.WinBattle(h);
+			}
+			Assert.True(Hp(g, app) < g.chr_para_get(app, 0, 8));
+			return h;
+		}
+
+		/// <summary>The healing item a new game holds, used on the hero hurt in a battle: HP up, one fewer held.</summary>
+		[Fact]
+		public void TheHealingItemHealsAHurtMemberAndIsSpent()
+		{
+			Host h = Hurt();
+			gameSystem g = h.game;
+			GameLib app = g.gameLibWork;
+			int hp = Hp(g, app);
+			TestGame.Menu(h);
+			TestGame.Tap(h, 14, 5);				// items; the first, item 3, is selected
+			Assert.Equal(3, app.have_item_list[0]);
+			TestGame.Tap(h, 19, 5);				// use it: the member list
+			TestGame.Tap(h, 14, 5);				// on the hero
+			Assert.True(Hp(g, app) > hp);
+			Assert.Equal(4, g.get_have_item_num(app, 3, 0));
+		}
+
+		/// <summary>The jewel bought at the arms shop and set on the hero: the skill menu's jewel tab lists its
+		/// healing skill, which heals the hero hurt in a battle for its SP.</summary>
+		[Fact]
+		public void AJewelSetOnTheHeroGivesAHealingSkillThatSpendsSpAndHeals()
+		{
+			Host h = Hurt();
+			gameSystem g = h.game;
+			GameLib app = g.gameLibWork;
+			int hp = Hp(g, app), sp = app.scr_hensu[410];
+			TestGame.Walk(h, "left", TestGame.Fighter - TestGame.ArmsShop);
+			TestGame.Face(h, false);
+			TestGame.Buy(h, 0);					// the jewel, the stock's first row
+			TestGame.Menu(h);
+			TestGame.Tap(h, 15, 5);				// equipment, the jewel board
+			TestGame.Tap(h, 16, 3);
+			TestGame.Tap(h, 16, 10);
+			TestGame.Tap(h, 14, 5);				// unset jewels; the first set at the top-left cell
+			h.Key("enter"); TestGame.Frames(h, 3);
+			h.Key("enter"); TestGame.Frames(h, 5);
+			h.Key("enter"); TestGame.Frames(h, 5);
+			TestGame.Tap(h, 8, 5);				// back to the main menu
+			TestGame.Tap(h, 8, 10);
+			TestGame.Tap(h, 8, 10);
+			TestGame.Tap(h, 19, 5);				// skills: the jewel tab lists the jewel's skill
+			TestGame.Tap(h, 15, 5);
+			Assert.Equal(186, app.have_item_list[0]);
+			TestGame.Tap(h, 20, 5);				// use it
+			TestGame.Tap(h, 14, 5);				// on the hero
+			Assert.Equal(sp - 5, app.scr_hensu[410]);
+			Assert.True(Hp(g, app) > hp);
+		}
+
+		/// <summary>The weapon bought at the arms shop, equipped: the status screen's ATK rises by its attack; taken off, back.</summary>
+		[Fact]
+		public void AWeaponBoughtAndEquippedRaisesTheAttackAndTakenOffLowersIt()
+		{
+			string dir;
+			Host h = TestGame.Field(out dir);
+			gameSystem g = h.game;
+			GameLib app = g.gameLibWork;
+			TestGame.TalkTo(h, TestGame.ArmsShop);
+			TestGame.Buy(h, 1);					// the weapon's row
+			TestGame.Menu(h);
+			int atk = g.get_equ_wep_atk(app, 0, 0);		// the ATK soubi_param_draw shows
+			TestGame.Tap(h, 15, 5);				// equipment
+			TestGame.Tap(h, 14, 10);			// the weapon slot: its list
+			TestGame.Tap(h, 14, 10);			// the weapon
+			Assert.Equal(atk + 2, g.get_equ_wep_atk(app, 0, 0));
+			TestGame.Tap(h, 14, 10);			// the weapon slot again: take it off, the list's first entry
+			Assert.Equal(9999, app.have_item_list[0]);
+			TestGame.Tap(h, 14, 10);
+			Assert.Equal(atk, g.get_equ_wep_atk(app, 0, 0));
+			Assert.Equal(1, g.get_have_wep_num(app));		// back in the bag
+		}
+
+		/// <summary>Two weapons bought at the arms shop: the forge feeds one into the other, which gains a level.</summary>
+		[Fact]
+		public void TheForgeFeedsOneWeaponIntoAnotherWhichGainsALevel()
+		{
+			string dir;
+			Host h = TestGame.Field(out dir);
+			gameSystem g = h.game;
+			GameLib app = g.gameLibWork;
+			TestGame.TalkTo(h, TestGame.ArmsShop);
+			TestGame.Buy(h, 1);					// the weapon, twice
+			TestGame.Face(h, false);
+			TestGame.Buy(h, 1);
+			TestGame.Menu(h);
+			TestGame.Tap(h, 18, 10);			// the forge
+			TestGame.Tap(h, 17, 10);			// the hero: the weapons
+			TestGame.Tap(h, 14, 10);			// the first: the other is the fodder
+			TestGame.Tap(h, 14, 10);			// pick it
+			TestGame.Tap(h, 20, 10);			// forge
+			TestGame.Tap(h, 15, 10);			// yes
+			TestGame.Tap(h, 14, 10);			// the result
+			Assert.Equal(1, g.get_have_wep_num(app));
+			Assert.Equal(1, g.get_wep_param(app, (app.scr_hensu[1700] >> 8) & 0xFF, 1));	// level 1
+		}
+
 		[Fact]
 		public void TheWorldMapItemANewGameHoldsTakesThePartyToAVisitedTown()
 		{

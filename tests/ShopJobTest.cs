@@ -135,19 +135,10 @@ public partial class gameSystem
 		[Fact]
 		public void TheInnRestoresThePartyAfterABattle()
 		{
-			string dir;
-			Host h = TestGame.Field(out dir);
+			Host h = ItemJobTest.Hurt();								// the fighter's battles until the hero is hurt
 			gameSystem g = h.game;
 			GameLib app = g.gameLibWork;
-			TestGame.TalkTo(h, TestGame.Fighter);
-			int max = 0;
-			for (int k = 0; k < 4 && g.sint_get2(app, app.scr_hensu, 394, 1115) == max; k++) {	// a level-up refills HP: until a battle leaves the hero hurt
-				if (k > 0) TestGame.Face(h, false);
-				TestGame.Next(h, 1);
-				TestGame.WinBattle(h);
-				max = g.chr_para_get(app, 0, 8);
-			}
-			Assert.True(g.sint_get2(app, app.scr_hensu, 394, 1115) < max);	// hurt in the battle
+			int max = g.chr_para_get(app, 0, 8);
 			TestGame.Walk(h, "left", TestGame.Fighter - TestGame.Inn);
 			TestGame.Face(h, false);
 			TestGame.Next(h);
