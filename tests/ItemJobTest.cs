@@ -7,6 +7,9 @@ public partial class gameSystem
 	{
 		static int Hp(gameSystem g, GameLib app) { return g.sint_get2(app, app.scr_hensu, 394, 1115); }
 
+		/// <summary>The arms shop's row of an item: its stock of weapons, armour and jewels in item order.</summary>
+		static int ArmsRow(gameSystem g, int item) { return System.Array.FindAll(shop_stock, i => i < item && (g.item_dat_tbl[i][0] & 7) != 0).Length; }
+
 		/// <summary>A new game's field, the fighter's battle, again until one leaves the hero hurt (a level-up refills HP).</summary>
 		public static Host Hurt()
 		{
@@ -82,7 +85,7 @@ public partial class gameSystem
 			gameSystem g = h.game;
 			GameLib app = g.gameLibWork;
 			TestGame.TalkTo(h, TestGame.ArmsShop);
-			TestGame.Buy(h, 1);					// the weapon's row
+			TestGame.Buy(h, ArmsRow(g, 100));	// the weapon's row
 			TestGame.Menu(h);
 			int atk = g.get_equ_wep_atk(app, 0, 0);		// the ATK soubi_param_draw shows
 			TestGame.Tap(h, 15, 5);				// equipment
@@ -93,7 +96,7 @@ public partial class gameSystem
 			Assert.Equal(9999, app.have_item_list[0]);
 			TestGame.Tap(h, 14, 10);
 			Assert.Equal(atk, g.get_equ_wep_atk(app, 0, 0));
-			Assert.Equal(1, g.get_have_wep_num(app));		// back in the bag
+			Assert.Equal(100, (app.scr_hensu[1700] & 0xFF) + 100);	// back in the bag
 		}
 
 		/// <summary>Two weapons bought at the arms shop: the forge feeds one into the other, which gains a level.</summary>
@@ -105,9 +108,9 @@ public partial class gameSystem
 			gameSystem g = h.game;
 			GameLib app = g.gameLibWork;
 			TestGame.TalkTo(h, TestGame.ArmsShop);
-			TestGame.Buy(h, 1);					// the weapon, twice
+			TestGame.Buy(h, ArmsRow(g, 100));	// the weapon, twice
 			TestGame.Face(h, false);
-			TestGame.Buy(h, 1);
+			TestGame.Buy(h, ArmsRow(g, 100));
 			TestGame.Menu(h);
 			TestGame.Tap(h, 18, 10);			// the forge
 			TestGame.Tap(h, 17, 10);			// the hero: the weapons
