@@ -229,6 +229,7 @@ public partial class gameSystem {
 				}
 			}
 			efe_control();
+			draw_req_effect(0, 500);	// the requested effects start after their waits, as paint_scr runs them on the field
 			dam_draw(app);
 			// The shown combo catches up to the real count by at most two per frame.
 			if(app.skl_combo_draw_num_sub>app.skl_combo_draw_num){
@@ -459,7 +460,8 @@ public partial class gameSystem {
 				app.genFlg ^= 1;
 			}
 			break;
-		case 4:		// [13][16] attack: each target's effect resolves as btlaniTime runs out
+		case 4:		// [13][16] attack: each target's effect resolves as btlaniTime runs out (an item's once its
+					// effect has played: btl_efe_draw then ends the phase itself)
 			if (app.btlaniTime > 0) {
 				app.btlaniTime--;
 			}
@@ -468,7 +470,7 @@ public partial class gameSystem {
 					btl_efe_draw(app, app.btl_tag_set_tbl[i]);
 				}
 			}
-			if (app.btlaniTime == 0) {
+			if (app.btlaniTime == 0 && app.btl_effect != 14) {
 				app.btl_pha = KEY_DIR_18;
 			}
 			break;
