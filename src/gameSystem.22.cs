@@ -3,8 +3,8 @@ public partial class gameSystem
 	
 	// price, item pairs (none known)
 	private short[] item_guild_shop_tbl = new short[0];
-	// the shipped stock of shop 0 (the message command's): HP item, world map item, seed, jewel, weapon, armour
-	private static readonly int[] shop_stock = { 3, 23, 29, 62, 100, 200 };
+	// the shipped stock of shop 0 (the message command's): HP item, world map item, seed, jewels (heal, attack skill), weapon, armour
+	private static readonly int[] shop_stock = { 3, 23, 29, 62, 63, 100, 200 };
 	// shop bits by item 0..338
 	private int[] item_shop_tbl = stock_tbl(339, 0, 1);
 	// price by item (-1, not sold)

@@ -310,8 +310,9 @@ public partial class gameSystem {
 			app.act_chr_flg = false;
 			btl_data_ini(app);
 			i = app.btl_act_que_tbl[0];
-			// The actor's next wait starts over from the full bar (as for a revived fighter).
+			// The actor's next wait starts over from the full bar (as for a revived fighter); a guard lasts until here.
 			app.btl_act_que_time_cnt[i] = app.btl_act_stn_time * KEY_DIR_26;
+			app.btl_chr_flg[i] &= ~1;
 			if (i >= app.btl_ply_max) {
 				// Enemy turn: each of its own skills (btl_emy_skill, where -120 and 0 are none) and the normal
 				// attack are equally likely. A skill takes the party's skill path on the side its type aims at

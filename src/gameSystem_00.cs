@@ -22,6 +22,7 @@ public partial class gameSystem : MonoBehaviour {
 		short[][] tbl = fill_rows(200, new short[]{ 0, 0, 0, 0, 1, 3, -1, -1 });
 		for (int i = 150; i < 200; i++) tbl[i] = new short[]{ 0, -1, -1, -1 };
 		tbl[0] = new short[]{ 0, 1, 0, 1, 1, 2, -1, -1 };	// the shipped monsters 0 and 1: the first map's group, and (152) the event battle (150 is the skill tutorial battle, 151 a boosted one)
+		tbl[1] = new short[]{ 2, 2, 2, 2, 1, 1, -1, -1 };	// the shipped monster 2 alone: the second map's group
 		tbl[152] = new short[]{ 0, 1, -1, -1 };
 		return tbl;
 	}

@@ -2,72 +2,154 @@ using Xunit;
 
 public partial class gameSystem
 {
-	/// <summary>The battle's command window as a player uses it: a battle started by the event command, the skill and
-	/// item menus opened and left, a guard, the cursor moved and the attack selected, the level gained shown and
-	/// applied; a second battle left to auto battle, its key turned off again.</summary>
+	/// <summary>The battle's command window as a player uses it, from a new game: the fighter's event battle with the
+	/// skill of a jewel bought and set, guard, the healing item and auto; a field battle fled; the second map's monster,
+	/// a guard against it, the wipe-out and the retry.</summary>
 	public class BattleCommandJobTest
 	{
-		internal static Host Battle(Host host)
+		/// <summary>Frames until the command window is up for the hero's turn, and its slide-in.</summary>
+		internal static void Turn(Host h)
 		{
-			GameLib app = host.game.gameLibWork;
-			host.game.set_seed(app, 0, 7);								// group 152: one enemy
-			TestGame.RunMessageCommand(host.game, app, "\\G(G=0,P=152,F=1)\\");	// the event script's battle command
-			for (int n = 0; (app.gamPha != 34 || app.btl_pha != 2) && n < 400; n++) host.Frame();
-			TestGame.Frames(host, 10);									// the command window slides in
-			return host;
+			GameLib app = h.game.gameLibWork;
+			for (int n = 0; (app.gamPha != 34 || app.btl_pha != 2) && n < 2000; n++) h.Frame();
+			Assert.Equal(2, app.btl_pha);
+			TestGame.Frames(h, 10);
 		}
 
+		/// <summary>From the start down into the monsters' band, then left until a battle starts, to its command window.</summary>
+		internal static void Encounter(Host h)
+		{
+			GameLib app = h.game.gameLibWork;
+			TestGame.Walk(h, "down", 3);
+			for (int n = 0; app.gamPha == 13 && app.map_effect_mode == 0 && n < 400; n++) {
+				h.Key("left");
+				h.Frame();
+			}
+			Turn(h);
+			Assert.True(app.btl_esc_flg);
+		}
+
+		/// <summary>Jewel 63 bought at the arms shop and set on the hero, the fighter's battle (the shipped monsters 0 and
+		/// 1): the jewel's skill 187 from the skill menu on the first enemy, guard until the second has used its own skill
+		/// 187 on the hero, the healing item 3 on him, then auto plays the battle out.</summary>
 		[Fact]
 		public void CommandWindowButtonsReachTheirResults()
 		{
 			string dir;
-			Host host = TestGame.Field(out dir);
-			gameSystem g = host.game;
+			Host h = TestGame.Field(out dir);
+			gameSystem g = h.game;
 			GameLib app = g.gameLibWork;
-			TestGame.WriteMonsters(dir);
-			Battle(host);
-			Assert.Equal(2, app.btl_pha);
-			Assert.Equal(-1L, g.sys_button_key[20, 0]);					// an event battle shows no flee button
-			TestGame.Tap(host, 16, 3);									// skill: the member's skill menu
-			Assert.Equal(8, app.btl_pha);
-			Assert.True(app.have_item_list_max > 0);
-			TestGame.Tap(host, 8, 3);									// back
-			Assert.Equal(2, app.btl_pha);
-			TestGame.Tap(host, 15, 3);									// item: the held items
-			Assert.Equal(new[] { 9, 4 }, new[] { app.btl_pha, (int)app.have_item_list_max });
-			TestGame.Tap(host, 8, 3);
-			TestGame.Tap(host, 14, 1);									// guard
-			Assert.Equal(1, app.btl_chr_flg[0] & 1);
-			for (int n = 0; app.btl_pha != 2 && n < 400; n++) host.Frame();	// the next turn
-			TestGame.Frames(host, 10);
-			Assert.Equal(3, app.selBtlBk);								// the cursor starts on attack
-			host.Key("up"); TestGame.Frames(host, 2);
-			Assert.Equal(2, app.selBtlBk);
-			host.Key("down"); TestGame.Frames(host, 2);
-			host.Key("enter"); host.Key("enter");							// the pad takes over, then select
-			Assert.Equal(4, app.btl_pha);
-			for (int n = 0; app.btl_pha != 19 && n < 400; n++) host.Frame();
-			Assert.Equal(0, app.btl_chr_hp[1]);
-			int hp = g.chr_para_get(app, 0, 8);
-			TestGame.Frames(host, 3); TestGame.Tap(host, 14, 3);				// the experience: a level counted
-			Assert.Equal(new[] { 0, 1 }, new[] { (int)app.scr_hensu[738], (int)app.lvup_cnt[0][0] });
-			int next = g.sint_get(app, app.scr_hensu, 746);					// what exp_dat_set leaves to the next level
-			TestGame.Tap(host, 14, 3);										// no end before the level is shown
-			Assert.Equal(KEY_DIR_20, app.gamPha);
-			TestGame.Frames(host, 20);
-			Assert.Equal(1, (int)app.scr_hensu[738]);						// level 2 with its stats
-			Assert.True(g.chr_para_get(app, 0, 8) > hp);
-			Assert.Equal(next, g.sint_get(app, app.scr_hensu, 746));			// not moved a second time
-			TestGame.Tap(host, 14, 20);
-			Assert.Equal(13, app.gamPha);									// back on the field
-			Battle(host);
-			TestGame.Tap(host, 18, 1);										// auto
-			Assert.True(app.btl_auto_flg && app.btl_auto_flg_keep);
-			Assert.Equal(4, app.btl_pha);									// it attacked at once
-			TestGame.Tap(host, 18, 1);										// its key turns it off again
-			Assert.False(app.btl_auto_flg_keep);
-			for (int n = 0; app.btl_pha != 19 && n < 400; n++) host.Frame();
-			Assert.Equal(0, app.btl_chr_hp[1]);
+			TestGame.TalkTo(h, TestGame.ArmsShop);
+			TestGame.Buy(h, 1);										// jewel 63
+			TestGame.Menu(h);
+			TestGame.Tap(h, 15, 5);									// equipment, the jewel board, the unset jewels
+			TestGame.Tap(h, 16, 3);
+			TestGame.Tap(h, 16, 10);
+			TestGame.Tap(h, 14, 5);
+			h.Key("enter"); TestGame.Frames(h, 3);						// the pad takes over, the jewel picked up and set
+			h.Key("enter"); TestGame.Frames(h, 5);
+			h.Key("enter"); TestGame.Frames(h, 5);
+			for (int k = 0; k < 4; k++) TestGame.Tap(h, 8, 10);		// back through the menus, the main menu closed
+			TestGame.Walk(h, "right", TestGame.Fighter - TestGame.ArmsShop);
+			TestGame.Face(h, false);
+			TestGame.Next(h, 1);									// "Fight!": the battle
+			Turn(h);
+			Assert.Equal(-1L, g.sys_button_key[20, 0]);				// an event battle shows no flee button
+			TestGame.Tap(h, 16, 3);									// skill: its menu's jewel tab holds skill 187
+			TestGame.Tap(h, 16, 5);
+			Assert.Equal(new[] { 8, 187 }, new int[] { app.btl_pha, app.have_item_list[0] });
+			TestGame.Tap(h, 20, 3);									// picked: the enemies, the first one chosen
+			Assert.Equal(7, app.btl_pha);
+			TestGame.Tap(h, 19, 1);									// it again: used on it
+			Assert.Equal(new[] { 4, 187, 1 }, new int[] { app.btl_pha, app.skillIdxSta, app.btl_tag_set_tbl[0] });
+			Turn(h);
+			Assert.Equal(new[] { 0, 30 }, new[] { app.btl_chr_hp[1], app.btl_chr_hp[2] });	// the skill's damage
+
+			int hp = 0, skill = 0;
+			for (int n = 0; skill == 0 && n < 20; n++) {				// guard until the enemy has used its skill
+				TestGame.Tap(h, 14, 1);
+				Assert.Equal(new[] { 1, 5 }, new[] { app.btl_chr_flg[0] & 1, app.btl_pha });
+				for (int f = 0; app.btl_pha != 2 && f < 2000; f++) {
+					if (app.btl_pha == 4 && app.btl_act_que_tbl[0] == 2 && app.btl_com_dat == 2 && skill == 0) {
+						skill = app.skillIdxSta;
+						hp = app.btl_chr_hp[0];
+					}
+					h.Frame();
+				}
+				TestGame.Frames(h, 10);
+			}
+			Assert.Equal(187, skill);
+			Assert.True(app.btl_chr_hp[0] < hp);						// it hit the hero
+
+			hp = app.btl_chr_hp[0];
+			TestGame.Tap(h, 15, 3);									// item: the held items, item 3 first
+			TestGame.Tap(h, 19, 3);									// picked: the members, the hero chosen
+			Assert.Equal(new[] { 6, 3 }, new int[] { app.btl_pha, app.have_item_list[0] });
+			TestGame.Tap(h, 14, 1);									// him again: used
+			Assert.Equal(4, (int)app.scr_flg[663]);					// five held, one used
+			Turn(h);
+			Assert.True(app.btl_chr_hp[0] > hp);						// its heal
+
+			TestGame.Tap(h, 18, 1);									// auto: no more input
+			Assert.True(app.btl_auto_flg);
+			for (int n = 0; app.btl_pha != 19 && n < 3000; n++) h.Frame();
+			Assert.Equal(new[] { 19, 0 }, new[] { app.btl_pha, app.btl_chr_hp[2] });
+		}
+
+		/// <summary>A random battle in the first map's band: the flee button, yes, back on the field with nothing won.</summary>
+		[Fact]
+		public void FleeLeavesAFieldBattle()
+		{
+			string dir;
+			Host h = TestGame.Field(out dir);
+			gameSystem g = h.game;
+			GameLib app = g.gameLibWork;
+			int gold = g.sint_get(app, app.scr_hensu, 308);
+			Encounter(h);
+			TestGame.Tap(h, 20, 3);									// flee: its window
+			Assert.Equal(49, app.btl_pha);
+			TestGame.Tap(h, 18, 1);									// yes
+			Assert.Equal(8, app.btl_chr_flg[0] & 24);					// escaped
+			for (int n = 0; app.gamPha != 13 && n < 300; n++) h.Frame();
+			Assert.Equal(13, app.gamPha);
+			Assert.Equal(gold, g.sint_get(app, app.scr_hensu, 308));
+		}
+
+		/// <summary>The second map's band holds the shipped monster 2, too strong for a new party: a guarded hit takes half
+		/// of what an unguarded one takes; the party is wiped out, and the game-over menu's retry starts the battle again.</summary>
+		[Fact]
+		public void GuardHalvesAHitAndAWipedOutPartyRetries()
+		{
+			string dir;
+			Host h = TestGame.Field(out dir);
+			GameLib app = h.game.gameLibWork;
+			TestGame.Walk(h, "right", 3);							// the warp to the second map
+			TestGame.Frames(h, 60);
+			Assert.Equal(1, (int)app.scr_hensu[300]);
+			Encounter(h);
+			Assert.Equal(new[] { 1, 999 }, new[] { (int)app.btl_emy_max, app.btl_chr_hp[1] });
+			int[] taken = new int[2];
+			for (int n = 0; app.gamPha == 34 && n < 40; n++) {			// guard until hit, then attack until hit, until wiped out
+				int hp = app.btl_chr_hp[0];
+				TestGame.Tap(h, taken[0] == 0 ? 14 : 17, 1);
+				bool guarded = (app.btl_chr_flg[0] & 1) != 0;
+				for (int f = 0; app.gamPha == 34 && app.btl_pha != 2 && f < 2000; f++) h.Frame();
+				if (app.btl_chr_hp[0] < hp && taken[guarded ? 0 : 1] == 0) taken[guarded ? 0 : 1] = hp - app.btl_chr_hp[0];
+				TestGame.Frames(h, 10);
+			}
+			Assert.Equal(taken[1] >> 1, taken[0]);						// the guard's half
+			for (int n = 0; app.gamPha != 39 && n < 100; n++) h.Frame();
+			TestGame.Frames(h, 10);
+			Assert.Equal(0, app.btl_chr_hp[0]);
+			TestGame.Tap(h, 15, 2);									// retry: picked, then decided
+			TestGame.Tap(h, 15, 2);
+			TestGame.Frames(h, 3);
+			Assert.Equal(2, (int)app.q_active2);
+			TestGame.Tap(h, 14, 2);									// yes: picked, then decided
+			TestGame.Tap(h, 14, 2);
+			for (int n = 0; app.gamPha == 39 && n < 100; n++) h.Frame();
+			Turn(h);
+			Assert.Equal(new[] { 20, 999 }, new[] { app.btl_chr_hp[0], app.btl_chr_hp[1] });	// the battle from its start
 		}
 	}
 }

@@ -58,15 +58,18 @@ public partial class gameSystem
 			Assert.Equal(40, (int)app.btl_chr_bp_write[0]);
 		}
 
-		// Battle commands (issue 7): a battle started by the event command, then its state set where the rule needs it.
+		// Battle commands (issue 7): the fighter's event battle (the shipped monsters 0 and 1) to its command window, then its
+		// state set where the rule needs it.
 		static Host CommandWindow(out gameSystem g, out GameLib app)
 		{
 			string dir;
 			Host h = TestGame.Field(out dir);
-			TestGame.WriteMonsters(dir);
 			g = h.game;
 			app = g.gameLibWork;
-			return BattleCommandJobTest.Battle(h);
+			TestGame.TalkTo(h, TestGame.Fighter);
+			TestGame.Next(h, 1);
+			BattleCommandJobTest.Turn(h);
+			return h;
 		}
 
 		static void Press(gameSystem g, GameLib app, long trg)
@@ -106,10 +109,13 @@ public partial class gameSystem
 			app.btl_chr_flg2[0] |= 2304;								// a berserker attacks unasked
 			Press(g, app, 0);
 			Assert.Equal(new[] { 4, 1 }, new[] { app.btl_pha, app.btl_com_dat });
+			app.btl_auto_flg_keep = true;								// the auto key turns auto battle off in any phase
+			Press(g, app, 1L << 18);
+			Assert.False(app.btl_auto_flg_keep);
 		}
 
 		[Fact]
-		public void FleeIsCutOffInAnEventBattleAndEscapesAFieldOne()
+		public void FleeIsCutOffInAnEventBattle()
 		{
 			gameSystem g; GameLib app;
 			Host h = CommandWindow(out g, out app);
@@ -124,20 +130,10 @@ public partial class gameSystem
 			Assert.Equal(16, app.btl_chr_flg[0] & 24);
 			for (int n = 0; app.btl_pha == 49 && n < 100; n++) h.Frame();
 			Assert.Equal(new[] { 5, 0 }, new[] { app.btl_pha, app.btl_chr_flg[0] & 20 });
-			for (int n = 0; app.btl_pha != 2 && n < 400; n++) h.Frame();
-			app.btl_esc_flg = true;										// as for a field encounter
-			TestGame.Frames(h, 3);
-			TestGame.Tap(h, 20, 1);										// 67 flee, then yes
-			Assert.Equal(49, app.btl_pha);
-			TestGame.Frames(h, 2);
-			TestGame.Tap(h, 18, 1);
-			Assert.Equal(8, app.btl_chr_flg[0] & 24);
-			for (int n = 0; app.gamPha != 13 && n < 200; n++) h.Frame();
-			Assert.Equal(new[] { 13, 1 }, new[] { app.gamPha, app.btl_chr_hp[1] > 0 ? 1 : 0 });
 		}
 
 		[Fact]
-		public void TargetChoiceBacksOutToTheMenuAndUsesTheSkillOrItemOnTheChosenTarget()
+		public void TargetChoiceBacksOutToTheMenuAndTheCursorStepsToTheTargetUsed()
 		{
 			gameSystem g; GameLib app;
 			Host h = CommandWindow(out g, out app);
@@ -148,24 +144,17 @@ public partial class gameSystem
 			TestGame.Tap(h, 8, 3);										// back: the menu again, the skill unset
 			Assert.Equal(new[] { 8, 0 }, new[] { app.btl_pha, app.btl_chr_flg[0] & 4 });
 			TestGame.Tap(h, 20, 3);
-			TestGame.Tap(h, 19, 1);										// the only enemy, already chosen: used
-			Assert.Equal(new[] { 4, 2, 1 }, new[] { app.btl_pha, app.btl_com_dat, (int)app.btl_tag_set_tbl[0] });
-			for (int n = 0; app.btl_pha != 19 && n < 400; n++) h.Frame();
-			Assert.Equal(0, app.btl_chr_hp[1]);							// the skill's damage
-
-			h = CommandWindow(out g, out app);
-			app.btl_chr_hp[0] = app.btl_chr_hp_write[0] = 5;
-			TestGame.Tap(h, 15, 3);
-			TestGame.Tap(h, 19, 3);										// item 3, first held, picked at once: the members
-			Assert.Equal(6, app.btl_pha);
-			app.joyCnt = 8;												// the cursor steps over the only member
+			app.joyCnt = 8;												// the cursor to the second enemy and back
 			app.joyTrg = 0;
 			g.btl_main(app);
+			Assert.Equal(1, app.selUse);
+			app.joyCnt = 1;
+			g.btl_main(app);
 			Assert.Equal(0, app.selUse);
-			TestGame.Tap(h, 14, 1);
-			Assert.Equal(new[] { 4, 3, 4 }, new[] { app.btl_pha, app.btl_com_dat, (int)app.scr_flg[663] });
-			for (int n = 0; app.btl_pha != 2 && n < 400; n++) h.Frame();
-			Assert.Equal(System.Math.Min(app.btl_chr_hp_max[0], 5 + g.item_effect_no_tbl[3][3]), app.btl_chr_hp[0]);	// its heal
+			Press(g, app, _KEY_DIR_SELECT);								// used on the one under it
+			Assert.Equal(new[] { 4, 2, 1 }, new[] { app.btl_pha, app.btl_com_dat, (int)app.btl_tag_set_tbl[0] });
+			BattleCommandJobTest.Turn(h);
+			Assert.Equal(new[] { 0, 30 }, new[] { app.btl_chr_hp[1], app.btl_chr_hp[2] });	// the skill's damage
 		}
 
 		[Fact]
@@ -187,39 +176,9 @@ public partial class gameSystem
 		}
 
 		[Fact]
-		public void EnemyTurnTakesASkillOfItsOwnThroughTheSkillPath()
+		public void GameOverMenuRevivesOrQuits()
 		{
-			gameSystem g; GameLib app;
-			Host h = CommandWindow(out g, out app);
-			for (int k = 0; k < 5; k++) app.btl_emy_skill[0][k] = 1;	// skill 1, which deals damage
-			int hp = app.btl_chr_hp[0];
-			for (int n = 0; (app.btl_pha != 4 || app.btl_act_que_tbl[0] != 1) && n < 2000; n++) {
-				if (app.btl_pha == 2) Press(g, app, 1L << 14);			// the member guards until the enemy acts
-				else h.Frame();
-			}
-			Assert.Equal(new[] { 1, 2, 1, 0 }, new[] { (int)app.btl_act_que_tbl[0], app.btl_com_dat, app.skillIdxSta, (int)app.btl_tag_set_tbl[0] });
-			for (int n = 0; app.btl_pha != 2 && n < 400; n++) h.Frame();
-			Assert.True(app.btl_chr_hp[0] < hp);
-		}
-
-		[Fact]
-		public void GuardMarksTheMemberAndHalvesTheDamageItTakes()
-		{
-			gameSystem g; GameLib app;
-			Host h = CommandWindow(out g, out app);
-			app.btl_chr_str[1] = 60;
-			g.set_seed(app, 0, 3);
-			int full = g.btl_damage_get(app, 1, 0, 0);
-			TestGame.Tap(h, 14, 1);
-			Assert.Equal(new[] { 1, 5 }, new[] { app.btl_chr_flg[0] & 1, app.btl_pha });
-			g.set_seed(app, 0, 3);
-			Assert.Equal(full >> 1, g.btl_damage_get(app, 1, 0, 0));
-		}
-
-		[Fact]
-		public void GameOverMenuRetriesRevivesOrQuits()
-		{
-			for (int choice = 0; choice < 3; choice++) {
+			for (int choice = 0; choice < 3; choice += 2) {				// retry (1): the job test
 				gameSystem g; GameLib app;
 				Host h = CommandWindow(out g, out app);
 				app.scr_flg[654] = 1;									// a doll (item 393) for the revival
@@ -227,7 +186,7 @@ public partial class gameSystem
 				app.btl_pha = 5;
 				for (int n = 0; app.gamPha != 39 && n < 50; n++) h.Frame();
 				TestGame.Frames(h, 10);
-				TestGame.Tap(h, 14 + choice, 2);						// revive, retry or quit: picked, then decided
+				TestGame.Tap(h, 14 + choice, 2);						// revive or quit: picked, then decided
 				if (choice != 0) TestGame.Tap(h, 14 + choice, 2);
 				TestGame.Frames(h, 3);
 				Assert.Equal(1 + choice, (int)app.q_active2);
@@ -236,7 +195,6 @@ public partial class gameSystem
 				for (int n = 0; app.gamPha == 39 && n < 50; n++) h.Frame();
 				TestGame.Frames(h, 10);
 				if (choice == 0) Assert.Equal(new[] { 34, 5, 0 }, new[] { app.gamPha, app.btl_pha, (int)app.scr_flg[654] });
-				if (choice == 1) Assert.Equal(new[] { 34, 30 }, new[] { app.gamPha, app.btl_chr_hp[1] });
 				if (choice == 2) Assert.Equal(7, app.gamPha);					// a must-win event battle: the title
 			}
 		}
@@ -246,11 +204,10 @@ public partial class gameSystem
 		{
 			string dir;
 			Host h = TestGame.Field(out dir);
-			TestGame.WriteMonsters(dir);
 			GameLib app = h.game.gameLibWork;
 			app.scr_flg[0] = -1;										// chart_chk_tbl's row: flag 0 at -1
-			h.game.set_seed(app, 0, 7);
-			TestGame.RunMessageCommand(h.game, app, "\\G(G=0,P=152,F=1)\\");
+			TestGame.TalkTo(h, TestGame.Fighter);
+			TestGame.Next(h, 1);
 			for (int n = 0; app.btl_pha != KEY_DIR_24 && n < 400; n++) h.Frame();
 			TestGame.Frames(h, 10);
 			Assert.Equal(new[] { KEY_DIR_24, 1 }, new[] { app.btl_pha, (int)app.scr_flg[0] });

@@ -232,29 +232,6 @@ public partial class gameSystem
 			Assert.Equal(KEY_DIR_18, h.game.gameLibWork.mnuFlg);
 		}
 
-		/// <summary>An event script message command (\G(...)\ etc.) as the message parser runs it.</summary>
-		public static void RunMessageCommand(gameSystem g, GameLib app, string text)
-		{
-			byte[] cmd = System.Text.Encoding.ASCII.GetBytes(text);
-			int at = app.scr_data.Length - 100;
-			for (int i = 0; i < cmd.Length; i++) app.scr_data[at + i] = (sbyte)cmd[i];
-			app.scr_msg_idx = at;
-			g.msg_game_set(app);
-			app.scr_msg_idx = -1;
-			app.scr_msg_wait = 5;
-		}
-
-		/// <summary>Test data: the monster table file the battle reads (set1_022), one monster: HP 30, strength 5,
-		/// defence 1, speed 5, 10 experience, 10 gold.</summary>
-		public static void WriteMonsters(string dir)
-		{
-			int[] f = new int[16];
-			f[0] = 30; f[2] = 5; f[3] = 1; f[4] = 1; f[5] = 1; f[6] = 5; f[8] = 10; f[9] = 10;
-			System.Collections.Generic.List<byte> b = new System.Collections.Generic.List<byte> { 1, 0, 16, 0 };
-			foreach (int v in f) b.AddRange(BitConverter.GetBytes(v));
-			System.IO.File.WriteAllBytes(System.IO.Path.Combine(dir, "set1_022"), b.ToArray());
-		}
-
 		/// <summary>A tap on key k, then n frames.</summary>
 		public static void Tap(Host h, int k, int n)
 		{
