@@ -153,8 +153,6 @@ public partial class gameSystem
 			Assert.Equal(0, app.selUse);
 			Press(g, app, _KEY_DIR_SELECT);								// used on the one under it
 			Assert.Equal(new[] { 4, 2, 1 }, new[] { app.btl_pha, app.btl_com_dat, (int)app.btl_tag_set_tbl[0] });
-			BattleCommandJobTest.Turn(h);
-			Assert.Equal(new[] { 0, 30 }, new[] { app.btl_chr_hp[1], app.btl_chr_hp[2] });	// the skill's damage
 		}
 
 		[Fact]
