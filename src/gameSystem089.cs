@@ -229,6 +229,7 @@ public partial class gameSystem {
 				}
 			}
 			efe_control();
+			draw_req_effect(0, 500);	// the requested effects start after their waits, as paint_scr runs them on the field
 			dam_draw(app);
 			// The shown combo catches up to the real count by at most two per frame.
 			if(app.skl_combo_draw_num_sub>app.skl_combo_draw_num){
@@ -309,8 +310,9 @@ public partial class gameSystem {
 			app.act_chr_flg = false;
 			btl_data_ini(app);
 			i = app.btl_act_que_tbl[0];
-			// The actor's next wait starts over from the full bar (as for a revived fighter).
+			// The actor's next wait starts over from the full bar (as for a revived fighter); a guard lasts until here.
 			app.btl_act_que_time_cnt[i] = app.btl_act_stn_time * KEY_DIR_26;
+			app.btl_chr_flg[i] &= ~1;
 			if (i >= app.btl_ply_max) {
 				// Enemy turn: each of its own skills (btl_emy_skill, where -120 and 0 are none) and the normal
 				// attack are equally likely. A skill takes the party's skill path on the side its type aims at
@@ -459,7 +461,8 @@ public partial class gameSystem {
 				app.genFlg ^= 1;
 			}
 			break;
-		case 4:		// [13][16] attack: each target's effect resolves as btlaniTime runs out
+		case 4:		// [13][16] attack: each target's effect resolves as btlaniTime runs out (an item's once its
+					// effect has played: btl_efe_draw then ends the phase itself)
 			if (app.btlaniTime > 0) {
 				app.btlaniTime--;
 			}
@@ -468,7 +471,7 @@ public partial class gameSystem {
 					btl_efe_draw(app, app.btl_tag_set_tbl[i]);
 				}
 			}
-			if (app.btlaniTime == 0) {
+			if (app.btlaniTime == 0 && app.btl_effect != 14) {
 				app.btl_pha = KEY_DIR_18;
 			}
 			break;
