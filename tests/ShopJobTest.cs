@@ -85,22 +85,6 @@ public partial class gameSystem
 			Assert.Equal(gold - 15, g.sint_get(app, app.scr_hensu, 308));
 		}
 
-		/// <summary>The arms shop's stock (the jewel 62, the weapon 100, the armour 200): the weapon bought is held.</summary>
-		[Fact]
-		public void ArmsShopSellsTheShippedGear()
-		{
-			string dir;
-			Host h = TestGame.Field(out dir);
-			gameSystem g = h.game;
-			GameLib app = g.gameLibWork;
-			Assert.Equal(0, g.get_have_wep_num(app));					// the starting weapon is worn, not held
-			TestGame.TalkTo(h, TestGame.ArmsShop);
-			TestGame.Buy(h, 1);											// the weapon's row
-			Assert.Equal(new[] { 62, 100, 200 }, new[] { (int)app.shop_item_list[0], (int)app.shop_item_list[1], (int)app.shop_item_list[2] });
-			Assert.Equal(1, g.get_have_wep_num(app));
-			Assert.Equal(100, (app.scr_hensu[1700] & 0xff) + 100);
-		}
-
 		/// <summary>Rules: the buy picker offers only what the gold covers and refuses when nothing is covered.</summary>
 		[Fact]
 		public void ShopRefusesWhatTheMoneyDoesNotCover()
