@@ -30,6 +30,11 @@ public partial class gameSystem {
 		}
 		return tbl;
 	}
+	static T[] pad_tbl<T>(int num, T val, T[] kept) {
+		T[] tbl = fill_tbl(num, val);
+		kept.CopyTo(tbl, 0);
+		return tbl;
+	}
 	static T[,] fill_tbl2<T>(int num, T[] row) {
 		T[,] tbl = new T[num, row.Length];
 		for(int i = 0; i < num; i++) for(int j = 0; j < row.Length; j++) tbl[i, j] = row[j];
