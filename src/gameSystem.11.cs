@@ -309,7 +309,7 @@ public partial class gameSystem
                 // The prompt arrow bobs 0–4 px and moves one pixel every four ticks of sysTim. The
                 // same pattern is used at each "continue" arrow below.
                 draw_ptn(app, 0xe1, 860, 355 + ((app.sysTim / 4) % 5));
-                sys_key_req(1, -screen_ofx, -screen_ofy, screen_width, screen_height, 1, 2);
+                sys_key_req(KEY_DIR_1, -screen_ofx, -screen_ofy, screen_width, screen_height, 1, 2);
                 setFont(0, 10);
             }
             else
@@ -455,11 +455,11 @@ public partial class gameSystem
                         {
                             if (japan)
                             {
-                                sel_window_draw(app, 8, 0xcd, menu_sel_str_tbl[0x18], menu_sel_ans_str_tbl[0x18], app.player_max, app.selUse, 14, 0);
+                                sel_window_draw(app, 8, 0xcd, menu_sel_str_tbl[0x18], menu_sel_ans_str_tbl[0], app.player_max, app.selUse, 14, 0);
                             }
                             else
                             {
-                                sel_window_draw(app, 8, 0xcd, e_menu_sel_str_tbl[0x18], e_menu_sel_ans_str_tbl[0x18], app.player_max, app.selUse, 14, 0);
+                                sel_window_draw(app, 8, 0xcd, e_menu_sel_str_tbl[0x18], e_menu_sel_ans_str_tbl[0], app.player_max, app.selUse, 14, 0);
                             }
                         }
                     }
@@ -801,11 +801,11 @@ public partial class gameSystem
                         __setColor(app, 0x7f0000);
                     }
                     nOfs = 0;
-                    // Key ids 10 and 11 are passed only when no dialog is open. Otherwise 0 is
-                    // passed.
+                    // Key ids 24 and 25 (select_shop_item's group buttons) are passed only when no
+                    // dialog is open. Otherwise 0 is passed.
                     if ((app.shop_sel_flg == 0) && (app.dialogFlg == 0))
                     {
-                        nOfs = 10 + cnt;
+                        nOfs = KEY_DIR_10 + cnt;
                     }
                     draw_win_cur_area(app, 0x19 + (cnt * 230), 0x22b, 200, 70, buteBg, a, buteW, nOfs);
                     if (japan)
@@ -848,9 +848,9 @@ public partial class gameSystem
             {
                 draw_ptn_sub2(app, 0x109, 10 - ((app.sysTim / 4) % 4),
                     0x120, 100, 100, 0, 70, 100, 0, 0, 0, 0, 0, 0);
-                sys_key_req(5, 10, 0x122, 60, 60, 1, 2);
+                sys_key_req(KEY_DIR_SC_UP, 10, 0x122, 60, 60, 1, 2);
                 draw_ptn_sub2(app, 0x10a, 0x384 + ((app.sysTim / 4) % 4), 0x120, 100, 100, 0, 70, 100, 0, 0, 0, 0, 0, 0);
-                sys_key_req(4, 0x37f, 0x122, 60, 60, 1, 2);
+                sys_key_req(KEY_DIR_SC_DN, 0x37f, 0x122, 60, 60, 1, 2);
             }
             // menu_csr indexes shop_item_list, so this block needs a non-empty list. The info text
             // is also held back while the list is sliding (menu_pos_spd_x non-zero).

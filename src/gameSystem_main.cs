@@ -9,10 +9,10 @@ public partial class gameSystem
     const int SEL_STR_TBL_NUM = USER_KEY_BUTTON_MAX + 1;
     // [0] に {0} を埋める行
     static int[] sel_str_fmt_rows = { 16, KEY_DIR_ANA_ALL3, KEY_DIR_MAX, 57, 59 };
-    // 仲間を選ぶ行 (答えは %P; 0, 3 は menu_main_draw の仲間選び)
-    static int[] sel_ans_party_rows = { 0, 3, 10, 0x18, KEY_DIR_19, KEY_DIR_20, KEY_DIR_MENU, KEY_DIR_MOVE };
-    // 答え 0 が「いいえ」の行: 16 はワープ先の確認 (menu_item_warp_ctrl は 0 で取りやめ; 名前入力の仲間選びも 16 を読む)
-    static int[] sel_ans_no_yes_rows = { 16 };
+    // 仲間を選ぶ行 (答えは %P; 0, 3 は menu_main_draw の仲間選び, 0 は能力を変えるアイテムの仲間選びも)
+    static int[] sel_ans_party_rows = { 0, 3, 10, KEY_DIR_19, KEY_DIR_20, KEY_DIR_MENU, KEY_DIR_MOVE };
+    // 答え 0 が「いいえ」の行: 16 はワープ先の確認 (menu_item_warp_ctrl は 0 で取りやめ; 名前入力の仲間選びも 16 を読む), 24 は武器を捨てる確認
+    static int[] sel_ans_no_yes_rows = { 16, 0x18 };
 
     static string[][] sel_str_tbl_make(string str, string fmt)
     {

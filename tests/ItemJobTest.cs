@@ -8,7 +8,7 @@ public partial class gameSystem
 		static int Hp(gameSystem g, GameLib app) { return g.sint_get2(app, app.scr_hensu, 394, 1115); }
 
 		/// <summary>The arms shop's row of an item: its stock of weapons, armour and jewels in item order.</summary>
-		static int ArmsRow(gameSystem g, int item) { return System.Array.FindAll(shop_stock, i => i < item && (g.item_dat_tbl[i][0] & 7) != 0).Length; }
+		public static int ArmsRow(gameSystem g, int item) { return System.Array.FindAll(shop_stock, i => i < item && (g.item_dat_tbl[i][0] & 7) != 0).Length; }
 
 		/// <summary>A new game's field, the fighter's battle, again until one leaves the hero hurt (a level-up refills HP).</summary>
 		public static Host Hurt()
@@ -18,13 +18,21 @@ public partial class gameSystem
 			gameSystem g = h.game;
 			GameLib app = g.gameLibWork;
 			TestGame.TalkTo(h, TestGame.Fighter);
+			FightUntilHurt(h, true);
+			return h;
+		}
+
+		/// <summary>Facing the fighter (already talked to, or not): his battle, again until the hero is hurt.</summary>
+		static void FightUntilHurt(Host h, bool talked)
+		{
+			gameSystem g = h.game;
+			GameLib app = g.gameLibWork;
 			for (int k = 0; k < 8 && Hp(g, app) == g.chr_para_get(app, 0, 8); k++) {
-				if (k > 0) TestGame.Face(h, false);
+				if (k > 0 || !talked) TestGame.Face(h, false);
 				TestGame.Next(h, 1);
 				TestGame.WinBattle(h);
 			}
 			Assert.True(Hp(g, app) < g.chr_para_get(app, 0, 8));
-			return h;
 		}
 
 		/// <summary>The healing item a new game holds, used on the hero hurt in a battle: HP up, one fewer held.</summary>
@@ -74,6 +82,27 @@ public partial class gameSystem
 			TestGame.Tap(h, 14, 5);				// on the hero
 			Assert.Equal(sp - 5, app.scr_hensu[410]);
 			Assert.True(Hp(g, app) > hp);
+			// Hurt again by the fighter and healed until the SP left is short of the cost: "Insufficient MP.",
+			// which a tap closes, back to the skill list.
+			for (int r = 0; r < 20 && app.use_item_wait_cnt == 0; r++) {
+				for (int i = 0; i < 4 && app.mnuFlg != 0; i++) {
+					h.Key("Escape");
+					TestGame.Frames(h, 10);
+				}
+				if (r == 0) TestGame.Walk(h, "right", TestGame.Fighter - TestGame.ArmsShop);
+				FightUntilHurt(h, false);
+				TestGame.Menu(h);
+				TestGame.Tap(h, 19, 5);
+				TestGame.Tap(h, 15, 5);
+				TestGame.Tap(h, 20, 5);
+				TestGame.Tap(h, 14, 5);
+			}
+			Assert.True(app.scr_hensu[410] < 5);
+			Assert.NotEqual(0, app.use_item_wait_cnt);
+			h.Tap(480, 320);
+			TestGame.Frames(h, 3);
+			Assert.Equal(0, app.use_item_wait_cnt);
+			Assert.Equal(0, app.mnuFlg & 0x2000);
 		}
 
 		/// <summary>The weapon bought at the arms shop, equipped: the status screen's ATK rises by its attack; taken off, back.</summary>

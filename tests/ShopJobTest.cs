@@ -85,6 +85,58 @@ public partial class gameSystem
 			Assert.Equal(gold - 15, g.sint_get(app, app.scr_hensu, 308));
 		}
 
+		/// <summary>Eight weapons bought at the arms shop; in the main menu's weapon list one is marked and discarded: the
+		/// confirmation's No keeps it, Yes removes it. Then the shop's sale of weapons: its page arrows turn the list's two
+		/// pages, "Select all" marks the seven and "Sell" sells them at half price.</summary>
+		[Fact]
+		public void WeaponsAreDiscardedInTheMenuAndSoldAllAtOnceAtTheArmsShop()
+		{
+			string dir;
+			Host h = TestGame.Field(out dir);
+			gameSystem g = h.game;
+			GameLib app = g.gameLibWork;
+			TestGame.TalkTo(h, TestGame.ArmsShop);
+			for (int i = 0; i < 8; i++) {
+				if (i > 0) TestGame.Face(h, false);
+				TestGame.Buy(h, ItemJobTest.ArmsRow(g, 100));
+			}
+			Assert.Equal(8, g.get_have_wep_num(app));
+			TestGame.Menu(h);
+			TestGame.Tap(h, 14, 5);										// items, the weapon tab
+			TestGame.Tap(h, 15, 5);
+			TestGame.Tap(h, 19, 5);										// the first weapon marked
+			Assert.Equal(1, app.shop_price_list[0]);
+			TestGame.Tap(h, KEY_DIR_13, 5);								// discard: are you sure?
+			Assert.NotEqual(0, app.mnuFlg & (1 << 27));
+			TestGame.Tap(h, 14, 5);										// no: kept, still marked
+			Assert.Equal(0, app.mnuFlg & (1 << 27));
+			Assert.Equal(new[] { 8, 1 }, new int[] { g.get_have_wep_num(app), app.shop_price_list[0] });
+			TestGame.Tap(h, KEY_DIR_13, 5);
+			TestGame.Tap(h, 15, 5);										// yes: picked, then decided
+			TestGame.Tap(h, 15, 5);
+			Assert.Equal(7, g.get_have_wep_num(app));
+			TestGame.Tap(h, 14, 5);										// "Discarded." closed
+			Assert.Equal(0, app.mnuFlg & (1 << 27));
+			TestGame.Tap(h, 8, 10);										// the menu closed
+			TestGame.Tap(h, 8, 15);
+			int gold = g.sint_get(app, app.scr_hensu, 308);
+			TestGame.Face(h, false);
+			Open(h, 1);
+			Assert.Equal(new[] { 1, 0, 7 }, new int[] { app.shop_mode, app.shop_sell_type, app.mnuMax });
+			TestGame.Tap(h, KEY_DIR_SC_DN, 20);							// the right arrow: the second page
+			Assert.Equal(6, app.menu_idx_start);
+			TestGame.Tap(h, KEY_DIR_SC_UP, 20);							// the left arrow: back
+			Assert.Equal(0, app.menu_idx_start);
+			TestGame.Tap(h, KEY_DIR_10, 5);								// "Select all"
+			Assert.Equal(35, app.shop_all_price);
+			TestGame.Tap(h, KEY_DIR_10 + 1, 5);							// "Sell": are you sure?
+			Assert.Equal(12, app.shop_sel_flg);
+			TestGame.Tap(h, 15, 5);										// yes
+			Assert.Equal(22, app.shop_sel_flg);							// sold
+			Assert.Equal(gold + 35, g.sint_get(app, app.scr_hensu, 308));
+			Assert.Equal(0, g.get_have_wep_num(app));
+		}
+
 		/// <summary>Rules: the buy picker offers only what the gold covers and refuses when nothing is covered.</summary>
 		[Fact]
 		public void ShopRefusesWhatTheMoneyDoesNotCover()
