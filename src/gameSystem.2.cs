@@ -486,6 +486,11 @@ public partial class gameSystem
 				}
 				data_idx_load(app, app.sys_save, 0, app.sys_save.Length);
 				snd_vol_chg(app);
+				// A player signed in on the records screen (KEY_DIR_ANA_ALL) is signed in again.
+				if (app.sys_save[KEY_DIR_ANA_ALL] != 0)
+				{
+					gc_resign_in_chk(app);
+				}
 				// Each coordinate is two stored bytes, low byte first. Example: sys_save[200] =
 				// 0x2C and [201] = 0x01 give 0x012C = 300.
 				key_pos_chg((app.sys_save[201] & 0xFF) << 8 | (app.sys_save[200] & 0xFF), (app.sys_save[203] & 0xFF) << 8 | (app.sys_save[202] & 0xFF));
@@ -2052,8 +2057,9 @@ public partial class gameSystem
 		{
 			int drawBack = 1;
 			// The first frame loads fonts and starts a real-time clock, which Time.timeScale does
-			// not affect. After one second the fade runs for 5 frames, then phase 2, or on a first
-			// start the intro (78) and the analytics consent, which come back through the data check.
+			// not affect. After one second the fade runs for 5 frames, then phase 2, or, until the
+			// analytics consent has been answered (KEY_DIR_MOVE), the intro (78) and the consent,
+			// which come back through the data check.
 			if (!app.fade_read_flg)
 			{
 				char_font_set(app, 1);
@@ -2068,7 +2074,7 @@ public partial class gameSystem
 			}
 			if (app.fade_cnt >= 5 && Time.realtimeSinceStartup - app.logoTime >= 1f)
 			{
-				app.gamPha = app.gamIniFlg2 ? 78 : 2;
+				app.gamPha = app.sys_save[KEY_DIR_MOVE] == 0 ? 78 : 2;
 				drawBack = 0;
 				app.gamIniFlg3 = false;
 			}

@@ -117,10 +117,13 @@ public partial class gameSystem
 		}
 
 		[Fact]
-		public void FirstStartShowsTheIntroAndTheConsentOnceAndKeepsTheAnswer()
+		public void TheIntroAndTheConsentShowUntilAnsweredAndKeepTheAnswer()
 		{
 			string dir = TestGame.NewDir();
 			Host h = TestGame.New(dir);
+			TestGame.Frames(h, 15);
+			Assert.Equal(61, h.game.gameLibWork.gamPha);	// a first start closed at the download prompt
+			h = TestGame.New(dir);				// the next start: the download, then the intro and the consent
 			GameLib app = h.game.gameLibWork;
 			TestGame.Frames(h, 15);
 			h.Tap(480, 302);					// device memory

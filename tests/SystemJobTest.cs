@@ -72,6 +72,9 @@ public partial class gameSystem
 			Assert.Equal(shown + 1, Social.achievementsShown);
 			Assert.Equal(0, g.game_center_access);
 			Assert.Equal("menu_rireki_ctrl", TestGame.Top(g));
+			h = TestGame.New(dir);					// a restart: signed in again
+			TestGame.Frames(h, 2);
+			Assert.True(h.game.gc_isGameCenterAvailable());
 		}
 
 		[Fact]
