@@ -54,14 +54,8 @@ public partial class gameSystem
     private short[] gatya_op_num_tbl = fill_tbl(4, (short)1);
     // Option levels by rank (weights in gatya_rare_tbl[2]).
     private short[][] gatya_op_lv_tbl = fill_rows(4, fill_tbl(4, (short)1));
-    // Weapon item numbers (100..199) by rank, type 0..4 and rarity 0..3.
-    private short[][][][] gatya_item_tbl = new short[][][][]
-    {
-        new short[][][] { new short[][] { new short[] { 127, 128 }, new short[] { 182, 184 }, new short[] { 186, 196 }, new short[] { 199, 129 } }, new short[][] { new short[] { 127, 128 }, new short[] { 182, 184 }, new short[] { 186, 196 }, new short[] { 199, 129 } }, new short[][] { new short[] { 127, 128 }, new short[] { 182, 184 }, new short[] { 186, 196 }, new short[] { 199, 129 } }, new short[][] { new short[] { 127, 128 }, new short[] { 182, 184 }, new short[] { 186, 196 }, new short[] { 199, 129 } }, new short[][] { new short[] { 127, 128 }, new short[] { 182, 184 }, new short[] { 186, 196 }, new short[] { 199, 129 } } },
-        new short[][][] { new short[][] { new short[] { 127, 128 }, new short[] { 182, 184 }, new short[] { 186, 196 }, new short[] { 199, 129 } }, new short[][] { new short[] { 127, 128 }, new short[] { 182, 184 }, new short[] { 186, 196 }, new short[] { 199, 129 } }, new short[][] { new short[] { 127, 128 }, new short[] { 182, 184 }, new short[] { 186, 196 }, new short[] { 199, 129 } }, new short[][] { new short[] { 127, 128 }, new short[] { 182, 184 }, new short[] { 186, 196 }, new short[] { 199, 129 } }, new short[][] { new short[] { 127, 128 }, new short[] { 182, 184 }, new short[] { 186, 196 }, new short[] { 199, 129 } } },
-        new short[][][] { new short[][] { new short[] { 127, 128 }, new short[] { 182, 184 }, new short[] { 186, 196 }, new short[] { 199, 129 } }, new short[][] { new short[] { 127, 128 }, new short[] { 182, 184 }, new short[] { 186, 196 }, new short[] { 199, 129 } }, new short[][] { new short[] { 127, 128 }, new short[] { 182, 184 }, new short[] { 186, 196 }, new short[] { 199, 129 } }, new short[][] { new short[] { 127, 128 }, new short[] { 182, 184 }, new short[] { 186, 196 }, new short[] { 199, 129 } }, new short[][] { new short[] { 127, 128 }, new short[] { 182, 184 }, new short[] { 186, 196 }, new short[] { 199, 129 } } },
-        new short[][][] { new short[][] { new short[] { 127, 128 }, new short[] { 182, 184 }, new short[] { 186, 196 }, new short[] { 199, 129 } }, new short[][] { new short[] { 127, 128 }, new short[] { 182, 184 }, new short[] { 186, 196 }, new short[] { 199, 129 } }, new short[][] { new short[] { 127, 128 }, new short[] { 182, 184 }, new short[] { 186, 196 }, new short[] { 199, 129 } }, new short[][] { new short[] { 127, 128 }, new short[] { 182, 184 }, new short[] { 186, 196 }, new short[] { 199, 129 } }, new short[][] { new short[] { 127, 128 }, new short[] { 182, 184 }, new short[] { 186, 196 }, new short[] { 199, 129 } } }
-    };
+    // Weapon item numbers (100..199) by rank, type 0..4 and rarity 0..3: the shipped weapon 100 (the others are lost).
+    private short[][][][] gatya_item_tbl = fill_rows(4, fill_rows(5, fill_rows(4, new short[] { 100 })));
     // Spirit draws by rank and rarity 0..3: choices of (item, count) pairs.
     private short[][][][] gatya_seed_item_tbl = new short[][][][]
     {

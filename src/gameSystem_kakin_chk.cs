@@ -85,8 +85,8 @@ public partial class gameSystem
 					// is first dismissed.
 					data_idx_save(app, app.sys_save, 0, 0, SYS_KEY_BUTTON_ON);
 
-					// 初期化 (the menu's shop; opened by an event's \G(G=8)\ the shop's top is already set up)
-					if (app.kakin_shop_flg != 0) menu_kakin_save_init(app);
+					// 初期化
+					menu_kakin_save_init(app);
 				}
 			}
 			else

@@ -55,10 +55,11 @@ public partial class gameSystem
 			Assert.Equal(KEY_DIR_18, app.mnuFlg);
 		}
 
-		/// <summary>Two aqua tickets from the second chest; the gacha keeper's \G(G=8)\ opens the shop (its explanation
-		/// first), where a ticket draws a weapon while billing stays unpaid.</summary>
+		/// <summary>Two aqua tickets from the second chest; the gacha keeper's \G(G=10,P=1)\ opens the game's own event
+		/// gacha on its ticket page, where a ticket draws the shipped weapon 100; the event then ends on the field,
+		/// the point shop never opened and billing unpaid.</summary>
 		[Fact]
-		public void GachaDrawsAWeaponForAnAquaTicketWhileBillingStaysUnpaid()
+		public void GachaKeeperDrawsAWeaponForAnAquaTicket()
 		{
 			string dir;
 			Host h = TestGame.Field(out dir);
@@ -71,21 +72,7 @@ public partial class gameSystem
 			TestGame.Walk(h, "right", TestGame.Gacha - TestGame.ItemChest);
 			TestGame.Face(h, false);
 			TestGame.Frames(h, 10);
-			Assert.Equal(new[] { 3, 8, 0 }, new[] { (int)app.scr_hensu[276], (int)app.scr_hensu[277], (int)app.sys_save[KEY_DIR_ASTER] });
-			TestGame.Tap(h, 14, 5);				// the explanation, seen once: the shop's top
-			Assert.Equal(new[] { 1, 0 }, new[] { (int)app.sys_save[KEY_DIR_ASTER], (int)app.kakin_shop_flg });
-			TestGame.Tap(h, 15, 3);				// the gacha: select, then decide
-			TestGame.Tap(h, 15, 3);
-			Assert.Equal(1, app.selSys);
-			Assert.Equal(1, app.selGrp);
-			TestGame.Tap(h, 14, 3);				// page 0 draws for holy stones: refused, none bought
-			Assert.Equal(4, app.dialogFlg);
-			Assert.Equal(0, app.selItm);
-			TestGame.Frames(h, 5);			// the dialog holds the keys a few frames
-			TestGame.Tap(h, 15, 8);				// its OK
-			Assert.Equal(0, app.dialogFlg);
-			TestGame.Tap(h, 13, 20);				// next page: the ticket draw
-			Assert.Equal(1, app.itemIdxSta);
+			Assert.Equal(new[] { 3, 10, 1, 1, 1 }, new[] { (int)app.scr_hensu[276], (int)app.scr_hensu[277], (int)app.selSys, (int)app.gatya_event_flg, (int)app.itemIdxSta });
 			TestGame.Tap(h, 14, 3);				// draw once
 			Assert.Equal(1, app.selItm);
 			Assert.Equal(1, app.kakin_gatya_flg);
@@ -93,20 +80,13 @@ public partial class gameSystem
 			Assert.Equal(5, app.selItm);
 			Assert.Equal(1, g.get_have_item_num(app, 379, 0));	// one ticket paid
 			Assert.Equal(1, g.get_have_wep_num(app));			// a weapon got
-			int w = (app.scr_hensu[1700 + app.selUse] & 0xff) + 100;
-			Assert.Equal(app.generate_data[0], w);
-			Assert.InRange(w, 100, 199);
+			Assert.Equal(100, (app.scr_hensu[1700 + app.selUse] & 0xff) + 100);
 			TestGame.Frames(h, 5);
 			Assert.Equal(1, app.genCnt);			// the result shown
-			TestGame.Tap(h, 14, 3);				// on: draw again?
-			Assert.Equal(2, app.genCnt);
-			TestGame.Tap(h, 14, 3);				// no
-			Assert.Equal(0, app.selItm);
-			TestGame.Tap(h, 8, 3);				// back to the shop's top
-			Assert.Equal(0, app.selSys);
-			TestGame.Tap(h, 8, 5);				// leave: the script goes on, back on the field
-			Assert.Equal(0, app.scr_hensu[276]);
-			Assert.Equal(0, app.scr_hensu[277]);
+			TestGame.Tap(h, 14, 10);				// on: the event gacha is over, the script goes on
+			Assert.Equal(new[] { 0, 0, 0, 0 }, new[] { (int)app.scr_hensu[276], (int)app.scr_hensu[277], (int)app.gatya_event_flg, (int)app.kakin_shop_flg });
+			TestGame.EndEvent(h);
+			Assert.Equal(13, app.gamPha);
 			Assert.Equal(0, g.kakin_dat_get(app));	// billing never paid: no points
 		}
 

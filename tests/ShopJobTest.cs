@@ -115,20 +115,23 @@ public partial class gameSystem
 			Assert.Equal(5, g.sint_get(app, app.scr_hensu, 308));
 		}
 
-		/// <summary>After a battle the innkeeper's "Yes" rests the party: HP back to its maximum.</summary>
+		/// <summary>After a battle the innkeeper asks his price with the gold plate shown; "Yes" pays it and rests
+		/// the party: HP back to its maximum.</summary>
 		[Fact]
-		public void TheInnRestoresThePartyAfterABattle()
+		public void TheInnTakesItsPriceAndRestoresThePartyAfterABattle()
 		{
 			Host h = ItemJobTest.Hurt();								// the fighter's battles until the hero is hurt
 			gameSystem g = h.game;
 			GameLib app = g.gameLibWork;
-			int max = g.chr_para_get(app, 0, 8);
+			int max = g.chr_para_get(app, 0, 8), gold = g.sint_get(app, app.scr_hensu, 308);
 			TestGame.Walk(h, "left", TestGame.Fighter - TestGame.Inn);
 			TestGame.Face(h, false);
 			TestGame.Next(h);
-			Assert.Equal("Stay the night?", app.bk_scr_msg[0]);			// the question above the choice
+			Assert.EndsWith("Stay the night? 10 gold.", app.bk_scr_msg[0]);	// the question above the choice
+			Assert.Equal(2, app.yad_plate_flg);							// the gold plate
 			TestGame.Tap(h, 14, 20);									// yes
 			Assert.Equal(max, g.sint_get2(app, app.scr_hensu, 394, 1115));
+			Assert.Equal(gold - 10, g.sint_get(app, app.scr_hensu, 308));
 			TestGame.Next(h);
 			Assert.Equal(0, app.scr_hensu[3]);
 		}

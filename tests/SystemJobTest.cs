@@ -74,20 +74,33 @@ public partial class gameSystem
 			Assert.Equal("menu_rireki_ctrl", TestGame.Top(g));
 		}
 
+		/// <summary>The elder's story step raises flag 229 and writes its variable by the script's command: ads on. Talked
+		/// to again he offers a reward video, which runs to the ad stand-in's answer: closed, never rewarded. With ads
+		/// on, Continue's map load asks the stand-in for a banner and play goes on.</summary>
 		[Fact]
-		public void WithAdsOnContinueLoadsTheMapAndRequestsTheBanner()
+		public void TheElderSwitchesAdsOnThenAVideoIsOfferedAndContinueRequestsTheBanner()
 		{
 			string dir;
 			Host h = TestGame.Field(out dir);
+			GameLib app = h.game.gameLibWork;
+			Assert.Equal(0, app.sys_save[70]);
+			TestGame.Story(h, false);
+			Assert.Equal(new[] { 1, 1, 100 }, new int[] { app.scr_flg[229], app.sys_save[70], app.scr_hensu[KEY_DIR_6] });
+			TestGame.Face(h, true);					// the elder again: the video's offer
+			TestGame.Next(h, 10);
+			Assert.Equal(2, app.scr_msg_wait);
+			TestGame.Tap(h, 14, 1);					// yes: the video is asked for (58 = 1)
+			for (int n = 0; app.scr_hensu[58] == 0 && n < 100; n++) h.Frame();
+			TestGame.Frames(h, 3);
+			Assert.Equal(3, app.scr_hensu[58]);			// the stand-in reports it closed: no reward
+			TestGame.EndEvent(h);
 			h.Key("right");						// a step: the quick save Continue resumes
 			TestGame.Frames(h, 10);
 			h = TestGame.New(dir);
 			TestGame.Frames(h, 165);
-			GameLib app = h.game.gameLibWork;
+			app = h.game.gameLibWork;
 			Assert.Equal(7, app.gamPha);
-			// Ads on, as the game's event script switches them on (a variable set while flag 229 is up,
-			// scr_hensu_set); no shipped script line does, and nothing else sets it: the one state the test sets.
-			app.sys_save[70] = 1;
+			Assert.Equal(1, app.sys_save[70]);			// kept in the records
 			int requests = ChartboostMain.GetInstance().bannerRequests;
 			TestGame.TapKey(h, KEY_DIR_12);			// Continue
 			TestGame.Frames(h, 30);
