@@ -869,7 +869,7 @@ public partial class gameSystem
 						// flg_eve_sys_set_chk for its event slot.
 						if(flg3 == 0 || id < 230 || id >= 400 || flg_eve_sys_set_chk(app, id - 230)) {
 							app.scr_flg[id] = (sbyte)flg3;
-							if(id == 0 || id == 65) {
+							if(id == 54 || id == 65) {
 								scr_flg_set(app, id, flg3);
 							}
 						}
@@ -882,19 +882,19 @@ public partial class gameSystem
 								app.gchr_muki[app.eve_chr_num] = 3;
 							}
 						}
-						else if(id == 0 && flg3 == 1 && app.scr_flg[23] == 1){
-							app.scr_flg[25] = app.gchr_muki[app.plyIdx];
+						else if(id == 54 && flg3 == 1 && app.scr_flg[37] == 1){
+							app.scr_flg[39] = app.gchr_muki[app.plyIdx];
 							world_ride_pos_set(app, 0, 2, app.gchr_muki[app.plyIdx]);
 						}
-						else if(id == 58 && flg3 == 1 && app.scr_flg[23] == 2){
-							app.scr_flg[26] = app.gchr_muki[app.plyIdx];
+						else if(id == 58 && flg3 == 1 && app.scr_flg[37] == 2){
+							app.scr_flg[40] = app.gchr_muki[app.plyIdx];
 							world_ride_pos_set(app, 1, 2, app.gchr_muki[app.plyIdx]);
 						}
-						else if(id == 65 && flg3 == 1 && app.scr_flg[23] == 5){
-							app.scr_flg[17] = app.gchr_muki[app.plyIdx];
+						else if(id == 65 && flg3 == 1 && app.scr_flg[37] == 5){
+							app.scr_flg[31] = app.gchr_muki[app.plyIdx];
 							world_ride_pos_set(app, 2, 2, app.gchr_muki[app.plyIdx]);
 						}
-						else if(id == 23 && flg3 == 2 && kakoi_hit_chk(app, 2) > 0){
+						else if(id == 37 && flg3 == 2 && kakoi_hit_chk(app, 2) > 0){
 							app.air_ship_ofy = 0;
 							app.air_ship_addy = 4;
 						}

@@ -176,7 +176,7 @@ public partial class gameSystem
 			TestGame.Frames(h, 5);
 			Assert.Equal(new[] { 0, 0, 13 }, new int[] { app.scr_hensu[299], app.scr_hensu[300], app.gamPha });
 			Assert.Equal(new[] { 1020, 900 }, new int[] { app.gchr_x[p], app.gchr_y[p] });
-			Assert.Equal(14, app.eveChrCnt);						// the first map's characters again
+			Assert.Equal(16, app.eveChrCnt);						// the first map's characters again
 		}
 	}
 }

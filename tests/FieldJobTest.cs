@@ -93,5 +93,35 @@ public partial class gameSystem
 			Assert.Equal(13, app.gamPha);
 			Assert.Equal(gold + 10 * app.btl_emy_max, h.game.sint_get(app, app.scr_hensu, 308));
 		}
+
+		/// <summary>The rider (row 13, column 19) boards the party onto the land vehicle (flag 37 = 5). On it the
+		/// party crosses the wall at tile 17, 13; it is left only where the code allows (map part 16, at tile
+		/// 17, 15; not on the ground), and stays parked there.</summary>
+		[Fact]
+		public void TheRiderBoardsThePartyOntoTheLandVehicle()
+		{
+			string dir;
+			Host h = TestGame.Field(out dir);
+			GameLib app = h.game.gameLibWork;
+			int p = app.plyIdx;
+			TestGame.TalkTo(h, 19, true);
+			TestGame.EndEvent(h);
+			Assert.Equal(5, app.scr_flg[37]);
+			TestGame.Walk(h, "left", 2);
+			h.Key("enter");
+			TestGame.Frames(h, 10);
+			Assert.Equal(new[] { 5, 0 }, new int[] { app.scr_flg[37], app.scr_hensu[3] });	// not left on the ground
+			TestGame.Walk(h, "down", 3);
+			Assert.Equal(new[] { 1020, 900 }, new int[] { app.gchr_x[p], app.gchr_y[p] });	// over the wall
+			h.Key("enter");
+			TestGame.Frames(h, 3);
+			Assert.Equal(40, app.scr_hensu[3]);						// landed: the script's event
+			TestGame.EndEvent(h);
+			Assert.Equal(new[] { 0, 1 }, new int[] { app.scr_flg[37], app.scr_flg[65] });
+			Assert.Equal(new[] { 1020, 900 }, new int[] { app.scr_hensu[245], app.scr_hensu[246] });
+			Assert.Equal(new[] { 43, 1020, 900 }, new int[] { app.gchr_image_num[3], app.gchr_x[3], app.gchr_y[3] });	// parked
+			TestGame.Walk(h, "up", 3);
+			Assert.Equal(840, (int)app.gchr_y[p]);						// on foot the wall stops the party again
+		}
 	}
 }
