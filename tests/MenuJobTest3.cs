@@ -55,7 +55,8 @@ public partial class gameSystem
 			Assert.Equal(KEY_DIR_18, app.mnuFlg);
 		}
 
-		/// <summary>Two aqua tickets from the second chest; the gacha keeper's \G(G=10,P=1)\ opens the game's own event
+		/// <summary>Talked to with no ticket, the gacha keeper says so and the event ends on the field (the event gacha
+		/// takes no back key). Two aqua tickets from the second chest; the gacha keeper's \G(G=10,P=1)\ opens the game's own event
 		/// gacha on its ticket page, where a ticket draws the shipped weapon 100; the event then ends on the field,
 		/// the point shop never opened and billing unpaid.</summary>
 		[Fact]
@@ -66,7 +67,13 @@ public partial class gameSystem
 			gameSystem g = h.game;
 			GameLib app = g.gameLibWork;
 			Assert.NotEqual(0, g.shared_data.crack_flg);	// not genuine: the menu's point shop icon stays locked
-			TestGame.TalkTo(h, TestGame.ItemChest, true);
+			TestGame.TalkTo(h, TestGame.Gacha);
+			for (int n = 0; app.scr_msg_wait != 1 && n < 100; n++) h.Frame();
+			Assert.Equal("No ticket, no draw.", app.scr_msg[0]);
+			TestGame.EndEvent(h);
+			Assert.Equal(new[] { 13, 0, 0 }, new[] { (int)app.gamPha, (int)app.scr_hensu[276], (int)app.gatya_event_flg });
+			TestGame.Walk(h, "left", TestGame.Gacha - TestGame.ItemChest);
+			TestGame.Face(h, true);
 			TestGame.EndEvent(h);
 			Assert.Equal(2, g.get_have_item_num(app, 379, 0));	// two aqua tickets, the game's own currency
 			TestGame.Walk(h, "right", TestGame.Gacha - TestGame.ItemChest);
