@@ -1,7 +1,7 @@
 public partial class gameSystem
 {
-	// Command bust-up pattern of characters 0..5 (status bust-up sets).
-	private int[] btl_cmd_bup_tbl = new int[] { 530, 554, 578, 602, 626, 650 };
+	// Command bust-up pattern of characters 0..6 (status bust-up sets; 6 the companion, drawn at its pair input).
+	private int[] btl_cmd_bup_tbl = new int[] { 530, 554, 578, 602, 626, 650, 674 };
 	// Component skill pairs of combined techniques KEY_DIR_SHARP + i (KEY_DIR_10 pairs); lost: 0 (no
 	// skill, a blank name in the combined list; no chosen skill is 0, so no pair matches).
 	private short[] gattai_magic_ptn_tbl = new short[KEY_DIR_10 * 2];

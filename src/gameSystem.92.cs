@@ -257,6 +257,11 @@ public partial class gameSystem {
 		app.btlaniTime = KEY_DIR_10;
 		app.moji_time = KEY_DIR_8;
 		app.btl_chr_skill_tag[app.btl_act_que_tbl[0]] = ( sbyte )tag;
+		// A member's skill spends its SP here, as the field spends it (skills 72 to 146 draw on other pools).
+		if( app.btl_act_que_tbl[0] < app.btl_ply_max && (app.skillIdxSta < 72 || app.skillIdxSta >= 147) ){
+			app.btl_chr_sp[app.btl_act_que_tbl[0]] = app.btl_chr_sp_write[app.btl_act_que_tbl[0]] -= ace_shouhi_sp_get( app, app.btl_act_que_tbl[0], skill_data_tbl[app.skillIdxSta][0], app.skillIdxSta );
+			app.scr_hensu[410+app.scr_hensu[1050+app.btl_chr_area[app.btl_act_que_tbl[0]]]] = ( short )app.btl_chr_sp[app.btl_act_que_tbl[0]];
+		}
 		app.btl_effect = KEY_DIR_10;
 		app.btl_pha = 4;
 		charidx = app.scr_hensu[1050+app.btl_chr_area[app.btl_act_que_tbl[0]]];

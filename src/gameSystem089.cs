@@ -303,6 +303,26 @@ public partial class gameSystem {
 				app.gamPha = 38;	// the game-over menu (revive, retry, quit), which clears zenmetu_flg on revival
 				break;
 			}
+			if (app.koudou_nyuuryoku_idx != 0) {
+				// The partner's part is done: back to the front member (btl_main_char_ret), whose kept action the pair
+				// then takes, unless "with the first action" (7) already took its attack.
+				j = app.main_koudou_data[1, 1];
+				app.bcombo_ply_flg = false;
+				btl_main_char_ret(app, 1);
+				if (app.main_koudou_data[0, 1] == 3 && j != 7) {
+					fast_tag_set(app, 1);
+					btl_attack_dat_set(app);
+					app.Attack_Target = target_reset(app, app.main_koudou_data[0, 2], 0);
+					app.Attack_Target = (short)nor_atk_tag_set(app, app.btl_act_que_tbl[0], app.Attack_Target);
+					break;
+				} else if (app.main_koudou_data[0, 1] == 2) {
+					app.have_item_list[0] = app.main_koudou_data[0, 3];
+					btl_skill_use_dat_set(app, 0, app.main_koudou_data[0, 2]);
+					break;
+				} else if (app.main_koudou_data[0, 1] == 0) {
+					def_action_set(app);
+				}
+			}
 			que_tbl_move_chk(app);
 			if (!app.act_chr_flg) {
 				break;
@@ -350,6 +370,14 @@ public partial class gameSystem {
 		case 2:		// [02][07] command window (btl_cock_draw): up/down move the cursor, left/right switch columns,
 					// select or a button's key (b_key_tbl) acts; a berserker attacks
 			i = app.btl_act_que_tbl[0];
+			if (app.btl_auto_flg) {		// auto on at the partner's input (btl_main_char_cmd_keep's hand-off): the auto brain answers
+				auto_brain_set(app, i);
+				break;
+			}
+			if (app.koudou_nyuuryoku_idx != 0 && (app.joyTrg & _KEY_DIR_SOFT1) != 0) {	// back from the partner to the front member
+				btl_main_char_ret(app, 0);
+				break;
+			}
 			if ((app.joyCnt & 192) != 0) {
 				app.btl_com_pha ^= 1;
 				sel_ctrl_sub_init(app, 0, app.selBtlBk, (app.btl_com_pha == 0 && app.scr_hensu[KEY_DIR_6] < 100) ? 4 : 3, 1, 1);
@@ -373,6 +401,9 @@ public partial class gameSystem {
 			}
 			switch (get_sc_key_idx(k & 0x7FC000L) + 14) {
 			case 17:	// 63 attack: the normal attack on the chosen enemy
+				if (app.koudou_nyuuryoku_idx == 0 && pair_cmd_keep(app, i, 3, 0, app.selUse + app.btl_ply_max)) {
+					break;
+				}
 				app.btl_com_dat = 1;
 				fast_tag_set(app, 1);
 				btl_attack_dat_set(app);
@@ -381,6 +412,9 @@ public partial class gameSystem {
 				app.Attack_Target = (short)nor_atk_tag_set(app, i, app.Attack_Target);
 				break;
 			case 14:	// 66 guard, as auto_brain_set's guard
+				if (app.koudou_nyuuryoku_idx == 0 && pair_cmd_keep(app, i, 0, 0, app.selUse + app.btl_ply_max)) {
+					break;
+				}
 				def_action_set(app);
 				app.btl_pha = 5;
 				break;
@@ -440,7 +474,8 @@ public partial class gameSystem {
 			}
 			i = (app.btl_pha == 6) ? app.selUse : app.selUse + app.btl_ply_max;
 			if (k != 0) {
-				if (app.btl_com_dat == 3) {
+				if (pair_cmd_keep(app, app.btl_act_que_tbl[0], app.btl_com_dat == 3 ? 1 : 2, app.btl_com_dat == 3 ? app.itemIdx : app.skillIdxSta, i)) {
+				} else if (app.btl_com_dat == 3) {
 					btl_item_use_dat_set(app, app.itemIdx, 1, i);
 				} else {
 					btl_skill_use_dat_set(app, app.itemIdx, i);
@@ -480,7 +515,8 @@ public partial class gameSystem {
 				btl_act_end(app, 0);
 			}
 			break;
-		case 16:	// fled: the battle ends
+		case 16:	// fled: the battle ends, its HP kept as after a won battle
+			btl_hp_hensu_set(app);
 			app.gamPha = KEY_DIR_ASTER;
 			break;
 		case 19:	// [18][19] results: drawn by cock_wrt (0x800); the first tap hands each member the battle's
@@ -501,6 +537,18 @@ public partial class gameSystem {
 			}
 			break;
 		}
+	}
+	/// <summary>
+	/// Pair input (story progress 100 and up): the command is kept in main_koudou_data (btl_main_char_cmd_keep, as
+	/// auto_brain_set keeps it); true when that passed the input from the front member to its partner, whose own
+	/// command then completes the pair.
+	/// </summary>
+	private bool pair_cmd_keep(GameLib app, int idx, int cmd_type, int dat, int tag) {
+		if (app.scr_hensu[KEY_DIR_6] < 100) {
+			return false;
+		}
+		btl_main_char_cmd_keep(app, idx, cmd_type, dat, tag);
+		return app.btl_act_que_tbl[0] != idx;
 	}
 	// Button key of each planned command of semi_auto_msg_get: 0 guard, 1 item, 2 skill, 3 attack, 4 flee,
 	// 7 support (others, as 99, are skills)
