@@ -60,8 +60,11 @@ public partial class gameSystem
 			Assert.Equal(new[] { 8, 187 }, new int[] { app.btl_pha, app.have_item_list[0] });
 			TestGame.Tap(h, 20, 3);									// picked: the enemies, the first one chosen
 			Assert.Equal(7, app.btl_pha);
-			TestGame.Tap(h, 19, 1);									// it again: used on it
+			int sp = app.btl_chr_sp[0];
+			TestGame.Tap(h, 19, 1);									// it again: used on it, its SP spent
 			Assert.Equal(new[] { 4, 187, 1 }, new int[] { app.btl_pha, app.skillIdxSta, app.btl_tag_set_tbl[0] });
+			Assert.Equal(sp - g.ace_shouhi_sp_get(app, 0, g.skill_data_tbl[187][0], 187), app.btl_chr_sp[0]);
+			Assert.True(app.btl_chr_sp[0] < sp);
 			Turn(h);
 			Assert.Equal(new[] { 0, 30 }, new[] { app.btl_chr_hp[1], app.btl_chr_hp[2] });	// the skill's damage
 
@@ -96,7 +99,8 @@ public partial class gameSystem
 			Assert.Equal(new[] { 19, 0 }, new[] { app.btl_pha, app.btl_chr_hp[2] });
 		}
 
-		/// <summary>A random battle in the first map's band: the flee button, yes, back on the field with nothing won.</summary>
+		/// <summary>A random battle in the first map's band: guarded until hurt, the flee button, yes, back on the field with
+		/// nothing won and the battle's HP.</summary>
 		[Fact]
 		public void FleeLeavesAFieldBattle()
 		{
@@ -106,12 +110,19 @@ public partial class gameSystem
 			GameLib app = g.gameLibWork;
 			int gold = g.sint_get(app, app.scr_hensu, 308);
 			Encounter(h);
+			for (int n = 0; app.btl_chr_hp[0] == app.btl_chr_hp_max[0] && n < 40; n++) {	// guard until hurt
+				TestGame.Tap(h, 14, 1);
+				Turn(h);
+			}
+			Assert.True(app.btl_chr_hp[0] < app.btl_chr_hp_max[0]);
 			TestGame.Tap(h, 20, 3);									// flee: its window
 			Assert.Equal(49, app.btl_pha);
 			TestGame.Tap(h, 18, 1);									// yes
 			Assert.Equal(8, app.btl_chr_flg[0] & 24);					// escaped
+			int hp = app.btl_chr_hp[0];
 			for (int n = 0; app.gamPha != 13 && n < 300; n++) h.Frame();
 			Assert.Equal(13, app.gamPha);
+			Assert.Equal(hp, g.chr_para_get(app, app.scr_hensu[1050], 6));	// the battle's HP kept
 			Assert.Equal(gold, g.sint_get(app, app.scr_hensu, 308));
 		}
 
