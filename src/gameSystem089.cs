@@ -376,6 +376,7 @@ public partial class gameSystem {
 			}
 			if (app.koudou_nyuuryoku_idx != 0 && (app.joyTrg & _KEY_DIR_SOFT1) != 0) {	// back from the partner to the front member
 				btl_main_char_ret(app, 0);
+				app.sftKeyChg = 0;
 				break;
 			}
 			if ((app.joyCnt & 192) != 0) {
@@ -548,7 +549,11 @@ public partial class gameSystem {
 			return false;
 		}
 		btl_main_char_cmd_keep(app, idx, cmd_type, dat, tag);
-		return app.btl_act_que_tbl[0] != idx;
+		if (app.btl_act_que_tbl[0] == idx) {
+			return false;
+		}
+		app.sftKeyChg = 3;		// the return button, back to the front member
+		return true;
 	}
 	// Button key of each planned command of semi_auto_msg_get: 0 guard, 1 item, 2 skill, 3 attack, 4 flee,
 	// 7 support (others, as 99, are skills)

@@ -25,6 +25,11 @@ public partial class gameSystem
 			Assert.Equal(0, (int)app.btl_act_que_tbl[0]);
 			TestGame.Tap(h, 17, 3);									// attack: kept, the companion's input
 			Assert.Equal(new[] { 2, 1, p, 3 }, new int[] { app.btl_pha, app.koudou_nyuuryoku_idx, app.btl_act_que_tbl[0], app.main_koudou_data[0, 1] });
+			TestGame.Tap(h, 8, 3);									// back: the hero's input again
+			Assert.Equal(new[] { 2, 0, 0 }, new int[] { app.btl_pha, app.koudou_nyuuryoku_idx, app.btl_act_que_tbl[0] });
+			TestGame.Frames(h, 10);
+			TestGame.Tap(h, 17, 3);									// attack again
+			Assert.Equal(p, (int)app.btl_act_que_tbl[0]);
 			TestGame.Frames(h, 10);
 			TestGame.Tap(h, 22, 1);									// with the first action: the pair attacks
 			Assert.Equal(new[] { 4, 7 }, new int[] { app.btl_pha, app.main_koudou_data[1, 1] });
