@@ -356,6 +356,7 @@ public partial class gameSystem {
 				}
 			} else if (app.btl_auto_flg) {
 				auto_brain_set(app, i);
+				btl_auto_skill_chk(app, i);
 			} else {
 				semi_auto_msg_get(app, i);
 				// The chosen enemy (com_set_selUse, cleared when it falls) is the front one until another is chosen.
@@ -372,6 +373,7 @@ public partial class gameSystem {
 			i = app.btl_act_que_tbl[0];
 			if (app.btl_auto_flg) {		// auto on at the partner's input (btl_main_char_cmd_keep's hand-off): the auto brain answers
 				auto_brain_set(app, i);
+				btl_auto_skill_chk(app, i);
 				break;
 			}
 			if (app.koudou_nyuuryoku_idx != 0 && (app.joyTrg & _KEY_DIR_SOFT1) != 0) {	// back from the partner to the front member
@@ -554,6 +556,15 @@ public partial class gameSystem {
 		}
 		app.sftKeyChg = 3;		// the return button, back to the front member
 		return true;
+	}
+	/// <summary>
+	/// A skill the auto brain set for use now (btl_skill_use_dat_set, flag 4, under the same condition) and left in
+	/// phase 5 is carried out.
+	/// </summary>
+	private void btl_auto_skill_chk(GameLib app, int idx) {
+		if (app.btl_pha == 5 && (app.btl_chr_flg[idx] & 4) != 0 && app.btl_com_dat == 2 && (app.scr_hensu[KEY_DIR_6] < 100 || app.koudou_nyuuryoku_idx != 0)) {
+			app.btl_pha = 4;
+		}
 	}
 	// Button key of each planned command of semi_auto_msg_get: 0 guard, 1 item, 2 skill, 3 attack, 4 flee,
 	// 7 support (others, as 99, are skills)
