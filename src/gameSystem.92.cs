@@ -260,6 +260,11 @@ public partial class gameSystem {
 		app.btl_effect = KEY_DIR_10;
 		app.btl_pha = 4;
 		charidx = app.scr_hensu[1050+app.btl_chr_area[app.btl_act_que_tbl[0]]];
+		// A member's skill spends its SP (skills 72..146 draw from other pools), as on the field.
+		if( app.btl_act_que_tbl[0] < app.btl_ply_max && ( app.skillIdxSta < 72 || app.skillIdxSta >= 147 ) ){
+			app.btl_chr_sp[app.btl_act_que_tbl[0]] = app.btl_chr_sp_write[app.btl_act_que_tbl[0]] -= ace_shouhi_sp_get( app, app.btl_act_que_tbl[0], skill_data_tbl[app.skillIdxSta][0], app.skillIdxSta );
+			app.scr_hensu[410+charidx] = ( short )app.btl_chr_sp[app.btl_act_que_tbl[0]];
+		}
 
 		// Effect type 10 skips the charge effect and only sets non_pos_reset_flg.
 		if( skill_data_tbl[app.skillIdxSta][4] - 10 != 0  ){

@@ -55,6 +55,7 @@ public partial class gameSystem
 			TestGame.Next(h, 1);									// "Fight!": the battle
 			Turn(h);
 			Assert.Equal(-1L, g.sys_button_key[20, 0]);				// an event battle shows no flee button
+			int sp = app.btl_chr_sp_write[0];
 			TestGame.Tap(h, 16, 3);									// skill: its menu's jewel tab holds skill 187
 			TestGame.Tap(h, 16, 5);
 			Assert.Equal(new[] { 8, 187 }, new int[] { app.btl_pha, app.have_item_list[0] });
@@ -62,6 +63,7 @@ public partial class gameSystem
 			Assert.Equal(7, app.btl_pha);
 			TestGame.Tap(h, 19, 1);									// it again: used on it
 			Assert.Equal(new[] { 4, 187, 1 }, new int[] { app.btl_pha, app.skillIdxSta, app.btl_tag_set_tbl[0] });
+			Assert.Equal(new[] { sp - g.skill_data_tbl[187][0], sp - g.skill_data_tbl[187][0] }, new int[] { app.btl_chr_sp_write[0], app.scr_hensu[410] });	// its SP spent
 			Turn(h);
 			Assert.Equal(new[] { 0, 30 }, new[] { app.btl_chr_hp[1], app.btl_chr_hp[2] });	// the skill's damage
 
