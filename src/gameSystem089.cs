@@ -480,7 +480,8 @@ public partial class gameSystem {
 				btl_act_end(app, 0);
 			}
 			break;
-		case 16:	// fled: the battle ends
+		case 16:	// fled: the battle ends, its HP kept as on a win (btl_pha_result_ini_set)
+			btl_hp_hensu_set(app);
 			app.gamPha = KEY_DIR_ASTER;
 			break;
 		case 19:	// [18][19] results: drawn by cock_wrt (0x800); the first tap hands each member the battle's

@@ -98,7 +98,8 @@ public partial class gameSystem
 			Assert.Equal(new[] { 19, 0 }, new[] { app.btl_pha, app.btl_chr_hp[2] });
 		}
 
-		/// <summary>A random battle in the first map's band: the flee button, yes, back on the field with nothing won.</summary>
+		/// <summary>A random battle in the first map's band: guard until hit, the flee button, yes, back on the field with nothing won
+		/// and the battle's HP kept.</summary>
 		[Fact]
 		public void FleeLeavesAFieldBattle()
 		{
@@ -108,6 +109,11 @@ public partial class gameSystem
 			GameLib app = g.gameLibWork;
 			int gold = g.sint_get(app, app.scr_hensu, 308);
 			Encounter(h);
+			for (int n = 0; app.btl_chr_hp[0] == app.btl_chr_hp_max[0] && n < 20; n++) {	// guard until the hero is hit
+				TestGame.Tap(h, 14, 1);
+				Turn(h);
+			}
+			int hp = app.btl_chr_hp[0];
 			TestGame.Tap(h, 20, 3);									// flee: its window
 			Assert.Equal(49, app.btl_pha);
 			TestGame.Tap(h, 18, 1);									// yes
@@ -115,6 +121,8 @@ public partial class gameSystem
 			for (int n = 0; app.gamPha != 13 && n < 300; n++) h.Frame();
 			Assert.Equal(13, app.gamPha);
 			Assert.Equal(gold, g.sint_get(app, app.scr_hensu, 308));
+			Assert.True(hp < app.btl_chr_hp_max[0]);
+			Assert.Equal(hp, g.sint_get2(app, app.scr_hensu, 394, 1115));	// the battle's HP kept
 		}
 
 		/// <summary>The second map's band holds the shipped monster 2, too strong for a new party: a guarded hit takes half
