@@ -440,6 +440,10 @@ public partial class gameSystem {
 			}
 			i = (app.btl_pha == 6) ? app.selUse : app.selUse + app.btl_ply_max;
 			if (k != 0) {
+				if (app.btl_pha == 7) {		// the enemy chosen is the one phase 2 and the next choice start from
+					app.com_set_selUse = app.selUse;
+					app.com_set_area_check = (sbyte)(app.btl_chr_area[i] - 6);
+				}
 				if (app.btl_com_dat == 3) {
 					btl_item_use_dat_set(app, app.itemIdx, 1, i);
 				} else {

@@ -151,8 +151,14 @@ public partial class gameSystem
 			app.joyCnt = 1;
 			g.btl_main(app);
 			Assert.Equal(0, app.selUse);
-			Press(g, app, _KEY_DIR_SELECT);								// used on the one under it
-			Assert.Equal(new[] { 4, 2, 1 }, new[] { app.btl_pha, app.btl_com_dat, (int)app.btl_tag_set_tbl[0] });
+			app.joyCnt = 8;												// the second again, its mark drawn
+			g.btl_main(app);
+			h.Frame();
+			Press(g, app, _KEY_DIR_SELECT);								// used on the one under it, which is remembered
+			Assert.Equal(new[] { 4, 2, 2, 1 }, new[] { app.btl_pha, app.btl_com_dat, (int)app.btl_tag_set_tbl[0], app.com_set_selUse });
+			app.btl_pha = 2;											// the next command window's attack hits it
+			Press(g, app, 1L << 17);
+			Assert.Equal(2, (int)app.Attack_Target);
 		}
 
 		[Fact]
