@@ -55,7 +55,6 @@ public partial class gameSystem
 			TestGame.Next(h, 1);									// "Fight!": the battle
 			Turn(h);
 			Assert.Equal(-1L, g.sys_button_key[20, 0]);				// an event battle shows no flee button
-			int sp = app.btl_chr_sp_write[0];
 			TestGame.Tap(h, 16, 3);									// skill: its menu's jewel tab holds skill 187
 			TestGame.Tap(h, 16, 5);
 			Assert.Equal(new[] { 8, 187 }, new int[] { app.btl_pha, app.have_item_list[0] });
