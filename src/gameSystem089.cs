@@ -563,11 +563,16 @@ public partial class gameSystem {
 	}
 	/// <summary>
 	/// A skill the auto brain set for use now (btl_skill_use_dat_set, flag 4, under the same condition) and left in
-	/// phase 5 is carried out.
+	/// phase 5 is carried out; a command it kept for a partner (story progress 100 and up) where none stands behind
+	/// the member goes to phase 5, which carries it out as the pair's.
 	/// </summary>
 	private void btl_auto_skill_chk(GameLib app, int idx) {
 		if (app.btl_pha == 5 && (app.btl_chr_flg[idx] & 4) != 0 && app.btl_com_dat == 2 && (app.scr_hensu[KEY_DIR_6] < 100 || app.koudou_nyuuryoku_idx != 0)) {
 			app.btl_pha = 4;
+		} else if (app.scr_hensu[KEY_DIR_6] >= 100 && app.koudou_nyuuryoku_idx == 0 && app.btl_pha <= 2 && app.main_koudou_data[0, 0] == idx) {
+			app.main_koudou_data[1, 1] = 0;
+			app.koudou_nyuuryoku_idx = 1;
+			app.btl_pha = 5;
 		}
 	}
 	// Button key of each planned command of semi_auto_msg_get: 0 guard, 1 item, 2 skill, 3 attack, 4 flee,

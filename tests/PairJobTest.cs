@@ -44,5 +44,22 @@ public partial class gameSystem
 			for (int n = 0; app.gamPha == 34 && app.btl_pha != 19 && n < 6000; n++) h.Frame();
 			Assert.True(app.btl_pha == 19 || app.gamPha != 34);
 		}
+
+		/// <summary>After the story step with no companion behind the hero, auto's kept command is carried out alone and the
+		/// battle runs on to its end.</summary>
+		[Fact]
+		public void AutoWithNoPartnerRunsOn()
+		{
+			string dir;
+			Host h = TestGame.Field(out dir);
+			GameLib app = h.game.gameLibWork;
+			TestGame.Story(h, false);
+			TestGame.Walk(h, "left", 1);
+			TestGame.Walk(h, "down", 3);
+			BattleCommandJobTest.Encounter(h);
+			TestGame.Tap(h, 18, 1);									// auto
+			for (int n = 0; app.gamPha == 34 && app.btl_pha != 19 && n < 6000; n++) h.Frame();
+			Assert.True(app.btl_pha == 19 || app.gamPha != 34);
+		}
 	}
 }
