@@ -15,15 +15,15 @@ public partial class gameSystem : MonoBehaviour {
 	// ダメージ表示の待ち [スキル, 1発ごとの待ち...] または [スキル, -1, 基本, 間隔]
 	private int[][] ran_dam_draw_wait = new int[0][];
 	// 敵の技 5 つ (monster_dat_tbl の技表番号-1 で引く)
-	private short[][] monster_skill_tbl = set_row(fill_rows(256, new short[]{ 0, 0, 0, 0, 0 }), 0, new short[]{ 187, 0, 0, 0, 0 });	// row 0: the shipped monster 1 hits with skill 187
+	private short[][] monster_skill_tbl = set_row(fill_rows(256, new short[]{ 0, 0, 0, 0, 0 }), 0, new short[]{ 187, 0, 0, 0, 0 });	// row 0: the shipped monster 32 hits with skill 187
 	// 出現グループ。150 未満は [種0,種1,種2,種3,最少,最多,制限種,制限数]、150 以降は固定の並び
 	private short[][] monster_group_tbl = mon_grp_tbl_make();
 	static short[][] mon_grp_tbl_make() {
-		short[][] tbl = fill_rows(200, new short[]{ 0, 0, 0, 0, 1, 3, -1, -1 });
-		for (int i = 150; i < 200; i++) tbl[i] = new short[]{ 0, -1, -1, -1 };
-		tbl[0] = new short[]{ 0, 1, 0, 1, 1, 2, -1, -1 };	// the shipped monsters 0 and 1: the first map's group, and (152) the event battle (150 is the skill tutorial battle, 151 a boosted one)
-		tbl[1] = new short[]{ 2, 2, 2, 2, 1, 1, -1, -1 };	// the shipped monster 2 alone: the second map's group
-		tbl[152] = new short[]{ 0, 1, -1, -1 };
+		short[][] tbl = fill_rows(200, new short[]{ 31, 31, 31, 31, 1, 3, -1, -1 });
+		for (int i = 150; i < 200; i++) tbl[i] = new short[]{ 31, -1, -1, -1 };
+		tbl[0] = new short[]{ 31, 32, 31, 32, 1, 2, -1, -1 };	// the shipped monsters 31 and 32 (numbers no battle rule names): the first map's group, and (152) the event battle (150 is the skill tutorial battle, 151 a boosted one)
+		tbl[1] = new short[]{ 33, 33, 33, 33, 1, 1, -1, -1 };	// the shipped monster 33 alone: the second map's group
+		tbl[152] = new short[]{ 31, 32, -1, -1 };
 		return tbl;
 	}
 

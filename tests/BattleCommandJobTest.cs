@@ -29,8 +29,8 @@ public partial class gameSystem
 			Assert.True(app.btl_esc_flg);
 		}
 
-		/// <summary>Jewel 63 bought at the arms shop and set on the hero, the fighter's battle (the shipped monsters 0 and
-		/// 1): the jewel's skill 187 from the skill menu on the first enemy, guard until the second has used its own skill
+		/// <summary>Jewel 63 bought at the arms shop and set on the hero, the fighter's battle (the shipped monsters 31 and
+		/// 32): the jewel's skill 187 from the skill menu on the first enemy, guard until the second has used its own skill
 		/// 187 on the hero, the healing item 3 on him, then auto plays the battle out.</summary>
 		[Fact]
 		public void CommandWindowButtonsReachTheirResults()

@@ -4,7 +4,7 @@ using Xunit;
 public partial class gameSystem
 {
 	/// <summary>The battle job: a new game on the field, the fighter's event battle (\G(G=0,P=152,F=1)\, the
-	/// shipped monsters 0 and 1), fought with the attack button until the enemies fall, the results hand out
+	/// shipped monsters 31 and 32), fought with the attack button until the enemies fall, the results hand out
 	/// the experience, whose level is shown and applied with its stats, back to the field.</summary>
 	public class BattleJobTest
 	{
@@ -24,7 +24,7 @@ public partial class gameSystem
 			Assert.Equal(new[] { 1, 2 }, new[] { (int)app.btl_ply_max, (int)app.btl_emy_max });
 			Assert.Equal(new[] { 30, 30 }, new[] { app.btl_chr_hp[1], app.btl_chr_hp[2] });
 			Assert.False(app.btl_esc_flg);						// an event battle cannot be fled
-			Assert.Equal(187, app.btl_emy_skill[1][0]);			// monster 1 has its skill row
+			Assert.Equal(187, app.btl_emy_skill[1][0]);			// monster 32 has its skill row
 			for (int n = 0; app.btl_pha != 19 && n < 3000; n++) {
 				if (app.btl_pha == 2) host.Tap(890, 171);				// the attack button
 				else host.Frame();

@@ -10,7 +10,8 @@ public partial class gameSystem
 		/// <summary>The arms shop's row of an item: its stock of weapons, armour and jewels in item order.</summary>
 		static int ArmsRow(gameSystem g, int item) { return System.Array.FindAll(shop_stock, i => i < item && (g.item_dat_tbl[i][0] & 7) != 0).Length; }
 
-		/// <summary>A new game's field, the fighter's battle, again until one leaves the hero hurt (a level-up refills HP).</summary>
+		/// <summary>A new game's field, the fighter's battle, guarded until a hit has hurt the hero (the hero fells a monster
+		/// at a blow), then won; again until one leaves the hero hurt (a level-up refills HP).</summary>
 		public static Host Hurt()
 		{
 			string dir;
@@ -21,6 +22,11 @@ public partial class gameSystem
 			for (int k = 0; k < 8 && Hp(g, app) == g.chr_para_get(app, 0, 8); k++) {
 				if (k > 0) TestGame.Face(h, false);
 				TestGame.Next(h, 1);
+				BattleCommandJobTest.Turn(h);
+				for (int n = 0; app.btl_chr_hp[0] == app.btl_chr_hp_max[0] && n < 60; n++) {
+					TestGame.Tap(h, 14, 1);
+					BattleCommandJobTest.Turn(h);
+				}
 				TestGame.WinBattle(h);
 			}
 			Assert.True(Hp(g, app) < g.chr_para_get(app, 0, 8));

@@ -110,7 +110,7 @@ public partial class gameSystem
 			Assert.Equal(0, g.kakin_dat_get(app));	// billing never paid: no points
 		}
 
-		/// <summary>The fighter's battle meets the shipped monsters 0 and 1; the book lists them as new.</summary>
+		/// <summary>The fighter's battle meets the shipped monsters 31 and 32; the book lists them as new.</summary>
 		[Fact]
 		public void MonsterBookListsSeenMonstersAndPagesToTheNewOnes()
 		{
@@ -128,7 +128,7 @@ public partial class gameSystem
 			// the rows of the met monsters, in the order the book's names sort them; the others are blank rows
 			System.Collections.Generic.List<int> idx = new System.Collections.Generic.List<int>();
 			for (int i = 0; i < app.have_item_list_max; i++) if (app.have_item_list[i] >= 0) idx.Add(i);
-			Assert.Equal(new int[] { 0, 1 }, System.Linq.Enumerable.OrderBy(idx.ConvertAll(i => (int)app.have_item_list[i]), m => m));
+			Assert.Equal(new int[] { 31, 32 }, System.Linq.Enumerable.OrderBy(idx.ConvertAll(i => (int)app.have_item_list[i]), m => m));
 			Assert.Equal(1, app.shop_price_list[idx[0]]);	// new
 			Assert.Equal(app.have_item_list_max - 3, System.Linq.Enumerable.Count(System.Linq.Enumerable.Take(app.have_item_list, app.have_item_list_max), m => m == -1));	// the others not met: blank rows, beside one headword
 			for (int n = 0; n < 2; n++) {
