@@ -115,8 +115,9 @@ public partial class gameSystem
 			Assert.Equal(gold, g.sint_get(app, app.scr_hensu, 308));
 		}
 
-		/// <summary>The second map's band holds the shipped monster 2, too strong for a new party: a guarded hit takes half
-		/// of what an unguarded one takes; the party is wiped out, and the game-over menu's retry starts the battle again.</summary>
+		/// <summary>The second map's band holds the shipped monster 33, too strong for a new party: of its single hits, each
+		/// taken guarded is smaller than each taken unguarded, and a plain (not critical) one guarded is half of a plain one
+		/// unguarded; the party is wiped out, and the game-over menu's retry starts the battle again.</summary>
 		[Fact]
 		public void GuardHalvesAHitAndAWipedOutPartyRetries()
 		{
@@ -128,16 +129,33 @@ public partial class gameSystem
 			Assert.Equal(1, (int)app.scr_hensu[300]);
 			Encounter(h);
 			Assert.Equal(new[] { 1, 999 }, new[] { (int)app.btl_emy_max, app.btl_chr_hp[1] });
-			int[] taken = new int[2];
-			for (int n = 0; app.gamPha == 34 && n < 40; n++) {			// guard until hit, then attack until hit, until wiped out
-				int hp = app.btl_chr_hp[0];
-				TestGame.Tap(h, taken[0] == 0 ? 14 : 17, 1);
-				bool guarded = (app.btl_chr_flg[0] & 1) != 0;
-				for (int f = 0; app.gamPha == 34 && app.btl_pha != 2 && f < 2000; f++) h.Frame();
-				if (app.btl_chr_hp[0] < hp && taken[guarded ? 0 : 1] == 0) taken[guarded ? 0 : 1] = hp - app.btl_chr_hp[0];
+			int[] most = { 0, 0 }, least = { 999, 999 }, plain = { 0, 0 };	// of the hits taken guarded [0] and unguarded [1]
+			for (int n = 0; app.gamPha == 34 && n < 60; n++) {			// guard until hit, then attack, until wiped out
+				TestGame.Tap(h, most[0] == 0 ? 14 : 17, 1);
+				int hp = 0, k = -1;
+				bool cri = false;
+				for (int f = 0; app.gamPha == 34 && app.btl_pha != 2 && f < 2000; f++) {
+					if (k < 0 && app.btl_pha == 4 && app.btl_act_que_tbl[0] >= app.btl_ply_max) {	// the monster's turn: one hit
+						hp = app.btl_chr_hp[0];
+						k = (app.btl_chr_flg[0] & 1) != 0 ? 0 : 1;
+						cri = false;
+					}
+					if (k >= 0) cri |= (app.other_flg & SYS_KEY_BUTTON_ON) != 0;	// atk_hit_chk's critical
+					if (k >= 0 && app.btl_pha == 5) {
+						int d = hp - app.btl_chr_hp[0];
+						if (d > 0 && app.btl_chr_hp[0] > 0) {				// a hit (not a miss) that the HP left does not cap
+							most[k] = System.Math.Max(most[k], d);
+							least[k] = System.Math.Min(least[k], d);
+							if (!cri) plain[k] = d;
+						}
+						k = -1;
+					}
+					h.Frame();
+				}
 				TestGame.Frames(h, 10);
 			}
-			Assert.Equal(taken[1] >> 1, taken[0]);						// the guard's half
+			Assert.True(most[0] > 0 && most[0] < least[1]);				// guarded below unguarded, criticals included
+			if (plain[0] > 0 && plain[1] > 0) Assert.Equal(plain[1] >> 1, plain[0]);	// the guard's half
 			for (int n = 0; app.gamPha != 39 && n < 100; n++) h.Frame();
 			TestGame.Frames(h, 10);
 			Assert.Equal(0, app.btl_chr_hp[0]);
