@@ -66,7 +66,7 @@ public partial class gameSystem
 			Assert.Equal(new[] { 0, 30 }, new[] { app.btl_chr_hp[1], app.btl_chr_hp[2] });	// the skill's damage
 
 			int hp = 0, skill = 0;
-			for (int n = 0; skill == 0 && n < 20; n++) {				// guard until the enemy has used its skill
+			for (int n = 0; skill == 0 && n < 60; n++) {				// guard until the enemy has used its skill (half its turns, drawn)
 				TestGame.Tap(h, 14, 1);
 				Assert.Equal(new[] { 1, 5 }, new[] { app.btl_chr_flg[0] & 1, app.btl_pha });
 				for (int f = 0; app.btl_pha != 2 && f < 2000; f++) {
