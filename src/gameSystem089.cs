@@ -305,11 +305,10 @@ public partial class gameSystem {
 			}
 			if (app.koudou_nyuuryoku_idx != 0) {
 				// The partner's part is done: back to the front member (btl_main_char_ret), whose kept action the pair
-				// then takes, unless "with the first action" (7) already took its attack.
-				j = app.main_koudou_data[1, 1];
+				// then takes; after "with the first action" (7) its attack ends the combo, whose held hits land with it.
 				app.bcombo_ply_flg = false;
 				btl_main_char_ret(app, 1);
-				if (app.main_koudou_data[0, 1] == 3 && j != 7) {
+				if (app.main_koudou_data[0, 1] == 3) {
 					fast_tag_set(app, 1);
 					btl_attack_dat_set(app);
 					app.Attack_Target = target_reset(app, app.main_koudou_data[0, 2], 0);
@@ -481,13 +480,13 @@ public partial class gameSystem {
 					app.com_set_selUse = app.selUse;
 					app.com_set_area_check = (sbyte)(app.btl_chr_area[i] - 6);
 				}
+				app.sftKeyChg = 0;			// the return button goes, unless the partner's input shows it again
 				if (pair_cmd_keep(app, app.btl_act_que_tbl[0], app.btl_com_dat == 3 ? 1 : 2, app.btl_com_dat == 3 ? app.itemIdx : app.skillIdxSta, i)) {
 				} else if (app.btl_com_dat == 3) {
 					btl_item_use_dat_set(app, app.itemIdx, 1, i);
 				} else {
 					btl_skill_use_dat_set(app, app.itemIdx, i);
 				}
-				app.sftKeyChg = 0;
 			} else if ((app.joyTrg & _KEY_DIR_SOFT1) != 0) {
 				app.btl_chr_flg[app.btl_act_que_tbl[0]] &= ~4;
 				app.btl_pha = app.ret_btl_pha[--app.ret_btl_pha_idx];
@@ -564,12 +563,12 @@ public partial class gameSystem {
 	/// <summary>
 	/// A skill the auto brain set for use now (btl_skill_use_dat_set, flag 4, under the same condition) and left in
 	/// phase 5 is carried out; a command it kept for a partner (story progress 100 and up) where none stands behind
-	/// the member goes to phase 5, which carries it out as the pair's.
+	/// the member, on the command window or on a later turn's phase 5, goes to phase 5, which carries it out as the pair's.
 	/// </summary>
 	private void btl_auto_skill_chk(GameLib app, int idx) {
 		if (app.btl_pha == 5 && (app.btl_chr_flg[idx] & 4) != 0 && app.btl_com_dat == 2 && (app.scr_hensu[KEY_DIR_6] < 100 || app.koudou_nyuuryoku_idx != 0)) {
 			app.btl_pha = 4;
-		} else if (app.scr_hensu[KEY_DIR_6] >= 100 && app.koudou_nyuuryoku_idx == 0 && app.btl_pha <= 2 && app.main_koudou_data[0, 0] == idx) {
+		} else if (app.scr_hensu[KEY_DIR_6] >= 100 && app.koudou_nyuuryoku_idx == 0 && (app.btl_pha == 2 || app.btl_pha == 5) && app.main_koudou_data[0, 0] == idx) {
 			app.main_koudou_data[1, 1] = 0;
 			app.koudou_nyuuryoku_idx = 1;
 			app.btl_pha = 5;

@@ -29,6 +29,21 @@ public partial class gameSystem
 			Assert.True(app.btl_esc_flg);
 		}
 
+		/// <summary>Facing the arms shop: jewel 63 bought and set on the hero (its attack skill 187), the menus closed.</summary>
+		internal static void Jewel(Host h)
+		{
+			TestGame.Buy(h, 1);										// jewel 63
+			TestGame.Menu(h);
+			TestGame.Tap(h, 15, 5);									// equipment, the jewel board, the unset jewels
+			TestGame.Tap(h, 16, 3);
+			TestGame.Tap(h, 16, 10);
+			TestGame.Tap(h, 14, 5);
+			h.Key("enter"); TestGame.Frames(h, 3);						// the pad takes over, the jewel picked up and set
+			h.Key("enter"); TestGame.Frames(h, 5);
+			h.Key("enter"); TestGame.Frames(h, 5);
+			for (int k = 0; k < 4; k++) TestGame.Tap(h, 8, 10);		// back through the menus, the main menu closed
+		}
+
 		/// <summary>Jewel 63 bought at the arms shop and set on the hero, the fighter's battle (the shipped monsters 31 and
 		/// 32): the jewel's skill 187 from the skill menu on the first enemy, guard until the second has used its own skill
 		/// 187 on the hero, the healing item 3 on him, then auto plays the battle out.</summary>
@@ -40,16 +55,7 @@ public partial class gameSystem
 			gameSystem g = h.game;
 			GameLib app = g.gameLibWork;
 			TestGame.TalkTo(h, TestGame.ArmsShop);
-			TestGame.Buy(h, 1);										// jewel 63
-			TestGame.Menu(h);
-			TestGame.Tap(h, 15, 5);									// equipment, the jewel board, the unset jewels
-			TestGame.Tap(h, 16, 3);
-			TestGame.Tap(h, 16, 10);
-			TestGame.Tap(h, 14, 5);
-			h.Key("enter"); TestGame.Frames(h, 3);						// the pad takes over, the jewel picked up and set
-			h.Key("enter"); TestGame.Frames(h, 5);
-			h.Key("enter"); TestGame.Frames(h, 5);
-			for (int k = 0; k < 4; k++) TestGame.Tap(h, 8, 10);		// back through the menus, the main menu closed
+			Jewel(h);
 			TestGame.Walk(h, "right", TestGame.Fighter - TestGame.ArmsShop);
 			TestGame.Face(h, false);
 			TestGame.Next(h, 1);									// "Fight!": the battle
