@@ -8,8 +8,8 @@ public partial class gameSystem
 	{
 		/// <summary>The hero's skill kept through its target choice passes the input to the companion (with the HP of its
 		/// row), whose return button brings back the hero's; the hero's attack kept, the companion's "with the first
-		/// action" completes the pair: the companion's hit, then the hero's, fell the enemy; then auto wins the battle
-		/// with the pair.</summary>
+		/// action" completes the pair: the companion's hit, then the hero's, fell the enemy (unless the hero's misses); then
+		/// auto wins the battle with the pair.</summary>
 		[Fact]
 		public void PairInputReachesThePairsActionAndAutoRunsOn()
 		{
