@@ -78,7 +78,7 @@ public partial class gameSystem {
 			mvst = ply_act_go (app, num);
 		}
 		else {
-			if ((app.ply_efe_num >= 3 || app.ply_efe_num <= 5) && (app.ply_efe_cnt >= 0)) {
+			if ((app.ply_efe_num >= 3 && app.ply_efe_num <= 5) && (app.ply_efe_cnt >= 0)) {
 				if (num != app.plyIdx) {
 					return 1;
 				}
