@@ -1360,14 +1360,12 @@ public partial class gameSystem {
                                                     else {
                                                         ok = 0;
                                                     }
-                                                    if (applied != 0) {
-                                                        if (useDone == 0) {
-                                                            useDone++;
-                                                        }
-                                                    }
-                                                    else if (useCount > 1) {
-                                                        break;
-                                                    }
+                                                }
+                                                if (applied != 0) {
+                                                    useDone++;
+                                                }
+                                                else if (useCount > 1) {
+                                                    break;
                                                 }
                                             }
                                             if (useDone == 0) {
@@ -1809,7 +1807,7 @@ public partial class gameSystem {
                                     shared_data.key_spr_not_draw = 0;
                                     return;
                                 }
-                                if ((skillType == 10) && (healVal > 0) && (effect1 != KEY_DIR_5) && (effect2 != KEY_DIR_5)) {
+                                if ((skillType == 10) && (healVal > 0) && ((endIdx == startIdx + 1) || (idx < 3)) && (effect1 != KEY_DIR_5) && (effect2 != KEY_DIR_5)) {
                                     int side;
                                     int target;
                                     int cap;
@@ -1820,7 +1818,7 @@ public partial class gameSystem {
                                     // present member.
                                     split[0] = split[1] = healVal / 2;
                                     for (side = 0; side < 2; side++) {
-                                        target = app.scr_hensu[0x41a + app.selUse + (side * 3)];
+                                        target = app.scr_hensu[0x41a + idx + (side * 3)];
                                         if (target != -1) {
                                             if (split[side] > (this.chr_para_get(app, target, 8) - this.sint_get2(app, app.scr_hensu, 0x18a + target, 0x45b + target))) {
                                                 if (side == 0) {
@@ -1838,7 +1836,7 @@ public partial class gameSystem {
                                         }
                                     }
                                     for (side = 0; side < 2; side++) {
-                                        target = app.scr_hensu[0x41a + app.selUse + (side * 3)];
+                                        target = app.scr_hensu[0x41a + idx + (side * 3)];
                                         if ((target != -1) && (this.sint_get2(app, app.scr_hensu, 0x18a + target, 0x45b + target) > 0)) {
                                             cap = this.chr_para_get(app, target, 8);
                                             // Skill heal never raises HP past 99999, even when the
