@@ -131,6 +131,7 @@ public partial class gameSystem {
 
 		// Returns the stored length, capped at KEY_DIR_2. Exactly 16 bytes are always copied out.
 		if (sz > pData.Length) sz = pData.Length;
+		if (pData.Length < 16) return -1;
 		System.Buffer.BlockCopy(pData, 0, game_center_save, 0, 8);
 		System.Buffer.BlockCopy(pData, 8, game_center_save_trans, 0, 8);
 
