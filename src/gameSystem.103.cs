@@ -482,7 +482,7 @@ public partial class gameSystem
 						{
 							if (this.key_flgp[j] != 0 && this.key_newidx[j] != -1 && old_mv_x[this.key_newidx[j]] != -1)
 							{
-								this.onTouchEventSub(this.key_newidx[j], old_mv_x[j], old_mv_y[j], 1);
+								this.onTouchEventSub(this.key_newidx[j], old_mv_x[this.key_newidx[j]], old_mv_y[this.key_newidx[j]], 1);
 								num5--;
 							}
 						}
@@ -492,7 +492,7 @@ public partial class gameSystem
 						int num9 = this.key_newidx[index];
 						if (num9 != -1 && old_mv_x[num9] != -1)
 						{
-							this.onTouchEventSub(num9, old_mv_x[index], old_mv_y[index], 1);
+							this.onTouchEventSub(num9, old_mv_x[num9], old_mv_y[num9], 1);
 						}
 					}
 					this.set_last_touch_pos(this.key_newidx[i], this.key_newx[i], this.key_newy[i]);
