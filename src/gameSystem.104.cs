@@ -335,8 +335,8 @@ public partial class gameSystem{
 			gameLibWork.any_buff[KEY_DIR_27] = 1;
 		}
 		
-		data_idx_save(gameLibWork, gameLibWork.sys_save, 0, 0, SYS_KEY_BUTTON_ON);
 		gameLibWork.sys_save[KEY_DIR_27] = gameLibWork.any_buff[KEY_DIR_27];
+		data_idx_save(gameLibWork, gameLibWork.sys_save, 0, 0, SYS_KEY_BUTTON_ON);
 	
 	}
 
@@ -482,6 +482,7 @@ public partial class gameSystem{
 					// The trigger reads as newly pressed only while bit 10 of l2r2_flg is clear.
 					// Input_GetButtonUp clears that bit once the trigger falls below 20.
 					if(val >= 20f && (l2r2_flg & (1<<no)) == 0 ){
+						l2r2_flg |= (1<<no);
 						return true;
 					}
 				}
