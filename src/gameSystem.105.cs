@@ -367,6 +367,7 @@ public partial class gameSystem {
         _katamuki_key_work.base_degy = _katamuki_key_work.base_degx = _katamuki_key_work.base_degz = 0;
         _katamuki_key_work.mv_degy = _katamuki_key_work.mv_degx = _katamuki_key_work.mv_degz = 0;
         _katamuki_key_work._katamuki_key = 0;
+        _katamuki_key_work._key_asobix = asobix;
         _katamuki_key_work._key_asobiy = asobiy;
         // 9999 marks that no tilt position has been read yet.
         _katamuki_key_work._katamuki_key_pos.x = _katamuki_key_work._katamuki_key_pos.y = _katamuki_key_work._katamuki_key_pos.z = 9999;
@@ -920,8 +921,8 @@ public partial class gameSystem {
                 }
                 else {
                     int d8 = E_DIR_8DIR;
-                    int d4 = E_DIR_4DIR;
-                    // Shifts the angle by half of E_DIR_4DIR before the sector compares. The
+                    int d4 = E_DIR_8DIR;
+                    // Shifts the angle by half of E_DIR_8DIR before the sector compares. The
                     // result bits are 6 down, 3 right, 7 up and 0 left, and diagonals combine two
                     // of them.
                     deg += (d4 / 2);
