@@ -386,7 +386,11 @@ public partial class gameSystem {
 			if(drag_btn_idx[drag_id] >= drag_btn_list_all_num[drag_id]) {
 				drag_btn_idx[drag_id] = drag_btn_idx[drag_id] - drag_btn_list_all_num[drag_id];
 			} else if(drag_btn_idx[drag_id] < 0) {
-				drag_btn_idx[drag_id] = drag_btn_idx[drag_id] + drag_btn_list_all_num[drag_id];
+				if(drag_btn_mode[drag_id] != 0) {
+					drag_btn_idx[drag_id] = drag_btn_idx[drag_id] + drag_btn_list_all_num[drag_id];
+				} else {
+					drag_btn_idx[drag_id] = 0;
+				}
 			}
 			drag_btn_stat[drag_id] = drag_mode[drag_id];
 		}
