@@ -622,7 +622,7 @@ public partial class gameSystem {
 				}
 				
 				//余韻テキストが終了したら指定フェーズに移動
-				if(app.efe_end_next_pha!= 0) {
+				if(app.efe_end_next_pha > 0) {
 					app.gamPha = app.efe_end_next_pha;
 					app.efe_end_next_pha = -1;
 
