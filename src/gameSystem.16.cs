@@ -637,14 +637,14 @@ public partial class gameSystem {
     /// Compacts the list in place, keeping the original order of the entries still owned.
     /// </summary>
     private void have_item_list_reset(GameLib app) {
-        short[] list = new short[211];
+        short[] list = new short[(int)app.scr_hensu[1237]];
         int cnt = 0;
         int i = 0;
         while (i < (int)app.scr_hensu[1237]) {
             int have;
-            // Ids below 100 are looked up at scr_flg[660 + id], and all other ids at scr_flg[600 +
+            // Ids below 339 are looked up at scr_flg[660 + id], and all other ids at scr_flg[600 +
             // id - 339].
-            if ((int)app.scr_hensu[1238 + i] < 100) {
+            if ((int)app.scr_hensu[1238 + i] < 339) {
                 have = (int)app.scr_flg[660 + (int)app.scr_hensu[1238 + i]];
             } else {
                 have = (int)app.scr_flg[600 + ((int)app.scr_hensu[1238 + i] - 339)];
