@@ -980,7 +980,7 @@ public partial class gameSystem
 		for (int i = 0; i < 2; i++)
 		{
 			int num = app.mov_yuka_chk_chr[i];
-			if (num != 200 && (i != app.plyIdx || all_chr_soubi_chk(app, 286, 0) == 0) && app.gchr_object_x[num] == app.gchr_x[num] && app.gchr_object_y[num] == app.gchr_y[num])
+			if (num != 200 && (i != app.plyIdx || (app.scr_hensu[304] == 0 && all_chr_soubi_chk(app, 286, 0) == 0)) && app.gchr_object_x[num] == app.gchr_x[num] && app.gchr_object_y[num] == app.gchr_y[num])
 			{
 				jidou_yuka_mov_chk_sub(app, num, i);
 			}
