@@ -1494,7 +1494,7 @@ public partial class gameSystem
 								}
 								else
 								{
-									if (sub_download_file_make(basePath, data_download_tbl[data_download_idx]) != 0)
+									if (sub_download_file_make(basePath, data_download_tbl[data_download_max]) != 0)
 									{
 										app.gamModBack = app.gamMod;
 										app.gamMod = KEY_DIR_16;
