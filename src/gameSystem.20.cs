@@ -760,6 +760,10 @@ public partial class gameSystem
     /// </summary>
     private void map_item_max_add(gameSystem.GameLib app, int tbox_pla_no, int tbox_idx)
     {
+        if (tbox_pla_no == -1)
+        {
+            tbox_pla_no = (int)app.scr_hensu[260];
+        }
         for (int i = 0; i < 4; i++)
         {
             if (app.map_item_max_keep_tbl[i][0] == 0 || (int)app.map_item_max_keep_tbl[i][0] == tbox_pla_no || tbox_pla_no == -1)
