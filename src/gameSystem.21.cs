@@ -816,6 +816,7 @@ public partial class gameSystem
             {
                 int len = 1;
                 int code;
+                stringBuilder.Length = 0;
                 while (true)
                 {
                     code = this.get_scr_code(app, start + len, 0);
