@@ -933,7 +933,7 @@ public partial class gameSystem
 							scr_trophy_set(app, code_trophy_num, flg3);
 							id = -1;
 						}
-						else if(id == 298 && (flg3 != 2 || flg3 == 3 || flg3 == 14)){
+						else if(id == 298 && (flg3 == 2 || flg3 == 3 || flg3 == 14)){
 							if(flg3 == 3) {
 								flg3 = srnd(app) % (app.scr_hensu[298] + 1);
 							}
