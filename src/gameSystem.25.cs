@@ -417,7 +417,7 @@ public partial class gameSystem {
 									else
 									{
 										q = i;
-										if (q > 3) q = q % 3;
+										if (q > 3) q = (q - 4) % 3;
 										app.face_type[q] = 0;
 										app.mouth_type[q] = 0;
 										app.tere_type[q] = 0;
