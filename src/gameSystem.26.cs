@@ -81,7 +81,7 @@ public partial class gameSystem {
 		// slot.
 		for (j = 0; j < 2; j++) {
 			for (i = 0; i < 2; i++) {
-				if (app.scr_hensu[1050+i] == -1) {
+				if (app.scr_hensu[1050+i] == -1 && app.scr_hensu[1050+i+3] == -1) {
 					app.scr_hensu[1050+i]   = app.scr_hensu[1050+i+1];
 					app.scr_hensu[1050+i+3] = app.scr_hensu[1050+i+3+1];
 					app.scr_hensu[1050+i+1] = -1;
