@@ -387,7 +387,7 @@ public partial class gameSystem {
 		// Packs the 64-bit play time into four 16-bit save variables, then stores whole hours in
 		// 284 and leftover seconds (0–3599) in 285. Example: 7,384,000 ms is 7384 s, so 2 hours
 		// and 184 s.
-		app.scr_hensu[282] = (short)((timew >> 18) & 0xffff);
+		app.scr_hensu[282] = (short)((timew >> 32) & 0xffff);
 		app.scr_hensu[283] = (short)((timew >> 48) & 0xffff);
 		timew /= 1000;
 		app.scr_hensu[284] = (short)(timew/(60*60));
@@ -840,7 +840,7 @@ public partial class gameSystem {
 
 			for (i=0 ; i<party_max ; i++) {						// 実際の体力値を回復
 				chr_no = app.scr_hensu[1050+tbl[i]];
-				if (chr_no != -1) {
+				if (chr_no != -1 && sint_get2(app,app.scr_hensu,394+chr_no,1115+chr_no) > 0) {
 					j = chr_para_get(app, chr_no, 8) - sint_get2(app,app.scr_hensu,394+chr_no,1115+chr_no);
 					use_cnt += j;
 					// idx is the first member in party order who is still missing HP.

@@ -60,6 +60,19 @@ public partial class gameSystem
 			Assert.Equal(y + 15, h.game.gameLibWork.gchr_y[p]);
 		}
 
+		/// <summary>Past 2^18 ms of play, a step's quick save keeps the play time as it is: under an hour, no hours.</summary>
+		[Fact]
+		public void PlayTimeOfFiveMinutesSurvivesTheQuickSave()
+		{
+			string dir;
+			Host h = TestGame.Field(out dir);
+			GameLib app = h.game.gameLibWork;
+			TestGame.Frames(h, 8000);				// about 266 s of play at 30 frames a second
+			TestGame.Walk(h, "right", 1);			// a step quick-saves the play time
+			Assert.Equal(0, app.scr_hensu[284]);		// whole hours
+			Assert.InRange(h.game.get_game_time(app), 262144L, 3600000L);
+		}
+
 		[Fact]
 		public void SaveFromTheSystemMenuAndLoadItFromTheTitle()
 		{
