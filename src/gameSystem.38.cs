@@ -58,6 +58,10 @@ public partial class gameSystem {
 					break;
 				}
 			}
+			if (read_data.Length != data.Length) {
+				// 不一致
+				i = 9999;
+			}
 			// The flag reads 1 whether or not a write was needed.
 			data_download_end_flg = 1;
 			if (i == 9999) {
