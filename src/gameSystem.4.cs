@@ -759,7 +759,7 @@ public partial class gameSystem {
 			len_sqrt=get_sqrt(app,len);
 		}
 
-		c=(int)(( long )(y2-y1)*( long )0xffff / len_sqrt);
+		c=(int)(Math.Abs(( long )(y2-y1))*( long )0xffff / len_sqrt);
 
 
 
