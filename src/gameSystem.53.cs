@@ -466,7 +466,7 @@ public partial class gameSystem {
 		int num;
 		int chk;
 
-		for (i = 0;i < 5;i++) {
+		for (i = 0;i < 6;i++) {
 			if (app.scr_hensu[514 + i] >= 100 && app.scr_hensu[514 + i] < 200 && app.scr_hensu[1694 + i] > 0) {
 				diary[app.scr_hensu[1694 + i] - 1] = 1;
 			}
