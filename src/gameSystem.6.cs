@@ -250,8 +250,9 @@ public partial class gameSystem {
 					if(app.gchr_z[num]<=0)
 					{
 						app.gchr_z[num] = 0;
-						// On landing with a bounce setting left, the character relaunches at
+						// Landing counts the bounce setting down; while any is left, the character relaunches at
 						// gchr_make_z; otherwise the jump state is cleared.
+						zurepat--;
 						if(zurepat>0)
 						{
 							app.gchr_object_z[num] = app.gchr_make_z[num];
