@@ -683,7 +683,7 @@ public partial class gameSystem {
 		else {
 			drawString_sub(app, "DEF", x + 79 + 300, y + 80, 9, KEY_DIR_6);
 		}
-		c = app.scr_hensu[490+chr] + app.scr_hensu[570+chr] + app.scr_hensu[944+chr];		//防具値合計
+		c = app.scr_hensu[490+chr] + app.scr_hensu[570+chr] + app.scr_hensu[944+chr] + app.scr_hensu[976+chr];		//防具値合計
 		if (app.scr_hensu[522+chr] >= 200) {
 			c += amr_def_tbl[app.scr_hensu[522+chr] - 200];
 		}
