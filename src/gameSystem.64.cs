@@ -143,7 +143,7 @@ public partial class gameSystem{
 			j = 5 * s;
 			l = 5;
 			if(j + l > max_mst_dat_idx) {
-				l = max_mst_dat_idx - 5;
+				l = max_mst_dat_idx - j;
 			}
 			__setColor(app, 0x0ffffff);
 			for(p = 0; p < l; p++) {
