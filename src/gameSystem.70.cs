@@ -293,12 +293,12 @@ public partial class gameSystem {
 						}
 						if (get_wep_param (app, (short)(app.scr_hensu [1700 + app.shop_item_list [j]] >> 8 & 255), 14) != 0) {
 							// For type 9, keyitem_flg is reset on every row, so touch registration
-							// follows parameter 14 of each weapon. Any value set before the loop
-							// is overwritten from the first such row on.
+							// follows parameter 14 of each weapon. A dialog, a slide or the
+							// mnuFlg bits still block every row.
 							keyitem_flg = 1;
 							draw_ptn (app, 141, draw_x + 390 + 3, draw_y + KEY_DIR_23);
 						} else {
-							keyitem_flg = 0;
+							keyitem_flg = (app.dialogFlg != 0 || app.menu_pos_add_x != 0 || (app.mnuFlg & 0x18102080) != 0) ? 1 : 0;
 							if (app.shop_price_list [j] != 0) {
 								__setColor (app, 0xFF0700);
 								_fillRect (draw_x + 390 + 6, draw_y + KEY_DIR_23 + 6, KEY_DIR_2, KEY_DIR_2);
