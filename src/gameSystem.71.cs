@@ -747,7 +747,7 @@ public partial class gameSystem {
 			return false;
 		}
 		int useZoku;
-		useZoku = -1;
+		useZoku = 0;
 
 		use_zoku_set(app, partnerChrNum, 0);
 		for (i = 0; i < app.use_zoku_max; ++i) {
