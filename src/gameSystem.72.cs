@@ -558,7 +558,7 @@ public partial class gameSystem : MonoBehaviour {
 											// otomon_get_gcoin_tbl entry, raised by half. For
 											// example, a column 7 value of 5 picks entry (5-1)/2 =
 											// 2, giving 35*150/100 = 52 coins.
-											if(app.scr_hensu[3542+app.selCurPos] >= 100 || app.scr_hensu[3548+app.selCurPos] >= (otomon_get_gcoin_tbl[(otomon_para_tbl[app.scr_hensu[3536+app.selCurPos]-1][7]-1)/2]*150/100))
+											if(app.scr_hensu[3542+app.selCurPos] >= 100 || app.scr_hensu[3548+app.selCurPos] >= (otomon_get_gcoin_tbl[System.Math.Min((otomon_para_tbl[app.scr_hensu[3536+app.selCurPos]-1][7]-1)/2, otomon_get_gcoin_tbl.Length-1)]*150/100))
 											{
 												draw_2d_req( app , 434 , screen_ofx+(230+(app.selCurPos%3)*250) , screen_ofy+(300+(app.selCurPos/3)*210) );
 												req_efe_idx++;
