@@ -511,8 +511,8 @@ public partial class gameSystem
 	
 	void area_data_del(GameLib app, int idx)
 	{
-		for ( int i = 0; i < 4; ++i ) {
-			// An idx of -1 clears every entry. Only the first four entries are examined.
+		for ( int i = 0; i < 9; ++i ) {
+			// An idx of -1 clears every entry. All nine entries are examined.
 			if ( app.area_emy_idx_tbl[i] == idx || idx == -1) {
 				app.area_emy_idx_tbl[i] = -1;
 			}
