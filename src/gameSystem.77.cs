@@ -83,10 +83,10 @@ public partial class gameSystem{
                 if(app.btl_chr_alpha[cnt]!=0){
                     // Flag 0x080000 selects 0 instead of 1 for the third colour component.
                     if((app.btl_chr_flg[cnt]&0x080000)==0){
-                        g3d_col_set_chr(app,app.btl_chr_area[app.btl_act_que_tbl[0]],app.btl_chr_col[app.btl_act_que_tbl[0],0],app.btl_chr_col[app.btl_act_que_tbl[0],1],1f,1f,0);
+                        g3d_col_set_chr(app,app.btl_chr_area[cnt],app.btl_chr_col[cnt,0],app.btl_chr_col[cnt,1],1f,1f,0);
                     }
                     else{
-                        g3d_col_set_chr(app,app.btl_chr_area[app.btl_act_que_tbl[0]],app.btl_chr_col[app.btl_act_que_tbl[0],0],app.btl_chr_col[app.btl_act_que_tbl[0],1],0f,1f,0);
+                        g3d_col_set_chr(app,app.btl_chr_area[cnt],app.btl_chr_col[cnt,0],app.btl_chr_col[cnt,1],0f,1f,0);
                     }
                     // Characters flagged 0x01000000 keep their current position. Others move to
                     // btl_chr_pos*-0.6, so pos 2 gives -1.2.
@@ -517,12 +517,12 @@ public partial class gameSystem{
                         // KEY_DIR_31.
                         if(fbx_idx==6){
                             for(chk_idx=0;chk_idx<KEY_DIR_27;chk_idx++){
-                                GSYS.cobj_data_obj[fbx_idx].GetComponent<UnityEngine.Animation>()[anime_name_tbl[chk_idx]].layer=anime_layer_tbl[chk_idx+fbx_idx];
+                                GSYS.cobj_data_obj[fbx_idx].GetComponent<UnityEngine.Animation>()[anime_name_tbl[chk_idx]].layer=anime_layer_tbl[chk_idx];
                             }
                         }
                         else{
                             for(chk_idx=0;chk_idx<KEY_DIR_31;chk_idx++){
-                                GSYS.cobj_data_obj[fbx_idx].GetComponent<UnityEngine.Animation>()[anime_name_tbl[chk_idx]].layer=anime_layer_tbl[chk_idx+fbx_idx];
+                                GSYS.cobj_data_obj[fbx_idx].GetComponent<UnityEngine.Animation>()[anime_name_tbl[chk_idx]].layer=anime_layer_tbl[chk_idx];
                             }
                         }
                     }
