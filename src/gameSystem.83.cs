@@ -705,7 +705,7 @@ public partial class gameSystem
         }
         if ((app.btl_chr_flg3[target] & (1 << 28)) != 0)
         {//必中
-            hit = 100;
+            hit = 0;
         }
         if (soubi_kouka_chk(app, idx, 67) != 0)//天の助け
         {
