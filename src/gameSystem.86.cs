@@ -375,10 +375,10 @@ public partial class gameSystem
 				int wep_rank;
 				while(true){
 					wep_rank=srnd(app)%wep_takara_max[box_kind];
-					// Rank 0 is always accepted; any other rank is kept with chance 1/rank, so
+					// Rank 0 is always accepted; any other rank inside the table is kept with chance 1/rank, so
 					// high ranks are rare. The item is 100 plus the rank's entry plus 20 times a
 					// roll of 0 to 5: rank 1 with a roll of 2 gives 100+6+40=146.
-					if(wep_rank==0||srnd(app)%wep_rank==0){
+					if(wep_rank<wep_atk_upper_idx.Length&&(wep_rank==0||srnd(app)%wep_rank==0)){
 						break;
 					}
 				}
