@@ -414,6 +414,9 @@ public partial class gameSystem
 			}
 			app.btl_act_que_tbl[i] = app.btl_act_que_tbl[i-1];
 		}
+		if( i == 0 ){
+			app.btl_act_que_tbl[0] = (short)idx;
+		}
 	}
 
 	/// <summary>
