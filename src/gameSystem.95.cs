@@ -135,7 +135,7 @@ if (app.def_chr_obj_num<app.sys_save[43])
                 {
                     chr_btl_animation_all_stop(app,i,-1);
                     GSYS.cobj_data_obj[(int)i].transform.rotation=new Quaternion(0f,0f,0f,0f);
-                    GSYS.cobj_data_obj[(int)i].transform.position.Set(0f,0f,0f);
+                    GSYS.cobj_data_obj[(int)i].transform.position=new Vector3(0f,0f,0f);
                     g3d_del_req(GSYS.cobj_data_obj[(int)i]);
                     GSYS.cobj_data_obj[(int)i].GetComponent<Animation>().cullingType=AnimationCullingType.BasedOnRenderers;
                 }
