@@ -677,6 +677,7 @@ public partial class gameSystem
 					if ((int)app.btl_chr_area[i] < 3)
 					{
 						num20 = i;
+						app.btl_chr_hp_write[num20] = 0;
 						if (app.scr_hensu[1050 + (int)app.btl_chr_area[i] + 3] != -1)
 						{
 							app.btl_chr_hp_write[num20] = this.chr_para_get(app, (int)app.scr_hensu[1050 + (int)app.btl_chr_area[i] + 3], 6);
