@@ -397,7 +397,7 @@ public partial class gameSystem {
 		int enable = 0;
 
 		if (app.scr_flg[218] < 10) {
-			lv = app.scr_hensu[738 + app.scr_hensu[1050]] + app.btl_chr_area[1];
+			lv = app.scr_hensu[738 + app.scr_hensu[1050]] + 1;
 			for (j = 1; j < app.btl_ply_max; j++) {
 				if (lv < app.scr_hensu[738 + app.scr_hensu[1050 + app.btl_chr_area[j]]] + 1) {
 					lv = app.scr_hensu[738 + app.scr_hensu[1050 + app.btl_chr_area[j]]] + 1;
