@@ -289,7 +289,7 @@ public partial class gameSystem
 						// メッセージ履歴保存
 						app.keep_scr_name = string.Empty;
 						app.save_now_scr_msg[0] = string.Empty;
-						app.save_now_scr_msg[1] = get_pname_chg(app,app.top_msg[a]);
+						app.save_now_scr_msg[1] = get_pname_chg(app,app.top_msg[app.top_msg_tbl[a][2]]);
 						for(int i=2;i<(4);i++){
 							app.save_now_scr_msg[i] = string.Empty;
 						}
@@ -297,7 +297,7 @@ public partial class gameSystem
 						app.not_key_zero_cnt_time = 300;
 						app.key_zero_cnt_time = 0;
 						app.top_msg_tbl[a][0]=9999;
-						app.top_msg[a] = string.Empty;
+						app.top_msg[app.top_msg_tbl[a][2]] = string.Empty;
 						app.top_msg_tbl_cnt--;
 					}
 				}
@@ -425,7 +425,7 @@ public partial class gameSystem
 			use_skill_list_set(app,-1,chr,14);
 			// The number of extra groups grows with the front row (area below 3) while flag 89 is
 			// set, and with an equipped jewel.
-			if(app.btl_chr_area[app.btl_act_que_tbl[ 0 ]]<3 && app.scr_flg[89]!=0) {
+			if(app.btl_chr_area[idx]<3 && app.scr_flg[89]!=0) {
 				if(otomon_jewel_soubi_chk(app,chr)!=0) {
 					app.selGrp = app.use_zoku_max+2;
 				} else {
