@@ -55,7 +55,7 @@ public partial class gameSystem
       new_damage += new_damage * val / 100;
     }
     val = soubi_kouka_chk(app, idx, 134);
-    if (((srnd(app) % 100) < (val / 100)))
+    if (((srnd(app) % 100) < val))
     {
       new_damage += new_damage * val / 100;
     }
