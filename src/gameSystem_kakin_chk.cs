@@ -761,6 +761,7 @@ public partial class gameSystem
 							}
 							else
 							{
+								k = 0;
 								for (c = 0; c < gatya_seed_item_tbl[app.selOpt].Length; c++)
 								{
 									g = 0;
@@ -778,8 +779,8 @@ public partial class gameSystem
 											app.have_item_list[k + b] = -1;
 										}
 										app.have_item_list_max++;
-										// k is recomputed from the running row count, so the
-										// starting k taken from selOdr only affects the first row.
+										// k is recomputed from the running row count, so each
+										// row starts right after the previous one.
 										k = app.have_item_list_max * 7;
 										g++;
 									}
