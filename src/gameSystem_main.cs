@@ -611,7 +611,7 @@ public partial class gameSystem
                 if (app.selOpt == 1)
                 {
                     string[] msg_ary = new string[2];
-                    if (app.scr_hensu[3530 + i] == 0)
+                    if (app.scr_hensu[3530 + app.selCurPos] == 0)
                     {
                         if (japan)
                         {
