@@ -201,7 +201,7 @@ public partial class gameSystem
 							// along. Both get the new column, and the two main/sub pairs swap
 							// slots as units.
 							app.scr_hensu[ kh_use  + app.scr_hensu[ kh_party + app.selCurPos ] ] = app.selSubPos;
-							if( app.selCurPos < 3 )
+							if( app.selCurPos < 3 && app.scr_hensu[ kh_party + app.selCurPos + 3 ] != -1 )
 							{
 								app.scr_hensu[kh_use + app.scr_hensu[kh_party + app.selCurPos + 3]] = app.selSubPos;
 							}
