@@ -64,7 +64,7 @@ public partial class gameSystem{
                         // The level is kept to 12 bits, so 0 to 4095.
                         para_work[1] = (System.Int16)(para[0] & 0xfff);
 
-                        if (para.Length > 1)
+                        if (para.Length > 2)
                         {
                             // Words 2 to 5 hold one slot each in the high byte. Words 6 and 7 pack
                             // two slot values each, as high and low bytes.
@@ -72,19 +72,19 @@ public partial class gameSystem{
                             para_work[6] = (System.Int16)((0xff & para[1]) << 8);
                         }
 
-                        if (para.Length > 3)
+                        if (para.Length > 4)
                         {
                             para_work[3] = (System.Int16)((0xff & para[4]) << 8);
                             para_work[6] |= (System.SByte)(0xff & para[3]);
                         }
 
-                        if (para.Length > 5)
+                        if (para.Length > 6)
                         {
                             para_work[4] = (System.Int16)((0xff & para[6]) << 8);
                             para_work[7] = (System.Int16)((0xff & para[5]) << 8);
                         }
 
-                        if (para.Length > 7)
+                        if (para.Length > 8)
                         {
                             para_work[5] = (System.Int16)((0xff & para[8]) << 8);
                             para_work[7] |= (System.SByte)(0xff & para[7]);
