@@ -927,7 +927,7 @@ public partial class gameSystem
 		
 		// Jewels are counted only for chr below 5.
 		if( chr < 5) {
-			for(j = 0; j < 12; j++) {
+			for(j = 0; j < 11; j++) {
 				// -1 marks an empty jewel slot. Bits 6 to 12 of a slot select the jewel_efe_tbl
 				// row; for example, 453 gives 7.
 				if(app.scr_hensu[jewel_equ_idx_tbl[chr] + j] != -1) {
