@@ -452,6 +452,7 @@ public partial class gameSystem
             if (soubi_status_chk(app, app.plyIdx, 0B1101000000000000) == 0)/* めの部分*/ 
             {
                 num = 0;
+                app.spike_time = num;
             }
             else
             {
@@ -772,6 +773,10 @@ public partial class gameSystem
 
         // Column 0 of fall_worp_tbl is the count. A count of 0 or less takes the respawn path
         // below.
+        if (i >= fall_worp_tbl.Length)
+        {
+            i = fall_worp_tbl.Length - 1;
+        }
         app.makParCnt = (short)fall_worp_tbl[i][0];/* 出現アイテム個数 */
 
         // The prologue flag is consumed once. makFlg carries it down to the mst_lok_fall
