@@ -1485,10 +1485,10 @@ public	int	fix_div( int x ,int y	)
 				}break;
 			case 3:{
 					// STR行
-					col = getRGBColorCalc( col, rgb );
-					cols = getRGBColorCalc( cols, rgb);
+					int c = col != 0xFFFFFF ? getRGBColorCalc( col, rgb ) : col;
+					int cs = cols != 0 ? getRGBColorCalc( cols, rgb) : cols;
 
-					drawLayoutStr( app, li, pre, ref rect, sca,col,cols,dtype);
+					drawLayoutStr( app, li, pre, ref rect, sca,c,cs,dtype);
 				}break;
 			}
 		}
