@@ -42,7 +42,7 @@ public partial class gameSystem {
 					else if(atk_hani_chg_soubi_chk(app , idx , 0) != 0){
 						for(j = app.btl_ply_max ; j < app.btl_chr_max ; j++){
 							app.nor_atk_hit_flg[j] = false;
-							if(((app.btl_chr_area[(short)app.btl_act_que_tbl[0]] - 6) % 4) == ((app.btl_chr_area[j] - 6) % 4) && zen_tag_chk(app , j) != 0){
+							if(((app.btl_chr_area[(short)app.btl_act_que_tbl[0]] - 6) % 3) == ((app.btl_chr_area[j] - 6) % 3) && zen_tag_chk(app , j) != 0){
 								atk_hit_chk(app , idx , j , 1);
 								app.nor_atk_hit_flg[j] = app.attack_hit_flg;
 							}
