@@ -2,7 +2,7 @@ using Xunit;
 
 public partial class gameSystem
 {
-	/// <summary>Part F: turn order, target sorting and the BP gauge.</summary>
+	/// <summary>Turn order, target sorting and the BP gauge.</summary>
 	public class BattleTests
 	{
 		[Fact]
@@ -58,7 +58,7 @@ public partial class gameSystem
 			Assert.Equal(40, (int)app.btl_chr_bp_write[0]);
 		}
 
-		// Battle commands (issue 7): the fighter's event battle (the shipped monsters 31 and 32) to its command window, then its
+		// Battle commands: the fighter's event battle (the shipped monsters 31 and 32) to its command window, then its
 		// state set where the rule needs it.
 		static Host CommandWindow(out gameSystem g, out GameLib app)
 		{

@@ -5,7 +5,7 @@ using Xunit;
 
 public partial class gameSystem
 {
-	/// <summary>Part A: start-up, screen, saving, packing, maths, level stats.</summary>
+	/// <summary>Start-up, screen, saving, packing, maths, level stats.</summary>
 	public class CoreTests
 	{
 		[Fact]

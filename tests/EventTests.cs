@@ -2,7 +2,7 @@ using Xunit;
 
 public partial class gameSystem
 {
-	/// <summary>Part C: item counts and the move slots the event scripts use.</summary>
+	/// <summary>Item counts and the move slots the event scripts use.</summary>
 	public class EventTests
 	{
 		[Fact]

@@ -2,7 +2,7 @@ using Xunit;
 
 public partial class gameSystem
 {
-	/// <summary>Part B: field movement rules.</summary>
+	/// <summary>Field movement rules.</summary>
 	public class FieldTests
 	{
 		[Fact]

@@ -2,7 +2,7 @@ using Xunit;
 
 public partial class gameSystem
 {
-	/// <summary>Part D: the weapon records the equipment and status menus read.</summary>
+	/// <summary>The weapon records the equipment and status menus read.</summary>
 	public class MenuTests
 	{
 		[Fact]
@@ -33,7 +33,7 @@ public partial class gameSystem
 		}
 	}
 
-	/// <summary>Part D: the rules beneath the item jobs (issue 9) that the job tests do not reach.</summary>
+	/// <summary>The rules beneath the item jobs that the job tests do not reach.</summary>
 	public class ItemRuleTests
 	{
 		/// <summary>The healing item on a member at full HP is refused and kept.</summary>

@@ -6,7 +6,7 @@ using Xunit;
 
 public partial class gameSystem
 {
-	/// <summary>Part G: download, file checks, the points balance and the licence check.</summary>
+	/// <summary>Download, file checks, the points balance and the licence check.</summary>
 	public class ServiceTests
 	{
 		static void Run(IEnumerator e)

@@ -3,7 +3,7 @@ using Xunit;
 
 public partial class gameSystem
 {
-	/// <summary>Part E: the point purchase and the shop's page turning.</summary>
+	/// <summary>The point purchase and the shop's page turning.</summary>
 	public class ShopTests
 	{
 		[Fact]
