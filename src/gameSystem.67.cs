@@ -582,7 +582,7 @@ public partial class gameSystem {
                 // Coins are base times percent / 100 (integer division), plus this companion's
                 // scr_hensu[3629 + id] bonus, plus 2. The base row is (para[7] - 1) / 2. Example:
                 // base 40, roll 75 (110%), bonus 3 gives 44 + 3 + 2 = 49.
-                app.scr_hensu[3548 + app.selCurPos] = (short) ((int) this.otomon_get_gcoin_tbl[((int) this.otomon_para_tbl[(int) app.have_item_list[(int) app.itemIdx]][7] - 1) / 2] * (int) numArray2[index] / 100 + (int) app.scr_hensu[3629 + (int) app.have_item_list[(int) app.itemIdx]] + 2);
+                app.scr_hensu[3548 + app.selCurPos] = (short) ((int) this.otomon_get_gcoin_tbl[Math.Min(((int) this.otomon_para_tbl[(int) app.have_item_list[(int) app.itemIdx]][7] - 1) / 2, this.otomon_get_gcoin_tbl.Length - 1)] * (int) numArray2[index] / 100 + (int) app.scr_hensu[3629 + (int) app.have_item_list[(int) app.itemIdx]] + 2);
                 this.set_ueki_time(app, (int) app.selCurPos);
                 // The dialog reads the row name from menu_one_page_data after menu_zukan_ret has
                 // run.
