@@ -455,7 +455,7 @@ public partial class gameSystem
 			app.scr_hensu[992 + num] = 0;
 			if (num < 5)
 			{
-				for (int i = 0; i < 12; i++)
+				for (int i = 0; i < 11; i++)
 				{
 					app.scr_hensu[(int)this.jewel_equ_idx_tbl[num] + i] = -1;
 				}
@@ -487,7 +487,7 @@ public partial class gameSystem
 				// rotate 1, index 3, position 2 gives 8192 + 192 + 2 = 8386. shop_item_list is
 				// only scratch here; its 12 entries are reset to -1 for each character.
 				app.shop_item_list[app.mnuMax++] = (short)((int)app.jewel_type_rotate << 13 | this.jewel_have_tbl_idx_get((int)this.ini_ply_data[num][6]) << 6 | (int)app.jewel_sel_pos);
-				for (int i = 0; i < 12; i++)
+				for (int i = 0; i < 11; i++)
 				{
 					if (i < (int)app.mnuMax)
 					{

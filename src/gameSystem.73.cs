@@ -689,11 +689,11 @@ public partial class gameSystem
                                     app.selEqu = 0;
                                     app.selSys = 0;
                                     num = 0;
-                                    // Mirrors the list into the member's 12 saved slots starting
+                                    // Mirrors the list into the member's 11 saved slots starting
                                     // at jewel_equ_idx_tbl[num5]. Slots past mnuMax get -1 so
                                     // entries left from a longer earlier list are cleared. Only
-                                    // the first 12 entries are saved.
-                                    while (num < 12)
+                                    // the first 11 entries are saved.
+                                    while (num < 11)
                                     {
                                         if (num < unchecked((int)app.mnuMax))
                                         {
@@ -716,7 +716,7 @@ public partial class gameSystem
                                     this.set_jewel(app, num5, unchecked((int)app.jewel_sel_pos), unchecked((int)app.jewel_sel_no));
                                     app.shop_item_list[(int)app.menu_csr] = unchecked((short)((int)app.jewel_type_rotate << (int)gameSystem.KEY_DIR_SC_DN | (int)app.jewel_sel_no << 6 | (int)app.jewel_sel_pos));
                                     num = 0;
-                                    while (num < 12)
+                                    while (num < 11)
                                     {
                                         if (num < unchecked((int)app.mnuMax))
                                         {
@@ -856,7 +856,7 @@ public partial class gameSystem
                         app.shop_item_list[(int)app.menu_csr] = -1;
                         this.jewel_soubi_list_set(app, num5, 1);
                         num = 0;
-                        while (num < 12)
+                        while (num < 11)
                         {
                             if (num < unchecked((int)app.mnuMax))
                             {

@@ -109,8 +109,8 @@ public partial class gameSystem
 	{
 		int i;
 		// Slots are filled from the front, so counting stops at the first -1. A full set returns
-		// KEY_DIR_SC_UP.
-		for ( i = 0; i < KEY_DIR_SC_UP; ++i) {
+		// 11.
+		for ( i = 0; i < 11; ++i) {
 			
 			if (app.scr_hensu[jewel_equ_idx_tbl[chr] + i] == -1) break;
 		}
@@ -181,7 +181,7 @@ public partial class gameSystem
 		int i, idx, max, max_x, max_y;
 		int ret = -1;
 		
-		for (i = 0; i < KEY_DIR_SC_UP; ++i) {
+		for (i = 0; i < 11; ++i) {
 			if ( app.scr_hensu[jewel_equ_idx_tbl[chr] + i] != -1 ) {
 				int jno, pos;
 				// Each slot packs the jewel number in bits 6-12 and the grid position in bits 0-5.

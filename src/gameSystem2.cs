@@ -338,7 +338,7 @@ public partial class gameSystem {
 				}
 				int ads = this.jewel_equ_idx_tbl[chr];
 				int j, jewel_pos;
-				for (j = 0; j < KEY_DIR_SC_UP; j++) {
+				for (j = 0; j < 11; j++) {
 					if (app.scr_hensu[ads + j] != -1) {
 						// The jewel number sits in bits 6 to 12 of the socket value; -1 marks an
 						// empty socket.
