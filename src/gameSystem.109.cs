@@ -101,108 +101,108 @@ public partial class gameSystem
         bool escflg = false;
         this.code_escape_on = false;
         this.code_menu_on = false;
-        int num = 0;
+        int zoom_on = 0;
         int selectHeld = 0;
         gameSystem.GameLib gameLibWork = this.gameLibWork;
         this.real_ana_key_old = this.real_ana_key;
         this.real_ana_key = 0L;
-        int num2 = this.dim_key_flg;
+        int dim_flg = this.dim_key_flg;
         this.trb_button_ret = 0L;
         this.map_trb_button_ret = 0L;
         this.icade_opt_chg_btn = -1;
         this.icade_page_over = 0;
         this.icade_joy_mem = 0L;
-        int num3 = 0;
+        int ana_on = 0;
         int num4 = 0;
         if (gameLibWork.kakin_save_flg != 0)
         {
             num4 = 1;
         }
         int num5 = 0;
-        int num6 = num5;
-        int num7 = num5;
-        int num8 = num5;
-        int num9 = num5;
-        float num10 = 0f;
-        float num11 = 0f;
-        if (num4 == 0 && num10 == 0f && num11 == 0f)
+        int abs_y = num5;
+        int ana_y = num5;
+        int abs_x = num5;
+        int ana_x = num5;
+        float ana_fx = 0f;
+        float ana_fy = 0f;
+        if (num4 == 0 && ana_fx == 0f && ana_fy == 0f)
         {
-            num10 = this.get_ana_key_x() * 1000f;
-            num11 = this.get_ana_key_y() * 1000f;
+            ana_fx = this.get_ana_key_x() * 1000f;
+            ana_fy = this.get_ana_key_y() * 1000f;
             if (this.not_game_pad_time > 0)
             {
-                num10 = 0f;
-                num11 = 0f;
+                ana_fx = 0f;
+                ana_fy = 0f;
             }
-            num9 = (num8 = (int)num10);
-            num7 = (num6 = (int)num11);
-            if (num8 < 0)
+            ana_x = (abs_x = (int)ana_fx);
+            ana_y = (abs_y = (int)ana_fy);
+            if (abs_x < 0)
             {
-                num8 *= -1;
+                abs_x *= -1;
             }
-            if (num6 < 0)
+            if (abs_y < 0)
             {
-                num6 *= -1;
+                abs_y *= -1;
             }
             // Dead zone: when both axes are under 100 (0.1 of full tilt) the stick counts as
             // centred, and the buttons below are read instead.
-            if (num8 < 100 && num6 < 100)
+            if (abs_x < 100 && abs_y < 100)
             {
-                num10 = (num11 = 0f);
+                ana_fx = (ana_fy = 0f);
             }
         }
-        if (num10 != 0f || num11 != 0f)
+        if (ana_fx != 0f || ana_fy != 0f)
         {
-            if (num8 >= 100 || num6 >= 100)
+            if (abs_x >= 100 || abs_y >= 100)
             {
-                num3 = 1;
+                ana_on = 1;
                 // Stick values run from -1000 to 1000 and are mapped to 0..200 around the centre
                 // (100, 100). For example, x = 500 gives (500 + 1000) / 10 = 150.
-                int num12 = this.search_deg4096(100, 100, (num9 + 1000) / 10, (num7 + 1000) / 10);
+                int deg = this.search_deg4096(100, 100, (ana_x + 1000) / 10, (ana_y + 1000) / 10);
                 // The angle is reversed and offset, then wrapped into 0..4095 by the two loops
                 // below before the sector lookup.
-                num12 = 4096 - num12;
-                num12 += SYS_KEY_BUTTON_OFF;
+                deg = 4096 - deg;
+                deg += SYS_KEY_BUTTON_OFF;
                 // The circle is 4096 units split into eight sectors that alternate 607 and 417
                 // wide, because 4 × 607 + 4 × 417 = 4096. The four straight sectors are wider than
                 // the diagonal ones, and the last, unnamed sector ends at 4096.
-                int num13 = 417;
-                int num14 = 607;
-                while (num12 < 0)
+                int diag_w = 417;
+                int axis_w = 607;
+                while (deg < 0)
                 {
-                    num12 += 4096;
+                    deg += 4096;
                 }
-                while (num12 >= 4096)
+                while (deg >= 4096)
                 {
-                    num12 -= 4096;
+                    deg -= 4096;
                 }
-                if (num12 < num14)
+                if (deg < axis_w)
                 {
                     this.real_ana_key |= 64L;
                 }
-                else if (num12 < num14 + num13)
+                else if (deg < axis_w + diag_w)
                 {
                     // Diagonal sectors set both neighbouring direction bits: 72 = 64 | 8, 136 = 8
                     // | 128, 129 = 128 | 1 and 65 = 1 | 64.
                     this.real_ana_key |= 72L;
                 }
-                else if (num12 < num14 + num13 + num14)
+                else if (deg < axis_w + diag_w + axis_w)
                 {
                     this.real_ana_key |= 8L;
                 }
-                else if (num12 < num14 + num13 + num14 + num13)
+                else if (deg < axis_w + diag_w + axis_w + diag_w)
                 {
                     this.real_ana_key |= 136L;
                 }
-                else if (num12 < num14 + num13 + num14 + num13 + num14)
+                else if (deg < axis_w + diag_w + axis_w + diag_w + axis_w)
                 {
                     this.real_ana_key |= 128L;
                 }
-                else if (num12 < num14 + num13 + num14 + num13 + num14 + num13)
+                else if (deg < axis_w + diag_w + axis_w + diag_w + axis_w + diag_w)
                 {
                     this.real_ana_key |= 129L;
                 }
-                else if (num12 < num14 + num13 + num14 + num13 + num14 + num13 + num14)
+                else if (deg < axis_w + diag_w + axis_w + diag_w + axis_w + diag_w + axis_w)
                 {
                     this.real_ana_key |= 1L;
                 }
@@ -214,7 +214,7 @@ public partial class gameSystem
         }
         // The stick and the four buttons are never combined. Buttons 0-3 set the same four bits
         // the stick does, and they are read only when the stick is inside the dead zone.
-        if (num3 == 0)
+        if (ana_on == 0)
         {
             if (Input_GetButton(0) || Input_GetButtonDown(0))
             {
@@ -267,14 +267,14 @@ public partial class gameSystem
         // consumes the press, so it is not also handled as a normal confirm.
         if ((this.tag_typ_flg & 4096) != 0 && this.sys_key_flg == 1 && this.icade_btn_num >= 4)
         {
-            int num15 = (int)this.check_key_dim_tbl[this.check_dim_key_csr_x][this.check_dim_key_csr_y];
-            if (num15 != -1)
+            int btn_idx = (int)this.check_key_dim_tbl[this.check_dim_key_csr_x][this.check_dim_key_csr_y];
+            if (btn_idx != -1)
             {
-                int num16 = (int)this.sys_button_key[num15, KEY_DIR_SC_DN];
-                if (num16 == KEY_DIR_SC_UP)
+                int btn_tag = (int)this.sys_button_key[btn_idx, KEY_DIR_SC_DN];
+                if (btn_tag == KEY_DIR_SC_UP)
                 {
-                    int num17 = (int)this.sys_button_key[num15, KEY_DIR_SC_UP];
-                    this.icade_opt_chg_num = num17;
+                    int btn_num = (int)this.sys_button_key[btn_idx, KEY_DIR_SC_UP];
+                    this.icade_opt_chg_num = btn_num;
                     this.icade_opt_chg_btn = this.icade_btn_num;
                     this.sys_key_flg = 0;
                 }
@@ -285,24 +285,24 @@ public partial class gameSystem
             sys_key_clr_time = 2;
             this.sys_key_flg = 0;
             this.sys_menu_csr_select = 2;
-            // num2 is dim_key_flg as it was at the start of this frame. When set, the confirm
+            // dim_flg is dim_key_flg as it was at the start of this frame. When set, the confirm
             // presses the grid button under the cursor. When clear, it goes through the icade
             // button mapping.
-            if (num2 != 0)
+            if (dim_flg != 0)
             {
-                int num18 = (int)this.check_key_dim_tbl[this.check_dim_key_csr_x][this.check_dim_key_csr_y];
-                this.sys_menu_csr_select_idx = num18;
-                this.sys_key_chk((int)this.sys_button_key[num18, 0], (int)this.sys_button_key[num18, 1], 1);
+                int btn_idx = (int)this.check_key_dim_tbl[this.check_dim_key_csr_x][this.check_dim_key_csr_y];
+                this.sys_menu_csr_select_idx = btn_idx;
+                this.sys_key_chk((int)this.sys_button_key[btn_idx, 0], (int)this.sys_button_key[btn_idx, 1], 1);
             }
             else
             {
-                long num19 = this.icade_joy_data_get(this.icade_btn_num);
+                long btn_bits = this.icade_joy_data_get(this.icade_btn_num);
                 if (this.icade_btn_on_cnt > 0)
                 {
-                    this.gameLibWork.joyTrg |= num19;
-                    this.gameLibWork.joyNowTrg |= num19;
+                    this.gameLibWork.joyTrg |= btn_bits;
+                    this.gameLibWork.joyNowTrg |= btn_bits;
                 }
-                this.icade_joy_mem |= num19;
+                this.icade_joy_mem |= btn_bits;
             }
             this.sys_menu_csr_add_x = (this.sys_menu_csr_add_y = 0);
         }
@@ -310,7 +310,7 @@ public partial class gameSystem
         {
             this.sys_key_flg = 0;
             this.sys_menu_csr_select = 0;
-            if (num2 != 0)
+            if (dim_flg != 0)
             {
                 this.sys_key_chk((int)this.sys_button_key[this.sys_menu_csr_select_idx, 0], (int)this.sys_button_key[this.sys_menu_csr_select_idx, 1], 2);
             }
@@ -320,51 +320,51 @@ public partial class gameSystem
         this.old_gpad_key = this.new_gpad_key;
         this.ios_save_scut_flg = 0;
         this.ios_btag_scut_flg = 0;
-        long num21 = 0L;
-        long num20 = num21;
-        this.global_joy = num20;
+        long pad_key = 0L;
+        long pad_joy = pad_key;
+        this.global_joy = pad_joy;
         // -202 is ~201, and 201 = 1 + 8 + 64 + 128. This clears the four direction bits and
         // nothing else.
-        num20 &= -202L;
-        long num22 = (this.old_gpad_key & num21 ^ -1L) & num21;
-        this.global_trg = num22;
+        pad_joy &= -202L;
+        long pad_trg = (this.old_gpad_key & pad_key ^ -1L) & pad_key;
+        this.global_trg = pad_trg;
         // reset_gpad_key is ~(old & ~current), so ANDing with it drops only the keys that were
         // held last frame and have since been released.
-        this.reset_gpad_key = (this.old_gpad_key & (num20 ^ -1L) ^ -1L);
-        this.new_gpad_key = num20;
-        if ((num21 & _KEY_DIR_SELECT) == 0L)
+        this.reset_gpad_key = (this.old_gpad_key & (pad_joy ^ -1L) ^ -1L);
+        this.new_gpad_key = pad_joy;
+        if ((pad_key & _KEY_DIR_SELECT) == 0L)
         {
-            if (escflg || this.l_code_escape_on || num22 != 0L || this.sys_key_flg == 1)
+            if (escflg || this.l_code_escape_on || pad_trg != 0L || this.sys_key_flg == 1)
             {
                 this.sys_move_key_timer = 0;
                 if (this.sys_key_flg == 1)
                 {
                     this.sys_key_flg = 2;
                 }
-                long num24 = this.icade_joy_data_get(this.icade_btn_num) | num22;
+                long trg_bits = this.icade_joy_data_get(this.icade_btn_num) | pad_trg;
                 // Tags 13-16 (bits 8192-65536 of tag_typ_flg) stop the direction bits 64, 128, 8
                 // and 1 here. dim_key_csr_move raises the same bits only when the cursor wraps or
                 // skips.
                 if ((this.tag_typ_flg & 8192) != 0)
                 {
-                    num24 &= -65L;
+                    trg_bits &= -65L;
                 }
                 if ((this.tag_typ_flg & 16384) != 0)
                 {
-                    num24 &= -129L;
+                    trg_bits &= -129L;
                 }
                 if ((this.tag_typ_flg & 32768) != 0)
                 {
-                    num24 &= -9L;
+                    trg_bits &= -9L;
                 }
                 if ((this.tag_typ_flg & 65536) != 0)
                 {
-                    num24 &= -2L;
+                    trg_bits &= -2L;
                 }
-                gameLibWork.joyTrg |= num24;
-                gameLibWork.joyAddTrg |= num24;
-                gameLibWork.joyNowTrg |= num24;
-                this.icade_joy_mem |= num24;
+                gameLibWork.joyTrg |= trg_bits;
+                gameLibWork.joyAddTrg |= trg_bits;
+                gameLibWork.joyNowTrg |= trg_bits;
+                this.icade_joy_mem |= trg_bits;
                 this.btntrg_tag_typ_set();
                 // Once back or menu fires, menu_ok_wait is set to 2, which suppresses both for the
                 // next frames so one press cannot fire twice.
@@ -387,17 +387,17 @@ public partial class gameSystem
                 }
             }
         }
-        long num25 = this.icade_joy_data_get(KEY_DIR_SC_UP);
-        num25 |= this.dim_key_tag_dir_btn_get(1920);
-        num25 |= num20;
-        num25 &= this.reset_gpad_key;
+        long joy_bits = this.icade_joy_data_get(KEY_DIR_SC_UP);
+        joy_bits |= this.dim_key_tag_dir_btn_get(1920);
+        joy_bits |= pad_joy;
+        joy_bits &= this.reset_gpad_key;
         // While a trb button result or a zoom cool-down is active, no direction bits reach joy.
-        if (this.trb_button_ret != 0L || num != 0 || this.zoom_up_down_flg_old != 0L)
+        if (this.trb_button_ret != 0L || zoom_on != 0 || this.zoom_up_down_flg_old != 0L)
         {
-            num25 &= -65L;
-            num25 &= -129L;
-            num25 &= -9L;
-            num25 &= -2L;
+            joy_bits &= -65L;
+            joy_bits &= -129L;
+            joy_bits &= -9L;
+            joy_bits &= -2L;
             this.reset_gpad_key |= (long)DEF_KEY_MOVE;
         }
         if (this.zoom_up_down_flg_old > 0L)
@@ -406,7 +406,7 @@ public partial class gameSystem
         }
         // A zoom blocks directions for two more frames. A trb result with no cool-down running
         // blocks them for one.
-        if (num != 0)
+        if (zoom_on != 0)
         {
             this.zoom_up_down_flg_old = 2L;
         }
@@ -416,25 +416,25 @@ public partial class gameSystem
         }
         if ((this.tag_typ_flg & 8192) != 0)
         {
-            num25 &= -65L;
+            joy_bits &= -65L;
         }
         if ((this.tag_typ_flg & 16384) != 0)
         {
-            num25 &= -129L;
+            joy_bits &= -129L;
         }
         if ((this.tag_typ_flg & 32768) != 0)
         {
-            num25 &= -9L;
+            joy_bits &= -9L;
         }
         if ((this.tag_typ_flg & 65536) != 0)
         {
-            num25 &= -2L;
+            joy_bits &= -2L;
         }
         gameLibWork.joy &= this.reset_gpad_key;
         gameLibWork.joyAdd &= this.reset_gpad_key;
-        gameLibWork.joy |= num25;
-        gameLibWork.joyAdd |= num25;
-        this.icade_joy_mem |= num25;
+        gameLibWork.joy |= joy_bits;
+        gameLibWork.joyAdd |= joy_bits;
+        this.icade_joy_mem |= joy_bits;
         // Auto-repeat timing. The cursor moves on the first frame of a hold (timer 0), again when
         // the timer reaches 8, and then every 4 frames, because the timer is reset to 4 and
         // incremented once per frame.
@@ -532,58 +532,58 @@ public partial class gameSystem
     private void btntrg_tag_typ_set()
     {
         gameSystem.GameLib gameLibWork = this.gameLibWork;
-        int num = -1;
+        int dir = -1;
         if (this.sys_menu_csr_add_x < 0)
         {
-            num = 3;
+            dir = 3;
         }
         else if (this.sys_menu_csr_add_x > 0)
         {
-            num = 1;
+            dir = 1;
         }
         else if (this.sys_menu_csr_add_y < 0)
         {
-            num = 0;
+            dir = 0;
         }
         else if (this.sys_menu_csr_add_y > 0)
         {
-            num = 2;
+            dir = 2;
         }
-        if ((this.tag_typ_flg & 2048) != 0 && (num == 3 || num == 1 || num == 0 || num == 2))
+        if ((this.tag_typ_flg & 2048) != 0 && (dir == 3 || dir == 1 || dir == 0 || dir == 2))
         {
-            this.icade_btn_num_trg = num;
+            this.icade_btn_num_trg = dir;
         }
-        if ((this.tag_typ_flg & 128) != 0 && num == 0)
+        if ((this.tag_typ_flg & 128) != 0 && dir == 0)
         {
-            long num2 = this.dim_key_tag_dir_btn_get(128);
-            gameLibWork.joyTrg |= num2;
-            gameLibWork.joyAddTrg |= num2;
-            gameLibWork.joyNowTrg |= num2;
-            this.icade_joy_mem |= num2;
+            long bits = this.dim_key_tag_dir_btn_get(128);
+            gameLibWork.joyTrg |= bits;
+            gameLibWork.joyAddTrg |= bits;
+            gameLibWork.joyNowTrg |= bits;
+            this.icade_joy_mem |= bits;
         }
-        else if ((this.tag_typ_flg & SYS_KEY_BUTTON_OFF) != 0 && num == 2)
+        else if ((this.tag_typ_flg & SYS_KEY_BUTTON_OFF) != 0 && dir == 2)
         {
-            long num3 = this.dim_key_tag_dir_btn_get(SYS_KEY_BUTTON_OFF);
-            gameLibWork.joyTrg |= num3;
-            gameLibWork.joyAddTrg |= num3;
-            gameLibWork.joyNowTrg |= num3;
-            this.icade_joy_mem |= num3;
+            long bits = this.dim_key_tag_dir_btn_get(SYS_KEY_BUTTON_OFF);
+            gameLibWork.joyTrg |= bits;
+            gameLibWork.joyAddTrg |= bits;
+            gameLibWork.joyNowTrg |= bits;
+            this.icade_joy_mem |= bits;
         }
-        if ((this.tag_typ_flg & SYS_KEY_BUTTON_MOVE_END) != 0 && num == 3)
+        if ((this.tag_typ_flg & SYS_KEY_BUTTON_MOVE_END) != 0 && dir == 3)
         {
-            long num4 = this.dim_key_tag_dir_btn_get(SYS_KEY_BUTTON_MOVE_END);
-            gameLibWork.joyTrg |= num4;
-            gameLibWork.joyAddTrg |= num4;
-            gameLibWork.joyNowTrg |= num4;
-            this.icade_joy_mem |= num4;
+            long bits = this.dim_key_tag_dir_btn_get(SYS_KEY_BUTTON_MOVE_END);
+            gameLibWork.joyTrg |= bits;
+            gameLibWork.joyAddTrg |= bits;
+            gameLibWork.joyNowTrg |= bits;
+            this.icade_joy_mem |= bits;
         }
-        else if ((this.tag_typ_flg & SYS_KEY_BUTTON_ON) != 0 && num == 1)
+        else if ((this.tag_typ_flg & SYS_KEY_BUTTON_ON) != 0 && dir == 1)
         {
-            long num5 = this.dim_key_tag_dir_btn_get(SYS_KEY_BUTTON_ON);
-            gameLibWork.joyTrg |= num5;
-            gameLibWork.joyAddTrg |= num5;
-            gameLibWork.joyNowTrg |= num5;
-            this.icade_joy_mem |= num5;
+            long bits = this.dim_key_tag_dir_btn_get(SYS_KEY_BUTTON_ON);
+            gameLibWork.joyTrg |= bits;
+            gameLibWork.joyAddTrg |= bits;
+            gameLibWork.joyNowTrg |= bits;
+            this.icade_joy_mem |= bits;
         }
     }
 
@@ -597,8 +597,8 @@ public partial class gameSystem
         {
             return;
         }
-        int num = this.check_dim_key_csr_x;
-        int num2 = this.check_dim_key_csr_y;
+        int old_x = this.check_dim_key_csr_x;
+        int old_y = this.check_dim_key_csr_y;
         this.check_dim_key_csr_x += addx;
         this.check_dim_key_csr_y += addy;
         // Rows wrap: stepping above row 0 goes to the last row, and stepping past the last row
@@ -615,8 +615,8 @@ public partial class gameSystem
         {
             this.check_dim_key_csr_x += 10;
         }
-        int num3 = 0;
-        int num4 = 0;
+        int wrap_x = 0;
+        int wrap_y = 0;
         // Rows are filled from the left and padded with -1, so empty cells sit at the end of a
         // row. Moving right past the last button wraps to column 0. Other moves step left until
         // they reach a button, or until x or y goes negative, and are then clamped to 0.
@@ -625,12 +625,12 @@ public partial class gameSystem
             if (addx > 0)
             {
                 this.check_dim_key_csr_x = 0;
-                num3 = 1;
+                wrap_x = 1;
             }
             else if (addx < 0 || this.icade_cur_loop_typ == 0)
             {
                 this.check_dim_key_csr_x--;
-                num3 = -1;
+                wrap_x = -1;
             }
             if (this.icade_cur_loop_typ != 1)
             {
@@ -639,12 +639,12 @@ public partial class gameSystem
             if (addy > 0)
             {
                 this.check_dim_key_csr_y = 0;
-                num4 = 1;
+                wrap_y = 1;
             }
             else if (addy < 0)
             {
                 this.check_dim_key_csr_y--;
-                num4 = -1;
+                wrap_y = -1;
             }
         }
         if (this.check_dim_key_csr_x < 0)
@@ -655,50 +655,50 @@ public partial class gameSystem
         {
             this.check_dim_key_csr_y = 0;
         }
-        int num5 = this.icade_cur_snd_ok;
+        int snd = this.icade_cur_snd_ok;
         // Any wrap or skip counts as a page-over. With the matching tag 13-16 set, it raises that
         // direction trigger and mutes the cursor sound for this move.
-        if (num3 != 0 || num4 != 0)
+        if (wrap_x != 0 || wrap_y != 0)
         {
             gameSystem.GameLib gameLibWork = this.gameLibWork;
-            long num6 = 0L;
-            if (num3 > 0 && (this.tag_typ_flg & 8192) != 0)
+            long bits = 0L;
+            if (wrap_x > 0 && (this.tag_typ_flg & 8192) != 0)
             {
-                num6 |= 64L;
+                bits |= 64L;
             }
-            else if (num3 < 0 && (this.tag_typ_flg & 16384) != 0)
+            else if (wrap_x < 0 && (this.tag_typ_flg & 16384) != 0)
             {
-                num6 |= 128L;
+                bits |= 128L;
             }
-            if (num4 > 0 && (this.tag_typ_flg & 32768) != 0)
+            if (wrap_y > 0 && (this.tag_typ_flg & 32768) != 0)
             {
-                num6 |= 8L;
+                bits |= 8L;
             }
-            else if (num4 < 0 && (this.tag_typ_flg & 65536) != 0)
+            else if (wrap_y < 0 && (this.tag_typ_flg & 65536) != 0)
             {
-                num6 |= 1L;
+                bits |= 1L;
             }
-            if (num6 != 0L)
+            if (bits != 0L)
             {
-                gameLibWork.joyTrg |= num6;
-                gameLibWork.joyAddTrg |= num6;
-                gameLibWork.joyNowTrg |= num6;
-                this.icade_joy_mem |= num6;
+                gameLibWork.joyTrg |= bits;
+                gameLibWork.joyAddTrg |= bits;
+                gameLibWork.joyNowTrg |= bits;
+                this.icade_joy_mem |= bits;
                 this.icade_page_over = 1;
                 this.icade_page_over_x = this.check_dim_key_csr_x;
                 this.icade_page_over_y = this.check_dim_key_csr_y;
-                num5 = 0;
+                snd = 0;
             }
         }
         // selNum and the sound change only when the cursor actually moved and a tag 1 request is
         // active this frame.
-        if (num != this.check_dim_key_csr_x || num2 != this.check_dim_key_csr_y)
+        if (old_x != this.check_dim_key_csr_x || old_y != this.check_dim_key_csr_y)
         {
             if (this.dim_key_flg == 0)
             {
                 return;
             }
-            this.icade_csr_move_num_set(this.check_dim_key_csr_x, this.check_dim_key_csr_y, num5);
+            this.icade_csr_move_num_set(this.check_dim_key_csr_x, this.check_dim_key_csr_y, snd);
         }
     }
 
@@ -712,21 +712,21 @@ public partial class gameSystem
         this.check_key_dim_min_idx = -1;
         this.check_key_dim_x = (this.check_key_dim_y = 0);
         this.check_key_dim_x_max = (this.check_key_dim_y_max = 0);
-        int num = 0;
-        while (num == 0)
+        int done = 0;
+        while (done == 0)
         {
-            int num2 = this.chk_dim_near_idx(this.check_key_dim_min_idx);
-            if (this.check_key_dim_min_idx == -1 && num2 != -1)
+            int near_idx = this.chk_dim_near_idx(this.check_key_dim_min_idx);
+            if (this.check_key_dim_min_idx == -1 && near_idx != -1)
             {
                 this.check_key_dim_sx = 0;
                 this.check_key_dim_sy = 0;
-                this.check_key_dim_min_idx = num2;
+                this.check_key_dim_min_idx = near_idx;
             }
-            else if (num2 != -1)
+            else if (near_idx != -1)
             {
-                int num3 = (int)this.sys_button_key[num2, 0] / 4;
-                int num4 = (int)this.sys_button_key[num2, 1] / 4;
-                if (num4 > this.check_key_dim_min_y)
+                int bkt_x = (int)this.sys_button_key[near_idx, 0] / 4;
+                int bkt_y = (int)this.sys_button_key[near_idx, 1] / 4;
+                if (bkt_y > this.check_key_dim_min_y)
                 {
                     for (int i = this.check_key_dim_x; i < 10; i++)
                     {
@@ -740,13 +740,13 @@ public partial class gameSystem
                     }
                     this.check_key_dim_x = 0;
                 }
-                this.check_key_dim_min_idx = num2;
+                this.check_key_dim_min_idx = near_idx;
             }
             else
             {
-                num = 1;
+                done = 1;
             }
-            if (num == 0 && this.check_key_dim_min_idx != -1)
+            if (done == 0 && this.check_key_dim_min_idx != -1)
             {
                 this.check_key_dim_tbl[this.check_key_dim_x][this.check_key_dim_y] = this.check_key_dim_min_idx;
                 this.check_key_dim_min_x = (int)this.sys_button_key[this.check_key_dim_min_idx, 0] / 4;
@@ -779,34 +779,34 @@ public partial class gameSystem
             {
                 if (this.check_key_dim_x_max > 0 && this.check_key_dim_y_max > 0)
                 {
-                    int num3 = 0;
-                    int num4 = 0;
-                    int num5 = 0;
-                    for (int num6 = 0; num6 < this.check_key_dim_y_max; num6++)
+                    int csr_x = 0;
+                    int csr_y = 0;
+                    int found = 0;
+                    for (int y = 0; y < this.check_key_dim_y_max; y++)
                     {
-                        for (int num8 = 0; num8 < this.check_key_dim_x_max; num8++)
+                        for (int x = 0; x < this.check_key_dim_x_max; x++)
                         {
-                            this.check_key_dim_min_idx = (int)this.check_key_dim_tbl[num8][num6];
+                            this.check_key_dim_min_idx = (int)this.check_key_dim_tbl[x][y];
                             if (this.check_key_dim_min_idx != -1)
                             {
-                                int num7 = (int)this.sys_button_key[this.check_key_dim_min_idx, KEY_DIR_SC_UP];
-                                if (num7 == this.check_dim_key_csr_num)
+                                int btn_num = (int)this.sys_button_key[this.check_key_dim_min_idx, KEY_DIR_SC_UP];
+                                if (btn_num == this.check_dim_key_csr_num)
                                 {
-                                    num3 = num8;
-                                    num4 = num6;
-                                    num5 = 1;
+                                    csr_x = x;
+                                    csr_y = y;
+                                    found = 1;
                                     break;
                                 }
                             }
                         }
-                        if (num5 != 0)
+                        if (found != 0)
                         {
                             break;
                         }
                     }
                     // If no cell holds the requested button id, the cursor falls back to (0, 0).
-                    this.check_dim_key_csr_x = num3;
-                    this.check_dim_key_csr_y = num4;
+                    this.check_dim_key_csr_x = csr_x;
+                    this.check_dim_key_csr_y = csr_y;
                 }
                 else
                 {
@@ -829,23 +829,23 @@ public partial class gameSystem
     /// </summary>
     private int chk_dim_near_idx(int idx)
     {
-        int num = 9999999;
-        int num5;
-        int num2 = num5 = 0;
+        int min_key = 9999999;
+        int bkt_x;
+        int bkt_y = bkt_x = 0;
         int result = -1;
         if (idx != -1)
         {
-            num5 = (int)this.sys_button_key[idx, 0] / 4;
-            num2 = (int)this.sys_button_key[idx, 1] / 4;
-            idx = num2 * SYS_KEY_BUTTON_MOVE_END + num5;
+            bkt_x = (int)this.sys_button_key[idx, 0] / 4;
+            bkt_y = (int)this.sys_button_key[idx, 1] / 4;
+            idx = bkt_y * SYS_KEY_BUTTON_MOVE_END + bkt_x;
         }
         for (int i = 0; i < KEY_ALL_WORK_IDX; i++)
         {
             if (this.sys_button_key[i, KEY_DIR_SC_UP] != -1L)
             {
-                int num3 = (int)this.sys_button_key[i, 11];
+                int typ = (int)this.sys_button_key[i, 11];
                 // Only button types 10 and 14-44 take part in the cursor grid.
-                switch (num3)
+                switch (typ)
                 {
                     case 10:
                     case 14:
@@ -879,12 +879,12 @@ public partial class gameSystem
                     case 42:
                     case 43:
                     case 44:
-                        num5 = (int)this.sys_button_key[i, 0] / 4;
-                        num2 = (int)this.sys_button_key[i, 1] / 4;
-                        int num4 = num2 * SYS_KEY_BUTTON_MOVE_END + num5;
-                        if (num4 < num && num4 > idx)
+                        bkt_x = (int)this.sys_button_key[i, 0] / 4;
+                        bkt_y = (int)this.sys_button_key[i, 1] / 4;
+                        int key = bkt_y * SYS_KEY_BUTTON_MOVE_END + bkt_x;
+                        if (key < min_key && key > idx)
                         {
-                            num = num4;
+                            min_key = key;
                             result = i;
                         }
                         break;
@@ -904,8 +904,8 @@ public partial class gameSystem
     {
         for (int i = 0; i < KEY_ALL_WORK_IDX; i++)
         {
-            int num = (int)this.sys_button_key[i, KEY_DIR_SC_UP];
-            if (num != -1)
+            int btn_num = (int)this.sys_button_key[i, KEY_DIR_SC_UP];
+            if (btn_num != -1)
             {
                 this.sys_button_key[i, 0] = this.sys_button_key[i, 4];
                 this.sys_button_key[i, 1] = this.sys_button_key[i, 5];
@@ -917,56 +917,56 @@ public partial class gameSystem
         {
             for (int i = 0; i < KEY_ALL_WORK_IDX; i++)
             {
-                int num2 = (int)this.sys_button_key[i, KEY_DIR_SC_UP];
-                if (num2 != -1)
+                int btn_num = (int)this.sys_button_key[i, KEY_DIR_SC_UP];
+                if (btn_num != -1)
                 {
                     for (int k = 0; k < 4; k++)
                     {
-                        int num3 = (int)this.sys_button_key[i, 0];
-                        int num4 = (int)this.sys_button_key[i, 1];
-                        int num5 = (int)this.sys_button_key[i, 0] + (int)this.sys_button_key[i, 2];
-                        int num6 = (int)this.sys_button_key[i, 1] + (int)this.sys_button_key[i, 3];
-                        bool flag = false;
+                        int x1 = (int)this.sys_button_key[i, 0];
+                        int y1 = (int)this.sys_button_key[i, 1];
+                        int x2 = (int)this.sys_button_key[i, 0] + (int)this.sys_button_key[i, 2];
+                        int y2 = (int)this.sys_button_key[i, 1] + (int)this.sys_button_key[i, 3];
+                        bool hit = false;
                         switch (k)
                         {
                             case 0:
-                                num3--;
+                                x1--;
                                 break;
                             case 1:
-                                num4--;
+                                y1--;
                                 break;
                             case 2:
-                                num5++;
+                                x2++;
                                 break;
                             case 3:
-                                num6++;
+                                y2++;
                                 break;
                         }
                         for (int l = 0; l < KEY_ALL_WORK_IDX; l++)
                         {
-                            int num7 = (int)this.sys_button_key[l, KEY_DIR_SC_UP];
-                            int num8 = (int)this.sys_button_key[l, KEY_DIR_SC_DN];
-                            if (num7 != -1 && i != l && num8 != 5)
+                            int oth_num = (int)this.sys_button_key[l, KEY_DIR_SC_UP];
+                            int oth_tag = (int)this.sys_button_key[l, KEY_DIR_SC_DN];
+                            if (oth_num != -1 && i != l && oth_tag != 5)
                             {
-                                int num9 = (int)this.sys_button_key[l, 0];
-                                int num10 = (int)this.sys_button_key[l, 1];
-                                int num11 = (int)this.sys_button_key[l, 0] + (int)this.sys_button_key[l, 2];
-                                int num12 = (int)this.sys_button_key[l, 1] + (int)this.sys_button_key[l, 3];
+                                int ox1 = (int)this.sys_button_key[l, 0];
+                                int oy1 = (int)this.sys_button_key[l, 1];
+                                int ox2 = (int)this.sys_button_key[l, 0] + (int)this.sys_button_key[l, 2];
+                                int oy2 = (int)this.sys_button_key[l, 1] + (int)this.sys_button_key[l, 3];
                                 // Overlap uses strict comparisons, so rectangles that only share
                                 // an edge do not block each other.
-                                if (num3 < num11 && num5 > num9 && num4 < num12 && num6 > num10)
+                                if (x1 < ox2 && x2 > ox1 && y1 < oy2 && y2 > oy1)
                                 {
-                                    flag = true;
+                                    hit = true;
                                     break;
                                 }
                             }
                         }
-                        if (!flag)
+                        if (!hit)
                         {
-                            this.sys_button_key[i, 0] = num3;
-                            this.sys_button_key[i, 1] = num4;
-                            this.sys_button_key[i, 2] = num5 - num3;
-                            this.sys_button_key[i, 3] = num6 - num4;
+                            this.sys_button_key[i, 0] = x1;
+                            this.sys_button_key[i, 1] = y1;
+                            this.sys_button_key[i, 2] = x2 - x1;
+                            this.sys_button_key[i, 3] = y2 - y1;
                         }
                     }
                 }
@@ -986,50 +986,50 @@ public partial class gameSystem
             return;
         }
         this.sys_key_resize();
-        int num2 = 0;
-        for (int num = 0; num < KEY_ALL_WORK_IDX; num++)
+        int press_cnt = 0;
+        for (int i = 0; i < KEY_ALL_WORK_IDX; i++)
         {
-            int num3 = (int)this.sys_button_key[num, KEY_DIR_SC_UP];
-            if (num3 != -1 && x >= this.sys_button_key[num, 0] && x < this.sys_button_key[num, 0] + this.sys_button_key[num, 2] && y >= this.sys_button_key[num, 1] && y < this.sys_button_key[num, 1] + this.sys_button_key[num, 3] && (action == 1 || action == 3))
+            int btn_num = (int)this.sys_button_key[i, KEY_DIR_SC_UP];
+            if (btn_num != -1 && x >= this.sys_button_key[i, 0] && x < this.sys_button_key[i, 0] + this.sys_button_key[i, 2] && y >= this.sys_button_key[i, 1] && y < this.sys_button_key[i, 1] + this.sys_button_key[i, 3] && (action == 1 || action == 3))
             {
-                bool flag = false;
-                int num4 = (int)this.sys_button_key[num, KEY_DIR_SC_DN];
-                if (num4 == 1)
+                bool pressed = false;
+                int btn_tag = (int)this.sys_button_key[i, KEY_DIR_SC_DN];
+                if (btn_tag == 1)
                 {
-                    gameLibWork.selNum = (this.shared_data._selNum = num3);
-                    flag = true;
+                    gameLibWork.selNum = (this.shared_data._selNum = btn_num);
+                    pressed = true;
                 }
                 else
                 {
-                    flag = true;
+                    pressed = true;
                 }
                 // Once a button has been pressed, a type 5 button later in the scan ends the scan
                 // instead of adding a second press.
-                if (num2 > 0 && this.sys_button_key[num, KEY_DIR_SC_DN] == 5L)
+                if (press_cnt > 0 && this.sys_button_key[i, KEY_DIR_SC_DN] == 5L)
                 {
                     break;
                 }
-                if (flag)
+                if (pressed)
                 {
                     if (this.icade_not_flip_flg == 0)
                     {
-                        long num6 = 1 << (int)this.sys_button_key[num, 11];
+                        long bit = 1 << (int)this.sys_button_key[i, 11];
                         // Bits reach joy only while icade_btn_on_cnt is positive, but
                         // icade_joy_mem records them regardless.
                         if (this.icade_btn_on_cnt > 0)
                         {
-                            gameLibWork.joy |= num6;
-                            gameLibWork.joyAdd |= num6;
+                            gameLibWork.joy |= bit;
+                            gameLibWork.joyAdd |= bit;
                             if (action == 1)
                             {
-                                gameLibWork.joyTrg |= num6;
-                                gameLibWork.joyAddTrg |= num6;
-                                gameLibWork.joyNowTrg |= num6;
+                                gameLibWork.joyTrg |= bit;
+                                gameLibWork.joyAddTrg |= bit;
+                                gameLibWork.joyNowTrg |= bit;
                                 this.shared_data.menu_select_flg = 1;
                             }
-                            num2++;
+                            press_cnt++;
                         }
-                        this.icade_joy_mem |= num6;
+                        this.icade_joy_mem |= bit;
                     }
                 }
             }
@@ -1040,10 +1040,10 @@ public partial class gameSystem
     {
         for (int i = 0; i < KEY_ALL_WORK_IDX; i++)
         {
-            int num = (int)this.sys_button_key[i, KEY_DIR_SC_UP];
+            int btn_num = (int)this.sys_button_key[i, KEY_DIR_SC_UP];
             // Column 14 is a lifetime in calls. When it reaches 0 the button is deactivated by
             // setting its id column to -1.
-            if (num != -1 && --this.sys_button_key[i, 14] <= 0L)
+            if (btn_num != -1 && --this.sys_button_key[i, 14] <= 0L)
             {
                 this.sys_button_key[i, KEY_DIR_SC_UP] = -1L;
             }
@@ -1054,7 +1054,7 @@ public partial class gameSystem
     /// Tag n sets bit 1 &lt;&lt; n in tag_typ_flg, and tag 1 also turns on grid selection for this
     /// frame.
     /// </summary>
-    private void sys_key_req_num_tag(int num, int tag)
+    private void sys_key_req_num_tag(int req_num, int tag)
     {
         if (tag == 1)
         {
@@ -1064,15 +1064,15 @@ public partial class gameSystem
         {
             this.tag_typ_flg |= 1 << tag;
         }
-        this.sys_key_req_num = num;
+        this.sys_key_req_num = req_num;
         this.sys_key_req_tag = tag;
     }
 
     private void icade_btn_data_init()
     {
-        int num = 0;
+        int i = 0;
         gameSystem.GameLib gameLibWork = this.gameLibWork;
-        short[] array = new short[]
+        short[] btn_tbl = new short[]
         {
             9,
             11,
@@ -1084,10 +1084,10 @@ public partial class gameSystem
             -1
         };
         // The -1 terminator stops the copy after seven entries, filling slots 102-108.
-        for (num = 0; array[num] != -1; num++)
+        for (i = 0; btn_tbl[i] != -1; i++)
         {
-            int num2 = 102 + num;
-            gameLibWork.sys_save[num2] = (sbyte)array[num];
+            int slot = 102 + i;
+            gameLibWork.sys_save[slot] = (sbyte)btn_tbl[i];
         }
     }
 
@@ -1133,13 +1133,13 @@ public partial class gameSystem
 
     private void xplay_btn_act_req(int keyCode, int type)
     {
-        int num = this.icade_key_code_tbl_idx_get(keyCode);
-        if (num == -1)
+        int tbl_idx = this.icade_key_code_tbl_idx_get(keyCode);
+        if (tbl_idx == -1)
         {
             return;
         }
-        int num2 = this.icade_key_code_idx_get(num);
-        this.icase_joy_act_req_set(num2, type);
+        int key_idx = this.icade_key_code_idx_get(tbl_idx);
+        this.icase_joy_act_req_set(key_idx, type);
     }
 
     /// <summary>
@@ -1152,8 +1152,8 @@ public partial class gameSystem
         {
             return;
         }
-        int idx2 = (int)this.gameLibWork.sys_save[idx];
-        this.icase_joy_act_req_set(idx2, type);
+        int key_idx = (int)this.gameLibWork.sys_save[idx];
+        this.icase_joy_act_req_set(key_idx, type);
     }
 
     private void icase_joy_act_req_set(int idx, int type)
@@ -1177,21 +1177,21 @@ public partial class gameSystem
     /// </summary>
     private long icase_joy_act_chk(int idx)
     {
-        long num = 0L;
-        int num2 = (int)this.icade_joy_data_idx[idx];
+        long bits = 0L;
+        int row = (int)this.icade_joy_data_idx[idx];
         if (this.icade_joy_act_chk[idx] != 0)
         {
-            int num3 = (int)this.icade_joy_act[idx];
-            if (num3 > 0)
+            int act = (int)this.icade_joy_act[idx];
+            if (act > 0)
             {
-                num = this.icade_joy_tbl[num2][num3 - 1];
+                bits = this.icade_joy_tbl[row][act - 1];
             }
         }
         else
         {
-            num = this.icade_joy_tbl[num2][0];
+            bits = this.icade_joy_tbl[row][0];
         }
-        return num;
+        return bits;
     }
 
     /// <summary>
@@ -1202,7 +1202,7 @@ public partial class gameSystem
     private void icade_joy_data_work_set()
     {
         gameSystem.GameLib gameLibWork = this.gameLibWork;
-        sbyte[] array = new sbyte[]
+        sbyte[] act_chk_tbl = new sbyte[]
         {
             0,
             0,
@@ -1220,22 +1220,22 @@ public partial class gameSystem
         this.icade_joy_act_chk[1] = 0;
         this.icade_joy_act_chk[2] = 0;
         this.icade_joy_act_chk[3] = 0;
-        for (int num = 4; num < KEY_DIR_SC_UP; num++)
+        for (int btn = 4; btn < KEY_DIR_SC_UP; btn++)
         {
-            int num2 = -1;
-            for (int num3 = 102; num3 <= 108; num3++)
+            int slot = -1;
+            for (int i = 102; i <= 108; i++)
             {
-                if ((int)gameLibWork.sys_save[num3] == num)
+                if ((int)gameLibWork.sys_save[i] == btn)
                 {
-                    num2 = num3;
+                    slot = i;
                     break;
                 }
             }
-            if (num2 != -1)
+            if (slot != -1)
             {
-                int num4 = num2 - 102;
-                this.icade_joy_data_idx[num] = (sbyte)(4 + num4);
-                this.icade_joy_act_chk[num] = array[num4];
+                int slot_ofs = slot - 102;
+                this.icade_joy_data_idx[btn] = (sbyte)(4 + slot_ofs);
+                this.icade_joy_act_chk[btn] = act_chk_tbl[slot_ofs];
             }
         }
         this.icase_joy_act_clr();
@@ -1248,42 +1248,42 @@ public partial class gameSystem
     /// </summary>
     private long icade_joy_data_get(int btnNum)
     {
-        long num = 0L;
+        long bits = 0L;
         this.code_escape_on = (this.code_menu_on = false);
         if (btnNum < 0 || this.icade_not_flip_flg != 0)
         {
             return 0L;
         }
-        int num3;
+        int mask;
         if (btnNum >= KEY_DIR_SC_UP)
         {
-            num3 = 4095;
+            mask = 4095;
         }
         else
         {
-            num3 = 1 << btnNum;
+            mask = 1 << btnNum;
         }
 
         for (int i = 0; i < KEY_DIR_SC_UP; i++)
         {
-            if ((num3 & 1 << i) != 0 && this.icade_button_selected[i])
+            if ((mask & 1 << i) != 0 && this.icade_button_selected[i])
             {
-                long num2 = this.icase_joy_act_chk(i);
-                if (num2 == -2L)
+                long act_bits = this.icase_joy_act_chk(i);
+                if (act_bits == -2L)
                 {
                     this.code_escape_on = true;
                 }
-                else if (num2 == -3L)
+                else if (act_bits == -3L)
                 {
                     this.code_menu_on = true;
                 }
-                else if (num2 != 0L)
+                else if (act_bits != 0L)
                 {
-                    num |= num2;
+                    bits |= act_bits;
                 }
             }
         }
-        return num;
+        return bits;
     }
 
     private int sys_button_key_idx_get(int typ, int dat)
@@ -1305,20 +1305,20 @@ public partial class gameSystem
     /// </summary>
     private long dim_key_tag_joy_get(int tag)
     {
-        long num = 0L;
+        long bits = 0L;
         if (tag != 0)
         {
-            int num2 = this.sys_button_key_idx_get(KEY_DIR_SC_DN, tag);
-            if (num2 != -1)
+            int btn_idx = this.sys_button_key_idx_get(KEY_DIR_SC_DN, tag);
+            if (btn_idx != -1)
             {
-                int num3 = (int)this.sys_button_key[num2, 11];
-                if (num3 != 0)
+                int typ = (int)this.sys_button_key[btn_idx, 11];
+                if (typ != 0)
                 {
-                    num = (long)(1 << num3);
+                    bits = (long)(1 << typ);
                 }
             }
         }
-        return num;
+        return bits;
     }
 
     /// <summary>
@@ -1327,28 +1327,28 @@ public partial class gameSystem
     /// </summary>
     private long dim_key_tag_dir_btn_get(int tagFlg)
     {
-        long num = 0L;
-        int num2 = 0;
+        long bits = 0L;
+        int dir_tag = 0;
         if ((tagFlg & 128) != 0 && this.icade_button_selected[0])
         {
-            num2 = 7;
+            dir_tag = 7;
         }
         else if ((tagFlg & SYS_KEY_BUTTON_OFF) != 0 && this.icade_button_selected[2])
         {
-            num2 = 9;
+            dir_tag = 9;
         }
-        num |= this.dim_key_tag_joy_get(num2);
-        num2 = 0;
+        bits |= this.dim_key_tag_joy_get(dir_tag);
+        dir_tag = 0;
         if ((tagFlg & SYS_KEY_BUTTON_MOVE_END) != 0 && this.icade_button_selected[3])
         {
-            num2 = 10;
+            dir_tag = 10;
         }
         else if ((tagFlg & SYS_KEY_BUTTON_ON) != 0 && this.icade_button_selected[1])
         {
-            num2 = 8;
+            dir_tag = 8;
         }
-        num |= this.dim_key_tag_joy_get(num2);
-        return num;
+        bits |= this.dim_key_tag_joy_get(dir_tag);
+        return bits;
     }
 
     /// <summary>
@@ -1357,11 +1357,11 @@ public partial class gameSystem
     private int icade_pos_num_get(int x, int y)
     {
         gameSystem.GameLib gameLibWork = this.gameLibWork;
-        int num = (int)this.check_key_dim_tbl[x][y];
+        int btn_idx = (int)this.check_key_dim_tbl[x][y];
         int result = -1;
-        if (num != -1)
+        if (btn_idx != -1)
         {
-            result = (int)this.sys_button_key[num, KEY_DIR_SC_UP];
+            result = (int)this.sys_button_key[btn_idx, KEY_DIR_SC_UP];
         }
         return result;
     }
@@ -1369,10 +1369,10 @@ public partial class gameSystem
     private void icade_csr_move_num_set(int x, int y, int snd)
     {
         gameSystem.GameLib gameLibWork = this.gameLibWork;
-        int num = this.icade_pos_num_get(x, y);
-        if (num >= 0)
+        int btn_num = this.icade_pos_num_get(x, y);
+        if (btn_num >= 0)
         {
-            gameLibWork.selNum = (this.shared_data._selNum = num);
+            gameLibWork.selNum = (this.shared_data._selNum = btn_num);
             if (snd != 0)
             {
                 this.snd_req_sub(gameLibWork, KEY_DIR_9, 1);

@@ -31,19 +31,19 @@ public partial class gameSystem
 	/// </summary>
 	private void soubi_para_draw(GameLib app, int chr, int i_idx, int x, int y, int mode)
 	{
-		int num = 0;
+		int new_val = 0;
 		int num2 = 0;
-		int num3 = -1;
-		int num7 = 0;
-		int num8 = 0;
+		int wep_slot = -1;
+		int old_wep_hi = 0;
+		int keta = 0;
 		int[] array = new int[] { 2, 3, 4, 5, 6 };
-		int num10 = array[chr];
+		int diff = array[chr];
 		__setColor(app, 16777215);
 		setShadowColor(app, 0);
-		int num11 = i_idx;
+		int org_idx = i_idx;
 		if (mode >= 150)
 		{
-			num3 = mode - 150;
+			wep_slot = mode - 150;
 			mode = 0;
 		}
 		if (mode == 2)
@@ -83,65 +83,65 @@ public partial class gameSystem
 		else if ((item_dat_tbl[i_idx][0] & 0x04) == 0)
 		{
 			setFont(0, 18);
-			int num4;
-			int num5;
-			int num6;
-			int num12 = (num6 = (num5 = (num4 = 0)));
-			num4 = get_equ_wep_atk(app, chr, 0);
-			num5 = app.scr_hensu[490 + chr] + app.scr_hensu[570 + chr] + app.scr_hensu[944 + chr] + app.scr_hensu[976 + chr];
+			int old_atk;
+			int old_def;
+			int old_spd;
+			int old_int = (old_spd = (old_def = (old_atk = 0)));
+			old_atk = get_equ_wep_atk(app, chr, 0);
+			old_def = app.scr_hensu[490 + chr] + app.scr_hensu[570 + chr] + app.scr_hensu[944 + chr] + app.scr_hensu[976 + chr];
 			if (app.scr_hensu[522 + chr] >= 200)
 			{
-				num5 += amr_def_tbl[app.scr_hensu[522 + chr] - 200];
+				old_def += amr_def_tbl[app.scr_hensu[522 + chr] - 200];
 			}
-			num6 = app.scr_hensu[506 + chr] + app.scr_hensu[578 + chr] + app.scr_hensu[952 + chr];
-			num12 = app.scr_hensu[498 + chr] + app.scr_hensu[586 + chr] + app.scr_hensu[960 + chr];
-			int num13 = app.scr_hensu[soubi_idx_tbl[mode] + chr];
+			old_spd = app.scr_hensu[506 + chr] + app.scr_hensu[578 + chr] + app.scr_hensu[952 + chr];
+			old_int = app.scr_hensu[498 + chr] + app.scr_hensu[586 + chr] + app.scr_hensu[960 + chr];
+			int old_item = app.scr_hensu[soubi_idx_tbl[mode] + chr];
 			if (mode == 0)
 			{
-				num7 = app.scr_hensu[1694 + chr];
-				if (i_idx != 9999 && num3 != -1)
+				old_wep_hi = app.scr_hensu[1694 + chr];
+				if (i_idx != 9999 && wep_slot != -1)
 				{
 					// Repacks the slot word into the form item_soubi_sub takes here: the high byte
 					// goes in bits 16 up and the low byte plus 100 in the low bits. For example
 					// 0x0305 becomes (3 << 16) | 105 = 196713.
-					i_idx = (short)(app.scr_hensu[1700 + num3] & 0xFF);
-					i_idx = (((short)(app.scr_hensu[1700 + num3] >> 8) & 0xFF) << 16) | ((i_idx & 0xFF) + 100);
+					i_idx = (short)(app.scr_hensu[1700 + wep_slot] & 0xFF);
+					i_idx = (((short)(app.scr_hensu[1700 + wep_slot] >> 8) & 0xFF) << 16) | ((i_idx & 0xFF) + 100);
 				}
 			}
 			// Trial equip. It rewrites the scr_hensu stats, so the "after" sums below read the
 			// same cells as the "before" sums above. The restore at the end must always run, or
 			// the preview leaves the gear changed.
 			item_soubi_sub(app, mode, i_idx, chr, -1, 1, 1);
-			int num14 = 0;
-			num = get_equ_wep_atk(app, chr, 0);
+			int row = 0;
+			new_val = get_equ_wep_atk(app, chr, 0);
 			// The weapon row is drawn even with a zero change when the slot is 514, and the
 			// defense row below likewise for slot 522.
-			if (num - num4 != 0 || soubi_idx_tbl[mode] == 514)
+			if (new_val - old_atk != 0 || soubi_idx_tbl[mode] == 514)
 			{
 				num2 = 3;
-				if ((num - num4) / 1000 != 0)
+				if ((new_val - old_atk) / 1000 != 0)
 				{
 					num2 = 4;
 				}
-				num10 = num - num4;
-				if (num10 < 0)
+				diff = new_val - old_atk;
+				if (diff < 0)
 				{
-					num10 *= -1;
+					diff *= -1;
 				}
 				// The sign is placed left of the right-aligned digits, 12 px per digit. A change
 				// of 25 has 2 digits, so the sign goes at x+77+90-24-1 = x+142.
-				num8 = get_num_keta(app, num10);
-				if (num < num4)
+				keta = get_num_keta(app, diff);
+				if (new_val < old_atk)
 				{
 					// Red marks a loss; cyan (65535) marks a gain or no change.
 					__setColor(app, 16711680);
 					if (gameSystem.japan)
 					{
-						drawString_sub(app, "－", x + 77 + 90 - num8 * 12 - 1, y + 3, 8);
+						drawString_sub(app, "－", x + 77 + 90 - keta * 12 - 1, y + 3, 8);
 					}
 					else
 					{
-						drawString_sub(app, "-", x + 77 + 90 - num8 * 12 - 1, y + 3, 8);
+						drawString_sub(app, "-", x + 77 + 90 - keta * 12 - 1, y + 3, 8);
 					}
 				}
 				else
@@ -149,19 +149,19 @@ public partial class gameSystem
 					__setColor(app, 65535);
 					if (gameSystem.japan)
 					{
-						drawString_sub(app, "＋", x + 77 + 90 - num8 * 12 - 1, y + 3, 8);
+						drawString_sub(app, "＋", x + 77 + 90 - keta * 12 - 1, y + 3, 8);
 					}
 					else
 					{
-						drawString_sub(app, "+", x + 77 + 90 - num8 * 12 - 1, y + 3, 8);
+						drawString_sub(app, "+", x + 77 + 90 - keta * 12 - 1, y + 3, 8);
 					}
 				}
-				draw_kazu_str_sub(app, num10, 1, x + 77 + 90, y + 3, 1, 8, 12);
+				draw_kazu_str_sub(app, diff, 1, x + 77 + 90, y + 3, 1, 8, 12);
 				if (gameSystem.japan)
 				{
-					// num11 keeps the item index from before any repacking; items at 250 and up
+					// org_idx keeps the item index from before any repacking; items at 250 and up
 					// are labeled STR/VIT instead of ATK/DEF.
-					if (num11 < 250)
+					if (org_idx < 250)
 					{
 						drawString_sub(app, "ＡＴＫ", x + 77, y + 3, 8, 14);
 					}
@@ -170,7 +170,7 @@ public partial class gameSystem
 						drawString_sub(app, "ＳＴＲ", x + 77, y + 3, 8, 14);
 					}
 				}
-				else if (num11 < 250)
+				else if (org_idx < 250)
 				{
 					drawString_sub(app, "ATK", x + 77, y + 3, 8, 14);
 				}
@@ -178,36 +178,36 @@ public partial class gameSystem
 				{
 					drawString_sub(app, "STR", x + 77, y + 3, 8, 14);
 				}
-				num14++;
+				row++;
 			}
-			num = app.scr_hensu[490 + chr] + app.scr_hensu[570 + chr] + app.scr_hensu[944 + chr] + app.scr_hensu[976 + chr];
+			new_val = app.scr_hensu[490 + chr] + app.scr_hensu[570 + chr] + app.scr_hensu[944 + chr] + app.scr_hensu[976 + chr];
 			if (app.scr_hensu[522 + chr] >= 200)
 			{
-				num += amr_def_tbl[app.scr_hensu[522 + chr] - 200];
+				new_val += amr_def_tbl[app.scr_hensu[522 + chr] - 200];
 			}
-			if (num - num5 != 0 || soubi_idx_tbl[mode] == 522)
+			if (new_val - old_def != 0 || soubi_idx_tbl[mode] == 522)
 			{
 				num2 = 3;
-				if ((num - num5) / 1000 != 0)
+				if ((new_val - old_def) / 1000 != 0)
 				{
 					num2 = 4;
 				}
-				num10 = num - num5;
-				if (num10 < 0)
+				diff = new_val - old_def;
+				if (diff < 0)
 				{
-					num10 *= -1;
+					diff *= -1;
 				}
-				num8 = get_num_keta(app, num10);
-				if (num < num5)
+				keta = get_num_keta(app, diff);
+				if (new_val < old_def)
 				{
 					__setColor(app, 16711680);
 					if (gameSystem.japan)
 					{
-						drawString_sub(app, "－", x + 77 + 90 - num8 * 12 - 1, y + 3 + num14 * 20, 8);
+						drawString_sub(app, "－", x + 77 + 90 - keta * 12 - 1, y + 3 + row * 20, 8);
 					}
 					else
 					{
-						drawString_sub(app, "-", x + 77 + 90 - num8 * 12 - 1, y + 3 + num14 * 20, 8);
+						drawString_sub(app, "-", x + 77 + 90 - keta * 12 - 1, y + 3 + row * 20, 8);
 					}
 				}
 				else
@@ -215,59 +215,59 @@ public partial class gameSystem
 					__setColor(app, 65535);
 					if (gameSystem.japan)
 					{
-						drawString_sub(app, "＋", x + 77 + 90 - num8 * 12 - 1, y + 3 + num14 * 20, 8);
+						drawString_sub(app, "＋", x + 77 + 90 - keta * 12 - 1, y + 3 + row * 20, 8);
 					}
 					else
 					{
-						drawString_sub(app, "+", x + 77 + 90 - num8 * 12 - 1, y + 3 + num14 * 20, 8);
+						drawString_sub(app, "+", x + 77 + 90 - keta * 12 - 1, y + 3 + row * 20, 8);
 					}
 				}
-				draw_kazu_str_sub(app, num10, 1, x + 77 + 90, y + 3 + num14 * 20, 1, 8, 12);
+				draw_kazu_str_sub(app, diff, 1, x + 77 + 90, y + 3 + row * 20, 1, 8, 12);
 				if (gameSystem.japan)
 				{
-					if (num11 < 250)
+					if (org_idx < 250)
 					{
-						drawString_sub(app, "ＤＥＦ", x + 77, y + 3 + num14 * 20, 8, 14);
+						drawString_sub(app, "ＤＥＦ", x + 77, y + 3 + row * 20, 8, 14);
 					}
 					else
 					{
-						drawString_sub(app, "ＶＩＴ", x + 77, y + 3 + num14 * 20, 8, 14);
+						drawString_sub(app, "ＶＩＴ", x + 77, y + 3 + row * 20, 8, 14);
 					}
 				}
-				else if (num11 < 250)
+				else if (org_idx < 250)
 				{
-					drawString_sub(app, "DEF", x + 77, y + 3 + num14 * 20, 8, 14);
+					drawString_sub(app, "DEF", x + 77, y + 3 + row * 20, 8, 14);
 				}
 				else
 				{
-					drawString_sub(app, "VIT", x + 77, y + 3 + num14 * 20, 8, 14);
+					drawString_sub(app, "VIT", x + 77, y + 3 + row * 20, 8, 14);
 				}
-				num14++;
+				row++;
 			}
-			num = app.scr_hensu[506 + chr] + app.scr_hensu[578 + chr] + app.scr_hensu[952 + chr];
-			if (num - num6 != 0)
+			new_val = app.scr_hensu[506 + chr] + app.scr_hensu[578 + chr] + app.scr_hensu[952 + chr];
+			if (new_val - old_spd != 0)
 			{
 				num2 = 3;
-				if ((num - num6) / 1000 != 0)
+				if ((new_val - old_spd) / 1000 != 0)
 				{
 					num2 = 4;
 				}
-				num10 = num - num6;
-				if (num10 < 0)
+				diff = new_val - old_spd;
+				if (diff < 0)
 				{
-					num10 *= -1;
+					diff *= -1;
 				}
-				num8 = get_num_keta(app, num10);
-				if (num < num6)
+				keta = get_num_keta(app, diff);
+				if (new_val < old_spd)
 				{
 					__setColor(app, 16711680);
 					if (gameSystem.japan)
 					{
-						drawString_sub(app, "－", x + 77 + 90 - num8 * 12 - 1, y + 3 + num14 * 20, 8);
+						drawString_sub(app, "－", x + 77 + 90 - keta * 12 - 1, y + 3 + row * 20, 8);
 					}
 					else
 					{
-						drawString_sub(app, "-", x + 77 + 90 - num8 * 12 - 1, y + 3 + num14 * 20, 8);
+						drawString_sub(app, "-", x + 77 + 90 - keta * 12 - 1, y + 3 + row * 20, 8);
 					}
 				}
 				else
@@ -275,48 +275,48 @@ public partial class gameSystem
 					__setColor(app, 65535);
 					if (gameSystem.japan)
 					{
-						drawString_sub(app, "＋", x + 77 + 90 - num8 * 12 - 1, y + 3 + num14 * 20, 8);
+						drawString_sub(app, "＋", x + 77 + 90 - keta * 12 - 1, y + 3 + row * 20, 8);
 					}
 					else
 					{
-						drawString_sub(app, "+", x + 77 + 90 - num8 * 12 - 1, y + 3 + num14 * 20, 8);
+						drawString_sub(app, "+", x + 77 + 90 - keta * 12 - 1, y + 3 + row * 20, 8);
 					}
 				}
-				draw_kazu_str_sub(app, num10, 1, x + 77 + 90, y + 3 + num14 * 20, 1, 8, 12);
+				draw_kazu_str_sub(app, diff, 1, x + 77 + 90, y + 3 + row * 20, 1, 8, 12);
 				if (gameSystem.japan)
 				{
-					drawString_sub(app, "ＳＰＤ", x + 77, y + 3 + num14 * 20, 8, 14);
+					drawString_sub(app, "ＳＰＤ", x + 77, y + 3 + row * 20, 8, 14);
 				}
 				else
 				{
-					drawString_sub(app, "SPD", x + 77, y + 3 + num14 * 20, 8, 14);
+					drawString_sub(app, "SPD", x + 77, y + 3 + row * 20, 8, 14);
 				}
-				num14++;
+				row++;
 			}
-			num = app.scr_hensu[498 + chr] + app.scr_hensu[586 + chr] + app.scr_hensu[960 + chr];
-			if (num - num12 != 0)
+			new_val = app.scr_hensu[498 + chr] + app.scr_hensu[586 + chr] + app.scr_hensu[960 + chr];
+			if (new_val - old_int != 0)
 			{
 				num2 = 3;
-				if ((num - num12) / 1000 != 0)
+				if ((new_val - old_int) / 1000 != 0)
 				{
 					num2 = 4;
 				}
-				num10 = num - num12;
-				if (num10 < 0)
+				diff = new_val - old_int;
+				if (diff < 0)
 				{
-					num10 *= -1;
+					diff *= -1;
 				}
-				num8 = get_num_keta(app, num10);
-				if (num < num12)
+				keta = get_num_keta(app, diff);
+				if (new_val < old_int)
 				{
 					__setColor(app, 16711680);
 					if (gameSystem.japan)
 					{
-						drawString_sub(app, "－", x + 77 + 90 - num8 * 12 - 1, y + 3 + num14 * 20, 8);
+						drawString_sub(app, "－", x + 77 + 90 - keta * 12 - 1, y + 3 + row * 20, 8);
 					}
 					else
 					{
-						drawString_sub(app, "-", x + 77 + 90 - num8 * 12 - 1, y + 3 + num14 * 20, 8);
+						drawString_sub(app, "-", x + 77 + 90 - keta * 12 - 1, y + 3 + row * 20, 8);
 					}
 				}
 				else
@@ -324,33 +324,33 @@ public partial class gameSystem
 					__setColor(app, 65535);
 					if (gameSystem.japan)
 					{
-						drawString_sub(app, "＋", x + 77 + 90 - num8 * 12 - 1, y + 3 + num14 * 20, 8);
+						drawString_sub(app, "＋", x + 77 + 90 - keta * 12 - 1, y + 3 + row * 20, 8);
 					}
 					else
 					{
-						drawString_sub(app, "+", x + 77 + 90 - num8 * 12 - 1, y + 3 + num14 * 20, 8);
+						drawString_sub(app, "+", x + 77 + 90 - keta * 12 - 1, y + 3 + row * 20, 8);
 					}
 				}
-				draw_kazu_str_sub(app, num10, 1, x + 77 + 90, y + 3 + num14 * 20, 1, 8, 12);
+				draw_kazu_str_sub(app, diff, 1, x + 77 + 90, y + 3 + row * 20, 1, 8, 12);
 				if (gameSystem.japan)
 				{
-					drawString_sub(app, "ＩＮＴ", x + 77, y + 3 + num14 * 20, 8, 14);
+					drawString_sub(app, "ＩＮＴ", x + 77, y + 3 + row * 20, 8, 14);
 				}
 				else
 				{
-					drawString_sub(app, "INT", x + 77, y + 3 + num14 * 20, 8, 14);
+					drawString_sub(app, "INT", x + 77, y + 3 + row * 20, 8, 14);
 				}
 			}
 			setFont(0, 24);
 			// Restores the gear worn before the preview. In mode 0 the stored upper value goes
 			// back into bits 16 up; an empty slot is restored with 9999.
-			if (num13 >= 0)
+			if (old_item >= 0)
 			{
-				if (mode == 0 && num7 > 0)
+				if (mode == 0 && old_wep_hi > 0)
 				{
-					num13 = ((num7 & 0xFF) << 16) | (num13 & 0xFFFF);
+					old_item = ((old_wep_hi & 0xFF) << 16) | (old_item & 0xFFFF);
 				}
-				item_soubi_sub(app, mode, num13, chr, -1, 1, 1);
+				item_soubi_sub(app, mode, old_item, chr, -1, 1, 1);
 			}
 			else
 			{
@@ -366,12 +366,12 @@ public partial class gameSystem
 	/// </summary>
 	private void saikyou_soubi_set(GameLib app, int chr, int mode)
 	{
-		int num = 2;
+		int slot_max = 2;
 		if (mode != 0)
 		{
-			num--;
+			slot_max--;
 		}
-		for (int i = 0; i < num; i++)
+		for (int i = 0; i < slot_max; i++)
 		{
 			soubi_list_set_sub(app, chr, i);
 			// An empty candidate list leaves this slot as it is.
@@ -379,23 +379,23 @@ public partial class gameSystem
 			{
 				continue;
 			}
-			int num2;
+			int best_val;
 			if (i == 0)
 			{
-				num2 = get_equ_wep_atk(app, chr, 0);
+				best_val = get_equ_wep_atk(app, chr, 0);
 			}
 			else
 			{
-				num2 = get_soubi_dat(app, app.scr_hensu[soubi_idx_tbl[i] + chr]);
+				best_val = get_soubi_dat(app, app.scr_hensu[soubi_idx_tbl[i] + chr]);
 			}
-			bool flag = false;
-			int num3;
-			int num6;
-			int num4 = (num6 = (num3 = -1));
+			bool tried = false;
+			int best_idx;
+			int old_wep;
+			int old_wep_hi = (old_wep = (best_idx = -1));
 			if (i == 0)
 			{
-				num6 = app.scr_hensu[514 + chr];
-				num4 = app.scr_hensu[1694 + chr];
+				old_wep = app.scr_hensu[514 + chr];
+				old_wep_hi = app.scr_hensu[1694 + chr];
 			}
 			for (int j = 0; j < app.have_item_list_max; j++)
 			{
@@ -409,42 +409,42 @@ public partial class gameSystem
 					num5 = (short)(app.scr_hensu[1700 + app.have_item_list[j]] & 0xFF);
 					num5 = (((short)(app.scr_hensu[1700 + app.have_item_list[j]] >> 8) & 0xFF) << 16) | ((num5 & 0xFF) + 100);
 					// A weapon's attack can only be read by equipping it, so each candidate is
-					// tried in turn; flag records that the original must be put back after the
+					// tried in turn; tried records that the original must be put back after the
 					// loop.
 					item_soubi_sub(app, 0, num5, chr, -1, 1, 1);
 					num5 = get_equ_wep_atk(app, chr, 0);
-					flag = true;
+					tried = true;
 				}
 				else
 				{
 					num5 = get_soubi_dat(app, app.have_item_list[j]);
 				}
-				if (num5 > num2)
+				if (num5 > best_val)
 				{
-					num3 = j;
-					num2 = num5;
+					best_idx = j;
+					best_val = num5;
 				}
 			}
-			if (i == 0 && flag)
+			if (i == 0 && tried)
 			{
-				if (num6 >= 0)
+				if (old_wep >= 0)
 				{
-					item_soubi_sub(app, 0, ((num4 & 0xFF) << 16) | (num6 & 0xFFFF), chr, -1, 1, 1);
+					item_soubi_sub(app, 0, ((old_wep_hi & 0xFF) << 16) | (old_wep & 0xFFFF), chr, -1, 1, 1);
 				}
 				else
 				{
 					item_soubi_sub(app, 0, 9999, chr, -1, 1, 1);
 				}
 			}
-			if (num3 >= 0)
+			if (best_idx >= 0)
 			{
-				int num5 = app.have_item_list[num3];
-				if (i == 0 && num5 != 9999)
+				int item_no = app.have_item_list[best_idx];
+				if (i == 0 && item_no != 9999)
 				{
-					num5 = (short)(app.scr_hensu[1700 + app.have_item_list[num3]] & 0xFF);
-					num5 = (((short)(app.scr_hensu[1700 + app.have_item_list[num3]] >> 8) & 0xFF) << 16) | ((num5 & 0xFF) + 100);
+					item_no = (short)(app.scr_hensu[1700 + app.have_item_list[best_idx]] & 0xFF);
+					item_no = (((short)(app.scr_hensu[1700 + app.have_item_list[best_idx]] >> 8) & 0xFF) << 16) | ((item_no & 0xFF) + 100);
 				}
-				item_soubi(app, soubi_type_tbl2[i], num5, chr, -1, 0);
+				item_soubi(app, soubi_type_tbl2[i], item_no, chr, -1, 0);
 			}
 		}
 	}
@@ -452,55 +452,55 @@ public partial class gameSystem
 	private void menu_main_draw(GameLib app, int mode, int flg)
 	{
 		int chr = 0;
-		int num = 0;
-		int num13 = 0;
-		int[] array = new int[9] { -1, 0, -1, -1, 33, 3, -1, -1, -1 };
-		int num5 = (num = 0);
-		int num6 = 0;
+		int key_req = 0;
+		int rgb_alpha = 0;
+		int[] sel_str_idx_tbl = new int[9] { -1, 0, -1, -1, 33, 3, -1, -1, -1 };
+		int ofs = (key_req = 0);
+		int slide = 0;
 		draw_menu_back(app);
-		int num7 = 0;
-		int num8 = 0;
+		int base_x = 0;
+		int base_y = 0;
 		// Any of the bits 0x82010 in flg skips the icon grid and the choice window.
 		if ((flg & 0x82010) == 0)
 		{
 			if (app.show_chr_sel == 0)
 			{
-				num6 = 0;
+				slide = 0;
 				if (app.menu_act_time > 0)
 				{
-					num6 = 10 - app.menu_act_time;
-					if (num6 < 0)
+					slide = 10 - app.menu_act_time;
+					if (slide < 0)
 					{
-						num6 = 0;
+						slide = 0;
 					}
 				}
 				else if (app.menu_act_time < 0)
 				{
-					num6 = app.menu_act_time;
-					if (num6 > 0)
+					slide = app.menu_act_time;
+					if (slide > 0)
 					{
-						num6 = 0;
+						slide = 0;
 					}
 				}
 				// Eased slide offset from menu_act_time. At time 5: 10-5 = 5, then 5*5*4 = 100,
 				// capped to 84.
-				num6 *= num6;
-				num5 = num6 * 4;
-				if (num5 > 84)
+				slide *= slide;
+				ofs = slide * 4;
+				if (ofs > 84)
 				{
-					num5 = 84;
+					ofs = 84;
 				}
 				for (int i = 0; i < 10; i++)
 				{
 					// Ten icons in two rows of five, 160 px apart across and 176 px down; columns
 					// 1 and 3 sit 30 px lower.
-					int num9 = 90 + i % 5 * 160 + num7;
-					int num10 = 93 + i / 5 * 176 + num8;
+					int x = 90 + i % 5 * 160 + base_x;
+					int y = 93 + i / 5 * 176 + base_y;
 					if (i % 5 == 1 || i % 5 == 3)
 					{
-						num10 += 30;
+						y += 30;
 					}
-					int num14 = 100;
+					int alpha = 100;
 					if (app.menu_act_time != 0)
 					{
 						if (i >= 5)
@@ -523,12 +523,12 @@ public partial class gameSystem
 							}
 							// Per-icon slide of chr*chr*4 px, capped at 100: the bottom row moves
 							// down and the top row up.
-							num5 = chr * chr * 4;
-							if (num5 > 100)
+							ofs = chr * chr * 4;
+							if (ofs > 100)
 							{
-								num5 = 100;
+								ofs = 100;
 							}
-							num10 += num5;
+							y += ofs;
 						}
 						else
 						{
@@ -548,12 +548,12 @@ public partial class gameSystem
 									chr = 0;
 								}
 							}
-							num5 = chr * chr * 4;
-							if (num5 > 100)
+							ofs = chr * chr * 4;
+							if (ofs > 100)
 							{
-								num5 = 100;
+								ofs = 100;
 							}
-							num10 -= num5;
+							y -= ofs;
 						}
 						if (chr < -1)
 						{
@@ -563,26 +563,26 @@ public partial class gameSystem
 						{
 							// Fades the icon near the end of its slide: alpha becomes (5-chr)*30,
 							// so 60 at 3, 30 at 4 and 0 at 5.
-							num14 -= 100 - (5 - chr) * 30;
-							if (num14 < 0)
+							alpha -= 100 - (5 - chr) * 30;
+							if (alpha < 0)
 							{
-								num14 = 0;
+								alpha = 0;
 							}
 						}
 					}
-					num13 = 100;
+					rgb_alpha = 100;
 					if (i == app.selMnu && app.menu_act_time == 0 && app.sys_save[31] != 0 && twitter_button_flg == 0 && app.top_change_menu_flg == 0)
 					{
-						num13 = icade_col_par_get();
+						rgb_alpha = icade_col_par_get();
 					}
 					// Locked icons, and icon 9 when crack_flg is set, are drawn at half
 					// brightness; they still blink while selected.
 					if ((shared_data.crack_flg != 0 && i == 9) || main_menu_lock_chk(app, i) == 0)
 					{
-						num13 = 50;
+						rgb_alpha = 50;
 						if (i == app.selMnu && app.sys_save[31] != 0 && twitter_button_flg == 0 && app.top_change_menu_flg == 0)
 						{
-							num13 = num13 * icade_col_par_get() / 100;
+							rgb_alpha = rgb_alpha * icade_col_par_get() / 100;
 						}
 					}
 					// chr now holds the key id for the icon (14+i, or 20+i in character select). 0
@@ -596,81 +596,81 @@ public partial class gameSystem
 					{
 						chr = 0;
 					}
-					draw_menu_icon_button(app, fld_menu_idx_tbl[i], num9, num10, 100, chr, num14, num13, 0, 0, 0, 0);
+					draw_menu_icon_button(app, fld_menu_idx_tbl[i], x, y, 100, chr, alpha, rgb_alpha, 0, 0, 0, 0);
 					if (i == 8 && farm_syuukaku_chk(app) != 0)
 					{
-						int[] array2 = new int[8] { 0, -1, -2, -1, 0, 1, 2, 1 };
+						int[] bob_tbl = new int[8] { 0, -1, -2, -1, 0, 1, 2, 1 };
 						// Bobs the badge 2 px up and down; the offset table steps every 6 frames,
 						// so a full cycle is 48 frames.
-						draw_ptn_sub2(app, 299, num9 + 71, num10 - 18 + array2[app.sysTim / 6 % 8], 100, 100, 0, num14, num13, 0, 0, 0, 0, 0, 0);
+						draw_ptn_sub2(app, 299, x + 71, y - 18 + bob_tbl[app.sysTim / 6 % 8], 100, 100, 0, alpha, rgb_alpha, 0, 0, 0, 0, 0, 0);
 					}
 					else if (i == 3 && trophy_jyouken_clear_chk(app) != 0)
 					{
-						int[] array2 = new int[8] { 0, -1, -2, -1, 0, 1, 2, 1 };
-						draw_ptn_sub2(app, 299, num9 + 71, num10 - 18 + array2[app.sysTim / 6 % 8], 100, 100, 0, num14, num13, 0, 0, 0, 0, 0, 0);
+						int[] bob_tbl = new int[8] { 0, -1, -2, -1, 0, 1, 2, 1 };
+						draw_ptn_sub2(app, 299, x + 71, y - 18 + bob_tbl[app.sysTim / 6 % 8], 100, 100, 0, alpha, rgb_alpha, 0, 0, 0, 0, 0, 0);
 					}
 				}
 				if (app.sys_save[72] != 0)
 				{
-					int num14 = 100;
+					int alpha = 100;
 					if (twitter_button_flg != 0 && app.sys_save[31] != 0 && twitter_req_stat == 0)
 					{
-						num14 = icade_col_par_get();
+						alpha = icade_col_par_get();
 					}
-					num5 = num6 * 4;
-					if (num5 > 180)
+					ofs = slide * 4;
+					if (ofs > 180)
 					{
-						num5 = 180;
+						ofs = 180;
 					}
-					draw_ptn_sub2(app, 284, 370 + num7, 460 + num5 + num8 - 12, 100, 100, 0, 100, num14, 0, 0, 0, 0, 0, 0);
+					draw_ptn_sub2(app, 284, 370 + base_x, 460 + ofs + base_y - 12, 100, 100, 0, 100, alpha, 0, 0, 0, 0, 0, 0);
 					if (app.menu_act_time == 0)
 					{
 						// The correction flag is cleared only for this key area and set back to 1
 						// right after.
 						app.sys_key_req_hosei_flg = 0;
-						sys_key_req(34, 370 + num7, 460 + num5 + num8 - 12, 220, 64, 1, 2);
+						sys_key_req(34, 370 + base_x, 460 + ofs + base_y - 12, 220, 64, 1, 2);
 						app.sys_key_req_hosei_flg = 1;
 					}
 				}
-				num13 = 100;
+				rgb_alpha = 100;
 				if (app.player_max == 1)
 				{
-					num13 = 50;
+					rgb_alpha = 50;
 				}
 				if (app.top_change_menu_flg != 0 && app.sys_save[31] != 0)
 				{
-					num13 = num13 * icade_col_par_get() / 100;
+					rgb_alpha = rgb_alpha * icade_col_par_get() / 100;
 				}
-				num5 = num6 * 4;
-				if (num5 > 180)
+				ofs = slide * 4;
+				if (ofs > 180)
 				{
-					num5 = 180;
+					ofs = 180;
 				}
-				draw_menu_icon_button(app, 43, 10 + num7, 550 + num5 + num8, 100, (app.menu_act_time == 0) ? 35 : 0, 100, num13, 0, 0, 0, 0);
+				draw_menu_icon_button(app, 43, 10 + base_x, 550 + ofs + base_y, 100, (app.menu_act_time == 0) ? 35 : 0, 100, rgb_alpha, 0, 0, 0, 0);
 			}
 			else
 			{
 				window_draw(app, 0, 0, 960, 640, 32, 11, 100);
 				if (gameSystem.japan)
 				{
-					// array maps selMnu to a string table row; only menus 1, 4 and 5 have a row,
-					// and the -1 entries would fail as an index.
-					sel_window_draw_sub(app, 8, 205, menu_sel_str_tbl[array[app.selMnu]], menu_sel_ans_str_tbl[array[app.selMnu]], null, app.player_max, app.show_chr, (app.dialogFlg == 0) ? 14 : (-1), 0, 0, 0, 0);
+					// sel_str_idx_tbl maps selMnu to a string table row; only menus 1, 4 and 5 have
+					// a row, and the -1 entries would fail as an index.
+					sel_window_draw_sub(app, 8, 205, menu_sel_str_tbl[sel_str_idx_tbl[app.selMnu]], menu_sel_ans_str_tbl[sel_str_idx_tbl[app.selMnu]], null, app.player_max, app.show_chr, (app.dialogFlg == 0) ? 14 : (-1), 0, 0, 0, 0);
 				}
 				else
 				{
-					sel_window_draw_sub(app, 8, 205, e_menu_sel_str_tbl[array[app.selMnu]], e_menu_sel_ans_str_tbl[array[app.selMnu]], null, app.player_max, app.show_chr, (app.dialogFlg == 0) ? 14 : (-1), 0, 0, 0, 0);
+					sel_window_draw_sub(app, 8, 205, e_menu_sel_str_tbl[sel_str_idx_tbl[app.selMnu]], e_menu_sel_ans_str_tbl[sel_str_idx_tbl[app.selMnu]], null, app.player_max, app.show_chr, (app.dialogFlg == 0) ? 14 : (-1), 0, 0, 0, 0);
 				}
 			}
 		}
-		int num16 = (chr = -1);
+		int lock_chr = (chr = -1);
 		if (app.show_chr_sel != 0)
 		{
 			chr = app.show_chr;
 			if (app.selMnu == 5)
 			{
-				num16 = chr;
-				// For menu 5 the chosen hero is still passed as num16, but the cursor is hidden
+				lock_chr = chr;
+				// For menu 5 the chosen hero is still passed as lock_chr, but the cursor is hidden
 				// unless selSys is 2 and sys_save[31] is set.
 				if (app.selSys != 2 || app.sys_save[31] == 0)
 				{
@@ -682,22 +682,22 @@ public partial class gameSystem
 		{
 			if (((flg & 16) == 0 && app.show_chr_sel == 0) || app.selMnu == 7)
 			{
-				num5 = num6 * 4;
+				ofs = slide * 4;
 				// Past 200 the offset jumps to 282 instead of clamping.
-				if (num5 > 200)
+				if (ofs > 200)
 				{
-					num5 = 282;
+					ofs = 282;
 				}
-				time_gold_draw(app, 827 + num5 + num7, 456 + num8 - 15);
+				time_gold_draw(app, 827 + ofs + base_x, 456 + base_y - 15);
 			}
 			if ((flg & 16) == 0)
 			{
-				num5 = num6 * 4;
-				if (num5 > 106)
+				ofs = slide * 4;
+				if (ofs > 106)
 				{
-					num5 = 106;
+					ofs = 106;
 				}
-				party_stat_draw(app, chr, num16, 0, 0, num5, 0);
+				party_stat_draw(app, chr, lock_chr, 0, 0, ofs, 0);
 			}
 			else
 			{
@@ -714,11 +714,11 @@ public partial class gameSystem
 				}
 				else if (app.selMnu == 5 && app.dialogFlg == 0)
 				{
-					num = 2;
+					key_req = 2;
 				}
 				if ((app.mnuFlg & 0x10002080) == 0)
 				{
-					party_stat_draw(app, chr, num16, 0, num, 0, 1);
+					party_stat_draw(app, chr, lock_chr, 0, key_req, 0, 1);
 				}
 			}
 		}
@@ -781,25 +781,25 @@ public partial class gameSystem
 	/// </summary>
 	private short get_now_quest(GameLib app, sbyte[] flg, int mode)
 	{
-		int num = 0;
-		int num2 = 88;
+		int start_idx = 0;
+		int end_idx = 88;
 		if (mode == 1)
 		{
-			num = 88;
-			num2 = 103;
+			start_idx = 88;
+			end_idx = 103;
 		}
 		else if (mode == 2)
 		{
-			num = 103;
-			num2 = 113;
+			start_idx = 103;
+			end_idx = 113;
 		}
-		int num3 = 0;
+		int i = 0;
 		short result = -1;
-		for (num3 = num; num3 < num2; num3++)
+		for (i = start_idx; i < end_idx; i++)
 		{
-			if (flg[400 + quest_narabi_tbl[num3]] == 1)
+			if (flg[400 + quest_narabi_tbl[i]] == 1)
 			{
-				result = quest_narabi_tbl[num3];
+				result = quest_narabi_tbl[i];
 				break;
 			}
 		}
@@ -810,12 +810,12 @@ public partial class gameSystem
 	{
 		// Pairs of (scr_hensu index, minimum) per menu; -1 means always open. Menus 3, 8 and 9
 		// need scr_hensu[20] >= 100. menu_idx must be 0..9. Returns 0 if locked, 1 if open.
-		int[] array = new int[20]
+		int[] lock_tbl = new int[20]
 		{
 			-1, -1, -1, -1, -1, -1, 20, 100, -1, -1,
 			-1, -1, -1, -1, -1, -1, 20, 100, 20, 100
 		};
-		if (array[menu_idx * 2] != -1 && app.scr_hensu[array[menu_idx * 2]] < array[menu_idx * 2 + 1])
+		if (lock_tbl[menu_idx * 2] != -1 && app.scr_hensu[lock_tbl[menu_idx * 2]] < lock_tbl[menu_idx * 2 + 1])
 		{
 			return 0;
 		}
@@ -826,7 +826,7 @@ public partial class gameSystem
 	{
 		// Sub menu 2 needs scr_hensu[20] >= 100; sub menu 0 is also locked while scr_hensu[261] is
 		// nonzero. menu_idx must be 0..7.
-		int[] array = new int[16]
+		int[] lock_tbl = new int[16]
 		{
 			-1, -1, -1, -1, 20, 100, -1, -1, -1, -1,
 			-1, -1, -1, -1, -1, -1
@@ -835,7 +835,7 @@ public partial class gameSystem
 		{
 			return 0;
 		}
-		if (array[menu_idx * 2] != -1 && app.scr_hensu[array[menu_idx * 2]] < array[menu_idx * 2 + 1])
+		if (lock_tbl[menu_idx * 2] != -1 && app.scr_hensu[lock_tbl[menu_idx * 2]] < lock_tbl[menu_idx * 2 + 1])
 		{
 			return 0;
 		}
@@ -874,27 +874,27 @@ public partial class gameSystem
 	/// </summary>
 	private int mov_yuka_ctrl_chr_set(GameLib app, int cidx)
 	{
-		int num = -1;
+		int midx = -1;
 		for (int i = 0; i < 2; i++)
 		{
 			if (app.mov_yuka_chk_chr[i] == 200)
 			{
-				if (num == -1)
+				if (midx == -1)
 				{
-					num = i;
+					midx = i;
 				}
 			}
 			else if (app.mov_yuka_chk_chr[i] == cidx)
 			{
-				num = i;
+				midx = i;
 				break;
 			}
 		}
-		if (num != -1)
+		if (midx != -1)
 		{
-			app.mov_yuka_chk_chr[num] = (short)cidx;
+			app.mov_yuka_chk_chr[midx] = (short)cidx;
 		}
-		return num;
+		return midx;
 	}
 
 	private int mov_yuka_ctrl_chr_clr(GameLib app, int cidx)
@@ -919,27 +919,27 @@ public partial class gameSystem
 	/// </summary>
 	private int mov_yuka_chk(GameLib app, int cidx)
 	{
-		int num = 0;
+		int midx = 0;
 		if (cidx != app.plyIdx)
 		{
-			num = mov_yuka_ctrl_idx_get(app, cidx);
-			if (num == -1)
+			midx = mov_yuka_ctrl_idx_get(app, cidx);
+			if (midx == -1)
 			{
 				return 0;
 			}
 		}
-		int num2 = 0;
+		int ret = 0;
 		// Floor tiles do nothing until scr_hensu[299] exceeds 2.
 		if (app.scr_hensu[299] <= 2)
 		{
-			return num2;
+			return ret;
 		}
 		// The player is exempt when scr_hensu[304] is set or gear 286 is worn.
 		if (cidx != app.plyIdx || (app.scr_hensu[304] == 0 && all_chr_soubi_chk(app, 286, 0) == 0))
 		{
-			int num3 = gctrl_map_png_idx_get(app);
-			int num6 = map_ptn_no_get(app, app.gchr_x[cidx], app.gchr_y[cidx], MyukaTbl[num3][2]);
-			if ((MyukaTbl[num3][0] != -1 && num6 >= MyukaTbl[num3][0] && num6 <= MyukaTbl[num3][1]) || (app.mov_yuka_x[num] != 0 || app.mov_yuka_y[num] != 0))
+			int mi = gctrl_map_png_idx_get(app);
+			int put_cod = map_ptn_no_get(app, app.gchr_x[cidx], app.gchr_y[cidx], MyukaTbl[mi][2]);
+			if ((MyukaTbl[mi][0] != -1 && put_cod >= MyukaTbl[mi][0] && put_cod <= MyukaTbl[mi][1]) || (app.mov_yuka_x[midx] != 0 || app.mov_yuka_y[midx] != 0))
 			{
 				// Tiles are 60 px; a tile only counts when the character is exactly on the grid.
 				// The four push tiles are MyukaTbl[n][0]..+3.
@@ -947,121 +947,121 @@ public partial class gameSystem
 				{
 					for (int i = 0; i < 4; i++)
 					{
-						if (num6 == MyukaTbl[num3][0] + i)
+						if (put_cod == MyukaTbl[mi][0] + i)
 						{
-							num2 = 1;
+							ret = 1;
 							break;
 						}
 					}
-					if (num2 != 0)
+					if (ret != 0)
 					{
-						return num2;
+						return ret;
 					}
 				}
 			}
-			if (KyukaTbl[num3][0] != -1 || app.mov_yuka_x[num] != 0 || app.mov_yuka_y[num] != 0)
+			if (KyukaTbl[mi][0] != -1 || app.mov_yuka_x[midx] != 0 || app.mov_yuka_y[midx] != 0)
 			{
-				num6 = map_ptn_no_get(app, app.gchr_x[cidx], app.gchr_y[cidx], KyukaTbl[num3][1]);
-				if (app.gchr_x[cidx] % 60 == 0 && app.gchr_y[cidx] % 60 == 0 && num6 == KyukaTbl[num3][0])
+				put_cod = map_ptn_no_get(app, app.gchr_x[cidx], app.gchr_y[cidx], KyukaTbl[mi][1]);
+				if (app.gchr_x[cidx] % 60 == 0 && app.gchr_y[cidx] % 60 == 0 && put_cod == KyukaTbl[mi][0])
 				{
-					num2 = 1;
+					ret = 1;
 				}
 			}
-			if (num2 == 0 && (app.mov_yuka_x[num] != 0 || app.mov_yuka_y[num] != 0 || app.gchr_object_x[cidx] != app.gchr_x[cidx] || app.gchr_object_y[cidx] != app.gchr_y[cidx]))
+			if (ret == 0 && (app.mov_yuka_x[midx] != 0 || app.mov_yuka_y[midx] != 0 || app.gchr_object_x[cidx] != app.gchr_x[cidx] || app.gchr_object_y[cidx] != app.gchr_y[cidx]))
 			{
-				num2 = 1;
+				ret = 1;
 			}
 		}
-		return num2;
+		return ret;
 	}
 
 	private void jidou_yuka_mov_chk(GameLib app)
 	{
 		for (int i = 0; i < 2; i++)
 		{
-			int num = app.mov_yuka_chk_chr[i];
-			if (num != 200 && (i != app.plyIdx || (app.scr_hensu[304] == 0 && all_chr_soubi_chk(app, 286, 0) == 0)) && app.gchr_object_x[num] == app.gchr_x[num] && app.gchr_object_y[num] == app.gchr_y[num])
+			int cidx = app.mov_yuka_chk_chr[i];
+			if (cidx != 200 && (i != app.plyIdx || (app.scr_hensu[304] == 0 && all_chr_soubi_chk(app, 286, 0) == 0)) && app.gchr_object_x[cidx] == app.gchr_x[cidx] && app.gchr_object_y[cidx] == app.gchr_y[cidx])
 			{
-				jidou_yuka_mov_chk_sub(app, num, i);
+				jidou_yuka_mov_chk_sub(app, cidx, i);
 			}
 		}
 	}
 
 	private void jidou_yuka_mov_chk_sub(GameLib app, int cidx, int midx)
 	{
-		sbyte b = 0;
-		int num3 = 60;
-		int num = gctrl_map_png_idx_get(app);
+		sbyte push_hit = 0;
+		int cs_no = 60;
+		int mi = gctrl_map_png_idx_get(app);
 		// Samples the tile under the character's center, half a tile (30 px) in.
-		int num2 = map_ptn_no_get(app, app.gchr_x[cidx] + num3 / 2, app.gchr_y[cidx] + num3 / 2, MyukaTbl[num][2]);
-		if ((MyukaTbl[num][0] != -1 && num2 >= MyukaTbl[num][0] && num2 <= MyukaTbl[num][1]) || app.mov_yuka_x[midx] != 0 || app.mov_yuka_y[midx] != 0)
+		int put_cod = map_ptn_no_get(app, app.gchr_x[cidx] + cs_no / 2, app.gchr_y[cidx] + cs_no / 2, MyukaTbl[mi][2]);
+		if ((MyukaTbl[mi][0] != -1 && put_cod >= MyukaTbl[mi][0] && put_cod <= MyukaTbl[mi][1]) || app.mov_yuka_x[midx] != 0 || app.mov_yuka_y[midx] != 0)
 		{
 			GSYS.route_ctrl_init(1);
 			ply_next_pos_init(app);
-			int num4 = 0;
+			int push_start = 0;
 			if (app.mov_yuka_x[midx] != 0 || app.mov_yuka_y[midx] != 0)
 			{
-				num4 = 1;
+				push_start = 1;
 			}
 			else
 			{
-				if (num2 == MyukaTbl[num][0] || num2 == MyukaTbl[num][0] + 2)
+				if (put_cod == MyukaTbl[mi][0] || put_cod == MyukaTbl[mi][0] + 2)
 				{
 					// Snaps the cross axis to the nearest 60 px line, e.g. y = 95 gives
 					// (95+30)/60*60 = 120. The push starts only once that axis is aligned.
-					app.gchr_object_y[cidx] = (short)((app.gchr_y[cidx] + num3 / 2) / num3 * num3);
+					app.gchr_object_y[cidx] = (short)((app.gchr_y[cidx] + cs_no / 2) / cs_no * cs_no);
 				}
-				else if (num2 == MyukaTbl[num][0] + 1 || num2 == MyukaTbl[num][0] + 3)
+				else if (put_cod == MyukaTbl[mi][0] + 1 || put_cod == MyukaTbl[mi][0] + 3)
 				{
-					app.gchr_object_x[cidx] = (short)((app.gchr_x[cidx] + num3 / 2) / num3 * num3);
+					app.gchr_object_x[cidx] = (short)((app.gchr_x[cidx] + cs_no / 2) / cs_no * cs_no);
 				}
-				if (((num2 == MyukaTbl[num][0] + 1 || num2 == MyukaTbl[num][0] + 3) && app.gchr_x[cidx] % num3 == 0) || ((num2 == MyukaTbl[num][0] || num2 == MyukaTbl[num][0] + 2) && app.gchr_y[cidx] % num3 == 0))
+				if (((put_cod == MyukaTbl[mi][0] + 1 || put_cod == MyukaTbl[mi][0] + 3) && app.gchr_x[cidx] % cs_no == 0) || ((put_cod == MyukaTbl[mi][0] || put_cod == MyukaTbl[mi][0] + 2) && app.gchr_y[cidx] % cs_no == 0))
 				{
-					num4 = 1;
+					push_start = 1;
 				}
 			}
-			if (num4 != 0)
+			if (push_start != 0)
 			{
 				// Base tile pushes +x, +1 pushes -y, +2 pushes -x, +3 pushes +y; gchr_move_muki is
 				// set to 0..3 to match.
-				if (num2 == MyukaTbl[num][0])
+				if (put_cod == MyukaTbl[mi][0])
 				{
 					app.mov_yuka_x[midx] = 60;
 					app.mov_yuka_y[midx] = 0;
 					app.gchr_move_muki[cidx] = 0;
 					if ((app.gchr_flg[cidx] & 0x800) != 0)
 					{
-						b = 1;
+						push_hit = 1;
 					}
 				}
-				else if (num2 == MyukaTbl[num][0] + 1)
+				else if (put_cod == MyukaTbl[mi][0] + 1)
 				{
 					app.mov_yuka_x[midx] = 0;
 					app.mov_yuka_y[midx] = -60;
 					app.gchr_move_muki[cidx] = 1;
 					if ((app.gchr_flg[cidx] & 0x800) != 0)
 					{
-						b = 1;
+						push_hit = 1;
 					}
 				}
-				else if (num2 == MyukaTbl[num][0] + 2)
+				else if (put_cod == MyukaTbl[mi][0] + 2)
 				{
 					app.mov_yuka_x[midx] = -60;
 					app.mov_yuka_y[midx] = 0;
 					app.gchr_move_muki[cidx] = 2;
 					if ((app.gchr_flg[cidx] & 0x800) != 0)
 					{
-						b = 1;
+						push_hit = 1;
 					}
 				}
-				else if (num2 == MyukaTbl[num][0] + 3)
+				else if (put_cod == MyukaTbl[mi][0] + 3)
 				{
 					app.mov_yuka_x[midx] = 0;
 					app.mov_yuka_y[midx] = 60;
 					app.gchr_move_muki[cidx] = 3;
 					if ((app.gchr_flg[cidx] & 0x800) != 0)
 					{
-						b = 1;
+						push_hit = 1;
 					}
 				}
 				else if ((app.gchr_flg[cidx] & 0x400) != 0)
@@ -1074,8 +1074,8 @@ public partial class gameSystem
 				}
 			}
 		}
-		// With 0x800 set, the character moves only if a push tile set b this call.
-		if ((app.gchr_flg[cidx] & 0x800) != 0 && b != 1)
+		// With 0x800 set, the character moves only if a push tile set push_hit this call.
+		if ((app.gchr_flg[cidx] & 0x800) != 0 && push_hit != 1)
 		{
 			return;
 		}
@@ -1083,8 +1083,8 @@ public partial class gameSystem
 		{
 			app.gchr_object_x[cidx] += app.mov_yuka_x[midx];
 			app.gchr_object_y[cidx] += app.mov_yuka_y[midx];
-			app.gchr_object_x[cidx] = (short)((app.gchr_object_x[cidx] + num3 / 2) / num3 * num3);
-			app.gchr_object_y[cidx] = (short)((app.gchr_object_y[cidx] + num3 / 2) / num3 * num3);
+			app.gchr_object_x[cidx] = (short)((app.gchr_object_x[cidx] + cs_no / 2) / cs_no * cs_no);
+			app.gchr_object_y[cidx] = (short)((app.gchr_object_y[cidx] + cs_no / 2) / cs_no * cs_no);
 			// Integer speed: 60 / cel_move_cnt * 2, so a cel_move_cnt of 10 gives 12.
 			app.gchr_spd[cidx] = (short)(60 / cel_move_cnt * 2);
 			app.gchr_flg[cidx] |= 1088;
@@ -1106,11 +1106,11 @@ public partial class gameSystem
 		}
 		for (int i = 0; i < 2; i++)
 		{
-			int num = app.mov_yuka_chk_chr[i];
+			int cidx = app.mov_yuka_chk_chr[i];
 			// Same gating as the push floors, but the exempting gear is 287.
-			if (num != 200 && (i != app.plyIdx || (app.scr_hensu[304] == 0 && all_chr_soubi_chk(app, 287, 0) == 0)) && app.gchr_object_x[num] == app.gchr_x[num] && app.gchr_object_y[num] == app.gchr_y[num])
+			if (cidx != 200 && (i != app.plyIdx || (app.scr_hensu[304] == 0 && all_chr_soubi_chk(app, 287, 0) == 0)) && app.gchr_object_x[cidx] == app.gchr_x[cidx] && app.gchr_object_y[cidx] == app.gchr_y[cidx])
 			{
-				ice_yuka_mov_chk_sub(app, num, i);
+				ice_yuka_mov_chk_sub(app, cidx, i);
 			}
 		}
 	}
