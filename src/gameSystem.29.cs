@@ -194,9 +194,9 @@ public partial class gameSystem
     /// </summary>
     private void snd_vol_chg_idx(int idx, float vol)
     {
-        float[] fArray1 = new[] {-1f, -1f, -1f};
-        fArray1[idx] = vol / 100f;
-        SndDrv.vol_set(fArray1[0], fArray1[1], fArray1[2]);
+        float[] vol_tbl = new[] {-1f, -1f, -1f};
+        vol_tbl[idx] = vol / 100f;
+        SndDrv.vol_set(vol_tbl[0], vol_tbl[1], vol_tbl[2]);
         // Setting channel 0 to zero also stops sound effect 0.
         if ((vol == 0f) && (idx == 0))
         {
@@ -210,47 +210,47 @@ public partial class gameSystem
     /// </summary>
     private void draw_ptn2(GameLib app, int ptn, int x, int y)
     {
-        int num = draw_cut_bai_flg;
-        int num2 = draw_pos_bai_flg;
+        int cut_bai_bak = draw_cut_bai_flg;
+        int pos_bai_bak = draw_pos_bai_flg;
         draw_cut_bai_flg = 0;
         draw_pos_bai_flg = 0;
         draw_ptn(app, ptn, x, y);
-        draw_cut_bai_flg = num;
-        draw_pos_bai_flg = num2;
+        draw_cut_bai_flg = cut_bai_bak;
+        draw_pos_bai_flg = pos_bai_bak;
     }
 
     private void draw_ptn_center2(GameLib app, int ptn, int x, int y)
     {
         // all_ptn holds four values per pattern; +2 is the width and +3 the height. A width of 120
         // moves x left by 60. y is left as given.
-        int num = ptn * 4;
-        x -= (ushort) app.all_ptn[num + 2] / 2;
+        int ptn_ofs = ptn * 4;
+        x -= (ushort) app.all_ptn[ptn_ofs + 2] / 2;
         draw_ptn2(app, ptn, x, y);
     }
 
     private void draw_ptn_center3(GameLib app, int ptn, int x, int y, int col)
     {
-        int num2 = draw_cut_bai_flg;
-        int num3 = draw_pos_bai_flg;
-        int n = ptn * 4;
-        x -= (ushort) app.all_ptn[n + 2] / 2;
-        y -= (ushort) app.all_ptn[n + 3] / 2;
+        int cut_bai_bak = draw_cut_bai_flg;
+        int pos_bai_bak = draw_pos_bai_flg;
+        int ptn_ofs = ptn * 4;
+        x -= (ushort) app.all_ptn[ptn_ofs + 2] / 2;
+        y -= (ushort) app.all_ptn[ptn_ofs + 3] / 2;
         draw_cut_bai_flg = 0;
         draw_pos_bai_flg = 0;
         draw_ptn_sub2(app, ptn, x, y, 100, 100, 0, 100, col, 0, 0, 0, 0, 0, 0);
-        draw_cut_bai_flg = num2;
-        draw_pos_bai_flg = num3;
+        draw_cut_bai_flg = cut_bai_bak;
+        draw_pos_bai_flg = pos_bai_bak;
     }
 
     private void window_draw3(GameLib app, int x, int y, int wh, int ht, int mode)
     {
         int col = 100;
-        float num3;
-        float num4;
-        int num5;
-        int num6;
-        int num7 = 0;
-        int num8 = 0x20b;
+        float ratex;
+        float ratey;
+        int zoomx;
+        int zoomy;
+        int frame_ofs = 0;
+        int fill_ptn = 0x20b;
         // Bit 0x100000 makes the window blink: col alternates between 155 and 310, switching every
         // 2 sysTim ticks. Bit 0x8000 overrides both colour choices.
         if ((mode & 0x100000) != 0)
@@ -269,73 +269,73 @@ public partial class gameSystem
         // bit 0x1000 skips the frame.
         if ((mode & 0x1860) != 0)
         {
-            num3 = ((wh - 10) / 52f);
-            num4 = ((ht - 10) / 52f);
+            ratex = ((wh - 10) / 52f);
+            ratey = ((ht - 10) / 52f);
             // Width and height become percent scales of the 52-pixel fill piece after a 5-pixel
             // border on each side. For example, wh = 114 gives (114 - 10) / 52 = 2.0, so the scale
             // is 200. The +0.009 keeps a float such as 1.99999 from truncating to 199.
-            num5 = (int) (((num3 + 0.009) * 100.0));
-            num6 = (int) (((num4 + 0.009) * 100.0));
+            zoomx = (int) (((ratex + 0.009) * 100.0));
+            zoomy = (int) (((ratey + 0.009) * 100.0));
             if ((mode & USER_KEY_BUTTON_MAX) != 0)
             {
                 // Moves every frame pattern id down by 9 and switches the fill to 0x202. With
                 // 0x4000 and 0x1000 both set, only the fill changes.
-                num7 = 9;
-                num8 = 0x202;
+                frame_ofs = 9;
+                fill_ptn = 0x202;
             }
             else if ((mode & 0x5000) == 0x5000)
             {
-                num8 = 0x202;
+                fill_ptn = 0x202;
             }
             if ((mode & 0x800) == 0)
             {
-                draw_ptn_sub2(app, num8, x + 5, y + 5, num5, num6, 0, 100, col, 0, 0, 0, 0, 0, 0);
+                draw_ptn_sub2(app, fill_ptn, x + 5, y + 5, zoomx, zoomy, 0, 100, col, 0, 0, 0, 0, 0, 0);
             }
             if ((mode & 0x1000) == 0)
             {
-                num3 = ((wh - KEY_DIR_MAX) / 4f);
-                num5 = (int) (((num3 + 0.009) * 100.0));
-                draw_ptn_sub2(app, 0x204 - num7, x + KEY_DIR_14, y, num5, 100, 0, 100, col, 0, 0, 0, 0, 0, 0);
-                draw_ptn_sub2(app, 0x209 - num7, x + KEY_DIR_14, (y + ht) - KEY_DIR_14, num5, 100, 0, 100, col, 0, 0, 0, 0, 0, 0);
-                num4 = ((ht - KEY_DIR_MAX) / 4f);
-                num6 = (int) (((num4 + 0.009) * 100.0));
-                draw_ptn_sub2(app, 0x206 - num7, x, y + KEY_DIR_14, 100, num6, 0, 100, col, 0, 0, 0, 0, 0, 0);
-                draw_ptn_sub2(app, 0x207 - num7, (x + wh) - KEY_DIR_14, y + KEY_DIR_14, 100, num6, 0, 100, col, 0, 0, 0, 0, 0, 0);
+                ratex = ((wh - KEY_DIR_MAX) / 4f);
+                zoomx = (int) (((ratex + 0.009) * 100.0));
+                draw_ptn_sub2(app, 0x204 - frame_ofs, x + KEY_DIR_14, y, zoomx, 100, 0, 100, col, 0, 0, 0, 0, 0, 0);
+                draw_ptn_sub2(app, 0x209 - frame_ofs, x + KEY_DIR_14, (y + ht) - KEY_DIR_14, zoomx, 100, 0, 100, col, 0, 0, 0, 0, 0, 0);
+                ratey = ((ht - KEY_DIR_MAX) / 4f);
+                zoomy = (int) (((ratey + 0.009) * 100.0));
+                draw_ptn_sub2(app, 0x206 - frame_ofs, x, y + KEY_DIR_14, 100, zoomy, 0, 100, col, 0, 0, 0, 0, 0, 0);
+                draw_ptn_sub2(app, 0x207 - frame_ofs, (x + wh) - KEY_DIR_14, y + KEY_DIR_14, 100, zoomy, 0, 100, col, 0, 0, 0, 0, 0, 0);
                 // Corners are drawn last at 100%, so they cover the ends of the stretched edges.
-                draw_ptn_sub2(app, 0x203 - num7, x, y, 100, 100, 0, 100, col, 0, 0, 0, 0, 0, 0);
-                draw_ptn_sub2(app, 0x205 - num7, (x + wh) - KEY_DIR_14, y, 100, 100, 0, 100, col, 0, 0, 0, 0, 0, 0);
-                draw_ptn_sub2(app, 520 - num7, x, (y + ht) - KEY_DIR_14, 100, 100, 0, 100, col, 0, 0, 0, 0, 0, 0);
-                draw_ptn_sub2(app, 0x20a - num7, (x + wh) - KEY_DIR_14, (y + ht) - KEY_DIR_14, 100, 100, 0, 100, col, 0, 0, 0, 0, 0, 0);
+                draw_ptn_sub2(app, 0x203 - frame_ofs, x, y, 100, 100, 0, 100, col, 0, 0, 0, 0, 0, 0);
+                draw_ptn_sub2(app, 0x205 - frame_ofs, (x + wh) - KEY_DIR_14, y, 100, 100, 0, 100, col, 0, 0, 0, 0, 0, 0);
+                draw_ptn_sub2(app, 520 - frame_ofs, x, (y + ht) - KEY_DIR_14, 100, 100, 0, 100, col, 0, 0, 0, 0, 0, 0);
+                draw_ptn_sub2(app, 0x20a - frame_ofs, (x + wh) - KEY_DIR_14, (y + ht) - KEY_DIR_14, 100, 100, 0, 100, col, 0, 0, 0, 0, 0, 0);
             }
         }
     }
 
     private void cock_waku_draw(GameLib app, int mode)
     {
-        int num;
-        int num2;
+        int pos_x;
+        int pos_y;
         int num3;
-        int num4;
-        int num5 = 1;
-        int num6 = 1;
+        int ptn_h;
+        int menu_on = 1;
+        int hud_on = 1;
         int col = 100;
-        int num8 = 100;
-        int num18 = 0;
-        int num19 = 0;
-        // num5 gates the menu buttons and the second half of this method. num6 gates the whole
+        int zoom = 100;
+        int ofs_x = 0;
+        int ofs_y = 0;
+        // menu_on gates the menu buttons and the second half of this method. hud_on gates the whole
         // HUD. While the move-end flag is set in phase KEY_DIR_SC_DN, both are cleared.
         if ((app.efe_wait_pha != 0) || (((app.efe_draw_flg != 0) && ((app.efe_draw_flg & 0x7f) == 11)) || ((app.efe_draw_flg & 0x7f) == KEY_DIR_SC_UP)))
         {
-            num5 = 0;
+            menu_on = 0;
         }
         else if ((app.gamPha == KEY_DIR_SC_DN) && ((app.gchr_flg[app.plyIdx] & SYS_KEY_BUTTON_MOVE_END) != 0))
         {
-            num5 = 0;
-            num6 = 0;
+            menu_on = 0;
+            hud_on = 0;
         }
         if ((app.gamPha != KEY_DIR_SC_DN) || ((!Scr_lock_chk(app) && (app.scr_msg_wait == 0) && (app.air_ship_addy == 0) && (app.air_ship_obj_x == 0) && (app.air_ship_obj_y == 0)) || ((app.scr_hensu[3] == 14) || (app.scr_hensu[3] == KEY_DIR_1) || (app.efe_wait_pha != 0))))
         {
-            if ((shared_data.key_spr_not_draw == 0) && (num6 != 0))
+            if ((shared_data.key_spr_not_draw == 0) && (hud_on != 0))
             {
                 if (app.heal_auto_pha == 0)
                 {
@@ -375,71 +375,71 @@ public partial class gameSystem
                         int sel_type = select_btn_typ_get(app);
                         if (sel_type != 0)
                         {
-                            num = 0x2ea + disp_size_ofs;
-                            num2 = 0x1d4 + screen_ofy;
-                            select_btn_draw(app, sel_type, num, num2, col);
+                            pos_x = 0x2ea + disp_size_ofs;
+                            pos_y = 0x1d4 + screen_ofy;
+                            select_btn_draw(app, sel_type, pos_x, pos_y, col);
                         }
                         if ((app.sys_save[KEY_DIR_14] > 1) && (app.sys_save[KEY_DIR_17] == 0))
                         {
-                            num = (30 + shared_data.key_disp_ofs[0].ofsX) - disp_size_ofs;
-                            num2 = (340 + shared_data.key_disp_ofs[0].ofsY) + screen_ofy;
-                            int num10 = 100;
+                            pos_x = (30 + shared_data.key_disp_ofs[0].ofsX) - disp_size_ofs;
+                            pos_y = (340 + shared_data.key_disp_ofs[0].ofsY) + screen_ofy;
+                            int key_zoom = 100;
                             if (app.sys_save[KEY_DIR_14] == 3)
                             {
-                                num10 = KEY_ALL_WORK_IDX;
+                                key_zoom = KEY_ALL_WORK_IDX;
                             }
-                            int num11 = 0;
+                            int dir_drawn = 0;
                             // The direction overlay is skipped while any interstitial or banner ad
                             // is showing, or when key_deg is -1.
                             if (((shared_data.key_deg != -1) && (admob_show_interstitial_flg == 0)) && ((cb_show_interstitial_flg == 0) && (map_ad_banner_show_flg == 0)))
                             {
                                 // Each analog_key_dir_flg value maps to the sys_tex_font index at
-                                // the same position in numArray2, for example 0x41 to 7. The first
+                                // the same position in dir_tex_tbl, for example 0x41 to 7. The first
                                 // match wins. A flag not in the list falls back to texture 2
                                 // below.
-                                long[] numArray1 = new[] { 0x40L, 0x41L, 1L, 0x81L, 0x80L, 0x88L, 8L, 0x48L };
-                                int[] numArray2 = new[] { 3, 7, 4, 8, 5, 9, 6, 10 };
+                                long[] dir_flg_tbl = new[] { 0x40L, 0x41L, 1L, 0x81L, 0x80L, 0x88L, 8L, 0x48L };
+                                int[] dir_tex_tbl = new[] { 3, 7, 4, 8, 5, 9, 6, 10 };
                                 for (num3 = 0; num3 < 8; num3 += 1)
                                 {
-                                    if (shared_data.analog_key_dir_flg == numArray1[num3])
+                                    if (shared_data.analog_key_dir_flg == dir_flg_tbl[num3])
                                     {
-                                        int n = numArray2[num3];
-                                        SprReqSub(shared_data.sys_tex_font[n], num, num2, -1, -1,-1, -1, 0, 0, num10, num10, 0, -1, 0, col, 100);
-                                        num11 = 1;
+                                        int tex_idx = dir_tex_tbl[num3];
+                                        SprReqSub(shared_data.sys_tex_font[tex_idx], pos_x, pos_y, -1, -1,-1, -1, 0, 0, key_zoom, key_zoom, 0, -1, 0, col, 100);
+                                        dir_drawn = 1;
                                         break;
                                     }
                                 }
                             }
-                            if (num11 == 0)
+                            if (dir_drawn == 0)
                             {
-                                SprReqSub(shared_data.sys_tex_font[2], num, num2, -1, -1, -1, -1, 0, 0, num10, num10, 0, -1, 0, col, 100);
+                                SprReqSub(shared_data.sys_tex_font[2], pos_x, pos_y, -1, -1, -1, -1, 0, 0, key_zoom, key_zoom, 0, -1, 0, col, 100);
                             }
                         }
                         if (app.sys_save[70] != 0 && !ad_disable_chk())
                         {
-                            num = 0x2c1 + screen_ofx;
-                            num2 = KEY_DIR_1;
+                            pos_x = 0x2c1 + screen_ofx;
+                            pos_y = KEY_DIR_1;
                             // The pattern is drawn even when crack_flg is set, but the touch area
                             // is only registered when it is 0.
                             if (shared_data.crack_flg == 0)
                             {
-                                sys_key_req(KEY_DIR_1, num - 6, num2, 0xa5, 90, 1, 2);
+                                sys_key_req(KEY_DIR_1, pos_x - 6, pos_y, 0xa5, 90, 1, 2);
                                 icase_joy_act_req(108, 0);
                             }
                             if ((app.joy & key_idx_flg_tbl[KEY_DIR_1]) != 0L)
                             {
-                                num8 = KEY_ALL_WORK_IDX;
+                                zoom = KEY_ALL_WORK_IDX;
                                 num3 = get_ptn_width(app, 502);
-                                num4 = get_ptn_height(app, 502);
+                                ptn_h = get_ptn_height(app, 502);
                                 // Offsets that keep a shrunken button centred on its full-size
                                 // spot. If the pattern were 80 wide and the scale 90, the offset
                                 // is (80 - 72) / 2 = 4.
-                                num18 = (((int) num3) - ((num3 * num8) / 100)) / 2;
-                                num19 = (((int) num4) - ((num4 * num8) / 100)) / 2;
+                                ofs_x = (((int) num3) - ((num3 * zoom) / 100)) / 2;
+                                ofs_y = (((int) ptn_h) - ((ptn_h * zoom) / 100)) / 2;
                             }
-                            draw_ptn_sub2(app, 502, (num + 10) + num18, (num2 + 10) + num19, num8, num8, 0, col, 100, 0, 0, 0, 0, 0, 0);
+                            draw_ptn_sub2(app, 502, (pos_x + 10) + ofs_x, (pos_y + 10) + ofs_y, zoom, zoom, 0, col, 100, 0, 0, 0, 0, 0, 0);
                         }
-                        if (num5 != 0)
+                        if (menu_on != 0)
                         {
                             if (app.scr_flg[KEY_DIR_1] == 0 && app.scr_hensu[261] == 0 && app.btl_jump == 0 && app.sys_save[KEY_DIR_ALL] != 0)
                             {
@@ -448,21 +448,21 @@ public partial class gameSystem
                             }
                             if (app.sys_save[15] != 0)
                             {
-                                num = 0x36b + screen_ofx;
-                                num2 = 0xd7 - screen_ofy;
-                                num8 = 100;
-                                num18 = 0;
-                                num19 = 0;
+                                pos_x = 0x36b + screen_ofx;
+                                pos_y = 0xd7 - screen_ofy;
+                                zoom = 100;
+                                ofs_x = 0;
+                                ofs_y = 0;
                                 if ((app.joy & key_idx_flg_tbl[KEY_DIR_3]) != 0L)
                                 {
-                                    num8 = KEY_ALL_WORK_IDX;
+                                    zoom = KEY_ALL_WORK_IDX;
                                     num3 = get_ptn_width(app, 72);
-                                    num4 = get_ptn_height(app, 72);
-                                    num18 = (((int) num3) - ((num3 * num8) / 100)) / 2;
-                                    num19 = (((int) num4) - ((num4 * num8) / 100)) / 2;
+                                    ptn_h = get_ptn_height(app, 72);
+                                    ofs_x = (((int) num3) - ((num3 * zoom) / 100)) / 2;
+                                    ofs_y = (((int) ptn_h) - ((ptn_h * zoom) / 100)) / 2;
                                 }
-                                draw_ptn_sub2(app, 72, (num + 10) + num18, (num2 + 10) + num19, num8, num8, 0, col, 100, 0, 0, 0, 0, 0, 0);
-                                sys_key_req(KEY_DIR_3, num - 6, num2, 90, 90, 1, 2);
+                                draw_ptn_sub2(app, 72, (pos_x + 10) + ofs_x, (pos_y + 10) + ofs_y, zoom, zoom, 0, col, 100, 0, 0, 0, 0, 0, 0);
+                                sys_key_req(KEY_DIR_3, pos_x - 6, pos_y, 90, 90, 1, 2);
                             }
                             pad_chg_draw(app, col);
                         }
@@ -524,8 +524,8 @@ public partial class gameSystem
                 }
             }
         }
-        // Airship movement or a cleared num5 hides all of the return and menu buttons below.
-        if (num5 == 0 || app.air_ship_addy != 0 || (app.air_ship_obj_x != 0 || app.air_ship_obj_y != 0))
+        // Airship movement or a cleared menu_on hides all of the return and menu buttons below.
+        if (menu_on == 0 || app.air_ship_addy != 0 || (app.air_ship_obj_x != 0 || app.air_ship_obj_y != 0))
         {
             return;
         }
@@ -625,14 +625,14 @@ public partial class gameSystem
     private string get_str_large_num(GameLib app, int data, int zketa)
     {
         int index;
-        int num2 = 0;
+        int minus_flg = 0;
         StringBuilder builder = new StringBuilder();
         // data must be above int.MinValue, because negating that value leaves it negative and the
         // remainder would become a negative table index. The sign goes in front of any zero
         // padding.
         if (data < 0)
         {
-            num2 = 1;
+            minus_flg = 1;
             data *= -1;
         }
         // A do-while, so data 0 still yields one digit. Digits are produced lowest first and
@@ -657,7 +657,7 @@ public partial class gameSystem
         }
         while ((data != 0) || (zketa != 0));
 
-        if (num2 != 0)
+        if (minus_flg != 0)
         {
             if (japan)
             {
@@ -700,29 +700,29 @@ public partial class gameSystem
 
     private int get_num_keta(GameLib app, int data)
     {
-        int[] numArray = new int[] { 9, 0x63, 0x3e7, 0x270f, 0x1869f, 0xf423f };
-        int num = 0;
+        int[] keta_max_tbl = new int[] { 9, 0x63, 0x3e7, 0x270f, 0x1869f, 0xf423f };
+        int idx = 0;
         // Only the first five limits are ever compared. Anything above 99999 returns 6, and zero
         // or negative input returns 1. For example, 1234 gives 4.
-        while (num < numArray.Length - 1)
+        while (idx < keta_max_tbl.Length - 1)
         {
-            if (data <= numArray[num])
+            if (data <= keta_max_tbl[idx])
             {
-                return (num + 1);
+                return (idx + 1);
             }
-            num++;
+            idx++;
         }
-        return (num + 1);
+        return (idx + 1);
     }
 
     private void menu_ckpt_item_draw(GameLib app, int menu_item, int x, int y, int menu_item_type, int menu_item_sel, int key_req)
     {
         // Every entry is -1, so the frame step in the generic branch draws nothing. menu_item_type
         // must still be 0..5 to index it.
-        int[] numArray = new int[] { -1, -1, -1, -1, -1, -1 };
+        int[] frame_ptn_tbl = new int[] { -1, -1, -1, -1, -1, -1 };
         // One row per menu_item: unselected pattern, selected pattern, and sftKeyTbl label index
         // (-1 means none). menu_item must stay within these 35 rows.
-        int[,] numArray2 = new[, ] { 
+        int[,] item_ptn_tbl = new[, ] { 
 	                { -1, -1, 3 },
 	                { -1, -1, -1 },
 	                { 0x130, 0x130, -1 },
@@ -759,13 +759,13 @@ public partial class gameSystem
 	                { -1, -1, -1 },
 	                { -1, -1, -1 }
                 };
-        int num3;
-        int num5;
-        int num6;
+        int rgb_alpha;
+        int ptn_w;
+        int ptn_h;
         int col = 100;
-        int num4 = 100;
-        int num1 = 0;
-        int num2 = 0;
+        int zoom = 100;
+        int ofs_x = 0;
+        int ofs_y = 0;
         // This reads the cockpit fade but never steps it. cock_waku_draw has already moved
         // cock_draw_alpha this frame, so both draws use the same value.
         if (app.cock_half_wait < 0x1a)
@@ -781,18 +781,18 @@ public partial class gameSystem
         // and no pressed look.
         if ((key_req != 0) && ((app.joy & key_idx_flg_tbl[key_req]) != 0L))
         {
-            num4 = KEY_ALL_WORK_IDX;
+            zoom = KEY_ALL_WORK_IDX;
         }
         if ((menu_item == 0) || (menu_item == 3))
         {
             // soft_key_ret_hide hides the return button, including its touch area.
             if (app.soft_key_ret_hide == 0)
             {
-				if (num4 != 100) {
-					num5 = this.get_ptn_width(app, 0x45);
-					num6 = this.get_ptn_height(app, 0x45);
-					num1 = (num5 - num5 * num4 / 100) / 2;
-					num2 = (num6 - num6 * num4 / 100) / 2;
+				if (zoom != 100) {
+					ptn_w = this.get_ptn_width(app, 0x45);
+					ptn_h = this.get_ptn_height(app, 0x45);
+					ofs_x = (ptn_w - ptn_w * zoom / 100) / 2;
+					ofs_y = (ptn_h - ptn_h * zoom / 100) / 2;
 				}
                 // With sys_save[17] at 0, the tint comes from the icade colour. Battle phases 2, 6
                 // and 7 use the battle version.
@@ -800,36 +800,36 @@ public partial class gameSystem
                 {
                     if (app.battle_flg && ((app.btl_pha == 2) || (app.btl_pha == 6) || (app.btl_pha == 7)))
                     {
-                        num3 = b_icade_col_par_get();
+                        rgb_alpha = b_icade_col_par_get();
                     }
                     else
                     {
-                        num3 = icade_col_par_get();
+                        rgb_alpha = icade_col_par_get();
                     }
                 }
                 else
                 {
-                    num3 = 100;
+                    rgb_alpha = 100;
                 }
-				draw_ptn_sub2(app, 0x45, x + num1, y + num2, num4, num4, 0, 100, num3, 0, 0, 0, 0, 0, 0);
+				draw_ptn_sub2(app, 0x45, x + ofs_x, y + ofs_y, zoom, zoom, 0, 100, rgb_alpha, 0, 0, 0, 0, 0, 0);
                 // The touch area uses the unscaled size, so it does not shrink while pressed.
-                num5 = get_ptn_width(app, 0x45);
-                num6 = get_ptn_height(app, 0x45);
+                ptn_w = get_ptn_width(app, 0x45);
+                ptn_h = get_ptn_height(app, 0x45);
                 if (key_req != 0)
                 {
-                    sys_key_req(key_req, x, y, num5, num6, 1, 2);
+                    sys_key_req(key_req, x, y, ptn_w, ptn_h, 1, 2);
                 }
             }
         }
         else if (menu_item == KEY_DIR_21)
         {
-            if (num4 != 100) {
-				num5 = this.get_ptn_width(app, 0x52);
-				num6 = this.get_ptn_height(app, 0x52);
-				num1 = (num5 - num5 * num4 / 100) / 2;
-				num2 = (num6 - num6 * num4 / 100) / 2;
+            if (zoom != 100) {
+				ptn_w = this.get_ptn_width(app, 0x52);
+				ptn_h = this.get_ptn_height(app, 0x52);
+				ofs_x = (ptn_w - ptn_w * zoom / 100) / 2;
+				ofs_y = (ptn_h - ptn_h * zoom / 100) / 2;
 			}
-			draw_ptn_sub2(app, 0x52, x + 10 + num1, y + 10 + num2, num4, num4, 0, col, 100, 0, 0, 0, 0, 0, 0);
+			draw_ptn_sub2(app, 0x52, x + 10 + ofs_x, y + 10 + ofs_y, zoom, zoom, 0, col, 100, 0, 0, 0, 0, 0, 0);
             if (key_req != 0)
             {
                 sys_key_req(key_req, (x - 6), y, 90, 90, 1, 2);
@@ -837,13 +837,13 @@ public partial class gameSystem
         }
         else if (menu_item == 2)
         {
-            if (num4 != 100) {
-				num5 = this.get_ptn_width(app, numArray2[menu_item, 0]);
-				num6 = this.get_ptn_height(app, numArray2[menu_item, 0]);
-				num1 = (num5 - num5 * num4 / 100) / 2;
-				num2 = (num6 - num6 * num4 / 100) / 2;
+            if (zoom != 100) {
+				ptn_w = this.get_ptn_width(app, item_ptn_tbl[menu_item, 0]);
+				ptn_h = this.get_ptn_height(app, item_ptn_tbl[menu_item, 0]);
+				ofs_x = (ptn_w - ptn_w * zoom / 100) / 2;
+				ofs_y = (ptn_h - ptn_h * zoom / 100) / 2;
 			}
-			draw_ptn_sub2(app, numArray2[menu_item, 0], x + 10 + num1, y + 10 + num2, num4, num4, 0, col, 100, 0, 0, 0, 0, 0, 0);
+			draw_ptn_sub2(app, item_ptn_tbl[menu_item, 0], x + 10 + ofs_x, y + 10 + ofs_y, zoom, zoom, 0, col, 100, 0, 0, 0, 0, 0, 0);
             if (key_req != 0)
             {
                 sys_key_req(key_req, (x - 6), y, 90, 90, 1, 2);
@@ -851,14 +851,14 @@ public partial class gameSystem
         }
         else if (menu_item == 5)
         {
-            if (num4 != 100) {
-				num5 = this.get_ptn_width(app, numArray2[menu_item, 0]);
-				num6 = this.get_ptn_height(app, numArray2[menu_item, 0]);
-				num1 = (num5 - num5 * num4 / 100) / 2;
-				num2 = (num6 - num6 * num4 / 100) / 2;
+            if (zoom != 100) {
+				ptn_w = this.get_ptn_width(app, item_ptn_tbl[menu_item, 0]);
+				ptn_h = this.get_ptn_height(app, item_ptn_tbl[menu_item, 0]);
+				ofs_x = (ptn_w - ptn_w * zoom / 100) / 2;
+				ofs_y = (ptn_h - ptn_h * zoom / 100) / 2;
 			}
 			// This item ignores the cockpit fade and applies only the sys_save[30] percent.
-			draw_ptn_sub2(app, numArray2[menu_item, 0], x + num1, y + num2, num4, num4, 0, 100 * app.sys_save[30] / 100, 100, 0, 0, 0, 0, 0, 0);
+			draw_ptn_sub2(app, item_ptn_tbl[menu_item, 0], x + ofs_x, y + ofs_y, zoom, zoom, 0, 100 * app.sys_save[30] / 100, 100, 0, 0, 0, 0, 0, 0);
             if (key_req != 0)
             {
                 sys_key_req(key_req, x, y, 90, 90, 1, 2);
@@ -866,62 +866,62 @@ public partial class gameSystem
         }
         else if ((menu_item == 9) || (menu_item == 8))
         {
-            draw_ptn_sub2(app, numArray2[menu_item, 0], x, y, 100, 100, 0, col, 100, 0, 0, 0, 0, 0, 0);
+            draw_ptn_sub2(app, item_ptn_tbl[menu_item, 0], x, y, 100, 100, 0, col, 100, 0, 0, 0, 0, 0, 0);
             if (key_req != 0)
             {
-                sys_key_req(key_req, x, y, get_ptn_width(app, numArray2[menu_item, 0]), get_ptn_height(app, numArray2[menu_item, 0]), 1, 2);
+                sys_key_req(key_req, x, y, get_ptn_width(app, item_ptn_tbl[menu_item, 0]), get_ptn_height(app, item_ptn_tbl[menu_item, 0]), 1, 2);
             }
         }
         else if (menu_item != 1)
         {
-            num5 = 0;
-            num6 = 0;
-            if (numArray[menu_item_type] >= 0)
+            ptn_w = 0;
+            ptn_h = 0;
+            if (frame_ptn_tbl[menu_item_type] >= 0)
             {
-                draw_ptn(app, numArray[menu_item_type], x, y);
-                num5 = get_ptn_width(app, numArray[menu_item_type]);
-                num6 = get_ptn_height(app, numArray[menu_item_type]);
+                draw_ptn(app, frame_ptn_tbl[menu_item_type], x, y);
+                ptn_w = get_ptn_width(app, frame_ptn_tbl[menu_item_type]);
+                ptn_h = get_ptn_height(app, frame_ptn_tbl[menu_item_type]);
             }
             // menu_item_sel & 1 picks column 0 or 1. The hit box is sized from whichever pattern
             // was drawn last, and stays 0 by 0 if neither was drawn.
-            if (numArray2[menu_item, menu_item_sel & 1] >= 0)
+            if (item_ptn_tbl[menu_item, menu_item_sel & 1] >= 0)
             {
-                draw_ptn(app, numArray2[menu_item, menu_item_sel & 1], x, y);
-                if (numArray2[menu_item, 2] >= 0)
+                draw_ptn(app, item_ptn_tbl[menu_item, menu_item_sel & 1], x, y);
+                if (item_ptn_tbl[menu_item, 2] >= 0)
                 {
                     __setColor(app, 0xffffff);
                     setHutiColor(app, 0);
-                    drawString_sub(app, sftKeyTbl[numArray2[menu_item, 2]], x + KEY_DIR_ANA_ALL, y + KEY_DIR_14, 9);
+                    drawString_sub(app, sftKeyTbl[item_ptn_tbl[menu_item, 2]], x + KEY_DIR_ANA_ALL, y + KEY_DIR_14, 9);
                 }
-                num5 = get_ptn_width(app, numArray2[menu_item, menu_item_sel & 1]);
-                num6 = get_ptn_height(app, numArray2[menu_item, menu_item_sel & 1]);
+                ptn_w = get_ptn_width(app, item_ptn_tbl[menu_item, menu_item_sel & 1]);
+                ptn_h = get_ptn_height(app, item_ptn_tbl[menu_item, menu_item_sel & 1]);
             }
             if (key_req != 0)
             {
-                sys_key_req(key_req, x, y, num5, num6, 1, 2);
+                sys_key_req(key_req, x, y, ptn_w, ptn_h, 1, 2);
             }
         }
         else
         {
-            if (num4 != 100)
+            if (zoom != 100)
             {
-                num5 = get_ptn_width(app, 0x57);
-                num6 = get_ptn_height(app, 0x57);
-                num1 = (num5 - ((num5 * num4) / 100)) / 2;
-                num2 = (num6 - ((num6 * num4) / 100)) / 2;
+                ptn_w = get_ptn_width(app, 0x57);
+                ptn_h = get_ptn_height(app, 0x57);
+                ofs_x = (ptn_w - ((ptn_w * zoom) / 100)) / 2;
+                ofs_y = (ptn_h - ((ptn_h * zoom) / 100)) / 2;
             }
-            draw_ptn_sub2(app, 0x57, (x + 10) + num1, (y + 10) + num2, num4, num4, 0, col, 100, 0, 0, 0, 0, 0, 0);
+            draw_ptn_sub2(app, 0x57, (x + 10) + ofs_x, (y + 10) + ofs_y, zoom, zoom, 0, col, 100, 0, 0, 0, 0, 0, 0);
             // A badge is added when a trophy condition is cleared or a farm harvest is ready.
             if ((trophy_jyouken_clear_chk(app) != 0) || (farm_syuukaku_chk(app) != 0))
             {
-                if(num4 != 100)
+                if(zoom != 100)
                 {
-                    num5 = get_ptn_width(app, 0x164);
-                    num6 = get_ptn_height(app, 0x164);
-                    num1 = (num5 - ((num5 * num4) / 100))/2;
-                    num2 = (num6 - ((num6 * num4) / 100))/2;
+                    ptn_w = get_ptn_width(app, 0x164);
+                    ptn_h = get_ptn_height(app, 0x164);
+                    ofs_x = (ptn_w - ((ptn_w * zoom) / 100))/2;
+                    ofs_y = (ptn_h - ((ptn_h * zoom) / 100))/2;
                 }
-                draw_ptn_sub2(app, 0x164, ((x + 10) + num1) + KEY_DIR_27, ((y + 10) + num2) + 0x19, num4, num4, 0, col, 100, 0, 0, 0, 0, 0, 0);
+                draw_ptn_sub2(app, 0x164, ((x + 10) + ofs_x) + KEY_DIR_27, ((y + 10) + ofs_y) + 0x19, zoom, zoom, 0, col, 100, 0, 0, 0, 0, 0, 0);
             }
             // Always registers key 8 with a fixed 90 by 90 area, whatever key_req is.
             sys_key_req(8, x - 6, y, 90, 90, 1, 2);
@@ -934,23 +934,23 @@ public partial class gameSystem
     /// </summary>
     private int get_ptn_width(GameLib app, int ptn)
     {
-        int num = ptn * 4;
-        int n = (int) app.all_idx[ptn];
-        if (shared_data.all_img[n] == -1)
+        int ptn_ofs = ptn * 4;
+        int img_idx = (int) app.all_idx[ptn];
+        if (shared_data.all_img[img_idx] == -1)
         {
             return 0;
         }
-        return (int) app.all_ptn[num + 2];
+        return (int) app.all_ptn[ptn_ofs + 2];
     }
 
     private int get_ptn_height(GameLib app, int ptn)
     {
-        int num = ptn * 4;
-        int n = (int) app.all_idx[ptn];
-        if (shared_data.all_img[n] == -1)
+        int ptn_ofs = ptn * 4;
+        int img_idx = (int) app.all_idx[ptn];
+        if (shared_data.all_img[img_idx] == -1)
         {
             return 0;
         }
-        return (int) app.all_ptn[num + 3];
+        return (int) app.all_ptn[ptn_ofs + 3];
     }
 }

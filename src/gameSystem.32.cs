@@ -29,10 +29,10 @@ public partial class gameSystem
 
 	private void name_input_draw(gameSystem.GameLib app, int input_mode)
 	{
-		int num = 10;
+		int slot_max = 10;
 		if (input_mode != 0)
 		{
-			num = 18;
+			slot_max = 18;
 		}
 		this.draw_menu_back(app);
 		if (app.selGrp == 0)
@@ -54,99 +54,99 @@ public partial class gameSystem
 			// at 338.
 			app.sys_key_req_hosei_flg = 1;
 			this.setFont(0, 48);
-			int num3 = 24;
-			int num4 = 240;
+			int left_x = 24;
+			int mid_x = 240;
 			if (app.selOptSta == 0)
 			{
 				this.window_draw(app, 6, 8, 948, 74, 16, 0, 100);
-				int num5 = app.itemIdxSta;
-				for (int num6 = 0; num6 < 5; num6++)
+				int lbl_idx = app.itemIdxSta;
+				for (int row = 0; row < 5; row++)
 				{
-					for (int num7 = 0; num7 < 5; num7++)
+					for (int column = 0; column < 5; column++)
 					{
-						int num8 = 1;
-						int num9 = 1;
+						int win_mode = 1;
+						int col_num = 1;
 						int num10 = 0;
-						if (app.itemIdx == num6 * 5 + num7 && app.selGrp < 2 && app.sys_save[31] != 0)
+						if (app.itemIdx == row * 5 + column && app.selGrp < 2 && app.sys_save[31] != 0)
 						{
-							num8 |= 16384;
-							num9 = 3;
+							win_mode |= 16384;
+							col_num = 3;
 						}
-						if (num7 == 0 || num7 == 4)
+						if (column == 0 || column == 4)
 						{
-							if (num7 == 0)
+							if (column == 0)
 							{
-								if (num6 < this.name_input_str_tbl.Length)
+								if (row < this.name_input_str_tbl.Length)
 								{
 									if (num10 == 0)
 									{
-										this.window_draw(app, num3, 94 + num6 * 110, 167, 86, num8, num9, 100);
+										this.window_draw(app, left_x, 94 + row * 110, 167, 86, win_mode, col_num, 100);
 									}
 									else
 									{
-										this.window_draw(app, num3, 94 + num6 * 110, 167, 86, 1, 3, 100);
+										this.window_draw(app, left_x, 94 + row * 110, 167, 86, 1, 3, 100);
 									}
 									if (app.selGrp == 1)
 									{
 										// Touch ids are 14 plus the cell index row*5+col over the
 										// full 5x5 grid.
-										this.sys_key_req(14 + num6 * 5 + num7, num3, 94 + num6 * 110, 167, 86, 1, 2);
+										this.sys_key_req(14 + row * 5 + column, left_x, 94 + row * 110, 167, 86, 1, 2);
 									}
 									this.__setColor(app, 16777215);
-									if ((num8 & 16384) != 0)
+									if ((win_mode & 16384) != 0)
 									{
 										this.__setColor(app, 16776960);
 									}
 									if (gameSystem.japan)
 									{
-										if (this.name_input_str_tbl[num6] == "ret")
+										if (this.name_input_str_tbl[row] == "ret")
 										{
-											this.drawString_sub(app, "削除", num3 + 83, 114 + num6 * 110, 9);
+											this.drawString_sub(app, "削除", left_x + 83, 114 + row * 110, 9);
 										}
 										else
 										{
-											this.drawString_sub(app, this.name_input_str_tbl[num6], num3 + 83, 114 + num6 * 110, 9);
+											this.drawString_sub(app, this.name_input_str_tbl[row], left_x + 83, 114 + row * 110, 9);
 										}
 									}
-									else if (this.name_input_str_tbl[num6] == "ret")
+									else if (this.name_input_str_tbl[row] == "ret")
 									{
-										this.drawString_sub(app, "Delete", num3 + 83, 114 + num6 * 110, 9);
+										this.drawString_sub(app, "Delete", left_x + 83, 114 + row * 110, 9);
 									}
 									else
 									{
-										this.drawString_sub(app, this.name_input_str_tbl[num6], num3 + 83, 114 + num6 * 110, 9);
+										this.drawString_sub(app, this.name_input_str_tbl[row], left_x + 83, 114 + row * 110, 9);
 									}
 								}
 							}
-							else if (num6 < this.name_input_str2_tbl.Length)
+							else if (row < this.name_input_str2_tbl.Length)
 							{
 								// Outside Japanese mode, only row 3 of the right column is drawn.
-								if (gameSystem.japan || num6 == 3)
+								if (gameSystem.japan || row == 3)
 								{
 									if (num10 == 0)
 									{
-										this.window_draw(app, num3 + 745, 94 + num6 * 110, 167, 86, num8, num9, 100);
+										this.window_draw(app, left_x + 745, 94 + row * 110, 167, 86, win_mode, col_num, 100);
 									}
 									else
 									{
-										this.window_draw(app, num3 + 745, 94 + num6 * 110, 167, 86, 1, 3, 100);
+										this.window_draw(app, left_x + 745, 94 + row * 110, 167, 86, 1, 3, 100);
 									}
 									if (app.selGrp == 1)
 									{
-										this.sys_key_req(14 + num6 * 5 + num7, num3 + 745, 94 + num6 * 110, 167, 86, 1, 2);
+										this.sys_key_req(14 + row * 5 + column, left_x + 745, 94 + row * 110, 167, 86, 1, 2);
 									}
 									this.__setColor(app, 16777215);
-									if ((num8 & 16384) != 0)
+									if ((win_mode & 16384) != 0)
 									{
 										this.__setColor(app, 16776960);
 									}
 									// The row 3 button on the right is drawn in a muted color
 									// until name_input_end_chk is nonzero.
-									if (num6 == 3 && app.name_input_end_chk == 0)
+									if (row == 3 && app.name_input_end_chk == 0)
 									{
 										this.__setColor(app, 9737364);
 									}
-									this.drawString_sub(app, this.name_input_str2_tbl[num6], num3 + 745 + 83, 114 + num6 * 110, 9);
+									this.drawString_sub(app, this.name_input_str2_tbl[row], left_x + 745 + 83, 114 + row * 110, 9);
 								}
 							}
 						}
@@ -154,34 +154,34 @@ public partial class gameSystem
 						{
 							if (num10 == 0)
 							{
-								this.window_draw(app, num4 + (num7 - 1) * 162, 94 + num6 * 110, 155, 86, num8, num9, 100);
+								this.window_draw(app, mid_x + (column - 1) * 162, 94 + row * 110, 155, 86, win_mode, col_num, 100);
 							}
 							else
 							{
-								this.window_draw(app, num4 + (num7 - 1) * 162, 94 + num6 * 110, 155, 86, 1, 3, 100);
+								this.window_draw(app, mid_x + (column - 1) * 162, 94 + row * 110, 155, 86, 1, 3, 100);
 							}
 							if (app.selGrp == 1)
 							{
-								this.sys_key_req(14 + num6 * 5 + num7, num4 + (num7 - 1) * 162, 94 + num6 * 110, 155, 86, 1, 2);
+								this.sys_key_req(14 + row * 5 + column, mid_x + (column - 1) * 162, 94 + row * 110, 155, 86, 1, 2);
 							}
-							int num11 = (int)app.name_input_mode;
+							int tbl_idx = (int)app.name_input_mode;
 							// In mode 5, the first page shows the labels of table 3.
 							if ((int)app.name_input_mode == 5 && app.selOptSta == 0)
 							{
-								num11 = 3;
+								tbl_idx = 3;
 							}
-							if (num5 < this.name_input_btn_str_tbl[num11].Length)
+							if (lbl_idx < this.name_input_btn_str_tbl[tbl_idx].Length)
 							{
 								this.__setColor(app, 16777215);
-								if ((num8 & 16384) != 0)
+								if ((win_mode & 16384) != 0)
 								{
 									this.__setColor(app, 16776960);
 								}
-								this.drawString_sub(app, this.name_input_btn_str_tbl[num11][num5], num4 + 77 + (num7 - 1) * 162, 114 + num6 * 110, 9);
+								this.drawString_sub(app, this.name_input_btn_str_tbl[tbl_idx][lbl_idx], mid_x + 77 + (column - 1) * 162, 114 + row * 110, 9);
 							}
 							// The three middle columns of each row take consecutive labels
 							// starting at itemIdxSta, which is 15 labels per page.
-							num5++;
+							lbl_idx++;
 						}
 					}
 				}
@@ -194,7 +194,7 @@ public partial class gameSystem
 					{
 						if (j == 0 && i < 3)
 						{
-							this.window_draw(app, num3, 94 + i * 110, 167, 86, 1, 1, 100);
+							this.window_draw(app, left_x, 94 + i * 110, 167, 86, 1, 1, 100);
 							if (i < this.name_input_str_tbl.Length)
 							{
 								this.__setColor(app, 16777215);
@@ -202,30 +202,30 @@ public partial class gameSystem
 								{
 									if (this.name_input_str_tbl[i] == "ret")
 									{
-										this.drawString_sub(app, "削除", num3 + 30, 104 + i * 110, 8);
+										this.drawString_sub(app, "削除", left_x + 30, 104 + i * 110, 8);
 									}
 									else
 									{
-										this.drawString_sub(app, this.name_input_str_tbl[i], num3 + 83, 114 + i * 110, 1);
+										this.drawString_sub(app, this.name_input_str_tbl[i], left_x + 83, 114 + i * 110, 1);
 									}
 								}
 								else if (this.name_input_str_tbl[i] == "ret")
 								{
-									this.drawString_sub(app, "Delete", num3 + 30, 104 + i * 110, 8);
+									this.drawString_sub(app, "Delete", left_x + 30, 104 + i * 110, 8);
 								}
 								else
 								{
-									this.drawString_sub(app, this.name_input_str_tbl[i], num3 + 83, 114 + i * 110, 1);
+									this.drawString_sub(app, this.name_input_str_tbl[i], left_x + 83, 114 + i * 110, 1);
 								}
 							}
 						}
 						else if (i == 0)
 						{
-							this.window_draw(app, num3 + 745, 94 + i * 110, 167, 86, 1, 1, 100);
+							this.window_draw(app, left_x + 745, 94 + i * 110, 167, 86, 1, 1, 100);
 							if (i < this.name_input_str2_tbl.Length)
 							{
 								this.__setColor(app, 16777215);
-								this.drawString_sub(app, this.name_input_str2_tbl[i], num3 + 745 + 83, 114 + i * 110, 1);
+								this.drawString_sub(app, this.name_input_str2_tbl[i], left_x + 745 + 83, 114 + i * 110, 1);
 							}
 						}
 					}
@@ -236,85 +236,85 @@ public partial class gameSystem
 				this.window_draw(app, 6, 8, 948, 74, 16, 0, 100);
 				for (int k = 0; k < 4; k++)
 				{
-					int num8 = 1;
-					int num9 = 1;
+					int win_mode = 1;
+					int col_num = 1;
 					int num10 = 0;
 					if ((int)app.selUse == k && app.genFlg != 0 && app.sys_save[31] != 0)
 					{
-						num9 = 3;
-						num8 |= 16384;
+						col_num = 3;
+						win_mode |= 16384;
 					}
-					int num6;
-					int num14;
+					int row;
+					int btn_x;
 					// The first three option buttons go in rows 1 to 3 of the right column. The
 					// fourth goes in row 3 on the left.
 					if (k < 3)
 					{
-						num6 = k + 1;
-						num14 = num3 + 745;
+						row = k + 1;
+						btn_x = left_x + 745;
 					}
 					else
 					{
-						num6 = 3;
-						num14 = num3;
+						row = 3;
+						btn_x = left_x;
 					}
 					if (num10 == 0)
 					{
-						this.window_draw(app, num14, 94 + num6 * 110, 167, 86, num8, num9, 100);
+						this.window_draw(app, btn_x, 94 + row * 110, 167, 86, win_mode, col_num, 100);
 					}
 					else
 					{
-						this.window_draw(app, num14, 94 + num6 * 110, 167, 86, 1, 3, 100);
+						this.window_draw(app, btn_x, 94 + row * 110, 167, 86, 1, 3, 100);
 					}
 					this.__setColor(app, 16777215);
-					if ((num8 & 16384) != 0)
+					if ((win_mode & 16384) != 0)
 					{
 						this.__setColor(app, 16776960);
 					}
-					this.drawString_sub(app, this.name_input_str3_tbl[k], num14 + 83, 114 + num6 * 110, 9);
+					this.drawString_sub(app, this.name_input_str3_tbl[k], btn_x + 83, 114 + row * 110, 9);
 					if (app.selGrp == 1)
 					{
-						this.sys_key_req(14 + k, num14, 94 + num6 * 110, 167, 86, 1, 2);
+						this.sys_key_req(14 + k, btn_x, 94 + row * 110, 167, 86, 1, 2);
 					}
 				}
-				int num12 = (int)app.selSys;
+				int lbl_idx = (int)app.selSys;
 				for (int l = 0; l < 5; l++)
 				{
 					for (int m = 0; m < 3; m++)
 					{
-						int num8 = 1;
-						int num9 = 1;
+						int win_mode = 1;
+						int col_num = 1;
 						int num10 = 0;
 						if (app.itemIdx == l * 3 + m && app.selGrp < 2 && app.genFlg == 0 && app.sys_save[31] != 0)
 						{
-							num8 |= 16384;
-							num9 = 3;
+							win_mode |= 16384;
+							col_num = 3;
 						}
 						if (num10 == 0)
 						{
-							this.window_draw(app, num4 + m * 162, 94 + l * 110, 155, 86, num8, num9, 100);
+							this.window_draw(app, mid_x + m * 162, 94 + l * 110, 155, 86, win_mode, col_num, 100);
 						}
 						else
 						{
-							this.window_draw(app, num4 + m * 162, 94 + l * 110, 155, 86, 1, 3, 100);
+							this.window_draw(app, mid_x + m * 162, 94 + l * 110, 155, 86, 1, 3, 100);
 						}
 						if (app.selGrp == 1)
 						{
 							// Grid cells use touch ids from 18 upward, so they do not overlap ids
 							// 14 to 17 of the option buttons.
-							this.sys_key_req(18 + l * 3 + m, num4 + m * 162, 94 + l * 110, 155, 86, 1, 2);
+							this.sys_key_req(18 + l * 3 + m, mid_x + m * 162, 94 + l * 110, 155, 86, 1, 2);
 						}
 						// The label table is picked by name_input_mode plus selOpt.
-						if (num12 < this.name_input_btn_str_tbl[(int)app.name_input_mode + (int)app.selOpt].Length)
+						if (lbl_idx < this.name_input_btn_str_tbl[(int)app.name_input_mode + (int)app.selOpt].Length)
 						{
 							this.__setColor(app, 16777215);
-							if ((num8 & 16384) != 0)
+							if ((win_mode & 16384) != 0)
 							{
 								this.__setColor(app, 16776960);
 							}
-							this.drawString_sub(app, this.name_input_btn_str_tbl[(int)app.name_input_mode + (int)app.selOpt][num12], num4 + 77 + m * 162, 114 + l * 110, 9);
+							this.drawString_sub(app, this.name_input_btn_str_tbl[(int)app.name_input_mode + (int)app.selOpt][lbl_idx], mid_x + 77 + m * 162, 114 + l * 110, 9);
 						}
-						num12++;
+						lbl_idx++;
 					}
 				}
 			}
@@ -331,15 +331,15 @@ public partial class gameSystem
 			}
 			// Centers the name row by assuming 12 pixels per slot. With 10 slots it starts at x
 			// 420, with 18 slots at x 372.
-			int num13 = 480 - 24 * num / 4;
-			for (int n = 0; n < num; n++)
+			int name_x = 480 - 24 * slot_max / 4;
+			for (int n = 0; n < slot_max; n++)
 			{
 				this.__setColor(app, 16777215);
 				// The cursor block shows for 10 ticks and hides for 10. While it shows, the color
 				// switches to 0 so the character drawn over it stays readable.
 				if ((int)app.name_input_idx == n && app.sysTim / 10 % 2 == 0)
 				{
-					this.drawString_sub(app, "■", num13, 46, 8);
+					this.drawString_sub(app, "■", name_x, 46, 8);
 					this.__setColor(app, 0);
 				}
 				// A value of -1 marks an empty slot. Nothing is drawn for it and x does not
@@ -347,15 +347,15 @@ public partial class gameSystem
 				if (app.input_name[n] != -1)
 				{
 					string text = this.name_str_tbl[(int)app.input_name[n]].ToString();
-					this.drawString_sub(app, text, num13, 46, 8);
+					this.drawString_sub(app, text, name_x, 46, 8);
 					// Characters with index 67 or above take two slots in input_name, so the
-					// second slot is skipped. name_input_idx and num still count slots, not
+					// second slot is skipped. name_input_idx and slot_max still count slots, not
 					// characters.
 					if (app.input_name[n] >= 67)
 					{
 						n++;
 					}
-					num13 += this.get_str_width(text);
+					name_x += this.get_str_width(text);
 				}
 			}
 			app.sys_key_req_hosei_flg = 0;
@@ -411,8 +411,8 @@ public partial class gameSystem
 	/// </summary>
 	private int get_input_info(gameSystem.GameLib app, int moji_idx, out int btn_pos)
 	{
-		int num = 0;
-		int[] array = new int[]
+		int grp = 0;
+		int[] grp_end_tbl = new int[]
 		{
 			26,
 			52,
@@ -421,9 +421,9 @@ public partial class gameSystem
 			277,
 			9999
 		};
-		int num2 = array.Length;
+		int cnt = grp_end_tbl.Length;
 		int i;
-		for (i = 0; i < num2; i++)
+		for (i = 0; i < cnt; i++)
 		{
 			// Indices 229 to 252 belong to group 0 and 253 to 276 to group 1, even though the
 			// thresholds would put them in group 4. For example, 30 gives group 1, 240 gives group
@@ -436,29 +436,29 @@ public partial class gameSystem
 			{
 				break;
 			}
-			if (moji_idx < array[i])
+			if (moji_idx < grp_end_tbl[i])
 			{
 				break;
 			}
 		}
-		num = i;
+		grp = i;
 		btn_pos = -1;
-		switch (num)
+		switch (grp)
 		{
 		// Searches every button in the group for moji_idx and stores the first button that
-		// contains it. Setting i to num2 ends the outer loop after that match.
+		// contains it. Setting i to cnt ends the outer loop after that match.
 		default:
 		{
-			num2 = this.name_input_btn_tbl[num].Length;
-			for (i = 0; i < num2; i++)
+			cnt = this.name_input_btn_tbl[grp].Length;
+			for (i = 0; i < cnt; i++)
 			{
-				int num3 = this.name_input_btn_tbl[num][i].Length;
-				for (int j = 0; j < num3; j++)
+				int moji_cnt = this.name_input_btn_tbl[grp][i].Length;
+				for (int j = 0; j < moji_cnt; j++)
 				{
-					if ((int)this.name_input_btn_tbl[num][i][j] == moji_idx)
+					if ((int)this.name_input_btn_tbl[grp][i][j] == moji_idx)
 					{
 						btn_pos = i;
-						i = num2;
+						i = cnt;
 						break;
 					}
 				}
@@ -470,7 +470,7 @@ public partial class gameSystem
 		case 5:
 			break;
 		}
-		return num;
+		return grp;
 	}
 
 	private int get_char_to_idx(char moji)
@@ -486,7 +486,7 @@ public partial class gameSystem
 	private void tougijyou_ctrl(gameSystem.GameLib app)
 	{
 		int num = 0;
-		bool flag = false;
+		bool decide_flg = false;
 		app.cptDrw |= 262144;
 		if (app.selGrp == 0)
 		{
@@ -506,12 +506,12 @@ public partial class gameSystem
 					}
 					else
 					{
-						flag = true;
+						decide_flg = true;
 					}
 				}
 				else
 				{
-					flag = true;
+					decide_flg = true;
 				}
 			}
 			if ((app.joyTrg & 256L) != 0L)
@@ -524,7 +524,7 @@ public partial class gameSystem
 				app.scr_hensu[277] = 0;
 				app.not_flip_cnt = 1;
 			}
-			else if ((app.joyTrg & 1024L) != 0L || flag)
+			else if ((app.joyTrg & 1024L) != 0L || decide_flg)
 			{
 				// Contest 0 is always open. Contest n needs flag 122+(n-1)*3, so contest 2 needs
 				// flag 125.
@@ -555,7 +555,7 @@ public partial class gameSystem
 				}
 				else
 				{
-					flag = true;
+					decide_flg = true;
 				}
 			}
 			if ((app.joyTrg & 256L) != 0L)
@@ -571,7 +571,7 @@ public partial class gameSystem
 				}
 				this.sel_ctrl_init(app, 1, app.selEqu, num);
 			}
-			else if ((app.joyTrg & 1024L) != 0L || flag)
+			else if ((app.joyTrg & 1024L) != 0L || decide_flg)
 			{
 				// Tier 0 is always open. Tier m of contest e needs flag 120+e*3+m-1, so contest 1
 				// tier 2 needs flag 124.
@@ -616,15 +616,15 @@ public partial class gameSystem
 					}
 					else
 					{
-						flag = true;
+						decide_flg = true;
 					}
 				}
 				else
 				{
-					flag = true;
+					decide_flg = true;
 				}
 			}
-			if ((app.joyTrg & 256L) != 0L || (app.joyTrg & 1024L) != 0L || flag)
+			if ((app.joyTrg & 256L) != 0L || (app.joyTrg & 1024L) != 0L || decide_flg)
 			{
 				if ((app.joyTrg & 256L) != 0L)
 				{
