@@ -62,11 +62,11 @@ public partial class gameSystem
 			// Renderer.materials hands back per-renderer material instances, so other objects
 			// sharing the material are not tinted.
 			Renderer[] componentsInChildren = obj.GetComponentsInChildren<Renderer>();
-			int num;
+			int mat_num;
 			for (int i = 0; i < componentsInChildren.Length; i++)
 			{
-				num = componentsInChildren[i].materials.Length;
-				for (int j = 0; j < num; j++)
+				mat_num = componentsInChildren[i].materials.Length;
+				for (int j = 0; j < mat_num; j++)
 				{
 					componentsInChildren[i].materials[j].color = col;
 				}
@@ -84,14 +84,14 @@ public partial class gameSystem
 		if (obj != null)
 		{
 			Renderer[] componentsInChildren = obj.GetComponentsInChildren<Renderer>();
-			int num;
+			int mat_num;
 			for (int i = 0; i < componentsInChildren.Length; i++)
 			{
 				// Only renderers whose GameObject name matches exactly are coloured.
 				if (ren_name == componentsInChildren[i].name)
 				{
-					num = componentsInChildren[i].materials.Length;
-					for (int j = 0; j < num; j++)
+					mat_num = componentsInChildren[i].materials.Length;
+					for (int j = 0; j < mat_num; j++)
 					{
 						componentsInChildren[i].materials[j].color = col;
 					}
@@ -129,8 +129,8 @@ public partial class gameSystem
 	private void M_animate2_sub(int cobj_num, int time, bool loop)
 	{
 		// Times count at 60 per second, so 90 becomes 1.5 s.
-		float time2 = (float)time / 60f;
-		this.g3d_animation(GSYS.cobj_data_obj[cobj_num], time2, loop);
+		float time_sec = (float)time / 60f;
+		this.g3d_animation(GSYS.cobj_data_obj[cobj_num], time_sec, loop);
 	}
 
 	private void draw3d_start_sub(int x, int y, int w, int h, float c_near, float c_far)
@@ -167,12 +167,12 @@ public partial class gameSystem
 			// The counter divided by two gives phases 0 to 3 on an eight-frame cycle. Phases 0 and
 			// 2 offset the camera; 1 and 3 leave it as given. The offsets add to the passed
 			// vector, so they never accumulate.
-			int num = this.cam_shake_time / 2 & 3;
-			if (num == 0)
+			int shake_pha = this.cam_shake_time / 2 & 3;
+			if (shake_pha == 0)
 			{
 				cam_vec.y += 0.1f;
 			}
-			else if (num == 2)
+			else if (shake_pha == 2)
 			{
 				cam_vec.x += 0.2f;
 				cam_vec.y -= 0.1f;
@@ -181,14 +181,14 @@ public partial class gameSystem
 		}
 		else if (this.cam_shake_time2 != 0)
 		{
-			int num2 = this.cam_shake_time2 & 2;
+			int shake_pha = this.cam_shake_time2 & 2;
 			// cam_shake_time2 counts down to zero, and the shake stops there.
-			if (num2 == 0)
+			if (shake_pha == 0)
 			{
 				cam_vec.y += 0.01f;
 				cam_vec.x += 0.01f;
 			}
-			else if (num2 == 1)
+			else if (shake_pha == 1)
 			{
 				cam_vec.x -= 0.01f;
 				cam_vec.y -= 0.01f;
@@ -204,21 +204,21 @@ public partial class gameSystem
 		// (0.667) on a 1280x960 view (0.75), the viewport becomes 0.889 high at y 0.056, with bars
 		// above and below. On a 2340x1080 view (0.462) it becomes 0.692 wide at x 0.154, with bars
 		// at the sides.
-		float num = (float)this.screen_height / (float)this.screen_width;
+		float scr_aspect = (float)this.screen_height / (float)this.screen_width;
 		// Reset to the full rect first so pixelHeight and pixelWidth measure the whole display,
 		// not the previous frame's letterboxed viewport.
 		gcam.GetComponent<Camera>().rect = new Rect(0f, 0f, 1f, 1f);
-		float num2 = (float)gcam.GetComponent<Camera>().pixelHeight / (float)gcam.GetComponent<Camera>().pixelWidth;
-		float num3;
-		if (num > num2)
+		float cam_aspect = (float)gcam.GetComponent<Camera>().pixelHeight / (float)gcam.GetComponent<Camera>().pixelWidth;
+		float view_size;
+		if (scr_aspect > cam_aspect)
 		{
-			num3 = num2 / num;
-			gcam.GetComponent<Camera>().rect = new Rect((1f - num3) * 0.5f, 0f, num3, 1f);
+			view_size = cam_aspect / scr_aspect;
+			gcam.GetComponent<Camera>().rect = new Rect((1f - view_size) * 0.5f, 0f, view_size, 1f);
 		}
 		else
 		{
-			num3 = num / num2;
-			gcam.GetComponent<Camera>().rect = new Rect(0f, (1f - num3) * 0.5f, 1f, num3);
+			view_size = scr_aspect / cam_aspect;
+			gcam.GetComponent<Camera>().rect = new Rect(0f, (1f - view_size) * 0.5f, 1f, view_size);
 		}
 	}
 
@@ -335,15 +335,15 @@ public partial class gameSystem
 		{
 			this.icade_key_event_chk();
 		}
-		int num3 = 0;
-		int num4 = 0;
+		int pos_x = 0;
+		int pos_y = 0;
 		if (num == 0)
 		{
-			int num5 = Input.touchCount;
+			int touch_num = Input.touchCount;
 			// Only three pointer slots exist; further touches are ignored.
-			if (num5 > 3)
+			if (touch_num > 3)
 			{
-				num5 = 3;
+				touch_num = 3;
 			}
 			for (int i = 0; i < Input.touchCount; i++)
 			{
@@ -352,27 +352,27 @@ public partial class gameSystem
 					break;
 				}
 				Touch touch = Input.GetTouch(i);
-				num3 = (int)touch.position.x;
-				num4 = (int)touch.position.y;
+				pos_x = (int)touch.position.x;
+				pos_y = (int)touch.position.y;
 				// Unity gives touch positions from the bottom-left; this flips y to count from the
 				// top.
-				num4 = camera.pixelHeight - num4;
+				pos_y = camera.pixelHeight - pos_y;
 				if (this.screen_rotate != 0)
 				{
 					// A rotated screen mirrors both axes.
-					num3 = camera.pixelWidth - num3;
-					num4 = camera.pixelHeight - num4;
+					pos_x = camera.pixelWidth - pos_x;
+					pos_y = camera.pixelHeight - pos_y;
 				}
 				// Screen pixels become logical coordinates. With view_x 80 and view_scale 2, pixel
 				// x 1040 becomes 480.
-				this.key_newx[i] = (int)(((float)num3 - view_x) / view_scale);
-				this.key_newy[i] = (int)(((float)num4 - view_y) / view_scale);
-				int num6 = 0;
-				int num7 = 80;
+				this.key_newx[i] = (int)(((float)pos_x - view_x) / view_scale);
+				this.key_newy[i] = (int)(((float)pos_y - view_y) / view_scale);
+				int ptr_ofs = 0;
+				int ptr_ofs_add = 80;
 				if (touch.phase != TouchPhase.Moved)
 				{
-					num6 = KEY_DIR_12;
-					num7 = KEY_DIR_12;
+					ptr_ofs = KEY_DIR_12;
+					ptr_ofs_add = KEY_DIR_12;
 				}
 				if (gameLibWork.sys_save[KEY_DIR_4] == 0)
 				{
@@ -381,12 +381,12 @@ public partial class gameSystem
 					this.key_newidx[i] = touch.fingerId;
 					if (this.key_newidx[i] >= 3)
 					{
-						int num8 = 1;
+						int ofs_mul = 1;
 						this.key_newidx[i] = -1;
-						while (this.key_newidx[i] == -1 && num8 < 3)
+						while (this.key_newidx[i] == -1 && ofs_mul < 3)
 						{
-							this.key_newidx[i] = this.getPointerId(this.key_newx[i], this.key_newy[i], num6 * num8, num7 * num8);
-							num8++;
+							this.key_newidx[i] = this.getPointerId(this.key_newx[i], this.key_newy[i], ptr_ofs * ofs_mul, ptr_ofs_add * ofs_mul);
+							ofs_mul++;
 						}
 					}
 					if (this.key_newidx[i] == -1)
@@ -396,10 +396,10 @@ public partial class gameSystem
 				}
 				else
 				{
-					this.key_newidx[i] = this.getPointerId(this.key_newx[i], this.key_newy[i], num6, num7);
+					this.key_newidx[i] = this.getPointerId(this.key_newx[i], this.key_newy[i], ptr_ofs, ptr_ofs_add);
 				}
 			}
-			for (int i = 0; i < num5; i++)
+			for (int i = 0; i < touch_num; i++)
 			{
 				int index = i;
 				Touch touch = Input.GetTouch(i);
@@ -412,12 +412,12 @@ public partial class gameSystem
 					{
 						this.key_flgp[j] = 0;
 					}
-					for (int j = 0; j < num5; j++)
+					for (int j = 0; j < touch_num; j++)
 					{
-						num3 = this.key_newx[j];
-						num4 = this.key_newy[j];
-						int num9 = this.key_newidx[j];
-						if (num9 != -1)
+						pos_x = this.key_newx[j];
+						pos_y = this.key_newy[j];
+						int ptr_idx = this.key_newidx[j];
+						if (ptr_idx != -1)
 						{
 							this.key_flgp[j] = 1;
 						}
@@ -441,7 +441,7 @@ public partial class gameSystem
 					{
 						if (gameLibWork.sys_save[KEY_DIR_MENU] != 0 && admob_show_interstitial_flg == 0 && cb_show_interstitial_flg == 0)
 						{
-							Glb.Wk.touch_particle.make_particle(num3, num4);
+							Glb.Wk.touch_particle.make_particle(pos_x, pos_y);
 						}
 						this.set_touch_pos(this.key_newidx[i], this.key_newx[i], this.key_newy[i]);
 						if (touch.phase == TouchPhase.Began)
@@ -454,22 +454,22 @@ public partial class gameSystem
 				case TouchPhase.Ended:
 				case TouchPhase.Canceled:
 				{
-					int num10 = num5;
+					int keep_touch_num = touch_num;
 					// When the counted down events cover all current touches, every flagged slot
-					// still holding a position gets an up event at its last position, and num5
-					// shrinks. num10 restores num5 for the move loop below.
-					if (sys_key_old_cnt >= num5)
+					// still holding a position gets an up event at its last position, and touch_num
+					// shrinks. keep_touch_num restores touch_num for the move loop below.
+					if (sys_key_old_cnt >= touch_num)
 					{
 						for (int j = 0; j < 3; j++)
 						{
 							this.key_flgp[j] = 1;
 						}
-						for (int j = 0; j < num5; j++)
+						for (int j = 0; j < touch_num; j++)
 						{
-							num3 = this.key_newx[j];
-							num4 = this.key_newy[j];
-							int num9 = this.key_newidx[j];
-							if (num9 != -1)
+							pos_x = this.key_newx[j];
+							pos_y = this.key_newy[j];
+							int ptr_idx = this.key_newidx[j];
+							if (ptr_idx != -1)
 							{
 								this.key_flgp[j] = 0;
 							}
@@ -483,21 +483,21 @@ public partial class gameSystem
 							if (this.key_flgp[j] != 0 && this.key_newidx[j] != -1 && old_mv_x[this.key_newidx[j]] != -1)
 							{
 								this.onTouchEventSub(this.key_newidx[j], old_mv_x[this.key_newidx[j]], old_mv_y[this.key_newidx[j]], 1);
-								num5--;
+								touch_num--;
 							}
 						}
 					}
 					else
 					{
-						int num9 = this.key_newidx[index];
-						if (num9 != -1 && old_mv_x[num9] != -1)
+						int ptr_idx = this.key_newidx[index];
+						if (ptr_idx != -1 && old_mv_x[ptr_idx] != -1)
 						{
-							this.onTouchEventSub(num9, old_mv_x[num9], old_mv_y[num9], 1);
+							this.onTouchEventSub(ptr_idx, old_mv_x[ptr_idx], old_mv_y[ptr_idx], 1);
 						}
 					}
 					this.set_last_touch_pos(this.key_newidx[i], this.key_newx[i], this.key_newy[i]);
-					sys_key_old_cnt = num5;
-					num5 = num10;
+					sys_key_old_cnt = touch_num;
+					touch_num = keep_touch_num;
 					break;
 				}
 				}
@@ -507,25 +507,25 @@ public partial class gameSystem
 				{
 					index = -1;
 				}
-				for (int j = 0; j < num5; j++)
+				for (int j = 0; j < touch_num; j++)
 				{
 					if (this.key_newidx[j] != -1)
 					{
-						num3 = this.key_newx[j];
-						num4 = this.key_newy[j];
-						int num9 = this.key_newidx[j];
+						pos_x = this.key_newx[j];
+						pos_y = this.key_newy[j];
+						int ptr_idx = this.key_newidx[j];
 						if (j != index)
 						{
-							if (old_mv_x[num9] != -1)
+							if (old_mv_x[ptr_idx] != -1)
 							{
-								if (old_mv_x[num9] != num3 || old_mv_y[num9] != num4 || touch.phase == TouchPhase.Moved)
+								if (old_mv_x[ptr_idx] != pos_x || old_mv_y[ptr_idx] != pos_y || touch.phase == TouchPhase.Moved)
 								{
-									this.onTouchEventSub(num9, num3, num4, 2);
+									this.onTouchEventSub(ptr_idx, pos_x, pos_y, 2);
 									if (j < 2)
 									{
 										if (gameLibWork.sys_save[KEY_DIR_MENU] != 0 && admob_show_interstitial_flg == 0 && cb_show_interstitial_flg == 0)
 										{
-											Glb.Wk.touch_particle.make_particle(num3, num4);
+											Glb.Wk.touch_particle.make_particle(pos_x, pos_y);
 										}
 										this.set_touch_pos(this.key_newidx[j], this.key_newx[j], this.key_newy[j]);
 									}
@@ -537,22 +537,22 @@ public partial class gameSystem
 			}
 			if (Input.touchCount >= 2)
 			{
-				Touch touch2 = Input.GetTouch(0);
-				Touch touch3 = Input.GetTouch(1);
-				this.pinch_dist = Vector2.Distance(touch2.position, touch3.position);
+				Touch touch0 = Input.GetTouch(0);
+				Touch touch1 = Input.GetTouch(1);
+				this.pinch_dist = Vector2.Distance(touch0.position, touch1.position);
 				// 9999 means "no baseline distance yet". A pinch starts only after the distance
 				// moves more than 50 pixels from the baseline; after that each frame's change
 				// gives 3 (over +3), 2 (under -3) or 1.
 				if (this.pinch_old_dist != 9999f)
 				{
-					float num11 = this.pinch_dist - this.pinch_old_dist;
+					float dist_add = this.pinch_dist - this.pinch_old_dist;
 					if (this.pinch_flg == 0)
 					{
-						if (num11 < 0f)
+						if (dist_add < 0f)
 						{
-							num11 *= -1f;
+							dist_add *= -1f;
 						}
-						if (num11 > 50f)
+						if (dist_add > 50f)
 						{
 							this.pinch_flg = 1;
 							// Touch positions are cleared when a pinch starts and again when it
@@ -560,11 +560,11 @@ public partial class gameSystem
 							this.touch_pos_clr();
 						}
 					}
-					else if (num11 > 3f)
+					else if (dist_add > 3f)
 					{
 						this.pinch_flg = 3;
 					}
-					else if (num11 < -3f)
+					else if (dist_add < -3f)
 					{
 						this.pinch_flg = 2;
 					}
@@ -593,35 +593,35 @@ public partial class gameSystem
 		else if (Input.GetMouseButtonDown(0) || Input.GetMouseButtonUp(0) || Input.GetMouseButton(0))
 		{
 			int index = 0;
-			int num5 = 1;
-			int num6 = 0;
-			int num7 = 80;
+			int touch_num = 1;
+			int ptr_ofs = 0;
+			int ptr_ofs_add = 80;
 			if (!Input.GetMouseButton(0))
 			{
-				num6 = KEY_DIR_12;
-				num7 = KEY_DIR_12;
+				ptr_ofs = KEY_DIR_12;
+				ptr_ofs_add = KEY_DIR_12;
 			}
-			num3 = (int)Input.mousePosition.x;
-			num4 = (int)Input.mousePosition.y;
-			num4 = camera.pixelHeight - num4;
+			pos_x = (int)Input.mousePosition.x;
+			pos_y = (int)Input.mousePosition.y;
+			pos_y = camera.pixelHeight - pos_y;
 			if (this.screen_rotate != 0)
 			{
-				num3 = camera.pixelWidth - num3;
-				num4 = camera.pixelHeight - num4;
+				pos_x = camera.pixelWidth - pos_x;
+				pos_y = camera.pixelHeight - pos_y;
 			}
-			this.key_newx[index] = (int)(((float)num3 - view_x) / view_scale);
-			this.key_newy[index] = (int)(((float)num4 - view_y) / view_scale);
+			this.key_newx[index] = (int)(((float)pos_x - view_x) / view_scale);
+			this.key_newy[index] = (int)(((float)pos_y - view_y) / view_scale);
 			if (gameLibWork.sys_save[KEY_DIR_4] == 0)
 			{
 				this.key_newidx[index] = 0;
 				if (this.key_newidx[index] >= 3)
 				{
-					this.key_newidx[index] = this.getPointerId(this.key_newx[index], this.key_newy[index], num6, num7);
+					this.key_newidx[index] = this.getPointerId(this.key_newx[index], this.key_newy[index], ptr_ofs, ptr_ofs_add);
 				}
 			}
 			else
 			{
-				this.key_newidx[index] = this.getPointerId(this.key_newx[index], this.key_newy[index], num6, num7);
+				this.key_newidx[index] = this.getPointerId(this.key_newx[index], this.key_newy[index], ptr_ofs, ptr_ofs_add);
 			}
 			if (Input.GetMouseButtonDown(0) || Input.GetMouseButton(0))
 			{
@@ -629,14 +629,14 @@ public partial class gameSystem
 				{
 					this.key_flgp[k] = 0;
 				}
-				for (int j = 0; j < num5; j++)
+				for (int j = 0; j < touch_num; j++)
 				{
-					num3 = this.key_newx[j];
-					num4 = this.key_newy[j];
-					int num9 = this.key_newidx[j];
-					if (num9 != -1)
+					pos_x = this.key_newx[j];
+					pos_y = this.key_newy[j];
+					int ptr_idx = this.key_newidx[j];
+					if (ptr_idx != -1)
 					{
-						this.key_flgp[num9] = 1;
+						this.key_flgp[ptr_idx] = 1;
 					}
 				}
 				if (sys_key_old_cnt < 0L)
@@ -653,7 +653,7 @@ public partial class gameSystem
 				}
 				if (gameLibWork.sys_save[KEY_DIR_MENU] != 0 && admob_show_interstitial_flg == 0 && cb_show_interstitial_flg == 0)
 				{
-					Glb.Wk.touch_particle.make_particle(num3, num4);
+					Glb.Wk.touch_particle.make_particle(pos_x, pos_y);
 				}
 				this.set_touch_pos(this.key_newidx[0], this.key_newx[0], this.key_newy[0]);
 				if (Input.GetMouseButtonDown(0))
@@ -663,21 +663,21 @@ public partial class gameSystem
 			}
 			else if (Input.GetMouseButtonUp(0))
 			{
-				int num10 = num5;
-				if (sys_key_old_cnt >= num5)
+				int keep_touch_num = touch_num;
+				if (sys_key_old_cnt >= touch_num)
 				{
 					for (int k = 0; k < 3; k++)
 					{
 						this.key_flgp[k] = 1;
 					}
-					for (int j = 0; j < num5; j++)
+					for (int j = 0; j < touch_num; j++)
 					{
-						num3 = this.key_newx[j];
-						num4 = this.key_newy[j];
-						int num9 = this.key_newidx[j];
-						if (num9 != -1)
+						pos_x = this.key_newx[j];
+						pos_y = this.key_newy[j];
+						int ptr_idx = this.key_newidx[j];
+						if (ptr_idx != -1)
 						{
-							this.key_flgp[num9] = 0;
+							this.key_flgp[ptr_idx] = 0;
 						}
 					}
 					if (this.key_newidx[index] != -1)
@@ -689,40 +689,40 @@ public partial class gameSystem
 						if (this.key_flgp[k] != 0 && old_mv_x[k] != -1)
 						{
 							this.onTouchEventSub(k, old_mv_x[k], old_mv_y[k], 1);
-							num5--;
+							touch_num--;
 						}
 					}
 				}
 				else
 				{
-					int num9 = this.key_newidx[index];
-					if (num9 != -1 && old_mv_x[num9] != -1)
+					int ptr_idx = this.key_newidx[index];
+					if (ptr_idx != -1 && old_mv_x[ptr_idx] != -1)
 					{
-						this.onTouchEventSub(num9, old_mv_x[num9], old_mv_y[num9], 1);
+						this.onTouchEventSub(ptr_idx, old_mv_x[ptr_idx], old_mv_y[ptr_idx], 1);
 					}
 				}
 				this.set_last_touch_pos(this.key_newidx[0], this.key_newx[0], this.key_newy[0]);
-				sys_key_old_cnt = num5;
-				num5 = num10;
+				sys_key_old_cnt = touch_num;
+				touch_num = keep_touch_num;
 			}
 			if (Input.GetMouseButton(0))
 			{
 				index = -1;
 			}
-			for (int j = 0; j < num5; j++)
+			for (int j = 0; j < touch_num; j++)
 			{
 				if (this.key_newidx[j] != -1)
 				{
-					num3 = this.key_newx[j];
-					num4 = this.key_newy[j];
-					int num9 = this.key_newidx[j];
+					pos_x = this.key_newx[j];
+					pos_y = this.key_newy[j];
+					int ptr_idx = this.key_newidx[j];
 					if (j != index)
 					{
-						if (old_mv_x[num9] != -1)
+						if (old_mv_x[ptr_idx] != -1)
 						{
-							if (old_mv_x[num9] != num3 || old_mv_y[num9] != num4)
+							if (old_mv_x[ptr_idx] != pos_x || old_mv_y[ptr_idx] != pos_y)
 							{
-								this.onTouchEventSub(num9, num3, num4, 2);
+								this.onTouchEventSub(ptr_idx, pos_x, pos_y, 2);
 							}
 						}
 					}
@@ -730,7 +730,7 @@ public partial class gameSystem
 					{
 						if (gameLibWork.sys_save[KEY_DIR_MENU] != 0 && admob_show_interstitial_flg == 0 && cb_show_interstitial_flg == 0)
 						{
-							Glb.Wk.touch_particle.make_particle(num3, num4);
+							Glb.Wk.touch_particle.make_particle(pos_x, pos_y);
 						}
 						this.set_touch_pos(this.key_newidx[j], this.key_newx[j], this.key_newy[j]);
 					}
@@ -743,20 +743,20 @@ public partial class gameSystem
 	{
 		if (ev == 2)
 		{
-			int num = old_mv_x[idx] - x;
-			int num2 = old_mv_y[idx] - y;
-			if (num < 0)
+			int diff_x = old_mv_x[idx] - x;
+			int diff_y = old_mv_y[idx] - y;
+			if (diff_x < 0)
 			{
-				num *= -1;
+				diff_x *= -1;
 			}
-			if (num2 < 0)
+			if (diff_y < 0)
 			{
-				num2 *= -1;
+				diff_y *= -1;
 			}
 			// Moves under 3 pixels on both axes are dropped without updating old_mv_x/old_mv_y, so
 			// a slow drag builds up until it passes 3. From x 100, a move to 102 is dropped and a
 			// move to 103 is sent.
-			if (num < 3 && num2 < 3)
+			if (diff_x < 3 && diff_y < 3)
 			{
 				return;
 			}
@@ -790,20 +790,20 @@ public partial class gameSystem
 		old_mv_y2[idx] = y;
 		// Ring buffer write slot; the index wraps at SYS_TOUCH_MAX, so a burst of more events than
 		// that overwrites the oldest unread ones.
-		int num3 = sys_touch_on_cnt[sys_touch_swap];
+		int buf_idx = sys_touch_on_cnt[sys_touch_swap];
 		sys_touch_on_cnt[sys_touch_swap] = (sys_touch_on_cnt[sys_touch_swap] + 1) % SYS_TOUCH_MAX;
 		switch (ev)
 		{
 		case 0:
 			this.shared_data.touch_sensor_flg = 1;
-			sys_touch_on_buff[sys_touch_swap, num3, 0] = 0;
-			sys_touch_on_buff[sys_touch_swap, num3, 1] = x;
-			sys_touch_on_buff[sys_touch_swap, num3, 2] = y;
+			sys_touch_on_buff[sys_touch_swap, buf_idx, 0] = 0;
+			sys_touch_on_buff[sys_touch_swap, buf_idx, 1] = x;
+			sys_touch_on_buff[sys_touch_swap, buf_idx, 2] = y;
 			break;
 		case 1:
-			sys_touch_on_buff[sys_touch_swap, num3, 0] = 2;
-			sys_touch_on_buff[sys_touch_swap, num3, 1] = x;
-			sys_touch_on_buff[sys_touch_swap, num3, 2] = y;
+			sys_touch_on_buff[sys_touch_swap, buf_idx, 0] = 2;
+			sys_touch_on_buff[sys_touch_swap, buf_idx, 1] = x;
+			sys_touch_on_buff[sys_touch_swap, buf_idx, 2] = y;
 			// After an up event the slot reads -1 again, which the callers treat as "no pointer
 			// down" when deciding whether to send a down event.
 			old_mv_x[idx] = -1;
@@ -812,9 +812,9 @@ public partial class gameSystem
 			old_mv_y2[idx] = -1;
 			break;
 		case 2:
-			sys_touch_on_buff[sys_touch_swap, num3, 0] = 1;
-			sys_touch_on_buff[sys_touch_swap, num3, 1] = x;
-			sys_touch_on_buff[sys_touch_swap, num3, 2] = y;
+			sys_touch_on_buff[sys_touch_swap, buf_idx, 0] = 1;
+			sys_touch_on_buff[sys_touch_swap, buf_idx, 1] = x;
+			sys_touch_on_buff[sys_touch_swap, buf_idx, 2] = y;
 			break;
 		}
 	}
@@ -908,7 +908,7 @@ public partial class gameSystem
 
 	public void game_exec()
 	{
-		int num4 = 0;
+		int move_key_flg = 0;
 		if (not_render_flg == 0)
 		{
 			onTouchEvent();
@@ -1001,10 +1001,10 @@ public partial class gameSystem
 			if (!this.lang_flg)
 			{
 				this.lang_flg = true;
-				int num3 = game_language_get();
-				if (num3 >= 0)
+				int lang = game_language_get();
+				if (lang >= 0)
 				{
-					if (num3 == 0)
+					if (lang == 0)
 					{
 						japan = true;
 					}
@@ -1042,13 +1042,13 @@ public partial class gameSystem
 				}
 				if (gameLibWork.heal_auto_pha == 0 && (this.shared_data.syswindow_key_on_wait > 0 || ((this.shared_data.sys_window_flg & 257) == 0 && (((this.shared_data.sys_window_flg & KEY_DIR_18) == 0 && this.shared_data.precious_menu_flg == 0 && this.shared_data.result_menu_flg == 0 && (this.shared_data.sys_window_flg & KEY_DIR_2) != 0) || (this.shared_data.sys_window_flg & KEY_DIR_ASTER) == 0))))
 				{
-					int num7 = select_btn_typ_get(gameLibWork);
-					if (num7 != 0)
+					int btn_typ = select_btn_typ_get(gameLibWork);
+					if (btn_typ != 0)
 					{
-						int num8 = 100;
+						int size_per = 100;
 						int x = 726 + this.disp_size_ofs;
 						int y = 448 + this.screen_ofy;
-						this.sys_key_req(10, x, y, (get_sys_image_size(0, 0) + KEY_DIR_26) * num8 / 100, (get_sys_image_size(0, 1) + KEY_DIR_26) * num8 / 100, 1, 2);
+						this.sys_key_req(10, x, y, (get_sys_image_size(0, 0) + KEY_DIR_26) * size_per / 100, (get_sys_image_size(0, 1) + KEY_DIR_26) * size_per / 100, 1, 2);
 					}
 					if (gameLibWork.sys_save[KEY_DIR_14] > 1 && gameLibWork.sys_save[KEY_DIR_17] == 0)
 					{
@@ -1060,9 +1060,9 @@ public partial class gameSystem
 						{
 							this.shared_data.key_deg = -1;
 						}
-						int num11 = KEY_DIR_30 + this.shared_data.key_disp_ofs[0].ofsX - this.disp_size_ofs;
-						int num12 = 340 + this.shared_data.key_disp_ofs[0].ofsY + this.screen_ofy;
-						int num13 = 60;
+						int move_key_x = KEY_DIR_30 + this.shared_data.key_disp_ofs[0].ofsX - this.disp_size_ofs;
+						int move_key_y = 340 + this.shared_data.key_disp_ofs[0].ofsY + this.screen_ofy;
+						int key_margin = 60;
 						int size_x = get_sys_image_size(2, 0);
 						int size_y = get_sys_image_size(2, 1);
 						if (gameLibWork.sys_save[KEY_DIR_14] == 3)
@@ -1072,9 +1072,9 @@ public partial class gameSystem
 						}
 						// This marks the movement key as requested this frame; without it key_deg
 						// is reset after notify_ctrl.
-						num4 = 1;
+						move_key_flg = 1;
 						this.sys_key_req_num_tag(0, 6);
-						this.sys_key_req(KEY_DIR_MOVE, num11 - num13 / 2, num12 - num13 / 2, size_x + num13, size_y + num13, 1, 3);
+						this.sys_key_req(KEY_DIR_MOVE, move_key_x - key_margin / 2, move_key_y - key_margin / 2, size_x + key_margin, size_y + key_margin, 1, 3);
 						if (gameLibWork.menu_return[0] == 0)
 						{
 							this.shared_data.menuKeyChk = _KEY_DIR_SOFT1;
@@ -1103,7 +1103,7 @@ public partial class gameSystem
 		}
 		}
 		notify_ctrl();
-		if (num4 == 0)
+		if (move_key_flg == 0)
 		{
 			this.shared_data.key_deg = -1;
 		}

@@ -15,14 +15,14 @@ public partial class gameSystem
         int num;
         int num2;
         int num3;
-        int num4;
-        int num5;
-        int num6 = 0;
+        int sel_row;
+        int chr_id;
+        int key_act = 0;
         int num7 = 0;
-        num5 = unchecked((int)app.scr_hensu[269 + (int)app.show_chr]);
+        chr_id = unchecked((int)app.scr_hensu[269 + (int)app.show_chr]);
         if (app.selSubMnu == 0)
         {
-            num6 = 0;
+            key_act = 0;
             // Each top option has its own screen key. In pad mode, the first press on another
             // option only moves the cursor. Pressing the key of the option already chosen, or any
             // key in touch mode, confirms at once.
@@ -38,15 +38,15 @@ public partial class gameSystem
                     }
                     else
                     {
-                        num6 = 1;
+                        key_act = 1;
                     }
                 }
                 else
                 {
-                    num6 = 1;
+                    key_act = 1;
                 }
             }
-            if ((app.joyTrg & 1024L) != 0L || num6 != 0)
+            if ((app.joyTrg & 1024L) != 0L || key_act != 0)
             {
                 snd_req_sub(app, 24, 1);
                 if ((int)app.selSubPos == 1)
@@ -154,19 +154,19 @@ public partial class gameSystem
             // jewel, and both answers return to the top menu.
             if ((app.joyCnt & 1225L) == 0L)
             {
-                num6 = 0;
+                key_act = 0;
                 if ((app.joyTrg & 16384L) != 0L)
                 {
                     app.selAsk = 0;
-                    num6 = 1;
+                    key_act = 1;
                 }
                 else if ((app.joyTrg & 32768L) != 0L)
                 {
                     app.selAsk = 1;
-                    num6 = 1;
+                    key_act = 1;
                 }
             }
-            if ((app.joyTrg & 1024L) != 0L || num6 == 1)
+            if ((app.joyTrg & 1024L) != 0L || key_act == 1)
             {
                 snd_req_sub(app, 24, 1);
                 app.selSubMnu = 0;
@@ -184,24 +184,24 @@ public partial class gameSystem
         }
         else
         {
-            int num9;
-            int num10;
+            int touch_row;
+            int touch_col;
             int num11;
-            int num12;
-            int num13;
-            int num14;
+            int grab_row;
+            int grab_col;
+            int touch_cell;
             int num15;
             int num16;
-            int num17;
-            int num18;
-            int num19;
-            int num20;
-            int num21;
-            int num22;
-            int num23;
-            int num24;
-            int num25;
-            int num26;
+            int row_diff;
+            int grab_cell;
+            int tap_y;
+            int add_y;
+            int add_x;
+            int drag_ret;
+            int tap_x;
+            int key_on_area;
+            int sel_col;
+            int col_diff;
             if (app.selSubMnu == 1 && (int)app.selEqu == 0)
             {
                 if ((app.joy & 4503599627370496L) != 0L && drag_button_stat_chk(1) == 0)
@@ -217,23 +217,23 @@ public partial class gameSystem
                 else
                 {
                     // Screen keys are read only while no direction or confirm (mask 1225) is held.
-                    // num6 4 opens the set-jewel list. num6 1 jumps to a set jewel and starts
-                    // moving it. num6 5 means the key matched no jewel and none are set, which
+                    // key_act 4 opens the set-jewel list. key_act 1 jumps to a set jewel and starts
+                    // moving it. key_act 5 means the key matched no jewel and none are set, which
                     // skips list control this frame.
                     if ((app.joyCnt & 1225L) == 0L)
                     {
                         if ((app.joyTrg & 16384L) != 0L)
                         {
-                            num6 = 4;
+                            key_act = 4;
                         }
                         else if ((app.joyTrg & 2199023190016L) != 0L)
                         {
                             // get_idx_equ_jewel gives the list index of the set jewel tied to the
                             // key, or a negative value when there is none.
-                            num = this.get_idx_equ_jewel(app, num5, get_sc_key_idx(app.joyTrg & 2199023190016L) - 2);
+                            num = this.get_idx_equ_jewel(app, chr_id, get_sc_key_idx(app.joyTrg & 2199023190016L) - 2);
                             if (num >= 0)
                             {
-                                num6 = 1;
+                                key_act = 1;
                                 app.menu_csr = unchecked((short)num);
                                 app.menu_idx_start = 0;
                                 app.selSubPos = 1;
@@ -253,20 +253,20 @@ public partial class gameSystem
                             }
                             else if ((int)app.mnuMax > 0)
                             {
-                                num6 = 4;
+                                key_act = 4;
                             }
                             else
                             {
-                                num6 = 5;
+                                key_act = 5;
                             }
                         }
                     }
                     else if ((int)app.selCurSubPos != 0 && (app.joyTrg & 1024L) != 0L)
                     {
-                        num6 = 4;
+                        key_act = 4;
                         app.selCurSubPos = 0;
                     }
-                    if (num6 == 1 || num6 == 4)
+                    if (key_act == 1 || key_act == 4)
                     {
                         snd_req_sub(app, 24, 1);
                         if ((int)app.mnuMax > 0)
@@ -278,9 +278,9 @@ public partial class gameSystem
                             app.genCnt = 0;
                             app.selOpt = 0;
                             app.selSys = 0;
-                            // num6 1 sets selOptSta so the block below picks the jewel up at once
-                            // (selEqu 2). num6 4 only opens the list (selEqu 3).
-                            if (num6 == 1)
+                            // key_act 1 sets selOptSta so the block below picks the jewel up at once
+                            // (selEqu 2). key_act 4 only opens the list (selEqu 3).
+                            if (key_act == 1)
                             {
                                 app.selOptSta = 1;
                             }
@@ -292,14 +292,14 @@ public partial class gameSystem
                                 // The jewel being moved is lifted off the board first, so its own
                                 // cells do not count against chk_jewel_set_area at the new spot.
                                 // set_jewel puts it back when the move is confirmed.
-                                this.del_jewel(app, num5, unchecked((sbyte)((int)app.jewel_sel_pos)), app.jewel_sel_no);
+                                this.del_jewel(app, chr_id, unchecked((sbyte)((int)app.jewel_sel_pos)), app.jewel_sel_no);
                             }
                             app.genFlg = -1;
                             app.list_camera_cancel = 0;
                             drag_button_init(1, 1, 358, 85, unchecked((int)app.mnuMax), 5, 1, unchecked((int)app.menu_idx_start));
                             // Opening the set list from the unset list leaves the unset-list
                             // cursor at the top.
-                            if (num6 == 4)
+                            if (key_act == 4)
                             {
                                 app.selSubPos = 1;
                                 app.itemIdx = 0;
@@ -327,7 +327,7 @@ public partial class gameSystem
                         // button cursor.
                         app.selCurSubPos = unchecked((short)((int)~app.selCurSubPos & 1));
                     }
-                    else if (num6 != 5 && num6 != 4)
+                    else if (key_act != 5 && key_act != 4)
                     {
                         app.itemIdx = item_list_ctrl_sub(app, app.itemIdx, app.itemIdxSta, 0, 5, 0, 1);
                         if ((app.joyTrg & 1024L) != 0L)
@@ -340,8 +340,8 @@ public partial class gameSystem
                                 // this member. Kind 3 takes its count from chk_jewel_all instead
                                 // and allows only one in the whole party. The size checks run only
                                 // after the limit passes.
-                                num7 = this.chk_jewel_set(app, num5, jewel_idx_get(unchecked((int)app.have_item_list[(int)app.itemIdx])), 1);
-                                num3 = this.jewel_size_chk(app, num5, jewel_idx_get(unchecked((int)app.have_item_list[(int)app.itemIdx])));
+                                num7 = this.chk_jewel_set(app, chr_id, jewel_idx_get(unchecked((int)app.have_item_list[(int)app.itemIdx])), 1);
+                                num3 = this.jewel_size_chk(app, chr_id, jewel_idx_get(unchecked((int)app.have_item_list[(int)app.itemIdx])));
                                 num2 = unchecked((int)this.item_dat_tbl[jewel_idx_get(unchecked((int)app.have_item_list[(int)app.itemIdx]))][2]);
                                 if (num2 == 3)
                                 {
@@ -438,16 +438,16 @@ public partial class gameSystem
             {
                 num3 = unchecked((int)(app.jewel_type_sizex - 1));
                 num2 = unchecked((int)(app.jewel_type_sizey - 1));
-                num25 = unchecked((int)app.jewel_sel_pos % 5);
-                num4 = unchecked((int)app.jewel_sel_pos / 5);
-                num22 = drag_ctrl(2, out num21, out num20, out num24, out num23, out num19, false, 7, 6);
-                if (num22 != 18 && num23 != -1)
+                sel_col = unchecked((int)app.jewel_sel_pos % 5);
+                sel_row = unchecked((int)app.jewel_sel_pos / 5);
+                drag_ret = drag_ctrl(2, out add_x, out add_y, out key_on_area, out tap_x, out tap_y, false, 7, 6);
+                if (drag_ret != 18 && tap_x != -1)
                 {
-                    num18 = unchecked((int)app.jewel_sel_pos + (int)app.jewel_drag_pos_ofs);
+                    grab_cell = unchecked((int)app.jewel_sel_pos + (int)app.jewel_drag_pos_ofs);
                     // Touch x minus a 30 px margin, clamped to 0..349 and split into 70 px cells,
                     // so 350/70 = 5 cells per axis. Example: a touch at (180, 110) gives column
                     // 150/70 = 2, row 80/70 = 1, cell 1*5+2 = 7.
-                    num16 = num23 - 30;
+                    num16 = tap_x - 30;
                     if (num16 < 0)
                     {
                         num16 = 0;
@@ -456,7 +456,7 @@ public partial class gameSystem
                     {
                         num16 = 349;
                     }
-                    num15 = num19 - 30;
+                    num15 = tap_y - 30;
                     if (num15 < 0)
                     {
                         num15 = 0;
@@ -467,41 +467,41 @@ public partial class gameSystem
                     }
                     // Cells are numbered row*5+column with a fixed stride of 5 whatever
                     // hurts_size_x is. jewel_sel_pos uses the same numbering.
-                    num14 = num15 / 70 * 5 + num16 / 70;
+                    touch_cell = num15 / 70 * 5 + num16 / 70;
                     // While dragging, the gap between the touched cell and the grabbed cell
                     // (jewel_sel_pos + jewel_drag_pos_ofs) is applied one cell at a time, rows
                     // first, then columns. The jewel follows the finger and stops at the board
                     // edge.
                     if ((int)app.jewel_drag_flg != 0)
                     {
-                        num10 = num14 % 5;
-                        num9 = num14 / 5;
-                        num13 = num18 % 5;
-                        num12 = num18 / 5;
+                        touch_col = touch_cell % 5;
+                        touch_row = touch_cell / 5;
+                        grab_col = grab_cell % 5;
+                        grab_row = grab_cell / 5;
                         // Example: grabbed cell 7 (row 1, column 2) and finger on cell 14 (row 2,
                         // column 4) give a row delta of 1 and a column delta of 2. The position
                         // grows by 5, then by 1 twice.
-                        num26 = num10 - num13;
-                        num17 = num9 - num12;
+                        col_diff = touch_col - grab_col;
+                        row_diff = touch_row - grab_row;
                         num = 0;
                         num11 = 0;
                         // A delta that would push the jewel's box past the board on an axis is
                         // dropped whole, not applied in part.
-                        if (num25 + num26 < 0 || num25 + num3 + num26 >= unchecked((int)app.hurts_size_x))
+                        if (sel_col + col_diff < 0 || sel_col + num3 + col_diff >= unchecked((int)app.hurts_size_x))
                         {
-                            num26 = 0;
+                            col_diff = 0;
                             num = 1;
                         }
-                        if (num4 + num17 < 0 || num4 + num2 + num17 >= unchecked((int)app.hurts_size_y))
+                        if (sel_row + row_diff < 0 || sel_row + num2 + row_diff >= unchecked((int)app.hurts_size_y))
                         {
-                            num17 = 0;
+                            row_diff = 0;
                             num11 = 1;
                         }
-                        while (num == 0 && num17 != 0)
+                        while (num == 0 && row_diff != 0)
                         {
-                            if (num17 < 0)
+                            if (row_diff < 0)
                             {
-                                if (num4 > 0)
+                                if (sel_row > 0)
                                 {
                                     app.jewel_sel_pos -= unchecked((short)5);
                                 }
@@ -509,11 +509,11 @@ public partial class gameSystem
                                 {
                                     num = 1;
                                 }
-                                num17++;
+                                row_diff++;
                             }
-                            else if (num17 > 0)
+                            else if (row_diff > 0)
                             {
-                                if (num4 + num2 < unchecked((int)app.hurts_size_y - 1))
+                                if (sel_row + num2 < unchecked((int)app.hurts_size_y - 1))
                                 {
                                     app.jewel_sel_pos += unchecked((short)5);
                                 }
@@ -521,15 +521,15 @@ public partial class gameSystem
                                 {
                                     num = 1;
                                 }
-                                num17 -= 1;
+                                row_diff -= 1;
                             }
-                            num4 = unchecked((int)app.jewel_sel_pos / 5);
+                            sel_row = unchecked((int)app.jewel_sel_pos / 5);
                         }
-                        while (num11 == 0 && num26 != 0)
+                        while (num11 == 0 && col_diff != 0)
                         {
-                            if (num26 < 0)
+                            if (col_diff < 0)
                             {
-                                if (num25 > 0)
+                                if (sel_col > 0)
                                 {
                                     app.jewel_sel_pos -= unchecked((short)1);
                                 }
@@ -537,11 +537,11 @@ public partial class gameSystem
                                 {
                                     num11 = 1;
                                 }
-                                num26++;
+                                col_diff++;
                             }
-                            else if (num26 > 0)
+                            else if (col_diff > 0)
                             {
-                                if (num25 + num3 < unchecked((int)app.hurts_size_x - 1))
+                                if (sel_col + num3 < unchecked((int)app.hurts_size_x - 1))
                                 {
                                     app.jewel_sel_pos += unchecked((short)1);
                                 }
@@ -549,9 +549,9 @@ public partial class gameSystem
                                 {
                                     num11 = 1;
                                 }
-                                num26--;
+                                col_diff--;
                             }
-                            num25 = unchecked((int)app.jewel_sel_pos % 5);
+                            sel_col = unchecked((int)app.jewel_sel_pos % 5);
                         }
                         // When a step was refused, the grab offset is taken again from the cell
                         // now under the finger, so the next frame's delta starts from where the
@@ -564,7 +564,7 @@ public partial class gameSystem
                                 num11 = 0;
                                 while (num11 < unchecked((int)app.jewel_type_sizex))
                                 {
-                                    if (unchecked((int)app.jewel_sel_pos) + num * 5 + num11 == num14)
+                                    if (unchecked((int)app.jewel_sel_pos) + num * 5 + num11 == touch_cell)
                                     {
                                         app.jewel_drag_pos_ofs = unchecked((short)(num * 5 + num11));
                                         num = unchecked((int)app.jewel_type_sizey);
@@ -592,7 +592,7 @@ public partial class gameSystem
                             num11 = 0;
                             while (num11 < unchecked((int)app.jewel_type_sizex))
                             {
-                                if (unchecked((int)app.jewel_sel_pos) + num * 5 + num11 == num14)
+                                if (unchecked((int)app.jewel_sel_pos) + num * 5 + num11 == touch_cell)
                                 {
                                     app.jewel_drag_pos_ofs = unchecked((short)(num * 5 + num11));
                                     num = unchecked((int)app.jewel_type_sizey);
@@ -613,9 +613,9 @@ public partial class gameSystem
                     app.jewel_drag_flg = 0;
                     // A release (18 from drag_ctrl) inside the jewel's box counts as the confirm
                     // key. A release outside is cleared to 0 and does nothing.
-                    if (num22 == 18)
+                    if (drag_ret == 18)
                     {
-                        num16 = num23 - 30;
+                        num16 = tap_x - 30;
                         if (num16 < 0)
                         {
                             num16 = 0;
@@ -624,7 +624,7 @@ public partial class gameSystem
                         {
                             num16 = 349;
                         }
-                        num15 = num19 - 30;
+                        num15 = tap_y - 30;
                         if (num15 < 0)
                         {
                             num15 = 0;
@@ -633,17 +633,17 @@ public partial class gameSystem
                         {
                             num15 = 349;
                         }
-                        num14 = num15 / 70 * 5 + num16 / 70;
-                        num6 = 0;
+                        touch_cell = num15 / 70 * 5 + num16 / 70;
+                        key_act = 0;
                         num = 0;
                         while (num < unchecked((int)app.jewel_type_sizey))
                         {
                             num11 = 0;
                             while (num11 < unchecked((int)app.jewel_type_sizex))
                             {
-                                if (unchecked((int)app.jewel_sel_pos) + num * 5 + num11 == num14)
+                                if (unchecked((int)app.jewel_sel_pos) + num * 5 + num11 == touch_cell)
                                 {
-                                    num6 = 1;
+                                    key_act = 1;
                                     num = unchecked((int)app.jewel_type_sizey);
                                     break;
                                 }
@@ -651,13 +651,13 @@ public partial class gameSystem
                             }
                             num++;
                         }
-                        if (num6 == 0)
+                        if (key_act == 0)
                         {
-                            num22 = 0;
+                            drag_ret = 0;
                         }
                     }
                     num7 = 0;
-                    if ((app.joyTrg & 1024L) != 0L || num22 == 18)
+                    if ((app.joyTrg & 1024L) != 0L || drag_ret == 18)
                     {
                         // Confirm while the cursor is on the side buttons becomes a button action:
                         // num7 1 rotates and 2 removes. Remove exists only when moving a set
@@ -669,14 +669,14 @@ public partial class gameSystem
                         // Placement is tried only on a touch release or on confirm with the cursor
                         // on the board. An illegal spot leaves the mode as it is and plays no
                         // sound.
-                        if (num22 == 18 || (int)app.selGrp == 0)
+                        if (drag_ret == 18 || (int)app.selGrp == 0)
                         {
-                            if (this.chk_jewel_set_area(app, num5, unchecked((int)app.jewel_sel_pos)) != 0)
+                            if (this.chk_jewel_set_area(app, chr_id, unchecked((int)app.jewel_sel_pos)) != 0)
                             {
                                 snd_req_sub(app, 24, 1);
                                 if ((int)app.selEqu == 1)
                                 {
-                                    this.set_jewel(app, num5, unchecked((int)app.jewel_sel_pos), unchecked((int)app.jewel_sel_no));
+                                    this.set_jewel(app, chr_id, unchecked((int)app.jewel_sel_pos), unchecked((int)app.jewel_sel_no));
                                     // Packs the fields in the layout read back elsewhere. A
                                     // rotation field of 4 sets the top bit and makes the short
                                     // negative; it still decodes because every field is masked
@@ -690,22 +690,22 @@ public partial class gameSystem
                                     app.selSys = 0;
                                     num = 0;
                                     // Mirrors the list into the member's 11 saved slots starting
-                                    // at jewel_equ_idx_tbl[num5]. Slots past mnuMax get -1 so
+                                    // at jewel_equ_idx_tbl[chr_id]. Slots past mnuMax get -1 so
                                     // entries left from a longer earlier list are cleared. Only
                                     // the first 11 entries are saved.
                                     while (num < 11)
                                     {
                                         if (num < unchecked((int)app.mnuMax))
                                         {
-                                            app.scr_hensu[this.jewel_equ_idx_tbl[num5] + num] = app.shop_item_list[num];
+                                            app.scr_hensu[this.jewel_equ_idx_tbl[chr_id] + num] = app.shop_item_list[num];
                                         }
                                         else
                                         {
-                                            app.scr_hensu[this.jewel_equ_idx_tbl[num5] + num] = -1;
+                                            app.scr_hensu[this.jewel_equ_idx_tbl[chr_id] + num] = -1;
                                         }
                                         num++;
                                     }
-                                    this.jewel_efe_set(app, num5, unchecked((int)app.jewel_sel_no), 0);
+                                    this.jewel_efe_set(app, chr_id, unchecked((int)app.jewel_sel_no), 0);
                                     app.genCnt = 0;
                                     drag_button_init(1, 1, 358, 85, unchecked((int)app.have_item_list_max), 5, 1, unchecked((int)app.itemIdxSta));
                                 }
@@ -713,18 +713,18 @@ public partial class gameSystem
                                 {
                                     // When moving, the entry is overwritten in place at menu_csr,
                                     // so list order and mnuMax stay unchanged.
-                                    this.set_jewel(app, num5, unchecked((int)app.jewel_sel_pos), unchecked((int)app.jewel_sel_no));
+                                    this.set_jewel(app, chr_id, unchecked((int)app.jewel_sel_pos), unchecked((int)app.jewel_sel_no));
                                     app.shop_item_list[(int)app.menu_csr] = unchecked((short)((int)app.jewel_type_rotate << (int)gameSystem.KEY_DIR_SC_DN | (int)app.jewel_sel_no << 6 | (int)app.jewel_sel_pos));
                                     num = 0;
                                     while (num < 11)
                                     {
                                         if (num < unchecked((int)app.mnuMax))
                                         {
-                                            app.scr_hensu[this.jewel_equ_idx_tbl[num5] + num] = app.shop_item_list[num];
+                                            app.scr_hensu[this.jewel_equ_idx_tbl[chr_id] + num] = app.shop_item_list[num];
                                         }
                                         else
                                         {
-                                            app.scr_hensu[this.jewel_equ_idx_tbl[num5] + num] = -1;
+                                            app.scr_hensu[this.jewel_equ_idx_tbl[chr_id] + num] = -1;
                                         }
                                         num++;
                                     }
@@ -742,7 +742,7 @@ public partial class gameSystem
                             snd_req_sub(app, 23, 1);
                             // Up on the top row or down on the bottom row hands the cursor to the
                             // side buttons. Left and right just stop at the edges.
-                            if (num4 > 0)
+                            if (sel_row > 0)
                             {
                                 app.jewel_sel_pos -= unchecked((short)5);
                             }
@@ -755,7 +755,7 @@ public partial class gameSystem
                         else if ((app.joyCnt & 8L) != 0L)
                         {
                             snd_req_sub(app, 23, 1);
-                            if (num4 + num2 < unchecked((int)app.hurts_size_y - 1))
+                            if (sel_row + num2 < unchecked((int)app.hurts_size_y - 1))
                             {
                                 app.jewel_sel_pos += unchecked((short)5);
                             }
@@ -767,7 +767,7 @@ public partial class gameSystem
                         }
                         else if ((app.joyCnt & 128L) != 0L)
                         {
-                            if (num25 > 0)
+                            if (sel_col > 0)
                             {
                                 snd_req_sub(app, 23, 1);
                                 app.jewel_sel_pos -= unchecked((short)1);
@@ -776,7 +776,7 @@ public partial class gameSystem
                         else if ((app.joyCnt & 64L) != 0L)
                         {
                             snd_req_sub(app, 23, 1);
-                            if (num25 + num3 < unchecked((int)app.hurts_size_x - 1))
+                            if (sel_col + num3 < unchecked((int)app.hurts_size_x - 1))
                             {
                                 app.jewel_sel_pos += unchecked((short)1);
                             }
@@ -836,11 +836,11 @@ public partial class gameSystem
                             // new height 3 gives 3 + 3 - 5 = 1 row up.
                             num3 = app.jewel_type_sizex - 1;
                             num2 = app.jewel_type_sizey - 1;
-                            if (num25 + num3 >= unchecked((int)app.hurts_size_x))
+                            if (sel_col + num3 >= unchecked((int)app.hurts_size_x))
                             {
                                 app.jewel_sel_pos -= unchecked((short)(((int)app.jewel_sel_pos + num3 + 1) % unchecked((int)app.hurts_size_x)));
                             }
-                            if (num4 + num2 >= unchecked((int)app.hurts_size_y))
+                            if (sel_row + num2 >= unchecked((int)app.hurts_size_y))
                             {
                                 app.jewel_sel_pos -= unchecked((short)((((int)app.jewel_sel_pos + num2 * 5) / 5 + 1 - unchecked((int)app.hurts_size_y)) * 5));
                             }
@@ -854,21 +854,21 @@ public partial class gameSystem
                         // list, and the saved slots are rewritten from the rebuilt list. The
                         // effect and item calls take flag 1 here and 0 on placement.
                         app.shop_item_list[(int)app.menu_csr] = -1;
-                        this.jewel_soubi_list_set(app, num5, 1);
+                        this.jewel_soubi_list_set(app, chr_id, 1);
                         num = 0;
                         while (num < 11)
                         {
                             if (num < unchecked((int)app.mnuMax))
                             {
-                                app.scr_hensu[this.jewel_equ_idx_tbl[num5] + num] = app.shop_item_list[num];
+                                app.scr_hensu[this.jewel_equ_idx_tbl[chr_id] + num] = app.shop_item_list[num];
                             }
                             else
                             {
-                                app.scr_hensu[this.jewel_equ_idx_tbl[num5] + num] = -1;
+                                app.scr_hensu[this.jewel_equ_idx_tbl[chr_id] + num] = -1;
                             }
                             num++;
                         }
-                        this.jewel_efe_set(app, num5, unchecked((int)app.jewel_sel_no), 1);
+                        this.jewel_efe_set(app, chr_id, unchecked((int)app.jewel_sel_no), 1);
                         this.item_chk(app, jewel_idx_get(unchecked((int)app.jewel_sel_no)), 1);
                         jewel_list_reset(app);
                         // With no set jewels left, the set list has nothing to show, so control
@@ -906,9 +906,9 @@ public partial class gameSystem
                     num3 = unchecked((int)app.itemIdxSta);
                     app.itemIdx = app.menu_csr;
                     app.itemIdxSta = app.menu_idx_start;
-                    num4 = unchecked((int)(app.itemIdx - app.itemIdxSta));
+                    sel_row = unchecked((int)(app.itemIdx - app.itemIdxSta));
                     analog_item_start_idx_move(app, 2, 168, 309, 96, 0, unchecked((int)app.mnuMax), 5, 1, ref app.itemIdxSta);
-                    app.itemIdx = unchecked((short)((int)app.itemIdxSta + num4));
+                    app.itemIdx = unchecked((short)((int)app.itemIdxSta + sel_row));
                     drag_button_idx_chk(1, unchecked((int)app.itemIdxSta));
                     app.menu_csr = app.itemIdx;
                     app.menu_idx_start = app.itemIdxSta;
@@ -975,10 +975,10 @@ public partial class gameSystem
                     {
                         num = get_sc_key_idx(app.joyTrg & 2199023190016L) - 2;
                         num2 = unchecked((int)app.menu_csr);
-                        num = this.get_idx_equ_jewel(app, num5, num);
+                        num = this.get_idx_equ_jewel(app, chr_id, num);
                         if (num >= 0)
                         {
-                            num6 = 1;
+                            key_act = 1;
                             app.menu_csr = unchecked((short)num);
                             app.menu_idx_start = 0;
                             if ((int)app.menu_csr >= (int)app.menu_idx_start + 5)
@@ -1001,7 +1001,7 @@ public partial class gameSystem
                     }
                     if (num7 == 0 && (int)app.mnuMax != 0)
                     {
-                        if (num6 == 0)
+                        if (key_act == 0)
                         {
                             num2 = unchecked((int)app.menu_csr);
                             num = unchecked((int)app.itemIdx);
@@ -1022,11 +1022,11 @@ public partial class gameSystem
                         }
                         // Picking a set jewel lifts it off the board at once and enters the moving
                         // mode.
-                        if ((app.joyTrg & 1024L) != 0L || num6 != 0)
+                        if ((app.joyTrg & 1024L) != 0L || key_act != 0)
                         {
                             snd_req_sub(app, 24, 1);
                             app.selEqu = 2;
-                            this.del_jewel(app, num5, unchecked((sbyte)((int)app.jewel_sel_pos)), app.jewel_sel_no);
+                            this.del_jewel(app, chr_id, unchecked((sbyte)((int)app.jewel_sel_pos)), app.jewel_sel_no);
                         }
                         else if (app.selEqu == 3)
                         {
@@ -1046,7 +1046,7 @@ public partial class gameSystem
         }
         if ((app.joyCnt & 1225L) == 0L)
         {
-            num6 = 0;
+            key_act = 0;
             // Shoulder buttons (9 back, 8 forward) are ignored during the remove-all confirmation
             // and while a jewel is being placed or moved. The direct member keys below are not
             // held back this way.
@@ -1054,19 +1054,19 @@ public partial class gameSystem
             {
                 if (Input_GetButtonDown(9))
                 {
-                    num6 = 1;
+                    key_act = 1;
                 }
                 else if (Input_GetButtonDown(8))
                 {
-                    num6 = 2;
+                    key_act = 2;
                 }
             }
-            if ((app.joyTrg & 68169720922112L) != 0L || num6 != 0)
+            if ((app.joyTrg & 68169720922112L) != 0L || key_act != 0)
             {
-                if (num6 != 0)
+                if (key_act != 0)
                 {
                     num = unchecked((int)app.show_chr);
-                    if (num6 == 1)
+                    if (key_act == 1)
                     {
                         // While cycling in the set-jewel list, members with no set jewels are
                         // skipped.
@@ -1080,7 +1080,7 @@ public partial class gameSystem
                         }
                         while (app.selSubMnu == 1 && ((int)app.selEqu > 1 && this.get_equ_jewel_num(app, unchecked((int)app.scr_hensu[269 + num])) == 0));
                     }
-                    else if (num6 == 2)
+                    else if (key_act == 2)
                     {
                         do
                         {
@@ -1100,9 +1100,9 @@ public partial class gameSystem
                 }
                 if ((int)app.show_chr != num)
                 {
-                    int[] array2 = new int[2];
+                    int[] keep_idx = new int[2];
                     // Shoulder buttons play the cursor sound, direct keys the confirm sound.
-                    if (num6 != 0)
+                    if (key_act != 0)
                     {
                         snd_req_sub(app, 23, 1);
                     }
@@ -1116,8 +1116,8 @@ public partial class gameSystem
                     {
                         // The unset-list position is saved before jewel_list_set and restored
                         // below unless the set list is shown.
-                        array2[0] = unchecked((int)app.itemIdx);
-                        array2[1] = unchecked((int)app.itemIdxSta);
+                        keep_idx[0] = unchecked((int)app.itemIdx);
+                        keep_idx[1] = unchecked((int)app.itemIdxSta);
                         app.show_chr = unchecked((sbyte)num);
                         jewel_list_set(app, unchecked((int)app.scr_hensu[269 + (int)app.show_chr]));
                         app.jewel_drag_flg = unchecked((byte)0);
@@ -1170,8 +1170,8 @@ public partial class gameSystem
                             }
                             else
                             {
-                                app.itemIdx = unchecked((short)array2[0]);
-                                app.itemIdxSta = unchecked((short)array2[1]);
+                                app.itemIdx = unchecked((short)keep_idx[0]);
+                                app.itemIdxSta = unchecked((short)keep_idx[1]);
                             }
                         }
                     }
