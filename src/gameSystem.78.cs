@@ -110,20 +110,20 @@ public partial class gameSystem {
 	/// </summary>
 	void btl_atk_snd_flg_set(gameSystem.GameLib app, int idx)
 	{
-		int num;
+		int chr_no;
 		
-		float num2 = 1f;
+		float spd_div = 1f;
 		
 		if (app.btl_auto_flg) {
-			num2 = 2f;
+			spd_div = 2f;
 		}
-		num = (int)app.scr_hensu[1050 + (int)app.btl_chr_area[idx]];
-		float num3 = this.obj_ani_time_get(num, this.anime_name_tbl[10]);
-		if ((double)this.btl_atk_snd_req_tbl[num, 1] != -1.0 && !app.atk_hit_draw_flg_chk2 && num3 >= this.btl_atk_snd_req_tbl[num, 1] / num2)
+		chr_no = (int)app.scr_hensu[1050 + (int)app.btl_chr_area[idx]];
+		float ani_time = this.obj_ani_time_get(chr_no, this.anime_name_tbl[10]);
+		if ((double)this.btl_atk_snd_req_tbl[chr_no, 1] != -1.0 && !app.atk_hit_draw_flg_chk2 && ani_time >= this.btl_atk_snd_req_tbl[chr_no, 1] / spd_div)
 		{
 			app.atk_hit_draw_flg_chk2 = (app.atk_hit_draw_flg2 = true);
 		}
-		if (!app.atk_hit_draw_flg_chk && num3 >= this.btl_atk_snd_req_tbl[num, 0] / num2)
+		if (!app.atk_hit_draw_flg_chk && ani_time >= this.btl_atk_snd_req_tbl[chr_no, 0] / spd_div)
 		{
 			app.atk_hit_draw_flg_chk = (app.atk_hit_draw_flg = true);
 		}
@@ -132,12 +132,12 @@ public partial class gameSystem {
 	/// <summary>
 	/// Mode 0, so the partner three areas on also gains.
 	/// </summary>
-	void bpw_gauge_add(gameSystem.GameLib app, int idx, int num)
+	void bpw_gauge_add(gameSystem.GameLib app, int idx, int add_val)
 	{
-		this.bpw_gauge_add_sub(app, idx, num, 0);
+		this.bpw_gauge_add_sub(app, idx, add_val, 0);
 	}
 
-	void bpw_gauge_add_sub(gameSystem.GameLib app, int idx, int num, int mode)
+	void bpw_gauge_add_sub(gameSystem.GameLib app, int idx, int add_val, int mode)
 	{
 		// Party indices only, and never character number 6. Gains are raised first by the
 		// soubi_kouka_chk 58 percent, then by the weapon percent, each on the running total: 100
@@ -148,21 +148,21 @@ public partial class gameSystem {
 			int number = (int)app.scr_hensu[1050 + (int)app.btl_chr_area[idx]];
 			if (number != 6)
 			{
-				int num2;
-				if (num > 0)
+				int per;
+				if (add_val > 0)
 				{
-					num2 = this.soubi_kouka_chk(app, idx, 58);
-					if (num2 != 0)
+					per = this.soubi_kouka_chk(app, idx, 58);
+					if (per != 0)
 					{
-						num += num * num2 / 100;
+						add_val += add_val * per / 100;
 					}
-					num2 = this.get_wep_param_chk(app, app.scr_hensu[1694 + number], KEY_DIR_6);
-					if (num2 != -1)
+					per = this.get_wep_param_chk(app, app.scr_hensu[1694 + number], KEY_DIR_6);
+					if (per != -1)
 					{
-						num += num * num2 / 100;
+						add_val += add_val * per / 100;
 					}
 				}
-				app.btl_chr_bp_write[idx] += num;
+				app.btl_chr_bp_write[idx] += add_val;
 				if (app.btl_chr_bp_write[idx] > app.scr_hensu[792 + number])
 				{
 					app.btl_chr_bp_write[idx] = app.scr_hensu[792 + number];
@@ -177,28 +177,28 @@ public partial class gameSystem {
 				if (mode == 0) {
 					number = (int)app.scr_hensu[1050 + (int)app.btl_chr_area[idx] + 3];
 					if (number != -1 && number != 6) {
-						int num3 = this.btl_area_chr_get(app, (int)app.btl_chr_area[idx] + 3);
-						if (num > 0)
+						int pair_idx = this.btl_area_chr_get(app, (int)app.btl_chr_area[idx] + 3);
+						if (add_val > 0)
 						{
-							num2 = this.soubi_kouka_chk(app, num3, 58);
-							if (num2 != 0)
+							per = this.soubi_kouka_chk(app, pair_idx, 58);
+							if (per != 0)
 							{
-								num += num * num2 / 100;
+								add_val += add_val * per / 100;
 							}
-							num2 = this.get_wep_param_chk(app, app.scr_hensu[1694 + number], KEY_DIR_6);
-							if (num2 != -1)
+							per = this.get_wep_param_chk(app, app.scr_hensu[1694 + number], KEY_DIR_6);
+							if (per != -1)
 							{
-								num += num * num2 / 100;
+								add_val += add_val * per / 100;
 							}
 						}
-						app.btl_chr_bp_write[num3] += num;
-						if (app.btl_chr_bp_write[num3] > app.scr_hensu[792 + number])
+						app.btl_chr_bp_write[pair_idx] += add_val;
+						if (app.btl_chr_bp_write[pair_idx] > app.scr_hensu[792 + number])
 						{
-							app.btl_chr_bp_write[num3] = app.scr_hensu[792 + number];
+							app.btl_chr_bp_write[pair_idx] = app.scr_hensu[792 + number];
 						}
-						else if (app.btl_chr_bp_write[num3] < 0)
+						else if (app.btl_chr_bp_write[pair_idx] < 0)
 						{
-							app.btl_chr_bp_write[num3] = 0;
+							app.btl_chr_bp_write[pair_idx] = 0;
 						}					
 					}				
 				}
@@ -208,14 +208,14 @@ public partial class gameSystem {
 
 	void auto_brain_set(gameSystem.GameLib app, int chr_idx)
 	{
-		int num = 4;
+		int list_mode = 4;
 		int number = (int)app.scr_hensu[1050 + (int)app.btl_chr_area[chr_idx]];
 		app.skillIdxSta = 0;
 		app.k_skl_idx = 0;
-		int i = -1;
+		int koudou = -1;
 		this.btl_target_reset(app);
 		int num2 = 6;
-		short num3 = -1;
+		short tag_keep = -1;
 		int zoku_bits = -1;
 		this.use_zoku_set(app, number, 0);
 		for (int k = 0; k < (int)app.use_zoku_max; k++)
@@ -223,60 +223,60 @@ public partial class gameSystem {
 			zoku_bits |= 1 << (int)app.use_zoku_tbl[k];
 		}
 		// Takes the first area from 6 upward that holds an enemy. Once area 10 has been checked,
-		// the target becomes btl_ply_max instead. num3 is the target restored when an attempt
+		// the target becomes btl_ply_max instead. tag_keep is the target restored when an attempt
 		// fails.
 		do
 		{
-			num3 = (short)this.area_emy_idx_get(app, num2);
+			tag_keep = (short)this.area_emy_idx_get(app, num2);
 			num2++;
 			if (num2 > 10)
 			{
 				num2 = 6;
-				num3 = app.btl_ply_max;
+				tag_keep = app.btl_ply_max;
 				break;
 			}
 			
-		}while (num3 == -1);
-		num3 = app.Attack_Target = this.target_reset(app, (int)num3, 0);
+		}while (tag_keep == -1);
+		tag_keep = app.Attack_Target = this.target_reset(app, (int)tag_keep, 0);
 		while (true)
 		{
 			// Forced pick. After a call that drew something else, this character takes
 			// job_brain_tbl[number, 1] once and the counter is cleared.
 			if (!app.bcombo_ply_flg && (app.scr_hensu[1013 + number] == 0 || app.scr_hensu[1013 + number] == 6) && app.auto_brain_hosei_chk[chr_idx] > 0) {
-				i = app.job_brain_tbl[number, 1];
+				koudou = app.job_brain_tbl[number, 1];
 				app.auto_brain_hosei_chk[chr_idx] = 0;
 			}
 			else {
-				while (i == -1) {
+				while (koudou == -1) {
 					// Seven (weight, action) pairs per job, with the weight scaled by the sakusen
 					// setting. The roll is 1..100 and must be below the weight, so a weight of 30
 					// passes 29 times in 100 and only weights above 100 always pass. The whole
 					// pass repeats until an action sticks.
 					for (int j = 0; j < 7; j++) {
-						int num4 = app.job_brain_tbl[number, j * 2];
-						int num5 = app.job_brain_tbl[number, j * 2 + 1];
-						num4 *= this.sakusen_num_chg_get(app, num5, 4, chr_idx);
-						if ((int)((uint)this.srnd(app) % 100U) + 1 < num4) {
-							i = num5;
-							// A rejected pick resets i to -1 so later pairs in the same pass can
+						int rate = app.job_brain_tbl[number, j * 2];
+						int act = app.job_brain_tbl[number, j * 2 + 1];
+						rate *= this.sakusen_num_chg_get(app, act, 4, chr_idx);
+						if ((int)((uint)this.srnd(app) % 100U) + 1 < rate) {
+							koudou = act;
+							// A rejected pick resets koudou to -1 so later pairs in the same pass can
 							// still try.
-							if (i == 3 && this.btl_stat_chk(app, chr_idx, 2048) != 0) {
-								i = -1;
+							if (koudou == 3 && this.btl_stat_chk(app, chr_idx, 2048) != 0) {
+								koudou = -1;
 								continue;
 							}
-							if ((i == 1 || i == 2) && this.btl_stat_chk(app, chr_idx, 2048) != 0) {
-								i = -1;
+							if ((koudou == 1 || koudou == 2) && this.btl_stat_chk(app, chr_idx, 2048) != 0) {
+								koudou = -1;
 								continue;
 							}
-							if ((i == 4 || i == 5) && (app.scr_hensu[KEY_DIR_6] >= 100 && app.btl_chr_area[chr_idx] < 3)) {
-								i = -1;
+							if ((koudou == 4 || koudou == 5) && (app.scr_hensu[KEY_DIR_6] >= 100 && app.btl_chr_area[chr_idx] < 3)) {
+								koudou = -1;
 								continue;
 							}
 							// When scr_hensu[KEY_DIR_6] is 100 or more in areas 3 and up, attack
 							// and defend become action 7. The continue lets a later pair replace
 							// it; otherwise the pass ends with 7.
-							if ((i == 0 || i == 6) && (app.scr_hensu[KEY_DIR_6] >= 100 && app.btl_chr_area[chr_idx] >= 3)) {
-								i = 7;
+							if ((koudou == 0 || koudou == 6) && (app.scr_hensu[KEY_DIR_6] >= 100 && app.btl_chr_area[chr_idx] >= 3)) {
+								koudou = 7;
 								continue;
 							}
 							else {
@@ -288,18 +288,18 @@ public partial class gameSystem {
 			}
 			// For scr_hensu[1013 + number] of 4 or 10, a plain attack becomes case 6, or 7 under
 			// the same area rule.
-			if ((app.scr_hensu[1013 + number] == 4 || app.scr_hensu[1013 + number] == 10) && i == 0) {
-				i = 6;
+			if ((app.scr_hensu[1013 + number] == 4 || app.scr_hensu[1013 + number] == 10) && koudou == 0) {
+				koudou = 6;
 				if (app.scr_hensu[KEY_DIR_6] >= 100 && app.btl_chr_area[chr_idx] >= 3) {
-					i = 7;
+					koudou = 7;
 				}
 			}
-			if (i != -1) {
+			if (koudou != -1) {
 				// Item and list counters are cleared before every attempt, since each case refills
 				// them.
 				app.itemIdx = (app.itemIdxSta = (short)(app.have_item_list_max = 0));
-				bool flag = false;
-				switch (i)
+				bool skl_none_flg = false;
+				switch (koudou)
 				{
 				case 0:
 					app.btl_com_dat = 1;
@@ -363,10 +363,10 @@ public partial class gameSystem {
 					break;
 				case 1:
 				case 3:
-					if (i == 1)
+					if (koudou == 1)
 					{
 						app.have_item_list_max = 0;
-						this.use_skill_list_set(app, zoku_bits, number,(int)(num));
+						this.use_skill_list_set(app, zoku_bits, number,(int)(list_mode));
 					}
 					else
 					{
@@ -376,46 +376,46 @@ public partial class gameSystem {
 					if (app.have_item_list_max != 0)
 					{
 						num2 = 6;
-						bool flag2 = false;
+						bool self_flg = false;
 						// The mode 0 list (type 11 skills aimed at self) gets a 60% chance once
 						// brain_action_time reaches 6 or when btl_chr_turn is 1. It is never tried
 						// in a combo or while btl_esc_flg is set. scr_hensu[1013 + number] of 4
 						// always takes it. Otherwise mode 1 gives types 0..8, strongest first.
 						if (!app.bcombo_ply_flg && (((int)app.brain_action_time[chr_idx] >= num2 || app.btl_chr_turn[chr_idx] == 1) && !app.btl_esc_flg && (int)((uint)this.srnd(app) % 100U) < 60) || app.scr_hensu[1013 + number] == 4)
 						{
-							this.have_skill_list_data_get_sub(app, i, 0, chr_idx);
+							this.have_skill_list_data_get_sub(app, koudou, 0, chr_idx);
 							// Restarts the count that the check above compares with 6.
 							app.brain_action_time[chr_idx] = 0;
-							flag2 = true;
+							self_flg = true;
 						}
 						else
 						{
-							this.have_skill_list_data_get_sub(app, i, 1, chr_idx);
+							this.have_skill_list_data_get_sub(app, koudou, 1, chr_idx);
 						}
 						if (app.bh_item_list_max != 0)
 						{
 							app.k_skl_idx = -1;
 							app.skillIdxSta = -1;
-							int num6 = this.sakusen_num_chg_get(app, 0, 2, chr_idx);
+							int walk_max = this.sakusen_num_chg_get(app, 0, 2, chr_idx);
 							num2 = 0;
-							while (num2 < num6)
+							while (num2 < walk_max)
 							{
-								int num7 = this.sakusen_num_chg_get(app, num2, 0, chr_idx);
+								int per = this.sakusen_num_chg_get(app, num2, 0, chr_idx);
 								// Each entry is accepted with the sakusen percentage for its
 								// position. The last list entry is always taken if the walk
-								// reaches it, but num6 can end the walk sooner.
-								if ((int)((uint)this.srnd(app) % 100U) < num7 || num2 == (int)(app.bh_item_list_max - 1))
+								// reaches it, but walk_max can end the walk sooner.
+								if ((int)((uint)this.srnd(app) % 100U) < per || num2 == (int)(app.bh_item_list_max - 1))
 								{
 									app.k_skl_idx = (int)app.have_item_list[app.bh_item_list[num2]];
 									app.skillIdxSta = (int)app.have_item_list[app.bh_item_list[num2]];
 									// A skill with column 8 of 22, or one koudou_ply_chk refuses,
 									// is dropped and the walk goes on with both indices back at
 									// -1.
-									if (app.Attack_Target != -1 && this.koudou_ply_chk(app, i, (int)app.Attack_Target, chr_idx) != 0 && (int)this.skill_data_tbl[(int)app.skillIdxSta][8] != 22)
+									if (app.Attack_Target != -1 && this.koudou_ply_chk(app, koudou, (int)app.Attack_Target, chr_idx) != 0 && (int)this.skill_data_tbl[(int)app.skillIdxSta][8] != 22)
 									{
 										if (!app.bcombo_ply_flg)
 										{
-											if (!flag2)
+											if (!self_flg)
 											{
 												app.selUse = app.Attack_Target - app.btl_ply_max;
 											}
@@ -451,7 +451,7 @@ public partial class gameSystem {
 								}
 								num2++;
 							}
-							// A kept skill leaves i set, which ends the outer loop after the
+							// A kept skill leaves koudou set, which ends the outer loop after the
 							// switch.
 							if (app.skillIdxSta != -1)
 							{
@@ -462,96 +462,96 @@ public partial class gameSystem {
 						{
 							// An empty list makes the fallback choose attack without the 90% roll,
 							// except when scr_hensu[1013 + number] is 3 or 9.
-							flag = true;
+							skl_none_flg = true;
 						}
 					}
 					else if (app.scr_hensu[1013 + number] != 3 && app.scr_hensu[1013 + number] != 9)
 					{
-						flag = true;
+						skl_none_flg = true;
 					}
 					app.k_skl_idx = 0;
 					app.skillIdxSta = 0;
-					i = -1;
+					koudou = -1;
 					break;
 				case 2:
 					app.have_item_list_max = 0;
-					this.use_skill_list_set(app, zoku_bits, number, num);
+					this.use_skill_list_set(app, zoku_bits, number, list_mode);
 					if (app.have_item_list_max != 0)
 					{
 						this.have_skill_list_data_get(app, 10, 11);
 						if (app.bh_item_list_max != 0)
 						{
 							app.skillIdxSta = (app.k_skl_idx = -1);
-							int value = -1;
+							int list_idx = -1;
 							// Heal order: a character found with KEY_DIR_16; then anyone found
 							// with 0, using the have_item_list_idx_get(app, 9) entry; then the
 							// status check; then the sakusen threshold; then
 							// skill_all_up_kouka_tag_chk.
-							int num9 = this.hp_down_chr_get(app, KEY_DIR_16, -1);
-							if (num9 != -1)
+							int tag_chr = this.hp_down_chr_get(app, KEY_DIR_16, -1);
+							if (tag_chr != -1)
 							{
 								int num10 = this.sakusen_num_chg_get(app, 0, 3, chr_idx);
-								value = -1;
-								value = this.best_heel_skill_get(app, num9, 0, chr_idx);
-								if (value != -1)
+								list_idx = -1;
+								list_idx = this.best_heel_skill_get(app, tag_chr, 0, chr_idx);
+								if (list_idx != -1)
 								{
-									num3 = (app.Attack_Target = (short)num9);
+									tag_keep = (app.Attack_Target = (short)tag_chr);
 								}
 							}
-							if (value == -1)
+							if (list_idx == -1)
 							{
-								num9 = this.hp_down_chr_get(app, 0, -1);
-								if (num9 != -1)
+								tag_chr = this.hp_down_chr_get(app, 0, -1);
+								if (tag_chr != -1)
 								{
-									value = this.have_item_list_idx_get(app, 9);
-									if (value != -1)
+									list_idx = this.have_item_list_idx_get(app, 9);
+									if (list_idx != -1)
 									{
-										num3 = (app.Attack_Target = (short)num9);
+										tag_keep = (app.Attack_Target = (short)tag_chr);
 									}
 								}
-								if (value == -1)
+								if (list_idx == -1)
 								{
 									if (this.stat_abnormal_chr_get(app, 1) != -1)
 									{
-										// value takes app.itemIdx as it stands here, and this tier
+										// list_idx takes app.itemIdx as it stands here, and this tier
 										// leaves Attack_Target unchanged.
-										value = (int)app.itemIdx;
+										list_idx = (int)app.itemIdx;
 									}
 									else
 									{
-										num9 = this.hp_down_chr_get(app, this.sakusen_num_chg_get(app, 0, 1, chr_idx), -1);
-										if (num9 != -1)
+										tag_chr = this.hp_down_chr_get(app, this.sakusen_num_chg_get(app, 0, 1, chr_idx), -1);
+										if (tag_chr != -1)
 										{
-											value = this.best_heel_skill_get(app, num9, 0, chr_idx);
-											if (value != -1)
+											list_idx = this.best_heel_skill_get(app, tag_chr, 0, chr_idx);
+											if (list_idx != -1)
 											{
-												num3 = (app.Attack_Target = (short)num9);
+												tag_keep = (app.Attack_Target = (short)tag_chr);
 											}
 										}
-										if (value == -1)
+										if (list_idx == -1)
 										{
-											num9 = this.skill_all_up_kouka_tag_chk(app, 0);
-											if (num9 != -1)
+											tag_chr = this.skill_all_up_kouka_tag_chk(app, 0);
+											if (tag_chr != -1)
 											{
-												num3 = (app.Attack_Target = (short)num9);
-												value = (int)app.itemIdx;
+												tag_keep = (app.Attack_Target = (short)tag_chr);
+												list_idx = (int)app.itemIdx;
 											}
 										}
 									}
 								}
 							}
-							if (value != -1)
+							if (list_idx != -1)
 							{
-								app.k_skl_idx = (int)app.have_item_list[value];
-								app.skillIdxSta = (int)app.have_item_list[value];
-								if (this.koudou_ply_chk(app, i, (int)app.Attack_Target, chr_idx) != 0)
+								app.k_skl_idx = (int)app.have_item_list[list_idx];
+								app.skillIdxSta = (int)app.have_item_list[list_idx];
+								if (this.koudou_ply_chk(app, koudou, (int)app.Attack_Target, chr_idx) != 0)
 								{
 									if (app.scr_hensu[KEY_DIR_6] < 100 || app.koudou_nyuuryoku_idx != 0)
 									{
 										this.btl_main_char_cmd_keep(app, chr_idx, 2, 0, (int)app.Attack_Target);
 										app.selUse = app.Attack_Target;
 										this.btl_target_set(app, (int)app.Attack_Target);
-										this.btl_skill_use_dat_set(app, value, (int)app.Attack_Target);
+										this.btl_skill_use_dat_set(app, list_idx, (int)app.Attack_Target);
 									}
 									else
 									{
@@ -568,7 +568,7 @@ public partial class gameSystem {
 					}
 					app.k_skl_idx = 0;
 					app.skillIdxSta = 0;
-					i = -1;
+					koudou = -1;
 					break;
 				case 5:
 					app.have_item_list_max = 0;
@@ -581,13 +581,13 @@ public partial class gameSystem {
 						// gives the tiers a common exit.
 						while (true)
 						{
-							int num11 = this.hp_down_chr_get(app, KEY_DIR_16, -1);
-							if (num11 != -1)
+							int tag_chr = this.hp_down_chr_get(app, KEY_DIR_16, -1);
+							if (tag_chr != -1)
 							{
-								app.itemIdx = this.best_heel_item_get(app, num11, 0);
+								app.itemIdx = this.best_heel_item_get(app, tag_chr, 0);
 								if (app.itemIdx != -1)
 								{
-									num3 = (app.Attack_Target = (short)num11);
+									tag_keep = (app.Attack_Target = (short)tag_chr);
 									break;
 								}
 							}
@@ -597,28 +597,28 @@ public partial class gameSystem {
 							{
 								break;
 							}
-							num11 = this.sp_down_chr_get(app, 50, -1);
-							if (num11 != -1)
+							tag_chr = this.sp_down_chr_get(app, 50, -1);
+							if (tag_chr != -1)
 							{
-								app.itemIdx = this.best_heel_item_get(app, num11, 1);
+								app.itemIdx = this.best_heel_item_get(app, tag_chr, 1);
 								if (app.itemIdx != -1)
 								{
-									num3 = (app.Attack_Target = (short)num11);
+									tag_keep = (app.Attack_Target = (short)tag_chr);
 									break;
 								}
 							}
-							num11 = this.hp_down_chr_get(app, this.sakusen_num_chg_get(app, 0, 1, chr_idx), -1);
-							if (num11 != -1)
+							tag_chr = this.hp_down_chr_get(app, this.sakusen_num_chg_get(app, 0, 1, chr_idx), -1);
+							if (tag_chr != -1)
 							{
-								app.itemIdx = this.best_heel_item_get(app, num11, 0);
+								app.itemIdx = this.best_heel_item_get(app, tag_chr, 0);
 								if (app.itemIdx != -1)
 								{
-									num3 = (app.Attack_Target = (short)num11);
+									tag_keep = (app.Attack_Target = (short)tag_chr);
 									break;
 								}
 							}
-							num11 = this.hp_down_chr_get(app, 0, -1);
-							if (num11 != -1)
+							tag_chr = this.hp_down_chr_get(app, 0, -1);
+							if (tag_chr != -1)
 							{
 								app.itemIdx = this.have_item_list_idx_get(app, KEY_DIR_4);
 								if (app.itemIdx == -1)
@@ -627,23 +627,23 @@ public partial class gameSystem {
 								}
 								if (app.itemIdx != -1)
 								{
-									num3 = (app.Attack_Target = (short)num11);
+									tag_keep = (app.Attack_Target = (short)tag_chr);
 									break;
 								}
 							}
 							// Support items wait until brain_action_time reaches 2, or 4 while
 							// btl_esc_flg is set.
-							int num12 = 4;
+							int wait_time = 4;
 							if (!app.btl_esc_flg)
 							{
-								num12 = 2;
+								wait_time = 2;
 							}
-							if ((int)app.brain_action_time[chr_idx] >= num12)
+							if ((int)app.brain_action_time[chr_idx] >= wait_time)
 							{
 								app.itemIdx = this.support_item_tag_set(app);
 								if (app.itemIdx != -1)
 								{
-									num3 = app.Attack_Target;
+									tag_keep = app.Attack_Target;
 									break;
 								}
 							}
@@ -673,37 +673,37 @@ public partial class gameSystem {
 							break;
 						}
 					}
-					i = -1;
+					koudou = -1;
 					break;
 				}
-				if (i != -1)
+				if (koudou != -1)
 				{
-					num3 = app.Attack_Target;
+					tag_keep = app.Attack_Target;
 					break;
 				}
 				else
 				{
-					// Nothing stuck, so the target kept in num3 is restored and a fallback is
-					// rolled. A 90% roll, or flag, gives attack. Otherwise a separate 5% roll and
-					// then a KEY_DIR_ANA_ALL% roll give case 6. With no fallback, i stays -1 and
+					// Nothing stuck, so the target kept in tag_keep is restored and a fallback is
+					// rolled. A 90% roll, or skl_none_flg, gives attack. Otherwise a separate 5% roll and
+					// then a KEY_DIR_ANA_ALL% roll give case 6. With no fallback, koudou stays -1 and
 					// the loop draws again.
-					app.Attack_Target = num3;
+					app.Attack_Target = tag_keep;
 					if (!app.bcombo_ply_flg)
 					{
-						if ((int)((uint)this.srnd(app) % 100U) < 90 || flag)
+						if ((int)((uint)this.srnd(app) % 100U) < 90 || skl_none_flg)
 						{
-							i = 0;
+							koudou = 0;
 							if (app.scr_hensu[KEY_DIR_6] >= 100 && app.btl_chr_area[chr_idx] >= 3)
 							{
-								i = 7;
+								koudou = 7;
 							}
 						}
 						else if ((int)((uint)this.srnd(app) % 100U) < 5 && (int)((uint)this.srnd(app) % 100U) < KEY_DIR_ANA_ALL)
 						{
-							i = 6;
+							koudou = 6;
 							if (app.scr_hensu[KEY_DIR_6] >= 100 && app.btl_chr_area[chr_idx] >= 3)
 							{
-								i = 7;
+								koudou = 7;
 							}
 						}
 						// This sakusen setting can still turn the result into case 6 with its own
@@ -713,10 +713,10 @@ public partial class gameSystem {
 							num2 = this.sakusen_num_chg_get(app, 0, 5, chr_idx);
 							if ((int)((uint)this.srnd(app) % 100U) < num2)
 							{
-								i = 6;
+								koudou = 6;
 								if (app.scr_hensu[KEY_DIR_6] >= 100 && app.btl_chr_area[chr_idx] >= 3)
 								{
-									i = 7;
+									koudou = 7;
 								}
 							}
 						}
@@ -726,13 +726,13 @@ public partial class gameSystem {
 		}
 		// Counts calls outside a combo that ended in something other than 0, 6 or 7. Case 1/3
 		// compares it with 6, and case 5 compares it with 2 or 4.
-		if (!app.bcombo_ply_flg && i != 0 && i != 6 && i != 7)
+		if (!app.bcombo_ply_flg && koudou != 0 && koudou != 6 && koudou != 7)
 		{
 			app.brain_action_time[chr_idx] += 1;
 		}
 		// Counts choices other than job_brain_tbl[number, 1] when scr_hensu[1013 + number] is 0 or
 		// 6. Any count above zero makes the next call take that action outright.
-		if (!app.bcombo_ply_flg && (app.scr_hensu[1013 + number] == 0 || app.scr_hensu[1013 + number] == 6) && i != app.job_brain_tbl[number, 1])
+		if (!app.bcombo_ply_flg && (app.scr_hensu[1013 + number] == 0 || app.scr_hensu[1013 + number] == 6) && koudou != app.job_brain_tbl[number, 1])
 		{
 			app.auto_brain_hosei_chk[chr_idx] += 1;
 		}
@@ -744,45 +744,45 @@ public partial class gameSystem {
 	/// </summary>
 	int skl_pw_data_get(gameSystem.GameLib app, int skl_no, int chr_idx, int mode)
 	{   
-		int num = 1;
-		int i =  (int)app.scr_hensu[1050 + (int)app.btl_chr_area[chr_idx]];
-		int num2;
-		int num3;
-		int num4;
-		int num5;
-		int num6;
-		// In battle, num2..num6 come from btl_chr_hpw_get, btl_chr_hpmax_get, SP write, SP max and
+		int atk_num = 1;
+		int chr_no =  (int)app.scr_hensu[1050 + (int)app.btl_chr_area[chr_idx]];
+		int hp;
+		int hp_max;
+		int sp;
+		int sp_max;
+		int bp;
+		// In battle, hp..bp come from btl_chr_hpw_get, btl_chr_hpmax_get, SP write, SP max and
 		// BP write. Outside battle they come from stored values.
 		if (!app.battle_flg)
 		{
-			num2 = this.sint_get2(app, app.scr_hensu, 394 + i, 1115 + i);
-			num3 = this.sint_get2(app, app.scr_hensu, 402 + i, 1123 + i) + this.sint_get2(app, app.scr_hensu, 546 + i, 1131 + i) + this.sint_get2(app, app.scr_hensu, 722 + i, 1139 + i);
-			num4 = (int)app.scr_hensu[410 + i];
-			num5 = (int)app.scr_hensu[418 + i];
-			num6 = (int)app.scr_hensu[800 + i];
+			hp = this.sint_get2(app, app.scr_hensu, 394 + chr_no, 1115 + chr_no);
+			hp_max = this.sint_get2(app, app.scr_hensu, 402 + chr_no, 1123 + chr_no) + this.sint_get2(app, app.scr_hensu, 546 + chr_no, 1131 + chr_no) + this.sint_get2(app, app.scr_hensu, 722 + chr_no, 1139 + chr_no);
+			sp = (int)app.scr_hensu[410 + chr_no];
+			sp_max = (int)app.scr_hensu[418 + chr_no];
+			bp = (int)app.scr_hensu[800 + chr_no];
 		}
 		else
 		{
-			num2 = this.btl_chr_hpw_get(app, chr_idx);
-			num3 = this.btl_chr_hpmax_get(app, chr_idx);
-			num4 = app.btl_chr_sp_write[chr_idx];
-			num5 = app.btl_chr_sp_max[chr_idx];
-			num6 = app.btl_chr_bp_write[chr_idx];
+			hp = this.btl_chr_hpw_get(app, chr_idx);
+			hp_max = this.btl_chr_hpmax_get(app, chr_idx);
+			sp = app.btl_chr_sp_write[chr_idx];
+			sp_max = app.btl_chr_sp_max[chr_idx];
+			bp = app.btl_chr_bp_write[chr_idx];
 		}
 		// Only these kinds get a multiplier from skl_atk_num_get; the rest use 1.
 		if (this.skill_data_tbl[skl_no][2] == 2 || (ushort)this.skill_data_tbl[skl_no][3] == 13 || (ushort)this.skill_data_tbl[skl_no][3] == 11 || (ushort)this.skill_data_tbl[skl_no][3] == 8 || (ushort)this.skill_data_tbl[skl_no][3] == 6 || this.skill_data_tbl[skl_no][2] == 1)
 		{
-			num = this.skl_atk_num_get(app, skl_no, num2, num4, mode, chr_idx);
+			atk_num = this.skl_atk_num_get(app, skl_no, hp, sp, mode, chr_idx);
 		}
-		int num7 = 0;
+		int pw = 0;
 		// Base is column 7 times the multiplier, e.g. 40 × 3 = 120. At most one column 8 branch
 		// below applies.
-		num7 = (int)this.skill_data_tbl[skl_no][7] * num;
+		pw = (int)this.skill_data_tbl[skl_no][7] * atk_num;
 		if ((ushort)this.skill_data_tbl[skl_no][8] == 112)
 		{
 			if (mode == 2)
 			{
-				num7 += (int)this.skill_data_tbl[skl_no][13];
+				pw += (int)this.skill_data_tbl[skl_no][13];
 			}
 		}
 		else if ((ushort)this.skill_data_tbl[skl_no][8] == 143)
@@ -790,105 +790,105 @@ public partial class gameSystem {
 			if (mode == 2)
 			{
 				// 120 × 150 / 100 = 180.
-				num7 = num7 * (int)this.skill_data_tbl[skl_no][13] / 100;
+				pw = pw * (int)this.skill_data_tbl[skl_no][13] / 100;
 			}
 		}
 		else if ((ushort)this.skill_data_tbl[skl_no][8] == 132)
 		{
-			long num8 = (long)num7;
+			long pw_long = (long)pw;
 			// Scales by current over max SP. It is done in long so the product cannot overflow
 			// int: 120 × 30 / 60 = 60.
-			num8 = (num8 * (long)num4/ (long)num5);
-			num7 = (int)num8;
+			pw_long = (pw_long * (long)sp/ (long)sp_max);
+			pw = (int)pw_long;
 		}
 		else if ((ushort)this.skill_data_tbl[skl_no][8] == 169)
 		{
-			num7 = (int)this.skill_data_tbl[skl_no][13];
+			pw = (int)this.skill_data_tbl[skl_no][13];
 		}
 		else if ((ushort)this.skill_data_tbl[skl_no][8] == 233)
 		{
-			long num8 = (long)num7;
-			// Scales by the missing share of num3: 120 × (200 − 50) / 200 = 90.
-			num8 = num8 * (long)(num3 - num2) / (long)num3;
-			num7 = (int)num8;
+			long pw_long = (long)pw;
+			// Scales by the missing share of hp_max: 120 × (200 − 50) / 200 = 90.
+			pw_long = pw_long * (long)(hp_max - hp) / (long)hp_max;
+			pw = (int)pw_long;
 		}
 		else if ((ushort)this.skill_data_tbl[skl_no][8] == 168)
 		{
-			num7 = 3 * num6;
+			pw = 3 * bp;
 		}
-		else if ((ushort)this.skill_data_tbl[skl_no][8] == 247 && num2 % 2 == 0)
+		else if ((ushort)this.skill_data_tbl[skl_no][8] == 247 && hp % 2 == 0)
 		{
-			// Needs even num2. With odd num2 the chain goes on to test column 9 for 265.
-			num7 *= 2;
+			// Needs even hp. With odd hp the chain goes on to test column 9 for 265.
+			pw *= 2;
 		}
 		else if (((ushort)this.skill_data_tbl[skl_no][8] == 121 || (ushort)this.skill_data_tbl[skl_no][8] == 265 || (ushort)this.skill_data_tbl[skl_no][9] == 265) && chr_idx < app.btl_ply_max)
 		{
-			// Party only. num10 is this character's value plus one. For 265 it is averaged with
+			// Party only. lv is this character's value plus one. For 265 it is averaged with
 			// the partner three areas away, e.g. (9 + 1 + 5 + 1) / 2 = 8; then 8 × column 12 is
 			// added, capped at column 13 × 100.
-			int num10 = (int)app.scr_hensu[738 + i] + 1;
+			int lv = (int)app.scr_hensu[738 + chr_no] + 1;
 			if (((ushort)this.skill_data_tbl[skl_no][8] == 265 || (ushort)this.skill_data_tbl[skl_no][9] == 265) && app.btl_chr_area[chr_idx] < 3 && app.scr_hensu[1050 + (int)app.btl_chr_area[chr_idx] + 3] != -1)
 			{
 				if (app.scr_hensu[1050 + (int)app.btl_chr_area[chr_idx] + 3] != 6)
 				{
-					num10 += (int)app.scr_hensu[738 + (int)app.scr_hensu[1050 + (int)app.btl_chr_area[chr_idx] + 3]] + 1;
-					num10 /= 2;
+					lv += (int)app.scr_hensu[738 + (int)app.scr_hensu[1050 + (int)app.btl_chr_area[chr_idx] + 3]] + 1;
+					lv /= 2;
 				}
 				else
 				{
 					// With partner number 6, the other value is added halved, not averaged: 10 +
 					// (7 + 1) / 2 = 14.
-					num10 += (int)(app.scr_hensu[3629 + (int)app.scr_hensu[249]] + 1) / 2;
+					lv += (int)(app.scr_hensu[3629 + (int)app.scr_hensu[249]] + 1) / 2;
 				}
 			}
 			else if (((ushort)this.skill_data_tbl[skl_no][8] == 265 || (ushort)this.skill_data_tbl[skl_no][9] == 265) && app.btl_chr_area[chr_idx] >= 3 && app.scr_hensu[1050 + (int)app.btl_chr_area[chr_idx] - 3] != -1)
 			{
-				num10 += (int)app.scr_hensu[738 + (int)app.scr_hensu[1050 + (int)app.btl_chr_area[chr_idx] - 3]] + 1;
-				num10 /= 2;
+				lv += (int)app.scr_hensu[738 + (int)app.scr_hensu[1050 + (int)app.btl_chr_area[chr_idx] - 3]] + 1;
+				lv /= 2;
 			}
-			num7 += num10 * (int)this.skill_data_tbl[skl_no][12];
-			if (num7 > (int)this.skill_data_tbl[skl_no][13] * 100)
+			pw += lv * (int)this.skill_data_tbl[skl_no][12];
+			if (pw > (int)this.skill_data_tbl[skl_no][13] * 100)
 			{
-				num7 = (int)this.skill_data_tbl[skl_no][13] * 100;
+				pw = (int)this.skill_data_tbl[skl_no][13] * 100;
 			}
 		}
-		// Column 9 checks run after the chain. 122 at full num2 and full SP replaces everything
+		// Column 9 checks run after the chain. 122 at full hp and full SP replaces everything
 		// with column 13.
-		if ((ushort)this.skill_data_tbl[skl_no][9] == 122 && num2 == num3 && num4 == num5)
+		if ((ushort)this.skill_data_tbl[skl_no][9] == 122 && hp == hp_max && sp == sp_max)
 		{
-			num7 = (int)this.skill_data_tbl[skl_no][13];
+			pw = (int)this.skill_data_tbl[skl_no][13];
 		}
 		if ((ushort)this.skill_data_tbl[skl_no][9] == 266)
 		{
 			// Adjusts by the stored percentage minus 100: 130 adds 30%, 80 takes off 20%, with the
 			// same cap.
-			num7 += num7 * (app.scr_hensu[KEY_DIR_25 + (int)this.skill_data_tbl[skl_no][11] - 1] - 100) / 100;
-			if (num7 > (int)this.skill_data_tbl[skl_no][13] * 100)
+			pw += pw * (app.scr_hensu[KEY_DIR_25 + (int)this.skill_data_tbl[skl_no][11] - 1] - 100) / 100;
+			if (pw > (int)this.skill_data_tbl[skl_no][13] * 100)
 			{
-				num7 = (int)this.skill_data_tbl[skl_no][13] * 100;
+				pw = (int)this.skill_data_tbl[skl_no][13] * 100;
 			}
 		}
-		return num7; 
+		return pw; 
 	}
 
 	/// <summary>
-	/// Exchange sort, strongest first. num tracks the power now at i, so it is not recomputed after
+	/// Exchange sort, strongest first. pw_i tracks the power now at i, so it is not recomputed after
 	/// a swap. Equal powers are never swapped.
 	/// </summary>
 	void bh_item_list_sort(gameSystem.GameLib app, int chr_idx)
 	{
 		for (int i = 0; i < (int)(app.bh_item_list_max - 1); i++)
 		{
-			int num = this.skl_pw_data_get(app, (int)app.have_item_list[app.bh_item_list[i]], chr_idx, 0);
+			int pw_i = this.skl_pw_data_get(app, (int)app.have_item_list[app.bh_item_list[i]], chr_idx, 0);
 			for (int j = i + 1; j < (int)app.bh_item_list_max; j++)
 			{
-				int num2 = this.skl_pw_data_get(app, (int)app.have_item_list[app.bh_item_list[j]], chr_idx, 0);
-				if (num < num2)
+				int pw_j = this.skl_pw_data_get(app, (int)app.have_item_list[app.bh_item_list[j]], chr_idx, 0);
+				if (pw_i < pw_j)
 				{
-					int num3 = (int)app.bh_item_list[i];
+					int tmp = (int)app.bh_item_list[i];
 					app.bh_item_list[i] = app.bh_item_list[j];
-					app.bh_item_list[j] = (short)num3;
-					num = num2;
+					app.bh_item_list[j] = (short)tmp;
+					pw_i = pw_j;
 				}
 			}
 		}
@@ -930,8 +930,8 @@ public partial class gameSystem {
 					}
 					else
 					{
-						int num = this.sup_skill_tbl.Length;
-						for (int j = 0; j < num; j++)
+						int tbl_len = this.sup_skill_tbl.Length;
+						for (int j = 0; j < tbl_len; j++)
 						{
 							if (this.sup_skill_tbl[j] == (int)app.have_item_list[i])
 							{
@@ -967,7 +967,7 @@ public partial class gameSystem {
 		}
 		if (koudou == 1 || koudou == 2 || koudou == 3)
 		{
-			int num;
+			int i;
 			if (koudou == 1 || koudou == 2)
 			{
 				if (this.skill_use_chk(app, (int)app.scr_hensu[1050 + (int)app.btl_chr_area[(int)app.btl_act_que_tbl[0]]], app.k_skl_idx, (int)app.btl_chr_sp_write[(int)app.btl_act_que_tbl[0]], 1) != 0)
@@ -977,13 +977,13 @@ public partial class gameSystem {
 			}
 			else
 			{
-				int num3 = (int)app.btl_chr_sp_write[(int)app.btl_act_que_tbl[0]];
+				int use_pt = (int)app.btl_chr_sp_write[(int)app.btl_act_que_tbl[0]];
 				// Action 3 is checked against BP, except for character number 6, which uses SP.
 				if (koudou == 3 && app.scr_hensu[1050 + (int)app.btl_chr_area[(int)app.btl_act_que_tbl[0]]] != 6)
 				{
-					num3 = (int)app.btl_chr_bp_write[(int)app.btl_act_que_tbl[0]];
+					use_pt = (int)app.btl_chr_bp_write[(int)app.btl_act_que_tbl[0]];
 				}
-				if (this.skill_use_chk(app, (int)app.scr_hensu[1050 + (int)app.btl_chr_area[(int)app.btl_act_que_tbl[0]]], app.k_skl_idx, num3, 1) != 0)
+				if (this.skill_use_chk(app, (int)app.scr_hensu[1050 + (int)app.btl_chr_area[(int)app.btl_act_que_tbl[0]]], app.k_skl_idx, use_pt, 1) != 0)
 				{
 					result = 0;
 				}
@@ -996,10 +996,10 @@ public partial class gameSystem {
 			{
 				result = 0;
 			}
-			int num4 = this.jidou_non_use_skill_kouka_list.Length;
-			for (num = 0; num < num4; num++)
+			int list_max = this.jidou_non_use_skill_kouka_list.Length;
+			for (i = 0; i < list_max; i++)
 			{
-				if ((int)this.skill_data_tbl[(int)app.skillIdxSta][8] == (int)this.jidou_non_use_skill_kouka_list[num] || (int)this.skill_data_tbl[(int)app.skillIdxSta][9] == (int)this.jidou_non_use_skill_kouka_list[num])
+				if ((int)this.skill_data_tbl[(int)app.skillIdxSta][8] == (int)this.jidou_non_use_skill_kouka_list[i] || (int)this.skill_data_tbl[(int)app.skillIdxSta][9] == (int)this.jidou_non_use_skill_kouka_list[i])
 				{
 					result = 0;
 					break;
