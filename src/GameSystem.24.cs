@@ -11,16 +11,16 @@ public partial class gameSystem {
     /// Draws the speaker's name plate. A name_win_cod of 999 means no name window is shown.
     /// </summary>
     private void scr_name_draw(gameSystem.GameLib app) {
-        int num = -this.screen_ofx;
+        int scr_x = -this.screen_ofx;
         int scr_y = 480 + this.screen_ofy - KEY_DIR_ANA_ALL3;
         if (app.name_win_cod != 999) {
             // Only draws when no effect of kind 1, 2 or 3 (low 7 bits of efe_draw_flg) is running.
             // The effect check is skipped when mov_next_flg is set.
             if (app.efe_draw_flg == 0 || app.mov_next_flg || ((app.efe_draw_flg & 127) != 2 && (app.efe_draw_flg & 127) != 3 && (app.efe_draw_flg & 127) != 1)) {
                 if (this.shared_data.effect_req_cnt <= (int)app.tefe_lock_cnt || app.gamPha == KEY_DIR_MAX) {
-                    name_window_draw(app, num, scr_y, 0, 0);
+                    name_window_draw(app, scr_x, scr_y, 0, 0);
                     setFont(0, KEY_DIR_18);
-                    int num2 = num + KEY_DIR_6 + 4;
+                    int name_x = scr_x + KEY_DIR_6 + 4;
                     int y = scr_y + 8;
                     // Indices 0..10 take their own colour from chr_name_col. 110 has a fixed
                     // colour. Every other index shares entry 11, so chr_name_col needs at least 12
@@ -35,7 +35,7 @@ public partial class gameSystem {
                         }
                     }
                     this.setShadowColor(app, 0);
-                    this.drawString_sub(app, get_chr_name(app, (int)app.name_win_idx), num2, y, 8);
+                    this.drawString_sub(app, get_chr_name(app, (int)app.name_win_idx), name_x, y, 8);
                     // Slot 0 of now_scr_msg carries the speaker for the message history. It is
                     // blanked when the speaker equals keep_scr_name, so a repeated speaker is not
                     // recorded again.
@@ -55,10 +55,10 @@ public partial class gameSystem {
     /// </summary>
     private void scr_msg_draw(gameSystem.GameLib app)
     {
-        int num = 0;
-        int num2 = 0;
-        int num3 = KEY_DIR_11;
-        int num4 = KEY_DIR_10;
+        int add_y = 0;
+        int csr_add_y = 0;
+        int def_x = KEY_DIR_11;
+        int ofs_y = KEY_DIR_10;
         this.msg_show_flg = 4;
         app.scr_msg_draw_cnt++;
         for (int i = 0; i < 4; i++)
@@ -87,48 +87,48 @@ public partial class gameSystem {
         {
             if (app.uin_cnt_max == 2)
             {
-                num4 -= 10;
+                ofs_y -= 10;
             }
             else
             {
-                num4 -= KEY_DIR_6;
+                ofs_y -= KEY_DIR_6;
             }
         }
-        int num5 = num3;
-        int num6 = 480 + this.screen_ofy + num4 + num;
-        int num7 = num6;
-        int num8 = num6;
-        int scr_y = num6;
-        int num10 = KEY_DIR_30;
-        int num11 = num10;
-        int num12 = 0;
-        int num13 = 0;
+        int msg_x = def_x;
+        int base_y = 480 + this.screen_ofy + ofs_y + add_y;
+        int top_y = base_y;
+        int sel_msg_y = base_y;
+        int scr_y = base_y;
+        int line_pitch = KEY_DIR_30;
+        int row_pitch = line_pitch;
+        int add_x = 0;
+        int pitch_add = 0;
         // Choice mode. The earlier message lines are placed from scr_y, and the buttons start at
         // 195 for two choices (180 otherwise) with an 80-pixel step.
         if (app.scr_msg_wait == 2)
         {
-            int num14 = KEY_DIR_10;
+            int bk_ofs_y = KEY_DIR_10;
             if (app.bk_scr_msg_up_flg != 0)
             {
-                num14 -= KEY_DIR_6;
+                bk_ofs_y -= KEY_DIR_6;
             }
-            scr_y = 480 + this.screen_ofy + num14 + num;
+            scr_y = 480 + this.screen_ofy + bk_ofs_y + add_y;
             if (app.uin_cnt_copy / 2 == 2)
             {
-                num7 = 195;
+                top_y = 195;
             }
             else
             {
-                num7 = 180;
+                top_y = 180;
             }
-            num11 = 80;
+            row_pitch = 80;
         }
         else
         {
             if (app.scr_msg_user_x >= 0)
             {
-                num5 = app.scr_msg_user_x;
-                num7 = 480 + this.screen_ofy + app.scr_msg_user_y;
+                msg_x = app.scr_msg_user_x;
+                top_y = 480 + this.screen_ofy + app.scr_msg_user_y;
             }
             else
             {
@@ -136,11 +136,11 @@ public partial class gameSystem {
                 {
                     if (app.scr_msg_line == 1)
                     {
-                        num7 = 248;
+                        top_y = 248;
                     }
                     else
                     {
-                        num7 = 226;
+                        top_y = 226;
                     }
                     setFont(0, KEY_DIR_10);
                 }
@@ -219,7 +219,7 @@ public partial class gameSystem {
             }
             // Centres the buttons on x = 405 with a 200-pixel step. With two choices they sit at
             // 305 and 505; with three at 205, 405 and 605.
-            int num24 = 405 - (app.uin_cnt_copy / 2 - 1) * 100;
+            int btn_x = 405 - (app.uin_cnt_copy / 2 - 1) * 100;
             for (int i = 0; i < app.uin_cnt_copy / 2; i++)
             {
                 if (app.scr_msg_shop_msg_flg == 1 && (app.scr_hensu[303] == 0 || app.scr_hensu[303] == 1 || app.scr_hensu[303] == 3))
@@ -244,7 +244,7 @@ public partial class gameSystem {
                     }
                     // Key ids 14 + i match the ids registered through sys_key_req for the plain
                     // choice windows.
-                    draw_menu_icon_button(app, icon_tbl[icon_row][i], num24 + i * 200, 175, 100, 14 + i, 100, col_par, 0, 0, 0, 0);
+                    draw_menu_icon_button(app, icon_tbl[icon_row][i], btn_x + i * 200, 175, 100, 14 + i, 100, col_par, 0, 0, 0, 0);
                     continue;
                 }
                 int stateno = USER_KEY_BUTTON_MAX;
@@ -261,11 +261,11 @@ public partial class gameSystem {
                         stateno |= 16384;
                     }
                 }
-                this.window_draw(app, -this.screen_ofx, num7 - 10 + i * num11, this.screen_width, KEY_SENSOR_INIT, stateno, 11, 100);
+                this.window_draw(app, -this.screen_ofx, top_y - 10 + i * row_pitch, this.screen_width, KEY_SENSOR_INIT, stateno, 11, 100);
                 // Touch areas are not registered while the history view is shown.
                 if (app.rireki_disp_flg == 0)
                 {
-                    sys_key_req(14 + i, -this.screen_ofx, num7 - 10 + i * num11 - 4, this.screen_width, 62, 1, 2);
+                    sys_key_req(14 + i, -this.screen_ofx, top_y - 10 + i * row_pitch - 4, this.screen_width, 62, 1, 2);
                 }
             }
             // Redraws the previous message above the choices, except in shop, plate 1 and text-box
@@ -291,9 +291,9 @@ public partial class gameSystem {
                         {
                             // Line spacing grows or shrinks by how far the current font differs
                             // from KEY_DIR_18.
-                            num13 = this.font_size - KEY_DIR_18;
+                            pitch_add = this.font_size - KEY_DIR_18;
                         }
-                        this._code_drawString(app, app.bk_scr_msg[i], 0, 65535, num5, scr_y + i * (num10 + num13), 0, 65533, 0, 0);
+                        this._code_drawString(app, app.bk_scr_msg[i], 0, 65535, msg_x, scr_y + i * (line_pitch + pitch_add), 0, 65533, 0, 0);
                         app.uin_cnt_max = uin_cnt_max;
                     }
                 }
@@ -325,9 +325,9 @@ public partial class gameSystem {
                             }
                             if (this.font_size != KEY_DIR_18)
                             {
-                                num13 = this.font_size - KEY_DIR_18;
+                                pitch_add = this.font_size - KEY_DIR_18;
                              }
-                            this._code_drawString(app, app.bk_scr_msg[i], 0, 65535, num5, num7 + i * (num11 + num13), 0, 65533, 0, 0);
+                            this._code_drawString(app, app.bk_scr_msg[i], 0, 65535, msg_x, top_y + i * (row_pitch + pitch_add), 0, 65533, 0, 0);
                         }
                     }
                     app.scr_voice_req_flg = (short)scr_voice_req_flg;
@@ -335,55 +335,55 @@ public partial class gameSystem {
                 }
             }
         }
-        // Characters revealed so far. num17 is the total length of the lines already passed.
-        int num16 = app.scr_msg_put_cnt / 6;		// 6 units a character (scr_go_sub)
-        int num17 = 0;
+        // Characters revealed so far. passed_len is the total length of the lines already passed.
+        int put_chr = app.scr_msg_put_cnt / 6;		// 6 units a character (scr_go_sub)
+        int passed_len = 0;
         app.scr_keep_msg_idx2 = 1;
-        int num18 = 0;
-        int num19 = 0;
+        int full_lines = 0;
+        int drawn_lines = 0;
         for (int i = 0; i < 3 && i <= app.scr_msg_line; i++)
         {
-            if (i == 0 || num16 > num17)
+            if (i == 0 || put_chr > passed_len)
             {
-                num19++;
-                int num20 = num16 - num17;
-                if (num20 >= app.scr_msg_cnt[i])
+                drawn_lines++;
+                int draw_len = put_chr - passed_len;
+                if (draw_len >= app.scr_msg_cnt[i])
                 {
-                    num20 = (int)app.scr_msg_cnt[i];
-                    num18++;
+                    draw_len = (int)app.scr_msg_cnt[i];
+                    full_lines++;
                 }
                 if (i == 0 && (app.scr_msg_shop_msg_flg != 0 || app.yad_plate_flg == 1 || app.scr_hensu[277] == 5))
                 {
-                    int num21;
+                    int shop_kind;
                     if (app.yad_plate_flg != 0)
                     {
-                        num21 = 0;
+                        shop_kind = 0;
                     }
                     else
                     {
                         if (app.scr_hensu[303] == 0)
                         {
-                            num21 = 1;
+                            shop_kind = 1;
                         }
                         else
                         {
                             if (app.scr_hensu[303] == 1)
                             {
-                                num21 = 2;
+                                shop_kind = 2;
                             }
                             else
                             {
-                                num21 = 3;
+                                shop_kind = 3;
                             }
                         }
                     }
                     if (japan)
                     {
-                        this._code_drawString(app, this.shop_sel_msg_tbl[(int)app.scr_hensu[250], num21], 0, 65535, num5, num8, 0, 65535, 0, 0);
+                        this._code_drawString(app, this.shop_sel_msg_tbl[(int)app.scr_hensu[250], shop_kind], 0, 65535, msg_x, sel_msg_y, 0, 65535, 0, 0);
                     }
                     else
                     {
-                        this._code_drawString(app, this.e_shop_sel_msg_tbl[(int)app.scr_hensu[250], num21], 0, 65535, num5, num8, 0, 65535, 0, 0);
+                        this._code_drawString(app, this.e_shop_sel_msg_tbl[(int)app.scr_hensu[250], shop_kind], 0, 65535, msg_x, sel_msg_y, 0, 65535, 0, 0);
                     }
                 }
 
@@ -394,18 +394,18 @@ public partial class gameSystem {
                     
                 if (this.font_size != KEY_DIR_18 && app.scr_msg_wait != 2)
                 {
-                    num13 = this.font_size - KEY_DIR_18;
+                    pitch_add = this.font_size - KEY_DIR_18;
                 }
                 
-                this._code_drawString(app, app.scr_msg[i], 0, 65535, num5 + num12, num7 + i * (num11 + num13), 0, num20, 0, 0);
+                this._code_drawString(app, app.scr_msg[i], 0, 65535, msg_x + add_x, top_y + i * (row_pitch + pitch_add), 0, draw_len, 0, 0);
                 
-                num17 += (int)app.scr_msg_cnt[i];
-                num16 = app.scr_msg_put_cnt / 6;
+                passed_len += (int)app.scr_msg_cnt[i];
+                put_chr = app.scr_msg_put_cnt / 6;
                 app.scr_keep_msg_idx2 += 1;
             }
             // Once the whole message is out, a pending count above 4 is cut to 4, so the history
             // commit follows within a few frames.
-            if (app.scr_msg_put_cnt >= app.scr_msg_cnt_max && ((app.scr_msg_draw_chk >= 0 && app.scr_msg_draw_chk < 900) || num18 == num19) && app.scr_msg_draw_chk != 0 && app.scr_msg_draw_chk > 4)
+            if (app.scr_msg_put_cnt >= app.scr_msg_cnt_max && ((app.scr_msg_draw_chk >= 0 && app.scr_msg_draw_chk < 900) || full_lines == drawn_lines) && app.scr_msg_draw_chk != 0 && app.scr_msg_draw_chk > 4)
             {
                 app.scr_msg_draw_chk = 4;
             }
@@ -415,7 +415,7 @@ public partial class gameSystem {
         {
             if (app.scr_tbox_msg_flg == 0)
             {
-                this.draw_ptn(app, 225, 894 + this.screen_ofx, 480 + this.screen_ofy + 104 + num2 - KEY_DIR_SC_UP + app.sysTim / 4 % 5);
+                this.draw_ptn(app, 225, 894 + this.screen_ofx, 480 + this.screen_ofy + 104 + csr_add_y - KEY_DIR_SC_UP + app.sysTim / 4 % 5);
             }
             else
             {
@@ -476,25 +476,25 @@ public partial class gameSystem {
     /// </summary>
     private void scr_flg_set_analytics_achivement_chk(gameSystem.GameLib app, int idx, int fmem)
     {
-        int num = (int)(app.scr_flg[idx] & 255);
-        if (num == fmem || idx < 500 || idx > 514)
+        int now_val = (int)(app.scr_flg[idx] & 255);
+        if (now_val == fmem || idx < 500 || idx > 514)
         {
             return;
         }
-        if (num != 2 && num != 3)
+        if (now_val != 2 && now_val != 3)
         {
             return;
         }
-        bool flag = true;
+        bool all_set = true;
         for (int i = 500; i <= 514; i++)
         {
             if ((int)app.scr_flg[i] != 2 && (int)app.scr_flg[i] != 3)
             {
-                flag = false;
+                all_set = false;
                 break;
             }
         }
-        if (flag)
+        if (all_set)
         {
             analytics_send_idx(app, KEY_DIR_16, 1L);
             this.scr_trophy_set(app, 0, KEY_DIR_15);
@@ -510,7 +510,7 @@ public partial class gameSystem {
         if (idx >= KEY_DIR_ANA_ALL4 && idx <= 599 || idx == KEY_DIR_13 || app.scr_unprotect_flg == 1)
         {
             // The previous value is taken before the write, for the change check at the end.
-            int num = (int)(app.scr_flg[idx] & 255);
+            int old_val = (int)(app.scr_flg[idx] & 255);
             app.scr_flg[idx] = (sbyte)data;
             if (idx != 62)
             {
@@ -555,13 +555,13 @@ public partial class gameSystem {
                     this.world_flg_ride_map_set(app, 2, 0);
                 }
             }
-            this.scr_flg_set_analytics_achivement_chk(app, idx, num);
+            this.scr_flg_set_analytics_achivement_chk(app, idx, old_val);
         }
     }
     private void scr_hensu_set_analytics_achivement_chk(gameSystem.GameLib app, int idx, int hmem)
     {
-        int num = (int)app.scr_hensu[idx];
-        if (num == hmem)
+        int now_val = (int)app.scr_hensu[idx];
+        if (now_val == hmem)
         {
             return;
         }
@@ -625,9 +625,9 @@ public partial class gameSystem {
                             {
                                 if (idx >= KEY_DIR_4 && idx <= 268 || app.scr_unprotect_flg == 1)
                                 {
-                                    int num = (int)app.scr_hensu[idx];
+                                    int old_val = (int)app.scr_hensu[idx];
                                     app.scr_hensu[idx] = (short)data;
-                                    this.scr_hensu_set_analytics_achivement_chk(app, idx, num);
+                                    this.scr_hensu_set_analytics_achivement_chk(app, idx, old_val);
                                     // sys_save[70] is set and saved once, the first time any
                                     // variable is written while flag 229 is non-zero.
                                     if ((int)app.scr_flg[229] != 0 && app.sys_save[70] == 0)
@@ -649,21 +649,21 @@ public partial class gameSystem {
     /// </summary>
     private void scr_eve_move_para_set(gameSystem.GameLib app, string menustr, string cp_str, char cod, int pcnt, int idxcnt, int pmax)
     {
-        int num = 0;
-        int num2 = 0;
+        int val = 0;
+        int para_idx = 0;
         // A 'V' entry keeps the code itself in slot 0, so one extra slot is allowed.
         if (cod == 'V')
         {
-            app.wk_move_cmd_para[(int)pcnt][(int)idxcnt][num2] = (short)cod;
-            num2++;
+            app.wk_move_cmd_para[(int)pcnt][(int)idxcnt][para_idx] = (short)cod;
+            para_idx++;
             pmax++;
         }
         app.str_num_idx++;
         app.str_end_cod = '\0';
         while (app.str_end_cod != ')')
         {
-            num = str_num_get(app, menustr, app.str_num_idx, ",)");
-            if (num2 < pmax)
+            val = str_num_get(app, menustr, app.str_num_idx, ",)");
+            if (para_idx < pmax)
             {
                 switch (cod)
                 {
@@ -672,59 +672,59 @@ public partial class gameSystem {
                         // slots 5 and 6. For types KEY_DIR_SC_UP and 11, the high bytes of
                         // parameters 2 and 3 go to slots 5 and 6. The cast below keeps only the
                         // low byte.
-                        if (num2 == 3 && (int)app.wk_move_efe_para[(int)pcnt][0] == KEY_DIR_3)
+                        if (para_idx == 3 && (int)app.wk_move_efe_para[(int)pcnt][0] == KEY_DIR_3)
                         {
-                            app.wk_move_efe_para[(int)pcnt][5] = (sbyte)(num >> 8 & 255);
-                            app.wk_move_efe_para[(int)pcnt][6] = (sbyte)(num >> KEY_DIR_2 & 255);
+                            app.wk_move_efe_para[(int)pcnt][5] = (sbyte)(val >> 8 & 255);
+                            app.wk_move_efe_para[(int)pcnt][6] = (sbyte)(val >> KEY_DIR_2 & 255);
                         }
                         else
                         {
                             if ((int)app.wk_move_efe_para[(int)pcnt][0] == KEY_DIR_SC_UP || (int)app.wk_move_efe_para[(int)pcnt][0] == 11)
                             {
-                                if (num2 == 2)
+                                if (para_idx == 2)
                                 {
-                                    app.wk_move_efe_para[(int)pcnt][5] = (sbyte)(num >> 8 & 255);
+                                    app.wk_move_efe_para[(int)pcnt][5] = (sbyte)(val >> 8 & 255);
                                 }
                                 else
                                 {
-                                    if (num2 == 3)
+                                    if (para_idx == 3)
                                     {
-                                        app.wk_move_efe_para[(int)pcnt][6] = (sbyte)(num >> 8 & 255);
+                                        app.wk_move_efe_para[(int)pcnt][6] = (sbyte)(val >> 8 & 255);
                                     }
                                 }
                             }
                         }
-                        app.wk_move_efe_para[(int)pcnt][num2] = (sbyte)num;
+                        app.wk_move_efe_para[(int)pcnt][para_idx] = (sbyte)val;
                         break;
                     case 'D':
                     case 'F':
                     case 'U':
-                        app.wk_move_fset_para[(int)pcnt][(int)idxcnt][num2] = (short)num;
+                        app.wk_move_fset_para[(int)pcnt][(int)idxcnt][para_idx] = (short)val;
                         break;
                     case 'H':
-                        app.wk_move_hset_para[(int)pcnt][(int)idxcnt][num2] = (short)num;
+                        app.wk_move_hset_para[(int)pcnt][(int)idxcnt][para_idx] = (short)val;
                         break;
                     case 'V':
-                        if (num2 < 2)
+                        if (para_idx < 2)
                         {
-                            app.wk_move_cmd_para[(int)pcnt][(int)idxcnt][num2] = (short)num;
+                            app.wk_move_cmd_para[(int)pcnt][(int)idxcnt][para_idx] = (short)val;
                         }
                         break;
                 } 
             }
-            num2++;
+            para_idx++;
         }
         app.str_end_cod = cp_str[app.str_num_idx];
         app.str_num_idx++;
-        // 'D' and 'U' append 0 or 1 after the last value read, at index num2. That index counts
+        // 'D' and 'U' append 0 or 1 after the last value read, at index para_idx. That index counts
         // discarded values too, so the row needs room past pmax.
         switch (cod)
         {
             case 'D':
-                app.wk_move_fset_para[(int)pcnt][(int)idxcnt][(int)num2] = 0;
+                app.wk_move_fset_para[(int)pcnt][(int)idxcnt][(int)para_idx] = 0;
                 return;
             case 'U':
-                app.wk_move_fset_para[(int)pcnt][(int)idxcnt][(int)num2] = 1;
+                app.wk_move_fset_para[(int)pcnt][(int)idxcnt][(int)para_idx] = 1;
                 return;
             default:
                 return;
@@ -737,8 +737,8 @@ public partial class gameSystem {
     /// </summary>
     private int hensu_min_max_chk(int hikisu, int hiki)
     {
-        int num = this.hensu_min_max_chk_tbl.Length / 3;
-        for (int i = 0; i < num; i++)
+        int tbl_cnt = this.hensu_min_max_chk_tbl.Length / 3;
+        for (int i = 0; i < tbl_cnt; i++)
         {
             if ((int)this.hensu_min_max_chk_tbl[i * 3 + 0] == hikisu)
             {
@@ -778,11 +778,11 @@ public partial class gameSystem {
             app.cur_msg_len += KEY_DIR_31; 
         }
 
-        int num = this._code_drawString(app, sb_without_tag.ToString(), 0, 65535, x, y, bold_num << KEY_DIR_SC_UP | col_num << 8 | (cen_flg & 1), 65535, 0, 0);
+        int ret = this._code_drawString(app, sb_without_tag.ToString(), 0, 65535, x, y, bold_num << KEY_DIR_SC_UP | col_num << 8 | (cen_flg & 1), 65535, 0, 0);
         // Restores the fill and outline colours the tagged draw may have changed.
         __setColor(app, now_col);
         setHutiColor(app, huti_col);
-        return num;
+        return ret;
     }
     
     /// <summary>

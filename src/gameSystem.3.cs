@@ -121,9 +121,9 @@ public partial class gameSystem
 	}
 	private void load_set(gameSystem.GameLib app, bool qflg)
 	{
-		for (int num = 0; num < 5; num++)
+		for (int i = 0; i < 5; i++)
 		{
-			this.name_str_set(app, num);
+			this.name_str_set(app, i);
 		}
 		this.name_str_set(app, 5);
 		this.name_str_set(app, 6);
@@ -135,13 +135,13 @@ public partial class gameSystem
 		app.mini_map_wait = 0;
 		// Takes a snapshot of the loaded flags and values into the mem_ copies, at the same 2000
 		// and 4500 sizes the save uses.
-		for (int num = 0; num < 2000; num++)
+		for (int i = 0; i < 2000; i++)
 		{
-			app.mem_flg[num] = app.scr_flg[num];
+			app.mem_flg[i] = app.scr_flg[i];
 		}
-		for (int num = 0; num < 4500; num++)
+		for (int i = 0; i < 4500; i++)
 		{
-			app.mem_hensu[num] = app.scr_hensu[num];
+			app.mem_hensu[i] = app.scr_hensu[i];
 		}
 		app.sftKeyChg = 0;
 		app.title_jump = 0;
@@ -172,16 +172,16 @@ public partial class gameSystem
 	}
 	private int soft_all_chg_chk(gameSystem.GameLib app)
 	{
-		int num = 0;
+		int chg_cnt = 0;
 		if (app.sftKeyChg != -1 && (int)app.sftKeyNum != app.sftKeyChg)
 		{
-			num++;
+			chg_cnt++;
 		}
 		if (app.sftKeyChg2 != -1 && (int)app.sftKeyNum2 != app.sftKeyChg2)
 		{
-			num++;
+			chg_cnt++;
 		}
-		if (num > 1)
+		if (chg_cnt > 1)
 		{
 			// Returns 1 only when both soft keys have a pending label change. A value of -1 means
 			// nothing is requested.
@@ -191,13 +191,13 @@ public partial class gameSystem
 	}
 	private void dialog(gameSystem.GameLib app, string bstr)
 	{
-		string text = string.Empty;
-		int num = 0;
-		int num3;
-		int num2;
-		int num6;
-		int[] array = new int[]{ 300, 300, 300, 300 };
-		int num5 = 0;
+		string dia_msg = string.Empty;
+		int draw_type = 0;
+		int str_x;
+		int sub_w;
+		int str_w;
+		int[] row_y_tbl = new int[]{ 300, 300, 300, 300 };
+		int ofs_y = 0;
 		int color = 16777215;
 		if (app.dialogFlg == 0)
 		{
@@ -208,7 +208,7 @@ public partial class gameSystem
 		this._setSoftLabel(app, 0, string.Empty);
 		if (string.Compare(bstr, "rewrite") == 0)
 		{
-			text = app.diaStr;
+			dia_msg = app.diaStr;
 			app.dialog_disp_flg = 1;
 		}
 		else
@@ -224,10 +224,10 @@ public partial class gameSystem
 		if (app.diaSubStr.Length > 0)
 		{
 			num4 += 16;
-			num5 = -16;
+			ofs_y = -16;
 			if (app.dia_sub_str[0].Length > 0)
 			{
-				num5 = -32;
+				ofs_y = -32;
 			}
 		}
 		if (app.gamPha == 0)
@@ -238,18 +238,18 @@ public partial class gameSystem
 			{
 				this.draw_gage(app, app.draw_gage_len);
 			}
-			num6 = this.get_str_width(text);
+			str_w = this.get_str_width(dia_msg);
 			if (num4 != 24)
 			{
-				num2 = this.get_str_width(app.diaSubStr);
-				if (num6 < num2)
+				sub_w = this.get_str_width(app.diaSubStr);
+				if (str_w < sub_w)
 				{
-					num6 = num2;
+					str_w = sub_w;
 				}
 			}
 			// In the title phase the text is centred by its measured width. The other phases pass
 			// a fixed x of 480 with alignment 9.
-			num3 = (960 - num6) / 2;
+			str_x = (960 - str_w) / 2;
 			this.__setColor(app, 16777215);
 		}
 		else
@@ -275,8 +275,8 @@ public partial class gameSystem
 				// The pattern steps every 4 frames through 5 frames. Example: diaTim 9 gives 355 +
 				// 2.
 				this.draw_ptn(app, 225, 860, 355 + app.diaTim / 4 % 5);
-				num3 = 480;
-				num = 9;
+				str_x = 480;
+				draw_type = 9;
 				this.setShadowColor(app, 0);
 				color = 16776960;
 				if (app.dia_str_col_num != 0)
@@ -293,8 +293,8 @@ public partial class gameSystem
 				this.fillRectRGB(0, 0, 960, 640, 2130706432, 0, 1);
 				this.window_draw(app, 8, 205, 944, 230, 8, 1, 100);
 				this.draw_ptn(app, 225, 860, 355 + app.diaTim / 4 % 5);
-				num3 = 480;
-				num = 9;
+				str_x = 480;
+				draw_type = 9;
 				this.setShadowColor(app, 0);
 				color = 16776960;
 				if (app.dia_str_col_num != 0)
@@ -309,8 +309,8 @@ public partial class gameSystem
 				this.fillRectRGB(0, 0, 960, 640, 2130706432, 0, 1);
 				this.window_draw(app, 8, 205, 944, 230, 8, 1, 100);
 				this.draw_ptn(app, 225, 860, 355 + app.diaTim / 4 % 5);
-				num3 = 480;
-				num = 9;
+				str_x = 480;
+				draw_type = 9;
 				this.setShadowColor(app, 0);
 				color = 16776960;
 				if (app.dia_str_col_num != 0)
@@ -325,8 +325,8 @@ public partial class gameSystem
 				this.fillRectRGB(0, 0, 960, 640, 2130706432, 0, 1);
 				this.window_draw(app, 8, 205, 944, 230, 8, 1, 100);
 				this.draw_ptn(app, 225, 860, 355 + app.diaTim / 4 % 5);
-				num3 = 480;
-				num = 9;
+				str_x = 480;
+				draw_type = 9;
 				this.setShadowColor(app, 0);
 				color = 16776960;
 				if (app.dia_str_col_num != 0)
@@ -343,10 +343,10 @@ public partial class gameSystem
 		// dialogFlg must be 1-4 here, because it indexes the row table. The main line moves up 16
 		// when diaSubStr is present and 32 when dia_sub_str[0] is also set. Example: flag 1 with
 		// both lines gives rows 268, 304, 340 and 376.
-		this.drawString_sub(app, text, num3, array[app.dialogFlg - 1] + num5, num);
+		this.drawString_sub(app, dia_msg, str_x, row_y_tbl[app.dialogFlg - 1] + ofs_y, draw_type);
 		if (num4 != 16)
 		{
-			this.drawString_sub(app, app.diaSubStr, num3, array[app.dialogFlg - 1] + 36 + num5, num);
+			this.drawString_sub(app, app.diaSubStr, str_x, row_y_tbl[app.dialogFlg - 1] + 36 + ofs_y, draw_type);
 		}
 		if (app.dia_sub_str_col_num == 0)
 		{
@@ -360,35 +360,35 @@ public partial class gameSystem
 		{
 			if (app.dia_sub_str[i].Length > 0)
 			{
-				this.drawString_sub(app, app.dia_sub_str[i], num3, array[app.dialogFlg - 1] + (i + 2) * 36 + num5, num);
+				this.drawString_sub(app, app.dia_sub_str[i], str_x, row_y_tbl[app.dialogFlg - 1] + (i + 2) * 36 + ofs_y, draw_type);
 			}
 		}
 		this.setFont(0, 24);
 	}
 	private int otomon_para_get(gameSystem.GameLib app, int otomon_idx, int get_para)
 	{
-		int num = (int)this.otomon_para_tbl[otomon_idx][get_para];
-		int[] array = new int[]{ 8, 9, 0, 1, 4, 5 };
+		int val = (int)this.otomon_para_tbl[otomon_idx][get_para];
+		int[] para_mode_tbl = new int[]{ 8, 9, 0, 1, 4, 5 };
 		if (get_para >= 1 && get_para <= 6)
 		{
 			// Parameters 1-6 are a percentage of character 1's matching stat. The percentage is
 			// the table value plus the per-companion bonus. Example: stat 500, table 80, bonus 20
 			// gives 500 * 100 / 100 = 500. Parameter 1 caps at 99999 and the others at 9999; any
 			// other index returns the raw table value.
-			num = this.chr_para_get(app, 1, array[get_para - 1]) * (num + (int)app.scr_hensu[3629 + otomon_idx]) / 100;
+			val = this.chr_para_get(app, 1, para_mode_tbl[get_para - 1]) * (val + (int)app.scr_hensu[3629 + otomon_idx]) / 100;
 			if (get_para == 1)
 			{
-				if (num >= 99999)
+				if (val >= 99999)
 				{
-					num = 99999;
+					val = 99999;
 				}
 			}
-			else if (num >= 9999)
+			else if (val >= 9999)
 			{
-				num = 9999;
+				val = 9999;
 			}
 		}
-		return num;
+		return val;
 	}
 	private void otomon_hp_mp_reset(gameSystem.GameLib app)
 	{
@@ -405,21 +405,21 @@ public partial class gameSystem
 	}
 	private void otomon_hp_mp_max_reset(gameSystem.GameLib app)
 	{
-		int num = this.otomon_para_get(app, (int)app.scr_hensu[249], 1);
-		short num2 = (short)this.otomon_para_get(app, (int)app.scr_hensu[249], 2);
-		this.sint_set2(app, app.scr_hensu, 408, 1129, num);
-		app.scr_hensu[424] = num2;
+		int hp_max = this.otomon_para_get(app, (int)app.scr_hensu[249], 1);
+		short mp_max = (short)this.otomon_para_get(app, (int)app.scr_hensu[249], 2);
+		this.sint_set2(app, app.scr_hensu, 408, 1129, hp_max);
+		app.scr_hensu[424] = mp_max;
 		// A lower max only pulls the current HP and MP down to it. A higher max leaves the current
 		// values as they are.
-		if (num < this.sint_get2(app, app.scr_hensu, 400, 1121))
+		if (hp_max < this.sint_get2(app, app.scr_hensu, 400, 1121))
 		{
-			this.sint_set2(app, app.scr_hensu, 4005 + (int)app.scr_hensu[249], 4043 + (int)app.scr_hensu[249], num);
-			this.sint_set2(app, app.scr_hensu, 400, 1121, num);
+			this.sint_set2(app, app.scr_hensu, 4005 + (int)app.scr_hensu[249], 4043 + (int)app.scr_hensu[249], hp_max);
+			this.sint_set2(app, app.scr_hensu, 400, 1121, hp_max);
 		}
-		if (num2 < app.scr_hensu[416])
+		if (mp_max < app.scr_hensu[416])
 		{
-			app.scr_hensu[4081 + (int)app.scr_hensu[249]] = num2;
-			app.scr_hensu[416] = num2;
+			app.scr_hensu[4081 + (int)app.scr_hensu[249]] = mp_max;
+			app.scr_hensu[416] = mp_max;
 		}
 	}
 	private void game_data_init(gameSystem.GameLib app)
@@ -427,50 +427,50 @@ public partial class gameSystem
 		app.plyIdx = 0;
 		// Every flag and value is zeroed before any defaults are written. Later steps rely on
 		// unset entries reading as 0.
-		for (int num = 0; num < 2000; num++)
+		for (int i = 0; i < 2000; i++)
 		{
-			app.scr_flg[num] = 0;
+			app.scr_flg[i] = 0;
 		}
-		for (int num = 0; num < 4500; num++)
+		for (int i = 0; i < 4500; i++)
 		{
-			app.scr_hensu[num] = 0;
+			app.scr_hensu[i] = 0;
 		}
 		this.sint_set(app, app.scr_hensu, 308, 30000);
 		this.wep_work_init(app);
 		this.bcombo_data_init(app);
-		for (int num = 0; num < 5; num++)
+		for (int chr_no = 0; chr_no < 5; chr_no++)
 		{
-			app.scr_hensu[738 + num] = this.ini_ply_data[num][0];
-			app.scr_hensu[514 + num] = -1;
-			app.scr_hensu[522 + num] = -1;
-			app.scr_hensu[530 + num] = -1;
-			app.scr_hensu[466 + num] = -1;
-			app.scr_hensu[594 + num] = -1;
-			app.scr_hensu[864 + num * 4] = this.ini_ply_data[num][1];
-			app.scr_hensu[865 + num * 4] = this.ini_ply_data[num][2];
-			app.scr_hensu[866 + num * 4] = this.ini_ply_data[num][3];
-			app.scr_hensu[867 + num * 4] = -1;
-			app.scr_hensu[538 + num] = 0;
-			app.scr_hensu[984 + num] = 0;
-			app.scr_hensu[992 + num] = 0;
-			if (num < 5)
+			app.scr_hensu[738 + chr_no] = this.ini_ply_data[chr_no][0];
+			app.scr_hensu[514 + chr_no] = -1;
+			app.scr_hensu[522 + chr_no] = -1;
+			app.scr_hensu[530 + chr_no] = -1;
+			app.scr_hensu[466 + chr_no] = -1;
+			app.scr_hensu[594 + chr_no] = -1;
+			app.scr_hensu[864 + chr_no * 4] = this.ini_ply_data[chr_no][1];
+			app.scr_hensu[865 + chr_no * 4] = this.ini_ply_data[chr_no][2];
+			app.scr_hensu[866 + chr_no * 4] = this.ini_ply_data[chr_no][3];
+			app.scr_hensu[867 + chr_no * 4] = -1;
+			app.scr_hensu[538 + chr_no] = 0;
+			app.scr_hensu[984 + chr_no] = 0;
+			app.scr_hensu[992 + chr_no] = 0;
+			if (chr_no < 5)
 			{
 				for (int i = 0; i < 11; i++)
 				{
-					app.scr_hensu[(int)this.jewel_equ_idx_tbl[num] + i] = -1;
+					app.scr_hensu[(int)this.jewel_equ_idx_tbl[chr_no] + i] = -1;
 				}
-				this.set_hurts(app, num);
+				this.set_hurts(app, chr_no);
 			}
-			this.lvup_dat_set(app, num, 2);
-			app.scr_hensu[792 + num] = 900;
-			app.scr_hensu[800 + num] = 300;
-			if (this.ini_ply_data[num][4] >= 0)
+			this.lvup_dat_set(app, chr_no, 2);
+			app.scr_hensu[792 + chr_no] = 900;
+			app.scr_hensu[800 + chr_no] = 300;
+			if (this.ini_ply_data[chr_no][4] >= 0)
 			{
-				this.item_soubi(app, 0, -1, num, this.ini_ply_data[num][4], 0);
+				this.item_soubi(app, 0, -1, chr_no, this.ini_ply_data[chr_no][4], 0);
 			}
-			if (this.ini_ply_data[num][5] >= 0)
+			if (this.ini_ply_data[chr_no][5] >= 0)
 			{
-				this.item_soubi(app, 1, -1, num, this.ini_ply_data[num][5], 0);
+				this.item_soubi(app, 1, -1, chr_no, this.ini_ply_data[chr_no][5], 0);
 			}
 			for (int i = 0; i < 12; i++)
 			{
@@ -479,62 +479,62 @@ public partial class gameSystem
 			app.jewel_type_rotate = 0;
 			app.jewel_sel_pos = 0;
 			app.mnuMax = 0;
-			if (this.ini_ply_data[num][6] >= 0)
+			if (this.ini_ply_data[chr_no][6] >= 0)
 			{
-				this.jewel_type_area_set(app, this.jewel_have_tbl_idx_get((int)this.ini_ply_data[num][6]), 0);
-				this.set_jewel(app, num, 0, this.jewel_have_tbl_idx_get((int)this.ini_ply_data[num][6]));
+				this.jewel_type_area_set(app, this.jewel_have_tbl_idx_get((int)this.ini_ply_data[chr_no][6]), 0);
+				this.set_jewel(app, chr_no, 0, this.jewel_have_tbl_idx_get((int)this.ini_ply_data[chr_no][6]));
 				// Packs one jewel entry as rotate << 13 | table index << 6 | position. Example:
 				// rotate 1, index 3, position 2 gives 8192 + 192 + 2 = 8386. shop_item_list is
 				// only scratch here; its 12 entries are reset to -1 for each character.
-				app.shop_item_list[app.mnuMax++] = (short)((int)app.jewel_type_rotate << 13 | this.jewel_have_tbl_idx_get((int)this.ini_ply_data[num][6]) << 6 | (int)app.jewel_sel_pos);
+				app.shop_item_list[app.mnuMax++] = (short)((int)app.jewel_type_rotate << 13 | this.jewel_have_tbl_idx_get((int)this.ini_ply_data[chr_no][6]) << 6 | (int)app.jewel_sel_pos);
 				for (int i = 0; i < 11; i++)
 				{
 					if (i < (int)app.mnuMax)
 					{
-						app.scr_hensu[(int)this.jewel_equ_idx_tbl[num] + i] = app.shop_item_list[i];
+						app.scr_hensu[(int)this.jewel_equ_idx_tbl[chr_no] + i] = app.shop_item_list[i];
 					}
 					else
 					{
-						app.scr_hensu[(int)this.jewel_equ_idx_tbl[num] + i] = -1;
+						app.scr_hensu[(int)this.jewel_equ_idx_tbl[chr_no] + i] = -1;
 					}
 				}
-				this.jewel_efe_set(app, num, this.jewel_have_tbl_idx_get((int)this.ini_ply_data[num][6]), 0);
+				this.jewel_efe_set(app, chr_no, this.jewel_have_tbl_idx_get((int)this.ini_ply_data[chr_no][6]), 0);
 			}
 			for (int i = 8; i <= 16; i++)
 			{
-				if (this.ini_ply_data[num][i] >= 0)
+				if (this.ini_ply_data[chr_no][i] >= 0)
 				{
 					// Initial skill ids are stored one higher, so id 0 lands on bit 1.
-					this.sint_bit_set(app, app.scr_hensu, 602 + num * 15, 15, (int)(this.ini_ply_data[num][i] + 1), 1);
+					this.sint_bit_set(app, app.scr_hensu, 602 + chr_no * 15, 15, (int)(this.ini_ply_data[chr_no][i] + 1), 1);
 				}
 			}
-			this.sint_set2(app, app.scr_hensu, 394 + num, 1115 + num, this.chr_para_get(app, num, 8));
-			app.scr_hensu[410 + num] = (short)((int)app.scr_hensu[418 + num] + (int)app.scr_hensu[554 + num] + (int)app.scr_hensu[730 + num]);
+			this.sint_set2(app, app.scr_hensu, 394 + chr_no, 1115 + chr_no, this.chr_para_get(app, chr_no, 8));
+			app.scr_hensu[410 + chr_no] = (short)((int)app.scr_hensu[418 + chr_no] + (int)app.scr_hensu[554 + chr_no] + (int)app.scr_hensu[730 + chr_no]);
 			for (int i = 0; i < 3; i++)
 			{
-				app.scr_hensu[(int)this.zoku_lv_idx[i] + num] = (short)this.ini_zoku_data[num][i];
-				app.scr_hensu[426 + num + i * 8] = 0;
+				app.scr_hensu[(int)this.zoku_lv_idx[i] + chr_no] = (short)this.ini_zoku_data[chr_no][i];
+				app.scr_hensu[426 + chr_no + i * 8] = 0;
 			}
-			if (num < 5)
+			if (chr_no < 5)
 			{
 				if (gameSystem.japan)
 				{
-					app.ply_name_tbl[num] = gameSystem.chr_name_tbl[num];
+					app.ply_name_tbl[chr_no] = gameSystem.chr_name_tbl[chr_no];
 				}
 				else
 				{
-					app.ply_name_tbl[num] = gameSystem.e_chr_name_tbl[num];
+					app.ply_name_tbl[chr_no] = gameSystem.e_chr_name_tbl[chr_no];
 				}
-				this.name_data_set(app, app.ply_name_tbl[num], num);
+				this.name_data_set(app, app.ply_name_tbl[chr_no], chr_no);
 			}
-			app.scr_hensu[1013 + num] = 2;
-			app.scr_hensu[776 + num] = 3;
-			app.scr_hensu[784 + num] = 0;
-			app.scr_hensu[768 + num] = 0;
+			app.scr_hensu[1013 + chr_no] = 2;
+			app.scr_hensu[776 + chr_no] = 3;
+			app.scr_hensu[784 + chr_no] = 0;
+			app.scr_hensu[768 + chr_no] = 0;
 		}
-		for (int num = 0; num < this.default_sinraido.Length; num++)
+		for (int i = 0; i < this.default_sinraido.Length; i++)
 		{
-			app.scr_hensu[39 + num] = this.default_sinraido[num];
+			app.scr_hensu[39 + i] = this.default_sinraido[i];
 		}
 		if (gameSystem.japan)
 		{
@@ -572,14 +572,14 @@ public partial class gameSystem
 		app.scr_hensu[260] = 0;
 		app.scr_hensu[1114] = app.scr_hensu[260];
 		this.sint_bit_set(app, app.scr_hensu, 312, 3, 1, 1);
-		for (int num = 0; num < 6; num++)
+		for (int i = 0; i < 6; i++)
 		{
-			app.scr_hensu[269 + num] = -1;
-			app.scr_hensu[1050 + num] = -1;
+			app.scr_hensu[269 + i] = -1;
+			app.scr_hensu[1050 + i] = -1;
 		}
-		for (int num = 0; num < 24; num++)
+		for (int i = 0; i < 24; i++)
 		{
-			app.scr_hensu[3667 + num] = (short)this.otomon_next_lv[0];
+			app.scr_hensu[3667 + i] = (short)this.otomon_next_lv[0];
 		}
 		app.scr_hensu[269] = 0;
 		app.scr_hensu[1050] = 0;
@@ -637,34 +637,34 @@ public partial class gameSystem
 		int[] slotBase = new int[]{ 0, 5 };
 		sbyte[] saveFlg = new sbyte[2000];
 		short[] saveHensu = new short[4500];
-		for (int num = 0; num < 5; num++)
+		for (int row = 0; row < 5; row++)
 		{
 			int slot;
-			if (num < 3)
+			if (row < 3)
 			{
 				if (gameSystem.japan)
 				{
-					app.menu_one_page_data[num] = string.Format("データ．{0}", this.get_str_large_num(app, num + 1, 1));
+					app.menu_one_page_data[row] = string.Format("データ．{0}", this.get_str_large_num(app, row + 1, 1));
 				}
 				else
 				{
-					app.menu_one_page_data[num] = string.Format("File {0}", this.get_str_large_num(app, num + 1, 1));
+					app.menu_one_page_data[row] = string.Format("File {0}", this.get_str_large_num(app, row + 1, 1));
 				}
 				// Summary rows 0-2 read save slots 0-2 and rows 3-4 read slots 5-6. The load index
 				// adds 2, so the files read are 2, 3, 4, 7 and 8.
-				slot = slotBase[0] + num;
+				slot = slotBase[0] + row;
 			}
 			else
 			{
 				if (gameSystem.japan)
 				{
-					app.menu_one_page_data[num] = string.Format("データ．{0}", this.get_str_large_num(app, num + 1, 1));
+					app.menu_one_page_data[row] = string.Format("データ．{0}", this.get_str_large_num(app, row + 1, 1));
 				}
 				else
 				{
-					app.menu_one_page_data[num] = string.Format("File {0}", this.get_str_large_num(app, num + 1, 1));
+					app.menu_one_page_data[row] = string.Format("File {0}", this.get_str_large_num(app, row + 1, 1));
 				}
-				slot = slotBase[1] + (num - 3);
+				slot = slotBase[1] + (row - 3);
 			}
 			if (this.data_idx_load(app, app.any_buff, 2 + slot, 11000) > 0)
 			{
@@ -674,46 +674,46 @@ public partial class gameSystem
 				this.data_move_byte2short(saveHensu, app.any_buff, 0, 2000, 4500);
 				// Bit 0 marks the slot as present; bits 1-2 hold the low two bits of value 99.
 				// Example: value 99 = 2 gives 1 | 4 = 5.
-				app.sav_tmp_dat[num][0] = (short)(1 | (saveHensu[99] << 1 & 6));
-				app.sav_tmp_dat[num][1] = (sbyte)saveHensu[260];
-				app.sav_tmp_dat[num][2] = saveHensu[284];
+				app.sav_tmp_dat[row][0] = (short)(1 | (saveHensu[99] << 1 & 6));
+				app.sav_tmp_dat[row][1] = (sbyte)saveHensu[260];
+				app.sav_tmp_dat[row][2] = saveHensu[284];
 				// Splits value 285 into quotient (high byte) and remainder (low byte) of 60.
 				// Example: 125 gives 2 << 8 | 5 = 517.
-				app.sav_tmp_dat[num][3] = (short)(saveHensu[285] / 60 << 8 | saveHensu[285] % 60);
-				app.sav_tmp_dat[num][4] = saveHensu[765];
-				app.sav_tmp_dat[num][5] = 0;
-				app.sav_tmp_dat[num][6] = saveHensu[308];
-				app.sav_tmp_dat[num][7] = saveHensu[309];
-				app.sav_tmp_dat[num][122] = saveHensu[249];
-				app.sav_tmp_dat[num][121] = saveFlg[140];
+				app.sav_tmp_dat[row][3] = (short)(saveHensu[285] / 60 << 8 | saveHensu[285] % 60);
+				app.sav_tmp_dat[row][4] = saveHensu[765];
+				app.sav_tmp_dat[row][5] = 0;
+				app.sav_tmp_dat[row][6] = saveHensu[308];
+				app.sav_tmp_dat[row][7] = saveHensu[309];
+				app.sav_tmp_dat[row][122] = saveHensu[249];
+				app.sav_tmp_dat[row][121] = saveFlg[140];
 				for (int i = 0; i < 6; i++)
 				{
-					app.sav_tmp_dat[num][8 + i] = saveHensu[269 + i];
-					int member = app.sav_tmp_dat[num][113 + i] = saveHensu[1050 + i];
+					app.sav_tmp_dat[row][8 + i] = saveHensu[269 + i];
+					int member = app.sav_tmp_dat[row][113 + i] = saveHensu[1050 + i];
 					// A member of -1 marks an empty party position, and its stat columns keep
 					// whatever they held before.
 					if (member >= 0)
 					{
-						app.sav_tmp_dat[num][16 + i] = saveHensu[738 + member];
-						this.sint_set2(app, app.sav_tmp_dat[num], 24 + i, 89 + i, this.sint_get2(app, saveHensu, 394 + member, 1115 + member));
-						app.sav_tmp_dat[num][32 + i] = saveHensu[410 + member];
-						app.sav_tmp_dat[num][40 + i] = saveHensu[1040 + member];
-						this.sint_set2(app, app.sav_tmp_dat[num], 48 + i, 97 + i, this.sint_get2(app, saveHensu, 402 + member, 1123 + member) + this.sint_get2(app, saveHensu, 546 + member, 1131 + member) + this.sint_get2(app, saveHensu, 722 + member, 1139 + member));
-						app.sav_tmp_dat[num][56 + i] = (short)(saveHensu[418 + member] + saveHensu[554 + member] + saveHensu[730 + member]);
-						app.sav_tmp_dat[num][105 + i] = saveHensu[800 + member];
+						app.sav_tmp_dat[row][16 + i] = saveHensu[738 + member];
+						this.sint_set2(app, app.sav_tmp_dat[row], 24 + i, 89 + i, this.sint_get2(app, saveHensu, 394 + member, 1115 + member));
+						app.sav_tmp_dat[row][32 + i] = saveHensu[410 + member];
+						app.sav_tmp_dat[row][40 + i] = saveHensu[1040 + member];
+						this.sint_set2(app, app.sav_tmp_dat[row], 48 + i, 97 + i, this.sint_get2(app, saveHensu, 402 + member, 1123 + member) + this.sint_get2(app, saveHensu, 546 + member, 1131 + member) + this.sint_get2(app, saveHensu, 722 + member, 1139 + member));
+						app.sav_tmp_dat[row][56 + i] = (short)(saveHensu[418 + member] + saveHensu[554 + member] + saveHensu[730 + member]);
+						app.sav_tmp_dat[row][105 + i] = saveHensu[800 + member];
 					}
 					if (member == 0)
 					{
-						app.sav_tmp_dat[num][64 + i] = 0;
+						app.sav_tmp_dat[row][64 + i] = 0;
 					}
 					else
 					{
-						app.sav_tmp_dat[num][64 + i] = saveHensu[39 + member - 1];
+						app.sav_tmp_dat[row][64 + i] = saveHensu[39 + member - 1];
 					}
 				}
 				for (int i = 0; i < 8; i++)
 				{
-					app.sav_tmp_dat_name[num][i] = string.Empty;
+					app.sav_tmp_dat_name[row][i] = string.Empty;
 					for (int j = 0; j < 10; j++)
 					{
 						// There are 8 names of 10 characters each, so each name takes 20 bytes
@@ -725,7 +725,7 @@ public partial class gameSystem
 						short code = (short)(saveFlg[nameTop + j * 2] & 255 | (saveFlg[nameTop + j * 2 + 1] & 255) << 8);
 						if (code != -1)
 						{
-							app.sav_tmp_dat_name[num][i] = app.sav_tmp_dat_name[num][i] + this.name_str_tbl[code];
+							app.sav_tmp_dat_name[row][i] = app.sav_tmp_dat_name[row][i] + this.name_str_tbl[code];
 						}
 					}
 				}
@@ -734,9 +734,9 @@ public partial class gameSystem
 			{
 				// A slot that fails to load clears the presence bit in [0], so the menu treats it
 				// as empty.
-				app.sav_tmp_dat[num][0] = 0;
-				app.sav_tmp_dat[num][1] = 41;
-				app.sav_tmp_dat[num][121] = 1;
+				app.sav_tmp_dat[row][0] = 0;
+				app.sav_tmp_dat[row][1] = 41;
+				app.sav_tmp_dat[row][121] = 1;
 			}
 		}
 	}

@@ -83,23 +83,23 @@ public partial class gameSystem {
       this.mon_zukan_narabi_tbl_w = (short[]) null;
       this.mon_zukan_narabi_tbl_w_len = 0;
       this.mon_zukan_narabi_tbl_w = new short[this.mon_zukan_narabi_tbl.Length];
-      int length1 = 0;
+      int narabi_cnt = 0;
       // The Japanese list keeps every entry, negative markers included. Other languages drop the
       // negatives, because headword rows are rebuilt from the sorted names below.
       for (int index = 0; index < this.mon_zukan_narabi_tbl.Length; ++index)
       {
         if (gameSystem.japan)
         {
-          this.mon_zukan_narabi_tbl_w[length1] = this.mon_zukan_narabi_tbl[index];
-          ++length1;
+          this.mon_zukan_narabi_tbl_w[narabi_cnt] = this.mon_zukan_narabi_tbl[index];
+          ++narabi_cnt;
         }
         else if ((int) this.mon_zukan_narabi_tbl[index] >= 0)
         {
-          this.mon_zukan_narabi_tbl_w[length1] = this.mon_zukan_narabi_tbl[index];
-          ++length1;
+          this.mon_zukan_narabi_tbl_w[narabi_cnt] = this.mon_zukan_narabi_tbl[index];
+          ++narabi_cnt;
         }
       }
-      this.mon_zukan_narabi_tbl_w_len = length1;
+      this.mon_zukan_narabi_tbl_w_len = narabi_cnt;
       if (!gameSystem.japan)
       {
         // The array is trimmed to the exact count so that Array.Sort below only sees real entries
@@ -109,28 +109,28 @@ public partial class gameSystem {
         this.mon_zukan_narabi_tbl_w = (short[]) null;
         this.mon_zukan_narabi_tbl_w = destinationArray;
       }
-      int length2 = this.mon_zukan_narabi_tbl_w_len;
+      int w_len = this.mon_zukan_narabi_tbl_w_len;
       this.mon_zukan_atama_tbl_w = (short[]) null;
       this.mon_zukan_atama_tbl_w_len = 0;
       if (gameSystem.japan)
       {
         this.mon_zukan_atama_tbl_w = new short[this.mon_zukan_atama_tbl.Length];
-        length2 = 0;
+        w_len = 0;
         for (int index = 0; index < this.mon_zukan_atama_tbl.Length; ++index)
         {
-          this.mon_zukan_atama_tbl_w[length2] = this.mon_zukan_atama_tbl[index];
-          ++length2;
+          this.mon_zukan_atama_tbl_w[w_len] = this.mon_zukan_atama_tbl[index];
+          ++w_len;
         }
-        this.mon_zukan_atama_tbl_w_len = length2;
+        this.mon_zukan_atama_tbl_w_len = w_len;
       }
       else
       {
-        List<short> shortList = new List<short>();
+        List<short> atama_list = new List<short>();
         Array.Sort<short>(this.mon_zukan_narabi_tbl_w, (Comparison<short>) ((a, b) =>
         {
-          if ((int) a < length2 || (int) b < length2)
+          if ((int) a < w_len || (int) b < w_len)
           {
-            if ((int) b >= length2)
+            if ((int) b >= w_len)
               return -1;
             if (gameSystem.japan)
               return gameSystem.monster_name_tbl[(int) a].CompareTo(gameSystem.monster_name_tbl[(int) b]);
@@ -139,46 +139,46 @@ public partial class gameSystem {
           return 0;
         }));
         int lastIdx = -1;
-        int num = length2;
-        for (int index1 = 0; index1 < num; ++index1)
+        int row_cnt = w_len;
+        for (int row = 0; row < row_cnt; ++row)
         {
           // This is the headword pass. Whenever the first letter's index changes, the row position
-          // is recorded and name_insert is called. num grows by one each time, so the loop bound
+          // is recorded and name_insert is called. row_cnt grows by one each time, so the loop bound
           // and the final length count one extra row per headword.
-          int index2 = this.chk_name_idx(gameSystem.e_monster_name_tbl[(int) this.mon_zukan_narabi_tbl_w[index1]].Substring(0, 1));
-          if (index2 != -1 && index2 != lastIdx)
+          int head_idx = this.chk_name_idx(gameSystem.e_monster_name_tbl[(int) this.mon_zukan_narabi_tbl_w[row]].Substring(0, 1));
+          if (head_idx != -1 && head_idx != lastIdx)
           {
-            shortList.Add((short) index1);
-            lastIdx = index2;
-            this.name_insert(index1, index2, num);
-            ++num;
+            atama_list.Add((short) row);
+            lastIdx = head_idx;
+            this.name_insert(row, head_idx, row_cnt);
+            ++row_cnt;
           }
         }
-        length2 = num;
-        this.mon_zukan_atama_tbl_w = shortList.ToArray();
+        w_len = row_cnt;
+        this.mon_zukan_atama_tbl_w = atama_list.ToArray();
         this.mon_zukan_atama_tbl_w_len = this.mon_zukan_atama_tbl_w.Length;
-        shortList = (List<short>) null;
+        atama_list = (List<short>) null;
       }
       if (!gameSystem.japan)
-        this.mon_zukan_narabi_tbl_w_len = length2;
+        this.mon_zukan_narabi_tbl_w_len = w_len;
       this.otomon_zukan_narabi_tbl_w = (short[]) null;
       this.otomon_zukan_narabi_tbl_w_len = 0;
       this.otomon_zukan_narabi_tbl_w = new short[this.otomon_zukan_narabi_tbl.Length];
-      length2 = 0;
+      w_len = 0;
       for (int index = 0; index < this.otomon_zukan_narabi_tbl.Length; ++index)
       {
         if (gameSystem.japan)
         {
-          this.otomon_zukan_narabi_tbl_w[length2] = this.otomon_zukan_narabi_tbl[index];
-          ++length2;
+          this.otomon_zukan_narabi_tbl_w[w_len] = this.otomon_zukan_narabi_tbl[index];
+          ++w_len;
         }
         else if ((int) this.otomon_zukan_narabi_tbl[index] >= 0)
         {
-          this.otomon_zukan_narabi_tbl_w[length2] = this.otomon_zukan_narabi_tbl[index];
-          ++length2;
+          this.otomon_zukan_narabi_tbl_w[w_len] = this.otomon_zukan_narabi_tbl[index];
+          ++w_len;
         }
       }
-      this.otomon_zukan_narabi_tbl_w_len = length2;
+      this.otomon_zukan_narabi_tbl_w_len = w_len;
       // Gives a value from 0 to 9 taken from the wall-clock second. Example: second 40 gives -1,
       // which wraps to 9; second 37 gives 6.
       app.genCnt2 = DateTime.Now.Second % 10 - 1;
@@ -187,9 +187,9 @@ public partial class gameSystem {
       app.genFlg2 = (sbyte) 0;
       for (int index = 0; index < 4; ++index)
         app.now_monster_group_tbl[index] = (short) -1;
-      int num1 = !app.otomon_zukan_flg ? this.mon_zukan_narabi_tbl_w_len : this.otomon_zukan_narabi_tbl_w_len;
+      int list_len = !app.otomon_zukan_flg ? this.mon_zukan_narabi_tbl_w_len : this.otomon_zukan_narabi_tbl_w_len;
       app.zukan_page_ofs = (byte) 0;
-      for (int index = 0; index < num1; ++index)
+      for (int index = 0; index < list_len; ++index)
       {
         // Every row starts out empty (-1) and not new (0). Undiscovered rows keep these values but
         // still take a slot.
@@ -261,8 +261,8 @@ public partial class gameSystem {
     /// </summary>
     private void menu_zukan_ctrl(GameLib app)
     {
-      int num1 = 0;
-      int num2 = 0;
+      int sc_key_flg = 0;
+      int sel_key_flg = 0;
       if (app.efe_draw_flg == (byte) 0)
       {
         if (app.selUse == (byte) 0)
@@ -272,18 +272,18 @@ public partial class gameSystem {
           if ((app.joyCnt & 1225L) == 0L && (app.joyTrg & 7340032L) != 0L)
           {
             app.selAsk = (byte) (this.get_sc_key_idx(app.joyTrg & 7340032L) - 6);
-            num1 = 1;
+            sc_key_flg = 1;
           }
           if ((app.joyTrg & gameSystem._KEY_DIR_SELECT) != 0L)
-            num2 = 1;
+            sel_key_flg = 1;
           int num3 = (int) app.itemIdx;
           if ((app.joy & gameSystem._KEY_DIR_ANA_ALL3) != 0L && (int) this.drag_button_stat_chk((byte) 0) == 0)
           {
             // Keep the cursor's offset within the page while analog scrolling moves the page
             // start.
-            int num4 = (int) app.itemIdx - (int) app.itemIdxSta;
+            int csr_ofs = (int) app.itemIdx - (int) app.itemIdxSta;
             this.analog_item_start_idx_move(app, (byte) 2, 228, 264, 74, (byte) 0, (int) app.have_item_list_max, (byte) 6, (byte) 1, ref app.itemIdxSta);
-            app.itemIdx = (short) ((int) app.itemIdxSta + num4);
+            app.itemIdx = (short) ((int) app.itemIdxSta + csr_ofs);
             this.drag_button_idx_chk((byte) 0, app.itemIdxSta);
           }
           else
@@ -326,7 +326,7 @@ public partial class gameSystem {
                 app.selOdr = (byte) 0;
               }
             }
-            else if (num1 != 0 || (int) app.selGrp != 0 && num2 != 0 && (app.joyTrg & gameSystem._KEY_DIR_SELECT) != 0L)
+            else if (sc_key_flg != 0 || (int) app.selGrp != 0 && sel_key_flg != 0 && (app.joyTrg & gameSystem._KEY_DIR_SELECT) != 0L)
             {
               if ((int) app.selAsk == 0)
               {
@@ -342,13 +342,13 @@ public partial class gameSystem {
                 {
                   this.snd_req_sub(app, gameSystem.KEY_DIR_10, 1);
                   num3 = 0;
-                  int num4;
+                  int row;
                   // Search forward for the next row marked new, then wrap from the start up to the
                   // cursor. num3 is reused as the found flag. If nothing is found, the cursor
                   // stays put.
-                  for (num4 = (int) app.itemIdx + 1; num4 < (int) app.have_item_list_max; ++num4)
+                  for (row = (int) app.itemIdx + 1; row < (int) app.have_item_list_max; ++row)
                   {
-                    if ((int) app.shop_price_list[num4] != 0)
+                    if ((int) app.shop_price_list[row] != 0)
                     {
                       num3 = 1;
                       break;
@@ -356,9 +356,9 @@ public partial class gameSystem {
                   }
                   if (num3 == 0)
                   {
-                    for (num4 = 0; num4 < (int) app.itemIdx; ++num4)
+                    for (row = 0; row < (int) app.itemIdx; ++row)
                     {
-                      if ((int) app.shop_price_list[num4] != 0)
+                      if ((int) app.shop_price_list[row] != 0)
                       {
                         num3 = 1;
                         break;
@@ -367,7 +367,7 @@ public partial class gameSystem {
                   }
                   if (num3 != 0)
                   {
-                    app.itemIdx = (short) num4;
+                    app.itemIdx = (short) row;
                     app.itemIdxSta = app.itemIdx;
                     // Clamp the page start so six rows still fill the page when jumping near the
                     // end.
@@ -539,9 +539,9 @@ public partial class gameSystem {
           {
             // Subtracting 7 turns the shortcut key index into the selOdr option.
             app.selOdr = (byte) (this.get_sc_key_idx(app.joyTrg & 6291456L) - 7);
-            num1 = 1;
+            sc_key_flg = 1;
           }
-          if (num1 != 0 || (app.joyTrg & gameSystem._KEY_DIR_SELECT) != 0L)
+          if (sc_key_flg != 0 || (app.joyTrg & gameSystem._KEY_DIR_SELECT) != 0L)
           {
             this.snd_req_sub(app, gameSystem.KEY_DIR_10, 1);
             app.selUse = (byte) 0;
@@ -567,22 +567,22 @@ public partial class gameSystem {
               else
               {
                 // Dispatch reward: a roll of 0 to 99 is matched against these bounds to choose the
-                // percentage in numArray2. Below 70 gives 100, 70 to 85 gives 110, 86 to 95 gives
+                // percentage in pct_tbl. Below 70 gives 100, 70 to 85 gives 110, 86 to 95 gives
                 // the third entry, and 96 to 99 gives 150. Since the last bound is 100, the loop
                 // stops by index 3 for any roll in that range.
-                int[] numArray1 = {70, 86, 96, 100};
-                short[] numArray2 = {100, 110, gameSystem.KEY_ALL_WORK_IDX, 150};
+                int[] roll_tbl = {70, 86, 96, 100};
+                short[] pct_tbl = {100, 110, gameSystem.KEY_ALL_WORK_IDX, 150};
                 // The companion id is stored plus one, so a zero in the slot for selCurPos can
                 // mean no companion is assigned.
                 app.scr_hensu[3536 + app.selCurPos] = (short) ((int) app.have_item_list[(int) app.itemIdx] + 1);
-                int num3 = (int) this.srnd(app) % 100;
+                int roll = (int) this.srnd(app) % 100;
                 int index;
-                for (index = 0; index < 4 && num3 >= numArray1[index]; ++index)
+                for (index = 0; index < 4 && roll >= roll_tbl[index]; ++index)
                   ;
                 // Coins are base times percent / 100 (integer division), plus this companion's
                 // scr_hensu[3629 + id] bonus, plus 2. The base row is (para[7] - 1) / 2. Example:
                 // base 40, roll 75 (110%), bonus 3 gives 44 + 3 + 2 = 49.
-                app.scr_hensu[3548 + app.selCurPos] = (short) ((int) this.otomon_get_gcoin_tbl[Math.Min(((int) this.otomon_para_tbl[(int) app.have_item_list[(int) app.itemIdx]][7] - 1) / 2, this.otomon_get_gcoin_tbl.Length - 1)] * (int) numArray2[index] / 100 + (int) app.scr_hensu[3629 + (int) app.have_item_list[(int) app.itemIdx]] + 2);
+                app.scr_hensu[3548 + app.selCurPos] = (short) ((int) this.otomon_get_gcoin_tbl[Math.Min(((int) this.otomon_para_tbl[(int) app.have_item_list[(int) app.itemIdx]][7] - 1) / 2, this.otomon_get_gcoin_tbl.Length - 1)] * (int) pct_tbl[index] / 100 + (int) app.scr_hensu[3629 + (int) app.have_item_list[(int) app.itemIdx]] + 2);
                 this.set_ueki_time(app, (int) app.selCurPos);
                 // The dialog reads the row name from menu_one_page_data after menu_zukan_ret has
                 // run.

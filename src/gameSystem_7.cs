@@ -20,25 +20,25 @@ public partial class gameSystem
 	{
 		// The D3 format pads 22 to three digits, giving "set1_022".
 		string path = string.Format("set1_{0:D" + 3.ToString() + "}", 22);
-		int num = this.file_read(path, app.any_buff, 0, 524288);
+		int ofs = this.file_read(path, app.any_buff, 0, 524288);
 		int num2 = (int)(app.any_buff[1] & 255);
 		num2 = num2 << 8 | (int)(app.any_buff[0] & 255);
 		// Bytes 2-3 hold, little-endian, how many 32-bit fields each monster has in the file.
 		// Every offset below depends on it.
-		int num3 = (int)(app.any_buff[3] & 255);
-		num3 = num3 << 8 | (int)(app.any_buff[2] & 255);
-		int num4 = mon_no;
-		for (int num5 = 0; num5 <= 5; num5++)
+		int col_cnt = (int)(app.any_buff[3] & 255);
+		col_cnt = col_cnt << 8 | (int)(app.any_buff[2] & 255);
+		int row = mon_no;
+		for (int col = 0; col <= 5; col++)
 		{
-			app.monster_dat_tbl_uni[num5] = this.monster_dat_tbl2[num4][num5];
+			app.monster_dat_tbl_uni[col] = this.monster_dat_tbl2[row][col];
 		}
-		for (int num6 = 0; num6 < num3; num6++)
+		for (int col = 0; col < col_cnt; col++)
 		{
 			// Records follow a 4-byte header, one monster after another. With 10 fields per
 			// monster, monster 5 field 2 starts at 4 + (5*10 + 2)*4 = 212.
-			num = 4 + (num4 * num3 + num6) * 4;
+			ofs = 4 + (row * col_cnt + col) * 4;
 			// The four bytes are assembled little-endian.
-			app.monster_dat_tbl_uni[6 + num6] = ((int)(app.any_buff[num + 3] & 255) << 24 | (int)(app.any_buff[num + 2] & 255) << 16 | (int)(app.any_buff[num + 1] & 255) << 8 | (int)(app.any_buff[num] & 255));
+			app.monster_dat_tbl_uni[6 + col] = ((int)(app.any_buff[ofs + 3] & 255) << 24 | (int)(app.any_buff[ofs + 2] & 255) << 16 | (int)(app.any_buff[ofs + 1] & 255) << 8 | (int)(app.any_buff[ofs] & 255));
 		}
 	}
 	/// <summary>
@@ -48,29 +48,29 @@ public partial class gameSystem
 	private void monster_set(GameLib app, int tbl_idx)
 	{
 		string path = string.Format("set1_{0:D" + 3.ToString() + "}", 22);
-		int num = this.file_read(path, app.any_buff, 0, 524288);
+		int ofs = this.file_read(path, app.any_buff, 0, 524288);
 		int num2 = (int)(app.any_buff[1] & 255);
 		num2 = num2 << 8 | (int)(app.any_buff[0] & 255);
-		int num3 = (int)(app.any_buff[3] & 255);
-		num3 = num3 << 8 | (int)(app.any_buff[2] & 255);
-		int num4 = 0;
+		int col_cnt = (int)(app.any_buff[3] & 255);
+		col_cnt = col_cnt << 8 | (int)(app.any_buff[2] & 255);
+		int slot = 0;
 		for (int i = 0; i < 4; i++)
 		{
-			int num5 = (int)app.now_monster_group_tbl[i];
-			if (num5 >= 0)
+			int mon_no = (int)app.now_monster_group_tbl[i];
+			if (mon_no >= 0)
 			{
-				for (int num6 = 0; num6 <= 5; num6++)
+				for (int col = 0; col <= 5; col++)
 				{
-					app.monster_dat_tbl[num4][num6] = this.monster_dat_tbl2[num5][num6];
+					app.monster_dat_tbl[slot][col] = this.monster_dat_tbl2[mon_no][col];
 				}
 				// Column 3 of the base table serves as the enemy level.
-				app.btl_emy_lv[num4] = (short)this.monster_dat_tbl2[num5][3];
-				for (int num7 = 0; num7 < num3; num7++)
+				app.btl_emy_lv[slot] = (short)this.monster_dat_tbl2[mon_no][3];
+				for (int col = 0; col < col_cnt; col++)
 				{
-					num = 4 + (num5 * num3 + num7) * 4;
-					app.monster_dat_tbl[num4][6 + num7] = ((int)(app.any_buff[num + 3] & 255) << 24 | (int)(app.any_buff[num + 2] & 255) << 16 | (int)(app.any_buff[num + 1] & 255) << 8 | (int)(app.any_buff[num] & 255));
+					ofs = 4 + (mon_no * col_cnt + col) * 4;
+					app.monster_dat_tbl[slot][6 + col] = ((int)(app.any_buff[ofs + 3] & 255) << 24 | (int)(app.any_buff[ofs + 2] & 255) << 16 | (int)(app.any_buff[ofs + 1] & 255) << 8 | (int)(app.any_buff[ofs] & 255));
 				}
-				num4++;
+				slot++;
 			}
 		}
 	}
@@ -86,22 +86,22 @@ public partial class gameSystem
 	}
 	private int reflect_chk(GameLib app, int idx)
 {
-		int num = 0;
+		int ret = 0;
 		if (app.btl_com_dat == 2 && (this.skill_data_tbl[app.skillIdxSta][8] == 41 || this.skill_data_tbl[app.skillIdxSta][8] == 135) || (app.skillIdxSta >= 72 && app.skillIdxSta < 112))
 		{
-			return num;
+			return ret;
 		}
-		return num;
+		return ret;
 	}
 	private void emy_draw_ptn_sub(GameLib app, int idx, int ptn, int ptn2, int x, int y, int flg, int kage_flg)
 	{
 		int num2 = 1;
 		num2 += app.emy_draw_add_cnt;
-		int num3 = flg;
+		int bk_flg = flg;
 		// The hover offset cycles with sysTim over 40 frames, so fuyuu_pos_ofs needs at least 40
 		// entries.
-		float num = this.fuyuu_pos_ofs[(int)(app.sysTim % 40)];
-		int num4 = this.emy_draw_rate_get(app, idx);
+		float fuyuu_ofs = this.fuyuu_pos_ofs[(int)(app.sysTim % 40)];
+		int rate = this.emy_draw_rate_get(app, idx);
 		if (flg == 0 && ((int)app.btl_chr_flg2[idx] & 1024) != 0)
 		{
 			flg = 1;
@@ -109,16 +109,16 @@ public partial class gameSystem
 		if (((int)app.btl_chr_flg2[idx] & 4) != 0 && app.scr_hensu[317] != 177 && app.scr_hensu[317] != 166 && GSYS.cobj_data_obj[9 + idx - app.btl_ply_max] != null)
 		{
 			// Object 9 plus the enemy slot (idx - btl_ply_max) is moved here.
-			Vector3 vector = GSYS.cobj_data_obj[9 + idx - app.btl_ply_max].transform.position;
+			Vector3 pos = GSYS.cobj_data_obj[9 + idx - app.btl_ply_max].transform.position;
 			// Removing last frame's offset before adding the new one moves the object by the
 			// difference only, so the offsets do not accumulate.
-			vector.y -= app.kp_add_fuyuu_ofs_y[idx];
-			vector.y += num;
-			GSYS.cobj_data_obj[9 + idx - app.btl_ply_max].transform.position = vector;
+			pos.y -= app.kp_add_fuyuu_ofs_y[idx];
+			pos.y += fuyuu_ofs;
+			GSYS.cobj_data_obj[9 + idx - app.btl_ply_max].transform.position = pos;
 			// Object 126 plus the enemy slot is shifted by the opposite amount.
-			GSYS.cobj_data_obj[126 + idx - app.btl_ply_max].transform.localPosition = new Vector3(0f, -0.1f - num, 0f);
+			GSYS.cobj_data_obj[126 + idx - app.btl_ply_max].transform.localPosition = new Vector3(0f, -0.1f - fuyuu_ofs, 0f);
 			// Kept for the subtraction on the next frame.
-			app.kp_add_fuyuu_ofs_y[idx] = num;
+			app.kp_add_fuyuu_ofs_y[idx] = fuyuu_ofs;
 		}
 		if (GSYS.cobj_data_obj[9 + idx - app.btl_ply_max] != null)
 		{
@@ -134,8 +134,8 @@ public partial class gameSystem
 	}
 	private int emy_draw_rate_get(GameLib app, int idx)
 	{
-		int num = 100;
-		return num;
+		int rate = 100;
+		return rate;
 	}
 	private string emy_name_get(GameLib app, int idx)
 	{
@@ -147,7 +147,7 @@ public partial class gameSystem
 	/// </summary>
 	private string emy_name_get_sub(GameLib app, int idx, int mode)
 	{
-		string text = string.Empty;
+		string emy_name = string.Empty;
 		if (idx >= app.btl_ply_max)
 		{
 			if (app.btl_esc_flg)
@@ -158,31 +158,31 @@ public partial class gameSystem
 					// bit 134217728 is checked separately and appended after the size prefix.
 					if (((int)app.btl_chr_flg2[idx] & 4194304) != 0)
 					{
-						text = "ギガ";
+						emy_name = "ギガ";
 					}
 					else if (((int)app.btl_chr_flg2[idx] & 16777216) != 0)
 					{
-						text = "プチ";
+						emy_name = "プチ";
 					}
 				 
 					if (((int)app.btl_chr_flg2[idx] & 134217728) != 0)
 					{
-						text = text + "か" + "ちん";
+						emy_name = emy_name + "か" + "ちん";
 					} 
 				}
 				else {
 					if (((int)app.btl_chr_flg2[idx] & 4194304) != 0) 
 					{ 
-						text ="Titan"; 		// ギガ
+						emy_name ="Titan"; 		// ギガ
 					} 
 					else if (((int)app.btl_chr_flg2[idx] & 16777216) != 0) 
 					{
-						text =  "Dwarf"; 	// プチ
+						emy_name =  "Dwarf"; 	// プチ
 					}
 					
 					if (((int)app.btl_chr_flg2[idx] & 134217728) != 0)
 					{
-						if(text != string.Empty) text += "Metal"; else text = "Metal";
+						if(emy_name != string.Empty) emy_name += "Metal"; else emy_name = "Metal";
 					} 
 				}
 				
@@ -191,80 +191,80 @@ public partial class gameSystem
 			{
 				// Without btl_esc_flg only the metal marker is used and the size bits are ignored.
 				if(japan)
-					text = text + "か" + "ちん";
+					emy_name = emy_name + "か" + "ちん";
 				else
-				{	if(text != string.Empty) text += "Metal"; else text = "Metal";	}
+				{	if(emy_name != string.Empty) emy_name += "Metal"; else emy_name = "Metal";	}
 			}
 			// Enemy numbers 220-225 with btl_chr_agl zero take their name from the six-entry box
 			// tables, indexed from 0.
 			if (app.btl_emy_no[idx - app.btl_ply_max] >= 220 && app.btl_emy_no[idx - app.btl_ply_max] < 226 && app.btl_chr_agl[idx] == 0)
 			{
 				if(japan)
-				text = text + this.hako_name_tbl[app.btl_emy_no[idx - app.btl_ply_max] - 220];
+				emy_name = emy_name + this.hako_name_tbl[app.btl_emy_no[idx - app.btl_ply_max] - 220];
 				else
-				text = text + this.e_hako_name_tbl[app.btl_emy_no[idx - app.btl_ply_max] - 220];
+				emy_name = emy_name + this.e_hako_name_tbl[app.btl_emy_no[idx - app.btl_ply_max] - 220];
 			}
 			else
 			{
-				text += app.btl_mon_name[idx - app.btl_ply_max];
+				emy_name += app.btl_mon_name[idx - app.btl_ply_max];
 			}
 			if (mode != 0 && (app.scr_hensu[317] == 999 || app.scr_hensu[317] == 999 || app.scr_hensu[317] == 999 || app.scr_hensu[317] == 999) && app.btl_emy_no[idx - app.btl_ply_max] != 999 && app.btl_emy_no[idx - app.btl_ply_max] != 999 && app.btl_emy_no[idx - app.btl_ply_max] != 999 && app.btl_emy_no[idx - app.btl_ply_max] != 999)
 			{
 				if (japan)
-					text = text + "ＬＶ" + this.get_str_large_num(app, app.btl_toppa_klv + 1, 1);
+					emy_name = emy_name + "ＬＶ" + this.get_str_large_num(app, app.btl_toppa_klv + 1, 1);
 				else
-					text = text + "Lv" + this.get_str_large_num(app, app.btl_toppa_klv + 1, 1);
+					emy_name = emy_name + "Lv" + this.get_str_large_num(app, app.btl_toppa_klv + 1, 1);
 			}
 		}
-		return text;
+		return emy_name;
 	}
 	private int datk_rand_get(GameLib app, int idx)
 	{
-		int num = 0;
-		num = this.soubi_kouka_chk_sub(app, idx, 72, 1);
-		return num;
+		int ret = 0;
+		ret = this.soubi_kouka_chk_sub(app, idx, 72, 1);
+		return ret;
 	}
 	/// <summary>
 	/// Returns 1 when none of the bits in 17432576 are set in the target's flags, otherwise 0.
 	/// </summary>
 	private int btl_atk_chk(GameLib app, int tag)
 	{
-		int num = 0;
-		int num2 = this.atk_hani_chg_soubi_chk(app, (int)app.btl_act_que_tbl[0], -1);
+		int ret = 0;
+		int hani_chg = this.atk_hani_chg_soubi_chk(app, (int)app.btl_act_que_tbl[0], -1);
 		if (app.btl_com_dat != 1)
 		{
-			num2 = 0;
+			hani_chg = 0;
 		}
 		if ((app.btl_chr_flg[tag] & 17432576) == 0)
 		{
-			num = 1;
+			ret = 1;
 		}
-		return num;
+		return ret;
 	}
 	/// <summary>
-	/// The inner loop always ends with num3 at -1, so every item counts. The result is get_item_cnt
+	/// The inner loop always ends with j at -1, so every item counts. The result is get_item_cnt
 	/// plus one row, or 0 when the count is zero, so 3 items give 4.
 	/// </summary>
 	private int get_item_draw_height(GameLib app)
 	{
-		int num = 0;
-		for (int num2 = 0; num2 < (int)app.get_item_cnt; num2++)
+		int row_cnt = 0;
+		for (int i = 0; i < (int)app.get_item_cnt; i++)
 		{
-			int num3 = num2 - 1;
-			while (num3 >= 0)
+			int j = i - 1;
+			while (j >= 0)
 			{
-				num3--;
+				j--;
 			}
-			if (num3 < 0)
+			if (j < 0)
 			{
-				num++;
+				row_cnt++;
 			}
 		}
 		if (app.get_item_cnt > 0)
 		{
-			num++;
+			row_cnt++;
 		}
-		return num;
+		return row_cnt;
 	}
 	/// <summary>
 	/// Chooses the target of a confused actor. Self-targeting skills keep the actor, then a 20%
@@ -285,38 +285,38 @@ public partial class gameSystem
 		{
 			return tag;
 		}
-		int num;
+		int emy_side;
 		// Drawn before tag_emy_chr_chg_chk, so the random sequence advances even when no switch is
 		// allowed.
 		if ((int)this.srnd(app) % 100 < 50)
 		{
-			num = 1;
+			emy_side = 1;
 		}
 		else
 		{
-			num = 0;
+			emy_side = 0;
 		}
 		if (this.tag_emy_chr_chg_chk(app) == 0)
 		{
 			return tag;
 		}
-		int num2;
+		int new_tag;
 		// 0 sends an enemy-targeted action to a random player slot, and 1 sends a player-targeted
 		// action to a random enemy slot. A target already on that side is kept. btl_ply_max or
 		// btl_emy_max must be nonzero here.
-		if (num == 0)
+		if (emy_side == 0)
 		{
 			if (tag >= app.btl_ply_max)
 			{
-				num2 = (int)this.srnd(app) % app.btl_ply_max;
-				tag = this.target_reset(app, num2, 1);
+				new_tag = (int)this.srnd(app) % app.btl_ply_max;
+				tag = this.target_reset(app, new_tag, 1);
 			}
 		}
 		else if (tag < app.btl_ply_max)
 		{
 			// The random enemy slot is offset by btl_ply_max into the combined index range.
-			num2 = (int)this.srnd(app) % app.btl_emy_max + app.btl_ply_max;
-			tag = this.target_reset(app, num2, 1);
+			new_tag = (int)this.srnd(app) % app.btl_emy_max + app.btl_ply_max;
+			tag = this.target_reset(app, new_tag, 1);
 		}
 		return tag;
 	}
@@ -327,27 +327,27 @@ public partial class gameSystem
 	/// </summary>
 	private void skill_steal_set(GameLib app, int idx, int mode)
 	{
-		// num is the success chance in percent, num3 the attempt count, num4 the upper bound of
-		// the second-slot roll and num5 the steal mode from skill column 12.
-		int num = 80;
-		int num2 = (int)this.skill_data_tbl[app.skillIdxSta][11];
-		int num3 = 1;
-		int num4 = 95;
-		int num5 = (int)this.skill_data_tbl[app.skillIdxSta][12];
-		int num6 = 0;
-		bool flag = false;
-		bool flag2 = false;
-		bool flag3 = false;
-		int num7 = this.soubi_kouka_chk(app, (int)app.btl_act_que_tbl[0], 137);
+		// rate is the success chance in percent, try_cnt the attempt count, slot2_max the upper
+		// bound of the second-slot roll and steal_mode the steal mode from skill column 12.
+		int rate = 80;
+		int bias = (int)this.skill_data_tbl[app.skillIdxSta][11];
+		int try_cnt = 1;
+		int slot2_max = 95;
+		int steal_mode = (int)this.skill_data_tbl[app.skillIdxSta][12];
+		int slot = 0;
+		bool force_slot2 = false;
+		bool force_slot3 = false;
+		bool recv_flg = false;
+		int kouka_skl = this.soubi_kouka_chk(app, (int)app.btl_act_que_tbl[0], 137);
 		// Equipment effect 137 naming this skill forces mode 1.
-		if (num7 != 0 && num7 == app.skillIdxSta)
+		if (kouka_skl != 0 && kouka_skl == app.skillIdxSta)
 		{
-			num5 = 1;
+			steal_mode = 1;
 		}
 		// These two skills use "received" wording instead of "stole".
 		if (app.skillIdxSta == 144 || app.skillIdxSta == 122)
 		{
-			flag3 = true;
+			recv_flg = true;
 		}
 		if (this.skill_data_tbl[app.skillIdxSta][2] == 261)
 		{
@@ -355,39 +355,39 @@ public partial class gameSystem
 			// and that plus 3) equals skill column 13.
 			if ((int)app.scr_hensu[1050 + (int)(app.btl_chr_area[(int)app.btl_act_que_tbl[0]] % 3)] == (int)this.skill_data_tbl[app.skillIdxSta][13] || (int)app.scr_hensu[1050 + (int)(app.btl_chr_area[(int)app.btl_act_que_tbl[0]] % 3) + 3] == (int)this.skill_data_tbl[app.skillIdxSta][13])
 			{
-				num = 100;
+				rate = 100;
 			}
 		}
 		else if ((int)this.skill_data_tbl[app.skillIdxSta][13] == 99)
 		{
-			num = 100;
+			rate = 100;
 		}
 		// Mode 4 makes three certain attempts. Mode 3 uses column 11 as an all-or-nothing percent
 		// chance, and a hit always goes to the third slot.
-		if (num5 == 4)
+		if (steal_mode == 4)
 		{
-			num3 = 3;
-			num = 100;
+			try_cnt = 3;
+			rate = 100;
 		}
-		else if (num5 == 3)
+		else if (steal_mode == 3)
 		{
 			if ((int)this.srnd(app) % 100 >= (int)this.skill_data_tbl[app.skillIdxSta][11])
 			{
-				num = 0;
+				rate = 0;
 			}
 			else
 			{
-				num = 100;
+				rate = 100;
 			}
 		}
 		// Type 2 skills reuse column 11 as the attempt count and drop the bias.
 		if (this.skill_data_tbl[app.skillIdxSta][2] == 2)
 		{
-			num3 = (int)this.skill_data_tbl[app.skillIdxSta][11];
-			num2 = 0;
+			try_cnt = (int)this.skill_data_tbl[app.skillIdxSta][11];
+			bias = 0;
 		}
 		// Nothing is written once steal_msg_idx reaches 16, so the message arrays need 16 entries.
-		for (int i = 0; i < num3; i++)
+		for (int i = 0; i < try_cnt; i++)
 		{
 			if ((int)app.steal_msg_idx < 16)
 			{
@@ -401,80 +401,80 @@ public partial class gameSystem
 					}
 					if (!app.steal_end_chk[idx - app.btl_ply_max][0] || !app.steal_end_chk[idx - app.btl_ply_max][1] || !app.steal_end_chk[idx - app.btl_ply_max][2])
 					{
-						if (num5 == 2)
+						if (steal_mode == 2)
 						{
-							num4 = 91;
+							slot2_max = 91;
 						}
 						// steal_item_no is only reset inside a successful roll.
-						if ((int)this.srnd(app) % 100 < num)
+						if ((int)this.srnd(app) % 100 < rate)
 						{
-							// Slot roll. With num4 at 95 and no flags, 0-79 takes the first slot,
+							// Slot roll. With slot2_max at 95 and no flags, 0-79 takes the first slot,
 							// 80-94 the second and 95-99 the third. Mode 2 lowers the bound to 91.
 							// Mode 0 always takes the first slot unless a flag forces another.
-							int num8 = (int)this.srnd(app) % 100;
+							int roll = (int)this.srnd(app) % 100;
 							// Bias 1 gives a 25% chance to force the second slot. Bias 2 gives 15%
 							// for the third, then a fresh 25% roll for the second.
-							if (num2 == 1)
+							if (bias == 1)
 							{
 								if ((int)this.srnd(app) % 100 < 25)
 								{
-									flag = true;
+									force_slot2 = true;
 								}
 							}
-							else if (num2 == 2)
+							else if (bias == 2)
 							{
 								if ((int)this.srnd(app) % 100 < 15)
 								{
-									flag2 = true;
+									force_slot3 = true;
 								}
 								else if ((int)this.srnd(app) % 100 < 25)
 								{
-									flag = true;
+									force_slot2 = true;
 								}
 							}
-							if (num5 == 3)
+							if (steal_mode == 3)
 							{
-								flag2 = true;
+								force_slot3 = true;
 							}
-							if (num5 == 4)
+							if (steal_mode == 4)
 							{
 								// Mode 4 ignores the random bias. Attempt 0 takes slot one,
 								// attempt 1 slot two and attempt 2 slot three.
-								flag = (flag2 = false);
+								force_slot2 = (force_slot3 = false);
 								if (i == 0)
 								{
-									num8 = 0;
+									roll = 0;
 								}
 								else if (i == 1)
 								{
-									flag = true;
+									force_slot2 = true;
 								}
 								else if (i == 2)
 								{
-									flag2 = true;
+									force_slot3 = true;
 								}
 							}
 							// -1 marks that nothing was taken. If the chosen slot is already taken
 							// or empty, no other slot is tried.
 							app.steal_item_no[(int)app.steal_msg_idx] = -1;
-							if ((num8 < 80 || num5 == 0) && !flag && !flag2)
+							if ((roll < 80 || steal_mode == 0) && !force_slot2 && !force_slot3)
 							{
 								if (!app.steal_end_chk[idx - app.btl_ply_max][0] && (int)app.monster_dat_tbl[idx - app.btl_ply_max][16] != -1)
 								{
 									app.steal_item_no[(int)app.steal_msg_idx] = (short)app.monster_dat_tbl[idx - app.btl_ply_max][16];
 									app.steal_end_chk[idx - app.btl_ply_max][0] = true;
-									num6 = 0;
+									slot = 0;
 									this.efe_pos_set(app, idx, 0);
 									this.effect_request2((int)this.drop_item_efe_no_get(app, app.monster_dat_tbl[idx - app.btl_ply_max][16], 0), app.efe_pos[0], app.efe_pos[1], app.efe_pos[2], idx + 1, 0, this.btl_efe_size_get(app, idx), this.tag_pos_vec_get(app, idx), this.tag_pos_vec_get(app, idx));
 								}
 							}
-							else if ((num8 < num4 || flag) && !flag2)
+							else if ((roll < slot2_max || force_slot2) && !force_slot3)
 							{
 								if (!app.steal_end_chk[idx - app.btl_ply_max][1] && (int)app.monster_dat_tbl[idx - app.btl_ply_max][17] != -1)
 								{
 									app.steal_item_no[(int)app.steal_msg_idx] = (short)app.monster_dat_tbl[idx - app.btl_ply_max][17];
 									app.steal_end_chk[idx - app.btl_ply_max][1] = true;
-									num6 = 1;
+									slot = 1;
 									this.efe_pos_set(app, idx, 0);
 									this.effect_request2((int)this.drop_item_efe_no_get(app, app.monster_dat_tbl[idx - app.btl_ply_max][17], 1), app.efe_pos[0], app.efe_pos[1], app.efe_pos[2], idx + 1, i * 5, this.btl_efe_size_get(app, idx), this.tag_pos_vec_get(app, idx), this.tag_pos_vec_get(app, idx));
 								}
@@ -483,7 +483,7 @@ public partial class gameSystem
 							{
 								app.steal_item_no[(int)app.steal_msg_idx] = (short)app.monster_dat_tbl[idx - app.btl_ply_max][18];
 								app.steal_end_chk[idx - app.btl_ply_max][2] = true;
-								num6 = 2;
+								slot = 2;
 								this.efe_pos_set(app, idx, 0);
 								this.effect_request2((int)this.drop_item_efe_no_get(app, app.monster_dat_tbl[idx - app.btl_ply_max][18], 2), app.efe_pos[0], app.efe_pos[1], app.efe_pos[2], idx + 1, i * 5, this.btl_efe_size_get(app, idx), this.tag_pos_vec_get(app, idx), this.tag_pos_vec_get(app, idx));
 							}
@@ -497,10 +497,10 @@ public partial class gameSystem
 									// cannot be carried still cannot be stolen again.
 									if ((int)this.get_have_wep_num(app) < (int)this.get_now_wep_have_max(app))
 									{
-										app.steal_wep_set_idx[(int)app.steal_msg_idx] = (short)this.btl_wep_get(app, (int)app.steal_item_no[(int)app.steal_msg_idx], (int)app.btl_emy_lv[idx - app.btl_ply_max], num6);
+										app.steal_wep_set_idx[(int)app.steal_msg_idx] = (short)this.btl_wep_get(app, (int)app.steal_item_no[(int)app.steal_msg_idx], (int)app.btl_emy_lv[idx - app.btl_ply_max], slot);
 										if (japan)
 										{
-											if (!flag3)
+											if (!recv_flg)
 											{
 												app.steal_msg[(int)app.steal_msg_idx] = string.Format("{0}を盗んだ", this.get_have_wep_name_code(app, (int)app.steal_wep_set_idx[(int)app.steal_msg_idx], 0));
 											}
@@ -509,7 +509,7 @@ public partial class gameSystem
 												app.steal_msg[(int)app.steal_msg_idx] = string.Format("{0}を貰った", this.get_have_wep_name_code(app, (int)app.steal_wep_set_idx[(int)app.steal_msg_idx], 0));
 											}
 										}
-										else if (!flag3)
+										else if (!recv_flg)
 										{
 											app.steal_msg[(int)app.steal_msg_idx] = string.Format("Stole {0}!", this.get_have_wep_name_code(app, (int)app.steal_wep_set_idx[(int)app.steal_msg_idx], 0));
 										}
@@ -522,7 +522,7 @@ public partial class gameSystem
 									}
 									else if (japan)
 									{
-										if (!flag3)
+										if (!recv_flg)
 										{
 											app.steal_msg[(int)app.steal_msg_idx] = string.Format("{0}を盗んだが持ちきれない", gameSystem.item_nam_tbl[(int)app.steal_item_no[(int)app.steal_msg_idx]]);
 										}
@@ -531,7 +531,7 @@ public partial class gameSystem
 											app.steal_msg[(int)app.steal_msg_idx] = string.Format("{0}を貰ったが持ちきれない", gameSystem.item_nam_tbl[(int)app.steal_item_no[(int)app.steal_msg_idx]]);
 										}
 									}
-									else if (!flag3)
+									else if (!recv_flg)
 									{
 										app.steal_msg[(int)app.steal_msg_idx] = string.Format("Stole {0}, but cannot carry anymore...", gameSystem.e_item_nam_tbl[(int)app.steal_item_no[(int)app.steal_msg_idx]]);
 									}
@@ -550,7 +550,7 @@ public partial class gameSystem
 										{
 											app.steal_msg[(int)app.steal_msg_idx] = string.Format("{0}を落とした", gameSystem.item_nam_tbl[(int)app.steal_item_no[(int)app.steal_msg_idx]]);
 										}
-										else if (!flag3)
+										else if (!recv_flg)
 										{
 											app.steal_msg[(int)app.steal_msg_idx] = string.Format("{0}を盗んだ", gameSystem.item_nam_tbl[(int)app.steal_item_no[(int)app.steal_msg_idx]]);
 										}
@@ -563,7 +563,7 @@ public partial class gameSystem
 									{
 										app.steal_msg[(int)app.steal_msg_idx] = string.Format("{0} dropped!", gameSystem.e_item_nam_tbl[(int)app.steal_item_no[(int)app.steal_msg_idx]]);
 									}
-									else if (!flag3)
+									else if (!recv_flg)
 									{
 										app.steal_msg[(int)app.steal_msg_idx] = string.Format("Stole {0}!", gameSystem.e_item_nam_tbl[(int)app.steal_item_no[(int)app.steal_msg_idx]]);
 									}
@@ -578,7 +578,7 @@ public partial class gameSystem
 									{
 										app.steal_msg[(int)app.steal_msg_idx] = string.Format("{0}を落としたが持ちきれない", gameSystem.item_nam_tbl[(int)app.steal_item_no[(int)app.steal_msg_idx]]);
 									}
-									else if (!flag3)
+									else if (!recv_flg)
 									{
 										app.steal_msg[(int)app.steal_msg_idx] = string.Format("{0}を盗んだが持ちきれない", gameSystem.item_nam_tbl[(int)app.steal_item_no[(int)app.steal_msg_idx]]);
 									}
@@ -591,7 +591,7 @@ public partial class gameSystem
 								{
 									app.steal_msg[(int)app.steal_msg_idx] = string.Format("{0} dropped, but cannot carry anymore...", gameSystem.e_item_nam_tbl[(int)app.steal_item_no[(int)app.steal_msg_idx]]);
 								}
-								else if (!flag3)
+								else if (!recv_flg)
 								{	
 									app.steal_msg[(int)app.steal_msg_idx] = string.Format("Stole {0}, but cannot carry anymore...", gameSystem.e_item_nam_tbl[(int)app.steal_item_no[(int)app.steal_msg_idx]]);
 								}
@@ -600,7 +600,7 @@ public partial class gameSystem
 									app.steal_msg[(int)app.steal_msg_idx] = string.Format("{0} received, but cannot carry anymore...", gameSystem.e_item_nam_tbl[(int)app.steal_item_no[(int)app.steal_msg_idx]]);
 								}
 							}
-							else if (num5 != 4 && num5 != 3)
+							else if (steal_mode != 4 && steal_mode != 3)
 							{
 								// Modes 3 and 4 always report that there is nothing to steal.
 								// Other modes say "could not steal" when the enemy has any item
@@ -613,7 +613,7 @@ public partial class gameSystem
 										{
 											app.steal_msg[(int)app.steal_msg_idx] = string.Format("{0}は落とさなかった", this.emy_name_get(app, idx));
 										}
-										else if (!flag3)
+										else if (!recv_flg)
 										{
 											app.steal_msg[(int)app.steal_msg_idx] = string.Format("{0}から盗めなかった", this.emy_name_get(app, idx));
 										}
@@ -626,7 +626,7 @@ public partial class gameSystem
 									{
 										app.steal_msg[(int)app.steal_msg_idx] = string.Format("{0} did not drop anything...", this.emy_name_get(app, idx));
 									}
-									else if (!flag3)
+									else if (!recv_flg)
 									{
 										app.steal_msg[(int)app.steal_msg_idx] = string.Format("Could not steal from {0}...", this.emy_name_get(app, idx));
 									}
@@ -641,7 +641,7 @@ public partial class gameSystem
 									{
 										app.steal_msg[(int)app.steal_msg_idx] = string.Format("{0}は落とす物がない", this.emy_name_get(app, idx));
 									}
-									else if (!flag3)
+									else if (!recv_flg)
 									{
 										app.steal_msg[(int)app.steal_msg_idx] = string.Format("{0}は盗める物がない", this.emy_name_get(app, idx));
 									}
@@ -654,7 +654,7 @@ public partial class gameSystem
 								{
 									app.steal_msg[(int)app.steal_msg_idx] = string.Format("{0} has no drop items...", this.emy_name_get(app, idx));
 								}
-								else if (!flag3)
+								else if (!recv_flg)
 								{
 									app.steal_msg[(int)app.steal_msg_idx] = string.Format("{0} has no items to steal...", this.emy_name_get(app, idx));
 								}
@@ -665,7 +665,7 @@ public partial class gameSystem
 							}
 							else if (japan)
 							{
-								if (!flag3)
+								if (!recv_flg)
 								{
 									app.steal_msg[(int)app.steal_msg_idx] = string.Format("{0}は盗める物がない", this.emy_name_get(app, idx));
 								}
@@ -674,7 +674,7 @@ public partial class gameSystem
 									app.steal_msg[(int)app.steal_msg_idx] = string.Format("{0}は貰える物がない", this.emy_name_get(app, idx));
 								}
 							}
-							else if (!flag3)
+							else if (!recv_flg)
 							{
 								app.steal_msg[(int)app.steal_msg_idx] = string.Format("{0} has no items to steal...", this.emy_name_get(app, idx));
 							}
@@ -696,7 +696,7 @@ public partial class gameSystem
 								{
 									app.steal_msg[(int)app.steal_msg_idx] = string.Format("{0}は落とす物がない", this.emy_name_get(app, idx));
 								}
-								else if (!flag3)
+								else if (!recv_flg)
 								{
 									app.steal_msg[(int)app.steal_msg_idx] = string.Format("{0}は盗める物がない", this.emy_name_get(app, idx));
 								}
@@ -709,7 +709,7 @@ public partial class gameSystem
 							{
 								app.steal_msg[(int)app.steal_msg_idx] = string.Format("{0} has no drop items...", this.emy_name_get(app, idx));
 							}
-							else if (!flag3)
+							else if (!recv_flg)
 							{
 								app.steal_msg[(int)app.steal_msg_idx] = string.Format("{0} has no items to steal...", this.emy_name_get(app, idx));
 							}
@@ -724,7 +724,7 @@ public partial class gameSystem
 							{
 								app.steal_msg[(int)app.steal_msg_idx] = string.Format("{0}は落とさなかった", this.emy_name_get(app, idx));
 							}
-							else if (!flag3)
+							else if (!recv_flg)
 							{
 								app.steal_msg[(int)app.steal_msg_idx] = string.Format("{0}から盗めなかった", this.emy_name_get(app, idx));
 							}
@@ -737,7 +737,7 @@ public partial class gameSystem
 						{
 							app.steal_msg[(int)app.steal_msg_idx] = string.Format("{0} did not drop anything...", this.emy_name_get(app, idx));
 						}
-						else if (!flag3)
+						else if (!recv_flg)
 						{
 							app.steal_msg[(int)app.steal_msg_idx] = string.Format("Could not steal from {0}...", this.emy_name_get(app, idx));
 						}
@@ -753,7 +753,7 @@ public partial class gameSystem
 						{
 							app.steal_msg[(int)app.steal_msg_idx] = string.Format("{0}は落とす物がない", this.emy_name_get(app, idx));
 						}
-						else if (!flag3)
+						else if (!recv_flg)
 						{
 							app.steal_msg[(int)app.steal_msg_idx] = string.Format("{0}は盗める物がない", this.emy_name_get(app, idx));
 						}
@@ -766,7 +766,7 @@ public partial class gameSystem
 					{
 						app.steal_msg[(int)app.steal_msg_idx] = string.Format("{0} has no drop items...", this.emy_name_get(app, idx));
 					}
-					else if (!flag3)
+					else if (!recv_flg)
 					{
 						app.steal_msg[(int)app.steal_msg_idx] = string.Format("{0} has no items to steal...", this.emy_name_get(app, idx));
 					}
