@@ -95,7 +95,7 @@ public partial class gameSystem
 		}
 
 		/// <summary>The point shop icon stays locked while the copy is not genuine (a purchase answered unpaid:
-		/// ShopTests; the gacha keeper's shop: MenuJobTest3).</summary>
+		/// ShopTests; the gacha keeper's shop: HelpRecordsGachaBookJobTest).</summary>
 		[Fact]
 		public void PointShopStaysLockedWhileTheCopyIsNotGenuine()
 		{

@@ -4,7 +4,7 @@ using Xunit;
 public partial class gameSystem
 {
 	/// <summary>Status, skill, jewel and farm menus driven from the main menu with their own keys.</summary>
-	public class MenuJobTest2
+	public class StatusSkillJewelFarmMenuJobTest
 	{
 		[Fact]
 		public void StatusMenuOpensFromTheSystemMenuPagesAndShowsSkills()

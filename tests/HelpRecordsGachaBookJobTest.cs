@@ -4,7 +4,7 @@ using Xunit;
 public partial class gameSystem
 {
 	/// <summary>Help from the title, the records (trophies), the gacha and the monster book, driven with their own keys.</summary>
-	public class MenuJobTest3
+	public class HelpRecordsGachaBookJobTest
 	{
 		[Fact]
 		public void HelpOpensFromTheTitleShowsATopicAndGoesBack()
