@@ -1,7 +1,7 @@
 using UnityEngine;
 using System;
 public partial class gameSystem{
-    private short[] anime_layer_tbl = new short[KEY_DIR_31 + 9];	// [モーション + モデル]
+    private short[] anime_layer_tbl = new short[KEY_DIR_31 + 9];	// [モーション]
     private int[][] chart_chk_tbl = { new int[]{ 0, -1, 0 } };
     private short[] ace_fbx_chg_tbl = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Select(System.Linq.Enumerable.Range(250, KEY_DIR_2), i => (short)i));	// ace_fbx_name は 250 から
 

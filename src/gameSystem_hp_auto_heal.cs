@@ -687,7 +687,7 @@ public partial class gameSystem {
 	{
 		int i, j, k;
 		// Returns 1 if nobody is missing HP, 2 if someone is but nobody can pay for a heal, 0 once
-		// everyone is full, and 3 if the healers ran out first.
+		// every living member is full, and 3 if the healers ran out first.
 		int result = 3;					// 回復フラグ
 		int heal_num;					// 今回回復する値
 		int priority_idx;
@@ -843,7 +843,7 @@ public partial class gameSystem {
 				if (chr_no != -1 && sint_get2(app,app.scr_hensu,394+chr_no,1115+chr_no) > 0) {
 					j = chr_para_get(app, chr_no, 8) - sint_get2(app,app.scr_hensu,394+chr_no,1115+chr_no);
 					use_cnt += j;
-					// idx is the first member in party order who is still missing HP.
+					// idx is the first living member in party order who is still missing HP.
 					if (j != 0 && idx < 0) {
 						idx = chr_no;
 					}

@@ -580,8 +580,8 @@ public partial class gameSystem {
                 for (index = 0; index < 4 && roll >= roll_tbl[index]; ++index)
                   ;
                 // Coins are base times percent / 100 (integer division), plus this companion's
-                // scr_hensu[3629 + id] bonus, plus 2. The base row is (para[7] - 1) / 2. Example:
-                // base 40, roll 75 (110%), bonus 3 gives 44 + 3 + 2 = 49.
+                // scr_hensu[3629 + id] bonus, plus 2. The base row is (para[7] - 1) / 2, capped at
+                // the last entry. Example: base 40, roll 75 (110%), bonus 3 gives 44 + 3 + 2 = 49.
                 app.scr_hensu[3548 + app.selCurPos] = (short) ((int) this.otomon_get_gcoin_tbl[Math.Min(((int) this.otomon_para_tbl[(int) app.have_item_list[(int) app.itemIdx]][7] - 1) / 2, this.otomon_get_gcoin_tbl.Length - 1)] * (int) pct_tbl[index] / 100 + (int) app.scr_hensu[3629 + (int) app.have_item_list[(int) app.itemIdx]] + 2);
                 this.set_ueki_time(app, (int) app.selCurPos);
                 // The dialog reads the row name from menu_one_page_data after menu_zukan_ret has

@@ -753,7 +753,7 @@ public partial class gameSystem
 
         // The first row wins when it is for this map, its rectangle holds the tile (all four edges
         // inclusive) and its column 5 is 0. i then selects the fall_worp_tbl row with the same
-        // index.
+        // index, or its last row when i is past the end.
         for (i = 0; i < blkCnt; i++)
         {
             if (chrChk == fall_area_tbl[i][4])/* 対象のマップか */

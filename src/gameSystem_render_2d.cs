@@ -129,7 +129,8 @@ public partial class gameSystem {
 			return -1;
 		}
 
-		// Returns the stored length, capped at KEY_DIR_2. Exactly 16 bytes are always copied out.
+		// Returns the stored length, capped at KEY_DIR_2. Exactly 16 bytes are copied out; a file
+		// shorter than that returns -1.
 		if (sz > pData.Length) sz = pData.Length;
 		if (pData.Length < 16) return -1;
 		System.Buffer.BlockCopy(pData, 0, game_center_save, 0, 8);
