@@ -196,13 +196,13 @@ public partial class gameSystem
         // frame.
         int move_step = 60 / this.cel_move_cnt;
         int town_flg = app.town_in_flg;
-        if (this.chk_ply_spc(app, (int)app.plyIdx, 0) != 0 || this.chk_ply_spc(app, (int)app.plyIdx, 4) != 0)
+        if (this.chk_ply_spc(app, app.plyIdx, 0) != 0 || this.chk_ply_spc(app, app.plyIdx, 4) != 0)
         {
             town_flg = 1;
         }
         // These early returns come after the per-frame counters, so those counters still advance
         // while the leader is busy.
-        if (this.move_play_chk(app, (int)app.plyIdx))
+        if (this.move_play_chk(app, app.plyIdx))
         {
             return ret;
         }
@@ -219,11 +219,11 @@ public partial class gameSystem
         // search looks past it for another one.
         if (app.ply_atr_now_eve_set_flg)
         {
-            int hit_idx = this.gctrl_chr_idx_search(app, (int)app.plyIdx, app.gchr_x[(int)app.plyIdx], app.gchr_y[(int)app.plyIdx], 4);
+            int hit_idx = this.gctrl_chr_idx_search(app, app.plyIdx, app.gchr_x[app.plyIdx], app.gchr_y[app.plyIdx], 4);
             if (hit_idx == app.worp_chr_idx)
             {
                 app.now_hit_worp_idx = (short)app.worp_hit_idx;
-                hit_idx = this.gctrl_chr_idx_search_sub(app, (int)app.plyIdx, app.gchr_x[(int)app.plyIdx], app.gchr_y[(int)app.plyIdx], 4, 1);
+                hit_idx = this.gctrl_chr_idx_search_sub(app, app.plyIdx, app.gchr_x[app.plyIdx], app.gchr_y[app.plyIdx], 4, 1);
             }
             if (hit_idx >= 0)
             {
@@ -240,18 +240,18 @@ public partial class gameSystem
             app.sftKeyChg2 = 0;
             if (app.air_ship_obj_x != 0)
             {
-                int diff_x = (int)app.air_ship_obj_x - (int)app.gchr_x[(int)app.plyIdx];
+                int diff_x = app.air_ship_obj_x - app.gchr_x[app.plyIdx];
                 int dist_x = diff_x;
                 int step_x = 60 / this.cel_move_cnt;
                 if (dist_x < 0)
                 {
                     dist_x *= -1;
                     step_x *= -1;
-                    app.gchr_muki[(int)app.plyIdx] = 2;
+                    app.gchr_muki[app.plyIdx] = 2;
                 }
                 else if (dist_x > 0)
                 {
-                    app.gchr_muki[(int)app.plyIdx] = 0;
+                    app.gchr_muki[app.plyIdx] = 0;
                 }
                 int new_x;
                 // Within one step of the target, the leader snaps onto it and the axis is marked
@@ -259,45 +259,45 @@ public partial class gameSystem
                 // takes three frames: 15, 15, then the snap.
                 if (dist_x <= 60 / this.cel_move_cnt)
                 {
-                    new_x = (int)app.air_ship_obj_x;
+                    new_x = app.air_ship_obj_x;
                     app.air_ship_obj_x = 0;
                 }
                 else
                 {
-                    new_x = (int)app.gchr_x[(int)app.plyIdx] + step_x;
+                    new_x = app.gchr_x[app.plyIdx] + step_x;
                 }
-                app.gchr_x[(int)app.plyIdx] = (app.gchr_object_x[(int)app.plyIdx] = (short)new_x);
+                app.gchr_x[app.plyIdx] = (app.gchr_object_x[app.plyIdx] = (short)new_x);
                 // The fixed-point position is 16.16, so new_x 120 is stored as 7864320. It must be
                 // updated together with gchr_x or the next frame will jump back.
-                app.ply_fmov_x[(int)app.plyIdx] = new_x * 65536;
+                app.ply_fmov_x[app.plyIdx] = new_x * 65536;
             }
             if (app.air_ship_obj_y != 0)
             {
-                int diff_y = (int)app.air_ship_obj_y - (int)app.gchr_y[(int)app.plyIdx];
+                int diff_y = app.air_ship_obj_y - app.gchr_y[app.plyIdx];
                 int dist_y = diff_y;
                 int step_y = 60 / this.cel_move_cnt;
                 if (dist_y < 0)
                 {
                     dist_y *= -1;
                     step_y *= -1;
-                    app.gchr_muki[(int)app.plyIdx] = 1;
+                    app.gchr_muki[app.plyIdx] = 1;
                 }
                 else if (dist_y > 0)
                 {
-                    app.gchr_muki[(int)app.plyIdx] = 3;
+                    app.gchr_muki[app.plyIdx] = 3;
                 }
                 int new_y;
                 if (dist_y <= 60 / this.cel_move_cnt)
                 {
-                    new_y = (int)app.air_ship_obj_y;
+                    new_y = app.air_ship_obj_y;
                     app.air_ship_obj_y = 0;
                 }
                 else
                 {
-                    new_y = (int)app.gchr_y[(int)app.plyIdx] + step_y;
+                    new_y = app.gchr_y[app.plyIdx] + step_y;
                 }
-                app.gchr_y[(int)app.plyIdx] = (app.gchr_object_y[(int)app.plyIdx] = (short)new_y);
-                app.ply_fmov_y[(int)app.plyIdx] = new_y * 65536;
+                app.gchr_y[app.plyIdx] = (app.gchr_object_y[app.plyIdx] = (short)new_y);
+                app.ply_fmov_y[app.plyIdx] = new_y * 65536;
             }
             if (app.air_ship_obj_x == 0 && app.air_ship_obj_y == 0)
             {
@@ -323,8 +323,8 @@ public partial class gameSystem
                         {
                             app.scr_hensu[3] = KEY_DIR_26;
                             app.scr_hensu[0] = 1;
-                            app.scr_hensu[245] = (app.gchr_x[3] = app.gchr_x[(int)app.plyIdx]);
-                            app.scr_hensu[246] = (app.gchr_y[3] = app.gchr_y[(int)app.plyIdx]);
+                            app.scr_hensu[245] = (app.gchr_x[3] = app.gchr_x[app.plyIdx]);
+                            app.scr_hensu[246] = (app.gchr_y[3] = app.gchr_y[app.plyIdx]);
                             this.world_ride_pos_set(app, 2, 0, app.scr_hensu[245]);
                             this.world_ride_pos_set(app, 2, 1, app.scr_hensu[246]);
                         }
@@ -332,8 +332,8 @@ public partial class gameSystem
                         {
                             app.scr_hensu[3] = KEY_DIR_15;
                             app.scr_hensu[0] = 1;
-                            app.scr_hensu[243] = (app.gchr_x[2] = app.gchr_x[(int)app.plyIdx]);
-                            app.scr_hensu[244] = (app.gchr_y[2] = app.gchr_y[(int)app.plyIdx]);
+                            app.scr_hensu[243] = (app.gchr_x[2] = app.gchr_x[app.plyIdx]);
+                            app.scr_hensu[244] = (app.gchr_y[2] = app.gchr_y[app.plyIdx]);
                             this.world_ride_pos_set(app, 1, 0, app.scr_hensu[243]);
                             this.world_ride_pos_set(app, 1, 1, app.scr_hensu[244]);
                             this.map_bgm_req_set(app);
@@ -357,21 +357,21 @@ public partial class gameSystem
             app.top_chg_flg++;
             if (app.top_chg_flg <= 3 || app.top_chg_flg >= KEY_DIR_SC_UP)
             {
-                app.gchr_object_z[(int)app.plyIdx] -= this.pyon_spd_tbl[5][1];
-                app.gchr_z[(int)app.plyIdx] += app.gchr_object_z[(int)app.plyIdx];
-                if (app.gchr_z[(int)app.plyIdx] <= 0)
+                app.gchr_object_z[app.plyIdx] -= this.pyon_spd_tbl[5][1];
+                app.gchr_z[app.plyIdx] += app.gchr_object_z[app.plyIdx];
+                if (app.gchr_z[app.plyIdx] <= 0)
                 {
-                    app.gchr_z[(int)app.plyIdx] = 0;
+                    app.gchr_z[app.plyIdx] = 0;
                 }
             }
             // Frames 4 through 11 turn the facing one step per frame, wrapping 0 to 3. That is
             // eight turns, two full spins.
             if (app.top_chg_flg >= 4 && app.top_chg_flg <= 11)
             {
-                app.gchr_muki[(int)app.plyIdx] -= 1;
-                if (app.gchr_muki[(int)app.plyIdx] < 0)
+                app.gchr_muki[app.plyIdx] -= 1;
+                if (app.gchr_muki[app.plyIdx] < 0)
                 {
-                    app.gchr_muki[(int)app.plyIdx] = 3;
+                    app.gchr_muki[app.plyIdx] = 3;
                 }
             }
             // Halfway through the spin, the shown leader moves to the next member in party order,
@@ -387,16 +387,16 @@ public partial class gameSystem
                 app.scr_hensu[1058] = app.scr_hensu[269 + narabi_idx];
                 app.image_ptn[1] = this.get_ply_ptn(app, app.scr_hensu[1058]);
             }
-            if (app.gchr_z[(int)app.plyIdx] == 0)
+            if (app.gchr_z[app.plyIdx] == 0)
             {
                 app.top_chg_flg = 0;
-                app.gchr_object_z[(int)app.plyIdx] = 0;
+                app.gchr_object_z[app.plyIdx] = 0;
             }
             return ret;
         }
         // The soft key layout is set only while neither bit in 3072 is set on the leader and no
         // auto-heal prompt is open.
-        if ((app.gchr_flg[(int)app.plyIdx] & 3072) == 0 && app.heal_auto_pha == 0)
+        if ((app.gchr_flg[app.plyIdx] & 3072) == 0 && app.heal_auto_pha == 0)
         {
             app.sftKeyChg = 2;
             app.sftKeyChg2 = 0;
@@ -417,7 +417,7 @@ public partial class gameSystem
             app.next_key_trg = app.joyTrg;
             this.ply_next_pos_init(app);
         }
-        if (this.gctrl_gchr_think(app, (int)app.plyIdx, 1) == 0 && (int)app.gchr_hp[(int)app.plyIdx] > 0)
+        if (this.gctrl_gchr_think(app, app.plyIdx, 1) == 0 && app.gchr_hp[app.plyIdx] > 0)
         {
             if (app.next_key_trg != -1L)
             {
@@ -428,14 +428,14 @@ public partial class gameSystem
             app.next_key_trg = -1L;
             if (app.scr_hensu[299] <= 2)
             {
-                app.scr_hensu[251] = app.gchr_x[(int)app.plyIdx];
-                app.scr_hensu[252] = app.gchr_y[(int)app.plyIdx];
+                app.scr_hensu[251] = app.gchr_x[app.plyIdx];
+                app.scr_hensu[252] = app.gchr_y[app.plyIdx];
             }
             if (app.ply_efe_cnt < 0)
             {
                 // A negative effect counter means no effect is running, so the slide and push bits
                 // 64|128 are cleared.
-                app.gchr_flg[(int)app.plyIdx] &= -193;
+                app.gchr_flg[app.plyIdx] &= -193;
             }
             // Stored as the leader index plus one.
             app.scr_flg[10] = (sbyte)(1 + app.plyIdx);
@@ -457,14 +457,14 @@ public partial class gameSystem
             }
             if (app.flo_idx_max > 0 && this.ply_status_chk(app, 2))
             {
-                int flo_dis = this.mov_flo_dis_chk(app, (int)app.plyIdx, 0, 0);
+                int flo_dis = this.mov_flo_dis_chk(app, app.plyIdx, 0, 0);
                 if (flo_dis > 0)
                 {
                     flo_ride_flg = 1;
                     app.sftKeyChg2 = 0;
                 }
             }
-            if (this.map_fal_chk(app, (int)app.plyIdx) != 0)
+            if (this.map_fal_chk(app, app.plyIdx) != 0)
             {
                 if (app.ply_fal_flg != 0)
                 {
@@ -474,30 +474,30 @@ public partial class gameSystem
                         app.scr_hensu[4000] |= SYS_KEY_BUTTON_ON;
                     }
                 }
-                else if (this.mov_flo_dis_chk(app, (int)app.plyIdx, 0, 0) < 0)
+                else if (this.mov_flo_dis_chk(app, app.plyIdx, 0, 0) < 0)
                 {
                     flo_out_flg = 1;
                 }
             }
-            else if (app.ply_fal_flg != 0 || ((int)app.ply_slw_cnt[(int)app.plyIdx] <= 0 && app.scr_flg[KEY_DIR_3] != 0))
+            else if (app.ply_fal_flg != 0 || (app.ply_slw_cnt[app.plyIdx] <= 0 && app.scr_flg[KEY_DIR_3] != 0))
             {
                 // This snaps onto the step grid by removing the remainder. With a step of 15, x
                 // 127 becomes 120. The new value is taken from gchr_object_x and written to both
                 // fields.
-                int ofs_x = (int)(app.gchr_x[(int)app.plyIdx] % ((short)(60 / this.cel_move_cnt)));
-                int ofs_y = (int)(app.gchr_y[(int)app.plyIdx] % ((short)(60 / this.cel_move_cnt)));
+                int ofs_x = app.gchr_x[app.plyIdx] % ((short)(60 / this.cel_move_cnt));
+                int ofs_y = app.gchr_y[app.plyIdx] % ((short)(60 / this.cel_move_cnt));
                 if (ofs_x != 0)
                 {
-                    app.gchr_x[(int)app.plyIdx] = (app.gchr_object_x[(int)app.plyIdx] = (short)(app.gchr_object_x[(int)app.plyIdx] - (short)ofs_x));
+                    app.gchr_x[app.plyIdx] = (app.gchr_object_x[app.plyIdx] = (short)(app.gchr_object_x[app.plyIdx] - (short)ofs_x));
                 }
                 if (ofs_y != 0)
                 {
-                    app.gchr_y[(int)app.plyIdx] = (app.gchr_object_y[(int)app.plyIdx] = (short)(app.gchr_object_y[(int)app.plyIdx] - (short)ofs_y));
+                    app.gchr_y[app.plyIdx] = (app.gchr_object_y[app.plyIdx] = (short)(app.gchr_object_y[app.plyIdx] - (short)ofs_y));
                 }
             }
             // scr_flg[2] is cleared whenever the slow counter has run out while scr_flg[KEY_DIR_3]
             // is set.
-            if ((int)app.ply_slw_cnt[(int)app.plyIdx] <= 0 && (int)app.scr_flg[KEY_DIR_3] != 0)
+            if (app.ply_slw_cnt[app.plyIdx] <= 0 && app.scr_flg[KEY_DIR_3] != 0)
             {
                 app.scr_flg[2] = 0;
             }
@@ -510,7 +510,7 @@ public partial class gameSystem
                 {
                     // worpWalk counts the forced steps left after a warp. A touch-move cell
                     // shortens a longer count to 2 before this step's decrement.
-                    if (this.touch_mov_cel_chk(app, (int)app.plyIdx, 0) != 0 && app.worpWalk > 2)
+                    if (this.touch_mov_cel_chk(app, app.plyIdx, 0) != 0 && app.worpWalk > 2)
                     {
                         app.worpWalk = 2;
                     }
@@ -519,7 +519,7 @@ public partial class gameSystem
                 app.player_walk_end_flg = 0;
                 // A dead leader returns after the walk-end flag is cleared, so the step is not
                 // processed again.
-                if ((int)app.gchr_hp[(int)app.plyIdx] <= 0)
+                if (app.gchr_hp[app.plyIdx] <= 0)
                 {
                     return ret;
                 }
@@ -530,17 +530,17 @@ public partial class gameSystem
                 }
                 else
                 {
-                    talk_idx = this.talk_chk(app, (int)app.plyIdx, app.gchr_x[(int)app.plyIdx], app.gchr_y[(int)app.plyIdx], app.gchr_move_muki[(int)app.plyIdx], 0);
+                    talk_idx = this.talk_chk(app, app.plyIdx, app.gchr_x[app.plyIdx], app.gchr_y[app.plyIdx], app.gchr_move_muki[app.plyIdx], 0);
                     if (talk_idx > 0)
                     {
                         // Character type 11 can only be talked to while scr_flg[KEY_DIR_23] is 2
                         // or 5. In those two states only type 11 can. A move type of KEY_DIR_3 is
                         // never talked to here.
-                        if ((int)app.scr_flg[KEY_DIR_23] != 2 && (int)app.scr_flg[KEY_DIR_23] != 5 && app.gchr_char_type[talk_idx] == 11)
+                        if (app.scr_flg[KEY_DIR_23] != 2 && app.scr_flg[KEY_DIR_23] != 5 && app.gchr_char_type[talk_idx] == 11)
                         {
                             talk_idx = -1;
                         }
-                        else if ((((int)app.scr_flg[KEY_DIR_23] == 2 || (int)app.scr_flg[KEY_DIR_23] == 5) && app.gchr_char_type[talk_idx] != 11) || app.gchr_move_type[talk_idx] == KEY_DIR_3)
+                        else if (((app.scr_flg[KEY_DIR_23] == 2 || app.scr_flg[KEY_DIR_23] == 5) && app.gchr_char_type[talk_idx] != 11) || app.gchr_move_type[talk_idx] == KEY_DIR_3)
                         {
                             talk_idx = -1;
                         }
@@ -557,11 +557,11 @@ public partial class gameSystem
                         talk_idx = -1;
                     }
                 }
-                else if (first_talk_idx < 0 || first_talk_idx != (int)app.now_hit_chr_num)
+                else if (first_talk_idx < 0 || first_talk_idx != app.now_hit_chr_num)
                 {
                     app.now_hit_worp_idx = -1;
                 }
-                if (talk_idx == (int)app.now_hit_chr_num)
+                if (talk_idx == app.now_hit_chr_num)
                 {
                     talk_idx = -1;
                 }
@@ -587,22 +587,22 @@ public partial class gameSystem
                 if (talk_idx != -1 && talk_idx != app.bk_talk_id)
                 {
                     app.bk_talk_id = talk_idx;
-                    if ((int)app.gchr_move_type[talk_idx] == 5 && (int)app.gchr_image_num[talk_idx] != 8)
+                    if (app.gchr_move_type[talk_idx] == 5 && app.gchr_image_num[talk_idx] != 8)
                     {
-                        if ((int)app.gchr_spd[talk_idx] > 0)
+                        if (app.gchr_spd[talk_idx] > 0)
                         {
                             app.flo_ply_sub_flg = 2;
                         }
                         talk_idx = (app.bk_talk_id = -1);
                     }
-                    else if (this.map_floor_chk(app, (int)app.plyIdx, (int)app.gchr_x[(int)app.plyIdx], (int)app.gchr_y[(int)app.plyIdx], app.gchr_muki[(int)app.plyIdx], 2) != 0)
+                    else if (this.map_floor_chk(app, app.plyIdx, app.gchr_x[app.plyIdx], app.gchr_y[app.plyIdx], app.gchr_muki[app.plyIdx], 2) != 0)
                     {
                         talk_idx = (app.bk_talk_id = -1);
                     }
                     else
                     {
                         app.scr_hensu[11] = (short)app.plyIdx;
-                        if ((int)app.gchr_move_type[talk_idx] == KEY_DIR_2)
+                        if (app.gchr_move_type[talk_idx] == KEY_DIR_2)
                         {
                             app.scr_hensu[10] = (short)talk_idx;
                             app.scr_hensu[3] = 58;
@@ -616,7 +616,7 @@ public partial class gameSystem
                             app.jidou_muki = -1;
                             if (talk_idx != app.worp_chr_idx)
                             {
-                                this.scr_eve_move_suikomi_req(app, talk_idx, (int)app.plyIdx);
+                                this.scr_eve_move_suikomi_req(app, talk_idx, app.plyIdx);
                             }
                         }
                         else
@@ -629,7 +629,7 @@ public partial class gameSystem
                 {
                     if ((app.scr_hensu[4000] & 5) == 4 || (app.scr_hensu[4000] & 8) != 0)
                     {
-                        this.ply_act_init(app, (int)app.plyIdx, 9);
+                        this.ply_act_init(app, app.plyIdx, 9);
                         talk_idx = -2;
                     }
                 }
@@ -638,27 +638,27 @@ public partial class gameSystem
                     // With no talk target, the attribute ahead decides: range up to atrWlk[3]
                     // starts action 9 or 11, and range up to atrWlk[5] starts a slide unless
                     // spike_chk holds.
-                    int atr_hit = this.talk_chk(app, (int)app.plyIdx, app.gchr_x[(int)app.plyIdx], app.gchr_y[(int)app.plyIdx], app.gchr_muki[(int)app.plyIdx], 3);
-                    app.gchr_flg[(int)app.plyIdx] &= -32769;
+                    int atr_hit = this.talk_chk(app, app.plyIdx, app.gchr_x[app.plyIdx], app.gchr_y[app.plyIdx], app.gchr_muki[app.plyIdx], 3);
+                    app.gchr_flg[app.plyIdx] &= -32769;
                     if (atr_hit >= 0)
                     {
-                        if (app.atrWlk[3] > 0 && atr_hit <= (int)app.atrWlk[3])
+                        if (app.atrWlk[3] > 0 && atr_hit <= app.atrWlk[3])
                         {
                             if (app.ply_fal_flg == 1)
                             {
                                 if ((app.scr_hensu[4000] & 5) == 4 || (app.scr_hensu[4000] & 8) != 0)
                                 {
-                                    this.ply_act_init(app, (int)app.plyIdx, 9);
+                                    this.ply_act_init(app, app.plyIdx, 9);
                                     talk_idx = -2;
                                 }
                             }
                             else
                             {
-                                this.ply_act_init(app, (int)app.plyIdx, 11);
+                                this.ply_act_init(app, app.plyIdx, 11);
                                 talk_idx = -2;
                             }
                         }
-                        else if (app.atrWlk[5] > 0 && atr_hit <= (int)app.atrWlk[5] && !this.spike_chk(app))
+                        else if (app.atrWlk[5] > 0 && atr_hit <= app.atrWlk[5] && !this.spike_chk(app))
                         {
                             this.srip_spc_key_set(app);
                         }
@@ -677,8 +677,8 @@ public partial class gameSystem
                     app.not_srip_cnt = 0;
                     this.spc_key_set(app, 0L, 0, 2);
                 }
-                int center_x = (int)((int)app.gchr_x[(int)app.plyIdx] + (int)app.gchr_atr_size_x[(int)app.plyIdx] / 2);
-                int center_y = (int)((int)app.gchr_y[(int)app.plyIdx] + (int)app.gchr_atr_size_y[(int)app.plyIdx] / 2);
+                int center_x = app.gchr_x[app.plyIdx] + app.gchr_atr_size_x[app.plyIdx] / 2;
+                int center_y = app.gchr_y[app.plyIdx] + app.gchr_atr_size_y[app.plyIdx] / 2;
                 this.cobweb_timer_chk(app, center_x, center_y);
                 this.boots_ctrl(app);
             }
@@ -693,9 +693,9 @@ public partial class gameSystem
             }
             else if (flo_out_flg != 0)
             {
-                app.chr_eve_pos_x = app.gchr_x[(int)app.plyIdx];
-                app.chr_eve_pos_y = app.gchr_y[(int)app.plyIdx];
-                this.ply_act_init(app, (int)app.plyIdx, 11);
+                app.chr_eve_pos_x = app.gchr_x[app.plyIdx];
+                app.chr_eve_pos_y = app.gchr_y[app.plyIdx];
+                this.ply_act_init(app, app.plyIdx, 11);
             }
             else if (talk_idx == -1 && app.map_effect_mode == 0)
             {
@@ -706,26 +706,26 @@ public partial class gameSystem
                     app.gchr_talk_flg[app.gchr_talk_id] = -1;
                     app.gchr_talk_id = -1;
                 }
-                talk_idx = this.talk_chk(app, (int)app.plyIdx, app.gchr_x[(int)app.plyIdx], app.gchr_y[(int)app.plyIdx], app.gchr_move_muki[(int)app.plyIdx], 1);
+                talk_idx = this.talk_chk(app, app.plyIdx, app.gchr_x[app.plyIdx], app.gchr_y[app.plyIdx], app.gchr_move_muki[app.plyIdx], 1);
                 // When not sliding and nothing lies along the move direction, the facing direction
                 // is tried as well.
                 if (app.ply_srp_cnt == 0 && talk_idx == -1)
                 {
-                    talk_idx = this.talk_chk(app, (int)app.plyIdx, app.gchr_x[(int)app.plyIdx], app.gchr_y[(int)app.plyIdx], app.gchr_muki[(int)app.plyIdx], 1);
+                    talk_idx = this.talk_chk(app, app.plyIdx, app.gchr_x[app.plyIdx], app.gchr_y[app.plyIdx], app.gchr_muki[app.plyIdx], 1);
                 }
                 if (talk_idx == -1)
                 {
-                    this.ship_btn_ctrl(app, this.talk_chk(app, (int)app.plyIdx, app.gchr_x[(int)app.plyIdx], app.gchr_y[(int)app.plyIdx], app.gchr_move_muki[(int)app.plyIdx], SYS_KEY_BUTTON_ON));
+                    this.ship_btn_ctrl(app, this.talk_chk(app, app.plyIdx, app.gchr_x[app.plyIdx], app.gchr_y[app.plyIdx], app.gchr_move_muki[app.plyIdx], SYS_KEY_BUTTON_ON));
                 }
                 else
                 {
                     this.ship_btn_ctrl(app, talk_idx);
                 }
-                if ((int)app.gchr_think_cnt[(int)app.plyIdx] == 0 || (this.tnk_act_chk(app, (int)app.plyIdx) && app.pshChr == -1))
+                if (app.gchr_think_cnt[app.plyIdx] == 0 || (this.tnk_act_chk(app, app.plyIdx) && app.pshChr == -1))
                 {
                     if (app.move_lop_chr >= 0 && app.scr_msg_wait == 3 && (app.joyTrg & _KEY_DIR_SELECT) != 0L)
                     {
-                        talk_idx = this.chr_touch_chk(app, (int)app.plyIdx, app.gchr_x[(int)app.plyIdx], app.gchr_y[(int)app.plyIdx]);
+                        talk_idx = this.chr_touch_chk(app, app.plyIdx, app.gchr_x[app.plyIdx], app.gchr_y[app.plyIdx]);
                         if (talk_idx == app.move_lop_chr)
                         {
                             this.move_lop_end_set(app, app.move_lop_chr);
@@ -861,10 +861,10 @@ public partial class gameSystem
                             }
                             else if ((app.joyTrg & 263424L) != 0L)
                             {
-                                if ((app.joyTrg & _KEY_DIR_SOFT1) == 0L && (int)app.heal_auto_pha == 1)
+                                if ((app.joyTrg & _KEY_DIR_SOFT1) == 0L && app.heal_auto_pha == 1)
                                 {
                                     this.snd_req_sub(app, KEY_DIR_10, 1);
-                                    if ((app.joyTrg & _KEY_DIR_4) != 0L || (int)app.selAsk == 0)
+                                    if ((app.joyTrg & _KEY_DIR_4) != 0L || app.selAsk == 0)
                                     {
                                         int heal_ret = this.hp_auto_heal(app);
                                         app.heal_auto_pha = 2;
@@ -888,14 +888,14 @@ public partial class gameSystem
                                     app.heal_auto_pha = 0;
                                 }
                             }
-                            else if ((int)app.heal_auto_pha == 1 && (app.joyTrg & _KEY_DIR_5) != 0L)
+                            else if (app.heal_auto_pha == 1 && (app.joyTrg & _KEY_DIR_5) != 0L)
                             {
                                 this.snd_req_sub(app, KEY_DIR_10, 1);
                                 app.heal_auto_pha = 0;
                             }
                             // Closing the prompt restores the field soft keys and holds touch
                             // destinations for 5 frames.
-                            if ((int)app.heal_auto_pha == 0)
+                            if (app.heal_auto_pha == 0)
                             {
                                 app.sftKeyChg = 2;
                                 if (this.world_flg_ride_map_get(app, 0) != 0)
@@ -917,12 +917,12 @@ public partial class gameSystem
                                 app.selMnu = 0;
                                 this.draw_2d_req_init(app);
                                 this.syuukaku_time_err_chk(app);
-                                this.sel_ctrl_sub_init(app, 2, (int)app.selMnu, 10, 5, 1);
+                                this.sel_ctrl_sub_init(app, 2, app.selMnu, 10, 5, 1);
                                 // The leader's position and facing are saved so they can be
                                 // restored when the menu closes.
-                                app.scr_hensu[294] = app.gchr_object_x[(int)app.plyIdx];
-                                app.scr_hensu[295] = app.gchr_object_y[(int)app.plyIdx];
-                                app.scr_hensu[1110] = app.gchr_muki[(int)app.plyIdx];
+                                app.scr_hensu[294] = app.gchr_object_x[app.plyIdx];
+                                app.scr_hensu[295] = app.gchr_object_y[app.plyIdx];
+                                app.scr_hensu[1110] = app.gchr_muki[app.plyIdx];
                                 app.cur_col = 0;
                                 app.show_stat_sel = 0;
                                 app.show_chr = 0;
@@ -958,15 +958,15 @@ public partial class gameSystem
                         }
                         else if (app.movKey == 0 && app.ply_next_pos_x == -1 && app.ply_next_pos_y == -1 && (app.joy & _KEY_DIR_2) != 0L && app.sys_save[KEY_DIR_ALL] != 0)
                         {
-                            if ((app.joyTrg & _KEY_DIR_2) != 0L && app.scr_flg[KEY_DIR_1] == 0 && (int)app.scr_hensu[261] == 0 && (int)app.btl_jump == 0)
+                            if ((app.joyTrg & _KEY_DIR_2) != 0L && app.scr_flg[KEY_DIR_1] == 0 && app.scr_hensu[261] == 0 && app.btl_jump == 0)
                             {
                                 this.snd_req_sub(app, KEY_DIR_10, 1);
                                 app.mnuFlg = KEY_DIR_SHARP;
                                 app.sftKeyChg2 = 0;
                                 app.scr_hensu[7] = 1;
-                                app.scr_hensu[294] = app.gchr_object_x[(int)app.plyIdx];
-                                app.scr_hensu[295] = app.gchr_object_y[(int)app.plyIdx];
-                                app.scr_hensu[1110] = app.gchr_muki[(int)app.plyIdx];
+                                app.scr_hensu[294] = app.gchr_object_x[app.plyIdx];
+                                app.scr_hensu[295] = app.gchr_object_y[app.plyIdx];
+                                app.scr_hensu[1110] = app.gchr_muki[app.plyIdx];
                                 app.selMnu = 10;
                                 app.selSys = 0;
                                 app.player_max = (sbyte)this.player_num_get(app);
@@ -1002,7 +1002,7 @@ public partial class gameSystem
                             {
                                 if ((app.joyTrg & _KEY_DIR_3) != 0L || this.hp_history_btn_chk(1))
                                 {
-                                    if ((int)app.heal_auto_pha == 0)
+                                    if (app.heal_auto_pha == 0)
                                     {
                                         this.snd_req_sub(app, KEY_DIR_10, 1);
                                         app.heal_auto_pha = 1;
@@ -1032,9 +1032,9 @@ public partial class gameSystem
                                     app.mnuFlg = KEY_DIR_SHARP;
                                     app.sftKeyChg2 = 0;
                                     app.scr_hensu[7] = 1;
-                                    app.scr_hensu[294] = app.gchr_object_x[(int)app.plyIdx];
-                                    app.scr_hensu[295] = app.gchr_object_y[(int)app.plyIdx];
-                                    app.scr_hensu[1110] = app.gchr_muki[(int)app.plyIdx];
+                                    app.scr_hensu[294] = app.gchr_object_x[app.plyIdx];
+                                    app.scr_hensu[295] = app.gchr_object_y[app.plyIdx];
+                                    app.scr_hensu[1110] = app.gchr_muki[app.plyIdx];
                                     app.selMnu = 9;
                                     app.player_max = (sbyte)this.player_num_get(app);
                                     app.map_name_pha = 0;
@@ -1070,18 +1070,18 @@ public partial class gameSystem
                             // With the pair joined (bit 2) and the partner closer than 60, bit 2
                             // is cleared and the leader's buffer restarts at its position. A split
                             // pair instead starts action 8 and the partner faces direction 3.
-                            if ((app.scr_hensu[4000] & 2) != 0 && this.chr_dis_get(app, (int)app.plyIdx, (int)app.ply_sub_num, 0) < 60)
+                            if ((app.scr_hensu[4000] & 2) != 0 && this.chr_dis_get(app, app.plyIdx, app.ply_sub_num, 0) < 60)
                             {
                                 app.scr_hensu[4000] &= -3;
                                 app.ply_sub_mov_flg = 0;
-                                this.ply_buf_chg(app, (int)app.gchr_object_x[(int)app.plyIdx], (int)app.gchr_object_y[(int)app.plyIdx], 0);
+                                this.ply_buf_chg(app, app.gchr_object_x[app.plyIdx], app.gchr_object_y[app.plyIdx], 0);
                                 app.last_sepa_cnt = 7;
                                 this.snd_req_sub(app, KEY_DIR_10, 1);
                             }
                             else if ((app.scr_hensu[4000] & 2) == 0)
                             {
-                                this.ply_act_init(app, (int)app.plyIdx, 8);
-                                app.gchr_muki[(int)app.ply_sub_num] = 3;
+                                this.ply_act_init(app, app.plyIdx, 8);
+                                app.gchr_muki[app.ply_sub_num] = 3;
                                 app.last_sepa_cnt = 7;
                                 this.snd_req_sub(app, KEY_DIR_10, 1);
                             }
@@ -1116,14 +1116,14 @@ public partial class gameSystem
                         {
                             app.chg_key_flg = 0L;
                             app.chg_key_flgw = 5L;
-                            if ((app.scr_hensu[4000] & USER_KEY_BUTTON_MAX) == 0 && (int)app.scr_hensu[269] >= 0 && (int)app.scr_hensu[269] < 2 && (int)app.scr_hensu[270] >= 0 && (int)app.scr_hensu[270] < 2 && (int)app.scr_flg[1652] == 0)
+                            if ((app.scr_hensu[4000] & USER_KEY_BUTTON_MAX) == 0 && app.scr_hensu[269] >= 0 && app.scr_hensu[269] < 2 && app.scr_hensu[270] >= 0 && app.scr_hensu[270] < 2 && app.scr_flg[1652] == 0)
                             {
                                 if ((app.joyTrg & 16777216L) != 0L && ((app.scr_hensu[4000] & 5) == 4 || (app.scr_hensu[4000] & 8) != 0))
                                 {
                                     if (flo_ride_flg == 0)
                                     {
                                         app.last_sepa_cnt = 6;
-                                        this.ply_act_init(app, (int)app.plyIdx, 9);
+                                        this.ply_act_init(app, app.plyIdx, 9);
                                         this.snd_req_sub(app, KEY_DIR_10, 1);
                                         app.joyTrg = (app.joy = (app.joyAdd = (app.joyAddTrg = 0L)));
                                     }
@@ -1151,7 +1151,7 @@ public partial class gameSystem
                                 }
                             }
                         }
-                        else if (app.movKey == 0 && ((app.joyTrg & 2348810240L) != 0L || (app.joy & _KEY_DIR_SELECT) != 0L || (app.ply_next_talk_id != -1 && app.ply_next_talk_id == talk_idx && app.gchr_x[(int)app.plyIdx] % 60 == 0 && app.gchr_y[(int)app.plyIdx] % 60 == 0) || app.magTrg != 0 || app.mag_atk_cnt != 0))
+                        else if (app.movKey == 0 && ((app.joyTrg & 2348810240L) != 0L || (app.joy & _KEY_DIR_SELECT) != 0L || (app.ply_next_talk_id != -1 && app.ply_next_talk_id == talk_idx && app.gchr_x[app.plyIdx] % 60 == 0 && app.gchr_y[app.plyIdx] % 60 == 0) || app.magTrg != 0 || app.mag_atk_cnt != 0))
                         {
                             if (this.layer_zoom[1] != 1f)
                             {
@@ -1174,7 +1174,7 @@ public partial class gameSystem
                                     // type 3, 8 or 10, or of type 1 without bit 8 and with
                                     // gchr_dmg of -1, and have a weight whose last digit is above
                                     // 0.
-                                    if (talk_idx != -1 && (int)app.plyIdx == 0 && (app.gchr_char_type[talk_idx] == 3 || app.gchr_char_type[talk_idx] == 8 || app.gchr_char_type[talk_idx] == 10 || (app.gchr_char_type[talk_idx] == 1 && (app.gchr_flg[talk_idx] & 8) == 0 && (int)app.gchr_dmg[talk_idx] == -1)) && app.gchr_weight[talk_idx] % 10 > 0)
+                                    if (talk_idx != -1 && app.plyIdx == 0 && (app.gchr_char_type[talk_idx] == 3 || app.gchr_char_type[talk_idx] == 8 || app.gchr_char_type[talk_idx] == 10 || (app.gchr_char_type[talk_idx] == 1 && (app.gchr_flg[talk_idx] & 8) == 0 && app.gchr_dmg[talk_idx] == -1)) && app.gchr_weight[talk_idx] % 10 > 0)
                                     {
                                         act_idx = talk_idx;
                                         evt_flg = false;
@@ -1183,7 +1183,7 @@ public partial class gameSystem
                                 else if ((app.joyNowTrg & _KEY_DIR_SELECT) != 0L || (app.ply_next_talk_id != -1 && app.ply_next_talk_id == talk_idx))
                                 {
                                     app.jidou_muki = -1;
-                                    if (talk_idx != -1 && (int)app.scr_flg[KEY_DIR_23] == 0)
+                                    if (talk_idx != -1 && app.scr_flg[KEY_DIR_23] == 0)
                                     {
                                         app.scr_hensu[11] = (short)app.plyIdx;
                                         evt_flg = this.Scr_event_go_chk(app, (short)talk_idx);
@@ -1191,28 +1191,28 @@ public partial class gameSystem
                                         {
                                             app.genFlg = 0;
                                             app.gchr_talk_id = talk_idx;
-                                            app.gchr_talk_flg[talk_idx] = (sbyte)this.talk_dir_chk(app, talk_idx, (int)app.plyIdx);
-                                            if ((int)app.gchr_talk_flg[talk_idx] != -1)
+                                            app.gchr_talk_flg[talk_idx] = (sbyte)this.talk_dir_chk(app, talk_idx, app.plyIdx);
+                                            if (app.gchr_talk_flg[talk_idx] != -1)
                                             {
                                                 // (d + 2) & 3 is the reverse of a four-way
                                                 // direction: 0 and 2 swap, and 1 and 3 swap. The
                                                 // leader turns to face the opposite of the direction
                                                 // that talk_dir_chk returned.
-                                                app.gchr_muki[(int)app.plyIdx] = (sbyte)((int)app.gchr_talk_flg[talk_idx] + 2 & 3);
+                                                app.gchr_muki[app.plyIdx] = (sbyte)(app.gchr_talk_flg[talk_idx] + 2 & 3);
                                             }
-                                            else if ((int)app.gchr_move_muki[(int)app.plyIdx] != (int)app.gchr_muki[(int)app.plyIdx])
+                                            else if (app.gchr_move_muki[app.plyIdx] != app.gchr_muki[app.plyIdx])
                                             {
-                                                sbyte talk_muki = this.move_muki_get(app, app.gchr_x[(int)app.plyIdx], app.gchr_y[(int)app.plyIdx], app.gchr_x[talk_idx], app.gchr_y[talk_idx]);
-                                                app.gchr_move_muki[(int)app.plyIdx] = (app.gchr_muki[(int)app.plyIdx] = talk_muki);
+                                                sbyte talk_muki = this.move_muki_get(app, app.gchr_x[app.plyIdx], app.gchr_y[app.plyIdx], app.gchr_x[talk_idx], app.gchr_y[talk_idx]);
+                                                app.gchr_move_muki[app.plyIdx] = (app.gchr_muki[app.plyIdx] = talk_muki);
                                             }
                                             app.map_name_pha = 0;
                                         }
                                     }
-                                    else if ((int)app.scr_hensu[299] <= 2)
+                                    else if (app.scr_hensu[299] <= 2)
                                     {
-                                        if ((int)app.scr_flg[KEY_DIR_23] == 0)
+                                        if (app.scr_flg[KEY_DIR_23] == 0)
                                         {
-                                            talk_idx = this.talk_chk(app, (int)app.plyIdx, app.gchr_x[(int)app.plyIdx], app.gchr_y[(int)app.plyIdx], app.gchr_move_muki[(int)app.plyIdx], SYS_KEY_BUTTON_ON);
+                                            talk_idx = this.talk_chk(app, app.plyIdx, app.gchr_x[app.plyIdx], app.gchr_y[app.plyIdx], app.gchr_move_muki[app.plyIdx], SYS_KEY_BUTTON_ON);
                                             // A result of 2 or 3 starts boarding only when the
                                             // matching ride flag is set. Boarding begins with the
                                             // climb from offset 0.
@@ -1233,20 +1233,20 @@ public partial class gameSystem
                                                 app.jidou_muki = -1;
                                             }
                                         }
-                                        else if ((int)app.scr_flg[KEY_DIR_23] == 1)
+                                        else if (app.scr_flg[KEY_DIR_23] == 1)
                                         {
                                             if (this.ship_oriru_chk(app) != 0)
                                             {
                                                 app.scr_hensu[3] = KEY_DIR_13;
                                                 app.scr_hensu[0] = 1;
-                                                app.scr_hensu[253] = (app.gchr_x[1] = app.gchr_x[(int)app.plyIdx]);
-                                                app.scr_hensu[254] = (app.gchr_y[1] = app.gchr_y[(int)app.plyIdx]);
+                                                app.scr_hensu[253] = (app.gchr_x[1] = app.gchr_x[app.plyIdx]);
+                                                app.scr_hensu[254] = (app.gchr_y[1] = app.gchr_y[app.plyIdx]);
                                                 this.world_ride_pos_set(app, 0, 0, app.scr_hensu[253]);
                                                 this.world_ride_pos_set(app, 0, 1, app.scr_hensu[254]);
                                                 app.jidou_muki = -1;
                                             }
                                         }
-                                        else if ((int)app.scr_flg[KEY_DIR_23] == 2)
+                                        else if (app.scr_flg[KEY_DIR_23] == 2)
                                         {
                                             // Landing starts a descent of 4 per frame, which the
                                             // vehicle branch above finishes.
@@ -1257,7 +1257,7 @@ public partial class gameSystem
                                                 app.jidou_muki = -1;
                                             }
                                         }
-                                        else if ((int)app.scr_flg[KEY_DIR_23] == 5)
+                                        else if (app.scr_flg[KEY_DIR_23] == 5)
                                         {
                                             if (this.rikka_oriru_chk(app, 2) != 0)
                                             {
@@ -1274,15 +1274,15 @@ public partial class gameSystem
                                 {
                                     if (app.ply_act_num > 0)
                                     {
-                                        act_idx = (int)app.ply_act_num;
+                                        act_idx = app.ply_act_num;
                                     }
                                     else if (act_idx < 0)
                                     {
-                                        act_idx = (int)app.ply_sub_num;
+                                        act_idx = app.ply_sub_num;
                                     }
                                     // Actions through this button only run for leaders other than
                                     // index 1 and while no magic attack is counting.
-                                    if ((app.joyTrg & 67108864L) != 0L && (int)app.plyIdx != 1 && app.mag_atk_cnt == 0 && (act_type = this.ply_act_chk(app, act_idx)) > 0)
+                                    if ((app.joyTrg & 67108864L) != 0L && app.plyIdx != 1 && app.mag_atk_cnt == 0 && (act_type = this.ply_act_chk(app, act_idx)) > 0)
                                     {
                                         this.ply_act_init(app, act_idx, act_type);
                                     }
@@ -1290,14 +1290,14 @@ public partial class gameSystem
                                 }
                             }
                         }
-                        else if ((app.gchr_flg[(int)app.plyIdx] & SYS_KEY_BUTTON_MOVE_END) == 0)
+                        else if ((app.gchr_flg[app.plyIdx] & SYS_KEY_BUTTON_MOVE_END) == 0)
                         {
                             app.genFlg = 1;
                             // The quick save runs once while idle and then waits for q_save_flg to
                             // be set again.
                             if (app.q_save_flg)
                             {
-                                this.q_save(app, (int)app.gchr_x[(int)app.plyIdx], (int)app.gchr_y[(int)app.plyIdx], (int)app.gchr_muki[(int)app.plyIdx]);
+                                this.q_save(app, app.gchr_x[app.plyIdx], app.gchr_y[app.plyIdx], app.gchr_muki[app.plyIdx]);
                                 app.q_save_flg = false;
                             }
                         }
@@ -1305,15 +1305,15 @@ public partial class gameSystem
                     else
                     {
                         app.genFlg = 1;
-                        if ((app.gchr_flg[(int)app.plyIdx] & 3072) == 0 && app.play_lock_cnt == 0 && (srp_mov_flg == 0 || app.ply_srp_cnt == 0) && psh_mov_flg == 0 && app.movKey == 0 && app.q_save_flg)
+                        if ((app.gchr_flg[app.plyIdx] & 3072) == 0 && app.play_lock_cnt == 0 && (srp_mov_flg == 0 || app.ply_srp_cnt == 0) && psh_mov_flg == 0 && app.movKey == 0 && app.q_save_flg)
                         {
-                            this.q_save(app, (int)app.gchr_x[(int)app.plyIdx], (int)app.gchr_y[(int)app.plyIdx], (int)app.gchr_muki[(int)app.plyIdx]);
+                            this.q_save(app, app.gchr_x[app.plyIdx], app.gchr_y[app.plyIdx], app.gchr_muki[app.plyIdx]);
                             app.q_save_flg = false;
                         }
                     }
                     if (app.genFlg == 1)
                     {
-                        app.gchr_think_cnt[(int)app.plyIdx] = 0;
+                        app.gchr_think_cnt[app.plyIdx] = 0;
                         int mov_dir = -1;
                         int mov_spd = this.chr_mov_spd_get(app);
                         if (srp_mov_flg == 0)
@@ -1324,7 +1324,7 @@ public partial class gameSystem
                         // direction, with joy_wait at least 3.
                         if (app.worpWalk != 0)
                         {
-                            mov_dir = (int)app.gchr_muki[(int)app.plyIdx];
+                            mov_dir = app.gchr_muki[app.plyIdx];
                             if (app.joy_wait < 3L)
                             {
                                 app.joy_wait = 3L;
@@ -1342,7 +1342,7 @@ public partial class gameSystem
                             // KEY_DIR_16 of the leader's centre stores its position, and only when
                             // the party has more than one member. A second tap while the leader
                             // has not moved starts the hop that cycles the leader.
-                            if (app.top_chg_x != app.gchr_x[(int)app.plyIdx] || app.top_chg_y != app.gchr_y[(int)app.plyIdx])
+                            if (app.top_chg_x != app.gchr_x[app.plyIdx] || app.top_chg_y != app.gchr_y[app.plyIdx])
                             {
                                 touch_x = this.first_touch_pos_x[0];
                                 touch_y = this.first_touch_pos_y[0];
@@ -1358,11 +1358,11 @@ public partial class gameSystem
                                 // key_bit keeps only direction bits that are down now but were not
                                 // down last frame. If mov_joy_old held 64 and joy holds 64|1,
                                 // key_bit is 1.
-                                key_bit = (int)((app.joy ^ (long)app.mov_joy_old) & app.joy & DEF_KEY_MOVE);
+                                key_bit = (int)((app.joy ^ app.mov_joy_old) & app.joy & DEF_KEY_MOVE);
                             }
                             else
                             {
-                                key_bit = (int)((app.joy ^ (long)app.mov_joy_old) & app.joy & DEF_KEY_MOVE);
+                                key_bit = (int)((app.joy ^ app.mov_joy_old) & app.joy & DEF_KEY_MOVE);
                                 this.touch_pos_chg_key(app, ref key_bit, mov_spd);
                                 if (app.ply_next_pos_x != -1 || app.ply_next_pos_y != -1)
                                 {
@@ -1377,20 +1377,20 @@ public partial class gameSystem
                             else
                             {
                                 app.top_chg_flg = 0;
-                                if (app.top_chg_x != app.gchr_x[(int)app.plyIdx] || app.top_chg_y != app.gchr_y[(int)app.plyIdx])
+                                if (app.top_chg_x != app.gchr_x[app.plyIdx] || app.top_chg_y != app.gchr_y[app.plyIdx])
                                 {
-                                    if (touch_x != -1 && this.player_num_get(app) > 1 && this.get_distance(app.gchr_x[(int)app.plyIdx] + KEY_DIR_16, app.gchr_y[(int)app.plyIdx] + KEY_DIR_16, touch_x + (int)app.scr_x, touch_y + (int)app.scr_y) < KEY_DIR_16)
+                                    if (touch_x != -1 && this.player_num_get(app) > 1 && this.get_distance(app.gchr_x[app.plyIdx] + KEY_DIR_16, app.gchr_y[app.plyIdx] + KEY_DIR_16, touch_x + app.scr_x, touch_y + app.scr_y) < KEY_DIR_16)
                                     {
-                                        app.top_chg_x = app.gchr_x[(int)app.plyIdx];
-                                        app.top_chg_y = app.gchr_y[(int)app.plyIdx];
+                                        app.top_chg_x = app.gchr_x[app.plyIdx];
+                                        app.top_chg_y = app.gchr_y[app.plyIdx];
                                     }
                                 }
                                 else if (touch_x != -1)
                                 {
-                                    if (this.get_distance(app.gchr_x[(int)app.plyIdx] + KEY_DIR_16, app.gchr_y[(int)app.plyIdx] + KEY_DIR_16, touch_x + (int)app.scr_x, touch_y + (int)app.scr_y) < KEY_DIR_16)
+                                    if (this.get_distance(app.gchr_x[app.plyIdx] + KEY_DIR_16, app.gchr_y[app.plyIdx] + KEY_DIR_16, touch_x + app.scr_x, touch_y + app.scr_y) < KEY_DIR_16)
                                     {
                                         app.top_chg_flg = 1;
-                                        app.gchr_object_z[(int)app.plyIdx] = this.pyon_spd_tbl[5][0];
+                                        app.gchr_object_z[app.plyIdx] = this.pyon_spd_tbl[5][0];
                                     }
                                     app.top_chg_x = -1;
                                     app.top_chg_y = -1;
@@ -1411,7 +1411,7 @@ public partial class gameSystem
                             }
                             else if ((key_bit & DEF_KEY_MOVE) == 0L && (app.joy & DEF_KEY_MOVE) != 0L && (app.mov_joy_old & DEF_KEY_MOVE) == (app.joy & DEF_KEY_MOVE))
                             {
-                                mov_dir = (int)app.mov_vec;
+                                mov_dir = app.mov_vec;
                             }
                             else
                             {
@@ -1420,7 +1420,7 @@ public partial class gameSystem
                                 // gives 64|1, which is direction 4. Single directions only come
                                 // from new presses in key_bit, so a plain hold keeps the previous
                                 // mov_vec instead.
-                                int dir_bit = (int)(((long)app.mov_joy_old & app.joy | (long)key_bit) & DEF_KEY_MOVE);
+                                int dir_bit = (int)((app.mov_joy_old & app.joy | key_bit) & DEF_KEY_MOVE);
                                 // Direction codes used here and in the vehicle code above: 0 is +x
                                 // (bit 64), 1 is -y (bit 1), 2 is -x (bit 128), 3 is +y (bit 8).
                                 // The diagonals are 4 (+x,-y), 5 (-x,-y), 6 (-x,+y) and 7 (+x,+y).
@@ -1467,7 +1467,7 @@ public partial class gameSystem
                                     {
                                         this.game_q_save_wait -= 1L;
                                     }
-                                    else if (this.game_q_save_flg > 0L && (int)app.scr_hensu[261] == 0)
+                                    else if (this.game_q_save_flg > 0L && app.scr_hensu[261] == 0)
                                     {
                                         this.game_q_save_flg = 0L;
                                         this.game_save(app, this.now_get_game_time(app), 3);
@@ -1490,7 +1490,7 @@ public partial class gameSystem
                         // Auto-walk keeps the last direction when no input is given.
                         if (mov_dir == -1 && app.sys_save[KEY_DIR_ANA_ALL2] != 0)
                         {
-                            mov_dir = (int)app.jidou_muki;
+                            mov_dir = app.jidou_muki;
                         }
                         if (mov_dir >= 0)
                         {
@@ -1507,16 +1507,16 @@ public partial class gameSystem
                                 {
                                     mov_dir -= 4;
                                 }
-                                if ((int)app.scr_hensu[3] == KEY_DIR_MENU || app.ply_ent_flg != 0)
+                                if (app.scr_hensu[3] == KEY_DIR_MENU || app.ply_ent_flg != 0)
                                 {
                                     mov_dir = -1;
                                 }
                             }
-                            else if ((int)app.scr_hensu[3] == KEY_DIR_MENU || app.ply_ent_flg != 0)
+                            else if (app.scr_hensu[3] == KEY_DIR_MENU || app.ply_ent_flg != 0)
                             {
                                 mov_dir = -1;
                             }
-                            else if ((int)app.gchr_move_muki[(int)app.plyIdx] != mov_dir)
+                            else if (app.gchr_move_muki[app.plyIdx] != mov_dir)
                             {
                                 // Diagonals face sideways: 4 and 7 face direction 0, 5 and 6 face
                                 // direction 2.
@@ -1539,8 +1539,8 @@ public partial class gameSystem
                                             break;
                                     }
                                 }
-                                app.ply_fmov_muki[(int)app.plyIdx] = (app.gchr_move_muki[(int)app.plyIdx] = (sbyte)mov_dir);
-                                app.gchr_muki[(int)app.plyIdx] = (sbyte)face_dir;
+                                app.ply_fmov_muki[app.plyIdx] = (app.gchr_move_muki[app.plyIdx] = (sbyte)mov_dir);
+                                app.gchr_muki[app.plyIdx] = (sbyte)face_dir;
                                 // With player_old_mov at 0, the first frame of a new direction
                                 // only turns the leader. The step starts on the next frame.
                                 if (this.player_old_mov == 0)
@@ -1563,42 +1563,42 @@ public partial class gameSystem
                             // the slide counter is counted down at the end of the frame.
                             if (app.movKey == 1 || (srp_mov_flg != 0 && app.ply_srp_cnt > 0) || psh_mov_flg != 0)
                             {
-                                app.gchr_flg[(int)app.plyIdx] |= 192;
+                                app.gchr_flg[app.plyIdx] |= 192;
                                 srp_dec_flg = 1;
                                 if (srp_mov_flg != 0)
                                 {
                                     // Sliding moves at twice the cell step along the slide
                                     // direction.
                                     mov_spd = 60 / this.cel_move_cnt;
-                                    mov_dir = (int)app.gchr_move_muki[(int)app.plyIdx];
+                                    mov_dir = app.gchr_move_muki[app.plyIdx];
                                     mov_spd *= 2;
-                                    if ((int)app.gchr_move_muki[(int)app.plyIdx] <= 3)
+                                    if (app.gchr_move_muki[app.plyIdx] <= 3)
                                     {
                                         // The leader faces the slide direction unless it already
                                         // faces that direction or its reverse, so sliding
                                         // backwards keeps its facing.
-                                        int back_dir = (app.gchr_move_muki[(int)app.plyIdx] + 2 & 3);
-                                        if ((int)app.gchr_muki[(int)app.plyIdx] != (int)app.gchr_move_muki[(int)app.plyIdx] && (int)app.gchr_muki[(int)app.plyIdx] != back_dir)
+                                        int back_dir = (app.gchr_move_muki[app.plyIdx] + 2 & 3);
+                                        if (app.gchr_muki[app.plyIdx] != app.gchr_move_muki[app.plyIdx] && app.gchr_muki[app.plyIdx] != back_dir)
                                         {
-                                            app.gchr_muki[(int)app.plyIdx] = app.gchr_move_muki[(int)app.plyIdx];
+                                            app.gchr_muki[app.plyIdx] = app.gchr_move_muki[app.plyIdx];
                                         }
                                     }
                                 }
                                 else
                                 {
-                                    mov_dir = (int)app.gchr_muki[(int)app.plyIdx];
+                                    mov_dir = app.gchr_muki[app.plyIdx];
                                     mov_spd = 60 / this.cel_move_cnt;
                                 }
-                                move_step = this.mov_srp_chk(app, (int)app.plyIdx, mov_spd, (srp_mov_flg == 0) ? 1 : 0);
+                                move_step = this.mov_srp_chk(app, app.plyIdx, mov_spd, (srp_mov_flg == 0) ? 1 : 0);
                                 mov_spd = move_step;
                             }
-                            app.gchr_stp_cnt[(int)app.plyIdx] = 0;
+                            app.gchr_stp_cnt[app.plyIdx] = 0;
                             app.ply_jmp_cnt = 0;
                         }
-                        app.scr_hensu[242] = app.gchr_muki[(int)app.plyIdx];
+                        app.scr_hensu[242] = app.gchr_muki[app.plyIdx];
                         if (mov_dir >= 0)
                         {
-                            if (this.cobweb_ctrl_cnt > 0 && this.cobweb_speed_down_chk(app, (int)app.gchr_x[(int)app.plyIdx], (int)app.gchr_y[(int)app.plyIdx]) != -1)
+                            if (this.cobweb_ctrl_cnt > 0 && this.cobweb_speed_down_chk(app, app.gchr_x[app.plyIdx], app.gchr_y[app.plyIdx]) != -1)
                             {
                                 // A cobweb slows movement. An even speed is halved and an odd one
                                 // is divided by three: 6 becomes 3 and 15 becomes 5. move_step is
@@ -1616,20 +1616,20 @@ public partial class gameSystem
                             // Position correction is skipped while falling or sliding.
                             if (app.ply_fal_flg == 0 && srp_mov_flg == 0)
                             {
-                                this.ply_pos_correct(app, (int)app.plyIdx, mov_spd);
+                                this.ply_pos_correct(app, app.plyIdx, mov_spd);
                             }
-                            int ply_old_x = (int)app.gchr_x[(int)app.plyIdx];
-                            int ply_old_y = (int)app.gchr_y[(int)app.plyIdx];
+                            int ply_old_x = app.gchr_x[app.plyIdx];
+                            int ply_old_y = app.gchr_y[app.plyIdx];
                             app.move_add_muki = (sbyte)mov_dir;
                             int move_ret = this.gctrl_gchr_move(app, app.plyIdx, (sbyte)mov_dir, (short)move_step, 0, mov_spd, 1);
                             if (move_ret == 0)
                             {
                                 // A move that changed nothing passes mode 4 to spc_key_set.
-                                if ((int)app.gchr_x[(int)app.plyIdx] == ply_old_x && (int)app.gchr_y[(int)app.plyIdx] == ply_old_y)
+                                if (app.gchr_x[app.plyIdx] == ply_old_x && app.gchr_y[app.plyIdx] == ply_old_y)
                                 {
                                     this.spc_key_set(app, 0L, 0, 4);
                                 }
-                                if ((int)app.gchr_x[(int)app.plyIdx] != ply_old_x)
+                                if (app.gchr_x[app.plyIdx] != ply_old_x)
                                 {
                                     // Stored as the direction plus one so that 0 means no
                                     // horizontal move this frame.
@@ -1637,7 +1637,7 @@ public partial class gameSystem
                                 }
                                 // In touch-move mode, a destination is dropped after six frames in
                                 // a row without moving. The counter must go past 5.
-                                if (app.sys_save[KEY_DIR_14] == 1 && (int)app.gchr_x[(int)app.plyIdx] == ply_old_x && (int)app.gchr_y[(int)app.plyIdx] == ply_old_y)
+                                if (app.sys_save[KEY_DIR_14] == 1 && app.gchr_x[app.plyIdx] == ply_old_x && app.gchr_y[app.plyIdx] == ply_old_y)
                                 {
                                     app.ply_next_move_not_cnt++;
                                     if (app.ply_next_move_not_cnt > 5)
@@ -1660,35 +1660,35 @@ public partial class gameSystem
                                         // right after. gchr_x/y are temporarily moved to the
                                         // target and restored from back_x/back_y on every path
                                         // except the forced move.
-                                        int spd = (int)app.gchr_spd[(int)app.plyIdx];
-                                        int back_x = (int)app.gchr_x[(int)app.plyIdx];
-                                        app.gchr_x[(int)app.plyIdx] = app.gchr_object_x[(int)app.plyIdx];
-                                        int back_y = (int)app.gchr_y[(int)app.plyIdx];
-                                        app.gchr_y[(int)app.plyIdx] = app.gchr_object_y[(int)app.plyIdx];
+                                        int spd = app.gchr_spd[app.plyIdx];
+                                        int back_x = app.gchr_x[app.plyIdx];
+                                        app.gchr_x[app.plyIdx] = app.gchr_object_x[app.plyIdx];
+                                        int back_y = app.gchr_y[app.plyIdx];
+                                        app.gchr_y[app.plyIdx] = app.gchr_object_y[app.plyIdx];
                                         int chk_spd;
                                         switch (app.move_add_muki)
                                         {
                                             case 3:
-                                                chk_spd = app.gchr_spd[(int)app.plyIdx] = (short)(60 / this.cel_move_cnt * 2);
+                                                chk_spd = app.gchr_spd[app.plyIdx] = (short)(60 / this.cel_move_cnt * 2);
                                                 break;
                                             
                                             case 6:
                                             case 7:
-                                                chk_spd = app.gchr_spd[(int)app.plyIdx] = (short)(60 / this.cel_move_cnt * 3);
+                                                chk_spd = app.gchr_spd[app.plyIdx] = (short)(60 / this.cel_move_cnt * 3);
                                                 break;
                                             
                                             case 4:
                                             case 5:
                                             default:
-                                                chk_spd = app.gchr_spd[(int)app.plyIdx] = (short)(60 / this.cel_move_cnt * 2);
+                                                chk_spd = app.gchr_spd[app.plyIdx] = (short)(60 / this.cel_move_cnt * 2);
                                                 break;
                                         }
                                         sbyte chk_dir = (sbyte)mov_dir;
-                                        int hit_atr = this.talk_chk(app, (int)app.plyIdx, app.gchr_object_x[(int)app.plyIdx], app.gchr_object_y[(int)app.plyIdx], chk_dir, 99);
-                                        app.gchr_spd[(int)app.plyIdx] = (short)spd;
+                                        int hit_atr = this.talk_chk(app, app.plyIdx, app.gchr_object_x[app.plyIdx], app.gchr_object_y[app.plyIdx], chk_dir, 99);
+                                        app.gchr_spd[app.plyIdx] = (short)spd;
                                         if (hit_atr >= 0)
                                         {
-                                            if (app.atrWlk[3] > 0 && hit_atr <= (int)app.atrWlk[3])
+                                            if (app.atrWlk[3] > 0 && hit_atr <= app.atrWlk[3])
                                             {
                                                 // Frames of pushing into this attribute before a
                                                 // forced one-cell move. The base is 1 if now_mov_flg
@@ -1697,7 +1697,7 @@ public partial class gameSystem
                                                 // double the total. For example, 7 gives 14 frames,
                                                 // and 7 with the special key gives (7+10)*2 = 34.
                                                 int wait_max;
-                                                if ((int)app.now_mov_flg > 0)
+                                                if (app.now_mov_flg > 0)
                                                 {
                                                     if (gameSystem.japan)
                                                     {
@@ -1724,10 +1724,10 @@ public partial class gameSystem
                                                 // is being pushed against. Position and the 16.16
                                                 // fixed-point copies are rolled back together so
                                                 // they stay in agreement.
-                                                app.gchr_x[(int)app.plyIdx] = (short)ply_old_x;
-                                                app.gchr_y[(int)app.plyIdx] = (short)ply_old_y;
-                                                app.ply_fmov_x[(int)app.plyIdx] = ply_old_x * 65536;
-                                                app.ply_fmov_y[(int)app.plyIdx] = ply_old_y * 65536;
+                                                app.gchr_x[app.plyIdx] = (short)ply_old_x;
+                                                app.gchr_y[app.plyIdx] = (short)ply_old_y;
+                                                app.ply_fmov_x[app.plyIdx] = ply_old_x * 65536;
+                                                app.ply_fmov_y[app.plyIdx] = ply_old_y * 65536;
                                                 wait_max *= 2;
                                                 if (app.ply_hit_mv_cnt < wait_max)
                                                 {
@@ -1759,26 +1759,26 @@ public partial class gameSystem
                                                             app.ply_hit_mv_cnt = 0;
                                                         }
                                                     }
-                                                    app.gchr_object_x[(int)app.plyIdx] = (short)ply_old_x;
-                                                    app.gchr_object_y[(int)app.plyIdx] = (short)ply_old_y;
+                                                    app.gchr_object_x[app.plyIdx] = (short)ply_old_x;
+                                                    app.gchr_object_y[app.plyIdx] = (short)ply_old_y;
                                                 }
                                                 else
                                                 {
-                                                    app.gchr_object_x[(int)app.plyIdx] = (short)ply_old_x;
-                                                    app.gchr_object_y[(int)app.plyIdx] = (short)ply_old_y;
+                                                    app.gchr_object_x[app.plyIdx] = (short)ply_old_x;
+                                                    app.gchr_object_y[app.plyIdx] = (short)ply_old_y;
                                                     // When the counter is full, one move of a full cell
                                                     // step is forced in the probe direction.
                                                     // move_masu_flg is set to 1 only for this call and
                                                     // restored right after, so the per-frame value from
                                                     // the top of the method is kept.
-                                                    int move_masu_flg = (int)app.move_masu_flg;
+                                                    int move_masu_flg = app.move_masu_flg;
                                                     app.move_masu_flg = 1;
                                                     move_ret = this.gctrl_gchr_move(app, app.plyIdx, chk_dir, (short)(chk_spd * 2), 0, 60 / this.cel_move_cnt, 1);
                                                     app.move_masu_flg = (sbyte)move_masu_flg;
                                                     app.ply_hit_mv_cnt = 0;
                                                 }
                                             }
-                                            else if (app.atrWlk[5] > 0 && hit_atr <= (int)app.atrWlk[5])
+                                            else if (app.atrWlk[5] > 0 && hit_atr <= app.atrWlk[5])
                                             {
                                                 if (app.spc_key_on == 0 && !this.spike_chk(app))
                                                 {
@@ -1788,27 +1788,27 @@ public partial class gameSystem
                                                     this.spc_key_set(app, app.joy & DEF_KEY_MOVE, KEY_ALL_WORK_IDX / (60 / this.cel_move_cnt), 1);
                                                 }
                                                 app.ply_hit_mv_cnt = 0;
-                                                app.gchr_x[(int)app.plyIdx] = (short)back_x;
-                                                app.gchr_y[(int)app.plyIdx] = (short)back_y;
+                                                app.gchr_x[app.plyIdx] = (short)back_x;
+                                                app.gchr_y[app.plyIdx] = (short)back_y;
                                             }
                                             else
                                             {
                                                 app.ply_hit_mv_cnt = 0;
-                                                app.gchr_x[(int)app.plyIdx] = (short)back_x;
-                                                app.gchr_y[(int)app.plyIdx] = (short)back_y;
+                                                app.gchr_x[app.plyIdx] = (short)back_x;
+                                                app.gchr_y[app.plyIdx] = (short)back_y;
                                             }
                                         }
                                         else
                                         {
                                             app.ply_hit_mv_cnt = 0;
-                                            app.gchr_x[(int)app.plyIdx] = (short)back_x;
-                                            app.gchr_y[(int)app.plyIdx] = (short)back_y;
+                                            app.gchr_x[app.plyIdx] = (short)back_x;
+                                            app.gchr_y[app.plyIdx] = (short)back_y;
                                             app.mini_map_wait = KEY_DIR_2;
                                             // Footprints are added only on a free step, after the
                                             // position is restored from the probe.
                                             if (this.CanFootPrint(app, app.plyIdx))
                                             {
-                                                gameSystem.FootPrint._list.Add(new gameSystem.FootPrint(this.GetFootPrintImage(app, app.plyIdx), (int)app.gchr_x[(int)app.plyIdx], (int)app.gchr_y[(int)app.plyIdx]));
+                                                gameSystem.FootPrint._list.Add(new gameSystem.FootPrint(this.GetFootPrintImage(app, app.plyIdx), app.gchr_x[app.plyIdx], app.gchr_y[app.plyIdx]));
                                             }
                                         }
                                     }
@@ -1820,7 +1820,7 @@ public partial class gameSystem
                                 else
                                 {
                                     app.ply_hit_mv_cnt = 0;
-                                    if ((int)app.gchr_x[(int)app.plyIdx] != ply_old_x || (int)app.gchr_y[(int)app.plyIdx] != ply_old_y)
+                                    if (app.gchr_x[app.plyIdx] != ply_old_x || app.gchr_y[app.plyIdx] != ply_old_y)
                                     {
                                         app.mini_map_wait = KEY_DIR_2;
                                     }
@@ -1840,12 +1840,12 @@ public partial class gameSystem
                             }
                             if ((app.scr_hensu[4000] & SYS_KEY_BUTTON_ON) != 0)
                             {
-                                this.ply_buf_chg(app, (int)app.gchr_object_x[(int)app.plyIdx], (int)app.gchr_object_y[(int)app.plyIdx], 0);
+                                this.ply_buf_chg(app, app.gchr_object_x[app.plyIdx], app.gchr_object_y[app.plyIdx], 0);
                             }
                         }
                         // The skill button counter counts down each frame, except for leader 0
                         // while ply_nor_skill is nonzero.
-                        if ((app.ply_nor_skill == 0 && app.ply_nor_skill_button != 0 && (int)app.plyIdx == 0) || (app.ply_nor_skill_button != 0 && (int)app.plyIdx != 0))
+                        if ((app.ply_nor_skill == 0 && app.ply_nor_skill_button != 0 && app.plyIdx == 0) || (app.ply_nor_skill_button != 0 && app.plyIdx != 0))
                         {
                             if (app.ply_nor_skill_button > 0)
                             {
@@ -1858,16 +1858,16 @@ public partial class gameSystem
             app.magTrg = 0;
             // Damage floors are checked only when the leader stands exactly on its target position
             // and no script, message or scr_hensu[304] is active.
-            if (app.scr_hensu[304] == 0 && !this.Scr_lock_chk(app) && app.scr_msg_wait == 0 && app.gchr_x[(int)app.plyIdx] == app.gchr_object_x[(int)app.plyIdx] && app.gchr_y[(int)app.plyIdx] == app.gchr_object_y[(int)app.plyIdx])
+            if (app.scr_hensu[304] == 0 && !this.Scr_lock_chk(app) && app.scr_msg_wait == 0 && app.gchr_x[app.plyIdx] == app.gchr_object_x[app.plyIdx] && app.gchr_y[app.plyIdx] == app.gchr_object_y[app.plyIdx])
             {
                 app.dmg_yuka_chk = 2;
             }
             if ((app.scr_hensu[4000] & 6) == 0)
             {
-                app.gchr_flg[(int)app.ply_sub_num] &= -193;
+                app.gchr_flg[app.ply_sub_num] &= -193;
                 // The other of slots 0 and 1 is found with (n + 1) & 1. If that character has bit
                 // 8, this one copies its facing and gets bits 64|128.
-                int sub_idx = (int)(app.ply_sub_num & 1);
+                int sub_idx = app.ply_sub_num & 1;
                 int pair_idx = (sub_idx + 1 & 1);
                 if ((app.gchr_flg[pair_idx] & 8) != 0)
                 {
@@ -1876,7 +1876,7 @@ public partial class gameSystem
                 }
                 if (app.ply_srp_cnt > 0 || psh_mov_flg != 0)
                 {
-                    app.gchr_flg[(int)app.ply_sub_num] |= 192;
+                    app.gchr_flg[app.ply_sub_num] |= 192;
                 }
             }
         }
@@ -1888,14 +1888,14 @@ public partial class gameSystem
             {
                 app.magTrg = 1;
             }
-            if ((int)app.chr_ind_spd != 0)
+            if (app.chr_ind_spd != 0)
             {
-                this.gctrl_gchr_move(app, app.ply_sub_num, app.chr_ind_muki, (short)app.chr_ind_spd, 0, (int)app.chr_ind_spd, 1);
+                this.gctrl_gchr_move(app, app.ply_sub_num, app.chr_ind_muki, (short)app.chr_ind_spd, 0, app.chr_ind_spd, 1);
                 this.player_main_sub(app, app.ply_sub_num);
             }
             if (app.scr_flg[KEY_DIR_23] != 0)
             {
-                this.ship_btn_ctrl(app, this.talk_chk(app, (int)app.plyIdx, app.gchr_x[(int)app.plyIdx], app.gchr_y[(int)app.plyIdx], app.gchr_move_muki[(int)app.plyIdx], SYS_KEY_BUTTON_ON));
+                this.ship_btn_ctrl(app, this.talk_chk(app, app.plyIdx, app.gchr_x[app.plyIdx], app.gchr_y[app.plyIdx], app.gchr_move_muki[app.plyIdx], SYS_KEY_BUTTON_ON));
             }
         }
         // The slide counter drops only on frames where coasting ran.
@@ -1919,12 +1919,12 @@ public partial class gameSystem
                 {
                     // This samples four points in a 2×2 grid around the leader's feet. i % 2 picks
                     // the x offset and i / 2 the y offset. Cells are 60 units wide.
-                    ptn_no = this.map_ptn_no_get(app, (int)(app.gchr_x[(int)app.plyIdx] + KEY_DIR_16 - KEY_DIR_1 + i % 2 * KEY_DIR_15), (int)(app.gchr_y[(int)app.plyIdx] + KEY_DIR_ANA_ALL - KEY_DIR_1 + i / 2 * KEY_DIR_6), gameSystem.map_dmg_ptn_tbl[png_idx, 2]);
+                    ptn_no = this.map_ptn_no_get(app, app.gchr_x[app.plyIdx] + KEY_DIR_16 - KEY_DIR_1 + i % 2 * KEY_DIR_15, app.gchr_y[app.plyIdx] + KEY_DIR_ANA_ALL - KEY_DIR_1 + i / 2 * KEY_DIR_6, gameSystem.map_dmg_ptn_tbl[png_idx, 2]);
                     if (ptn_no >= gameSystem.map_dmg_ptn_tbl[png_idx, 0] && ptn_no <= gameSystem.map_dmg_ptn_tbl[png_idx, 1])
                     {
                         dmg_hit = 1;
-                        dmg_pos_x = (int)(app.gchr_x[(int)app.plyIdx] + KEY_DIR_16 - KEY_DIR_1 + i % 2 * KEY_DIR_15) / 60;
-                        dmg_pos_y = (int)(app.gchr_y[(int)app.plyIdx] + KEY_DIR_ANA_ALL - KEY_DIR_1 + i / 2 * KEY_DIR_6) / 60;
+                        dmg_pos_x = (app.gchr_x[app.plyIdx] + KEY_DIR_16 - KEY_DIR_1 + i % 2 * KEY_DIR_15) / 60;
+                        dmg_pos_y = (app.gchr_y[app.plyIdx] + KEY_DIR_ANA_ALL - KEY_DIR_1 + i / 2 * KEY_DIR_6) / 60;
                         break;
                     }
                 }
@@ -1934,7 +1934,7 @@ public partial class gameSystem
                 // Damage is dealt once per floor cell. While any sample point is still on the
                 // recorded cell no more damage is taken. When all four have left it the record
                 // clears, so the next damaging cell hurts again.
-                if ((int)app.yuka_dam_ptn == -1)
+                if (app.yuka_dam_ptn == -1)
                 {
                     // The sound, effect and stored cell only follow when party_dmg reports that
                     // damage was dealt.
@@ -1952,7 +1952,7 @@ public partial class gameSystem
                     dmg_hit = 0;
                     for (int i = 0; i < 4; i++)
                     {
-                        if ((int)app.yuka_dam_posx == (app.gchr_x[(int)app.plyIdx] + KEY_DIR_16 - KEY_DIR_1 + i % 2 * KEY_DIR_15) / 60 && (int)app.yuka_dam_posy == (app.gchr_y[(int)app.plyIdx] + KEY_DIR_ANA_ALL - KEY_DIR_1 + i / 2 * KEY_DIR_6) / 60)
+                        if (app.yuka_dam_posx == (app.gchr_x[app.plyIdx] + KEY_DIR_16 - KEY_DIR_1 + i % 2 * KEY_DIR_15) / 60 && app.yuka_dam_posy == (app.gchr_y[app.plyIdx] + KEY_DIR_ANA_ALL - KEY_DIR_1 + i / 2 * KEY_DIR_6) / 60)
                         {
                             dmg_hit = 1;
                             break;

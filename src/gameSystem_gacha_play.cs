@@ -77,15 +77,15 @@ public partial class gameSystem
         Application.OpenURL("market://details?id=" + this.pack_name);
         app.review_flg = (sbyte)0;
         this.back_draw_cnt = (byte)3;
-        if ((int)app.title_jump == 0)
+        if (app.title_jump == 0)
             app.scr_flg[185] = (sbyte)1;
         app.sys_save[32] = (sbyte)1;
         // sys_save[32] is set before this call so the 256-byte save already records that the
         // review link was opened.
         this.data_idx_save(app, app.sys_save, 0, 0, 256);
-        if ((int)app.title_jump == 0)
+        if (app.title_jump == 0)
         {
-            if ((int)app.scr_hensu[277] == 9)
+            if (app.scr_hensu[277] == 9)
             {
                 app.scr_hensu[276] = (short)1;
                 app.scr_hensu[277] = (short)0;
@@ -101,26 +101,26 @@ public partial class gameSystem
         app.selOpt = app.selSys;
         app.selUse = app.selGrp;
         app.selSubMnu = app.selAsk;
-        if ((int)mode == 0)
+        if (mode == 0)
         {
             app.review_flg = (sbyte)1;
         }
         else
         {
             app.kakin_jump_flg = (byte)mode;
-            if ((int)mode == 3)
+            if (mode == 3)
                 this.kakin_point_henkou = true;
         }
-        if ((int)app.kakin_shop_flg == 0)
+        if (app.kakin_shop_flg == 0)
         {
             app.selMnu = (sbyte)7;
             app.selSys = (sbyte)0;
             app.not_flip_cnt = (sbyte)2;
             // The player's position, facing and message state are stored so they can be restored
             // when the player leaves the shop menu.
-            app.scr_hensu[294] = app.gchr_object_x[(int)app.plyIdx];
-            app.scr_hensu[295] = app.gchr_object_y[(int)app.plyIdx];
-            app.scr_hensu[1110] = (short)app.gchr_muki[(int)app.plyIdx];
+            app.scr_hensu[294] = app.gchr_object_x[app.plyIdx];
+            app.scr_hensu[295] = app.gchr_object_y[app.plyIdx];
+            app.scr_hensu[1110] = app.gchr_muki[app.plyIdx];
             app.keep_msg_game[0] = app.scr_hensu[276];
             app.keep_msg_game[1] = app.scr_hensu[277];
             app.keep_msg_game[2] = app.scr_hensu[7];
@@ -186,25 +186,25 @@ public partial class gameSystem
         int[] op_pool_num = new int[3];
         int rnd = this.srnd_i(app, 1, 100L);
         int rare = 0;
-        if ((int)app.kakin_gatya_mode == 0)
+        if (app.kakin_gatya_mode == 0)
         {
             // Rarity roll: subtract each rarity's weight from the roll until the remainder is
             // smaller than the next weight. With weights {60,30,10} and a roll of 75: 75-60 leaves
             // 15, which is below 30, so rare is 1. If the roll outlasts every weight, rare ends
             // equal to the row length.
-            while (rare < this.gatya_rare_tbl[0][rank].Length && rnd >= (int)this.gatya_rare_tbl[0][rank][rare])
+            while (rare < this.gatya_rare_tbl[0][rank].Length && rnd >= this.gatya_rare_tbl[0][rank][rare])
             {
-                rnd -= (int)this.gatya_rare_tbl[0][rank][rare];
+                rnd -= this.gatya_rare_tbl[0][rank][rare];
                 ++rare;
             }
             // During an event the roll still runs but the result is discarded, so the random
             // sequence advances exactly as it does for a normal draw.
-            if ((int)app.gatya_event_flg != 0)
+            if (app.gatya_event_flg != 0)
                 rare = 0;
             int item_num = this.gatya_item_tbl[rank][wep_type][rare].Length;
-            int item_sel = this.srnd_i(app, 1, (long)item_num);
+            int item_sel = this.srnd_i(app, 1, item_num);
             short item_no = this.gatya_item_tbl[rank][wep_type][rare][item_sel];
-            int atk = (int)this.gatya_atk_tbl[rank][rare];
+            int atk = this.gatya_atk_tbl[rank][rare];
             for (int grp = 0; grp < 3; ++grp)
             {
                 int op_len = this.gatya_op_tbl[rank][grp].Length;
@@ -213,7 +213,7 @@ public partial class gameSystem
                 {
                     if (pos < op_len)
                     {
-                        op_pool[grp, pos] = (short)this.gatya_op_tbl[rank][grp][pos];
+                        op_pool[grp, pos] = this.gatya_op_tbl[rank][grp][pos];
                         ++op_pool_num[grp];
                     }
                     else
@@ -221,7 +221,7 @@ public partial class gameSystem
                 }
             }
             int op_cnt = 0;
-            for (int op_idx = 0; op_idx < (int)this.gatya_op_num_tbl[rank]; ++op_idx)
+            for (int op_idx = 0; op_idx < this.gatya_op_num_tbl[rank]; ++op_idx)
             {
                 int op_rnd = this.srnd_i(app, 1, 100L);
                 int op_grp = 0;
@@ -230,9 +230,9 @@ public partial class gameSystem
                 // gatya_op_num_tbl allows.
                 while (op_grp < this.gatya_rare_tbl[1][rank].Length)
                 {
-                    if (op_rnd < (int)this.gatya_rare_tbl[1][rank][op_grp])
+                    if (op_rnd < this.gatya_rare_tbl[1][rank][op_grp])
                     {
-                        int sel = this.srnd_i(app, 1, (long)op_pool_num[op_grp]);
+                        int sel = this.srnd_i(app, 1, op_pool_num[op_grp]);
                         op_data[op_cnt, 0] = op_pool[op_grp, sel];
                         short op_no = op_pool[op_grp, sel];
                         // Remove the chosen option from all three pools, not only the group it
@@ -242,7 +242,7 @@ public partial class gameSystem
                         for (int grp = 0; grp < 3; ++grp)
                         {
                             int pos;
-                            for (pos = 0; pos < op_pool_num[grp] && (int)op_pool[grp, pos] != (int)op_no; ++pos)
+                            for (pos = 0; pos < op_pool_num[grp] && op_pool[grp, pos] != op_no; ++pos)
                             {
                             }
                             if (pos < op_pool_num[grp])
@@ -263,26 +263,26 @@ public partial class gameSystem
                         // fresh op_data array started with.
                         while (lv < this.gatya_rare_tbl[2][rank].Length)
                         {
-                            if (lv_rnd < (int)this.gatya_rare_tbl[2][rank][lv])
+                            if (lv_rnd < this.gatya_rare_tbl[2][rank][lv])
                             {
                                 op_data[op_cnt, 1] = this.gatya_op_lv_tbl[rank][lv];
                                 break;
                             }
-                            lv_rnd -= (int)this.gatya_rare_tbl[2][rank][lv];
+                            lv_rnd -= this.gatya_rare_tbl[2][rank][lv];
                             ++lv;
                         }
                         // Options 11 and 19 get a quarter of the rolled level, but never less than
                         // 1. For example, level 3 becomes 0 and is then raised to 1.
-                        if ((int)op_data[op_cnt, 0] == 11 || (int)op_data[op_cnt, 0] == 19)
+                        if (op_data[op_cnt, 0] == 11 || op_data[op_cnt, 0] == 19)
                         {
-                            op_data[op_cnt, 1] = (short)((int)op_data[op_cnt, 1] / 4);
-                            if ((int)op_data[op_cnt, 1] == 0)
+                            op_data[op_cnt, 1] = (short)(op_data[op_cnt, 1] / 4);
+                            if (op_data[op_cnt, 1] == 0)
                                 op_data[op_cnt, 1] = (short)1;
                         }
                         ++op_cnt;
                         break;
                     }
-                    op_rnd -= (int)this.gatya_rare_tbl[1][rank][op_grp];
+                    op_rnd -= this.gatya_rare_tbl[1][rank][op_grp];
                     ++op_grp;
                 }
             }
@@ -309,29 +309,29 @@ public partial class gameSystem
         }
         else
         {
-            while (rare < this.gatya_rare_tbl[3][rank].Length && rnd >= (int)this.gatya_rare_tbl[3][rank][rare])
+            while (rare < this.gatya_rare_tbl[3][rank].Length && rnd >= this.gatya_rare_tbl[3][rank][rare])
             {
-                rnd -= (int)this.gatya_rare_tbl[3][rank][rare];
+                rnd -= this.gatya_rare_tbl[3][rank][rare];
                 ++rare;
             }
-            if ((int)app.gatya_event_flg != 0)
+            if (app.gatya_event_flg != 0)
                 rare = 0;
             int seed_num = this.gatya_seed_item_tbl[rank][rare].Length;
-            short seed_sel = (short)this.srnd_i(app, 1, (long)seed_num);
+            short seed_sel = (short)this.srnd_i(app, 1, seed_num);
             for (int index = 0; index < wep_data.Length; ++index)
                 wep_data[index] = (short)0;
             // Seed layout: [0] is the number of (item, count) pairs, [1] is a flat seed index and
             // the pairs start at [2]. The rest of wep_data is zeroed first, so no values from an
             // earlier weapon draw remain.
-            wep_data[0] = (short)(this.gatya_seed_item_tbl[rank][rare][(int)seed_sel].Length / 2);
+            wep_data[0] = (short)(this.gatya_seed_item_tbl[rank][rare][seed_sel].Length / 2);
             int ofs = 0;
             // The flat index counts every seed list of lower rarity first. With list lengths 5 and
             // 3 for rarities 0 and 1, rare 2 with seed_sel 1 gives 5+3+1 = 9.
             for (int index = 0; index < rare; ++index)
                 ofs += this.gatya_seed_item_tbl[rank][index].Length;
-            wep_data[1] = (short)(ofs + (int)seed_sel);
-            for (int index = 0; index < this.gatya_seed_item_tbl[rank][rare][(int)seed_sel].Length; ++index)
-                wep_data[2 + index] = this.gatya_seed_item_tbl[rank][rare][(int)seed_sel][index];
+            wep_data[1] = (short)(ofs + seed_sel);
+            for (int index = 0; index < this.gatya_seed_item_tbl[rank][rare][seed_sel].Length; ++index)
+                wep_data[2 + index] = this.gatya_seed_item_tbl[rank][rare][seed_sel][index];
         }
         return rare;
     }
@@ -345,30 +345,30 @@ public partial class gameSystem
         short rare = 0;
         if (!test_flg)
         {
-            if ((int)app.gatya_renzoku_flg != 0)
+            if (app.gatya_renzoku_flg != 0)
             {
                 app.gatya_renzoku_idx = (sbyte)1;
                 app.gatya_rare_cnt = (byte)0;
                 this.draw_2d_req_init(app);
-                if ((int)app.kakin_gatya_mode == 0)
+                if (app.kakin_gatya_mode == 0)
                 {
                     // A multi-draw gives 11 results. The rarity and inventory index reported to
                     // the caller are those of the first result.
                     for (int index = 0; index < 11; ++index)
                     {
-                        app.renzoku_wep_rare_save[index] = mode != (byte)1 ? (short)this.gatya_item_generate(app, (int)app.selOdr, (int)app.selOpt + 1, app.generate_data) : (short)this.gatya_item_generate(app, 0, 0, app.generate_data);
+                        app.renzoku_wep_rare_save[index] = mode != (byte)1 ? (short)this.gatya_item_generate(app, app.selOdr, app.selOpt + 1, app.generate_data) : (short)this.gatya_item_generate(app, 0, 0, app.generate_data);
                         // The length of the passed array follows the option count: attack plus two
                         // values per option. A count of 0 goes to the last branch and passes four
                         // (-1, -1) pairs.
-                        if ((int)app.generate_data[2] == 1)
-                            app.renzoku_wep_idx_save[index] = this.add_have_wep_item(app, (int)app.generate_data[0], 0, new short[3]
+                        if (app.generate_data[2] == 1)
+                            app.renzoku_wep_idx_save[index] = this.add_have_wep_item(app, app.generate_data[0], 0, new short[3]
                             {
                 app.generate_data[1],
                 app.generate_data[3],
                 app.generate_data[4]
                             });
-                        else if ((int)app.generate_data[2] == 2)
-                            app.renzoku_wep_idx_save[index] = this.add_have_wep_item(app, (int)app.generate_data[0], 0, new short[5]
+                        else if (app.generate_data[2] == 2)
+                            app.renzoku_wep_idx_save[index] = this.add_have_wep_item(app, app.generate_data[0], 0, new short[5]
                             {
                 app.generate_data[1],
                 app.generate_data[3],
@@ -376,8 +376,8 @@ public partial class gameSystem
                 app.generate_data[5],
                 app.generate_data[6]
                             });
-                        else if ((int)app.generate_data[2] == 3)
-                            app.renzoku_wep_idx_save[index] = this.add_have_wep_item(app, (int)app.generate_data[0], 0, new short[7]
+                        else if (app.generate_data[2] == 3)
+                            app.renzoku_wep_idx_save[index] = this.add_have_wep_item(app, app.generate_data[0], 0, new short[7]
                             {
                 app.generate_data[1],
                 app.generate_data[3],
@@ -388,7 +388,7 @@ public partial class gameSystem
                 app.generate_data[8]
                             });
                         else
-                            app.renzoku_wep_idx_save[index] = this.add_have_wep_item(app, (int)app.generate_data[0], 0, new short[9]
+                            app.renzoku_wep_idx_save[index] = this.add_have_wep_item(app, app.generate_data[0], 0, new short[9]
                             {
                 app.generate_data[1],
                 app.generate_data[3],
@@ -402,11 +402,11 @@ public partial class gameSystem
                             });
                         // gatya_rare_cnt counts results of rarity 2 or higher over all 11 draws.
                         // It is reset to 0 above before the loop.
-                        if ((int)app.renzoku_wep_rare_save[index] >= 2)
+                        if (app.renzoku_wep_rare_save[index] >= 2)
                             ++app.gatya_rare_cnt;
                     }
                     rare = app.renzoku_wep_rare_save[0];
-                    ret_wep_idx = (int)app.renzoku_wep_idx_save[0];
+                    ret_wep_idx = app.renzoku_wep_idx_save[0];
                     if (mode == (byte)1)
                     {
                         // mode 1 is paid through item_chk on item 379, with the count set in
@@ -420,51 +420,51 @@ public partial class gameSystem
                     {
                         // kakin_dat_add is given a negative price, so the balance drops by the
                         // 11-draw price.
-                        this.kakin_dat_add(app, (int)this.gatya_10_price_tbl[1] * -1, 0);
+                        this.kakin_dat_add(app, this.gatya_10_price_tbl[1] * -1, 0);
                         this.analytics_send_idx(app, 76, 1L);
                     }
                     // Result banner sprite: rarity plus 5182 for weapons, with one extra added
                     // when kakin_gatya_flg is not 1.
-                    if ((int)app.kakin_gatya_flg == 1)
-                        this.draw_2d_req(app, (int)rare + 5182, 480 + this.screen_ofx, 320 + this.screen_ofy);
+                    if (app.kakin_gatya_flg == 1)
+                        this.draw_2d_req(app, rare + 5182, 480 + this.screen_ofx, 320 + this.screen_ofy);
                     else
-                        this.draw_2d_req(app, (int)rare + 5182 + 1, 480 + this.screen_ofx, 320 + this.screen_ofy);
+                        this.draw_2d_req(app, rare + 5182 + 1, 480 + this.screen_ofx, 320 + this.screen_ofy);
                 }
                 else
                 {
                     for (int index = 0; index < 11; ++index)
                     {
-                        app.renzoku_wep_rare_save[index] = mode != (byte)1 ? (short)this.gatya_item_generate(app, 0, (int)app.selOpt + 1, app.generate_data) : (short)this.gatya_item_generate(app, 0, 0, app.generate_data);
-                        if ((int)app.renzoku_wep_rare_save[index] >= 2)
+                        app.renzoku_wep_rare_save[index] = mode != (byte)1 ? (short)this.gatya_item_generate(app, 0, app.selOpt + 1, app.generate_data) : (short)this.gatya_item_generate(app, 0, 0, app.generate_data);
+                        if (app.renzoku_wep_rare_save[index] >= 2)
                             ++app.gatya_rare_cnt;
                         app.renzoku_wep_idx_save[index] = app.generate_data[0];
-                        for (int item = 0; item < (int)app.generate_data[0]; ++item)
+                        for (int item = 0; item < app.generate_data[0]; ++item)
                         {
                             app.renzoku_item_no_save[index, item] = app.generate_data[2 + item * 2];
                             app.renzoku_item_num_save[index, item] = app.generate_data[3 + item * 2];
                             app.item_chk_cnt = (sbyte)app.generate_data[3 + item * 2];
-                            this.item_chk(app, (int)app.generate_data[2 + item * 2], 1);
-                            this.checkAnalyticsItemGet(app, (int)app.generate_data[2 + item * 2]);
+                            this.item_chk(app, app.generate_data[2 + item * 2], 1);
+                            this.checkAnalyticsItemGet(app, app.generate_data[2 + item * 2]);
                         }
                     }
                     rare = app.renzoku_wep_rare_save[0];
                     ret_wep_idx = 0;
-                    this.kakin_dat_add(app, (int)this.gatya_10_price_tbl[2] * -1, 0);
+                    this.kakin_dat_add(app, this.gatya_10_price_tbl[2] * -1, 0);
                     this.analytics_send_idx(app, 78, 1L);
                     // Seed draws use a separate banner range that starts at 5187.
-                    if ((int)app.kakin_gatya_flg == 1)
-                        this.draw_2d_req(app, (int)rare + 5187, 480 + this.screen_ofx, 320 + this.screen_ofy);
+                    if (app.kakin_gatya_flg == 1)
+                        this.draw_2d_req(app, rare + 5187, 480 + this.screen_ofx, 320 + this.screen_ofy);
                     else
-                        this.draw_2d_req(app, (int)rare + 5187 + 1, 480 + this.screen_ofx, 320 + this.screen_ofy);
+                        this.draw_2d_req(app, rare + 5187 + 1, 480 + this.screen_ofx, 320 + this.screen_ofy);
                 }
                 long time = this.now_get_game_time(app);
                 app.startGameTime = this.currentTimeMillis();
                 // Save slot: the current slot is used below 3, and above that it is shifted up by
                 // one, so a normal save never lands on slot 3. Slot 3 is then written as well.
-                if ((int)app.sys_save[4] < 3)
-                    this.game_save(app, time, (int)app.sys_save[4]);
+                if (app.sys_save[4] < 3)
+                    this.game_save(app, time, app.sys_save[4]);
                 else
-                    this.game_save(app, time, (int)app.sys_save[4] + 1);
+                    this.game_save(app, time, app.sys_save[4] + 1);
                 this.game_save(app, time, 3);
                 // The point variables are saved separately from the game slot and then pushed to
                 // the native side, so the stored balance matches the amount just charged.
@@ -475,7 +475,7 @@ public partial class gameSystem
             else
             {
                 this.draw_2d_req_init(app);
-                if ((int)app.kakin_gatya_mode == 0)
+                if (app.kakin_gatya_mode == 0)
                 {
                     if (mode == (byte)1)
                     {
@@ -485,27 +485,27 @@ public partial class gameSystem
                     }
                     else
                     {
-                        rare = (short)this.gatya_item_generate(app, (int)app.selOdr, (int)app.selOpt + 1, app.generate_data);
+                        rare = (short)this.gatya_item_generate(app, app.selOdr, app.selOpt + 1, app.generate_data);
                         // Event draws are free and also skip the save further down.
-                        if ((int)app.gatya_event_flg == 0)
+                        if (app.gatya_event_flg == 0)
                         {
-                            this.kakin_dat_add(app, (int)this.gatya_price_tbl[(int)app.selOpt] * -1, 0);
+                            this.kakin_dat_add(app, this.gatya_price_tbl[app.selOpt] * -1, 0);
                             this.analytics_send_idx(app, 75, 1L);
                         }
                     }
-                    if ((int)app.kakin_gatya_flg == 1)
-                        this.draw_2d_req(app, (int)rare + 5182, 480 + this.screen_ofx, 320 + this.screen_ofy);
+                    if (app.kakin_gatya_flg == 1)
+                        this.draw_2d_req(app, rare + 5182, 480 + this.screen_ofx, 320 + this.screen_ofy);
                     else
-                        this.draw_2d_req(app, (int)rare + 5182 + 1, 480 + this.screen_ofx, 320 + this.screen_ofy);
-                    if ((int)app.generate_data[2] == 1)
-                        ret_wep_idx = this.add_have_wep_item(app, (int)app.generate_data[0], 0, new short[3]
+                        this.draw_2d_req(app, rare + 5182 + 1, 480 + this.screen_ofx, 320 + this.screen_ofy);
+                    if (app.generate_data[2] == 1)
+                        ret_wep_idx = this.add_have_wep_item(app, app.generate_data[0], 0, new short[3]
                         {
               app.generate_data[1],
               app.generate_data[3],
               app.generate_data[4]
                         });
-                    else if ((int)app.generate_data[2] == 2)
-                        ret_wep_idx = this.add_have_wep_item(app, (int)app.generate_data[0], 0, new short[5]
+                    else if (app.generate_data[2] == 2)
+                        ret_wep_idx = this.add_have_wep_item(app, app.generate_data[0], 0, new short[5]
                         {
               app.generate_data[1],
               app.generate_data[3],
@@ -513,8 +513,8 @@ public partial class gameSystem
               app.generate_data[5],
               app.generate_data[6]
                         });
-                    else if ((int)app.generate_data[2] == 3)
-                        ret_wep_idx = this.add_have_wep_item(app, (int)app.generate_data[0], 0, new short[7]
+                    else if (app.generate_data[2] == 3)
+                        ret_wep_idx = this.add_have_wep_item(app, app.generate_data[0], 0, new short[7]
                         {
               app.generate_data[1],
               app.generate_data[3],
@@ -525,7 +525,7 @@ public partial class gameSystem
               app.generate_data[8]
                         });
                     else
-                        ret_wep_idx = this.add_have_wep_item(app, (int)app.generate_data[0], 0, new short[9]
+                        ret_wep_idx = this.add_have_wep_item(app, app.generate_data[0], 0, new short[9]
                         {
               app.generate_data[1],
               app.generate_data[3],
@@ -545,32 +545,32 @@ public partial class gameSystem
                         // Single seed draws always use rank 1, while the multi-draw uses selOpt +
                         // 1.
                         rare = (short)this.gatya_item_generate(app, 0, 1, app.generate_data);
-                        if ((int)app.gatya_event_flg == 0)
+                        if (app.gatya_event_flg == 0)
                         {
-                            this.kakin_dat_add(app, (int)this.gatya_price_tbl[3] * -1, 0);
+                            this.kakin_dat_add(app, this.gatya_price_tbl[3] * -1, 0);
                             this.analytics_send_idx(app, 77, 1L);
                         }
                     }
-                    if ((int)app.kakin_gatya_flg == 1)
-                        this.draw_2d_req(app, (int)rare + 5187, 480 + this.screen_ofx, 320 + this.screen_ofy);
+                    if (app.kakin_gatya_flg == 1)
+                        this.draw_2d_req(app, rare + 5187, 480 + this.screen_ofx, 320 + this.screen_ofy);
                     else
-                        this.draw_2d_req(app, (int)rare + 5187 + 1, 480 + this.screen_ofx, 320 + this.screen_ofy);
-                    for (int index = 0; index < (int)app.generate_data[0]; ++index)
+                        this.draw_2d_req(app, rare + 5187 + 1, 480 + this.screen_ofx, 320 + this.screen_ofy);
+                    for (int index = 0; index < app.generate_data[0]; ++index)
                     {
                         app.item_chk_cnt = (sbyte)app.generate_data[3 + index * 2];
-                        this.item_chk(app, (int)app.generate_data[2 + index * 2], 1);
-                        this.checkAnalyticsItemGet(app, (int)app.generate_data[2 + index * 2]);
+                        this.item_chk(app, app.generate_data[2 + index * 2], 1);
+                        this.checkAnalyticsItemGet(app, app.generate_data[2 + index * 2]);
                     }
                     ret_wep_idx = 0;
                 }
-                if ((int)app.gatya_event_flg == 0)
+                if (app.gatya_event_flg == 0)
                 {
                     long time = this.now_get_game_time(app);
                     app.startGameTime = this.currentTimeMillis();
-                    if ((int)app.sys_save[4] < 3)
-                        this.game_save(app, time, (int)app.sys_save[4]);
+                    if (app.sys_save[4] < 3)
+                        this.game_save(app, time, app.sys_save[4]);
                     else
-                        this.game_save(app, time, (int)app.sys_save[4] + 1);
+                        this.game_save(app, time, app.sys_save[4] + 1);
                     this.game_save(app, time, 3);
                     this.data_idx_save_short(app, app.kakin_hensu, 6, 0, app.kakin_hensu.Length);
                     this.kakin_point_update(app);
@@ -582,8 +582,8 @@ public partial class gameSystem
         {
             // Test mode only fills generate_data. It charges nothing, adds nothing to the
             // inventory, saves nothing and returns -1 as the index.
-            if ((int)app.kakin_gatya_mode == 0)
-                rare = mode != (byte)1 ? (short)this.gatya_item_generate(app, (int)app.selOdr, (int)app.selOpt + 1, app.generate_data) : (short)this.gatya_item_generate(app, 0, 0, app.generate_data);
+            if (app.kakin_gatya_mode == 0)
+                rare = mode != (byte)1 ? (short)this.gatya_item_generate(app, app.selOdr, app.selOpt + 1, app.generate_data) : (short)this.gatya_item_generate(app, 0, 0, app.generate_data);
             else if (mode != (byte)1)
                 rare = (short)this.gatya_item_generate(app, 0, 1, app.generate_data);
             ret_wep_idx = -1;
@@ -601,7 +601,7 @@ public partial class gameSystem
         // Wind is only set for directions 0 and 2. Any other direction leaves it at 0.
         if (vec != 0 && vec != 2)
             return;
-        if ((int)app.scr_hensu[299] <= 2)
+        if (app.scr_hensu[299] <= 2)
             app.map_top_obj_wind = app.scr_flg[37] != (sbyte)0 ? (sbyte)8 : (sbyte)4;
         else
             app.map_top_obj_wind = (sbyte)5;
@@ -614,28 +614,28 @@ public partial class gameSystem
     private int snow_area_chk(gameSystem.GameLib app, int x, int y)
     {
         int ret = 0;
-        if ((int)app.scr_hensu[299] == 0)
+        if (app.scr_hensu[299] == 0)
         {
             int length = this.world_snow_area_tbl.GetLength(0);
             for (int index = 0; index < length; ++index)
             {
                 // Snow rectangles are [x0, y0, x1, y1], including the left and top edges and
                 // excluding the right and bottom edges.
-                if (x >= (int)this.world_snow_area_tbl[index, 0] && x < (int)this.world_snow_area_tbl[index, 2] && (y >= (int)this.world_snow_area_tbl[index, 1] && y < (int)this.world_snow_area_tbl[index, 3]))
+                if (x >= this.world_snow_area_tbl[index, 0] && x < this.world_snow_area_tbl[index, 2] && (y >= this.world_snow_area_tbl[index, 1] && y < this.world_snow_area_tbl[index, 3]))
                 {
                     ret = 1;
                     break;
                 }
             }
         }
-        else if ((int)app.scr_hensu[299] == 1)
+        else if (app.scr_hensu[299] == 1)
         {
             int length = this.world_snow_area_tbl2.GetLength(0);
             for (int index = 0; index < length; ++index)
             {
                 // scr_flg[133] makes the whole of map 1 snowy, but only while world_snow_area_tbl2
                 // has at least one row, because the test is inside the loop.
-                if ((int)app.scr_flg[133] != 0 || x >= (int)this.world_snow_area_tbl2[index, 0] && x < (int)this.world_snow_area_tbl2[index, 2] && (y >= (int)this.world_snow_area_tbl2[index, 1] && y < (int)this.world_snow_area_tbl2[index, 3]))
+                if (app.scr_flg[133] != 0 || x >= this.world_snow_area_tbl2[index, 0] && x < this.world_snow_area_tbl2[index, 2] && (y >= this.world_snow_area_tbl2[index, 1] && y < this.world_snow_area_tbl2[index, 3]))
                 {
                     ret = 1;
                     break;
@@ -650,9 +650,9 @@ public partial class gameSystem
         // Returns 0 both for a point in the first rectangle and for a point in no rectangle. Use
         // map_stop_area_chk2 when the two cases must differ.
         int area = 0;
-        for (int index = 0; index < (int)app.scr_stop_cnt; ++index)
+        for (int index = 0; index < app.scr_stop_cnt; ++index)
         {
-            if (x >= (int)app.scr_stop[index][0] && x < (int)app.scr_stop[index][2] && (y >= (int)app.scr_stop[index][1] && y < (int)app.scr_stop[index][3]))
+            if (x >= app.scr_stop[index][0] && x < app.scr_stop[index][2] && (y >= app.scr_stop[index][1] && y < app.scr_stop[index][3]))
             {
                 area = index;
                 break;
@@ -665,9 +665,9 @@ public partial class gameSystem
     {
         // Returns -1 when no rectangle contains the point.
         int area = -1;
-        for (int index = 0; index < (int)app.scr_stop_cnt; ++index)
+        for (int index = 0; index < app.scr_stop_cnt; ++index)
         {
-            if (x >= (int)app.scr_stop[index][0] && x < (int)app.scr_stop[index][2] && (y >= (int)app.scr_stop[index][1] && y < (int)app.scr_stop[index][3]))
+            if (x >= app.scr_stop[index][0] && x < app.scr_stop[index][2] && (y >= app.scr_stop[index][1] && y < app.scr_stop[index][3]))
             {
                 area = index;
                 break;
@@ -707,7 +707,7 @@ public partial class gameSystem
         int idx = 0;
         // Takes the first free slot, or returns -1 when all 400 are in use. Callers that ignore
         // the result simply lose the object.
-        while (idx < 400 && (int)app.map_top_obj_use[idx] != -1)
+        while (idx < 400 && app.map_top_obj_use[idx] != -1)
             ++idx;
         if (idx >= 400)
             return -1;
@@ -728,30 +728,30 @@ public partial class gameSystem
     private void map_top_obj_chk(gameSystem.GameLib app)
     {
         sbyte on = (sbyte)0;
-        if ((int)app.scr_hensu[299] <= 2)
+        if (app.scr_hensu[299] <= 2)
         {
             app.map_top_obj_on = (sbyte)1;
             // On maps 0 to 2, clouds (type 0) are shown when the map's snow flag is set. Without
             // the flag, they are shown on maps 0 and 2 outside the snow rectangles, and otherwise
             // the effect is off.
-            if ((int)app.scr_flg[(int)this.snow_chk_flg[(int)app.scr_hensu[299]]] != 0 || (int)app.scr_hensu[299] != 1 && this.snow_area_chk(app, (int)app.gchr_x[(int)app.plyIdx], (int)app.gchr_y[(int)app.plyIdx]) == 0)
+            if (app.scr_flg[this.snow_chk_flg[app.scr_hensu[299]]] != 0 || app.scr_hensu[299] != 1 && this.snow_area_chk(app, app.gchr_x[app.plyIdx], app.gchr_y[app.plyIdx]) == 0)
                 app.map_top_obj_type = (sbyte)0;
             else
                 app.map_top_obj_on = (sbyte)0;
             return;
         }
-        else if (this.snow_map_chk(app, (int)app.scr_hensu[299] - 3) == 0 && ((int)app.scr_hensu[299] != 1 || (int)app.scr_flg[74] != 0))
+        else if (this.snow_map_chk(app, app.scr_hensu[299] - 3) == 0 && (app.scr_hensu[299] != 1 || app.scr_flg[74] != 0))
         {
-            int area = this.map_stop_area_chk(app, (int)app.gchr_x[(int)app.plyIdx], (int)app.gchr_y[(int)app.plyIdx]);
+            int area = this.map_stop_area_chk(app, app.gchr_x[app.plyIdx], app.gchr_y[app.plyIdx]);
             // Row layout: entry [0] is the object type for the map, and the remaining entries are
             // the stop areas where it applies. Because an unmatched position counts as area 0,
             // listing area 0 also covers positions outside every area.
-            for (int index = 1; index < this.top_obj_make_area_tbl[(int)app.scr_hensu[299] - 3].Length; ++index)
+            for (int index = 1; index < this.top_obj_make_area_tbl[app.scr_hensu[299] - 3].Length; ++index)
             {
-                if ((int)this.top_obj_make_area_tbl[(int)app.scr_hensu[299] - 3][index] == area)
+                if (this.top_obj_make_area_tbl[app.scr_hensu[299] - 3][index] == area)
                 {
                     on = (sbyte)1;
-                    app.map_top_obj_type = (sbyte)this.top_obj_make_area_tbl[(int)app.scr_hensu[299] - 3][0];
+                    app.map_top_obj_type = (sbyte)this.top_obj_make_area_tbl[app.scr_hensu[299] - 3][0];
                     break;
                 }
             }
@@ -766,45 +766,45 @@ public partial class gameSystem
         int ptn = -1;
         int[] shake_tbl = new int[3] { -32767, 0, 32767 };
         // Spawning, movement and drawing all stop while the effect is off or scr_flg[139] is set.
-        if ((int)app.map_top_obj_on == 0 || (int)app.scr_flg[139] != 0)
+        if (app.map_top_obj_on == 0 || app.scr_flg[139] != 0)
             return;
         // While rireki_disp_flg is set, no spawning happens, the frame counter does not advance,
         // and types 1 and 2 do not move.
-        if ((int)app.rireki_disp_flg == 0)
+        if (app.rireki_disp_flg == 0)
         {
             ++app.map_top_obj_make_time;
-            if ((int)app.map_top_obj_type == 0 || (int)app.map_top_obj_type == 3)
+            if (app.map_top_obj_type == 0 || app.map_top_obj_type == 3)
             {
-                if (app.map_top_obj_make_time % 600 == 0 && (int)app.scr_flg[182] == 0)
+                if (app.map_top_obj_make_time % 600 == 0 && app.scr_flg[182] == 0)
                 {
                     // On type-3 maps, every 600 frames there is a 30% chance to start rain, but
                     // not during a script lock or a message wait.
-                    if ((int)app.map_top_obj_type == 3 && (int)app.map_top_obj_mode == 0 && (this.srnd(app) % 100 < 30 && !this.Scr_lock_chk(app)) && (int)app.scr_msg_wait == 0)
+                    if (app.map_top_obj_type == 3 && app.map_top_obj_mode == 0 && (this.srnd(app) % 100 < 30 && !this.Scr_lock_chk(app)) && app.scr_msg_wait == 0)
                         app.map_top_obj_mode = (sbyte)1;
-                    if ((int)app.map_top_obj_type == 0 || (int)app.map_top_obj_mode == 0)
+                    if (app.map_top_obj_type == 0 || app.map_top_obj_mode == 0)
                     {
                         // index 0 to 7 picks a row for the cloud of type 0. Rows 8 to 15 are used
                         // for type 2.
                         int index = this.srnd(app) & 7;
                         ptn = this.top_obj_make_tbl[index, 1] + this.srnd(app) % 3;
-                        if ((double)this.layer_zoom[1] != 1.0 || (int)this.zoom_normal_flg != 0)
+                        if (this.layer_zoom[1] != 1.0 || this.zoom_normal_flg != 0)
                         {
                             // When zoomed, the table offset is doubled and the spawn point is
                             // raised by 320 so the cloud still starts above the visible area.
                             x = app.scr_x - this.screen_width / 2 + this.top_obj_make_tbl[index, 0] * 2 + this.srnd(app) % 120 - 60;
-                            y = app.scr_y - 320 - (int)this.get_ptn_height(app, ptn) * 2;
+                            y = app.scr_y - 320 - this.get_ptn_height(app, ptn) * 2;
                         }
                         else
                         {
                             x = app.scr_x + this.top_obj_make_tbl[index, 0] + this.srnd(app) % 120 - 60;
-                            y = app.scr_y - (int)this.get_ptn_height(app, ptn) * 2;
+                            y = app.scr_y - this.get_ptn_height(app, ptn) * 2;
                         }
-                        this.map_top_obj_make(app, 0, x * (int)ushort.MaxValue, y * (int)ushort.MaxValue, ptn, this.top_obj_make_tbl[index, 2], this.top_obj_make_tbl[index, 3]);
+                        this.map_top_obj_make(app, 0, x * ushort.MaxValue, y * ushort.MaxValue, ptn, this.top_obj_make_tbl[index, 2], this.top_obj_make_tbl[index, 3]);
                     }
                 }
-                if ((int)app.map_top_obj_type == 3 && (int)app.map_top_obj_mode >= 1)
+                if (app.map_top_obj_type == 3 && app.map_top_obj_mode >= 1)
                 {
-                    if ((int)app.map_top_obj_mode == 3)
+                    if (app.map_top_obj_mode == 3)
                     {
                         ++app.map_top_obj_sub_time;
                         // Rain state machine: mode 1 waits 10 frames, mode 2 rains, and mode 3
@@ -815,7 +815,7 @@ public partial class gameSystem
                             app.map_top_obj_sub_time = 0;
                         }
                     }
-                    else if ((int)app.map_top_obj_mode == 1)
+                    else if (app.map_top_obj_mode == 1)
                     {
                         ++app.map_top_obj_sub_time;
                         if (app.map_top_obj_sub_time >= 10)
@@ -824,9 +824,9 @@ public partial class gameSystem
                             app.map_top_obj_sub_time = 0;
                         }
                     }
-                    else if ((int)app.map_top_obj_mode == 2)
+                    else if (app.map_top_obj_mode == 2)
                     {
-                        if (this.Scr_lock_chk(app) || (int)app.scr_msg_wait != 0)
+                        if (this.Scr_lock_chk(app) || app.scr_msg_wait != 0)
                         {
                             app.map_top_obj_mode = (sbyte)3;
                             app.map_top_obj_sub_time = 0;
@@ -847,7 +847,7 @@ public partial class gameSystem
                             {
                                 x = -this.screen_ofx - this.screen_width / 2 + (this.screen_width + this.screen_width / 2) / rain_num * index + this.srnd(app) % 20 - 10 - (this.screen_width + this.screen_width / 2) / rain_num / 10 * phase;
                                 y = -this.screen_ofy - 50 + this.srnd(app) % 30;
-                                int obj_idx = this.map_top_obj_make(app, 3, x * (int)ushort.MaxValue, y * (int)ushort.MaxValue, -1, (20 - (this.srnd(app) % 20 - 10)) * (int)ushort.MaxValue, (40 - (this.srnd(app) % 20 - 10)) * (int)ushort.MaxValue);
+                                int obj_idx = this.map_top_obj_make(app, 3, x * ushort.MaxValue, y * ushort.MaxValue, -1, (20 - (this.srnd(app) % 20 - 10)) * ushort.MaxValue, (40 - (this.srnd(app) % 20 - 10)) * ushort.MaxValue);
                                 if (obj_idx >= 0)
                                     app.map_top_obj_work[obj_idx] = 330;
                             }
@@ -855,100 +855,100 @@ public partial class gameSystem
                     }
                 }
             }
-            else if ((int)app.map_top_obj_type == 2 && app.map_top_obj_make_time % 600 == 0)
+            else if (app.map_top_obj_type == 2 && app.map_top_obj_make_time % 600 == 0)
             {
                 int index = (this.srnd(app) & 7) + 8;
                 // Type-2 pattern word: cloud kind 0 to 7 in bits 24 and up, and the sprite pattern
                 // in the low 24 bits.
                 ptn = this.top_obj_make_tbl[index, 1] | (this.srnd(app) & 7) << 24;
-                if ((double)this.layer_zoom[1] != 1.0 || (int)this.zoom_normal_flg != 0)
+                if (this.layer_zoom[1] != 1.0 || this.zoom_normal_flg != 0)
                 {
                     x = app.scr_x - this.screen_width / 2 + this.top_obj_make_tbl[index, 0] * 2 + this.srnd(app) % 120 - 60;
-                    y = app.scr_y - 320 - (int)this.get_ptn_height(app, ptn & 16777215);
+                    y = app.scr_y - 320 - this.get_ptn_height(app, ptn & 16777215);
                 }
                 else
                 {
                     x = app.scr_x + this.top_obj_make_tbl[index, 0] + this.srnd(app) % 120 - 60;
-                    y = app.scr_y - (int)this.get_ptn_height(app, ptn & 16777215);
+                    y = app.scr_y - this.get_ptn_height(app, ptn & 16777215);
                 }
-                this.map_top_obj_make(app, 2, x * (int)ushort.MaxValue, y * (int)ushort.MaxValue, ptn, this.top_obj_make_tbl[index, 2], this.top_obj_make_tbl[index, 3]);
+                this.map_top_obj_make(app, 2, x * ushort.MaxValue, y * ushort.MaxValue, ptn, this.top_obj_make_tbl[index, 2], this.top_obj_make_tbl[index, 3]);
             }
         }
-        int wind = (int)app.map_top_obj_wind * (int)ushort.MaxValue;
+        int wind = app.map_top_obj_wind * ushort.MaxValue;
         // Clipping is turned off so objects past the screen edge still draw. It is turned back on
         // after the loop.
         this.clip_enable_flg = false;
         for (int obj = 0; obj < 400; ++obj)
         {
-            if ((int)app.map_top_obj_use[obj] >= 0)
+            if (app.map_top_obj_use[obj] >= 0)
             {
-                if ((int)app.map_top_obj_use[obj] == 0)
+                if (app.map_top_obj_use[obj] == 0)
                 {
                     app.map_top_obj_x[obj] += app.map_top_obj_spdx[obj];
                     app.map_top_obj_y[obj] += app.map_top_obj_spdy[obj];
                     // Types 0 and 2 store world coordinates and are drawn relative to the scroll
                     // position. Types 1 and 3 store screen coordinates.
-                    x = app.map_top_obj_x[obj] / (int)ushort.MaxValue - app.scr_x;
-                    y = app.map_top_obj_y[obj] / (int)ushort.MaxValue - app.scr_y;
-                    if ((int)app.map_top_obj_mode >= 1)
+                    x = app.map_top_obj_x[obj] / ushort.MaxValue - app.scr_x;
+                    y = app.map_top_obj_y[obj] / ushort.MaxValue - app.scr_y;
+                    if (app.map_top_obj_mode >= 1)
                     {
                         // While rain is active, clouds fade by 10 per frame and are freed once
                         // alpha reaches 0.
                         app.map_top_obj_alpha[obj] -= (short)10;
-                        if ((int)app.map_top_obj_alpha[obj] <= 0)
+                        if (app.map_top_obj_alpha[obj] <= 0)
                             app.map_top_obj_alpha[obj] = (short)0;
                     }
                 }
-                else if ((int)app.map_top_obj_use[obj] == 1)
+                else if (app.map_top_obj_use[obj] == 1)
                 {
-                    if ((int)app.rireki_disp_flg == 0)
+                    if (app.rireki_disp_flg == 0)
                     {
                         // ±32767 is about half a pixel of horizontal jitter at the 65535 scale.
                         app.map_top_obj_x[obj] += shake_tbl[this.srnd(app) % 3];
-                        app.map_top_obj_y[obj] += this.srnd(app) % 3 * (int)ushort.MaxValue + app.map_top_obj_spdy[obj];
-                        if (app.map_top_obj_x[obj] / (int)ushort.MaxValue >= -this.screen_ofx && app.map_top_obj_x[obj] / (int)ushort.MaxValue < 960 + this.screen_ofx)
+                        app.map_top_obj_y[obj] += this.srnd(app) % 3 * ushort.MaxValue + app.map_top_obj_spdy[obj];
+                        if (app.map_top_obj_x[obj] / ushort.MaxValue >= -this.screen_ofx && app.map_top_obj_x[obj] / ushort.MaxValue < 960 + this.screen_ofx)
                             app.map_top_obj_x[obj] += wind;
                     }
-                    x = app.map_top_obj_x[obj] / (int)ushort.MaxValue;
-                    y = app.map_top_obj_y[obj] / (int)ushort.MaxValue;
-                    if ((int)app.map_top_obj_wind != 0)
+                    x = app.map_top_obj_x[obj] / ushort.MaxValue;
+                    y = app.map_top_obj_y[obj] / ushort.MaxValue;
+                    if (app.map_top_obj_wind != 0)
                     {
                         // With wind, an object that has just crossed one edge (within 10 pixels)
                         // is moved to the opposite edge, so it keeps circling.
-                        if (app.map_top_obj_x[obj] / (int)ushort.MaxValue >= 960 + this.screen_ofx && app.map_top_obj_x[obj] / (int)ushort.MaxValue < 960 + this.screen_ofx + 10)
-                            app.map_top_obj_x[obj] = -this.screen_ofx * (int)ushort.MaxValue;
-                        else if (app.map_top_obj_x[obj] / (int)ushort.MaxValue < -this.screen_ofx && app.map_top_obj_x[obj] / (int)ushort.MaxValue > -this.screen_ofx - 10)
-                            app.map_top_obj_x[obj] = (960 + this.screen_ofx - 1) * (int)ushort.MaxValue;
+                        if (app.map_top_obj_x[obj] / ushort.MaxValue >= 960 + this.screen_ofx && app.map_top_obj_x[obj] / ushort.MaxValue < 960 + this.screen_ofx + 10)
+                            app.map_top_obj_x[obj] = -this.screen_ofx * ushort.MaxValue;
+                        else if (app.map_top_obj_x[obj] / ushort.MaxValue < -this.screen_ofx && app.map_top_obj_x[obj] / ushort.MaxValue > -this.screen_ofx - 10)
+                            app.map_top_obj_x[obj] = (960 + this.screen_ofx - 1) * ushort.MaxValue;
                     }
                 }
-                else if ((int)app.map_top_obj_use[obj] == 2)
+                else if (app.map_top_obj_use[obj] == 2)
                 {
-                    if ((int)app.rireki_disp_flg == 0)
+                    if (app.rireki_disp_flg == 0)
                     {
                         app.map_top_obj_x[obj] += app.map_top_obj_spdx[obj];
                         app.map_top_obj_y[obj] += app.map_top_obj_spdy[obj];
                     }
-                    x = app.map_top_obj_x[obj] / (int)ushort.MaxValue - app.scr_x;
-                    y = app.map_top_obj_y[obj] / (int)ushort.MaxValue - app.scr_y;
+                    x = app.map_top_obj_x[obj] / ushort.MaxValue - app.scr_x;
+                    y = app.map_top_obj_y[obj] / ushort.MaxValue - app.scr_y;
                 }
-                else if ((int)app.map_top_obj_use[obj] == 3)
+                else if (app.map_top_obj_use[obj] == 3)
                 {
                     app.map_top_obj_x[obj] += app.map_top_obj_spdx[obj];
                     app.map_top_obj_y[obj] += app.map_top_obj_spdy[obj];
-                    x = app.map_top_obj_x[obj] / (int)ushort.MaxValue;
-                    y = app.map_top_obj_y[obj] / (int)ushort.MaxValue;
+                    x = app.map_top_obj_x[obj] / ushort.MaxValue;
+                    y = app.map_top_obj_y[obj] / ushort.MaxValue;
                 }
-                if ((int)app.rireki_disp_flg == 0)
+                if (app.rireki_disp_flg == 0)
                     ++app.map_top_obj_time[obj];
                 // Rain is freed past the right or bottom edge. Any object is freed below one and a
                 // half screen heights or when fully faded.
-                if ((int)app.map_top_obj_use[obj] == 3 && (y >= 640 + this.screen_ofy || x >= 960 + this.screen_ofx) || (y >= this.screen_height + this.screen_height / 2 || (int)app.map_top_obj_alpha[obj] == 0))
+                if (app.map_top_obj_use[obj] == 3 && (y >= 640 + this.screen_ofy || x >= 960 + this.screen_ofx) || (y >= this.screen_height + this.screen_height / 2 || app.map_top_obj_alpha[obj] == 0))
                     app.map_top_obj_use[obj] = (sbyte)-1;
-                else if ((int)app.map_top_obj_ptn[obj] >= 0)
+                else if (app.map_top_obj_ptn[obj] >= 0)
                 {
-                    if ((int)app.map_top_obj_use[obj] == 2)
+                    if (app.map_top_obj_use[obj] == 2)
                     {
-                        int kumo_type = app.map_top_obj_ptn[obj] >> 24 & (int)byte.MaxValue;
+                        int kumo_type = app.map_top_obj_ptn[obj] >> 24 & byte.MaxValue;
                         int ptn_no = app.map_top_obj_ptn[obj] & 16777215;
                         int[] ctrl = new int[3];
                         for (int index = 0; index < 3; ++index)
@@ -963,20 +963,20 @@ public partial class gameSystem
                             else
                                 ctrl[index] = this.kumo2_ctrl_tbl[kumo_type, index, 1] + (this.kumo2_ctrl_tbl[kumo_type, index, 0] - this.kumo2_ctrl_tbl[kumo_type, index, 1]) * (time - cycle / 2) / (cycle / 2);
                         }
-                        int img_idx = (int)app.all_idx[ptn_no];
+                        int img_idx = app.all_idx[ptn_no];
                         int ptn_ofs = ptn_no * 4;
                         // The cloud tint is chosen per map from map 3 onward. Type 2 is only set
                         // through top_obj_make_area_tbl, which is itself only used on maps 3 and
                         // above.
-                        int col = this.kumo2_col_tbl[(int)app.scr_hensu[299] - 3];
+                        int col = this.kumo2_col_tbl[app.scr_hensu[299] - 3];
                         // ctrl[2] and ctrl[1] are x and y scale in percent. The position is moved
                         // back by half the scaled size so the cloud stays centred.
-                        this.SprReqSubRGB(this.shared_data.all_img[img_idx], x - (int)app.all_ptn[ptn_ofs + 2] * ctrl[2] / 100 / 2, y - (int)app.all_ptn[ptn_ofs + 3] * ctrl[1] / 100 / 2, (int)app.all_ptn[ptn_ofs], (int)app.all_ptn[ptn_ofs + 1], (int)app.all_ptn[ptn_ofs + 2], (int)app.all_ptn[ptn_ofs + 3], 0, 0, (float)ctrl[2] / 100f, (float)ctrl[1] / 100f, 0, 0, 0, ctrl[0], col);
+                        this.SprReqSubRGB(this.shared_data.all_img[img_idx], x - app.all_ptn[ptn_ofs + 2] * ctrl[2] / 100 / 2, y - app.all_ptn[ptn_ofs + 3] * ctrl[1] / 100 / 2, app.all_ptn[ptn_ofs], app.all_ptn[ptn_ofs + 1], app.all_ptn[ptn_ofs + 2], app.all_ptn[ptn_ofs + 3], 0, 0, (float)ctrl[2] / 100f, (float)ctrl[1] / 100f, 0, 0, 0, ctrl[0], col);
                     }
-                    else if ((int)app.map_top_obj_use[obj] == 0)
-                        this.draw_ptn_sub2(app, (int)app.map_top_obj_ptn[obj], x, y, 200, 200, 0, (int)app.map_top_obj_alpha[obj], 100, 0, 0, (sbyte)0, 0, (sbyte)0, 0);
+                    else if (app.map_top_obj_use[obj] == 0)
+                        this.draw_ptn_sub2(app, app.map_top_obj_ptn[obj], x, y, 200, 200, 0, app.map_top_obj_alpha[obj], 100, 0, 0, (sbyte)0, 0, (sbyte)0, 0);
                     else
-                        this.draw_ptn(app, (int)app.map_top_obj_ptn[obj], x, y);
+                        this.draw_ptn(app, app.map_top_obj_ptn[obj], x, y);
                 }
             }
         }
