@@ -19,7 +19,7 @@ public partial class gameSystem
         int chr_id;
         int key_act = 0;
         int num7 = 0;
-        chr_id = unchecked((int)app.scr_hensu[269 + (int)app.show_chr]);
+        chr_id = app.scr_hensu[269 + app.show_chr];
         if (app.selSubMnu == 0)
         {
             key_act = 0;
@@ -29,10 +29,10 @@ public partial class gameSystem
             if ((app.joyCnt & 1225L) == 0L && (app.joyTrg & 114688L) != 0L)
             {
                 num = get_sc_key_idx(app.joyTrg & 114688L);
-                if ((int)app.selSubPos != num)
+                if (app.selSubPos != num)
                 {
-                    app.selSubPos = unchecked((short)num);
-                    if ((int)this.touch_mode == 0)
+                    app.selSubPos = (short)num;
+                    if (this.touch_mode == 0)
                     {
                         snd_req_sub(app, 23, 1);
                     }
@@ -49,9 +49,9 @@ public partial class gameSystem
             if ((app.joyTrg & 1024L) != 0L || key_act != 0)
             {
                 snd_req_sub(app, 24, 1);
-                if ((int)app.selSubPos == 1)
+                if (app.selSubPos == 1)
                 {
-                    if ((int)app.mnuMax != 0)
+                    if (app.mnuMax != 0)
                     {
                         app.itemIdx = 0;
                         app.itemIdxSta = 0;
@@ -60,9 +60,9 @@ public partial class gameSystem
                         // bits 6-12 the jewel number, and bits 13-15 the rotation, stored one
                         // above the index jewel_type_area_set takes. Example: 16711 = 2<<13 | 5<<6
                         // | 7 gives jewel 5 at position 7 (row 1, column 2) with rotation index 1.
-                        app.jewel_sel_no = unchecked((short)((int)(app.shop_item_list[(int)app.menu_csr] >> 6) & 127));
-                        app.jewel_sel_pos = unchecked((short)((int)app.shop_item_list[(int)app.menu_csr] & 63));
-                        this.jewel_type_area_set(app, app.jewel_sel_no, unchecked((int)((short)((app.shop_item_list[(int)app.menu_csr] >> (int)gameSystem.KEY_DIR_SC_DN & 7) - 1))));
+                        app.jewel_sel_no = (short)((app.shop_item_list[app.menu_csr] >> 6) & 127);
+                        app.jewel_sel_pos = (short)(app.shop_item_list[app.menu_csr] & 63);
+                        this.jewel_type_area_set(app, app.jewel_sel_no, (short)((app.shop_item_list[app.menu_csr] >> gameSystem.KEY_DIR_SC_DN & 7) - 1));
                         app.sftKeyChg2 = 0;
                         app.genCnt = 0;
                         app.selOpt = 0;
@@ -72,8 +72,8 @@ public partial class gameSystem
                         app.list_camera_cancel = 0;
                         // Drag buttons are rebuilt for the set list: mnuMax rows, 5 visible,
                         // starting at menu_idx_start.
-                        drag_button_init(1, 1, 358, 85, unchecked((int)app.mnuMax), 5, 1, unchecked((int)app.menu_idx_start));
-                        drag_button_idx_chk(1, unchecked((int)app.menu_idx_start));
+                        drag_button_init(1, 1, 358, 85, app.mnuMax, 5, 1, app.menu_idx_start);
+                        drag_button_idx_chk(1, app.menu_idx_start);
                     }
                     else
                     {
@@ -88,15 +88,15 @@ public partial class gameSystem
                         }
                     }
                 }
-                else if ((int)app.selSubPos == 0)
+                else if (app.selSubPos == 0)
                 {
-                    if ((int)app.have_item_list_max != 0)
+                    if (app.have_item_list_max != 0)
                     {
                         app.itemIdx = 0;
                         app.itemIdxSta = 0;
                         app.selSubMnu = 1;
-                        drag_button_init(1, 1, 358, 85, unchecked((int)app.have_item_list_max), 5, 1, unchecked((int)app.itemIdxSta));
-                        drag_button_idx_chk(1, unchecked((int)app.itemIdxSta));
+                        drag_button_init(1, 1, 358, 85, app.have_item_list_max, 5, 1, app.itemIdxSta);
+                        drag_button_idx_chk(1, app.itemIdxSta);
                     }
                     else if (gameSystem.japan)
                     {
@@ -107,9 +107,9 @@ public partial class gameSystem
                         dialog(app, "No unset jewels!");
                     }
                 }
-                else if ((int)app.selSubPos == 2)
+                else if (app.selSubPos == 2)
                 {
-                    if ((int)app.mnuMax != 0)
+                    if (app.mnuMax != 0)
                     {
                         app.selAsk = 0;
                         app.selSubMnu = 2;
@@ -133,7 +133,7 @@ public partial class gameSystem
                 snd_req_sub(app, 23, 1);
                 app.selSubPos -= unchecked((short)1);
                 // Up and down wrap around options 0..2.
-                if ((int)app.selSubPos < 0)
+                if (app.selSubPos < 0)
                 {
                     app.selSubPos = unchecked((short)2);
                 }
@@ -142,7 +142,7 @@ public partial class gameSystem
             {
                 snd_req_sub(app, 23, 1);
                 app.selSubPos += unchecked((short)1);
-                if ((int)app.selSubPos >= 3)
+                if (app.selSubPos >= 3)
                 {
                     app.selSubPos = unchecked((short)0);
                 }
@@ -170,16 +170,16 @@ public partial class gameSystem
             {
                 snd_req_sub(app, 24, 1);
                 app.selSubMnu = 0;
-                if ((int)app.selAsk != 0)
+                if (app.selAsk != 0)
                 {
-                    all_del_jewl(app, unchecked((int)app.scr_hensu[269 + (int)app.show_chr]));
+                    all_del_jewl(app, app.scr_hensu[269 + app.show_chr]);
                     jewel_list_reset(app);
                 }
             }
             else if ((app.joyCnt & 192L) != 0L)
             {
                 snd_req_sub(app, 23, 1);
-                app.selAsk = unchecked((sbyte)((int)(~unchecked((int)app.selAsk) & 1)));
+                app.selAsk = (sbyte)(~app.selAsk & 1);
             }
         }
         else
@@ -202,17 +202,17 @@ public partial class gameSystem
             int key_on_area;
             int sel_col;
             int col_diff;
-            if (app.selSubMnu == 1 && (int)app.selEqu == 0)
+            if (app.selSubMnu == 1 && app.selEqu == 0)
             {
                 if ((app.joy & 4503599627370496L) != 0L && drag_button_stat_chk(1) == 0)
                 {
                     // Keeps the cursor on the same page row while the analog stick scrolls.
                     // Example: cursor 7 with page start 5 is row 2; if the start moves to 8, the
                     // cursor becomes 10.
-                    num = (int)(app.itemIdx - app.itemIdxSta);
-                    analog_item_start_idx_move(app, 2, 168, 309, 96, 0, unchecked((int)app.have_item_list_max), 5, 1, ref app.itemIdxSta);
-                    app.itemIdx = unchecked((short)((int)app.itemIdxSta + num));
-                    drag_button_idx_chk(1, unchecked((int)app.itemIdxSta));
+                    num = app.itemIdx - app.itemIdxSta;
+                    analog_item_start_idx_move(app, 2, 168, 309, 96, 0, app.have_item_list_max, 5, 1, ref app.itemIdxSta);
+                    app.itemIdx = (short)(app.itemIdxSta + num);
+                    drag_button_idx_chk(1, app.itemIdxSta);
                 }
                 else
                 {
@@ -234,7 +234,7 @@ public partial class gameSystem
                             if (num >= 0)
                             {
                                 key_act = 1;
-                                app.menu_csr = unchecked((short)num);
+                                app.menu_csr = (short)num;
                                 app.menu_idx_start = 0;
                                 app.selSubPos = 1;
                                 app.itemIdx = 0;
@@ -242,16 +242,16 @@ public partial class gameSystem
                                 // Keeps the chosen entry on the visible 5-row page. Example:
                                 // mnuMax 8 and cursor 6 give start 6, clamped to 8 - 5 = 3, which
                                 // shows 3..7.
-                                if ((int)app.menu_csr >= (int)app.menu_idx_start + 5)
+                                if (app.menu_csr >= app.menu_idx_start + 5)
                                 {
                                     app.menu_idx_start = app.menu_csr;
-                                    if ((int)app.menu_idx_start + 5 >= (int)app.mnuMax)
+                                    if (app.menu_idx_start + 5 >= app.mnuMax)
                                     {
-                                        app.menu_idx_start = unchecked((short)((int)app.mnuMax - 5));
+                                        app.menu_idx_start = (short)(app.mnuMax - 5);
                                     }
                                 }
                             }
-                            else if ((int)app.mnuMax > 0)
+                            else if (app.mnuMax > 0)
                             {
                                 key_act = 4;
                             }
@@ -261,7 +261,7 @@ public partial class gameSystem
                             }
                         }
                     }
-                    else if ((int)app.selCurSubPos != 0 && (app.joyTrg & 1024L) != 0L)
+                    else if (app.selCurSubPos != 0 && (app.joyTrg & 1024L) != 0L)
                     {
                         key_act = 4;
                         app.selCurSubPos = 0;
@@ -269,11 +269,11 @@ public partial class gameSystem
                     if (key_act == 1 || key_act == 4)
                     {
                         snd_req_sub(app, 24, 1);
-                        if ((int)app.mnuMax > 0)
+                        if (app.mnuMax > 0)
                         {
-                            app.jewel_sel_no = unchecked((short)((int)(app.shop_item_list[(int)app.menu_csr] >> 6) & 127));
-                            app.jewel_sel_pos = unchecked((short)((int)app.shop_item_list[(int)app.menu_csr] & 63));
-                            this.jewel_type_area_set(app, app.jewel_sel_no, unchecked((int)((short)((app.shop_item_list[(int)app.menu_csr] >> (int)gameSystem.KEY_DIR_SC_DN & 7) - 1))));
+                            app.jewel_sel_no = (short)((app.shop_item_list[app.menu_csr] >> 6) & 127);
+                            app.jewel_sel_pos = (short)(app.shop_item_list[app.menu_csr] & 63);
+                            this.jewel_type_area_set(app, app.jewel_sel_no, (short)((app.shop_item_list[app.menu_csr] >> gameSystem.KEY_DIR_SC_DN & 7) - 1));
                             app.sftKeyChg2 = 0;
                             app.genCnt = 0;
                             app.selOpt = 0;
@@ -285,18 +285,18 @@ public partial class gameSystem
                                 app.selOptSta = 1;
                             }
                             app.selEqu = 3;
-                            if ((int)app.selOptSta != 0)
+                            if (app.selOptSta != 0)
                             {
                                 app.selEqu = 2;
                                 app.selOptSta = 0;
                                 // The jewel being moved is lifted off the board first, so its own
                                 // cells do not count against chk_jewel_set_area at the new spot.
                                 // set_jewel puts it back when the move is confirmed.
-                                this.del_jewel(app, chr_id, unchecked((sbyte)((int)app.jewel_sel_pos)), app.jewel_sel_no);
+                                this.del_jewel(app, chr_id, (sbyte)app.jewel_sel_pos, app.jewel_sel_no);
                             }
                             app.genFlg = -1;
                             app.list_camera_cancel = 0;
-                            drag_button_init(1, 1, 358, 85, unchecked((int)app.mnuMax), 5, 1, unchecked((int)app.menu_idx_start));
+                            drag_button_init(1, 1, 358, 85, app.mnuMax, 5, 1, app.menu_idx_start);
                             // Opening the set list from the unset list leaves the unset-list
                             // cursor at the top.
                             if (key_act == 4)
@@ -325,14 +325,14 @@ public partial class gameSystem
                         app.selCurPos = 0;
                         // Left and right move focus between the list and its tab, and reset the
                         // button cursor.
-                        app.selCurSubPos = unchecked((short)((int)~app.selCurSubPos & 1));
+                        app.selCurSubPos = (short)(~app.selCurSubPos & 1);
                     }
                     else if (key_act != 5 && key_act != 4)
                     {
                         app.itemIdx = item_list_ctrl_sub(app, app.itemIdx, app.itemIdxSta, 0, 5, 0, 1);
                         if ((app.joyTrg & 1024L) != 0L)
                         {
-                            if ((int)app.have_item_list_max > 0)
+                            if (app.have_item_list_max > 0)
                             {
                                 snd_req_sub(app, 24, 1);
                                 // Equip limit: item_dat_tbl[..][2] is the limit kind, and 0 means
@@ -340,12 +340,12 @@ public partial class gameSystem
                                 // this member. Kind 3 takes its count from chk_jewel_all instead
                                 // and allows only one in the whole party. The size checks run only
                                 // after the limit passes.
-                                num7 = this.chk_jewel_set(app, chr_id, jewel_idx_get(unchecked((int)app.have_item_list[(int)app.itemIdx])), 1);
-                                num3 = this.jewel_size_chk(app, chr_id, jewel_idx_get(unchecked((int)app.have_item_list[(int)app.itemIdx])));
-                                num2 = unchecked((int)this.item_dat_tbl[jewel_idx_get(unchecked((int)app.have_item_list[(int)app.itemIdx]))][2]);
+                                num7 = this.chk_jewel_set(app, chr_id, jewel_idx_get(app.have_item_list[app.itemIdx]), 1);
+                                num3 = this.jewel_size_chk(app, chr_id, jewel_idx_get(app.have_item_list[app.itemIdx]));
+                                num2 = this.item_dat_tbl[jewel_idx_get(app.have_item_list[app.itemIdx])][2];
                                 if (num2 == 3)
                                 {
-                                    num7 = this.chk_jewel_all(app, jewel_idx_get(unchecked((int)app.have_item_list[(int)app.itemIdx])));
+                                    num7 = this.chk_jewel_all(app, jewel_idx_get(app.have_item_list[app.itemIdx]));
                                 }
                                 if (num7 != 0 && num2 != 0 && (num2 <= num7 || (num2 == 3 && num7 >= 1)))
                                 {
@@ -387,7 +387,7 @@ public partial class gameSystem
                                     // jewel_set_chk gives a mask of usable rotations, and the
                                     // lowest set bit picks the starting rotation. A zero mask
                                     // shows the same too-large message as jewel_size_chk.
-                                    num3 = this.jewel_set_chk(app, unchecked((int)app.have_item_list[(int)app.itemIdx]));
+                                    num3 = this.jewel_set_chk(app, app.have_item_list[app.itemIdx]);
                                     if (num3 != 0)
                                     {
                                         num = 0;
@@ -399,7 +399,7 @@ public partial class gameSystem
                                             }
                                             num++;
                                         }
-                                        app.jewel_sel_no = unchecked((short)((int)app.have_item_list[(int)app.itemIdx]));
+                                        app.jewel_sel_no = (short)((int)app.have_item_list[app.itemIdx]);
                                         app.jewel_sel_pos = 0;
                                         this.jewel_type_area_set(app, app.jewel_sel_no, num);
                                         app.sftKeyChg2 = 0;
@@ -409,7 +409,7 @@ public partial class gameSystem
                                         app.selEqu = 1;
                                         app.genFlg = -1;
                                         app.list_camera_cancel = 0;
-                                        drag_button_init(1, 1, 358, 85, unchecked((int)app.mnuMax), 5, 1, unchecked((int)app.menu_idx_start));
+                                        drag_button_init(1, 1, 358, 85, app.mnuMax, 5, 1, app.menu_idx_start);
                                     }
                                     else
                                     {
@@ -426,24 +426,24 @@ public partial class gameSystem
                                 }
                             }
                         }
-                        else if ((int)app.selCurSubPos == 0)
+                        else if (app.selCurSubPos == 0)
                         {
-                            jewel_csr_ctrl(app, 5, unchecked((int)app.have_item_list_max), 1);
-                            drag_button_idx_chk(1, unchecked((int)app.itemIdxSta));
+                            jewel_csr_ctrl(app, 5, app.have_item_list_max, 1);
+                            drag_button_idx_chk(1, app.itemIdxSta);
                         }
                     }
                 }
             }
             else if (app.selEqu == 1 || app.selEqu == 2)
             {
-                num3 = unchecked((int)(app.jewel_type_sizex - 1));
-                num2 = unchecked((int)(app.jewel_type_sizey - 1));
-                sel_col = unchecked((int)app.jewel_sel_pos % 5);
-                sel_row = unchecked((int)app.jewel_sel_pos / 5);
+                num3 = app.jewel_type_sizex - 1;
+                num2 = app.jewel_type_sizey - 1;
+                sel_col = app.jewel_sel_pos % 5;
+                sel_row = app.jewel_sel_pos / 5;
                 drag_ret = drag_ctrl(2, out add_x, out add_y, out key_on_area, out tap_x, out tap_y, false, 7, 6);
                 if (drag_ret != 18 && tap_x != -1)
                 {
-                    grab_cell = unchecked((int)app.jewel_sel_pos + (int)app.jewel_drag_pos_ofs);
+                    grab_cell = app.jewel_sel_pos + app.jewel_drag_pos_ofs;
                     // Touch x minus a 30 px margin, clamped to 0..349 and split into 70 px cells,
                     // so 350/70 = 5 cells per axis. Example: a touch at (180, 110) gives column
                     // 150/70 = 2, row 80/70 = 1, cell 1*5+2 = 7.
@@ -472,7 +472,7 @@ public partial class gameSystem
                     // (jewel_sel_pos + jewel_drag_pos_ofs) is applied one cell at a time, rows
                     // first, then columns. The jewel follows the finger and stops at the board
                     // edge.
-                    if ((int)app.jewel_drag_flg != 0)
+                    if (app.jewel_drag_flg != 0)
                     {
                         touch_col = touch_cell % 5;
                         touch_row = touch_cell / 5;
@@ -487,12 +487,12 @@ public partial class gameSystem
                         num11 = 0;
                         // A delta that would push the jewel's box past the board on an axis is
                         // dropped whole, not applied in part.
-                        if (sel_col + col_diff < 0 || sel_col + num3 + col_diff >= unchecked((int)app.hurts_size_x))
+                        if (sel_col + col_diff < 0 || sel_col + num3 + col_diff >= app.hurts_size_x)
                         {
                             col_diff = 0;
                             num = 1;
                         }
-                        if (sel_row + row_diff < 0 || sel_row + num2 + row_diff >= unchecked((int)app.hurts_size_y))
+                        if (sel_row + row_diff < 0 || sel_row + num2 + row_diff >= app.hurts_size_y)
                         {
                             row_diff = 0;
                             num11 = 1;
@@ -513,7 +513,7 @@ public partial class gameSystem
                             }
                             else if (row_diff > 0)
                             {
-                                if (sel_row + num2 < unchecked((int)app.hurts_size_y - 1))
+                                if (sel_row + num2 < app.hurts_size_y - 1)
                                 {
                                     app.jewel_sel_pos += unchecked((short)5);
                                 }
@@ -523,7 +523,7 @@ public partial class gameSystem
                                 }
                                 row_diff -= 1;
                             }
-                            sel_row = unchecked((int)app.jewel_sel_pos / 5);
+                            sel_row = app.jewel_sel_pos / 5;
                         }
                         while (num11 == 0 && col_diff != 0)
                         {
@@ -541,7 +541,7 @@ public partial class gameSystem
                             }
                             else if (col_diff > 0)
                             {
-                                if (sel_col + num3 < unchecked((int)app.hurts_size_x - 1))
+                                if (sel_col + num3 < app.hurts_size_x - 1)
                                 {
                                     app.jewel_sel_pos += unchecked((short)1);
                                 }
@@ -551,7 +551,7 @@ public partial class gameSystem
                                 }
                                 col_diff--;
                             }
-                            sel_col = unchecked((int)app.jewel_sel_pos % 5);
+                            sel_col = app.jewel_sel_pos % 5;
                         }
                         // When a step was refused, the grab offset is taken again from the cell
                         // now under the finger, so the next frame's delta starts from where the
@@ -559,15 +559,15 @@ public partial class gameSystem
                         if (num != 0 || num11 != 0)
                         {
                             num = 0;
-                            while (num < unchecked((int)app.jewel_type_sizey))
+                            while (num < app.jewel_type_sizey)
                             {
                                 num11 = 0;
-                                while (num11 < unchecked((int)app.jewel_type_sizex))
+                                while (num11 < app.jewel_type_sizex)
                                 {
-                                    if (unchecked((int)app.jewel_sel_pos) + num * 5 + num11 == touch_cell)
+                                    if (app.jewel_sel_pos + num * 5 + num11 == touch_cell)
                                     {
-                                        app.jewel_drag_pos_ofs = unchecked((short)(num * 5 + num11));
-                                        num = unchecked((int)app.jewel_type_sizey);
+                                        app.jewel_drag_pos_ofs = (short)(num * 5 + num11);
+                                        num = app.jewel_type_sizey;
                                         break;
                                     }
                                     num11++;
@@ -587,22 +587,22 @@ public partial class gameSystem
                         // to the box's top-left corner; -1 means the touch missed.
                         app.jewel_drag_pos_ofs = -1;
                         num = 0;
-                        while (num < unchecked((int)app.jewel_type_sizey))
+                        while (num < app.jewel_type_sizey)
                         {
                             num11 = 0;
-                            while (num11 < unchecked((int)app.jewel_type_sizex))
+                            while (num11 < app.jewel_type_sizex)
                             {
-                                if (unchecked((int)app.jewel_sel_pos) + num * 5 + num11 == touch_cell)
+                                if (app.jewel_sel_pos + num * 5 + num11 == touch_cell)
                                 {
-                                    app.jewel_drag_pos_ofs = unchecked((short)(num * 5 + num11));
-                                    num = unchecked((int)app.jewel_type_sizey);
+                                    app.jewel_drag_pos_ofs = (short)(num * 5 + num11);
+                                    num = app.jewel_type_sizey;
                                     break;
                                 }
                                 num11++;
                             }
                             num++;
                         }
-                        if ((int)app.jewel_drag_pos_ofs >= 0)
+                        if (app.jewel_drag_pos_ofs >= 0)
                         {
                             app.jewel_drag_flg = 1;
                         }
@@ -636,15 +636,15 @@ public partial class gameSystem
                         touch_cell = num15 / 70 * 5 + num16 / 70;
                         key_act = 0;
                         num = 0;
-                        while (num < unchecked((int)app.jewel_type_sizey))
+                        while (num < app.jewel_type_sizey)
                         {
                             num11 = 0;
-                            while (num11 < unchecked((int)app.jewel_type_sizex))
+                            while (num11 < app.jewel_type_sizex)
                             {
-                                if (unchecked((int)app.jewel_sel_pos) + num * 5 + num11 == touch_cell)
+                                if (app.jewel_sel_pos + num * 5 + num11 == touch_cell)
                                 {
                                     key_act = 1;
-                                    num = unchecked((int)app.jewel_type_sizey);
+                                    num = app.jewel_type_sizey;
                                     break;
                                 }
                                 num11++;
@@ -664,27 +664,27 @@ public partial class gameSystem
                         // jewel.
                         if ((app.joyTrg & 1024L) != 0L && app.selGrp >= 1)
                         {
-                            num7 = unchecked((int)(app.selCurPos + 1));
+                            num7 = app.selCurPos + 1;
                         }
                         // Placement is tried only on a touch release or on confirm with the cursor
                         // on the board. An illegal spot leaves the mode as it is and plays no
                         // sound.
-                        if (drag_ret == 18 || (int)app.selGrp == 0)
+                        if (drag_ret == 18 || app.selGrp == 0)
                         {
-                            if (this.chk_jewel_set_area(app, chr_id, unchecked((int)app.jewel_sel_pos)) != 0)
+                            if (this.chk_jewel_set_area(app, chr_id, app.jewel_sel_pos) != 0)
                             {
                                 snd_req_sub(app, 24, 1);
-                                if ((int)app.selEqu == 1)
+                                if (app.selEqu == 1)
                                 {
-                                    this.set_jewel(app, chr_id, unchecked((int)app.jewel_sel_pos), unchecked((int)app.jewel_sel_no));
+                                    this.set_jewel(app, chr_id, app.jewel_sel_pos, app.jewel_sel_no);
                                     // Packs the fields in the layout read back elsewhere. A
                                     // rotation field of 4 sets the top bit and makes the short
                                     // negative; it still decodes because every field is masked
                                     // after its shift. The entry goes at index mnuMax before the
                                     // increment, so the count then covers it.
-                                    app.shop_item_list[(int)app.mnuMax] = unchecked((short)((int)app.jewel_type_rotate << (int)gameSystem.KEY_DIR_SC_DN | (int)app.jewel_sel_no << 6 | (int)app.jewel_sel_pos));
+                                    app.shop_item_list[app.mnuMax] = (short)(app.jewel_type_rotate << gameSystem.KEY_DIR_SC_DN | app.jewel_sel_no << 6 | (int)app.jewel_sel_pos);
                                     app.mnuMax++;
-                                    this.item_chk(app, jewel_idx_get(unchecked((int)app.jewel_sel_no)), 0);
+                                    this.item_chk(app, jewel_idx_get(app.jewel_sel_no), 0);
                                     jewel_list_reset(app);
                                     app.selEqu = 0;
                                     app.selSys = 0;
@@ -695,7 +695,7 @@ public partial class gameSystem
                                     // the first 11 entries are saved.
                                     while (num < 11)
                                     {
-                                        if (num < unchecked((int)app.mnuMax))
+                                        if (num < app.mnuMax)
                                         {
                                             app.scr_hensu[this.jewel_equ_idx_tbl[chr_id] + num] = app.shop_item_list[num];
                                         }
@@ -705,20 +705,20 @@ public partial class gameSystem
                                         }
                                         num++;
                                     }
-                                    this.jewel_efe_set(app, chr_id, unchecked((int)app.jewel_sel_no), 0);
+                                    this.jewel_efe_set(app, chr_id, app.jewel_sel_no, 0);
                                     app.genCnt = 0;
-                                    drag_button_init(1, 1, 358, 85, unchecked((int)app.have_item_list_max), 5, 1, unchecked((int)app.itemIdxSta));
+                                    drag_button_init(1, 1, 358, 85, app.have_item_list_max, 5, 1, app.itemIdxSta);
                                 }
                                 else
                                 {
                                     // When moving, the entry is overwritten in place at menu_csr,
                                     // so list order and mnuMax stay unchanged.
-                                    this.set_jewel(app, chr_id, unchecked((int)app.jewel_sel_pos), unchecked((int)app.jewel_sel_no));
-                                    app.shop_item_list[(int)app.menu_csr] = unchecked((short)((int)app.jewel_type_rotate << (int)gameSystem.KEY_DIR_SC_DN | (int)app.jewel_sel_no << 6 | (int)app.jewel_sel_pos));
+                                    this.set_jewel(app, chr_id, app.jewel_sel_pos, app.jewel_sel_no);
+                                    app.shop_item_list[app.menu_csr] = (short)(app.jewel_type_rotate << gameSystem.KEY_DIR_SC_DN | app.jewel_sel_no << 6 | (int)app.jewel_sel_pos);
                                     num = 0;
                                     while (num < 11)
                                     {
-                                        if (num < unchecked((int)app.mnuMax))
+                                        if (num < app.mnuMax)
                                         {
                                             app.scr_hensu[this.jewel_equ_idx_tbl[chr_id] + num] = app.shop_item_list[num];
                                         }
@@ -735,7 +735,7 @@ public partial class gameSystem
                             }
                         }
                     }
-                    else if ((int)app.selGrp == 0)
+                    else if (app.selGrp == 0)
                     {
                         if ((app.joyCnt & 1L) != 0L)
                         {
@@ -755,7 +755,7 @@ public partial class gameSystem
                         else if ((app.joyCnt & 8L) != 0L)
                         {
                             snd_req_sub(app, 23, 1);
-                            if (sel_row + num2 < unchecked((int)app.hurts_size_y - 1))
+                            if (sel_row + num2 < app.hurts_size_y - 1)
                             {
                                 app.jewel_sel_pos += unchecked((short)5);
                             }
@@ -776,7 +776,7 @@ public partial class gameSystem
                         else if ((app.joyCnt & 64L) != 0L)
                         {
                             snd_req_sub(app, 23, 1);
-                            if (sel_col + num3 < unchecked((int)app.hurts_size_x - 1))
+                            if (sel_col + num3 < app.hurts_size_x - 1)
                             {
                                 app.jewel_sel_pos += unchecked((short)1);
                             }
@@ -791,16 +791,16 @@ public partial class gameSystem
                     {
                         snd_req_sub(app, 23, 1);
                         app.selCurPos -= unchecked((short)1);
-                        if ((int)app.selCurPos < 0)
+                        if (app.selCurPos < 0)
                         {
-                            app.selCurPos = unchecked((short)((int)app.jewel_sub_button_max - 1));
+                            app.selCurPos = (short)(app.jewel_sub_button_max - 1);
                         }
                     }
                     else if ((app.joyCnt & 128L) != 0L)
                     {
                         snd_req_sub(app, 23, 1);
                         app.selCurPos += unchecked((short)1);
-                        if ((int)app.selCurPos >= unchecked((int)app.jewel_sub_button_max))
+                        if (app.selCurPos >= app.jewel_sub_button_max)
                         {
                             app.selCurPos = 0;
                         }
@@ -811,9 +811,9 @@ public partial class gameSystem
                     // is.
                     if ((app.joyTrg & 16384L) != 0L || num7 == 1)
                     {
-                        num11 = unchecked((int)(app.jewel_type_rotate - 1));
+                        num11 = app.jewel_type_rotate - 1;
                         num11 = (num11 + 1 & 3);
-                        num = this.jewel_set_chk(app, unchecked((int)app.jewel_sel_no));
+                        num = this.jewel_set_chk(app, app.jewel_sel_no);
                         num15 = num11;
                         num16 = 0;
                         while (num16 < 4)
@@ -836,29 +836,29 @@ public partial class gameSystem
                             // new height 3 gives 3 + 3 - 5 = 1 row up.
                             num3 = app.jewel_type_sizex - 1;
                             num2 = app.jewel_type_sizey - 1;
-                            if (sel_col + num3 >= unchecked((int)app.hurts_size_x))
+                            if (sel_col + num3 >= app.hurts_size_x)
                             {
-                                app.jewel_sel_pos -= unchecked((short)(((int)app.jewel_sel_pos + num3 + 1) % unchecked((int)app.hurts_size_x)));
+                                app.jewel_sel_pos -= (short)((app.jewel_sel_pos + num3 + 1) % app.hurts_size_x);
                             }
-                            if (sel_row + num2 >= unchecked((int)app.hurts_size_y))
+                            if (sel_row + num2 >= app.hurts_size_y)
                             {
-                                app.jewel_sel_pos -= unchecked((short)((((int)app.jewel_sel_pos + num2 * 5) / 5 + 1 - unchecked((int)app.hurts_size_y)) * 5));
+                                app.jewel_sel_pos -= (short)(((app.jewel_sel_pos + num2 * 5) / 5 + 1 - app.hurts_size_y) * 5);
                             }
                         }
                     }
-                    else if ((int)app.selEqu == 2 && ((app.joyTrg & 32768L) != 0L || num7 == 2))
+                    else if (app.selEqu == 2 && ((app.joyTrg & 32768L) != 0L || num7 == 2))
                     {
                         snd_req_sub(app, 24, 1);
                         app.selGrp = 0;
                         // The removed entry is marked -1 before jewel_soubi_list_set rebuilds the
                         // list, and the saved slots are rewritten from the rebuilt list. The
                         // effect and item calls take flag 1 here and 0 on placement.
-                        app.shop_item_list[(int)app.menu_csr] = -1;
+                        app.shop_item_list[app.menu_csr] = -1;
                         this.jewel_soubi_list_set(app, chr_id, 1);
                         num = 0;
                         while (num < 11)
                         {
-                            if (num < unchecked((int)app.mnuMax))
+                            if (num < app.mnuMax)
                             {
                                 app.scr_hensu[this.jewel_equ_idx_tbl[chr_id] + num] = app.shop_item_list[num];
                             }
@@ -868,12 +868,12 @@ public partial class gameSystem
                             }
                             num++;
                         }
-                        this.jewel_efe_set(app, chr_id, unchecked((int)app.jewel_sel_no), 1);
-                        this.item_chk(app, jewel_idx_get(unchecked((int)app.jewel_sel_no)), 1);
+                        this.jewel_efe_set(app, chr_id, app.jewel_sel_no, 1);
+                        this.item_chk(app, jewel_idx_get(app.jewel_sel_no), 1);
                         jewel_list_reset(app);
                         // With no set jewels left, the set list has nothing to show, so control
                         // returns to the unset list.
-                        if ((int)app.mnuMax <= 0)
+                        if (app.mnuMax <= 0)
                         {
                             app.genCnt = 0;
                             app.selSys = 0;
@@ -881,15 +881,15 @@ public partial class gameSystem
                             app.selEqu = 0;
                             app.genFlg = unchecked((sbyte)1);
                             app.list_camera_cancel = 0;
-                            drag_button_init(1, 1, 358, 85, unchecked((int)app.have_item_list_max), 5, 1, unchecked((int)app.itemIdxSta));
+                            drag_button_init(1, 1, 358, 85, app.have_item_list_max, 5, 1, app.itemIdxSta);
                         }
                         else
                         {
-                            app.jewel_sel_no = unchecked((short)((int)(app.shop_item_list[(int)app.menu_csr] >> 6) & 127));
-                            app.jewel_sel_pos = unchecked((byte)((int)app.shop_item_list[(int)app.menu_csr] & 63));
-                            this.jewel_type_area_set(app, app.jewel_sel_no, unchecked((int)((short)((app.shop_item_list[(int)app.menu_csr] >> (int)gameSystem.KEY_DIR_SC_DN & 7) - 1))));
+                            app.jewel_sel_no = (short)((app.shop_item_list[app.menu_csr] >> 6) & 127);
+                            app.jewel_sel_pos = (byte)(app.shop_item_list[app.menu_csr] & 63);
+                            this.jewel_type_area_set(app, app.jewel_sel_no, (short)((app.shop_item_list[app.menu_csr] >> gameSystem.KEY_DIR_SC_DN & 7) - 1));
                             app.selEqu = 3;
-                            drag_button_init(1, 1, 358, 85, unchecked((int)app.mnuMax), 5, 1, unchecked((int)app.menu_idx_start));
+                            drag_button_init(1, 1, 358, 85, app.mnuMax, 5, 1, app.menu_idx_start);
                         }
                     }
                 }
@@ -901,33 +901,33 @@ public partial class gameSystem
                     // The shared list helpers work on itemIdx and itemIdxSta. The set-list cursor
                     // and page start are swapped into them, and the unset-list values are put back
                     // afterwards, so each list keeps its own position.
-                    num2 = unchecked((int)app.menu_csr);
-                    num = unchecked((int)app.itemIdx);
-                    num3 = unchecked((int)app.itemIdxSta);
+                    num2 = app.menu_csr;
+                    num = app.itemIdx;
+                    num3 = app.itemIdxSta;
                     app.itemIdx = app.menu_csr;
                     app.itemIdxSta = app.menu_idx_start;
-                    sel_row = unchecked((int)(app.itemIdx - app.itemIdxSta));
-                    analog_item_start_idx_move(app, 2, 168, 309, 96, 0, unchecked((int)app.mnuMax), 5, 1, ref app.itemIdxSta);
-                    app.itemIdx = unchecked((short)((int)app.itemIdxSta + sel_row));
-                    drag_button_idx_chk(1, unchecked((int)app.itemIdxSta));
+                    sel_row = app.itemIdx - app.itemIdxSta;
+                    analog_item_start_idx_move(app, 2, 168, 309, 96, 0, app.mnuMax, 5, 1, ref app.itemIdxSta);
+                    app.itemIdx = (short)(app.itemIdxSta + sel_row);
+                    drag_button_idx_chk(1, app.itemIdxSta);
                     app.menu_csr = app.itemIdx;
                     app.menu_idx_start = app.itemIdxSta;
-                    app.itemIdx = unchecked((short)num);
-                    app.itemIdxSta = unchecked((short)num3);
+                    app.itemIdx = (short)num;
+                    app.itemIdxSta = (short)num3;
                     // Whenever menu_csr changes, the board selection is reloaded from the entry so
                     // the highlight follows the cursor.
-                    if ((int)app.menu_csr != num2)
+                    if (app.menu_csr != num2)
                     {
-                        app.jewel_sel_no = unchecked((short)((int)(app.shop_item_list[(int)app.menu_csr] >> 6) & 127));
-                        app.jewel_sel_pos = unchecked((byte)((int)app.shop_item_list[(int)app.menu_csr] & 63));
-                        this.jewel_type_area_set(app, app.jewel_sel_no, unchecked((int)((short)((app.shop_item_list[(int)app.menu_csr] >> (int)gameSystem.KEY_DIR_SC_DN & 7) - 1))));
+                        app.jewel_sel_no = (short)((app.shop_item_list[app.menu_csr] >> 6) & 127);
+                        app.jewel_sel_pos = (byte)(app.shop_item_list[app.menu_csr] & 63);
+                        this.jewel_type_area_set(app, app.jewel_sel_no, (short)((app.shop_item_list[app.menu_csr] >> gameSystem.KEY_DIR_SC_DN & 7) - 1));
                     }
                 }
                 else
                 {
                     // Confirm while focus is on the tab (selCurSubPos nonzero) switches lists
                     // instead of picking a jewel.
-                    if ((int)app.selCurSubPos != 0 && (app.joyTrg & 1024L) != 0L)
+                    if (app.selCurSubPos != 0 && (app.joyTrg & 1024L) != 0L)
                     {
                         num7 = 1;
                         app.selCurSubPos = 0;
@@ -937,14 +937,14 @@ public partial class gameSystem
                         if ((app.joyCnt & 192L) != 0L)
                         {
                             snd_req_sub(app, 23, 1);
-                            app.selCurSubPos = unchecked((short)((int)~app.selCurSubPos & 1));
+                            app.selCurSubPos = (short)(~app.selCurSubPos & 1);
                             app.selCurPos = 0;
                         }
                     }
                     else if ((app.joyTrg & 16384L) != 0L || num7 == 1)
                     {
                         snd_req_sub(app, 24, 1);
-                        if ((int)app.have_item_list_max != 0)
+                        if (app.have_item_list_max != 0)
                         {
                             app.genCnt = 0;
                             app.selSys = 0;
@@ -955,8 +955,8 @@ public partial class gameSystem
                             app.selSubPos = unchecked((short)0);
                             app.itemIdx = 0;
                             app.itemIdxSta = 0;
-                            drag_button_init(1, 1, 358, 85, unchecked((int)app.have_item_list_max), 5, 1, unchecked((int)app.itemIdxSta));
-                            drag_button_idx_chk(1, unchecked((int)app.itemIdxSta));
+                            drag_button_init(1, 1, 358, 85, app.have_item_list_max, 5, 1, app.itemIdxSta);
+                            drag_button_idx_chk(1, app.itemIdxSta);
                         }
                         else
                         {
@@ -974,50 +974,50 @@ public partial class gameSystem
                     else if ((app.joyTrg & 2199023190016L) != 0L)
                     {
                         num = get_sc_key_idx(app.joyTrg & 2199023190016L) - 2;
-                        num2 = unchecked((int)app.menu_csr);
+                        num2 = app.menu_csr;
                         num = this.get_idx_equ_jewel(app, chr_id, num);
                         if (num >= 0)
                         {
                             key_act = 1;
-                            app.menu_csr = unchecked((short)num);
+                            app.menu_csr = (short)num;
                             app.menu_idx_start = 0;
-                            if ((int)app.menu_csr >= (int)app.menu_idx_start + 5)
+                            if (app.menu_csr >= app.menu_idx_start + 5)
                             {
                                 app.menu_idx_start = app.menu_csr;
-                                if ((int)app.menu_idx_start + 5 >= (int)app.mnuMax)
+                                if (app.menu_idx_start + 5 >= app.mnuMax)
                                 {
-                                    app.menu_idx_start = unchecked((short)((int)app.mnuMax - 5));
+                                    app.menu_idx_start = (short)(app.mnuMax - 5);
                                 }
                             }
-                            if ((int)app.menu_csr != num2)
+                            if (app.menu_csr != num2)
                             {
-                                app.jewel_sel_no = unchecked((short)((int)(app.shop_item_list[(int)app.menu_csr] >> 6) & 127));
-                                app.jewel_sel_pos = unchecked((byte)((int)app.shop_item_list[(int)app.menu_csr] & 63));
-                                this.jewel_type_area_set(app, app.jewel_sel_no, unchecked((int)((short)((app.shop_item_list[(int)app.menu_csr] >> (int)gameSystem.KEY_DIR_SC_DN & 7) - 1))));
+                                app.jewel_sel_no = (short)((app.shop_item_list[app.menu_csr] >> 6) & 127);
+                                app.jewel_sel_pos = (byte)(app.shop_item_list[app.menu_csr] & 63);
+                                this.jewel_type_area_set(app, app.jewel_sel_no, (short)((app.shop_item_list[app.menu_csr] >> gameSystem.KEY_DIR_SC_DN & 7) - 1));
                             }
-                            drag_button_init(1, 1, 358, 85, unchecked((int)app.mnuMax), 5, 1, unchecked((int)app.menu_idx_start));
-                            drag_button_idx_chk(1, unchecked((int)app.menu_idx_start));
+                            drag_button_init(1, 1, 358, 85, app.mnuMax, 5, 1, app.menu_idx_start);
+                            drag_button_idx_chk(1, app.menu_idx_start);
                         }
                     }
-                    if (num7 == 0 && (int)app.mnuMax != 0)
+                    if (num7 == 0 && app.mnuMax != 0)
                     {
                         if (key_act == 0)
                         {
-                            num2 = unchecked((int)app.menu_csr);
-                            num = unchecked((int)app.itemIdx);
-                            num3 = unchecked((int)app.itemIdxSta);
+                            num2 = app.menu_csr;
+                            num = app.itemIdx;
+                            num3 = app.itemIdxSta;
                             app.itemIdx = app.menu_csr;
                             app.itemIdxSta = app.menu_idx_start;
                             app.itemIdx = item_list_ctrl_sub(app, app.itemIdx, app.itemIdxSta, 2, 5, 0, 1);
                             app.menu_csr = app.itemIdx;
                             app.menu_idx_start = app.itemIdxSta;
-                            app.itemIdx = unchecked((short)num);
-                            app.itemIdxSta = unchecked((short)num3);
-                            if ((int)app.menu_csr != num2)
+                            app.itemIdx = (short)num;
+                            app.itemIdxSta = (short)num3;
+                            if (app.menu_csr != num2)
                             {
-                                app.jewel_sel_no = unchecked((short)((int)(app.shop_item_list[(int)app.menu_csr] >> 6) & 127));
-                                app.jewel_sel_pos = unchecked((byte)((int)app.shop_item_list[(int)app.menu_csr] & 63));
-                                this.jewel_type_area_set(app, app.jewel_sel_no, unchecked((int)((short)((app.shop_item_list[(int)app.menu_csr] >> (int)gameSystem.KEY_DIR_SC_DN & 7) - 1))));
+                                app.jewel_sel_no = (short)((app.shop_item_list[app.menu_csr] >> 6) & 127);
+                                app.jewel_sel_pos = (byte)(app.shop_item_list[app.menu_csr] & 63);
+                                this.jewel_type_area_set(app, app.jewel_sel_no, (short)((app.shop_item_list[app.menu_csr] >> gameSystem.KEY_DIR_SC_DN & 7) - 1));
                             }
                         }
                         // Picking a set jewel lifts it off the board at once and enters the moving
@@ -1026,19 +1026,19 @@ public partial class gameSystem
                         {
                             snd_req_sub(app, 24, 1);
                             app.selEqu = 2;
-                            this.del_jewel(app, chr_id, unchecked((sbyte)((int)app.jewel_sel_pos)), app.jewel_sel_no);
+                            this.del_jewel(app, chr_id, (sbyte)app.jewel_sel_pos, app.jewel_sel_no);
                         }
                         else if (app.selEqu == 3)
                         {
-                            num2 = unchecked((int)app.menu_csr);
-                            jewel_csr_ctrl(app, 5, unchecked((int)app.mnuMax), 0);
-                            if (num2 != unchecked((int)app.menu_csr))
+                            num2 = app.menu_csr;
+                            jewel_csr_ctrl(app, 5, app.mnuMax, 0);
+                            if (num2 != app.menu_csr)
                             {
-                                app.jewel_sel_no = unchecked((short)((int)(app.shop_item_list[(int)app.menu_csr] >> 6) & 127));
-                                app.jewel_sel_pos = unchecked((byte)((int)app.shop_item_list[(int)app.menu_csr] & 63));
-                                this.jewel_type_area_set(app, app.jewel_sel_no, unchecked((int)((short)((app.shop_item_list[(int)app.menu_csr] >> (int)gameSystem.KEY_DIR_SC_DN & 7) - 1))));
+                                app.jewel_sel_no = (short)((app.shop_item_list[app.menu_csr] >> 6) & 127);
+                                app.jewel_sel_pos = (byte)(app.shop_item_list[app.menu_csr] & 63);
+                                this.jewel_type_area_set(app, app.jewel_sel_no, (short)((app.shop_item_list[app.menu_csr] >> gameSystem.KEY_DIR_SC_DN & 7) - 1));
                             }
-                            drag_button_idx_chk(1, unchecked((int)app.menu_idx_start));
+                            drag_button_idx_chk(1, app.menu_idx_start);
                         }
                     }
                 }
@@ -1050,7 +1050,7 @@ public partial class gameSystem
             // Shoulder buttons (9 back, 8 forward) are ignored during the remove-all confirmation
             // and while a jewel is being placed or moved. The direct member keys below are not
             // held back this way.
-            if (app.selSubMnu != 2 && (int)app.selEqu != 1 && (int)app.selEqu != 2)
+            if (app.selSubMnu != 2 && app.selEqu != 1 && app.selEqu != 2)
             {
                 if (Input_GetButtonDown(9))
                 {
@@ -1065,7 +1065,7 @@ public partial class gameSystem
             {
                 if (key_act != 0)
                 {
-                    num = unchecked((int)app.show_chr);
+                    num = app.show_chr;
                     if (key_act == 1)
                     {
                         // While cycling in the set-jewel list, members with no set jewels are
@@ -1075,22 +1075,22 @@ public partial class gameSystem
                             num--;
                             if (num < 0)
                             {
-                                num = unchecked((int)(app.player_max - 1));
+                                num = app.player_max - 1;
                             }
                         }
-                        while (app.selSubMnu == 1 && ((int)app.selEqu > 1 && this.get_equ_jewel_num(app, unchecked((int)app.scr_hensu[269 + num])) == 0));
+                        while (app.selSubMnu == 1 && (app.selEqu > 1 && this.get_equ_jewel_num(app, app.scr_hensu[269 + num]) == 0));
                     }
                     else if (key_act == 2)
                     {
                         do
                         {
                             num++;
-                            if (num >= unchecked((int)app.player_max))
+                            if (num >= app.player_max)
                             {
                                 num = 0;
                             }
                         }
-                        while (app.selSubMnu == 1 && ((int)app.selEqu > 1 && this.get_equ_jewel_num(app, unchecked((int)app.scr_hensu[269 + num])) == 0));
+                        while (app.selSubMnu == 1 && (app.selEqu > 1 && this.get_equ_jewel_num(app, app.scr_hensu[269 + num]) == 0));
                     }
                 }
                 else
@@ -1098,7 +1098,7 @@ public partial class gameSystem
                     // Subtracting 27 (KEY_DIR_13) from the key index gives the party slot.
                     num = get_sc_key_idx(app.joyTrg & 68169720922112L) - 27;
                 }
-                if ((int)app.show_chr != num)
+                if (app.show_chr != num)
                 {
                     int[] keep_idx = new int[2];
                     // Shoulder buttons play the cursor sound, direct keys the confirm sound.
@@ -1112,19 +1112,19 @@ public partial class gameSystem
                     }
                     // In the set list, or while moving a jewel, a member with no set jewels cannot
                     // be picked. A dialog shows instead and show_chr stays.
-                    if (app.selSubMnu == 0 || (int)app.selEqu <= 1 || this.get_equ_jewel_num(app, unchecked((int)app.scr_hensu[269 + num])) > 0)
+                    if (app.selSubMnu == 0 || app.selEqu <= 1 || this.get_equ_jewel_num(app, app.scr_hensu[269 + num]) > 0)
                     {
                         // The unset-list position is saved before jewel_list_set and restored
                         // below unless the set list is shown.
-                        keep_idx[0] = unchecked((int)app.itemIdx);
-                        keep_idx[1] = unchecked((int)app.itemIdxSta);
-                        app.show_chr = unchecked((sbyte)num);
-                        jewel_list_set(app, unchecked((int)app.scr_hensu[269 + (int)app.show_chr]));
+                        keep_idx[0] = app.itemIdx;
+                        keep_idx[1] = app.itemIdxSta;
+                        app.show_chr = (sbyte)num;
+                        jewel_list_set(app, app.scr_hensu[269 + app.show_chr]);
                         app.jewel_drag_flg = unchecked((byte)0);
                         num = 0;
                         // Board size comes from row 0 or 1 of hurts_type_size_tbl, chosen by
                         // whether sys_save[135 + id] is set for the member.
-                        if (unchecked((int)app.sys_save[135 + unchecked((int)app.scr_hensu[269 + (int)app.show_chr])]) != 0)
+                        if (app.sys_save[135 + app.scr_hensu[269 + app.show_chr]] != 0)
                         {
                             num = 1;
                         }
@@ -1134,14 +1134,14 @@ public partial class gameSystem
                         {
                             // A placement or move under way is passed to menu_jewel_ret before the
                             // new member's list takes over.
-                            if ((int)app.selEqu == 1 || (int)app.selEqu == 2)
+                            if (app.selEqu == 1 || app.selEqu == 2)
                             {
                                 this.menu_jewel_ret(app);
                             }
                             // In the set list, the cursor goes back to the top. With no set
                             // jewels, sel_no and sel_pos are zeroed since there is no entry to
                             // decode.
-                            if ((int)app.selSubPos == 1)
+                            if (app.selSubPos == 1)
                             {
                                 app.menu_csr = 0;
                                 app.itemIdx = 0;
@@ -1154,13 +1154,13 @@ public partial class gameSystem
                                 app.selEqu = 3;
                                 app.genFlg = -1;
                                 app.list_camera_cancel = 0;
-                                drag_button_init(1, 1, 358, 85, unchecked((int)app.mnuMax), 5, 1, unchecked((int)app.menu_idx_start));
-                                drag_button_idx_chk(1, unchecked((int)app.menu_idx_start));
-                                if ((int)app.mnuMax != 0)
+                                drag_button_init(1, 1, 358, 85, app.mnuMax, 5, 1, app.menu_idx_start);
+                                drag_button_idx_chk(1, app.menu_idx_start);
+                                if (app.mnuMax != 0)
                                 {
-                                    app.jewel_sel_no = unchecked((short)((int)(app.shop_item_list[(int)app.menu_csr] >> 6) & 127));
-                                    app.jewel_sel_pos = unchecked((short)((int)app.shop_item_list[(int)app.menu_csr] & 63));
-                                    this.jewel_type_area_set(app, app.jewel_sel_no, unchecked((int)((short)((app.shop_item_list[(int)app.menu_csr] >> (int)gameSystem.KEY_DIR_SC_DN & 7) - 1))));
+                                    app.jewel_sel_no = (short)((app.shop_item_list[app.menu_csr] >> 6) & 127);
+                                    app.jewel_sel_pos = (short)(app.shop_item_list[app.menu_csr] & 63);
+                                    this.jewel_type_area_set(app, app.jewel_sel_no, (short)((app.shop_item_list[app.menu_csr] >> gameSystem.KEY_DIR_SC_DN & 7) - 1));
                                 }
                                 else
                                 {
@@ -1170,8 +1170,8 @@ public partial class gameSystem
                             }
                             else
                             {
-                                app.itemIdx = unchecked((short)keep_idx[0]);
-                                app.itemIdxSta = unchecked((short)keep_idx[1]);
+                                app.itemIdx = (short)keep_idx[0];
+                                app.itemIdxSta = (short)keep_idx[1];
                             }
                         }
                     }
