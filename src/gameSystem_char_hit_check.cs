@@ -8,7 +8,7 @@ public partial class gameSystem {
     /// 1. It returns -1 when the first reach leaves the map, -4 after a one-level rise, and -5 when
     /// the object would travel under one cell or stay where it is.
     /// </summary>
-    private int chr_throw_chk_sub(GameLib app, int num, int masu, int ofsy, int oya) {
+    private int chr_throw_chk_sub(GameLib app, int gchr_idx, int masu, int ofsy, int oya) {
         int muki, chk_x, chk_y, chk_bx, chk_by, pos_x, pos_y, base_x, base_y, w, h, map_x, map_y;
         int wlk, ext, pt, dis, ret, step, flat, step_max, dif, stop;
         int[] hgt = new int[2];
@@ -20,8 +20,8 @@ public partial class gameSystem {
         ret = 0;
         wlk = flat = ext = stop = dif = 0;
         muki = app.gchr_muki[oya];
-        w = app.gchr_atr_size_x[num] - 1;
-        h = app.gchr_atr_size_y[num] - 1;
+        w = app.gchr_atr_size_x[gchr_idx] - 1;
+        h = app.gchr_atr_size_y[gchr_idx] - 1;
         int cx = app.gchr_object_x[oya];
         int cy = app.gchr_object_y[oya];
         int grid = 30;
@@ -60,7 +60,7 @@ public partial class gameSystem {
         }
         base_y = cy;
         if (masu == 0)
-            if (num < 2 || (app.bomb_chr_idx != -1 && num == app.bomb_chr_idx)) {
+            if (gchr_idx < 2 || (app.bomb_chr_idx != -1 && gchr_idx == app.bomb_chr_idx)) {
                 app.throw_chk_pos[0] = app.gchr_x[oya];
                 app.throw_chk_pos[1] = app.gchr_y[oya];
                 return 1;
@@ -105,7 +105,7 @@ public partial class gameSystem {
                 // If the very first reach is off the map, the whole check fails with -1 through
                 // the pt<2 return below. Once the path has been extended, going off the map only
                 // shortens it.
-                if (chk_x < 0 || chk_y < 0 || map_over_chk(app, num, map_x, map_y)) {
+                if (chk_x < 0 || chk_y < 0 || map_over_chk(app, gchr_idx, map_x, map_y)) {
                     if (ext == 0) {
                         res[pt] = ret = -1;
                         break;
@@ -138,17 +138,17 @@ public partial class gameSystem {
                         stop = -1;
                     }
                 }
-                if (num >= 2) {
+                if (gchr_idx >= 2) {
                     // Step 0 is skipped because the object starts overlapping its thrower. For
-                    // num>=2 the thrower, the sub player and char_type 1 never stop it.
+                    // gchr_idx>=2 the thrower, the sub player and char_type 1 never stop it.
                     if (step > 0) {
-                        int hit = chr_hit_chk_throw(app, num, (short)chk_x, (short)chk_y, 1);
+                        int hit = chr_hit_chk_throw(app, gchr_idx, (short)chk_x, (short)chk_y, 1);
                         if (hit >= 0 && hit != oya && hit != app.ply_sub_num && app.gchr_char_type[hit] != 1) {
                             step_max = step;
                             stop = -2;
                         }
                     }
-                } else if (step > 0 && chr_hit_chk_throw(app, num, (short)chk_x, (short)chk_y, 1) >= 0) {
+                } else if (step > 0 && chr_hit_chk_throw(app, gchr_idx, (short)chk_x, (short)chk_y, 1) >= 0) {
                     step_max = step;
                     stop = -2;
                 }
@@ -271,16 +271,16 @@ public partial class gameSystem {
             app.ply_act_mov_sub[i] = 0;
     }
 
-    private bool psh_chk(GameLib app, int num) {
+    private bool psh_chk(GameLib app, int gchr_idx) {
         return true;
     }
 
-    public int chr_hit_chk(GameLib app, int num, short x, short y, int mod) {
-        return chr_hit_chk_sub(app, num, x, y, mod, 0, -1);
+    public int chr_hit_chk(GameLib app, int gchr_idx, short x, short y, int mod) {
+        return chr_hit_chk_sub(app, gchr_idx, x, y, mod, 0, -1);
     }
 
-    private int chr_hit_chk_throw(GameLib app, int num, short x, short y, int mod) {
-        return chr_hit_chk_sub(app, num, x, y, mod, 1, -1);
+    private int chr_hit_chk_throw(GameLib app, int gchr_idx, short x, short y, int mod) {
+        return chr_hit_chk_sub(app, gchr_idx, x, y, mod, 1, -1);
     }
 
     /// <summary>
@@ -288,7 +288,7 @@ public partial class gameSystem {
     /// (chk_mode 1) scan from eveChrCnt-1 down to 0, and the others scan upward. not_chk is
     /// skipped.
     /// </summary>
-    private int chr_hit_chk_sub(GameLib app, int num, short x, short y, int mod, int chk_mode, int not_chk) {
+    private int chr_hit_chk_sub(GameLib app, int gchr_idx, short x, short y, int mod, int chk_mode, int not_chk) {
         int i, start, end, muki, counta;
 
         int col = 1;
@@ -308,7 +308,7 @@ public partial class gameSystem {
         }
 
         // A move type 11 character is only tested against indices 1 and 0.
-        if (app.gchr_move_type[num] == 11) {
+        if (app.gchr_move_type[gchr_idx] == 11) {
             start = 1;
             end = 0;
             muki = -1;
@@ -324,13 +324,13 @@ public partial class gameSystem {
             if (app.gchr_move_type[i] == 9 && chk_mode != 0) {
                 continue;
             }
-            if (i == num) {
+            if (i == gchr_idx) {
                 continue;
             }
             if (i == app.ply_act_num) {
                 continue;
             }
-            if ((num == app.ply_sub_num && i == app.plyIdx) || (ply_npc_chk(app) != 0 && ply_npc_get(app) == i && num == app.plyIdx)) {
+            if ((gchr_idx == app.ply_sub_num && i == app.plyIdx) || (ply_npc_chk(app) != 0 && ply_npc_get(app) == i && gchr_idx == app.plyIdx)) {
                 continue;
             }
             if (app.gchr_char_type[i] == 14) {
@@ -338,7 +338,7 @@ public partial class gameSystem {
             }
             // The sub player counts only for mods other than 0 and 2, and only while bit 2 of
             // scr_hensu[4000] is set.
-            if (i == app.ply_sub_num && app.gchr_move_type[num] != 5 && app.gchr_char_type[num] != 4) {
+            if (i == app.ply_sub_num && app.gchr_move_type[gchr_idx] != 5 && app.gchr_char_type[gchr_idx] != 4) {
                 bool hit_sub = false;
                 switch (mod) {
                     case 0:
@@ -354,10 +354,10 @@ public partial class gameSystem {
                     continue;
                 }
             }
-            if ((app.gchr_flg[num] & 131072) != 0 && app.gchr_bur_chr[num] == i) {
+            if ((app.gchr_flg[gchr_idx] & 131072) != 0 && app.gchr_bur_chr[gchr_idx] == i) {
                 continue;
             }
-            if ((app.gchr_flg2[num] & 128) != 0) {
+            if ((app.gchr_flg2[gchr_idx] & 128) != 0) {
                 continue;
             }
             // counta is eveChrCnt-1, or 1 for move type 11. When it is 1, the screen, life and
@@ -380,9 +380,9 @@ public partial class gameSystem {
             int _y = 0;
             // For move type 9, a second probe one cell back along the move axis is tested. A 0
             // from bos_correc_pos means there is no second probe.
-            if (app.gchr_move_type[num] == 9) {
-                _x = bos_correc_pos(app, num, 0, x);
-                _y = bos_correc_pos(app, num, 1, y);
+            if (app.gchr_move_type[gchr_idx] == 9) {
+                _x = bos_correc_pos(app, gchr_idx, 0, x);
+                _y = bos_correc_pos(app, gchr_idx, 1, y);
                 if (_x != 0) {
                     if (_x >= app.gchr_x[i] && _x < (app.gchr_x[i] + app.gchr_atr_size_x[i]) && y >= app.gchr_y[i] && y < (app.gchr_y[i] + app.gchr_atr_size_y[i])) {
                         break;
@@ -402,10 +402,10 @@ public partial class gameSystem {
 
                         // With SYS_KEY_BUTTON_OFF on either character, they collide only if some
                         // corner height of one equals some corner height of the other.
-                        if ((app.gchr_flg2[num] & SYS_KEY_BUTTON_OFF) != 0 || (app.gchr_flg2[i] & SYS_KEY_BUTTON_OFF) != 0) {
+                        if ((app.gchr_flg2[gchr_idx] & SYS_KEY_BUTTON_OFF) != 0 || (app.gchr_flg2[i] & SYS_KEY_BUTTON_OFF) != 0) {
                             for (int sui = 0; sui < 4; sui++) {
                                 for (int scl = 0; scl < 4; scl++) {
-                                    if (app.gchr_height[num][sui] == app.gchr_height[i][scl]) {
+                                    if (app.gchr_height[gchr_idx][sui] == app.gchr_height[i][scl]) {
                                         ekusin = true;
                                     }
                                 }
@@ -418,7 +418,7 @@ public partial class gameSystem {
                         }
                     }
                 }
-            } else if (app.gchr_char_type[num] == 1) {
+            } else if (app.gchr_char_type[gchr_idx] == 1) {
                 if (mod == 2) {
                     if ((app.gchr_char_type[i] == 2 || app.gchr_char_type[i] == 9 || app.gchr_char_type[i] == 11 || app.gchr_char_type[i] == KEY_DIR_SC_UP)) {
                         if (x >= app.gchr_x[i] && x < (app.gchr_x[i] + app.gchr_atr_size_x[i])) {
@@ -440,7 +440,7 @@ public partial class gameSystem {
         // While the air ship offset is active in state 2, the player collides only with char_type
         // 10.
         if (app.air_ship_ofy > 0) {
-            if (num == app.plyIdx) {
+            if (gchr_idx == app.plyIdx) {
                 if (app.scr_flg[KEY_DIR_23] == 2) {
                     if (i >= 0) {
                         if (app.gchr_char_type[i] == 10) {
@@ -455,17 +455,17 @@ public partial class gameSystem {
     }
 
     /// <summary>
-    /// Overlap test of num's own box placed at (x,y). Edges are exclusive, so boxes that only touch
+    /// Overlap test of gchr_idx's own box placed at (x,y). Edges are exclusive, so boxes that only touch
     /// do not collide. Returns -1 when nothing overlaps.
     /// </summary>
-    private int chr_hit_chk2(GameLib app, int num, int x, int y) {
+    private int chr_hit_chk2(GameLib app, int gchr_idx, int x, int y) {
         int i;
 
-        int r = x + app.gchr_atr_size_x[num];
-        int b = y + app.gchr_atr_size_y[num];
+        int r = x + app.gchr_atr_size_x[gchr_idx];
+        int b = y + app.gchr_atr_size_y[gchr_idx];
         i = app.eveChrCnt - 1;
         for (; i >= 0; i--) {
-            if (i == num)
+            if (i == gchr_idx)
                 continue;
             if (i == app.ply_act_num||i == app.ply_sub_num)
                 continue;
@@ -491,7 +491,7 @@ public partial class gameSystem {
     /// Treats both boxes as 60x60 and matches only image numbers 65 to 70. Returns -1 when nothing
     /// overlaps.
     /// </summary>
-    public int chr_box_hit_chk(GameLib app,int num,int x,int y)
+    public int chr_box_hit_chk(GameLib app,int gchr_idx,int x,int y)
 	{
 		int chk;
 		int idx;
@@ -504,7 +504,7 @@ public partial class gameSystem {
 		bc=y+60;
 		for(idx=app.eveChrCnt-1;idx>=0;idx--)
 		{
-			if(idx==num)
+			if(idx==gchr_idx)
 				continue;
 			if(idx==app.ply_act_num || idx==app.ply_sub_num)
 					continue;
@@ -554,14 +554,14 @@ public partial class gameSystem {
     /// <summary>
     /// Same as chr_hit_chk2, but both boxes are treated as 60x60.
     /// </summary>
-    public int chr_hit_chk3(GameLib app, int num, int x, int y) {
+    public int chr_hit_chk3(GameLib app, int gchr_idx, int x, int y) {
         int chk;
 
         int r = x + 60;
         int b = y + 60;
         chk = app.eveChrCnt - 1;
         for (; chk >= 0; chk--) {
-            if (chk == num)
+            if (chk == gchr_idx)
                 continue;
             if (chk==app.ply_act_num||chk==app.ply_sub_num)
                     continue;
@@ -587,7 +587,7 @@ public partial class gameSystem {
     /// Hit when the centre distance is at most the mean width scaled by par percent. For widths 60
     /// and 40 the mean is 50, and par 80 gives a radius of 40.
     /// </summary>
-    private int chr_area_hit_chk(GameLib app, int num, int x, int y, int chk, int par) {
+    private int chr_area_hit_chk(GameLib app, int gchr_idx, int x, int y, int chk, int par) {
         int rng;
         int _x, _y, a, b, rc;
         int ret = -1;
@@ -595,11 +595,11 @@ public partial class gameSystem {
         if (gchr_chk_life(app, chk)) {
             if ((app.gchr_flg[chk] & KEY_DIR_18) == 0) {
                 if (app.gchr_char_type[chk] != 2 && app.gchr_char_type[chk] != 9 && app.gchr_char_type[chk] != 11 && app.gchr_char_type[chk] != KEY_DIR_SC_UP) {
-                    rng = (app.gchr_atr_size_x[num] + app.gchr_atr_size_x[chk]) / 2;
+                    rng = (app.gchr_atr_size_x[gchr_idx] + app.gchr_atr_size_x[chk]) / 2;
                     rng = (rng * par) / 100;
 
-                    a = x + app.gchr_atr_size_x[num] / 2;
-                    b = y + app.gchr_atr_size_y[num] / 2;
+                    a = x + app.gchr_atr_size_x[gchr_idx] / 2;
+                    b = y + app.gchr_atr_size_y[gchr_idx] / 2;
                     _x = app.gchr_x[chk] + app.gchr_atr_size_x[chk] / 2;
                     _y = app.gchr_y[chk] + app.gchr_atr_size_y[chk] / 2;
                     rc = sub_dis_get(app, a, b, _x, _y);
@@ -612,7 +612,7 @@ public partial class gameSystem {
         return ret;
     }
 
-    private void switch_on_chr_chk(GameLib app, int num) {
+    private void switch_on_chr_chk(GameLib app, int gchr_idx) {
         int i, r = 0, flg = 0, eve = 6, ply2 = app.scr_hensu[269 + app.ply_sub_num];
 
         // Runs only when the player is not between pixels, meaning the fixed-point position
@@ -626,7 +626,7 @@ public partial class gameSystem {
                     if ((app.scr_flg[eve] & (1 << 1 + i)) != 0) {
                         par = 80;
                     }
-                    if (chr_area_hit_chk(app, num, app.gchr_x[num], app.gchr_y[num], i, par) != -1) {
+                    if (chr_area_hit_chk(app, gchr_idx, app.gchr_x[gchr_idx], app.gchr_y[gchr_idx], i, par) != -1) {
                         r |= 1 << 1 + i;
                     }
                     flg = 1;
@@ -639,35 +639,35 @@ public partial class gameSystem {
             int sw = -1;
             if (app.scr_flg[eve] == 0) {
                 if (r != 0) {
-                    sw = num;
+                    sw = gchr_idx;
                 }
             } else {
                 if (r == 0) {
-                    sw = num;
+                    sw = gchr_idx;
                 }
             }
             app.scr_flg[eve] = (sbyte)r;
             if (sw != -1) {
                 app.scr_hensu[KEY_DIR_SC_DN] = 1;
-                Scr_event_go_chk(app, (short)num);
+                Scr_event_go_chk(app, (short)gchr_idx);
             }
         }
     }
 
-    private void bomb_mag_reset(GameLib app, int num) {
-        app.gchr_flg[num] &= ~(1 << 16);
-        app.gchr_flg[num] |= 16;
+    private void bomb_mag_reset(GameLib app, int gchr_idx) {
+        app.gchr_flg[gchr_idx] &= ~(1 << 16);
+        app.gchr_flg[gchr_idx] |= 16;
     }
 
     /// <summary>
     /// Fires the projectile ring once: only while bits 16 and 1&lt;&lt;16 are clear and no action
     /// character is set. bomb_mag_reset then marks it done even if no projectile was made.
     /// </summary>
-    private void bomb_chr_think(GameLib app, int num) {
-        if ((app.gchr_flg[num] & 16) == 0) {
+    private void bomb_chr_think(GameLib app, int gchr_idx) {
+        if ((app.gchr_flg[gchr_idx] & 16) == 0) {
             int ene = -1;
             int tt = 0;
-            if ((app.gchr_flg[num] & (1 << 16)) == 0) {
+            if ((app.gchr_flg[gchr_idx] & (1 << 16)) == 0) {
                 if (app.ply_act_num == -1) {
                     ene = app.plyIdx;
                     tt = USER_KEY_BUTTON_MAX;
@@ -680,9 +680,9 @@ public partial class gameSystem {
                 // list ends at an entry whose dx is -1, so -1 cannot be used as a real offset.
                 for (i = 0, j = 0; mag_bom_tbl[i][j][0] != -1; j++) {
                     int x, y, tmp;
-                    x = app.gchr_x[num] + app.gchr_atr_size_x[num] / 2 + mag_bom_tbl[i][j][0];
-                    y = app.gchr_y[num] + app.gchr_atr_size_y[num] / 2 + mag_bom_tbl[i][j][1];
-                    tmp = time_tama_make(app, (short)x, (short)y, KEY_ALL_WORK_IDX, KEY_ALL_WORK_IDX, app.gchr_str[num], mag_bom_tbl[i][j][2],
+                    x = app.gchr_x[gchr_idx] + app.gchr_atr_size_x[gchr_idx] / 2 + mag_bom_tbl[i][j][0];
+                    y = app.gchr_y[gchr_idx] + app.gchr_atr_size_y[gchr_idx] / 2 + mag_bom_tbl[i][j][1];
+                    tmp = time_tama_make(app, (short)x, (short)y, KEY_ALL_WORK_IDX, KEY_ALL_WORK_IDX, app.gchr_str[gchr_idx], mag_bom_tbl[i][j][2],
                         tt | 329224);
 
                     if (tmp != -1) {
@@ -712,7 +712,7 @@ public partial class gameSystem {
                         }
                     }
                 }
-                bomb_mag_reset(app, num);
+                bomb_mag_reset(app, gchr_idx);
             }
         }
     }
@@ -721,16 +721,16 @@ public partial class gameSystem {
     /// Counts down gchr_think_cnt. Bit 32 is set on counts 4, 2 and 0, which makes the box blink
     /// near the end. At 0, bit 16 is set, which stops further counting.
     /// </summary>
-    private void tbox_tmp_think(GameLib app, int num) {
-        if ((app.gchr_flg[num] & 16) == 0 && app.gchr_think_cnt[num] > 0) {
-            app.gchr_think_cnt[num]--;
-            app.gchr_flg[num] &= ~32;
+    private void tbox_tmp_think(GameLib app, int gchr_idx) {
+        if ((app.gchr_flg[gchr_idx] & 16) == 0 && app.gchr_think_cnt[gchr_idx] > 0) {
+            app.gchr_think_cnt[gchr_idx]--;
+            app.gchr_flg[gchr_idx] &= ~32;
 
-            if (app.gchr_think_cnt[num] < 6 && (app.gchr_think_cnt[num] & 1) == 0) {
-                app.gchr_flg[num] |= 32;
+            if (app.gchr_think_cnt[gchr_idx] < 6 && (app.gchr_think_cnt[gchr_idx] & 1) == 0) {
+                app.gchr_flg[gchr_idx] |= 32;
             }
-            if (app.gchr_think_cnt[num] == 0) {
-                app.gchr_flg[num] |= 16;
+            if (app.gchr_think_cnt[gchr_idx] == 0) {
+                app.gchr_flg[gchr_idx] |= 16;
             }
         }
     }
@@ -755,18 +755,18 @@ public partial class gameSystem {
     /// Finds a live move type 5 character under a probe point at the horizontal centre plus ofsx.
     /// When nothing matches, the loop ends with chk at -1.
     /// </summary>
-    private int mov_flo_dis_chk(GameLib app, int num, int ofsx, int ofsy) {
+    private int mov_flo_dis_chk(GameLib app, int gchr_idx, int ofsx, int ofsy) {
         int chk;
-        int tx = app.gchr_x[num] + app.gchr_atr_size_x[num] / 2 + ofsx;
+        int tx = app.gchr_x[gchr_idx] + app.gchr_atr_size_x[gchr_idx] / 2 + ofsx;
         int ty;
         int yo = -1;
         // A negative ofsy probes from the top. Otherwise the probe sits one step above the bottom,
         // and yo holds the bottom edge. With yo at -1, the bottom limit below always passes.
         if (ofsy < 0) {
-            ty = app.gchr_y[num] + ofsy;
+            ty = app.gchr_y[gchr_idx] + ofsy;
         } else {
-            ty = app.gchr_y[num] + (app.gchr_atr_size_y[num] - 60 / cel_move_cnt) + ofsy;
-            yo = app.gchr_y[num]+app.gchr_atr_size_y[num];
+            ty = app.gchr_y[gchr_idx] + (app.gchr_atr_size_y[gchr_idx] - 60 / cel_move_cnt) + ofsy;
+            yo = app.gchr_y[gchr_idx]+app.gchr_atr_size_y[gchr_idx];
         }
         for (chk = app.eveChrCnt - 1; chk >= 0; chk--) {
             if (app.gchr_move_type[chk] != 5)
@@ -774,7 +774,7 @@ public partial class gameSystem {
             if (!gchr_chk_life(app, chk))
                 continue;
 
-            if (app.plyIdx == num) {
+            if (app.plyIdx == gchr_idx) {
                 int wk = app.gchr_atr_size_x[chk];
                 int hk = app.gchr_atr_size_y[chk];
 
@@ -796,7 +796,7 @@ public partial class gameSystem {
                 int _hk = app.gchr_atr_size_y[chk];
 
                 if (tx >= app.gchr_x[chk] && tx <= (app.gchr_x[chk] + _wk)) {
-                    if (num == app.plyIdx || num == app.ply_sub_num) {
+                    if (gchr_idx == app.plyIdx || gchr_idx == app.ply_sub_num) {
                         if (ofsy == 0 && ofsx == 0) {
                             if (ty <= app.gchr_y[chk] + _hk / 2) {
                                 if ((ty + 60 / cel_move_cnt) >= app.gchr_y[chk] && (ty + 60 / cel_move_cnt) <= (app.gchr_y[chk] + _hk))
@@ -816,7 +816,7 @@ public partial class gameSystem {
                         continue;
                     return chk;
                 }
-            } else if (app.gchr_char_type[num] == 0) {
+            } else if (app.gchr_char_type[gchr_idx] == 0) {
                 int __wk = app.gchr_atr_size_x[chk];
                 int __hk = app.gchr_atr_size_y[chk];
 
@@ -833,19 +833,19 @@ public partial class gameSystem {
         return chk;
     }
 
-    private int map_fal_chk(GameLib app, int num) {
+    private int map_fal_chk(GameLib app, int gchr_idx) {
         // No falling during the KEY_DIR_MENU script state or while ply_ent_flg is set.
         if (app.scr_hensu[3] == KEY_DIR_MENU || app.ply_ent_flg != 0)
             return 0;
 
-        int x = (app.gchr_x[num]+app.gchr_atr_size_x[num]/2)/60;
-        int y = (app.gchr_y[num]+app.gchr_atr_size_y[num]/2)/60;
-        int n = map_hit_get(app,num, x, y, 0);
+        int x = (app.gchr_x[gchr_idx]+app.gchr_atr_size_x[gchr_idx]/2)/60;
+        int y = (app.gchr_y[gchr_idx]+app.gchr_atr_size_y[gchr_idx]/2)/60;
+        int n = map_hit_get(app,gchr_idx, x, y, 0);
         if (n >= app.atrWlk[KEY_DIR_7] && n <= app.atrWlk[3]) {
             // Both the centre tile and the tile at three quarters of the height must be in the
             // fall range. For y=100 and height 60, the rows are 130/60=2 and 145/60=2.
-            int _y = (app.gchr_y[num] + app.gchr_atr_size_y[num] * 3 / 4) / 60;
-            int _n = map_hit_get(app, num, x, _y, 0);
+            int _y = (app.gchr_y[gchr_idx] + app.gchr_atr_size_y[gchr_idx] * 3 / 4) / 60;
+            int _n = map_hit_get(app, gchr_idx, x, _y, 0);
             if (!(_n >= app.atrWlk[KEY_DIR_7] && _n <= app.atrWlk[3])) {
                 return 0;
             }
@@ -856,7 +856,7 @@ public partial class gameSystem {
         return 0;
     }
 
-    private int mov_srp_chk(GameLib app, int num, int spd, int mod) {
+    private int mov_srp_chk(GameLib app, int gchr_idx, int spd, int mod) {
         int wk;
         int x, y;
         int x2, y2;
@@ -867,12 +867,12 @@ public partial class gameSystem {
         // pixel for some directions. Any other mod probes the midpoint of the leading edge along
         // the facing direction.
         if (mod != 0) {
-            m = app.gchr_muki[num];
+            m = app.gchr_muki[gchr_idx];
         } else {
-            m = app.gchr_move_muki[num];
+            m = app.gchr_move_muki[gchr_idx];
         };
-        x = muki_pos_get2(app, 0, app.gchr_x[num], (sbyte)m, spd);
-        y = muki_pos_get2(app, 1, app.gchr_y[num], (sbyte)m, spd);
+        x = muki_pos_get2(app, 0, app.gchr_x[gchr_idx], (sbyte)m, spd);
+        y = muki_pos_get2(app, 1, app.gchr_y[gchr_idx], (sbyte)m, spd);
         if (mod == 0) {
             switch (m) {
                 case 1:
@@ -894,21 +894,21 @@ public partial class gameSystem {
                 x++;
             }
 
-            x2 = x + app.gchr_atr_size_x[num] / 2;
-            y2 = y + app.gchr_atr_size_y[num] / 2;
+            x2 = x + app.gchr_atr_size_x[gchr_idx] / 2;
+            y2 = y + app.gchr_atr_size_y[gchr_idx] / 2;
         } else {
             if ((m & 1) == 0) {
-                y += app.gchr_atr_size_y[num] / 2;
+                y += app.gchr_atr_size_y[gchr_idx] / 2;
             } else {
-                x += app.gchr_atr_size_x[num] / 2;
+                x += app.gchr_atr_size_x[gchr_idx] / 2;
             }
 
             if (m == 0) {
-                x += app.gchr_atr_size_x[num] - 1;
+                x += app.gchr_atr_size_x[gchr_idx] - 1;
             }
 
             if (m == 3) {
-                y += app.gchr_atr_size_y[num] - 1;
+                y += app.gchr_atr_size_y[gchr_idx] - 1;
             }
             x2 = x;
             y2 = y;
@@ -927,9 +927,9 @@ public partial class gameSystem {
             // that is 10, or 60-10=50 for directions 0 and 3.
             if (map > app.atrWlk[3]) {
                 if ((m & 1) == 0) {
-                    wk = app.gchr_x[num] / 60 * 60 - app.gchr_x[num];
+                    wk = app.gchr_x[gchr_idx] / 60 * 60 - app.gchr_x[gchr_idx];
                 } else {
-                    wk = app.gchr_y[num] / 60 * 60 - app.gchr_y[num];
+                    wk = app.gchr_y[gchr_idx] / 60 * 60 - app.gchr_y[gchr_idx];
                 }
                 if (wk < 0) {
                     wk *= -1;
@@ -948,21 +948,21 @@ public partial class gameSystem {
     }
 
     /// <summary>
-    /// Returns pos-60 when num moves along this axis (odd direction for x, even for y) and pos is
+    /// Returns pos-60 when gchr_idx moves along this axis (odd direction for x, even for y) and pos is
     /// past its origin. Otherwise returns 0, which callers read as no correction.
     /// </summary>
-    private int bos_correc_pos(GameLib app, int num, int cod, int pos) {
+    private int bos_correc_pos(GameLib app, int gchr_idx, int cod, int pos) {
         int ret = 0;
 
         if (cod == 0) {
-            if ((app.gchr_move_muki[num] & 1) == 1) {
-                if ((pos - app.gchr_x[num]) > 0) {
+            if ((app.gchr_move_muki[gchr_idx] & 1) == 1) {
+                if ((pos - app.gchr_x[gchr_idx]) > 0) {
                     ret = pos - 60;
                 }
             }
         } else if (cod == 1) {
-            if ((app.gchr_move_muki[num] & 1) == 0) {
-                if ((pos - app.gchr_y[num]) > 0) {
+            if ((app.gchr_move_muki[gchr_idx] & 1) == 0) {
+                if ((pos - app.gchr_y[gchr_idx]) > 0) {
                     ret = pos - 60;
                 }
             }
@@ -971,21 +971,21 @@ public partial class gameSystem {
     }
 
     /// <summary>
-    /// Samples the tile height under the four corners into gchr_height[num][0..3]. Corners off the
+    /// Samples the tile height under the four corners into gchr_height[gchr_idx][0..3]. Corners off the
     /// map keep their previous values.
     /// </summary>
-    private void chr_height_set(GameLib app, int num) {
+    private void chr_height_set(GameLib app, int gchr_idx) {
         int i;
         int x, y;
 
-        if ((app.gchr_flg2[num] & SYS_KEY_BUTTON_MOVE_END) != 0)
+        if ((app.gchr_flg2[gchr_idx] & SYS_KEY_BUTTON_MOVE_END) != 0)
             return;
 
-        int w = app.gchr_atr_size_x[num] - 1;
-        int h = app.gchr_atr_size_y[num] - 1;
+        int w = app.gchr_atr_size_x[gchr_idx] - 1;
+        int h = app.gchr_atr_size_y[gchr_idx] - 1;
         for (i = 0; i < 4; i++) {
-            x = app.gchr_object_x[num];
-            y = app.gchr_object_y[num];
+            x = app.gchr_object_x[gchr_idx];
+            y = app.gchr_object_y[gchr_idx];
 
             switch (i) {
                 case 1:
@@ -1010,7 +1010,7 @@ public partial class gameSystem {
                 continue;
             }
 
-            app.gchr_height[num][i] = (sbyte)(app.map_dat_height[map_x][map_y] & KEY_DIR_1);
+            app.gchr_height[gchr_idx][i] = (sbyte)(app.map_dat_height[map_x][map_y] & KEY_DIR_1);
 
         }
     }
@@ -1049,31 +1049,31 @@ public partial class gameSystem {
     /// 3820+i, with the count at 3736. The blocks are 20 apart, so KEY_DIR_6 slots must fit within
     /// 20. A recorded character is restored, and a new one is appended only while there is room.
     /// </summary>
-    private void sp_chr_req(GameLib app, int num) {
-        int i, num2;
+    private void sp_chr_req(GameLib app, int gchr_idx) {
+        int i, sp_cnt;
         int new_pos = 0;
 
-        num2 = app.scr_hensu[3736];
-        for (i = 0; i < num2; i++) {
+        sp_cnt = app.scr_hensu[3736];
+        for (i = 0; i < sp_cnt; i++) {
             new_pos = i;
-            if (app.scr_hensu[3780 + new_pos] == num) {
-                app.gchr_x[num] = app.gchr_object_x[num] = app.scr_hensu[3740 + new_pos];
-                app.gchr_y[num] = app.gchr_object_y[num] = app.scr_hensu[3760 + new_pos];
+            if (app.scr_hensu[3780 + new_pos] == gchr_idx) {
+                app.gchr_x[gchr_idx] = app.gchr_object_x[gchr_idx] = app.scr_hensu[3740 + new_pos];
+                app.gchr_y[gchr_idx] = app.gchr_object_y[gchr_idx] = app.scr_hensu[3760 + new_pos];
                 // Only the low byte is stored, so reading back through sbyte turns 128 to 255 into
                 // negative values.
-                app.gchr_image_num[num] = (sbyte)(app.scr_hensu[3800 + new_pos] & 0xff);
-                app.gchr_move_muki[num] = app.gchr_muki[num] = (sbyte)(app.scr_hensu[3820 + new_pos] & 0xff);
+                app.gchr_image_num[gchr_idx] = (sbyte)(app.scr_hensu[3800 + new_pos] & 0xff);
+                app.gchr_move_muki[gchr_idx] = app.gchr_muki[gchr_idx] = (sbyte)(app.scr_hensu[3820 + new_pos] & 0xff);
                 break;
             }
         }
 
-        if (i == num2 && i < KEY_DIR_6) {
+        if (i == sp_cnt && i < KEY_DIR_6) {
             new_pos = i;
-            app.scr_hensu[3780 + new_pos] = (short)num;
-            app.scr_hensu[3740 + new_pos] = app.gchr_object_x[num];
-            app.scr_hensu[3760 + new_pos] = app.gchr_object_y[num];
-            app.scr_hensu[3800 + new_pos] = (short)(app.gchr_image_num[num] & 0xff);
-            app.scr_hensu[3820 + new_pos] = (short)(app.gchr_muki[num] & 0xff);
+            app.scr_hensu[3780 + new_pos] = (short)gchr_idx;
+            app.scr_hensu[3740 + new_pos] = app.gchr_object_x[gchr_idx];
+            app.scr_hensu[3760 + new_pos] = app.gchr_object_y[gchr_idx];
+            app.scr_hensu[3800 + new_pos] = (short)(app.gchr_image_num[gchr_idx] & 0xff);
+            app.scr_hensu[3820 + new_pos] = (short)(app.gchr_muki[gchr_idx] & 0xff);
             app.scr_hensu[3736]++;
         }
     }
@@ -1082,16 +1082,16 @@ public partial class gameSystem {
     /// Entries whose id is 0 are skipped, so index 0 is never found here. Returns -1 when the
     /// character is not recorded.
     /// </summary>
-    private int sp_chr_idx_get(GameLib app, int num) {
-        int i, num2;
+    private int sp_chr_idx_get(GameLib app, int gchr_idx) {
+        int i, sp_cnt;
         int idx = -1;
 
-        num2 = app.scr_hensu[3736];
-        for (i = 0; i < num2; i++) {
+        sp_cnt = app.scr_hensu[3736];
+        for (i = 0; i < sp_cnt; i++) {
             int tmp = app.scr_hensu[3780 + i];
             if (tmp == 0) {
                 continue;
-            } else if (tmp == num) {
+            } else if (tmp == gchr_idx) {
                 idx = i;
                 break;
             }
@@ -1104,14 +1104,14 @@ public partial class gameSystem {
     /// Stores the current drawn position, gchr_x and gchr_y, rather than the object position.
     /// Characters that are not recorded are left alone.
     /// </summary>
-    private void sp_chr_hensu_set(GameLib app, int num) {
-        int idx = sp_chr_idx_get(app, num);
+    private void sp_chr_hensu_set(GameLib app, int gchr_idx) {
+        int idx = sp_chr_idx_get(app, gchr_idx);
 
         if (idx >= 0) {
-            app.scr_hensu[3740 + idx] = app.gchr_x[num];
-            app.scr_hensu[3760 + idx] = app.gchr_y[num];
-            app.scr_hensu[3800 + idx] = (short)(app.gchr_image_num[num] & 0xff);
-            app.scr_hensu[3820 + idx] = (short)(app.gchr_muki[num] & 0xff);
+            app.scr_hensu[3740 + idx] = app.gchr_x[gchr_idx];
+            app.scr_hensu[3760 + idx] = app.gchr_y[gchr_idx];
+            app.scr_hensu[3800 + idx] = (short)(app.gchr_image_num[gchr_idx] & 0xff);
+            app.scr_hensu[3820 + idx] = (short)(app.gchr_muki[gchr_idx] & 0xff);
         }
     }
 }

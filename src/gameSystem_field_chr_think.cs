@@ -1,6 +1,6 @@
 public partial class gameSystem {
 
-	int gctrl_gchr_think (GameLib app, int num, int flg)
+	int gctrl_gchr_think (GameLib app, int gchr_idx, int flg)
 	{
 		sbyte muki;
 		int	mvst;
@@ -13,15 +13,15 @@ public partial class gameSystem {
 		ret = 0;
 		// Lets a non-acting type-1 character (index 2 and up) outside the scroll area skip this
 		// frame.
-		if (num >= 2 && app.gchr_move_type[num] != 9 && app.gchr_char_type[num] == 1 && app.ply_act_num != num && scroll_area_chk (app, app.gchr_x[num], app.gchr_y[num]) == 0) {
+		if (gchr_idx >= 2 && app.gchr_move_type[gchr_idx] != 9 && app.gchr_char_type[gchr_idx] == 1 && app.ply_act_num != gchr_idx && scroll_area_chk (app, app.gchr_x[gchr_idx], app.gchr_y[gchr_idx]) == 0) {
 			ret = 1;
 		}
 
-		if ((app.gchr_move_type[num] != 9) && ((app.gchr_flg[num] & 65536) == 0) && (app.gchr_atr_type[num] != 1) && !chk_scr_area (app, num, (int)app.gchr_x[num], (int)app.gchr_y[num], 120, 0)) {
+		if ((app.gchr_move_type[gchr_idx] != 9) && ((app.gchr_flg[gchr_idx] & 65536) == 0) && (app.gchr_atr_type[gchr_idx] != 1) && !chk_scr_area (app, gchr_idx, (int)app.gchr_x[gchr_idx], (int)app.gchr_y[gchr_idx], 120, 0)) {
 			// Off-screen characters are handled every other frame. The index parity splits them
 			// into two halves. A match makes ret 1 and skips this frame; otherwise ret is -1 and
 			// thinking goes on.
-			if ((app.game_think_cnt & 1) == (num & 1)) {
+			if ((app.game_think_cnt & 1) == (gchr_idx & 1)) {
 				ret = 1;
 			}
 			else {
@@ -29,103 +29,103 @@ public partial class gameSystem {
 			}
 		}
 
-		char_id = move_chr_chk (app, num);
+		char_id = move_chr_chk (app, gchr_idx);
 		// && binds tighter than ||, so this skips the character when ret is 1, when it has no
 		// life, or when all four of the remaining tests hold together.
-		if (ret == 1 || !gchr_chk_life (app, num) || ((((app.gchr_flg[num] & 8192) == 0)) && (char_id == -1)) && (app.gchr_move_type[num] != 5) && (!chk_scr_area (app, num, (int)app.gchr_x[num], (int)app.gchr_y[num], 120, 0))) {
+		if (ret == 1 || !gchr_chk_life (app, gchr_idx) || ((((app.gchr_flg[gchr_idx] & 8192) == 0)) && (char_id == -1)) && (app.gchr_move_type[gchr_idx] != 5) && (!chk_scr_area (app, gchr_idx, (int)app.gchr_x[gchr_idx], (int)app.gchr_y[gchr_idx], 120, 0))) {
 			// A skipped character with an out count gets a 120-frame think delay, and its count is
 			// cleared.
-			if (app.gchr_out_cnt[num] > 0) {
-				app.gchr_flg[num] |= KEY_DIR_2;
-				app.gchr_think_cnt[num] = 120;
-				app.gchr_out_cnt[num] = 0;
+			if (app.gchr_out_cnt[gchr_idx] > 0) {
+				app.gchr_flg[gchr_idx] |= KEY_DIR_2;
+				app.gchr_think_cnt[gchr_idx] = 120;
+				app.gchr_out_cnt[gchr_idx] = 0;
 			}
 
 			return 1;
 		}
 
 
-		if (app.gchr_move_type[num] != 5) {
-			app.gchr_bef_x[num] = app.gchr_x[num];
-			app.gchr_bef_y[num] = app.gchr_y[num];
+		if (app.gchr_move_type[gchr_idx] != 5) {
+			app.gchr_bef_x[gchr_idx] = app.gchr_x[gchr_idx];
+			app.gchr_bef_y[gchr_idx] = app.gchr_y[gchr_idx];
 		}
 
 		mvst = 0;
 		muki2 = 1;
-		if ((app.gchr_image_num[num] < 65) && (app.gchr_atr_size_x[num] > 60))
+		if ((app.gchr_image_num[gchr_idx] < 65) && (app.gchr_atr_size_x[gchr_idx] > 60))
 			muki2 = 2;
 
 		if (app.ply_act_flg > 0) {
-			if (app.ply_act_flg == 10 && num >= 2 && app.ply_act_num != num)
+			if (app.ply_act_flg == 10 && gchr_idx >= 2 && app.ply_act_num != gchr_idx)
 				return 1;
 
-			if ((app.ply_act_flg != 11 || num >= 2) && (app.scr_hensu[4000] & KEY_DIR_SHARP) != 0) {
-				if (num != app.ply_act_num && num != app.plyIdx) {
+			if ((app.ply_act_flg != 11 || gchr_idx >= 2) && (app.scr_hensu[4000] & KEY_DIR_SHARP) != 0) {
+				if (gchr_idx != app.ply_act_num && gchr_idx != app.plyIdx) {
 					return 1;
 				}
 			}
 			else {
 				if (app.ply_act_flg != 11 || app.move_masu_flg != 2) {
-					if (num != app.ply_act_num)
+					if (gchr_idx != app.ply_act_num)
 						return 1;
 				}
 
-				if (app.ply_act_flg == 11 && num >= 2) {
+				if (app.ply_act_flg == 11 && gchr_idx >= 2) {
 					return 1;
 				}
 			}
 
-			mvst = ply_act_go (app, num);
+			mvst = ply_act_go (app, gchr_idx);
 		}
 		else {
 			if ((app.ply_efe_num >= 3 && app.ply_efe_num <= 5) && (app.ply_efe_cnt >= 0)) {
-				if (num != app.plyIdx) {
+				if (gchr_idx != app.plyIdx) {
 					return 1;
 				}
 			}
-			else if (app.gchr_move_type[num] == 5) {
+			else if (app.gchr_move_type[gchr_idx] == 5) {
 				if ((app.plyDth == 0)) {
-					spd = app.gchr_spd[num];
+					spd = app.gchr_spd[gchr_idx];
 					if (spd > 0) {
 						// Moves only when the delay reaches 0. The delay is clamped so it never
 						// goes below 0.
-						if (app.gchr_think_cnt[num] == 0) {
-							gctrl_gchr_move (app, num, app.gchr_move_muki[num], (short)spd, 3, (int)app.gchr_spd[num], muki2);
+						if (app.gchr_think_cnt[gchr_idx] == 0) {
+							gctrl_gchr_move (app, gchr_idx, app.gchr_move_muki[gchr_idx], (short)spd, 3, (int)app.gchr_spd[gchr_idx], muki2);
 						}
 						else {
-							app.gchr_think_cnt[num]--;
-							if (app.gchr_think_cnt[num] < 0) {
-								app.gchr_think_cnt[num] = 0;
+							app.gchr_think_cnt[gchr_idx]--;
+							if (app.gchr_think_cnt[gchr_idx] < 0) {
+								app.gchr_think_cnt[gchr_idx] = 0;
 							}
 						}
 					}
 					else {
-						mov_flor_flg_chk (app, num);
+						mov_flor_flg_chk (app, gchr_idx);
 					}
 				}
 			}
-			else if ((((num == app.plyIdx) && ((app.ply_fmov_x[num] != app.gchr_object_x[num] * 65536) || (app.ply_fmov_y[num] != app.gchr_object_y[num] * 65536))) || ((((num != app.plyIdx) && ((app.gchr_x[num] != app.gchr_object_x[num]) || (app.gchr_y[num] != app.gchr_object_y[num]))) || ((app.gchr_old_z[num] != 0) || (app.gchr_add_pru_cnt[num] != 0) || (app.gchr_rot_add[num] != 0)))))) {
+			else if ((((gchr_idx == app.plyIdx) && ((app.ply_fmov_x[gchr_idx] != app.gchr_object_x[gchr_idx] * 65536) || (app.ply_fmov_y[gchr_idx] != app.gchr_object_y[gchr_idx] * 65536))) || ((((gchr_idx != app.plyIdx) && ((app.gchr_x[gchr_idx] != app.gchr_object_x[gchr_idx]) || (app.gchr_y[gchr_idx] != app.gchr_object_y[gchr_idx]))) || ((app.gchr_old_z[gchr_idx] != 0) || (app.gchr_add_pru_cnt[gchr_idx] != 0) || (app.gchr_rot_add[gchr_idx] != 0)))))) {
 				m = 0;
-				if (num == app.plyIdx && app.sys_save[KEY_DIR_14] <= 1 && app.ply_next_pos_key != 0) {
+				if (gchr_idx == app.plyIdx && app.sys_save[KEY_DIR_14] <= 1 && app.ply_next_pos_key != 0) {
 					int posx, posy;
-					posx = app.ply_next_pos_x - app.gchr_x[num];
-					posy = app.ply_next_pos_y - app.gchr_y[num];
+					posx = app.ply_next_pos_x - app.gchr_x[gchr_idx];
+					posy = app.ply_next_pos_y - app.gchr_y[gchr_idx];
 					if (posx < 0)
 						posx *= -1;
 					if (posy < 0)
 						posy *= -1;
 					// When the x distance to the next position is under one step, the bits in mask
 					// 192 are cleared. Mask 9 does the same for y.
-					if (posx < app.gchr_spd[num])
+					if (posx < app.gchr_spd[gchr_idx])
 						app.ply_next_pos_key &= ~192L;
 
-					if (posy < app.gchr_spd[num])
+					if (posy < app.gchr_spd[gchr_idx])
 						app.ply_next_pos_key &= ~9L;
 				}
 
-				mvst = gctrl_gchr_move_add (app, num, 1, char_id);
-				app.gchr_stp_cnt[num] = 0;
-				if (num == app.plyIdx) {
+				mvst = gctrl_gchr_move_add (app, gchr_idx, 1, char_id);
+				app.gchr_stp_cnt[gchr_idx] = 0;
+				if (gchr_idx == app.plyIdx) {
 					if (app.chg_key_flgw == -1) {
 						// Both scr_hensu 269 and 270 must be 0 or 1.
 						if (((app.chg_key_flg & 549453824L) != 0) && (app.scr_hensu[269] >= 0) && (app.scr_hensu[269] < 2) && (app.scr_hensu[270] >= 0) && (app.scr_hensu[270] < 2)) {
@@ -154,81 +154,81 @@ public partial class gameSystem {
 					}
 				}
 
-				app.gchr_stp_cnt[num] = 0;
+				app.gchr_stp_cnt[gchr_idx] = 0;
 				// The flash alternates between 3 and 0 from frame to frame. Each full on/off cycle
 				// uses up one count.
-				if (app.gchr_add_pru_cnt[num] != 0) {
-					if (app.gchr_add_pru[num] == 0) {
-						app.gchr_add_pru_cnt[num]--;
-						if (app.gchr_add_pru_cnt[num] == 0) {
-							app.gchr_add_pru[num] = 0;
+				if (app.gchr_add_pru_cnt[gchr_idx] != 0) {
+					if (app.gchr_add_pru[gchr_idx] == 0) {
+						app.gchr_add_pru_cnt[gchr_idx]--;
+						if (app.gchr_add_pru_cnt[gchr_idx] == 0) {
+							app.gchr_add_pru[gchr_idx] = 0;
 						}
 						else {
-							app.gchr_add_pru[num] = 3;
+							app.gchr_add_pru[gchr_idx] = 3;
 						}
 					}
 					else {
-						app.gchr_add_pru[num] = 0;
+						app.gchr_add_pru[gchr_idx] = 0;
 					}
 				}
 
-				if (app.gchr_rot_add[num] != 0) {
-					int x = app.gchr_rot_add[num] % 10;
+				if (app.gchr_rot_add[gchr_idx] != 0) {
+					int x = app.gchr_rot_add[gchr_idx] % 10;
 					img = 1;
-					if (app.gchr_rot_add[num] < KEY_DIR_6) {
+					if (app.gchr_rot_add[gchr_idx] < KEY_DIR_6) {
 						img = -1;
 					}
 
 					// The units digit of rot_add is the number of frames between quarter turns.
 					// For example, 23 turns once the counter reaches 3. Rotation stops when the
 					// facing comes back to rot_muki.
-					if ((app.gchr_rot_cnt[num] & 255) >= x) {
-						app.gchr_muki[num] += (sbyte)(img);
-						app.gchr_muki[num] &= 3;
-						if (app.gchr_muki[num] == app.gchr_rot_muki[num]) {
-							app.gchr_rot_add[num] = 0;
+					if ((app.gchr_rot_cnt[gchr_idx] & 255) >= x) {
+						app.gchr_muki[gchr_idx] += (sbyte)(img);
+						app.gchr_muki[gchr_idx] &= 3;
+						if (app.gchr_muki[gchr_idx] == app.gchr_rot_muki[gchr_idx]) {
+							app.gchr_rot_add[gchr_idx] = 0;
 						}
 
-						app.gchr_rot_cnt[num] = 0;
+						app.gchr_rot_cnt[gchr_idx] = 0;
 					}
 					else {
-						app.gchr_rot_cnt[num]++;
+						app.gchr_rot_cnt[gchr_idx]++;
 					}
 				}
 
-				if (app.gchr_old_z[num] != 0) {
-					if (app.gchr_bef_z[num] != 0) {
+				if (app.gchr_old_z[gchr_idx] != 0) {
+					if (app.gchr_bef_z[gchr_idx] != 0) {
 						img = 1;
-						if (app.gchr_bef_z[num] == 1) {
+						if (app.gchr_bef_z[gchr_idx] == 1) {
 							img = -1;
 						}
 
-						app.gchr_muki[num] += (sbyte)(img);
-						app.gchr_muki[num] &= 3;
+						app.gchr_muki[gchr_idx] += (sbyte)(img);
+						app.gchr_muki[gchr_idx] &= 3;
 					}
 
 					// object_z works as a vertical speed that drops each frame while z adds it up.
 					// On landing, one hop is used and the speed goes back to make_z (576) for the
 					// next hop.
-					app.gchr_object_z[num] -= SYS_KEY_BUTTON_ON;
-					app.gchr_z[num] += app.gchr_object_z[num];
-					if (app.gchr_z[num] <= 0) {
-						app.gchr_z[num] = 0;
-						app.gchr_old_z[num]--;
-						if (app.gchr_old_z[num] > 0) {
-							app.gchr_object_z[num] = app.gchr_make_z[num];
+					app.gchr_object_z[gchr_idx] -= SYS_KEY_BUTTON_ON;
+					app.gchr_z[gchr_idx] += app.gchr_object_z[gchr_idx];
+					if (app.gchr_z[gchr_idx] <= 0) {
+						app.gchr_z[gchr_idx] = 0;
+						app.gchr_old_z[gchr_idx]--;
+						if (app.gchr_old_z[gchr_idx] > 0) {
+							app.gchr_object_z[gchr_idx] = app.gchr_make_z[gchr_idx];
 						}
 					}
 				}
-				else if ((((char_id != -1) && (app.gchr_x[num] == app.gchr_object_x[num]) && (app.gchr_y[num] == app.gchr_object_y[num]) && (app.gchr_old_z[num] != 0) && (app.gchr_add_pru_cnt[num] == 0) && (app.gchr_rot_add[num] == 0)))) {
+				else if ((((char_id != -1) && (app.gchr_x[gchr_idx] == app.gchr_object_x[gchr_idx]) && (app.gchr_y[gchr_idx] == app.gchr_object_y[gchr_idx]) && (app.gchr_old_z[gchr_idx] != 0) && (app.gchr_add_pru_cnt[gchr_idx] == 0) && (app.gchr_rot_add[gchr_idx] == 0)))) {
 					m = 1;
 				}
 			}
-			else if ((app.ply_act_num == num)) {
+			else if ((app.ply_act_num == gchr_idx)) {
 				if (ply_status_chk (app, 0)) {
 					if (app.ply_act_num == 1) {
-						app.gchr_move_muki[num] = app.gchr_muki[app.plyIdx];
-						app.gchr_muki[num] = app.gchr_move_muki[num];
+						app.gchr_move_muki[gchr_idx] = app.gchr_muki[app.plyIdx];
+						app.gchr_muki[gchr_idx] = app.gchr_move_muki[gchr_idx];
 					}
 
 					// Stands the acting character on top of the player: y minus (height - 1) plus
@@ -246,21 +246,21 @@ public partial class gameSystem {
 			}
 		}
 
-		if ((m != 0) && ((app.gchr_flg[num] & 2) == 0)) {
-			app.gchr_flg[num] &= ~512;
-			if ((app.gchr_flg[num] & SYS_KEY_BUTTON_MOVE_END) != 0) {
+		if ((m != 0) && ((app.gchr_flg[gchr_idx] & 2) == 0)) {
+			app.gchr_flg[gchr_idx] &= ~512;
+			if ((app.gchr_flg[gchr_idx] & SYS_KEY_BUTTON_MOVE_END) != 0) {
 				cnt2 = -1;
-				app.gchr_flg[num] |= (192);
+				app.gchr_flg[gchr_idx] |= (192);
 				// (muki + 2) & 3 is the opposite of the four directions, so 3 gives 1.
-				muki = (sbyte)(((app.gchr_muki[num] + 2) & 3));
+				muki = (sbyte)(((app.gchr_muki[gchr_idx] + 2) & 3));
 				// Steps one tile, 60 pixels, in cel_move_cnt frames. For example, 4 frames gives
 				// 15 pixels per frame. The direction is the opposite of the facing.
 				img = 60 / cel_move_cnt;
-				gctrl_gchr_move (app, num, muki, (short)img, 1, img, muki2);
-				if (num == app.plyIdx) {
-					cnt2 = talk_chk (app, num, app.gchr_x[num], app.gchr_y[num], app.gchr_muki[num], 3);
+				gctrl_gchr_move (app, gchr_idx, muki, (short)img, 1, img, muki2);
+				if (gchr_idx == app.plyIdx) {
+					cnt2 = talk_chk (app, gchr_idx, app.gchr_x[gchr_idx], app.gchr_y[gchr_idx], app.gchr_muki[gchr_idx], 3);
 					if (((app.atrWlk[3] > 0) && (cnt2 >= 0) && (cnt2 <= app.atrWlk[3]))) {
-						ply_act_init (app, num, 11);
+						ply_act_init (app, gchr_idx, 11);
 					}
 					else if (app.atrWlk[5] > 0 && cnt2 >= 0 && cnt2 <= app.atrWlk[5]) {
 						app.ply_srp_flg = 1;
@@ -272,33 +272,33 @@ public partial class gameSystem {
 
 				// cnt2 stays -1 for characters other than the player. While flag 1048576 is set,
 				// the move-end flags are kept until a step has been counted.
-				if ((cnt2 < 0) && ((app.gchr_flg[num] & 1048576) != 0)) {
-					if (app.gchr_stp_cnt[num] > 0) {
-						app.gchr_flg[num] &= ~(1048576 | SYS_KEY_BUTTON_MOVE_END | 192);
+				if ((cnt2 < 0) && ((app.gchr_flg[gchr_idx] & 1048576) != 0)) {
+					if (app.gchr_stp_cnt[gchr_idx] > 0) {
+						app.gchr_flg[gchr_idx] &= ~(1048576 | SYS_KEY_BUTTON_MOVE_END | 192);
 					}
 				}
 				else {
-					app.gchr_flg[num] &= ~(1048576 | SYS_KEY_BUTTON_MOVE_END | 192);
+					app.gchr_flg[gchr_idx] &= ~(1048576 | SYS_KEY_BUTTON_MOVE_END | 192);
 					if (app.ply_srp_flg == 0) {
-						app.gchr_move_muki[num] = app.gchr_muki[num];
+						app.gchr_move_muki[gchr_idx] = app.gchr_muki[gchr_idx];
 					}
 
-					if (app.gchr_dam_cnt[num] > 6) {
-						app.gchr_dam_cnt[num] = 6;
+					if (app.gchr_dam_cnt[gchr_idx] > 6) {
+						app.gchr_dam_cnt[gchr_idx] = 6;
 					}
 				}
 			}
-			else if (app.gchr_out_cnt[num] != 0) {
+			else if (app.gchr_out_cnt[gchr_idx] != 0) {
 				// Turns a quarter every fourth out count.
-				if ((app.gchr_out_cnt[num] & 3) == 0) {
-					app.gchr_muki[num] = app.gchr_move_muki[num] = (sbyte)(((app.gchr_muki[num] + 1) & 3));
+				if ((app.gchr_out_cnt[gchr_idx] & 3) == 0) {
+					app.gchr_muki[gchr_idx] = app.gchr_move_muki[gchr_idx] = (sbyte)(((app.gchr_muki[gchr_idx] + 1) & 3));
 				}
 			}
 
 			if (char_id != -1) {
 				if (app.move_wait_time[char_id] > 0) {
 					app.move_wait_time[char_id]--;
-					if ((((app.joy & _KEY_DIR_SELECT) != 0) && (app.scr_flg[59] != 0) && (num == 0))) {
+					if ((((app.joy & _KEY_DIR_SELECT) != 0) && (app.scr_flg[59] != 0) && (gchr_idx == 0))) {
 						shared_data.frate_high = 200;
 					}
 				}
@@ -306,24 +306,24 @@ public partial class gameSystem {
 					int muki_chg = 0;
 					int cnt = 0;
 					int jump_chk = 0;
-					app.gchr_object_x[num] = app.move_pos_x[char_id][app.move_pos_idx[char_id]];
-					app.gchr_object_y[num] = app.move_pos_y[char_id][app.move_pos_idx[char_id]];
+					app.gchr_object_x[gchr_idx] = app.move_pos_x[char_id][app.move_pos_idx[char_id]];
+					app.gchr_object_y[gchr_idx] = app.move_pos_y[char_id][app.move_pos_idx[char_id]];
 					// Jump type 2 always teleports. Any other nonzero type warps the player
 					// through a map jump and teleports anyone else.
 					if ((app.move_jmp[char_id][app.move_pos_idx[char_id]] == 2)) {
-						app.gchr_x[num] = app.move_pos_x[char_id][app.move_pos_idx[char_id]];
-						app.gchr_y[num] = app.move_pos_y[char_id][app.move_pos_idx[char_id]];
-						if (num < 2) {
-							app.ply_fmov_x[num] = app.gchr_x[num] * 65536;
-							app.ply_fmov_y[num] = app.gchr_y[num] * 65536;
+						app.gchr_x[gchr_idx] = app.move_pos_x[char_id][app.move_pos_idx[char_id]];
+						app.gchr_y[gchr_idx] = app.move_pos_y[char_id][app.move_pos_idx[char_id]];
+						if (gchr_idx < 2) {
+							app.ply_fmov_x[gchr_idx] = app.gchr_x[gchr_idx] * 65536;
+							app.ply_fmov_y[gchr_idx] = app.gchr_y[gchr_idx] * 65536;
 						}
 					}
 					else if ((app.move_jmp[char_id][app.move_pos_idx[char_id]] != 0)) {
-						if ((app.plyIdx == num)) {
+						if ((app.plyIdx == gchr_idx)) {
 							app.player_walk_end_flg_bk = app.player_walk_end_flg;
 							app.worpPosX = app.move_pos_x[char_id][app.move_pos_idx[char_id]];
 							app.worpPosY = app.move_pos_y[char_id][app.move_pos_idx[char_id]];
-							app.worpMuki = app.gchr_muki[num];
+							app.worpMuki = app.gchr_muki[gchr_idx];
 							app.worpMap = app.mapNum;
 							app.local_map_jmp = 2;
 							app.scr_hensu[6] = 6;
@@ -332,89 +332,89 @@ public partial class gameSystem {
 							}
 						}
 						else {
-							app.gchr_x[num] = app.move_pos_x[char_id][app.move_pos_idx[char_id]];
-							app.gchr_y[num] = app.move_pos_y[char_id][app.move_pos_idx[char_id]];
-							if (num < 2) {
-								app.ply_fmov_x[num] = app.gchr_x[num] * 65536;
-								app.ply_fmov_y[num] = app.gchr_y[num] * 65536;
+							app.gchr_x[gchr_idx] = app.move_pos_x[char_id][app.move_pos_idx[char_id]];
+							app.gchr_y[gchr_idx] = app.move_pos_y[char_id][app.move_pos_idx[char_id]];
+							if (gchr_idx < 2) {
+								app.ply_fmov_x[gchr_idx] = app.gchr_x[gchr_idx] * 65536;
+								app.ply_fmov_y[gchr_idx] = app.gchr_y[gchr_idx] * 65536;
 							}
 
-							cnt = v2_chr_view_chk (app, num);
+							cnt = v2_chr_view_chk (app, gchr_idx);
 							if (cnt != -1) {
-								gctrl_char_view_change (app, num);
+								gctrl_char_view_change (app, gchr_idx);
 							}
 						}
 
-						if (num == app.plyIdx && (((app.gchr_x[app.plyIdx] != app.ply_pos_buf[11][0]) || (app.gchr_y[app.plyIdx] != app.ply_pos_buf[11][1])))) {
+						if (gchr_idx == app.plyIdx && (((app.gchr_x[app.plyIdx] != app.ply_pos_buf[11][0]) || (app.gchr_y[app.plyIdx] != app.ply_pos_buf[11][1])))) {
 							ply_buf_chg (app, app.gchr_x[app.plyIdx], app.gchr_y[app.plyIdx], 0);
 						}
 
 						jump_chk = 1;
 					}
 
-					app.gchr_spd[num] = app.move_spd[char_id][app.move_pos_idx[char_id]];
-					if (((app.gchr_flg[num] & 128) == 0) || ((app.gchr_flg2[num] & 8) != 0)) {
+					app.gchr_spd[gchr_idx] = app.move_spd[char_id][app.move_pos_idx[char_id]];
+					if (((app.gchr_flg[gchr_idx] & 128) == 0) || ((app.gchr_flg2[gchr_idx] & 8) != 0)) {
 						// Direction 127 means face toward the waypoint. Nothing turns if the
 						// character is already standing on it.
 						if (app.move_muki[char_id][app.move_pos_idx[char_id]] == 127) {
-							if ((app.gchr_x[num] != app.move_pos_x[char_id][app.move_pos_idx[char_id]]) || (app.gchr_y[num] != app.move_pos_y[char_id][app.move_pos_idx[char_id]])) {
-								kx = sub_deg_get (app, app.gchr_x[num], app.gchr_y[num], app.gchr_object_x[num], app.gchr_object_y[num]);
+							if ((app.gchr_x[gchr_idx] != app.move_pos_x[char_id][app.move_pos_idx[char_id]]) || (app.gchr_y[gchr_idx] != app.move_pos_y[char_id][app.move_pos_idx[char_id]])) {
+								kx = sub_deg_get (app, app.gchr_x[gchr_idx], app.gchr_y[gchr_idx], app.gchr_object_x[gchr_idx], app.gchr_object_y[gchr_idx]);
 								// Rounds the angle to one of four 90-degree quadrants after an
 								// offset.
-								app.gchr_move_muki[num] = app.gchr_muki[num] = (sbyte)((short)((kx + KEY_DIR_31) / 90 & 3));
-								if (num == app.plyIdx) {
-									app.worpMuki = app.gchr_move_muki[num];
+								app.gchr_move_muki[gchr_idx] = app.gchr_muki[gchr_idx] = (sbyte)((short)((kx + KEY_DIR_31) / 90 & 3));
+								if (gchr_idx == app.plyIdx) {
+									app.worpMuki = app.gchr_move_muki[gchr_idx];
 								}
 
-								app.gchr_talk_flg[num] = -1;
-								if (num < 2) {
-									app.ply_fmov_muki[num] = app.gchr_move_muki[num];
+								app.gchr_talk_flg[gchr_idx] = -1;
+								if (gchr_idx < 2) {
+									app.ply_fmov_muki[gchr_idx] = app.gchr_move_muki[gchr_idx];
 								}
 
 								muki_chg = 1;
 							}
 						}
 						else {
-							app.gchr_move_muki[num] = app.gchr_muki[num] = app.move_muki[char_id][app.move_pos_idx[char_id]];
-							if (num == app.plyIdx) {
-								app.worpMuki = app.gchr_move_muki[num];
+							app.gchr_move_muki[gchr_idx] = app.gchr_muki[gchr_idx] = app.move_muki[char_id][app.move_pos_idx[char_id]];
+							if (gchr_idx == app.plyIdx) {
+								app.worpMuki = app.gchr_move_muki[gchr_idx];
 								if (app.gchr_talk_id != -1) {
 									app.gchr_talk_flg[app.gchr_talk_id] = -1;
 									app.gchr_talk_id = -1;
 								}
 							}
 
-							if (num < 2) {
-								app.ply_fmov_muki[num] = app.gchr_move_muki[num];
+							if (gchr_idx < 2) {
+								app.ply_fmov_muki[gchr_idx] = app.gchr_move_muki[gchr_idx];
 							}
 
 							muki_chg = 1;
 						}
 					}
 
-					if (((jump_chk != 0) && num == app.ply_sub_num)) {
-						app.worpMukiSub = app.gchr_move_muki[num];
-						app.worpPosXSub = app.gchr_x[num];
-						app.worpPosYSub = app.gchr_y[num];
+					if (((jump_chk != 0) && gchr_idx == app.ply_sub_num)) {
+						app.worpMukiSub = app.gchr_move_muki[gchr_idx];
+						app.worpPosXSub = app.gchr_x[gchr_idx];
+						app.worpPosYSub = app.gchr_y[gchr_idx];
 					}
 
 					cnt = ply_npc_get (app);
-					if (((cnt > 0) && (cnt == num))) {
-						app.ply_npc_muki = app.gchr_muki[num];
+					if (((cnt > 0) && (cnt == gchr_idx))) {
+						app.ply_npc_muki = app.gchr_muki[gchr_idx];
 					}
 
 					// The wait is loaded before the index advances. The next waypoint is only read
 					// after it has counted down to 0.
 					app.move_wait_time[char_id] = app.move_wait[char_id][app.move_pos_idx[char_id]];
 					if ((app.move_flg_set[char_id][app.move_pos_idx[char_id]] != 0)) {
-						app.gchr_flg[num] |= app.move_flg_set[char_id][app.move_pos_idx[char_id]];
+						app.gchr_flg[gchr_idx] |= app.move_flg_set[char_id][app.move_pos_idx[char_id]];
 						if ((app.move_flg_set[char_id][app.move_pos_idx[char_id]] & KEY_DIR_18) != 0) {
 							muki_chg = 1;
 						}
 					}
 
 					if ((app.move_flg_clr[char_id][app.move_pos_idx[char_id]] != 0)) {
-						app.gchr_flg[num] &= ~app.move_flg_clr[char_id][app.move_pos_idx[char_id]];
+						app.gchr_flg[gchr_idx] &= ~app.move_flg_clr[char_id][app.move_pos_idx[char_id]];
 						muki_chg = 1;
 					}
 
@@ -422,9 +422,9 @@ public partial class gameSystem {
 					// where 1 turns back and other nonzero values turn forward. Without hops,
 					// pyon_rot starts a timed rotation instead.
 					if ((app.move_pyon_cnt[char_id][app.move_pos_idx[char_id]] != 0)) {
-						app.gchr_old_z[num] = app.move_pyon_cnt[char_id][app.move_pos_idx[char_id]];
-						app.gchr_object_z[num] = app.gchr_make_z[num] = 576;
-						app.gchr_bef_z[num] = app.move_pyon_rot[char_id][app.move_pos_idx[char_id]];
+						app.gchr_old_z[gchr_idx] = app.move_pyon_cnt[char_id][app.move_pos_idx[char_id]];
+						app.gchr_object_z[gchr_idx] = app.gchr_make_z[gchr_idx] = 576;
+						app.gchr_bef_z[gchr_idx] = app.move_pyon_rot[char_id][app.move_pos_idx[char_id]];
 						muki_chg = 1;
 					}
 					else if ((app.move_pyon_rot[char_id][app.move_pos_idx[char_id]] != 0)) {
@@ -435,15 +435,15 @@ public partial class gameSystem {
 							kz *= 10;
 						}
 
-						app.gchr_rot_add[num] = (sbyte)(kz);
-						app.gchr_rot_cnt[num] = 0;
-						app.gchr_rot_muki[num] = app.gchr_muki[num];
+						app.gchr_rot_add[gchr_idx] = (sbyte)(kz);
+						app.gchr_rot_cnt[gchr_idx] = 0;
+						app.gchr_rot_muki[gchr_idx] = app.gchr_muki[gchr_idx];
 						muki_chg = 1;
 					}
 
 					if ((app.move_pru_cnt[char_id][app.move_pos_idx[char_id]] != 0)) {
-						app.gchr_add_pru_cnt[num] = app.move_pru_cnt[char_id][app.move_pos_idx[char_id]];
-						app.gchr_add_pru[num] = 3;
+						app.gchr_add_pru_cnt[gchr_idx] = app.move_pru_cnt[char_id][app.move_pos_idx[char_id]];
+						app.gchr_add_pru[gchr_idx] = 3;
 						muki_chg = 1;
 					}
 
@@ -474,8 +474,8 @@ public partial class gameSystem {
 					// and nothing left to finish. Otherwise the check at the route end removes the
 					// character once the wait has run out.
 					app.move_pos_idx[char_id]++;
-					if (((app.move_lop_flg[char_id] == 0) && (app.move_wait_time[char_id] == 0) && (app.move_pos_idx[char_id] >= app.move_pos_cnt[char_id]) && (app.gchr_object_x[num] == app.gchr_x[num]) && (app.gchr_object_y[num] == app.gchr_y[num]) && (app.gchr_old_z[num] == 0) && (app.gchr_add_pru_cnt[num] == 0) && (app.gchr_rot_add[num] == 0))) {
-						move_chr_kill (app, num);
+					if (((app.move_lop_flg[char_id] == 0) && (app.move_wait_time[char_id] == 0) && (app.move_pos_idx[char_id] >= app.move_pos_cnt[char_id]) && (app.gchr_object_x[gchr_idx] == app.gchr_x[gchr_idx]) && (app.gchr_object_y[gchr_idx] == app.gchr_y[gchr_idx]) && (app.gchr_old_z[gchr_idx] == 0) && (app.gchr_add_pru_cnt[gchr_idx] == 0) && (app.gchr_rot_add[gchr_idx] == 0))) {
+						move_chr_kill (app, gchr_idx);
 					}
 				}
 				else {
@@ -483,19 +483,19 @@ public partial class gameSystem {
 						app.move_pos_idx[char_id] = 0;
 					}
 					else {
-						move_chr_kill (app, num);
+						move_chr_kill (app, gchr_idx);
 					}
 				}
 			}
-			else if (tnk_act_chk (app, num) && muki_chg_chk (app, num)) {
-				if (app.gchr_move_type[num] == KEY_DIR_3) {
-					switch_on_chr_chk (app, num);
+			else if (tnk_act_chk (app, gchr_idx) && muki_chg_chk (app, gchr_idx)) {
+				if (app.gchr_move_type[gchr_idx] == KEY_DIR_3) {
+					switch_on_chr_chk (app, gchr_idx);
 				}
-				else if (app.gchr_move_type[num] == KEY_DIR_4) {
-					bomb_chr_think (app, num);
+				else if (app.gchr_move_type[gchr_idx] == KEY_DIR_4) {
+					bomb_chr_think (app, gchr_idx);
 				}
-				else if (app.gchr_move_type[num] == KEY_DIR_5) {
-					tbox_tmp_think (app, num);
+				else if (app.gchr_move_type[gchr_idx] == KEY_DIR_5) {
+					tbox_tmp_think (app, gchr_idx);
 				}
 			}
 		}
@@ -503,12 +503,12 @@ public partial class gameSystem {
 		return mvst;
 	}
 
-	bool muki_chg_chk (GameLib app, int num)
+	bool muki_chg_chk (GameLib app, int gchr_idx)
 	{
 		// Returns true only once the delay counter has reached 0, and uses up one count per call
 		// otherwise.
-		if ((app.gchr_muki_chg[num] != 0)) {
-			app.gchr_muki_chg[num]--;
+		if ((app.gchr_muki_chg[gchr_idx] != 0)) {
+			app.gchr_muki_chg[gchr_idx]--;
 			return false;
 		}
 
@@ -570,10 +570,10 @@ public partial class gameSystem {
 		return hit;
 	}
 
-	public int map_hit_get (GameLib app, int num, int mx, int my, int mode = 0)
+	public int map_hit_get (GameLib app, int gchr_idx, int mx, int my, int mode = 0)
 	{
 		int hit = map_data_get (app, mx, my);
-		if (num == app.plyIdx) {
+		if (gchr_idx == app.plyIdx) {
 			if (kotei_flo_chk (app, mx, my) != 0) {
 				hit = move_ok_hit_get (app);
 			}
@@ -670,21 +670,21 @@ public partial class gameSystem {
 		// by on-foot rules.
 		app.ship_chk_cancel = 1;
 		int kekka = 0;
-		int num = app.plyIdx;
+		int ply_idx = app.plyIdx;
 		// Probes one tile, 60 pixels, ahead in the facing direction.
-		int pos_x = muki_pos_get (app, 0, app.gchr_x[num], app.gchr_muki[num], 60);
-		int pos_y = muki_pos_get (app, 1, app.gchr_y[num], app.gchr_muki[num], 60);
-		if (land_hit_chk (app, num, pos_x, pos_y) != 0) {
-			int num2 = chr_idx_search (app, num, (short)pos_x, (short)pos_y, 1);
-			if (num2 < 0 || app.gchr_char_type[num2] == 11 || app.gchr_image_num[num2] == KEY_DIR_29) {
+		int pos_x = muki_pos_get (app, 0, app.gchr_x[ply_idx], app.gchr_muki[ply_idx], 60);
+		int pos_y = muki_pos_get (app, 1, app.gchr_y[ply_idx], app.gchr_muki[ply_idx], 60);
+		if (land_hit_chk (app, ply_idx, pos_x, pos_y) != 0) {
+			int idx = chr_idx_search (app, ply_idx, (short)pos_x, (short)pos_y, 1);
+			if (idx < 0 || app.gchr_char_type[idx] == 11 || app.gchr_image_num[idx] == KEY_DIR_29) {
 				int typ;
 				int[,] tbl = new int [,] { { 0, 59, 59 } };
 				kekka = 1;
 				typ = app.map_data_put[pos_x / 60][pos_y / 60] & 65535;
-				for (num2 = 0; num2 < tbl.GetLength (0); num2++) {
+				for (idx = 0; idx < tbl.GetLength (0); idx++) {
 					// Landing is refused only when the placed object type falls inside a table
 					// range. With the single row that means type 59.
-					if (tbl[num2, 0] == 0 && typ >= tbl[num2, 1] && typ <= tbl[num2, 2]) {
+					if (tbl[idx, 0] == 0 && typ >= tbl[idx, 1] && typ <= tbl[idx, 2]) {
 						kekka = 0;
 						break;
 					}
@@ -701,7 +701,7 @@ public partial class gameSystem {
 		int kekka = 0;
 		short x;
 		short y;
-		int hit, num, m, n;
+		int hit, row, m, n;
 		sbyte muki;
 		int[,] tbl = new int [,] { { 0, KEY_DIR_2, KEY_DIR_21 }, { 0, KEY_DIR_ANA_ALL4, KEY_DIR_ANA_ALL4 }, { 0, 75, 101 }, { 0, 112, 112 }, { 0, 114, 115 }, { 0, 117, 117 }, { 0, KEY_ALL_WORK_IDX, KEY_ALL_WORK_IDX }, { 0, 122, 123 }, { 0, 125, 125 }, { 1, KEY_DIR_21, KEY_DIR_22 } };
 		// The vehicle mode is cleared for the land check so on-foot rules apply, then restored
@@ -723,29 +723,29 @@ public partial class gameSystem {
 			m = x / 60;
 			n = y / 60;
 			hit = app.map_data_put[m][n] & 65535;
-			num = 0;
-			for (; num < tbl.GetLength (0); num++) {
+			row = 0;
+			for (; row < tbl.GetLength (0); row++) {
 				// Rows tagged 0 are tested against the placed object type and rows tagged 1
-				// against ex data. num is set to -1 to mark a match.
-				if (tbl[num, 0] == 0 && hit >= tbl[num, 1] && hit <= tbl[num, 2]) {
-					num = -1;
+				// against ex data. row is set to -1 to mark a match.
+				if (tbl[row, 0] == 0 && hit >= tbl[row, 1] && hit <= tbl[row, 2]) {
+					row = -1;
 					break;
 				}
 			}
 
-			if (num == -1) {
+			if (row == -1) {
 				hit = app.map_ex_data[m][n];
-				num = 0;
-				for (; num < tbl.GetLength (0); num++) {
+				row = 0;
+				for (; row < tbl.GetLength (0); row++) {
 					// A result of 1 needs both a type-0 match and ex data that is either -1 or
 					// inside a type-1 range.
-					if (hit == -1 || (tbl[num, 0] == 1 && hit >= tbl[num, 1] && hit <= tbl[num, 2])) {
-						num = -1;
+					if (hit == -1 || (tbl[row, 0] == 1 && hit >= tbl[row, 1] && hit <= tbl[row, 2])) {
+						row = -1;
 						break;
 					}
 				}
 
-				if (num == -1) {
+				if (row == -1) {
 					kekka = 1;
 				}
 			}
@@ -759,7 +759,7 @@ public partial class gameSystem {
 		int kekka = 0;
 		short x;
 		short y;
-		int hit, num, typ, m, n;
+		int hit, row, typ, m, n;
 		sbyte muki;
 		int[,] tbl = new int [,] { { 0, KEY_DIR_2, KEY_DIR_21 }, { 0, KEY_DIR_ANA_ALL4, KEY_DIR_ANA_ALL4 }, { 0, 75, 101 }, { 0, 112, 112 }, { 0, 114, 115 }, { 0, 117, 117 }, { 0, KEY_ALL_WORK_IDX, KEY_ALL_WORK_IDX }, { 0, 122, 123 }, { 0, 125, 125 }, { 1, KEY_DIR_21, KEY_DIR_22 } };
 		muki = app.scr_flg[KEY_DIR_23];
@@ -777,25 +777,25 @@ public partial class gameSystem {
 			m = x / 60;
 			n = y / 60;
 			typ = app.map_data_put[m][n] & 65535;
-			num = 0;
-			for (; num < tbl.GetLength (0); num++) {
-				if (tbl[num, 0] == 0 && typ >= tbl[num, 1] && typ <= tbl[num, 2]) {
-					num = -1;
+			row = 0;
+			for (; row < tbl.GetLength (0); row++) {
+				if (tbl[row, 0] == 0 && typ >= tbl[row, 1] && typ <= tbl[row, 2]) {
+					row = -1;
 					break;
 				}
 			}
 
-			if (num == -1) {
+			if (row == -1) {
 				typ = app.map_ex_data[m][n];
-				num = 0;
-				for (; num < tbl.GetLength (0); num++) {
-					if (typ == -1 || (tbl[num, 0] == 1 && typ >= tbl[num, 1] && typ <= tbl[num, 2])) {
-						num = -1;
+				row = 0;
+				for (; row < tbl.GetLength (0); row++) {
+					if (typ == -1 || (tbl[row, 0] == 1 && typ >= tbl[row, 1] && typ <= tbl[row, 2])) {
+						row = -1;
 						break;
 					}
 				}
 
-				if (num == -1) {
+				if (row == -1) {
 					kekka = 1;
 				}
 			}
@@ -815,11 +815,11 @@ public partial class gameSystem {
 		app.kakoi_cnt = 0;
 	}
 
-	void kakoi_req (GameLib app, int num)
+	void kakoi_req (GameLib app, int gchr_idx)
 	{
 		// Appends to the next free slot. kakoi_init empties the list.
-		int gf = app.kakoi_cnt;
-		app.kakoi_num[gf] = num;
+		int slot = app.kakoi_cnt;
+		app.kakoi_num[slot] = gchr_idx;
 		app.kakoi_cnt++;
 	}
 }

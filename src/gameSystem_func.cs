@@ -10,34 +10,34 @@ using UnityEngine.UI;  // Uses
 
 public partial class gameSystem {
 
-	// Filled tables: num entries of val / num rows each a copy of row (tables whose entries nothing tells apart)
-	static T[] fill_tbl<T>(int num, T val) {
-		T[] tbl = new T[num];
-		for(int i = 0; i < num; i++) tbl[i] = val;
+	// Filled tables: size entries of val / size rows each a copy of row (tables whose entries nothing tells apart)
+	static T[] fill_tbl<T>(int size, T val) {
+		T[] tbl = new T[size];
+		for(int i = 0; i < size; i++) tbl[i] = val;
 		return tbl;
 	}
-	static T[][] fill_rows<T>(int num, T[] row) {
-		T[][] tbl = new T[num][];
-		for(int i = 0; i < num; i++) tbl[i] = (T[])row.Clone();
+	static T[][] fill_rows<T>(int size, T[] row) {
+		T[][] tbl = new T[size][];
+		for(int i = 0; i < size; i++) tbl[i] = (T[])row.Clone();
 		return tbl;
 	}
-	// The rows kept, then blank rows up to num, each at least width wide (tables whose later rows were lost)
-	static T[][] pad_rows<T>(int num, int width, T[][] kept) {
-		T[][] tbl = new T[num][];
-		for(int i = 0; i < num; i++) {
+	// The rows kept, then blank rows up to size, each at least width wide (tables whose later rows were lost)
+	static T[][] pad_rows<T>(int size, int width, T[][] kept) {
+		T[][] tbl = new T[size][];
+		for(int i = 0; i < size; i++) {
 			tbl[i] = new T[(i < kept.Length) ? System.Math.Max(width, kept[i].Length) : width];
 			if(i < kept.Length) kept[i].CopyTo(tbl[i], 0);
 		}
 		return tbl;
 	}
-	static T[] pad_tbl<T>(int num, T val, T[] kept) {
-		T[] tbl = fill_tbl(num, val);
+	static T[] pad_tbl<T>(int size, T val, T[] kept) {
+		T[] tbl = fill_tbl(size, val);
 		kept.CopyTo(tbl, 0);
 		return tbl;
 	}
-	static T[,] fill_tbl2<T>(int num, T[] row) {
-		T[,] tbl = new T[num, row.Length];
-		for(int i = 0; i < num; i++) for(int j = 0; j < row.Length; j++) tbl[i, j] = row[j];
+	static T[,] fill_tbl2<T>(int size, T[] row) {
+		T[,] tbl = new T[size, row.Length];
+		for(int i = 0; i < size; i++) for(int j = 0; j < row.Length; j++) tbl[i, j] = row[j];
 		return tbl;
 	}
 	// A filled table whose row i the shipped data names
@@ -204,8 +204,8 @@ public partial class gameSystem {
 							}
 							break;
 						case 0x4000:	//所持アイテム
-							short num = (short)get_have_item_num(app, ofs, 0);
-							if(num < param1) {
+							short have_num = (short)get_have_item_num(app, ofs, 0);
+							if(have_num < param1) {
 								hit_flg = 1;
 							}
 							break;
@@ -789,7 +789,7 @@ public partial class gameSystem {
 	//--------------------------------------------------------------
 	short get_quest_num(GameLib app,int flg,int mode) {
 		int ii,st_num,max;
-		short num = 0;
+		short quest_cnt = 0;
 
 		st_num = 0;
 		max = 88;
@@ -805,16 +805,16 @@ public partial class gameSystem {
 			if (flg == 0) {
 				// flg 0 counts only flags with value 2. Any other flg counts every nonzero flag.
 				if (app.scr_flg[400 + quest_narabi_tbl[ii]] == 2) {
-					num++;
+					quest_cnt++;
 				}
 			} else {
 				if (app.scr_flg[400 + quest_narabi_tbl[ii]] != 0) {
-					num++;
+					quest_cnt++;
 				}
 			}
 		}
 		
-		return (num);
+		return (quest_cnt);
 	}
 
 	//--------------------------------------------------------------
@@ -872,21 +872,21 @@ public partial class gameSystem {
 	//--------------------------------------------------------------
 	int get_map_item_num(GameLib app,int map,int pla) {
 		int ii;
-		int num = 0;
+		int first_idx = 0;
 		
 		// Sums the counts of the places before pla, which gives the first index of place pla.
 		// Counts 3, 2, 4 with pla 2 give 5.
 		for(ii=0;ii<pla;ii++) {
-			num += map_item_max_tbl[map][ii];
+			first_idx += map_item_max_tbl[map][ii];
 		}
 
-		return (num);
+		return (first_idx);
 	}
 
 	int get_map_item_cnt(GameLib app,int map,int pla) {
-		int num = map_item_max_tbl[map][pla];
+		int item_max = map_item_max_tbl[map][pla];
 		
-		return (num);
+		return (item_max);
 	}
 
 	//----------------------------------------------------
@@ -894,7 +894,7 @@ public partial class gameSystem {
 	//----------------------------------------------------
 	int party_dmg(GameLib app,int idx,int dmg) {
 		int ii,sta_num,sp_num,tsp;
-		int num = 0;
+		int hit_cnt = 0;
 
 		// Covers the six party slots. An idx below 0 hits everyone; otherwise only that character
 		// is hit. Bit 0x4000 at 1040 plus the character skips that character. A nonzero
@@ -918,25 +918,25 @@ public partial class gameSystem {
 							if (sint_get2(app, app.scr_hensu, 394 + sta_num, 1115 + sta_num) <= 0) {
 								sint_set2(app, app.scr_hensu, 394 + sta_num, 1115 + sta_num, 1);
 							}
-							num++;
+							hit_cnt++;
 						}
 					}
 				}
 			}
 		}
 		// Returns how many characters were hit.
-		return (num);
+		return (hit_cnt);
 	}
 
 	//--------------------------------------------------------------
 	//	バトルスキルゲージ増加
 	//--------------------------------------------------------------
-	void chr_bskill_gauge_add(GameLib app,int chr,int num) {
-		chr_bskill_gauge_add_sub(app,chr,num,0);
+	void chr_bskill_gauge_add(GameLib app,int chr,int gain) {
+		chr_bskill_gauge_add_sub(app,chr,gain,0);
 	}
 
-	void chr_bskill_gauge_add_sub(GameLib app, int chr, int num,int mode) {
-		int tno, tidx, val2;
+	void chr_bskill_gauge_add_sub(GameLib app, int chr, int gain,int mode) {
+		int tno, tidx, per;
 		
 		// Character 6 has no gauge here.
 		if(chr == 6) {
@@ -945,18 +945,18 @@ public partial class gameSystem {
 		tidx = btl_tidx_get(app, chr);
 		// Only gains are boosted, by both percents in turn. For example, 100 with 20 and then 10
 		// gives 120, then 132.
-		if (tidx != -1 && 0 < num) {
-			val2 = soubi_kouka_chk(app, tidx, 58);
-			if (val2 != 0) {
-				num = num + ((num * val2) / 100);
+		if (tidx != -1 && 0 < gain) {
+			per = soubi_kouka_chk(app, tidx, 58);
+			if (per != 0) {
+				gain = gain + ((gain * per) / 100);
 			}
-			val2 = get_wep_param_chk(app, app.scr_hensu[1694 + chr], KEY_DIR_6);
-			if (val2 != -1) {
-				num = num + ((num * val2) / 100);
+			per = get_wep_param_chk(app, app.scr_hensu[1694 + chr], KEY_DIR_6);
+			if (per != -1) {
+				gain = gain + ((gain * per) / 100);
 			}
 		}
 		
-		app.scr_hensu[800 + chr] = (short)(app.scr_hensu[800 + chr] + num);
+		app.scr_hensu[800 + chr] = (short)(app.scr_hensu[800 + chr] + gain);
 		// The gauge stays within 0 to 900.
 		if (app.scr_hensu[800 + chr] > 900) {
 			app.scr_hensu[800 + chr] = 900;
@@ -965,22 +965,22 @@ public partial class gameSystem {
 		}
 
 		// In mode 0, the character in the formation slot three past this one also gains. Its
-		// bonuses are applied on top of the already boosted num.
+		// bonuses are applied on top of the already boosted gain.
 		if (!(mode != 0)) {
 			tno = app.scr_hensu[1050 + btl_tairetu_idx_get2(app, chr) + 3];
 			if ((tno != -1)) {
 				tidx = btl_tidx_get(app, tno);
-				if ((0 < num && tidx != -1)) {
-					val2 = soubi_kouka_chk(app, tidx, 58);
-					if ((val2 != 0)) {
-						num = num + ((num * val2) / 100);
+				if ((0 < gain && tidx != -1)) {
+					per = soubi_kouka_chk(app, tidx, 58);
+					if ((per != 0)) {
+						gain = gain + ((gain * per) / 100);
 					}
-					val2 = get_wep_param_chk(app, app.scr_hensu[1694 + chr], KEY_DIR_6);
-					if ((val2 != -1)) {
-						num = num + ((num * val2) / 100);
+					per = get_wep_param_chk(app, app.scr_hensu[1694 + chr], KEY_DIR_6);
+					if ((per != -1)) {
+						gain = gain + ((gain * per) / 100);
 					}
 				}
-				app.scr_hensu[800 + tno] = (short)(app.scr_hensu[800 + tno] + num);
+				app.scr_hensu[800 + tno] = (short)(app.scr_hensu[800 + tno] + gain);
 				if (app.scr_hensu[800 + tno] > 900) {
 					app.scr_hensu[800 + tno] = 900;
 				} else if (app.scr_hensu[800 + tno] < 0) {
@@ -993,17 +993,17 @@ public partial class gameSystem {
 	//--------------------------------------------------------------
 	//	バーゲージ描画
 	//--------------------------------------------------------------
-	void bg_gauge_draw(GameLib app,long num,long one_gauge_max,int x,int y ) {
+	void bg_gauge_draw(GameLib app,long val,long one_gauge_max,int x,int y ) {
 		long a,aa;
-		int num1;
+		int bar_cnt;
 
 
-		// num1 is the number of full bars and selects the colour. With 100 per bar, 250 draws a
+		// bar_cnt is the number of full bars and selects the colour. With 100 per bar, 250 draws a
 		// full bar in colour 1 under half a bar in colour 2. The table has 11 colours.
-		num1 = (int)(num / one_gauge_max);
+		bar_cnt = (int)(val / one_gauge_max);
 		draw_ptn(app, 179, x, y);
 
-		aa = num % one_gauge_max;
+		aa = val % one_gauge_max;
 		a = aa * 100 / one_gauge_max;
 		// A nonzero remainder is drawn at no less than 2 percent.
 		if (aa > 0 && a <= 1) {
@@ -1013,17 +1013,17 @@ public partial class gameSystem {
 		}
 		
 		// A full gauge of 900 flashes between colour 0 and its own colour.
-		if (num == 900) {
+		if (val == 900) {
 			if ((app.sysTim % KEY_DIR_6) < 10) {
 				draw_ptn_sub_rgb(app, 180, x+2, y, 100, 100, 0, bg_gauge_color_tbl[0]);
 			} else {
-				draw_ptn_sub_rgb(app, 180, x+2, y, 100, 100, 0, bg_gauge_color_tbl[num1]);
+				draw_ptn_sub_rgb(app, 180, x+2, y, 100, 100, 0, bg_gauge_color_tbl[bar_cnt]);
 			}
 		} else {
-			if (num1 > 0) {
-				draw_ptn_sub_rgb(app, 180, x+2, y, 100, 100, 0, bg_gauge_color_tbl[num1-1]);
+			if (bar_cnt > 0) {
+				draw_ptn_sub_rgb(app, 180, x+2, y, 100, 100, 0, bg_gauge_color_tbl[bar_cnt-1]);
 			}
-			draw_ptn_sub_rgb(app, 180, x+2, y, (int)a, 100, 0, bg_gauge_color_tbl[num1]);
+			draw_ptn_sub_rgb(app, 180, x+2, y, (int)a, 100, 0, bg_gauge_color_tbl[bar_cnt]);
 		}
 	}
 
@@ -1074,7 +1074,7 @@ public partial class gameSystem {
 	//	音量ゲージ描画
 	//--------------------------------------------------------------
 	void vol_gage_draw(GameLib app, int num,int num_max,int x,int y,int wid) {
-		int num1,ii;
+		int fill_w,ii;
 		int[] bar_col = new int[4]{0xffffb7,0xfdc102,0xfb6c02,0x90000a};
 		int vol_col = 0xffffff;
 		int vol_col1 = 0;
@@ -1091,20 +1091,20 @@ public partial class gameSystem {
 		if (num_max > 0) {
 			// The width is computed in fixed point with 16 fraction bits, so 198 wide at 5 of 10
 			// gives 99. wid must stay below 32768 for wid*65536 to fit in an int.
-			num1 = (wid * 65536) / num_max;
-			num1 = (num1 * num) / 65536;
-			if (num > 0 && num1 == 0) {
-				num1 = 2;
+			fill_w = (wid * 65536) / num_max;
+			fill_w = (fill_w * num) / 65536;
+			if (num > 0 && fill_w == 0) {
+				fill_w = 2;
 			} else if (num_max == num) {
-				num1 = wid;
+				fill_w = wid;
 			}
 			if (num != 0) {
 				ii = 96 * 4;
-				SprReq(shared_data.all_img[app.all_idx[96]], x, y, app.all_ptn[ii], app.all_ptn[ii + 1], num1, app.all_ptn[ii + 3], 0, 0, 100, 100,0, -1,0);
+				SprReq(shared_data.all_img[app.all_idx[96]], x, y, app.all_ptn[ii], app.all_ptn[ii + 1], fill_w, app.all_ptn[ii + 3], 0, 0, 100, 100,0, -1,0);
 			}
 
 			// The knob is drawn at the end of the fill, even when the value is zero.
-			draw_ptn(app,KEY_DIR_16,x + num1 - KEY_DIR_21,y - KEY_DIR_SC_UP);
+			draw_ptn(app,KEY_DIR_16,x + fill_w - KEY_DIR_21,y - KEY_DIR_SC_UP);
 		}
 	}
 
@@ -1116,10 +1116,10 @@ public partial class gameSystem {
 		int ii,jj,chr,xx,yy,tmp,light;
 		int tairetu;
 		int exph;
-		int ofs_hoge = 0;
-		int ofs_huga = 0;
-		int ofs_hogemi;
-		int num = leader_num_get(app);
+		int slot_ofs_x = 0;
+		int slot_ofs_y = 0;
+		int key_ofs_y;
+		int leader_num = leader_num_get(app);
 		int rxcol = 0x199980;
 		int rx,rxtmp;
 
@@ -1145,13 +1145,13 @@ public partial class gameSystem {
 
 
 		// The panels are centred on the leader count, so 3 gives 480-386=94.
-		xx = 480 - (num*128+(num-1));
+		xx = 480 - (leader_num*128+(leader_num-1));
 
 		for(ii=0;ii<6;ii++) {
 			chr = app.scr_hensu[1050+ii];
 			// Slots ii and ii+3 share the same position.
-			tmp = xx + (ii % 3) * 258 + ofs_hoge;
-			yy = 540 + exph + ofs_y + ofs_huga;
+			tmp = xx + (ii % 3) * 258 + slot_ofs_x;
+			yy = 540 + exph + ofs_y + slot_ofs_y;
 
 			if (mode == 0) {
 				if (chr >= 0) {
@@ -1170,13 +1170,13 @@ public partial class gameSystem {
 						}
 					}					
 					
-					if (ii < num) {
+					if (ii < leader_num) {
 						draw_ptn_sub2(app, 127, tmp, yy, rx, KEY_ALL_WORK_IDX, 0, 100, 100, 0, 0, 0, 0, 0, 0);
 					}
 
 					ply_stat_one_draw(app, tmp, yy, ii, 5, light);
 
-					ofs_hogemi = 0;
+					key_ofs_y = 0;
 					jj = KEY_DIR_SHARP;
 					tairetu = tairetu_idx_get(app, chr);
 					if (ii == _lock) {
@@ -1194,20 +1194,20 @@ public partial class gameSystem {
 					if ((tairetu != -1) && (tairetu < 3) && (app.scr_hensu[1050 + tairetu + 3] == -1)) {
 						jj = 96;
 					} else if ((tairetu >= 3)) {
-						ofs_hogemi = KEY_DIR_MOVE;
+						key_ofs_y = KEY_DIR_MOVE;
 					}
 					if (key_req == 1) {
 						// ofs_mode 0 adds the screen offset to the touch area.
 						if (ofs_mode == 0) {
-							sys_key_req(KEY_DIR_13 + ii, tmp + screen_ofx, yy + ofs_hogemi + screen_ofy, SYS_KEY_BUTTON_ON, jj, 1, 2);
+							sys_key_req(KEY_DIR_13 + ii, tmp + screen_ofx, yy + key_ofs_y + screen_ofy, SYS_KEY_BUTTON_ON, jj, 1, 2);
 						} else {
-							sys_key_req(KEY_DIR_13 + ii, tmp, yy + ofs_hogemi, SYS_KEY_BUTTON_ON, jj, 1, 2);
+							sys_key_req(KEY_DIR_13 + ii, tmp, yy + key_ofs_y, SYS_KEY_BUTTON_ON, jj, 1, 2);
 						}
 					} else if (key_req == 2) {
 						if (ofs_mode == 0) {
-							sys_key_req(KEY_DIR_14 + ii, tmp + screen_ofx, yy + ofs_hogemi + screen_ofy, SYS_KEY_BUTTON_ON, jj, 1, 2);
+							sys_key_req(KEY_DIR_14 + ii, tmp + screen_ofx, yy + key_ofs_y + screen_ofy, SYS_KEY_BUTTON_ON, jj, 1, 2);
 						} else {
-							sys_key_req(KEY_DIR_14 + ii, tmp, yy + ofs_hogemi, SYS_KEY_BUTTON_ON, jj, 1, 2);
+							sys_key_req(KEY_DIR_14 + ii, tmp, yy + key_ofs_y, SYS_KEY_BUTTON_ON, jj, 1, 2);
 						}
 					}
 				}

@@ -87,28 +87,28 @@ public partial class gameSystem {
 
     /// <summary>
     /// Runs the share dialog. State 1 counts 5 opening frames, state 2 takes input, and state 0 is
-    /// closed. num2 is 1 to close without sharing and 2 to share.
+    /// closed. close_mode is 1 to close without sharing and 2 to share.
     /// </summary>
     private void twitter_ctrl(gameSystem.GameLib app)
     {
-        int num = 0;
-        int num2 = 0;
-        string text;
-        string[] array = new string[]
+        int touch_sel = 0;
+        int close_mode = 0;
+        string tweet_str;
+        string[] dmg_str = new string[]
         {
         "１００００００００",
         "５００００００００",
         "１０００００００００",
         "５０００００００００"
         };
-        string[] array2 = new string[]
+        string[] e_dmg_str = new string[]
         {
         "10000000",
         "50000000",
         "100000000",
         "500000000"
         };
-        int[] array3 = new int[]
+        int[] point_tbl = new int[]
         {
         5,
         10,
@@ -136,24 +136,24 @@ public partial class gameSystem {
                     if ((app.joyTrg & 49152L) != 0L)
                     {
                         this.twitter_sel_idx = this.get_sc_key_idx(app.joyTrg & 49152L);
-                        num = 1;
+                        touch_sel = 1;
                     }
                 }
                 // Soft key 1 always closes without sharing, whatever the selection.
                 if ((app.joyTrg & _KEY_DIR_SOFT1) != 0L)
                 {
                     this.snd_req_sub(app, KEY_DIR_10, 1);
-                    num2 = 1;
+                    close_mode = 1;
                 }
-                else if ((app.joyTrg & _KEY_DIR_SELECT) != 0L || num != 0)
+                else if ((app.joyTrg & _KEY_DIR_SELECT) != 0L || touch_sel != 0)
                 {
                     this.snd_req_sub(app, KEY_DIR_10, 1);
-                    num2 = 1;
+                    close_mode = 1;
                     // Index 0 is Quit and index 1 is Tweet, matching the button labels in
                     // twitter_draw. Only index 1 shares.
                     if (this.twitter_sel_idx != 0)
                     {
-                        num2 = 2;
+                        close_mode = 2;
                     }
                 }
                 else if ((app.joyCnt & 192L) != 0L)
@@ -162,14 +162,14 @@ public partial class gameSystem {
                     // Toggles between 0 and 1: 0 becomes 1, and 1 becomes 0.
                     this.twitter_sel_idx = (this.twitter_sel_idx + 1 & 1);
                 }
-                if (num2 >= 1)
+                if (close_mode >= 1)
                 {
                     this.twitter_req_stat = 0;
                     if (app.mnuFlg == 0)
                     {
                         shared_data.key_spr_not_draw = 0;
                     }
-                    if (num2 == 2)
+                    if (close_mode == 2)
                     {
                         if (this.twitter_req_mode == 0)
                         {
@@ -184,19 +184,19 @@ public partial class gameSystem {
                                 // Mode 0 is the daily share. daily_chk with mode 1 both tests and
                                 // records today's date, so the reward is granted at most once per
                                 // calendar day, while the share link opens every time.
-                                text = string.Format("【アスディバインハーツ２】ただいま{0}を冒険中！", gameSystem.map_str[(int)app.scr_hensu[260]]);
+                                tweet_str = string.Format("【アスディバインハーツ２】ただいま{0}を冒険中！", gameSystem.map_str[(int)app.scr_hensu[260]]);
                                 this.twitter_url_req(app, new string[]
                                 {
-                                text,
+                                tweet_str,
                                 "皆もKEMCOの超豪華『無料』ファンタジーRPG「アスディバインハーツ２」で遊ぼう！ #PRIRITEC #アスディバインハーツ２ "
                                 });
                             }
                             else
                             {
-                                text = string.Format("Playing Asdivine Hearts 2 in {0}!", gameSystem.e_map_str[(int)app.scr_hensu[260]]);
+                                tweet_str = string.Format("Playing Asdivine Hearts 2 in {0}!", gameSystem.e_map_str[(int)app.scr_hensu[260]]);
                                 this.twitter_url_req(app, new string[]
                                 {
-                                text,
+                                tweet_str,
                                 "Come try PRIRITEC's fantasy RPG ! #PRIRITEC #AsdivineHearts2 "
                                 });
                             }
@@ -210,19 +210,19 @@ public partial class gameSystem {
                             {
                                 // The table index is mode + 2, so mode 1 reads entry 3 and mode 2
                                 // reads entry 4. It must match the index used in twitter_draw.
-                                text = string.Format("【アスディバインハーツ２】練成で{0}練成に成功したよ！", this.gatya_rare_str_tbl[this.twitter_req_mode - 1 + 2 + 1]);
+                                tweet_str = string.Format("【アスディバインハーツ２】練成で{0}練成に成功したよ！", this.gatya_rare_str_tbl[this.twitter_req_mode - 1 + 2 + 1]);
                                 this.twitter_url_req(app, new string[]
                                 {
-                                text,
+                                tweet_str,
                                 "皆もKEMCOの超豪華『無料』ファンタジーRPG「アスディバインハーツ２」で遊ぼう！ #PRIRITEC #アスディバインハーツ２ "
                                 });
                             }
                             else
                             {
-                                text = string.Format("Won {0} playing Safe Crackers!", this.e_gatya_rare_str_tbl[this.twitter_req_mode - 1 + 2 + 1]);
+                                tweet_str = string.Format("Won {0} playing Safe Crackers!", this.e_gatya_rare_str_tbl[this.twitter_req_mode - 1 + 2 + 1]);
                                 this.twitter_url_req(app, new string[]
                                 {
-                                text,
+                                tweet_str,
                                 "Come try PRIRITEC's latest freemium RPG! #PRIRITEC #AsdivineHearts2 "
                                 });
                             }
@@ -231,9 +231,9 @@ public partial class gameSystem {
                         {
                             // Modes 4 to 7 map to index 0 to 3 of the four-entry tables above.
                             // Mode 6, for example, sets scr_flg[225] and sys_save[79] and grants
-                            // array3[2].
+                            // point_tbl[2].
                             app.scr_flg[223 + this.twitter_req_mode - 4] = 2;
-                            this.kakin_point_add(app, array3[this.twitter_req_mode - 4]);
+                            this.kakin_point_add(app, point_tbl[this.twitter_req_mode - 4]);
                             // This one-time marker is written and saved immediately after the
                             // grant, so the milestone reward cannot be collected again from a
                             // later save.
@@ -241,19 +241,19 @@ public partial class gameSystem {
                             this.data_idx_save(app, app.sys_save, 0, 0, SYS_KEY_BUTTON_ON);
                             if (gameSystem.japan)
                             {
-                                text = string.Format("【アスディバインハーツ２】億千万の円環で受付嬢に{0}のダメージを与えたよ！", array[this.twitter_req_mode - 4]);
+                                tweet_str = string.Format("【アスディバインハーツ２】億千万の円環で受付嬢に{0}のダメージを与えたよ！", dmg_str[this.twitter_req_mode - 4]);
                                 this.twitter_url_req(app, new string[]
                                 {
-                                text,
+                                tweet_str,
                                 "皆もKEMCOの超豪華『無料』ファンタジーRPG「アスディバインハーツ２」で遊ぼう！ #PRIRITEC #アスディバインハーツ２ "
                                 });
                             }
                             else
                             {
-                                text = string.Format("Did {0} damage in the Gazillion Challenge!", array2[this.twitter_req_mode - 4]);
+                                tweet_str = string.Format("Did {0} damage in the Gazillion Challenge!", e_dmg_str[this.twitter_req_mode - 4]);
                                 this.twitter_url_req(app, new string[]
                                 {
-                                text,
+                                tweet_str,
                                 "Come try PRIRITEC's latest freemium RPG! #PRIRITEC #AsdivineHearts2 "
                                 });
                             }
@@ -276,31 +276,31 @@ public partial class gameSystem {
     }
     private void twitter_draw(gameSystem.GameLib app)
     {
-        string[] array = new string[]
+        string[] sel_str = new string[]
         {
         "やめる",
         "つぶやく"
         };
-        string[] array2 = new string[]
+        string[] e_sel_str = new string[]
         {
         "Quit",
         "Tweet"
         };
-        string[] array3 = new string[]
+        string[] dmg_str = new string[]
         {
         "１００００００００",
         "５００００００００",
         "１０００００００００",
         "５０００００００００"
         };
-        string[] array4 = new string[]
+        string[] e_dmg_str = new string[]
         {
         "10000000",
         "50000000",
         "100000000",
         "500000000"
         };
-        int[] array5 = new int[]
+        int[] point_tbl = new int[]
         {
         5,
         10,
@@ -329,75 +329,75 @@ public partial class gameSystem {
                     this.window_draw(app, 121, 143, 718, 280, KEY_DIR_2, 0, 100);
                     this.__setColor(app, 16777215);
                     this.setShadowColor(app, 0);
-                    int num = 172;
+                    int text_y = 172;
                     if (this.twitter_req_mode == 0)
                     {
                         if (gameSystem.japan)
                         {
-                            this.drawString_sub(app, "Twitterで冒険の内容を皆とシェアしてみませんか？", 480, num, 9);
-                            this.drawString_sub(app, "メニューからのツイートで、貴重なアイテムとの交換や", 480, num + 60, 9);
-                            this.drawString_sub(app, "武器練成などに使える、神聖石が１日１０個もらえます！", 480, num + 90, 9);
+                            this.drawString_sub(app, "Twitterで冒険の内容を皆とシェアしてみませんか？", 480, text_y, 9);
+                            this.drawString_sub(app, "メニューからのツイートで、貴重なアイテムとの交換や", 480, text_y + 60, 9);
+                            this.drawString_sub(app, "武器練成などに使える、神聖石が１日１０個もらえます！", 480, text_y + 90, 9);
                         }
                         else
                         {
-                            this.drawString_sub(app, "Would you like to share your adventures with those on Twitter?", 480, num, 9);
-                            this.drawString_sub(app, "Get up to 10 Holy Stones a day with which to purchase", 480, num + 60, 9);
-                            this.drawString_sub(app, "and win convenient items by tweeting about them!", 480, num + 90, 9);
+                            this.drawString_sub(app, "Would you like to share your adventures with those on Twitter?", 480, text_y, 9);
+                            this.drawString_sub(app, "Get up to 10 Holy Stones a day with which to purchase", 480, text_y + 60, 9);
+                            this.drawString_sub(app, "and win convenient items by tweeting about them!", 480, text_y + 90, 9);
                         }
                     }
                     else if (this.twitter_req_mode == 1 || this.twitter_req_mode == 2)
                     {
                         if (gameSystem.japan)
                         {
-                            this.drawString_sub(app, "おめでとうございます！", 480, num, 9);
+                            this.drawString_sub(app, "おめでとうございます！", 480, text_y, 9);
                             // Uses the same mode + 2 index as twitter_ctrl, so the text shown
                             // matches the text that is shared.
-                            string text = string.Format("{0}の練成に成功しました！", this.gatya_rare_str_tbl[this.twitter_req_mode - 1 + 2 + 1]);
-                            this.drawString_sub(app, text, 480, num + KEY_DIR_16, 9);
-                            this.drawString_sub(app, "結果をツイートすることで、貴重アイテムとの交換や", 480, num + 90, 9);
-                            this.drawString_sub(app, "武器練成などに使える、神聖石が１０個もらえます！", 480, num + KEY_ALL_WORK_IDX, 9);
+                            string line_str = string.Format("{0}の練成に成功しました！", this.gatya_rare_str_tbl[this.twitter_req_mode - 1 + 2 + 1]);
+                            this.drawString_sub(app, line_str, 480, text_y + KEY_DIR_16, 9);
+                            this.drawString_sub(app, "結果をツイートすることで、貴重アイテムとの交換や", 480, text_y + 90, 9);
+                            this.drawString_sub(app, "武器練成などに使える、神聖石が１０個もらえます！", 480, text_y + KEY_ALL_WORK_IDX, 9);
                         }
                         else
                         {
-                            this.drawString_sub(app, "Congratulations!", 480, num, 9);
-                            string text = string.Format("Won {0}!", this.e_gatya_rare_str_tbl[this.twitter_req_mode - 1 + 2 + 1]);
-                            this.drawString_sub(app, text, 480, num + KEY_DIR_16, 9);
-                            this.drawString_sub(app, "Get up to 10 Holy Stones a day with which to purchase", 480, num + 90, 9);
-                            this.drawString_sub(app, "and win convenient items by tweeting about them!", 480, num + KEY_ALL_WORK_IDX, 9);
+                            this.drawString_sub(app, "Congratulations!", 480, text_y, 9);
+                            string line_str = string.Format("Won {0}!", this.e_gatya_rare_str_tbl[this.twitter_req_mode - 1 + 2 + 1]);
+                            this.drawString_sub(app, line_str, 480, text_y + KEY_DIR_16, 9);
+                            this.drawString_sub(app, "Get up to 10 Holy Stones a day with which to purchase", 480, text_y + 90, 9);
+                            this.drawString_sub(app, "and win convenient items by tweeting about them!", 480, text_y + KEY_ALL_WORK_IDX, 9);
                         }
                     }
                     else if (this.twitter_req_mode >= 4 && this.twitter_req_mode <= 7)
                     {
                         if (gameSystem.japan)
                         {
-                            this.drawString_sub(app, "おめでとうございます！", 480, num, 9);
-                            string text = string.Format("受付嬢Ｈ８７に{0}ダメージを与えました！", array3[this.twitter_req_mode - 4]);
-                            this.drawString_sub(app, text, 480, num + KEY_DIR_16, 9);
-                            this.drawString_sub(app, "結果をツイートすることで、一度だけ", 480, num + 90, 9);
-                            this.drawString_sub(app, "貴重なアイテムとの交換や、武器練成などに使える", 480, num + KEY_ALL_WORK_IDX, 9);
-                            text = string.Format("神聖石が{0}個もらえます！", this.get_str_large_num(app, (int)array5[this.twitter_req_mode - 4], 1));
-                            this.drawString_sub(app, text, 480, num + 150, 9);
+                            this.drawString_sub(app, "おめでとうございます！", 480, text_y, 9);
+                            string line_str = string.Format("受付嬢Ｈ８７に{0}ダメージを与えました！", dmg_str[this.twitter_req_mode - 4]);
+                            this.drawString_sub(app, line_str, 480, text_y + KEY_DIR_16, 9);
+                            this.drawString_sub(app, "結果をツイートすることで、一度だけ", 480, text_y + 90, 9);
+                            this.drawString_sub(app, "貴重なアイテムとの交換や、武器練成などに使える", 480, text_y + KEY_ALL_WORK_IDX, 9);
+                            line_str = string.Format("神聖石が{0}個もらえます！", this.get_str_large_num(app, (int)point_tbl[this.twitter_req_mode - 4], 1));
+                            this.drawString_sub(app, line_str, 480, text_y + 150, 9);
                         }
                         else
                         {
-                            this.drawString_sub(app, "Congratulations!", 480, num, 9);
-                            string text = string.Format("Dealt {0} damage to Maidame Curie!", array4[this.twitter_req_mode - 4]);
-                            this.drawString_sub(app, text, 480, num + KEY_DIR_16, 9);
-                            this.drawString_sub(app, string.Format("Get {0} Holy Stones with which to purchase and", this.get_str_large_num(app, (int)array5[this.twitter_req_mode - 4], 1)), 480, num + 90, 9);
-                            this.drawString_sub(app, "win convenient items by tweeting about them!", 480, num + KEY_ALL_WORK_IDX, 9);
-                            text = string.Format(" ", this.get_str_large_num(app, (int)array5[this.twitter_req_mode - 4], 1));
-                            this.drawString_sub(app, text, 480, num + 150, 9);
+                            this.drawString_sub(app, "Congratulations!", 480, text_y, 9);
+                            string line_str = string.Format("Dealt {0} damage to Maidame Curie!", e_dmg_str[this.twitter_req_mode - 4]);
+                            this.drawString_sub(app, line_str, 480, text_y + KEY_DIR_16, 9);
+                            this.drawString_sub(app, string.Format("Get {0} Holy Stones with which to purchase and", this.get_str_large_num(app, (int)point_tbl[this.twitter_req_mode - 4], 1)), 480, text_y + 90, 9);
+                            this.drawString_sub(app, "win convenient items by tweeting about them!", 480, text_y + KEY_ALL_WORK_IDX, 9);
+                            line_str = string.Format(" ", this.get_str_large_num(app, (int)point_tbl[this.twitter_req_mode - 4], 1));
+                            this.drawString_sub(app, line_str, 480, text_y + 150, 9);
                         }
                     }
                     if (gameSystem.japan)
                     {
-                        this.drawString_sub(app, "※ツイッター連携を使用しない場合、オプション画面で", 480, num + 180, 9);
-                        this.drawString_sub(app, "設定を切り替えられます。", 480, num + 210, 9);
+                        this.drawString_sub(app, "※ツイッター連携を使用しない場合、オプション画面で", 480, text_y + 180, 9);
+                        this.drawString_sub(app, "設定を切り替えられます。", 480, text_y + 210, 9);
                     }
                     else
                     {
-                        this.drawString_sub(app, "※Settings for Twitter can be changed in the Option menu", 480, num + 180, 9);
-                        this.drawString_sub(app, "in the case it will not be used.", 480, num + 210, 9);
+                        this.drawString_sub(app, "※Settings for Twitter can be changed in the Option menu", 480, text_y + 180, 9);
+                        this.drawString_sub(app, "in the case it will not be used.", 480, text_y + 210, 9);
                     }
                     for (int i = 0; i < 2; i++)
                     {
@@ -417,11 +417,11 @@ public partial class gameSystem {
                         {
                             // The label x of 325 + i * 312 centres each label in its 310-wide
                             // button starting at 170 + i * 312, since 170 + 155 = 325.
-                            this.drawString_sub(app, array[i], 325 + i * 312, 450, 9);
+                            this.drawString_sub(app, sel_str[i], 325 + i * 312, 450, 9);
                         }
                         else
                         {
-                            this.drawString_sub(app, array2[i], 325 + i * 312, 450, 9);
+                            this.drawString_sub(app, e_sel_str[i], 325 + i * 312, 450, 9);
                         }
                     }
                     this.menu_ckpt_item_draw(app, 0, 872, 546, 2, 0, 8);
@@ -465,29 +465,29 @@ public partial class gameSystem {
     /// </summary>
     private int daily_chk(gameSystem.GameLib app, int mode)
     {
-        int num = 0;
+        int ret = 0;
         DateTime now = DateTime.Now;
         int year = now.Year;
         int month = now.Month;
         int day = now.Day;
-        int num2 = this.bdat_get(app, app.sys_save, 73, 2);
-        int num3 = (int)app.sys_save[75];
-        int num4 = (int)app.sys_save[76];
-        if (num2 != 0)
+        int save_year = this.bdat_get(app, app.sys_save, 73, 2);
+        int save_month = (int)app.sys_save[75];
+        int save_day = (int)app.sys_save[76];
+        if (save_year != 0)
         {
-            DateTime t = new DateTime(num2, num3, num4);
+            DateTime t = new DateTime(save_year, save_month, save_day);
             // t is midnight of the stored day, so the check passes from the next midnight onward.
             // Stored as 1 Jan, a time of 1 Jan 23:00 gives Days 0, and 2 Jan 00:30 gives Days 1.
             if ((now - t).Days >= 1)
             {
-                num = 1;
+                ret = 1;
             }
         }
         else
         {
-            num = 1;
+            ret = 1;
         }
-        if (num != 0 && mode != 0)
+        if (ret != 0 && mode != 0)
         {
             // The year takes two bytes at offsets 73 and 74. Month and day take one byte each at
             // 75 and 76.
@@ -496,7 +496,7 @@ public partial class gameSystem {
             app.sys_save[76] = (sbyte)day;
             this.data_idx_save(app, app.sys_save, 0, 0, SYS_KEY_BUTTON_ON);
         }
-        return num;
+        return ret;
     }
     /// <summary>
     /// Loads a map across many frames. Each heavy step is followed by a collect, an unload and a
@@ -621,18 +621,18 @@ public partial class gameSystem {
         Resources.UnloadUnusedAssets();
         yield return 0;
         // The common script file 000 is read first. The map's file, numbered field + 1, is
-        // appended after it at offset num. Field 0, for example, appends "mstr_001" ("emstr_001"
+        // appended after it at offset scr_len. Field 0, for example, appends "mstr_001" ("emstr_001"
         // outside Japan). scr_init receives the combined length.
-        string text = string.Format(gameSystem.japan ? "mstr_{0:D3}" : "emstr_{0:D3}", 0);
-        int num = this.file_read(text, app.scr_data, 0, app.scr_data.Length);
+        string scr_name = string.Format(gameSystem.japan ? "mstr_{0:D3}" : "emstr_{0:D3}", 0);
+        int scr_len = this.file_read(scr_name, app.scr_data, 0, app.scr_data.Length);
         GC.Collect();
         GC.WaitForPendingFinalizers();
         GC.Collect();
         Resources.UnloadUnusedAssets();
         yield return 0;
-        text = string.Format(gameSystem.japan ? "mstr_{0:D3}" : "emstr_{0:D3}", (app.scr_hensu[299] + 1));
-        num += this.file_read(text, app.scr_data, num, app.scr_data.Length);
-        this.scr_init(app, 0, num);
+        scr_name = string.Format(gameSystem.japan ? "mstr_{0:D3}" : "emstr_{0:D3}", (app.scr_hensu[299] + 1));
+        scr_len += this.file_read(scr_name, app.scr_data, scr_len, app.scr_data.Length);
+        this.scr_init(app, 0, scr_len);
         app.scr_hensu[0] = 3;
         this.effect_work_init();
         app.air_ship_ofy = 0;
@@ -700,11 +700,11 @@ public partial class gameSystem {
         app.joy_wait = 8L;
         app.map_effect_mode = 0;
         app.null_parts_map_num = app.scr_hensu[299];
-        int num2 = app.scr_hensu[300];
+        int pla_no = app.scr_hensu[300];
         app.OldmapNum = app.mapNum;
-        num2 &= KEY_DIR_1;
-        this.gctrl_map_ptn_tbl_get(app, app.scr_hensu[299], num2);
-        this.map_ex_ptn_tbl_get(app, app.scr_hensu[299], num2);
+        pla_no &= KEY_DIR_1;
+        this.gctrl_map_ptn_tbl_get(app, app.scr_hensu[299], pla_no);
+        this.map_ex_ptn_tbl_get(app, app.scr_hensu[299], pla_no);
         app.scr_min_x = (app.scr_min_y = 0);
         app.scr_max_x = (int)(app.map_size_x * 60);
         app.scr_max_y = (int)(app.map_size_y * 60);
@@ -729,14 +729,14 @@ public partial class gameSystem {
             this.gctrl_v2_scr_stop_set(app, 1, app.scr_min_x, app.scr_min_y, app.scr_max_x, app.scr_max_y);
         }
         this.gctrl_v2_scr_push(app, 0);
-        this.gctrl_map_height_get(app, app.scr_hensu[299], num2);
+        this.gctrl_map_height_get(app, app.scr_hensu[299], pla_no);
         GC.Collect();
         GC.WaitForPendingFinalizers();
         GC.Collect();
         Resources.UnloadUnusedAssets();
         yield return 0;
-        this.gctrl_map_stop_get(app, app.scr_hensu[299], num2);
-        this.gctrl_map_worp_get(app, app.scr_hensu[299], num2);
+        this.gctrl_map_stop_get(app, app.scr_hensu[299], pla_no);
+        this.gctrl_map_worp_get(app, app.scr_hensu[299], pla_no);
         app.map_scroll_hosei_flg = 1;
         // Turns the pending scr_flg[60] into scr_flg[59]: 0 stays 0, 1 becomes 1, and any other
         // value becomes 3. It then clears 60 so the mapping happens once.
@@ -803,16 +803,16 @@ public partial class gameSystem {
     {
         string url = "https://android.priritec-mobile.com/apk_files/AD01080000/";
         bool time_out_flg = false;
-        string text;
+        string save_dir;
         if (this.storage_mode == 1)
         {
-            text = this.sdcard_path;
+            save_dir = this.sdcard_path;
         }
         else
         {
-            text = this.mem_path;
+            save_dir = this.mem_path;
         }
-        string path = text;
+        string path = save_dir;
         string url_path;
         string local_path;
         if (this.sub_download_file_tbl[(int)this.data_download_tbl[this.data_download_idx]] <= 1)
@@ -973,10 +973,10 @@ public partial class gameSystem {
     public IEnumerator coroutine_data_chk(gameSystem.GameLib app)
     {
         string url = "https://android.priritec-mobile.com/apk_files/AD01080000/";
-        string text = string.Format("{0}{1, 2:d2}_hs.bin", this.dl_fname, this.data_download_idx);
-        string text2 = string.Format("{0}{1, 2:d2}_hs.bin", "data", this.data_download_idx);
+        string url_path = string.Format("{0}{1, 2:d2}_hs.bin", this.dl_fname, this.data_download_idx);
+        string local_path = string.Format("{0}{1, 2:d2}_hs.bin", "data", this.data_download_idx);
         bool time_out_flg = false;
-        WWW www = new WWW(url + text);
+        WWW www = new WWW(url + url_path);
         while (!www.isDone && !time_out_flg)
         {
             if (www.error == null)
@@ -1010,21 +1010,21 @@ public partial class gameSystem {
         {
             this.data_download_progress_add = 100;
             yield return 0;
-            string text3;
+            string save_dir;
             if (this.storage_mode == 1)
             {
-                text3 = this.sdcard_path;
+                save_dir = this.sdcard_path;
             }
             else
             {
-                text3 = this.mem_path;
+                save_dir = this.mem_path;
             }
-            string path = text3;
+            string path = save_dir;
             // Only a file of exactly KEY_DIR_2 bytes is stored. Any other length is treated like a
             // failed download.
             if (www.bytes.Length == KEY_DIR_2)
             {
-                this.ver_file_write(path + text2, www.bytes);
+                this.ver_file_write(path + local_path, www.bytes);
             }
             else
             {

@@ -135,17 +135,17 @@ public partial class gameSystem {
                 continue;
             }
 
-            int work1, work2, dwx, dwy;
+            int map_w, map_h, dwx, dwy;
             int pwx, pwy;
             int zoom = mini_map_png_size_tbl[mini_map_png_data_tbl[i][1]];
             pwx = mini_map_png_data_tbl[i][2];
             pwy = mini_map_png_data_tbl[i][3];
-            work1 = app.map_size_x * 10 * 6;
-            work2 = app.map_size_y * 10 * 6;
+            map_w = app.map_size_x * 10 * 6;
+            map_h = app.map_size_y * 10 * 6;
             // Scales the map position by the png size entry. Example: mx 30, map_size_x 60, zoom
             // 120 gives 30*60*120/3600 = 60 px. map_size_x and map_size_y must be nonzero.
-            dwx = mx * 10 * 6 * zoom / work1;
-            dwy = my * 10 * 6 * zoom / work2;
+            dwx = mx * 10 * 6 * zoom / map_w;
+            dwy = my * 10 * 6 * zoom / map_h;
             app.mini_map_obj_px = (short)(pwx + dwx);
             app.mini_map_obj_py = (short)(pwy + dwy);
             app.mini_map_obj_act = 1;
@@ -159,16 +159,16 @@ public partial class gameSystem {
     private void mini_map_pos_draw(GameLib app, int wx, int wy) {
         int dx, dy, size, prev_fill_tex, o;
 
-        int work1, work2;
+        int map_w, map_h;
         int wtx, wty;
 
         prev_fill_tex = shared_data.fill_tex_no;
 
-        work1 = app.map_size_x * 10 * 6;
-        work2 = app.map_size_y * 10 * 6;
+        map_w = app.map_size_x * 10 * 6;
+        map_h = app.map_size_y * 10 * 6;
 
-        wtx = app.gchr_x[app.v2_scr_chr] * app.mini_map_png_siz / work1;
-        wty = app.gchr_y[app.v2_scr_chr] * app.mini_map_png_siz / work2;
+        wtx = app.gchr_x[app.v2_scr_chr] * app.mini_map_png_siz / map_w;
+        wty = app.gchr_y[app.v2_scr_chr] * app.mini_map_png_siz / map_h;
 
         dx = wx + wtx + app.mini_map_png_px;
         dy = wy + wty + app.mini_map_png_py;
@@ -184,7 +184,7 @@ public partial class gameSystem {
 
         // This is one tile's size on the png. Below 8 px it grows to 8 and is shifted back by half
         // the growth to stay centred; e.g. size 3 shifts by 2.
-        size = 10 * 6 * app.mini_map_png_siz / work1;
+        size = 10 * 6 * app.mini_map_png_siz / map_w;
 
         //   小さすぎたら描画サイズを見やすく調整
         if (size < 8) {
@@ -396,26 +396,26 @@ public partial class gameSystem {
         int px = app.map_floor_num_flo;
         int py = app.map_floor_num_nam;
 
-        string str;
+        string name_str;
 
         if (japan) {
-            str = map_str[py];
+            name_str = map_str[py];
         } else {
-            str = e_map_str[py];
+            name_str = e_map_str[py];
         }
         // Negative floors print as basement, e.g. -2 becomes "B2F".
         if (px > 0) {
-            str += " : " + px + "F";
+            name_str += " : " + px + "F";
         } else {
             px *= -1;
-            str += " : B" + px + "F";
+            name_str += " : B" + px + "F";
         }
 
         shared_data.sys_2d_ofs_x = 0;
         shared_data.sys_2d_ofs_y = 0;
 
         //   表示座標等の計算
-        int ww = get_str_width(str) + 16 * 2;
+        int ww = get_str_width(name_str) + 16 * 2;
         int wh = 40;
         int wx = (screen_width - ww) / 2;
         int wy = app.cock_draw_alpha - 100;
@@ -432,7 +432,7 @@ public partial class gameSystem {
 
         //   描画
         __setColor(app, 0xffffff);
-        drawString_sub(app, str, wx + ww / 2, wy + 4, 1);
+        drawString_sub(app, name_str, wx + ww / 2, wy + 4, 1);
     }
 
     //
@@ -504,18 +504,18 @@ public partial class gameSystem {
     //
 
     private int file_cash_set(string fname) {
-        int work1, ret_idx;
+        int read_size, ret_idx;
         // Reads up to 512 KiB into the shared any_buff and uses slot 0 only, so the next call
         // overwrites the last file. It returns 0 on a positive read size, otherwise -1.
         sbyte[] cash_wk = Glb.Wk.game_system.gameLibWork.any_buff;
-        work1 = file_read(fname, cash_wk, 0 , 512 * 1024);
+        read_size = file_read(fname, cash_wk, 0 , 512 * 1024);
 
         ret_idx = -1;
 
-        if (work1 > 0) {
+        if (read_size > 0) {
             ret_idx = 0;
             file_cash_buff = cash_wk;
-            file_cash_buff_size[ret_idx] = work1;
+            file_cash_buff_size[ret_idx] = read_size;
         }
 
         return ret_idx;
@@ -804,51 +804,51 @@ public partial class gameSystem {
         if (app.sys_save[(int)scr_sys.scr_play] == 1) {
             return;
         }
-        int vx = 0, vy = 0, wx = 0, wy = 0, work1, work2;
-        work1 = work2 = 0;
+        int vx = 0, vy = 0, wx = 0, wy = 0, margin_x, margin_y;
+        margin_x = margin_y = 0;
         norisiro *= 2;
 
         //   左
         if ((flg & (1 << 0)) > 0) {
-            work1 = -norisiro;
+            margin_x = -norisiro;
             vx = app.scr_max_x;
         }
         //   右
         else if ((flg & (1 << 2)) > 0) {
-            work1 = norisiro;
+            margin_x = norisiro;
             vx = -app.scr_max_x;
         }
 
         //   上
         if ((flg & (1 << 1)) > 0) {
-            work2 = -norisiro;
+            margin_y = -norisiro;
             vy = app.scr_max_y;
         }
         //   下
         else if ((flg & (1 << 3)) > 0) {
-            work2 = norisiro;
+            margin_y = norisiro;
             vy = -app.scr_max_y;
         }
 
         // -1 marks an unset point, so only the points already set are moved. The sums are cast to
         // short and wrap outside its range.
         if (app.ply_next_pos_x != -1) {
-            app.ply_next_pos_x += (short)(work1 + vx);
-            app.ply_next_pos_y += (short)(work2 + vy);
-            app.ply_next_pos_start_x += (short)(work1 + vx);
-            app.ply_next_pos_start_y += (short)(work2 + vy);
+            app.ply_next_pos_x += (short)(margin_x + vx);
+            app.ply_next_pos_y += (short)(margin_y + vy);
+            app.ply_next_pos_start_x += (short)(margin_x + vx);
+            app.ply_next_pos_start_y += (short)(margin_y + vy);
 
             if (app.ply_next_pos_disp_x != -1) {
-                app.ply_next_pos_disp_x += (short)(work1 + vx);
-                app.ply_next_pos_disp_y += (short)(work2 + vy);
+                app.ply_next_pos_disp_x += (short)(margin_x + vx);
+                app.ply_next_pos_disp_y += (short)(margin_y + vy);
             }
             if (app.ply_next_pos_old_x != -1) {
-                app.ply_next_pos_old_x += (short)(work1 + vx);
-                app.ply_next_pos_old_y += (short)(work2 + vy);
+                app.ply_next_pos_old_x += (short)(margin_x + vx);
+                app.ply_next_pos_old_y += (short)(margin_y + vy);
             }
             if (app.ply_next_hosei_x != -1) {
-                app.ply_next_hosei_x += (short)(work1 + vx);
-                app.ply_next_hosei_y += (short)(work2 + vy);
+                app.ply_next_hosei_x += (short)(margin_x + vx);
+                app.ply_next_hosei_y += (short)(margin_y + vy);
             }
 
             int nx, ny;
@@ -989,29 +989,29 @@ public partial class gameSystem {
     //
 
     //// 下に 数値 を上下に分けて描画
-    private void para_num_draw(GameLib app, int num, int num2, int x, int y, int size) {
+    private void para_num_draw(GameLib app, int val, int old_val, int x, int y, int size) {
         int type = 0;
         // Draws the size of the change: type 1 for a drop, 2 for a rise. Example: 5 against 8
         // draws 3 with type 1.
-        if ((num - num2) < 0) {
+        if ((val - old_val) < 0) {
             type = 1;
-            num = num2 - num;
-        } else if ((num - num2) > 0) {
+            val = old_val - val;
+        } else if ((val - old_val) > 0) {
             type = 2;
-            num -= num2;
+            val -= old_val;
         }
-        draw_kazu_img(app, num, 1, x, y, type, size);
+        draw_kazu_img(app, val, 1, x, y, type, size);
     }
 
-    private void para_num_str_draw(GameLib app, int num, int num2, int x, int y, int size, int mode, int ofx) {
+    private void para_num_str_draw(GameLib app, int val, int old_val, int x, int y, int size, int mode, int ofx) {
         int col = 0xffffff;
-        if ((num - num2) < 0) {
+        if ((val - old_val) < 0) {
             col = 0xff0000;
-            num = num2 - num;
-        } else if ((num - num2) > 0) {
+            val = old_val - val;
+        } else if ((val - old_val) > 0) {
             col = 0x00ff;
-            num -= num2;
+            val -= old_val;
         }
-        draw_kazu_str_sub(app, num, 1, x, y, size, mode, ofx);
+        draw_kazu_str_sub(app, val, 1, x, y, size, mode, ofx);
     }
 }

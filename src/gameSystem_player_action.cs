@@ -15,21 +15,21 @@ public partial class gameSystem
 	};
 
 	/// <summary>
-	/// Advances character num by one frame of its scripted action, picked by ply_act_flg. The
+	/// Advances character gchr_idx by one frame of its scripted action, picked by ply_act_flg. The
 	/// return value is 1 when the step is skipped or the character must stay put, and 2 when
 	/// landing started a map event; otherwise it is 0. The value 99 only marks a landing inside
 	/// this method.
 	/// </summary>
-	int ply_act_go(GameLib app, int num)
+	int ply_act_go(GameLib app, int gchr_idx)
 	{
 		int run = 0;
 		int m;
-		// m indexes the target x/y pair in ply_act_mov_pos: num 0 uses 2/3, num 1 uses 4/5, and
+		// m indexes the target x/y pair in ply_act_mov_pos: gchr_idx 0 uses 2/3, gchr_idx 1 uses 4/5, and
 		// every other character uses 0/1. m is always even, so m | 1 is the y slot.
-		if (num < 2)
+		if (gchr_idx < 2)
 		{
-			m = (num + 1) << 1;
-			if (num == app.plyIdx && app.gchr_hp[num] == 0)
+			m = (gchr_idx + 1) << 1;
+			if (gchr_idx == app.plyIdx && app.gchr_hp[gchr_idx] == 0)
 			{
 				return 1;
 			}
@@ -40,30 +40,30 @@ public partial class gameSystem
 		}
 		int drop_end = 0;
 		app.ply_act_time_out++;
-		if (num > 2 && (app.scr_hensu[4000] & KEY_DIR_2) != 0)
+		if (gchr_idx > 2 && (app.scr_hensu[4000] & KEY_DIR_2) != 0)
 		{
 			return 1;
 		}
-		if ((app.scr_hensu[4000] & 4096) != 0 && num != app.plyIdx)
+		if ((app.scr_hensu[4000] & 4096) != 0 && gchr_idx != app.plyIdx)
 		{
 			return 1;
 		}
 		// Descent stage: move down 10 per frame until the target y is reached, then hand over to
-		// the walk stage (mode 2 for num 1, mode 3 otherwise).
+		// the walk stage (mode 2 for gchr_idx 1, mode 3 otherwise).
 		if (app.ply_act_flg == 4)
 		{
-			if (app.gchr_y[num] >= app.ply_act_mov_pos[m | 1])
+			if (app.gchr_y[gchr_idx] >= app.ply_act_mov_pos[m | 1])
 			{
-				app.ply_act_flg = num == 1 ? 2 : 3;
-				ply_act_init(app, num, app.ply_act_flg);
+				app.ply_act_flg = gchr_idx == 1 ? 2 : 3;
+				ply_act_init(app, gchr_idx, app.ply_act_flg);
 			}
 			else
 			{
 				int s = 10;
-				short[] syx = app.gchr_y;
-				int syy = num;
-				ref short syz = ref app.gchr_object_y[num];
-				syx[syy] = syz = (short)(syz + (short)s);
+				short[] ys = app.gchr_y;
+				int yi = gchr_idx;
+				ref short oy = ref app.gchr_object_y[gchr_idx];
+				ys[yi] = oy = (short)(oy + (short)s);
 			}
 		}
 		else if (app.ply_act_flg == 2 || app.ply_act_flg == 3)
@@ -71,186 +71,186 @@ public partial class gameSystem
 			// Compare the foot point (horizontal centre, bottom row) with the target, allowing 8
 			// pixels either way. For example, a 16x24 sprite at (100,50) has its foot point at
 			// (108,73).
-			int gx = app.gchr_x[num] + app.gchr_atr_size_x[num] / 2;
-			int gy = app.gchr_y[num] + (app.gchr_atr_size_y[num] - 1);
+			int gx = app.gchr_x[gchr_idx] + app.gchr_atr_size_x[gchr_idx] / 2;
+			int gy = app.gchr_y[gchr_idx] + (app.gchr_atr_size_y[gchr_idx] - 1);
 			if (gx >= app.ply_act_mov_pos[m] - 8 && gx <= app.ply_act_mov_pos[m] + 8 && gy >= app.ply_act_mov_pos[m | 1] - 8 && gy <= app.ply_act_mov_pos[m | 1] + 8)
 			{
-				app.gchr_x[num] = app.gchr_object_x[num] = (short)(app.ply_act_mov_pos[m] - app.gchr_atr_size_x[num] / 2);
-				app.gchr_y[num] = app.gchr_object_y[num] = (short)(app.ply_act_mov_pos[m | 1] - (app.gchr_atr_size_y[num] - 1));
-				if (num < 2)
+				app.gchr_x[gchr_idx] = app.gchr_object_x[gchr_idx] = (short)(app.ply_act_mov_pos[m] - app.gchr_atr_size_x[gchr_idx] / 2);
+				app.gchr_y[gchr_idx] = app.gchr_object_y[gchr_idx] = (short)(app.ply_act_mov_pos[m | 1] - (app.gchr_atr_size_y[gchr_idx] - 1));
+				if (gchr_idx < 2)
 				{
 					// ply_fmov holds the same position in 16.16 fixed point for the two party
 					// members. It must be rewritten after every direct move, or the next movement
 					// frame pulls them back.
-					app.ply_fmov_x[num] = app.gchr_x[num] * 65536;
-					app.ply_fmov_y[num] = app.gchr_y[num] * 65536;
+					app.ply_fmov_x[gchr_idx] = app.gchr_x[gchr_idx] * 65536;
+					app.ply_fmov_y[gchr_idx] = app.gchr_y[gchr_idx] * 65536;
 				}
-				app.gchr_spd_x[num] = app.gchr_spd_y[num] = 0;
+				app.gchr_spd_x[gchr_idx] = app.gchr_spd_y[gchr_idx] = 0;
 				app.ply_act_flg = -1;
 			}
 			else
 			{
 				if (gx < app.ply_act_mov_pos[m] - 8 || gx > app.ply_act_mov_pos[m] + 8)
 				{
-					short[] swx = app.gchr_x;
-					int swy = num;
-					ref short swz = ref app.gchr_object_x[num];
+					short[] xs = app.gchr_x;
+					int xi = gchr_idx;
+					ref short ox = ref app.gchr_object_x[gchr_idx];
 					// Speed is divided by KEY_DIR_18. When that truncates to 0 the axis snaps to
 					// the target instead, so the character cannot stall outside the window.
-					swx[swy] = swz = (short)(swz + (short)(app.gchr_spd_x[num] / KEY_DIR_18));
-					if (app.gchr_spd_x[num] / KEY_DIR_18 == 0)
+					xs[xi] = ox = (short)(ox + (short)(app.gchr_spd_x[gchr_idx] / KEY_DIR_18));
+					if (app.gchr_spd_x[gchr_idx] / KEY_DIR_18 == 0)
 					{
-						app.gchr_x[num] = (short)(app.ply_act_mov_pos[m] - app.gchr_atr_size_x[num] / 2);
+						app.gchr_x[gchr_idx] = (short)(app.ply_act_mov_pos[m] - app.gchr_atr_size_x[gchr_idx] / 2);
 					}
-					if (num < 2)
+					if (gchr_idx < 2)
 					{
-						app.ply_fmov_x[num] = app.gchr_x[num] * 65536;
+						app.ply_fmov_x[gchr_idx] = app.gchr_x[gchr_idx] * 65536;
 					}
 				}
 				if (gy < app.ply_act_mov_pos[m | 1] - 8 || gy > app.ply_act_mov_pos[m | 1] + 8)
 				{
-					short[] sly = app.gchr_y;
-					int slz = num;
-					ref short slw = ref app.gchr_object_y[num];
-					sly[slz] = slw = (short)(slw + (short)(app.gchr_spd_y[num] / KEY_DIR_18));
-					if (app.gchr_spd_y[num] / KEY_DIR_18 == 0)
+					short[] ys = app.gchr_y;
+					int yi = gchr_idx;
+					ref short oy = ref app.gchr_object_y[gchr_idx];
+					ys[yi] = oy = (short)(oy + (short)(app.gchr_spd_y[gchr_idx] / KEY_DIR_18));
+					if (app.gchr_spd_y[gchr_idx] / KEY_DIR_18 == 0)
 					{
-						app.gchr_y[num] = (short)(app.ply_act_mov_pos[m | 1] - (app.gchr_atr_size_y[num] - 1));
+						app.gchr_y[gchr_idx] = (short)(app.ply_act_mov_pos[m | 1] - (app.gchr_atr_size_y[gchr_idx] - 1));
 					}
-					if (num < 2)
+					if (gchr_idx < 2)
 					{
-						app.ply_fmov_y[num] = app.gchr_y[num] * 65536;
+						app.ply_fmov_y[gchr_idx] = app.gchr_y[gchr_idx] * 65536;
 					}
 				}
 			}
 		}
 		else if (app.ply_act_flg == 6)
 		{
-			if (num == app.ply_sub_num && (app.scr_hensu[4000] & 4) != 0)
+			if (gchr_idx == app.ply_sub_num && (app.scr_hensu[4000] & 4) != 0)
 			{
 				return 1;
 			}
 			// throw_ofs shrinks by the size of the vertical speed each frame and is clamped at 0.
 			if (app.throw_ofs > 0)
 			{
-				if (app.gchr_spd_y[num] > 0)
+				if (app.gchr_spd_y[gchr_idx] > 0)
 				{
-					app.throw_ofs -= app.gchr_spd_y[num];
+					app.throw_ofs -= app.gchr_spd_y[gchr_idx];
 				}
 				else
 				{
-					app.throw_ofs += app.gchr_spd_y[num];
+					app.throw_ofs += app.gchr_spd_y[gchr_idx];
 				}
 			}
 			if (app.throw_ofs < 0)
 			{
 				app.throw_ofs = 0;
 			}
-			short[] cx = app.gchr_y;
-			int cy = num;
-			ref short cz = ref app.gchr_object_y[num];
-			cx[cy] = cz = (short)(cz + (short)app.gchr_spd_y[num]);
+			short[] ys = app.gchr_y;
+			int yi = gchr_idx;
+			ref short oy = ref app.gchr_object_y[gchr_idx];
+			ys[yi] = oy = (short)(oy + (short)app.gchr_spd_y[gchr_idx]);
 			// A non-zero ply_act_mov_sub y is a bounce height. Rise until it is reached, clear it,
 			// then reverse the vertical speed. It is halved or doubled depending on which way the
 			// player faces, and the arc then falls to the target.
 			if (app.ply_act_mov_sub[m | 1] != 0)
 			{
-				int ad = app.ply_act_mov_pos[m] - app.gchr_x[num];
-				if (ad < 0)
+				int dx = app.ply_act_mov_pos[m] - app.gchr_x[gchr_idx];
+				if (dx < 0)
 				{
-					ad *= -1;
+					dx *= -1;
 					// Horizontal correction is capped at KEY_DIR_2 per frame in either direction.
-					if (ad > KEY_DIR_2)
+					if (dx > KEY_DIR_2)
 					{
-						ad = KEY_DIR_2;
+						dx = KEY_DIR_2;
 					}
-					app.gchr_x[num] -= (short)ad;
-					app.gchr_object_x[num] = app.gchr_x[num];
-					if (num < 2)
+					app.gchr_x[gchr_idx] -= (short)dx;
+					app.gchr_object_x[gchr_idx] = app.gchr_x[gchr_idx];
+					if (gchr_idx < 2)
 					{
-						app.ply_fmov_x[num] = app.gchr_x[num] * 65536;
+						app.ply_fmov_x[gchr_idx] = app.gchr_x[gchr_idx] * 65536;
 					}
 				}
-				else if (ad > 0)
+				else if (dx > 0)
 				{
-					if (ad > KEY_DIR_2)
+					if (dx > KEY_DIR_2)
 					{
-						ad = KEY_DIR_2;
+						dx = KEY_DIR_2;
 					}
-					app.gchr_x[num] += (short)ad;
-					app.gchr_object_x[num] = app.gchr_x[num];
-					if (num < 2)
+					app.gchr_x[gchr_idx] += (short)dx;
+					app.gchr_object_x[gchr_idx] = app.gchr_x[gchr_idx];
+					if (gchr_idx < 2)
 					{
-						app.ply_fmov_x[num] = app.gchr_x[num] * 65536;
+						app.ply_fmov_x[gchr_idx] = app.gchr_x[gchr_idx] * 65536;
 					}
 				}
 				// ply_act_time_out past KEY_DIR_26 forces the landing, so a stuck arc still ends.
-				if (app.ply_act_time_out > KEY_DIR_26 || app.gchr_y[num] <= app.ply_act_mov_sub[m | 1])
+				if (app.ply_act_time_out > KEY_DIR_26 || app.gchr_y[gchr_idx] <= app.ply_act_mov_sub[m | 1])
 				{
 					app.ply_act_time_out = 0;
-					app.gchr_y[num] = app.gchr_object_y[num] = app.ply_act_mov_sub[m | 1];
+					app.gchr_y[gchr_idx] = app.gchr_object_y[gchr_idx] = app.ply_act_mov_sub[m | 1];
 					app.ply_act_mov_sub[m | 1] = 0;
 					if (app.gchr_muki[app.plyIdx] == 1)
 					{
-						app.gchr_spd_y[num] = (short)(app.gchr_spd_y[num] * -1 / 2);
+						app.gchr_spd_y[gchr_idx] = (short)(app.gchr_spd_y[gchr_idx] * -1 / 2);
 					}
 					else
 					{
-						app.gchr_spd_y[num] = (short)(app.gchr_spd_y[num] * -1 * 2);
+						app.gchr_spd_y[gchr_idx] = (short)(app.gchr_spd_y[gchr_idx] * -1 * 2);
 					}
 				}
 			}
 			else
 			{
-				int ae = app.ply_act_mov_pos[m] - app.gchr_x[num];
-				if (ae < 0)
+				int dx = app.ply_act_mov_pos[m] - app.gchr_x[gchr_idx];
+				if (dx < 0)
 				{
-					ae *= -1;
-					if (ae > KEY_DIR_2)
+					dx *= -1;
+					if (dx > KEY_DIR_2)
 					{
-						ae = KEY_DIR_2;
+						dx = KEY_DIR_2;
 					}
-					app.gchr_x[num] -= (short)ae;
-					app.gchr_object_x[num] = app.gchr_x[num];
-					if (num < 2)
+					app.gchr_x[gchr_idx] -= (short)dx;
+					app.gchr_object_x[gchr_idx] = app.gchr_x[gchr_idx];
+					if (gchr_idx < 2)
 					{
-						app.ply_fmov_x[num] = app.gchr_x[num] * 65536;
+						app.ply_fmov_x[gchr_idx] = app.gchr_x[gchr_idx] * 65536;
 					}
 				}
-				else if (ae > 0)
+				else if (dx > 0)
 				{
-					if (ae > KEY_DIR_2)
+					if (dx > KEY_DIR_2)
 					{
-						ae = KEY_DIR_2;
+						dx = KEY_DIR_2;
 					}
-					app.gchr_x[num] += (short)ae;
-					app.gchr_object_x[num] = app.gchr_x[num];
-					if (num < 2)
+					app.gchr_x[gchr_idx] += (short)dx;
+					app.gchr_object_x[gchr_idx] = app.gchr_x[gchr_idx];
+					if (gchr_idx < 2)
 					{
-						app.ply_fmov_x[num] = app.gchr_x[num] * 65536;
+						app.ply_fmov_x[gchr_idx] = app.gchr_x[gchr_idx] * 65536;
 					}
 				}
-				if (app.ply_act_time_out > KEY_DIR_26 || app.gchr_y[num] >= app.ply_act_mov_pos[m | 1])
+				if (app.ply_act_time_out > KEY_DIR_26 || app.gchr_y[gchr_idx] >= app.ply_act_mov_pos[m | 1])
 				{
 					app.ply_act_time_out = 0;
 					// Snapshot the flag word before ply_act_end, because ply_act_end clears bits
 					// of scr_hensu[4000] that the branch below reads.
-					int at = app.scr_hensu[4000];
-					app.gchr_x[num] = app.gchr_object_x[num] = app.ply_act_mov_pos[m];
-					app.gchr_y[num] = app.gchr_object_y[num] = app.ply_act_mov_pos[m | 1];
-					if (num < 2)
+					int flg_word = app.scr_hensu[4000];
+					app.gchr_x[gchr_idx] = app.gchr_object_x[gchr_idx] = app.ply_act_mov_pos[m];
+					app.gchr_y[gchr_idx] = app.gchr_object_y[gchr_idx] = app.ply_act_mov_pos[m | 1];
+					if (gchr_idx < 2)
 					{
-						app.ply_fmov_x[num] = app.gchr_x[num] * 65536;
-						app.ply_fmov_y[num] = app.gchr_y[num] * 65536;
+						app.ply_fmov_x[gchr_idx] = app.gchr_x[gchr_idx] * 65536;
+						app.ply_fmov_y[gchr_idx] = app.gchr_y[gchr_idx] * 65536;
 					}
 					run = 99;
-					ply_act_end(app, num);
-					if (app.gchr_char_type[num] == 0)
+					ply_act_end(app, gchr_idx);
+					if (app.gchr_char_type[gchr_idx] == 0)
 					{
 						// A type 0 character landing without the KEY_DIR_2 bit sets bit 2 and
 						// swaps the active party member. With that bit set, the result is 1 only
 						// if bit 2 was already set.
-						if ((at & KEY_DIR_2) == 0)
+						if ((flg_word & KEY_DIR_2) == 0)
 						{
 							app.scr_hensu[4000] |= 2;
 							ply_main_chg(app);
@@ -258,34 +258,34 @@ public partial class gameSystem
 						else
 						{
 							run = 0;
-							if ((at & 2) != 0)
+							if ((flg_word & 2) != 0)
 							{
 								run = 1;
 							}
 						}
 					}
-					else if (app.gchr_char_type[num] == 1 && app.gchr_dmg[num] == -1)
+					else if (app.gchr_char_type[gchr_idx] == 1 && app.gchr_dmg[gchr_idx] == -1)
 					{
-						app.gchr_dmg[num] = 0;
+						app.gchr_dmg[gchr_idx] = 0;
 					}
 				}
 			}
 		}
 		else if (app.ply_act_flg == 7)
 		{
-			if (num == app.ply_sub_num && (app.scr_hensu[4000] & 4) != 0)
+			if (gchr_idx == app.ply_sub_num && (app.scr_hensu[4000] & 4) != 0)
 			{
 				return 1;
 			}
 			if (app.throw_ofs > 0)
 			{
-				if (app.gchr_spd_y[num] > 0)
+				if (app.gchr_spd_y[gchr_idx] > 0)
 				{
-					app.throw_ofs -= app.gchr_spd_y[num];
+					app.throw_ofs -= app.gchr_spd_y[gchr_idx];
 				}
 				else
 				{
-					app.throw_ofs += app.gchr_spd_y[num];
+					app.throw_ofs += app.gchr_spd_y[gchr_idx];
 				}
 			}
 			if (app.throw_ofs < 0)
@@ -294,51 +294,51 @@ public partial class gameSystem
 			}
 			// Row of ply_act_ach_tbl: 1, 2 or 3 for ply_act_ach_max 5, 6 or 7, and row 0 for any
 			// other value.
-			int yc = 0;
+			int ach_row = 0;
 			switch(app.ply_act_ach_max)
 			{
 			case 5:
-				yc = 1;
+				ach_row = 1;
 				break;
 			case 6:
-				yc = 2;
+				ach_row = 2;
 				break;
 			case 7:
-				yc = 3;
+				ach_row = 3;
 				break;
 			}
-			short[] ycx = app.gchr_x;
-			int ycy = num;
-			ref short ycz = ref app.gchr_object_x[num];
-			ycx[ycy] = ycz = (short)(ycz + (short)app.gchr_spd_x[num]);
-			short[] yax = app.gchr_y;
-			int yay = num;
-			ref short yaz = ref app.gchr_object_y[num];
+			short[] xs = app.gchr_x;
+			int xi = gchr_idx;
+			ref short ox = ref app.gchr_object_x[gchr_idx];
+			xs[xi] = ox = (short)(ox + (short)app.gchr_spd_x[gchr_idx]);
+			short[] ys = app.gchr_y;
+			int yi = gchr_idx;
+			ref short oy = ref app.gchr_object_y[gchr_idx];
 			// The count is used before it is incremented and the arc ends once it passes
 			// ply_act_ach_max. The row therefore needs at least ply_act_ach_max + 1 entries.
-			yax[yay] = yaz = (short)(yaz + (short)ply_act_ach_tbl[yc][app.ply_act_ach_cnt]);
-			if (num < 2)
+			ys[yi] = oy = (short)(oy + (short)ply_act_ach_tbl[ach_row][app.ply_act_ach_cnt]);
+			if (gchr_idx < 2)
 			{
-				app.ply_fmov_x[num] = app.gchr_x[num] * 65536;
-				app.ply_fmov_y[num] = app.gchr_y[num] * 65536;
+				app.ply_fmov_x[gchr_idx] = app.gchr_x[gchr_idx] * 65536;
+				app.ply_fmov_y[gchr_idx] = app.gchr_y[gchr_idx] * 65536;
 			}
 			app.ply_act_ach_cnt++;
 			if (app.ply_act_time_out > KEY_DIR_26 || app.ply_act_ach_cnt > app.ply_act_ach_max)
 			{
 				app.ply_act_time_out = 0;
-				int af = app.scr_hensu[4000];
-				app.gchr_x[num] = app.gchr_object_x[num] = app.ply_act_mov_pos[m];
-				app.gchr_y[num] = app.gchr_object_y[num] = app.ply_act_mov_pos[m | 1];
-				if (num < 2)
+				int flg_word = app.scr_hensu[4000];
+				app.gchr_x[gchr_idx] = app.gchr_object_x[gchr_idx] = app.ply_act_mov_pos[m];
+				app.gchr_y[gchr_idx] = app.gchr_object_y[gchr_idx] = app.ply_act_mov_pos[m | 1];
+				if (gchr_idx < 2)
 				{
-					app.ply_fmov_x[num] = app.gchr_x[num] * 65536;
-					app.ply_fmov_y[num] = app.gchr_y[num] * 65536;
+					app.ply_fmov_x[gchr_idx] = app.gchr_x[gchr_idx] * 65536;
+					app.ply_fmov_y[gchr_idx] = app.gchr_y[gchr_idx] * 65536;
 				}
 				run = 99;
-				ply_act_end(app, num);
-				if (app.gchr_char_type[num] == 0)
+				ply_act_end(app, gchr_idx);
+				if (app.gchr_char_type[gchr_idx] == 0)
 				{
-					if ((af & KEY_DIR_2) == 0)
+					if ((flg_word & KEY_DIR_2) == 0)
 					{
 						app.scr_hensu[4000] |= 2;
 						ply_main_chg(app);
@@ -346,15 +346,15 @@ public partial class gameSystem
 					else
 					{
 						run = 0;
-						if ((af & 2) != 0)
+						if ((flg_word & 2) != 0)
 						{
 							run = 1;
 						}
 					}
 				}
-				else if (app.gchr_char_type[num] == 1 && app.gchr_dmg[num] == -1)
+				else if (app.gchr_char_type[gchr_idx] == 1 && app.gchr_dmg[gchr_idx] == -1)
 				{
-					app.gchr_dmg[num] = 0;
+					app.gchr_dmg[gchr_idx] = 0;
 				}
 			}
 		}
@@ -362,139 +362,139 @@ public partial class gameSystem
 		{
 			// Fall at the character's own speed, or 5 when that is 0, until level with the active
 			// player.
-			int abc = app.gchr_spd[num];
-			if (abc == 0)
+			int fall_spd = app.gchr_spd[gchr_idx];
+			if (fall_spd == 0)
 			{
-				abc = 5;
+				fall_spd = 5;
 			}
-			short[] abx = app.gchr_y;
-			int aby = num;
-			ref short abz = ref app.gchr_object_y[num];
-			abx[aby] = abz = (short)(abz + (short)abc);
-			if (app.ply_act_time_out > KEY_DIR_26 || app.gchr_y[num] >= app.gchr_object_y[app.plyIdx])
+			short[] ys = app.gchr_y;
+			int yi = gchr_idx;
+			ref short oy = ref app.gchr_object_y[gchr_idx];
+			ys[yi] = oy = (short)(oy + (short)fall_spd);
+			if (app.ply_act_time_out > KEY_DIR_26 || app.gchr_y[gchr_idx] >= app.gchr_object_y[app.plyIdx])
 			{
 				app.ply_act_time_out = 0;
-				app.gchr_y[num] = app.gchr_object_y[num] = app.gchr_object_y[app.plyIdx];
+				app.gchr_y[gchr_idx] = app.gchr_object_y[gchr_idx] = app.gchr_object_y[app.plyIdx];
 				run = 99;
 				// drop_end keeps this landing from reaching the chr_lift_save call with mode 1 at
 				// the end.
 				drop_end = 9;
-				if (app.gchr_char_type[num] == 0)
+				if (app.gchr_char_type[gchr_idx] == 0)
 				{
 					run = 0;
 				}
-				else if (app.gchr_char_type[num] == 1)
+				else if (app.gchr_char_type[gchr_idx] == 1)
 				{
-					if (app.gchr_dmg[num] == -1)
+					if (app.gchr_dmg[gchr_idx] == -1)
 					{
-						app.gchr_dmg[num] = 0;
+						app.gchr_dmg[gchr_idx] = 0;
 					}
 					run = 0;
 				}
-				else if (app.gchr_move_type[num] == KEY_DIR_4)
+				else if (app.gchr_move_type[gchr_idx] == KEY_DIR_4)
 				{
-					bomb_mag_reset(app, num);
+					bomb_mag_reset(app, gchr_idx);
 					run = 0;
 				}
 				if (run != 0 && (app.scr_hensu[4000] & 8) != 0)
 				{
-					chr_lift_save(app, app.scr_hensu[299], app.scr_hensu[300], num, 0);
+					chr_lift_save(app, app.scr_hensu[299], app.scr_hensu[300], gchr_idx, 0);
 				}
-				ply_act_end(app, num);
+				ply_act_end(app, gchr_idx);
 			}
 		}
 		else if (app.ply_act_flg >= 11 && app.ply_act_flg <= KEY_DIR_SC_DN)
 		{
-			int bc = sub_dis_get(app, app.gchr_x[num], app.gchr_y[num], app.ply_act_mov_pos[m], app.ply_act_mov_pos[m | 1]);
-			if (num < 2)
+			int tgt_dis = sub_dis_get(app, app.gchr_x[gchr_idx], app.gchr_y[gchr_idx], app.ply_act_mov_pos[m], app.ply_act_mov_pos[m | 1]);
+			if (gchr_idx < 2)
 			{
-				app.draw_fall_line = app.draw_fall_line_fall[num];
+				app.draw_fall_line = app.draw_fall_line_fall[gchr_idx];
 			}
 			// Pulling ends on timeout, within KEY_DIR_2 of the target, or when a fall line is set.
 			// It also ends when the distance stops shrinking compared with last frame's
 			// inhala_dis, which catches an overshoot.
-			if (app.ply_act_time_out > KEY_DIR_26 || bc <= KEY_DIR_2 || bc >= app.inhala_dis || app.draw_fall_line != 0)
+			if (app.ply_act_time_out > KEY_DIR_26 || tgt_dis <= KEY_DIR_2 || tgt_dis >= app.inhala_dis || app.draw_fall_line != 0)
 			{
-				if (app.ply_act_num == num || (num < 2 && (app.scr_hensu[4000] & 4096) != 0))
+				if (app.ply_act_num == gchr_idx || (gchr_idx < 2 && (app.scr_hensu[4000] & 4096) != 0))
 				{
-					int zc = -1;
-					if (num == 0)
+					int comp_chr = -1;
+					if (gchr_idx == 0)
 					{
 						if ((app.scr_hensu[4000] & 4) != 0 || ((app.scr_hensu[4000] & 8) != 0 && app.old_ply_act_num != -1))
 						{
 							if (app.old_ply_act_num != -1)
 							{
-								zc = app.old_ply_act_num;
-								if (app.gchr_char_type[zc] == 1)
+								comp_chr = app.old_ply_act_num;
+								if (app.gchr_char_type[comp_chr] == 1)
 								{
-									if (app.gchr_dmg[zc] == -1)
+									if (app.gchr_dmg[comp_chr] == -1)
 									{
-										app.gchr_dmg[zc] = 0;
+										app.gchr_dmg[comp_chr] = 0;
 									}
-									zc = app.old_ply_act_num = -1;
+									comp_chr = app.old_ply_act_num = -1;
 								}
 							}
 							else
 							{
-								zc = 1;
+								comp_chr = 1;
 							}
-							if (zc != -1)
+							if (comp_chr != -1)
 							{
-								int xc = app.ply_act_mov_pos[m];
-								// The companion keeps its vertical offset from num. For example, a
-								// companion 16 below num lands at target y + 16.
-								int yd = app.gchr_y[zc] - app.gchr_y[num];
-								yd += app.ply_act_mov_pos[m | 1];
-								app.gchr_x[zc] = app.gchr_object_x[zc] = (short)xc;
-								app.gchr_y[zc] = app.gchr_object_y[zc] = (short)yd;
+								int comp_x = app.ply_act_mov_pos[m];
+								// The companion keeps its vertical offset from gchr_idx. For example, a
+								// companion 16 below gchr_idx lands at target y + 16.
+								int comp_y = app.gchr_y[comp_chr] - app.gchr_y[gchr_idx];
+								comp_y += app.ply_act_mov_pos[m | 1];
+								app.gchr_x[comp_chr] = app.gchr_object_x[comp_chr] = (short)comp_x;
+								app.gchr_y[comp_chr] = app.gchr_object_y[comp_chr] = (short)comp_y;
 							}
 						}
 					}
 					app.ply_act_time_out = 0;
-					app.gchr_x[num] = app.gchr_object_x[num] = app.ply_act_mov_pos[m];
-					app.gchr_y[num] = app.gchr_object_y[num] = app.ply_act_mov_pos[m | 1];
-					if (num < 2)
+					app.gchr_x[gchr_idx] = app.gchr_object_x[gchr_idx] = app.ply_act_mov_pos[m];
+					app.gchr_y[gchr_idx] = app.gchr_object_y[gchr_idx] = app.ply_act_mov_pos[m | 1];
+					if (gchr_idx < 2)
 					{
-						app.ply_fmov_x[num] = app.gchr_x[num] * 65536;
-						app.ply_fmov_y[num] = app.gchr_y[num] * 65536;
+						app.ply_fmov_x[gchr_idx] = app.gchr_x[gchr_idx] * 65536;
+						app.ply_fmov_y[gchr_idx] = app.gchr_y[gchr_idx] * 65536;
 					}
 					if (app.ply_act_flg != KEY_DIR_SC_DN)
 					{
-						app.chr_eve_num = num;
-						app.draw_fall_line = app.gchr_y[num] + app.gchr_atr_size_y[num] + 2;
+						app.chr_eve_num = gchr_idx;
+						app.draw_fall_line = app.gchr_y[gchr_idx] + app.gchr_atr_size_y[gchr_idx] + 2;
 						// The fall grows by one more pixel each frame, and the fall ends once it
 						// reaches 10 or draw_fall_line is 0.
 						app.chr_eve_fal_siz++;
-						short[] dsx = app.gchr_y;
-						int dsy = num;
-						ref short emx = ref app.gchr_object_y[num];
-						dsx[dsy] = emx = (short)(emx + app.chr_eve_fal_siz);
-						if (zc != -1)
+						short[] ys = app.gchr_y;
+						int yi = gchr_idx;
+						ref short oy = ref app.gchr_object_y[gchr_idx];
+						ys[yi] = oy = (short)(oy + app.chr_eve_fal_siz);
+						if (comp_chr != -1)
 						{
-							app.chr_eve_num_sub = zc;
-							short[] end = app.gchr_y;
-							int eve = zc;
-							ref short evn = ref app.gchr_object_y[zc];
-							end[eve] = evn = (short)(evn + app.chr_eve_fal_siz);
+							app.chr_eve_num_sub = comp_chr;
+							short[] comp_ys = app.gchr_y;
+							int comp_yi = comp_chr;
+							ref short comp_oy = ref app.gchr_object_y[comp_chr];
+							comp_ys[comp_yi] = comp_oy = (short)(comp_oy + app.chr_eve_fal_siz);
 						}
-						if (num < 2)
+						if (gchr_idx < 2)
 						{
-							app.draw_fall_line_fall[num] = app.draw_fall_line;
+							app.draw_fall_line_fall[gchr_idx] = app.draw_fall_line;
 						}
 					}
 					if (app.draw_fall_line == 0 || app.chr_eve_fal_siz >= 10)
 					{
-						if (zc != -1 && app.gchr_move_type[zc] == KEY_DIR_4)
+						if (comp_chr != -1 && app.gchr_move_type[comp_chr] == KEY_DIR_4)
 						{
-							bomb_mag_reset(app, zc);
-							zc = app.old_ply_act_num = -1;
+							bomb_mag_reset(app, comp_chr);
+							comp_chr = app.old_ply_act_num = -1;
 						}
-						ply_act_end(app, num);
-						if (num == app.plyIdx)
+						ply_act_end(app, gchr_idx);
+						if (gchr_idx == app.plyIdx)
 						{
 							app.separate_flg = 1;
 						}
-						if (num < 2 && (app.scr_hensu[4000] & 2) != 0 && (app.scr_hensu[4000] & 128) != 0)
+						if (gchr_idx < 2 && (app.scr_hensu[4000] & 2) != 0 && (app.scr_hensu[4000] & 128) != 0)
 						{
 							app.worpPosX = app.scr_hensu[3732 + app.plyIdx];
 							app.worpPosY = app.scr_hensu[3734 + app.plyIdx];
@@ -512,39 +512,39 @@ public partial class gameSystem
 						}
 						else
 						{
-							if (num == app.plyIdx)
+							if (gchr_idx == app.plyIdx)
 							{
 								app.mapEV_clr_cansel = 2;
 							}
-							worp_pos_para_set(app, num);
+							worp_pos_para_set(app, gchr_idx);
 						}
 					}
 				}
 			}
 			else
 			{
-				short[] ewl = app.gchr_x;
-				int ewm = num;
-				ref short ewn = ref app.gchr_object_x[num];
-				ewl[ewm] = ewn = (short)(ewn + (short)(app.gchr_spd_x[num] / KEY_DIR_18));
-				short[] ewp = app.gchr_y;
-				int ewq = num;
-				ref short ewr = ref app.gchr_object_y[num];
-				ewp[ewq] = ewr = (short)(ewr + (short)(app.gchr_spd_y[num] / KEY_DIR_18));
-				if (num < 2)
+				short[] xs = app.gchr_x;
+				int xi = gchr_idx;
+				ref short ox = ref app.gchr_object_x[gchr_idx];
+				xs[xi] = ox = (short)(ox + (short)(app.gchr_spd_x[gchr_idx] / KEY_DIR_18));
+				short[] ys = app.gchr_y;
+				int yi = gchr_idx;
+				ref short oy = ref app.gchr_object_y[gchr_idx];
+				ys[yi] = oy = (short)(oy + (short)(app.gchr_spd_y[gchr_idx] / KEY_DIR_18));
+				if (gchr_idx < 2)
 				{
-					app.ply_fmov_x[num] = app.gchr_x[num] * 65536;
-					app.ply_fmov_y[num] = app.gchr_y[num] * 65536;
+					app.ply_fmov_x[gchr_idx] = app.gchr_x[gchr_idx] * 65536;
+					app.ply_fmov_y[gchr_idx] = app.gchr_y[gchr_idx] * 65536;
 				}
 			}
-			app.inhala_dis = bc;
+			app.inhala_dis = tgt_dis;
 		}
-		// While KEY_DIR_SC_UP is set, the carried character rides on num, placed at num's top edge
+		// While KEY_DIR_SC_UP is set, the carried character rides on gchr_idx, placed at gchr_idx's top edge
 		// plus 8.
-		if (num != app.ply_act_num && (app.scr_hensu[4000] & KEY_DIR_SC_UP) != 0)
+		if (gchr_idx != app.ply_act_num && (app.scr_hensu[4000] & KEY_DIR_SC_UP) != 0)
 		{
-			app.gchr_x[app.ply_act_num] = app.gchr_object_x[app.ply_act_num] = app.gchr_x[num];
-			app.gchr_y[app.ply_act_num] = app.gchr_object_y[app.ply_act_num] = (short)(app.gchr_y[num] - app.gchr_atr_size_y[num] + 8);
+			app.gchr_x[app.ply_act_num] = app.gchr_object_x[app.ply_act_num] = app.gchr_x[gchr_idx];
+			app.gchr_y[app.ply_act_num] = app.gchr_object_y[app.ply_act_num] = (short)(app.gchr_y[gchr_idx] - app.gchr_atr_size_y[gchr_idx] + 8);
 			if (app.ply_act_num < 2)
 			{
 				app.ply_fmov_x[app.ply_act_num] = app.gchr_x[app.ply_act_num] * 65536;
@@ -555,34 +555,34 @@ public partial class gameSystem
 		{
 			int talked;
 			run = talked = 0;
-			int wec = squ_hit_chk(app, num, app.gchr_object_x[num], app.gchr_object_y[num], 2);
-			if (wec == app.worp_chr_idx)
+			int hit = squ_hit_chk(app, gchr_idx, app.gchr_object_x[gchr_idx], app.gchr_object_y[gchr_idx], 2);
+			if (hit == app.worp_chr_idx)
 			{
-				wec = -1;
+				hit = -1;
 			}
 			// Indices below 2 are the party, and the warp character and move type 5 never count as
 			// a landing target.
-			if (wec < 2 || (wec != -1 && app.gchr_move_type[wec] == 5))
+			if (hit < 2 || (hit != -1 && app.gchr_move_type[hit] == 5))
 			{
-				wec = -1;
+				hit = -1;
 			}
 			bool hit_event = false;
-			if (wec != -1)
+			if (hit != -1)
 			{
-				if (app.squ_hit_cnt > 1 || app.gchr_muki[wec] != 127 || chr_succes_chk(app, num, wec, 0) != 0)
+				if (app.squ_hit_cnt > 1 || app.gchr_muki[hit] != 127 || chr_succes_chk(app, gchr_idx, hit, 0) != 0)
 				{
-					if (map_floor_chk(app, num, app.gchr_object_x[num], app.gchr_object_y[num], app.gchr_muki[num], 2) != 0)
+					if (map_floor_chk(app, gchr_idx, app.gchr_object_x[gchr_idx], app.gchr_object_y[gchr_idx], app.gchr_muki[gchr_idx], 2) != 0)
 					{
-						wec = -1;
+						hit = -1;
 					}
 					else
 					{
-						if (app.gchr_char_type[num] == 1)
+						if (app.gchr_char_type[gchr_idx] == 1)
 						{
 							app.scr_hensu[KEY_DIR_SC_DN] = 4;
 						}
-						app.scr_hensu[11] = (short)num;
-						if (Scr_event_go_chk(app, (short)wec))
+						app.scr_hensu[11] = (short)gchr_idx;
+						if (Scr_event_go_chk(app, (short)hit))
 						{
 							run = 2;
 						}
@@ -596,16 +596,16 @@ public partial class gameSystem
 			}
 			if (!hit_event)
 			{
-				int side = wec > 1 ? app.plyIdx : app.ply_sub_num;
-				app.gchr_move_muki[num] = app.gchr_muki[side];
+				int side = hit > 1 ? app.plyIdx : app.ply_sub_num;
+				app.gchr_move_muki[gchr_idx] = app.gchr_muki[side];
 				// lif_thw_flg is set only for the duration of this talk_chk call.
 				app.lif_thw_flg = 1;
-				wec = talk_chk(app, num, app.gchr_x[num], app.gchr_y[num], app.gchr_muki[side], 3);
+				hit = talk_chk(app, gchr_idx, app.gchr_x[gchr_idx], app.gchr_y[gchr_idx], app.gchr_muki[side], 3);
 				app.lif_thw_flg = 0;
-				if (wec >= 0 && wec <= app.atrWlk[3] && app.gchr_char_type[num] != 1 && app.gchr_move_type[num] != KEY_DIR_4)
+				if (hit >= 0 && hit <= app.atrWlk[3] && app.gchr_char_type[gchr_idx] != 1 && app.gchr_move_type[gchr_idx] != KEY_DIR_4)
 				{
-					ply_act_init(app, num, 11);
-					if (num == 1)
+					ply_act_init(app, gchr_idx, 11);
+					if (gchr_idx == 1)
 					{
 						ply_efe_draw_clr(app);
 						app.map_name_pha = 0;
@@ -613,19 +613,19 @@ public partial class gameSystem
 					talked = 1;
 				}
 			}
-			if (drop_end != 9 && app.gchr_char_type[num] != 0 && talked == 0)
+			if (drop_end != 9 && app.gchr_char_type[gchr_idx] != 0 && talked == 0)
 			{
-				chr_lift_save(app, app.scr_hensu[299], app.scr_hensu[300], num, 1);
+				chr_lift_save(app, app.scr_hensu[299], app.scr_hensu[300], gchr_idx, 1);
 			}
 		}
 		return run;
 	}
 
-	void ply_act_end(GameLib app, int num)
+	void ply_act_end(GameLib app, int gchr_idx)
 	{
 		// Each end of an action adds 2 to the key wait.
 		shared_data.syswindow_key_on_wait += 2;
-		if (num == app.plyIdx)
+		if (gchr_idx == app.plyIdx)
 		{
 			if ((app.scr_hensu[4000] & KEY_DIR_2) != 0)
 			{
@@ -638,20 +638,20 @@ public partial class gameSystem
 		{
 			// -1037 clears bits 4, 8 and 1024, and -33 below clears bit 32.
 			app.scr_hensu[4000] &= -1037;
-			if (num == 1)
+			if (gchr_idx == 1)
 			{
 				ply_buf_chg(app, app.gchr_object_x[app.plyIdx], app.gchr_object_y[app.plyIdx], 0);
 			}
-			if (num > 2)
+			if (gchr_idx > 2)
 			{
 				app.scr_hensu[4000] &= -33;
 			}
 			app.ply_act_num = -1;
 		}
-		app.gchr_spd_x[num] = app.gchr_spd_y[num] = 0;
-		chr_height_set(app, num);
+		app.gchr_spd_x[gchr_idx] = app.gchr_spd_y[gchr_idx] = 0;
+		chr_height_set(app, gchr_idx);
 		// -65 clears bit 64 of the character flags.
-		app.gchr_flg[num] &= -65;
+		app.gchr_flg[gchr_idx] &= -65;
 		app.ply_act_flg = -1;
 		app.worpWalkOld = app.worpWalk = 0;
 	}
@@ -811,8 +811,8 @@ public partial class gameSystem
 	int ply_npc_act_chk(GameLib app)
 	{
 		int rc = 0;
-		int num = ply_npc_get(app);
-		if (num > 0)
+		int npc_no = ply_npc_get(app);
+		if (npc_no > 0)
 		{
 			if ((app.scr_hensu[4000] & 2) == 0 || app.plyIdx == 0)
 			{
@@ -826,82 +826,82 @@ public partial class gameSystem
 	/// Distance between the two sprite centres. mod 0 uses sub_dis_get, and any other value uses
 	/// sub_dis_get_light.
 	/// </summary>
-	int chr_dis_get(GameLib app, int num1, int num2, int mod)
+	int chr_dis_get(GameLib app, int chr_no1, int chr_no2, int mod)
 	{
-		int x1 = app.gchr_object_x[num1] + app.gchr_atr_size_x[num1] / 2;
-		int y1 = app.gchr_object_y[num1] + app.gchr_atr_size_y[num1] / 2;
+		int x1 = app.gchr_object_x[chr_no1] + app.gchr_atr_size_x[chr_no1] / 2;
+		int y1 = app.gchr_object_y[chr_no1] + app.gchr_atr_size_y[chr_no1] / 2;
 		int dis;
 		if (mod == 0)
 		{
-			dis = sub_dis_get(app, x1, y1, app.gchr_object_x[num2] + app.gchr_atr_size_x[num2] / 2, app.gchr_object_y[num2] + app.gchr_atr_size_y[num2] / 2);
+			dis = sub_dis_get(app, x1, y1, app.gchr_object_x[chr_no2] + app.gchr_atr_size_x[chr_no2] / 2, app.gchr_object_y[chr_no2] + app.gchr_atr_size_y[chr_no2] / 2);
 		}
 		else
 		{
-			dis = sub_dis_get_light(app, x1, y1, app.gchr_object_x[num2] + app.gchr_atr_size_x[num2] / 2, app.gchr_object_y[num2] + app.gchr_atr_size_y[num2] / 2);
+			dis = sub_dis_get_light(app, x1, y1, app.gchr_object_x[chr_no2] + app.gchr_atr_size_x[chr_no2] / 2, app.gchr_object_y[chr_no2] + app.gchr_atr_size_y[chr_no2] / 2);
 		}
 		return dis;
 	}
 
 	/// <summary>
-	/// Grows num's box by siz toward direction vec (0-7); any other vec grows all four sides.
+	/// Grows gchr_idx's box by siz toward direction vec (0-7); any other vec grows all four sides.
 	/// Returns 1 on overlap with trg, and edges that only touch do not count. For example, a
 	/// 16-wide box at x 0 spans 0..15, and vec 0 with siz 8 makes it 0..23.
 	/// </summary>
-	int chr_wid_range_chk(GameLib app, int num, int trg, int vec, int siz)
+	int chr_wid_range_chk(GameLib app, int gchr_idx, int trg, int vec, int siz)
 	{
-		int lc1 = app.gchr_x[num];
-		int lc2 = app.gchr_y[num];
+		int left = app.gchr_x[gchr_idx];
+		int top = app.gchr_y[gchr_idx];
 		int x1, y1;
-		int lc3 = app.gchr_x[num] + (app.gchr_atr_size_x[num] - 1);
-		int lc4 = app.gchr_y[num] + (app.gchr_atr_size_y[num] - 1);
+		int right = app.gchr_x[gchr_idx] + (app.gchr_atr_size_x[gchr_idx] - 1);
+		int bottom = app.gchr_y[gchr_idx] + (app.gchr_atr_size_y[gchr_idx] - 1);
 		if (vec == 0)
 		{
-			lc3 += siz;
+			right += siz;
 		}
 		else if (vec == 1)
 		{
-			lc2 -= siz;
+			top -= siz;
 		}
 		else if (vec == 2)
 		{
-			lc1 -= siz;
+			left -= siz;
 		}
 		else if (vec == 3)
 		{
-			lc4 += siz;
+			bottom += siz;
 		}
 		else if (vec == 4)
 		{
-			lc3 += siz;
-			lc2 -= siz;
+			right += siz;
+			top -= siz;
 		}
 		else if (vec == 5)
 		{
-			lc1 -= siz;
-			lc2 -= siz;
+			left -= siz;
+			top -= siz;
 		}
 		else if (vec == 6)
 		{
-			lc1 -= siz;
-			lc4 += siz;
+			left -= siz;
+			bottom += siz;
 		}
 		else if (vec == 7)
 		{
-			lc3 += siz;
-			lc4 += siz;
+			right += siz;
+			bottom += siz;
 		}
 		else
 		{
-			lc1 -= siz;
-			lc2 -= siz;
-			lc3 += siz;
-			lc4 += siz;
+			left -= siz;
+			top -= siz;
+			right += siz;
+			bottom += siz;
 		}
 		x1 = app.gchr_x[trg];
 		y1 = app.gchr_y[trg];
 		int x2 = app.gchr_x[trg] + (app.gchr_atr_size_x[trg] - 1);
 		int y2 = app.gchr_y[trg] + (app.gchr_atr_size_y[trg] - 1);
-		if (lc1 < x2 && lc3 > x1 && lc2 < y2 && lc4 > y1)
+		if (left < x2 && right > x1 && top < y2 && bottom > y1)
 		{
 			return 1;
 		}

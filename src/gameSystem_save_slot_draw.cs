@@ -493,10 +493,10 @@ public partial class gameSystem {
 				app.selMnu = 0;
 				app.selEqu = 0;
 
-				int num = 4 ;
-				if ( app.scr_flg[ 128 ] == 0 )  num = 3 ;
+				int sel_max = 4 ;
+				if ( app.scr_flg[ 128 ] == 0 )  sel_max = 3 ;
 
-				sel_ctrl_init( app , 1 , app.selEqu , num  );
+				sel_ctrl_init( app , 1 , app.selEqu , sel_max  );
 				app.sftKeyChg = 3;
 				break;
 
@@ -1018,48 +1018,48 @@ public partial class gameSystem {
 		return i;
 	}
 
-	private int res_data_read_num(GameLib app, int resNam, sbyte[] data,int idx, int num1 , int num2 )
+	private int res_data_read_num(GameLib app, int resNam, sbyte[] data,int idx, int first_no , int second_no )
 	{
 		int ret = -1;
 		if (app.errNum == 0) {
-			ret = res_data_read_sub(app, resNam+num1, data, 0, 2);
+			ret = res_data_read_sub(app, resNam+first_no, data, 0, 2);
 			if ( shared_data.err_code != 0 ) return -1;
 			// The second block is appended at the end of the first, only if the first read gave
-			// data and num1 < num2. Any err_code returns -1.
-			if ( ret > 0 && num1 < num2 )
+			// data and first_no < second_no. Any err_code returns -1.
+			if ( ret > 0 && first_no < second_no )
 			{
-				ret += res_data_read_sub(app, resNam+num2, data, ret, 2);
+				ret += res_data_read_sub(app, resNam+second_no, data, ret, 2);
 				if ( shared_data.err_code != 0 ) return -1;
 			}
 		}
 		return ret;
 	}
-	private int scr_data_read(GameLib app , int name , sbyte[] data , int idx , int num1 , int num2 )
+	private int scr_data_read(GameLib app , int name , sbyte[] data , int idx , int first_no , int second_no )
 	{
 		int ret = 0;
 		if (app.errNum == 0) {
-			ret = res_data_read_sub(app, name+num1, data, 0, 1);
+			ret = res_data_read_sub(app, name+first_no, data, 0, 1);
 			if ( shared_data.err_code != 0 ) return -1;
 			// Unlike res_data_read_num, this appends even when the first read returned nothing.
-			if ( num1 < num2 )
+			if ( first_no < second_no )
 			{
-				ret += res_data_read_sub(app, name+num2, data, ret, 1);
+				ret += res_data_read_sub(app, name+second_no, data, ret, 1);
 				if ( shared_data.err_code != 0 ) return -1;
 			}
 		}
 		return ret;
 	}
 
-	private int scr_file_read( GameLib app , string scr_name , sbyte []data , int num1 , int num2 )
+	private int scr_file_read( GameLib app , string scr_name , sbyte []data , int first_no , int second_no )
 	{
 		string dat_mei_1wk;
 		int dat_siz_mae,dat_siz;
 		
-		// Names are padded to three digits. For example, num1 7 gives "<scr_name>_007". Both files
-		// are always read, even when num1 equals num2.
-		dat_mei_1wk = string.Format( "{0}_{1:D3}" , scr_name , num1 );
+		// Names are padded to three digits. For example, first_no 7 gives "<scr_name>_007". Both files
+		// are always read, even when first_no equals second_no.
+		dat_mei_1wk = string.Format( "{0}_{1:D3}" , scr_name , first_no );
 		dat_siz_mae = file_read( dat_mei_1wk , app.scr_data , 0, app.scr_data.Length );
-		dat_mei_1wk = string.Format( "{0}_{1:D3}" , scr_name , num2 );
+		dat_mei_1wk = string.Format( "{0}_{1:D3}" , scr_name , second_no );
 		dat_siz = dat_siz_mae + file_read( dat_mei_1wk , app.scr_data , dat_siz_mae, app.scr_data.Length );
 		
 		return dat_siz;

@@ -313,9 +313,9 @@ public partial class gameSystem
 											
 											if(c != 0x57) {
 												
-												string str2 = sjis_to_unicode(app.scr_data, app.scr_msg_idx, 1);
+												string ch_str = sjis_to_unicode(app.scr_data, app.scr_msg_idx, 1);
 												buf.Append(str);
-												buf.Append(str2);
+												buf.Append(ch_str);
 												str = buf.ToString();
 												buf.Length = 0;
 											}
@@ -332,12 +332,12 @@ public partial class gameSystem
 											// takes that many characters of a player name, cut to
 											// the name's length.
 											c = int.Parse(str.Substring(2, 1));
-											string str3 = str.Substring(3, 1);
-											if(str3 == "A") {
+											string len_str = str.Substring(3, 1);
+											if(len_str == "A") {
 												d = 10;
 											}
 											else {
-												d = int.Parse(str3);
+												d = int.Parse(len_str);
 											}
 											if(c < 8){
 												if(d > app.ply_name_tbl[c].Length) {
@@ -376,7 +376,7 @@ public partial class gameSystem
 										}
 										else if(id != 0) {
 											d = c = int.Parse(str.Substring(2, 1));
-											string str4 = str = app.code_put_work_str[c];
+											string work_str = str = app.code_put_work_str[c];
 											q = str.Length;
 											
 											// When the stored text holds "%C", the part from index
@@ -385,13 +385,13 @@ public partial class gameSystem
 											// plain text.
 											if(str.IndexOf("%C") >= 0){
 												c = str.IndexOf("%C", 3);
-												str4 = str.Substring(3, c - 3);
-												q = str4.Length;
-												app.code_put_work_str[d] = str4;
+												work_str = str.Substring(3, c - 3);
+												q = work_str.Length;
+												app.code_put_work_str[d] = work_str;
 											}
 											
 											str = "%w2";
-											app.a_msg[app.scr_msg_line].Append(str4);
+											app.a_msg[app.scr_msg_line].Append(work_str);
 										}
 										else if(style_count != 0){
 											try{
@@ -558,15 +558,15 @@ public partial class gameSystem
 				
 				if(app.scr_msg_wait == 2){
 					if(app.uin_cnt > 0){
-						bool flg2 = false;
+						bool key_sel = false;
 						int tchFlg = 0;
 						
 						if(app.scr_msg_sel_wait == 0){
 							if((app.mnuFlg & 2) != 0){
-								int dummy = SYS_KEY_BUTTON_ON;
+								int key_mask = SYS_KEY_BUTTON_ON;
 
 								app.sftKeyChg = 3;
-								if((app.joyTrg & dummy) != 0){
+								if((app.joyTrg & key_mask) != 0){
 									if(app.can_idx == -1) {
 										// With no cancel index set, cancel picks the last option
 										// when sel_cnt is 4 or more (sel_cnt / 2 - 1), otherwise
@@ -581,21 +581,21 @@ public partial class gameSystem
 									else {
 										app.sel_idx = (short)app.can_idx;
 									}
-									flg2 = true;
+									key_sel = true;
 								}
 							}
 							else if(app.scr_hensu[3] == 9 || app.scr_hensu[3] == 10 || app.scr_hensu[3] == 11 || app.scr_hensu[3] == 17 || app.scr_hensu[3] == 18 || app.scr_hensu[3] == 16 || app.scr_hensu[3] == 22) {
-								int dummy = SYS_KEY_BUTTON_ON;
+								int key_mask = SYS_KEY_BUTTON_ON;
 								
 								app.sftKeyChg = 4;
-								if((app.joyTrg & dummy) != 0){
+								if((app.joyTrg & key_mask) != 0){
 									if(app.scr_hensu[3] == 16) {
 										app.sel_idx = 9;
 									}
 									else {
 										app.sel_idx = 2;
 									}
-									flg2 = true;
+									key_sel = true;
 								}
 							}
 							else if(app.scr_hensu[3] == 4) {
@@ -603,11 +603,11 @@ public partial class gameSystem
 									app.sftKeyChg = 3;
 									if((app.joyTrg & 0x0400) != 0){
 										app.sel_idx = 9;
-										flg2 = true;
+										key_sel = true;
 									}
 								}
 							}
-							if((app.joyCnt & 1225) == 0 && flg2 == false && (app.joyTrg & 0x1C000) != 0){
+							if((app.joyCnt & 1225) == 0 && key_sel == false && (app.joyTrg & 0x1C000) != 0){
 								f = get_sc_key_idx(app.joyTrg & 0x1C000);
 								
 								// Tapping the already-selected option confirms it. In the listed
@@ -635,16 +635,16 @@ public partial class gameSystem
 						if(app.scr_msg_sel_wait == 0 && app.scr_msg_draw_chk == 0){
 							// The conversation timer confirms the current option once it reaches
 							// 270.
-							if(flg2 || tchFlg != 0 || (app.joyTrg & 0x1300) != 0 || (app.kaiwa_sel_flg != 0 && app.kaiwa_time >= 270)){
+							if(key_sel || tchFlg != 0 || (app.joyTrg & 0x1300) != 0 || (app.kaiwa_sel_flg != 0 && app.kaiwa_time >= 270)){
 								bool sel_wait_set = false;
 								
 								// The first press in these plate states only plays the sound and
 								// starts a delay: 1 call for the listed shop modes, 7 otherwise.
 								// The choice is applied on a later call, when the countdown
 								// reaches zero and sets tchFlg 2.
-								if(tchFlg != 2 && !flg2){
+								if(tchFlg != 2 && !key_sel){
 									if(app.yad_plate_flg == 0 || app.yad_plate_flg == 1 || app.yad_plate_flg == 2){
-										if(flg2 == false){
+										if(key_sel == false){
 											snd_req_sub(app, 10, 1);
 										}
 										else{
@@ -662,8 +662,8 @@ public partial class gameSystem
 									}
 								}
 								if(!sel_wait_set){
-									if(flg2 || tchFlg == 1 || (tchFlg == 0 && (app.joyTrg & 0x1000) != 0)){
-										if(flg2 == false){
+									if(key_sel || tchFlg == 1 || (tchFlg == 0 && (app.joyTrg & 0x1000) != 0)){
+										if(key_sel == false){
 											snd_req_sub(app, 10, 1);
 										}
 										else{
@@ -673,8 +673,8 @@ public partial class gameSystem
 									app.scr_msg_wait = 0;
 									// A shuffled list is mapped back through the same rnd_sel_tbl
 									// row, so the jump key follows script order. The cancel index
-									// from flg2 is already in script order, so it skips this step.
-									if(!flg2 && app.rnd_idx != -1) {
+									// from key_sel is already in script order, so it skips this step.
+									if(!key_sel && app.rnd_idx != -1) {
 										app.sel_idx = (short)rnd_sel_tbl[app.rnd_idx][app.sel_idx];
 									}
 									app.scr_hensu[4] = app.sel_idx;
@@ -753,7 +753,7 @@ public partial class gameSystem
 					}
 				}
 				else if(app.scr_msg_wait == 3){
-					bool flag = app.bup_not_clr;
+					bool not_clr = app.bup_not_clr;
 					
 					if(app.efe_draw_flg != 0) {
 						if((app.efe_draw_flg & 0x80) == 0) {
@@ -775,7 +775,7 @@ public partial class gameSystem
 						}
 					}
 					
-					cptDraw_clr(app, flag);
+					cptDraw_clr(app, not_clr);
 					shared_data.sys_window_flg |= 1;
 				}
 				else if(app.scr_msg_wait == 4){
@@ -863,14 +863,14 @@ public partial class gameSystem
 				case 23:
 					{
 						int id = get_scr_code(app, app.scr_idx, 1);
-						int flg3 = get_scr_code(app, app.scr_idx + 2, 1);
+						int val = get_scr_code(app, app.scr_idx + 2, 1);
 						
 						// Clearing a flag is never gated. Setting one from 230 to 399 needs
 						// flg_eve_sys_set_chk for its event slot.
-						if(flg3 == 0 || id < 230 || id >= 400 || flg_eve_sys_set_chk(app, id - 230)) {
-							app.scr_flg[id] = (sbyte)flg3;
+						if(val == 0 || id < 230 || id >= 400 || flg_eve_sys_set_chk(app, id - 230)) {
+							app.scr_flg[id] = (sbyte)val;
 							if(id == 54 || id == 65) {
-								scr_flg_set(app, id, flg3);
+								scr_flg_set(app, id, val);
 							}
 						}
 						
@@ -882,19 +882,19 @@ public partial class gameSystem
 								app.gchr_muki[app.eve_chr_num] = 3;
 							}
 						}
-						else if(id == 54 && flg3 == 1 && app.scr_flg[37] == 1){
+						else if(id == 54 && val == 1 && app.scr_flg[37] == 1){
 							app.scr_flg[39] = app.gchr_muki[app.plyIdx];
 							world_ride_pos_set(app, 0, 2, app.gchr_muki[app.plyIdx]);
 						}
-						else if(id == 58 && flg3 == 1 && app.scr_flg[37] == 2){
+						else if(id == 58 && val == 1 && app.scr_flg[37] == 2){
 							app.scr_flg[40] = app.gchr_muki[app.plyIdx];
 							world_ride_pos_set(app, 1, 2, app.gchr_muki[app.plyIdx]);
 						}
-						else if(id == 65 && flg3 == 1 && app.scr_flg[37] == 5){
+						else if(id == 65 && val == 1 && app.scr_flg[37] == 5){
 							app.scr_flg[31] = app.gchr_muki[app.plyIdx];
 							world_ride_pos_set(app, 2, 2, app.gchr_muki[app.plyIdx]);
 						}
-						else if(id == 37 && flg3 == 2 && kakoi_hit_chk(app, 2) > 0){
+						else if(id == 37 && val == 2 && kakoi_hit_chk(app, 2) > 0){
 							app.air_ship_ofy = 0;
 							app.air_ship_addy = 4;
 						}
@@ -907,50 +907,50 @@ public partial class gameSystem
 					break;
 				case 24:
 					{
-						int id, flg3;
+						int id, val;
 						
 						id = get_scr_code(app, app.scr_idx, 1);
-						flg3 = get_scr_code(app, app.scr_idx + 2, 1);
+						val = get_scr_code(app, app.scr_idx + 2, 1);
 						// Ids 3996 to 3999 stash or send values and are never stored, because id
 						// becomes -1.
 						if(id == 3998) {
-							code_analytics_value = flg3;
+							code_analytics_value = val;
 							id = -1;
 						}
 						else if(id == 3999) {
 							if(code_analytics_value == 0) {
 								code_analytics_value = 1;
 							}
-							analytics_send_idx(app, flg3, code_analytics_value);
+							analytics_send_idx(app, val, code_analytics_value);
 							code_analytics_value = 0;
 							id = -1;
 						}
 						else if(id == 3996) {
-							code_trophy_num = flg3;
+							code_trophy_num = val;
 							id = -1;
 						}
 						else if(id == 3997) {
-							scr_trophy_set(app, code_trophy_num, flg3);
+							scr_trophy_set(app, code_trophy_num, val);
 							id = -1;
 						}
-						else if(id == 298 && (flg3 == 2 || flg3 == 3 || flg3 == 14)){
-							if(flg3 == 3) {
-								flg3 = srnd(app) % (app.scr_hensu[298] + 1);
+						else if(id == 298 && (val == 2 || val == 3 || val == 14)){
+							if(val == 3) {
+								val = srnd(app) % (app.scr_hensu[298] + 1);
 							}
-							else if(flg3 == 14){
-								flg3 = 30000 + app.makParDat[0];
+							else if(val == 14){
+								val = 30000 + app.makParDat[0];
 							}
 							else {
-								flg3 = 0;
+								val = 0;
 							}
 						}
 						
 						if(id >= 0) {
-							app.scr_hensu[id] = (short)flg3;
+							app.scr_hensu[id] = (short)val;
 						}
 						
 						if(id == 278) {
-							if(flg3 == 0) {
+							if(val == 0) {
 								app.scr_hensu[275] = 9999;
 								eve_msg_go_chk_sub(app, 9999);
 								int flg_idx = 230 + app.map_msg_eve;
@@ -958,14 +958,14 @@ public partial class gameSystem
 									app.scr_flg[flg_idx] = 1;
 								}
 							}
-							else if(flg3 == 1) {
+							else if(val == 1) {
 								eve_msg_go_chk(app);
 							}
-							else if(flg3 == 2) {
+							else if(val == 2) {
 								eve_msg_go_chk_sub(app, app.scr_hensu[275]);
 							}
 						}
-						else if(id == 275 && flg3 == 9998) {
+						else if(id == 275 && val == 9998) {
 							app.scr_hensu[275] = chk_event(app, 0, app.scr_hensu[1090]);
 						}
 						else if(id == 301){
@@ -978,13 +978,13 @@ public partial class gameSystem
 					break;
 				case 25:
 					{
-						int id, flg3, ofs;
+						int id, val, ofs;
 						
 						id = get_scr_code(app, app.scr_idx, 1);
-						flg3 = get_scr_code(app, app.scr_idx + 2, 1);
+						val = get_scr_code(app, app.scr_idx + 2, 1);
 						ofs = get_scr_code(app, app.scr_idx + 4, 2);
 						
-						if(app.scr_flg[id] == flg3) {
+						if(app.scr_flg[id] == val) {
 							app.scr_idx = ofs;
 						}
 						else {
@@ -994,13 +994,13 @@ public partial class gameSystem
 					break;
 				case 26:
 					{
-						int id, flg3, flg4, ofs;
+						int id, hensu_no, val, ofs;
 						
 						id = get_scr_code(app, app.scr_idx, 1);
-						flg3 = get_scr_code(app, app.scr_idx + 2, 1);
-						flg4 = get_scr_code(app, app.scr_idx + 4, 1);
+						hensu_no = get_scr_code(app, app.scr_idx + 2, 1);
+						val = get_scr_code(app, app.scr_idx + 4, 1);
 						ofs = get_scr_code(app, app.scr_idx + 6, 2);
-						if(chk_hensu(app, flg3, flg4, id) != 0) {
+						if(chk_hensu(app, hensu_no, val, id) != 0) {
 							app.scr_idx = ofs;
 						}
 						else {
@@ -1011,25 +1011,25 @@ public partial class gameSystem
 				case 27:
 				case 28:
 					{
-						int id, flg3;
+						int id, val;
 						
 						id = get_scr_code(app, app.scr_idx, 2);
-						flg3 = get_scr_code(app, app.scr_idx + 2, 1);
+						val = get_scr_code(app, app.scr_idx + 2, 1);
 						if(a == 27) {
-							flg3 = app.scr_flg[flg3];
+							val = app.scr_flg[val];
 						}
 						else {
-							flg3 = app.scr_hensu[flg3];
+							val = app.scr_hensu[val];
 						}
 						
-						set_scr_work(app, id, flg3);
+						set_scr_work(app, id, val);
 						app.scr_idx += 4;
 					}
 					break;
 				case 22:
 				case 37:
 					{
-						int flg3, id;
+						int val, id;
 						app.joy_wait = 3;
 						if(a != 37) {
 							id = get_scr_code(app, app.scr_idx, 1);
@@ -1040,17 +1040,17 @@ public partial class gameSystem
 						// A value above 65535 from opcode 38 arrives in scr_work32 and is used
 						// once.
 						if(app.scr_work32 != 0) {
-							flg3 = app.scr_work32;
+							val = app.scr_work32;
 							app.scr_work32 = 0;
 						}
 						else {
-							flg3 = get_scr_code(app, app.scr_idx + 2, 1);
+							val = get_scr_code(app, app.scr_idx + 2, 1);
 						}
 						
-						int np = chk_scr_msg(app, id, flg3);
-						app.scr_msg_idx = np;
+						int msg_idx = chk_scr_msg(app, id, val);
+						app.scr_msg_idx = msg_idx;
 						
-						if(np != -1) {
+						if(msg_idx != -1) {
 							scr_msg_clr(app);
 						}
 						app.scr_idx += 4;
@@ -1216,14 +1216,14 @@ public partial class gameSystem
 					break;
 				case 4:
 					{
-						int id, adrs, num;
+						int id, adrs, idx;
 						
 						id = get_scr_code(app, app.scr_idx, 2);
 						adrs = get_scr_code(app, app.scr_idx + 2, 2);
-						num = get_scr_code(app, adrs, 1);
+						idx = get_scr_code(app, adrs, 1);
 						// Jump table: the index byte at adrs selects the 2-byte entry at id +
 						// index*2. For example, index 3 reads id + 6.
-						id += num * 2;
+						id += idx * 2;
 						app.scr_idx = get_scr_code(app, id, 2);
 					}
 					break;
@@ -1234,14 +1234,14 @@ public partial class gameSystem
 					break;
 				case 35:
 					{
-						int id, adrs, num;
+						int id, adrs, idx;
 						
 						// The call stack holds up to seven return addresses.
 						if(app.ret_cnt < 7) {
 							id = get_scr_code(app, app.scr_idx, 2);
 							adrs = get_scr_code(app, app.scr_idx + 2, 2);
-							num = get_scr_code(app, adrs, 1);
-							id += num * 2;
+							idx = get_scr_code(app, adrs, 1);
+							id += idx * 2;
 							app.ret_idx[app.ret_cnt++] = app.scr_idx + 4;
 							app.scr_idx = get_scr_code(app, id, 2);
 						}
@@ -1274,12 +1274,12 @@ public partial class gameSystem
 					break;
 				case 2:
 					{
-						int num;
+						int msg_adrs;
 						
 						app.joy_wait = 3;
-						num = get_scr_code(app, app.scr_idx, 2);
+						msg_adrs = get_scr_code(app, app.scr_idx, 2);
 						app.scr_idx += 2;
-						app.scr_msg_idx = num;
+						app.scr_msg_idx = msg_adrs;
 						scr_msg_clr(app);
 					}
 					break;
@@ -1302,21 +1302,21 @@ public partial class gameSystem
 				case 7:
 				case 8:
 					{
-						int makIdx, num;
+						int makIdx, blk_idx;
 						
 						makIdx = get_scr_code(app, app.scr_idx, 2);
 						app.scr_idx += 2;
 						j = tbl_make_base[a - 6];
-						num = scr_action_chk(app, makIdx, j, tbl_make_makFlg[a - 6]);
+						blk_idx = scr_action_chk(app, makIdx, j, tbl_make_makFlg[a - 6]);
 						
-						if(num >= 0){
-							num++;
+						if(blk_idx >= 0){
+							blk_idx++;
 							switch(a){
 							case 6:
 								char_make_ctrl(app);
 								break;
 							case 7:
-								app.scr_hensu[3] = (short)get_byte_code(app, num);
+								app.scr_hensu[3] = (short)get_byte_code(app, blk_idx);
 								if(app.gchr_flg[app.plyIdx] == 0){
 									if(app.scr_hensu[3] == 4 || app.scr_hensu[3] == 8){
 										char_make_ctrl(app);
@@ -1325,7 +1325,7 @@ public partial class gameSystem
 								}
 								break;
 							case 8:
-								app.scr_msg_idx = get_scr_code(app, num, 2);
+								app.scr_msg_idx = get_scr_code(app, blk_idx, 2);
 								break;
 							}
 						}
@@ -1333,16 +1333,16 @@ public partial class gameSystem
 					break;
 				case 33:
 					{
-						int num;
+						int worp_type;
 						
 						worp_chr_clr(app);
 						GSYS.route_ctrl_init(1);
 						zoom_tx = zoom_ty = -1;
 						if(app.gchr_hp[app.plyIdx] != 0){
 							efe_wait_set(app, 1);
-							num = get_scr_code(app, app.scr_idx, 1);
+							worp_type = get_scr_code(app, app.scr_idx, 1);
 							app.worpPosX = -1;
-							if(num == 99) {
+							if(worp_type == 99) {
 								app.worpFlg = 1;
 							}
 							else {
@@ -1384,8 +1384,8 @@ public partial class gameSystem
 					break;
 				case 34:
 					{
-						int num2 = get_scr_code(app, app.scr_idx, 2);
-						if(chr_mov_ctrl(app, num2)){
+						int mov_idx = get_scr_code(app, app.scr_idx, 2);
+						if(chr_mov_ctrl(app, mov_idx)){
 							app.scr_idx += 2;
 						}
 						else{
@@ -1399,13 +1399,13 @@ public partial class gameSystem
 				case 36:
 					{
 						int id;
-						int num;
+						int item_flg;
 						
 						id = get_scr_code(app, app.scr_idx, 1);
-						num = get_scr_code(app, app.scr_idx + 2, 1);
+						item_flg = get_scr_code(app, app.scr_idx + 2, 1);
 						app.item_chk_cnt = get_scr_code(app, app.scr_idx + 4, 1);
 						if(id != 65535) {
-							app.scr_flg[1] = (sbyte)item_chk(app, id, num);
+							app.scr_flg[1] = (sbyte)item_chk(app, id, item_flg);
 						}
 						
 						app.scr_idx += 6;
@@ -1413,16 +1413,16 @@ public partial class gameSystem
 					break;
 				case 38:
 					{
-						int num;
+						int work_idx;
 						int adrs;
 						
-						num = get_scr_code(app, app.scr_idx, 1);
-						if(num == 6666) {
-							num = get_scr_code(app, app.scr_idx, 2);
+						work_idx = get_scr_code(app, app.scr_idx, 1);
+						if(work_idx == 6666) {
+							work_idx = get_scr_code(app, app.scr_idx, 2);
 							// Gives 20000 + high byte * 1000 + low byte. For example, 0x0305 gives
 							// 23005.
 							adrs = 20000 + ((app.scr_hensu[288] >> 8) & 0xFF) * 1000 + ((app.scr_hensu[288]) & 0xFF);
-							set_scr_work(app, num, adrs);
+							set_scr_work(app, work_idx, adrs);
 							
 							app.scr_idx += 2;
 							break;
@@ -1494,13 +1494,13 @@ public partial class gameSystem
 							int x;
 							int y;
 							int z;
-							int num2;
-							int num3;
-							int num4;
+							int first_idx;
+							int tbox_idx;
+							int item_max;
 							int item_idx;
-							int n5;
+							int silent;
 							
-							n5 = 0;
+							silent = 0;
 							item_idx = -1;
 							x = app.makParDat[app.chkChrHit * 3] & 0xFF;
 							y = app.makParDat[app.chkChrHit * 3 + 1] & 0xFF;
@@ -1509,7 +1509,7 @@ public partial class gameSystem
 							// Flag 3 equal to 99 suppresses the sound, the chest-open record and
 							// the work store.
 							if(app.scr_flg[3] == 99) {
-								n5 = 1;
+								silent = 1;
 							}
 							
 							if(x == 5){
@@ -1586,23 +1586,23 @@ public partial class gameSystem
 							
 							app.scr_hensu[318] = (short)app.code_put_work[0];
 							app.scr_flg[3] = (sbyte)x;
-							if(n5 == 0){
+							if(silent == 0){
 								snd_req_sub(app, 100, 3);
 								int sobj_id = app.eve_chr_num;
-								num2 = get_map_item_num(app, app.scr_hensu[299], app.scr_hensu[300]);
-								num3 = sobj_id - app.tboxIdx + num2;
-								num4 = get_map_item_cnt(app, app.scr_hensu[299], app.scr_hensu[300]);
+								first_idx = get_map_item_num(app, app.scr_hensu[299], app.scr_hensu[300]);
+								tbox_idx = sobj_id - app.tboxIdx + first_idx;
+								item_max = get_map_item_cnt(app, app.scr_hensu[299], app.scr_hensu[300]);
 								// The chest-open bit is recorded only for chests within this map's
 								// count, and only when its index is below 18.
-								if(num3 < 18 && num4 > 0 && (sobj_id - app.tboxIdx) < num4){
-									sint_bit_set(app, app.scr_hensu, tbx_open_hen_idx_get(app, app.scr_hensu[299]), 2, num3 + 1, 1);
+								if(tbox_idx < 18 && item_max > 0 && (sobj_id - app.tboxIdx) < item_max){
+									sint_bit_set(app, app.scr_hensu, tbx_open_hen_idx_get(app, app.scr_hensu[299]), 2, tbox_idx + 1, 1);
 									Update_Counter(app, 1105, 1);
 									tbx_open_set(app, sobj_id);
 									mini_map_point_set(app, app.gchr_x[sobj_id], app.gchr_y[sobj_id], app.gchr_atr_size_x[sobj_id], app.gchr_atr_size_y[sobj_id], -1);
 								}
 							}
 							app.scr_tbox_msg_flg = 1;
-							if(n5 == 0) {
+							if(silent == 0) {
 								a = item_idx;
 								set_scr_work(app, id, a);
 							}
@@ -1612,13 +1612,13 @@ public partial class gameSystem
 					break;
 				case 40:
 					{
-						int id, ofs, num;
+						int id, ofs, adrs;
 						
 						id = get_scr_code(app, app.scr_idx, 2);
 						ofs = get_scr_code(app, app.scr_idx + 2, 2);
-						num = get_scr_code(app, app.scr_idx + 4, 2);
+						adrs = get_scr_code(app, app.scr_idx + 4, 2);
 						
-						a = get_scr_code(app, num, 1);
+						a = get_scr_code(app, adrs, 1);
 						ofs += a * 2;
 						a = get_scr_code(app, ofs, 2);
 						set_scr_work(app, id, a);
@@ -1707,13 +1707,13 @@ public partial class gameSystem
 					break;
 				case 46:
 					{
-						int flg3;
+						int tbl_kind;
 						int id;
 						
-						flg3 = get_scr_code(app, app.scr_idx, 1);
+						tbl_kind = get_scr_code(app, app.scr_idx, 1);
 						id = get_scr_code(app, app.scr_idx + 2, 2);
 						if(id >= 0){
-							switch(flg3){
+							switch(tbl_kind){
 							case 0:
 								make_eve_field_map_tbl(app, id);
 								break;

@@ -9,8 +9,8 @@ public partial class gameSystem
 	private int[] item_shop_tbl = stock_tbl(339, 0, 1);
 	// price by item (-1, not sold)
 	private int[] item_price_tbl = stock_tbl(400, -1, 10);
-	static int[] stock_tbl(int num, int none, int val) {
-		int[] tbl = fill_tbl(num, none);
+	static int[] stock_tbl(int size, int none, int val) {
+		int[] tbl = fill_tbl(size, none);
 		foreach (int i in shop_stock) tbl[i] = val;
 		return tbl;
 	}
@@ -19,12 +19,12 @@ public partial class gameSystem
 	private int msg_skip_wait;		// frames that still swallow keys after a message line (5 at a new message)
 
 	
-	private void shop_menu_make(gameSystem.GameLib app, int num, int shop_no) {
-		// Every branch appends from index 0, so the count must be reset first. An unknown num
+	private void shop_menu_make(gameSystem.GameLib app, int menu_type, int shop_no) {
+		// Every branch appends from index 0, so the count must be reset first. An unknown menu_type
 		// leaves an empty list but still resets the cursor.
 		app.mnuMax = 0;
-		app.scr_hensu[301] = (short)num;
-		if (num == 1) {
+		app.scr_hensu[301] = (short)menu_type;
+		if (menu_type == 1) {
 			for (int i = 0; i < 339; i++) {
 				// shop_no picks a bit in item_shop_tbl; for example, shop 3 tests bit value 8.
 				if ((item_shop_tbl[i] & 1 << shop_no) != 0) {
@@ -47,17 +47,17 @@ public partial class gameSystem
 			app.shop_all_price = 0;
 			app.selSubMnu = 0;
 		}
-		else if (num == 2) {
+		else if (menu_type == 2) {
 			app.selGrp = 0;
 			app.selOdr = 0;
 			app.shop_sell_type = (sbyte)(app.scr_hensu[287] - 1);
 			if (app.shop_sell_type == 0) {
 				for (int j = 0; j < get_now_wep_have_max(app); j++) {
 					if (app.scr_hensu[1700 + j] != -1) {
-						short[] array = app.have_item_list;
-						short num2;
-						app.mnuMax = (short)((num2 = app.mnuMax) + 1);
-						array[(int)num2] = (short)j;
+						short[] have_list = app.have_item_list;
+						short idx;
+						app.mnuMax = (short)((idx = app.mnuMax) + 1);
+						have_list[(int)idx] = (short)j;
 					}
 				}
 				// The weapon list is sorted before the shop lists are built, so prices follow the
@@ -66,10 +66,10 @@ public partial class gameSystem
 				for (int j = 0; j < app.mnuMax; j++) {
 					// The low byte plus 100 gives the item index, and the high byte is passed to
 					// get_wep_slot_num.
-					int num3 = (int)(app.scr_hensu[1700 + app.have_item_list[j]] & 255) + 100;
-					app.shop_item_list[j] = (short)num3;
-					if (item_price_tbl[num3] >= 0) {
-						app.shop_price_list[j] = item_price_tbl[num3] / 2;
+					int item_no = (int)(app.scr_hensu[1700 + app.have_item_list[j]] & 255) + 100;
+					app.shop_item_list[j] = (short)item_no;
+					if (item_price_tbl[item_no] >= 0) {
+						app.shop_price_list[j] = item_price_tbl[item_no] / 2;
 						// Half price plus 5% per slot, using integer division. For example, a
 						// price of 1000 with 2 slots gives 500 + 500*10/100 = 550.
 						app.shop_price_list[j] += app.shop_price_list[j] * (int)(get_wep_slot_num(app, (short)((int)(app.scr_hensu[1700 + (int)app.have_item_list[j]] >> 8 & 255))) * 5) / 100;
@@ -126,15 +126,15 @@ public partial class gameSystem
 			app.shop_all_price = 0;
 			app.sftKeyChg2 = KEY_DIR_16;
 		}
-		else if (num == 7) {
+		else if (menu_type == 7) {
 			// item_guild_shop_tbl holds pairs: price first, then item index.
-			int num3 = (int)this.item_guild_shop_tbl.Length / 2;
+			int row_cnt = (int)this.item_guild_shop_tbl.Length / 2;
 			if (app.scr_hensu[99] == 0) {
-				num3 = KEY_DIR_28;
+				row_cnt = KEY_DIR_28;
 			}
 			int j = 0;
 			app.shop_mode = 4;
-			while (j < num3) {
+			while (j < row_cnt) {
 				if (japan) {
 					app.menu_one_page_data[(int)app.mnuMax] = item_nam_tbl[(int)this.item_guild_shop_tbl[j * 2 + 1]];
 				}
@@ -149,9 +149,9 @@ public partial class gameSystem
 			}
 			app.shop_all_price = 0;
 		}
-		else if (num == 9) {
-			int num3 = kakin_item_para.GetLength(0);
-			for (int j = 0; j < num3; j++) {
+		else if (menu_type == 9) {
+			int row_cnt = kakin_item_para.GetLength(0);
+			for (int j = 0; j < row_cnt; j++) {
 				if (japan) {
 					app.menu_one_page_data[(int)app.mnuMax] = item_nam_tbl[(int)kakin_item_para[j, 2]];
 				}
@@ -331,7 +331,7 @@ public partial class gameSystem
 			app.joyTrg = 0L;
 			app.joyCnt = 0L;
 		}
-		int num = scr_go_sub(app, mode);
+		int ret = scr_go_sub(app, mode);
 		// When scr_go_sub puts the last character of the message in this call, 2 more calls of
 		// hold are added; that hold only applies while msg_null_flg is 0.
 		if (scr_msg_put_cnt != app.scr_msg_cnt_max && app.scr_msg_put_cnt == app.scr_msg_cnt_max) {
@@ -347,7 +347,7 @@ public partial class gameSystem
 		// checks and reset to 0.
 		app.scr_msg_draw_cnt_old = app.scr_msg_draw_cnt;
 		app.scr_msg_draw_cnt = 0;
-		return num;
+		return ret;
 	}
 
 }
