@@ -768,10 +768,6 @@ public partial class gameSystem
         {
             if (app.map_item_max_keep_tbl[i][0] == 0 || (int)app.map_item_max_keep_tbl[i][0] == tbox_pla_no || tbox_pla_no == -1)
             {
-                if (tbox_pla_no == -1)
-                {
-                    tbox_pla_no = (int)app.scr_hensu[260];
-                }
                 app.tbox_map_idx_tbl[tbox_idx] = (sbyte)tbox_pla_no;
                 // Map numbers and counts are kept as sbyte, so both must stay within -128..127.
                 app.map_item_max_keep_tbl[i][0] = (sbyte)tbox_pla_no;
