@@ -899,10 +899,11 @@ public partial class gameSystem{
 		}
 		else
 		{
-			// The draw offset is added before the release check below. Only a request whose four
-			// values are still -1 at that check counts as a release.
-			x += (int)draw_ofx;
-			y += (int)draw_ofy;
+			// The draw offset moves only a real area; a request of four -1 values is a release.
+			if( x != -1 || y != -1 || szx != -1 || szy != -1 ) {
+				x += (int)draw_ofx;
+				y += (int)draw_ofy;
+			}
 			x_work = x;
 			y_work = y;
 		

@@ -42,6 +42,11 @@ public partial class gameSystem
 				g.set_screen_size();
 				Assert.Equal(new[] { 1137, 640, 88, 0 }, new[] { g.screen_width, g.screen_height, g.screen_ofx, g.screen_ofy });
 				Assert.Equal(88f, g.draw_ofx);
+				g.sys_key_req(30, 10, 10, 20, 20, 0, 0);
+				Assert.NotEqual(-1L, g.sys_button_key[30, 0]);
+				g.sys_key_req(-2, -1, -1, -1, -1, 0, 0);		// the frame's mark and release
+				g.sys_key_req(-3, -1, -1, -1, -1, 0, 0);
+				Assert.Equal(-1L, g.sys_button_key[30, 0]);		// released, not moved by the offset
 				Screen.width = 1024; Screen.height = 768;
 				g.set_screen_size();
 				Assert.Equal(new[] { 960, 720, 0, 40 }, new[] { g.screen_width, g.screen_height, g.screen_ofx, g.screen_ofy });
