@@ -913,14 +913,14 @@ public partial class gameSystem
 						__setColor(app,0xffff00);
 					}
 					sys_key_req_num_tag(i,1);
-					// Button i is drawn at (1-i) button offsets, so button 0 sits to the right of
-					// button 1 and shows ask_str[1].
+					// Button i is drawn at (1-i) button offsets, so button 0 (key 14, yes) sits to
+					// the right of button 1 and shows Yes.
 					window_draw(app,8+sel_btn_pos_tbl[0, 0]+(1-i)*sel_btn_pos_tbl[0, 2],328,sel_btn_pos_tbl[0, 1],70,i1,r,100);
 					if (japan) {
-						drawString_sub(app,ask_str[1-i],
+						drawString_sub(app,esc_ask_str[i],
 							8+sel_btn_pos_tbl[0, 0]+(1-i)*sel_btn_pos_tbl[0, 2]+sel_btn_pos_tbl[0, 1]/2,352,9);
 					} else {
-						drawString_sub(app,e_ask_str[1-i],
+						drawString_sub(app,e_esc_ask_str[i],
 							8+sel_btn_pos_tbl[0, 0]+(1-i)*sel_btn_pos_tbl[0, 2]+sel_btn_pos_tbl[0, 1]/2,352,9);
 					}
 					sys_key_req(14+i,8+sel_btn_pos_tbl[0, 0]+(1-i)*sel_btn_pos_tbl[0, 2],328,sel_btn_pos_tbl[0, 1],70,1,2);
