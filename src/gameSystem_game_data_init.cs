@@ -393,9 +393,9 @@ public partial class gameSystem
 	private void otomon_hp_mp_reset(gameSystem.GameLib app)
 	{
 		this.otomon_hp_mp_max_reset(app);
-		// Refills all 38 companions to full HP and MP, then copies the active companion (value
-		// 249) into the current HP and MP slots.
-		for (int i = 0; i < 38; i++)
+		// Refills all KEY_DIR_24 (38) companions to full HP and MP, then copies the active
+		// companion (value 249) into the current HP and MP slots.
+		for (int i = 0; i < KEY_DIR_24; i++)
 		{
 			this.sint_set2(app, app.scr_hensu, 4005 + i, 4043 + i, this.otomon_para_get(app, i, 1));
 			app.scr_hensu[4081 + i] = (short)this.otomon_para_get(app, i, 2);
@@ -577,7 +577,7 @@ public partial class gameSystem
 			app.scr_hensu[269 + i] = -1;
 			app.scr_hensu[1050 + i] = -1;
 		}
-		for (int i = 0; i < 38; i++)
+		for (int i = 0; i < KEY_DIR_24; i++)
 		{
 			app.scr_hensu[3667 + i] = (short)this.otomon_next_lv[0];
 		}

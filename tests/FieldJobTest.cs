@@ -32,7 +32,7 @@ public partial class gameSystem
 			Assert.Equal(13, app.gamPha);			// the field
 			Assert.Equal(0, app.scr_hensu[299]);
 			Assert.Equal(new[] { 30, 30 }, new int[] { app.map_size_x, app.map_size_y });
-			for (int m = 0; m < 38; m++) {
+			for (int m = 0; m < KEY_DIR_24; m++) {
 				Assert.Equal(host.game.otomon_next_lv[0], app.scr_hensu[3667 + m]);	// every companion's exp to its next level
 				Assert.Equal(host.game.otomon_para_get(app, m, 1), host.game.sint_get2(app, app.scr_hensu, 4005 + m, 4043 + m));	// and full HP
 			}
